@@ -1,0 +1,6 @@
+namespace PRITANEX.Shared.Remoting {
+	public enum AuthenticationType : byte {
+		None,
+		Authenticated
+	}
+}

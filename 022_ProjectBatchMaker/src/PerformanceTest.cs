@@ -1,0 +1,294 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using LanvoTo.Client.Advanced;
+using LanvoTo.WebTime.Bocif;
+using LanvoTo.WebTime.DataModels;
+using Activity = LanvoTo.WebTime.Bocif.Activity;
+
+namespace ProjectBatchMaker
+{
+    /// <summary>
+    /// Console performance test: creates top-level and per-level activity items under one chosen
+    /// unit, links them into one shared tree, then creates projects that all use that tree.
+    /// </summary>
+    public class PerformanceTest : BaseImport
+    {
+        private int _numberOfProjects;
+        private int _numberOfActivities;
+        private int _numberOfLevels;
+        private int _numberOfSubLevelActivities;
+
+        private OrganizationalUnit _rootUnit;
+
+
+        private List<ActivityItem> _activityItems;
+        private List<Activity> _activityTree;
+
+        public PerformanceTest()
+        {
+            
+        }
+
+        public void RunImport()
+        {
+            CreateBocifModel();
+
+            Console.WriteLine("Antal projekt:");
+            _numberOfProjects = Convert.ToInt32(Console.ReadLine());
+
+            Console.WriteLine("Antal aktiviteter:");
+            _numberOfActivities = Convert.ToInt32(Console.ReadLine());
+
+            Console.WriteLine("Antal nivåer(Max 5):");
+            _numberOfLevels = Convert.ToInt32(Console.ReadLine());
+            // Only an upper bound is enforced; zero or a negative count passes and leaves only
+            // level-0 activities, since the sub-level loop starts at 1.
+            while (_numberOfLevels > 5)
+            {
+                Console.WriteLine("Antal nivåer(Max 5):");
+                _numberOfLevels = Convert.ToInt32(Console.ReadLine());
+            }
+
+            Console.WriteLine("Antal aktiviteter på undernivåer:");
+            _numberOfSubLevelActivities = Convert.ToInt32(Console.ReadLine());
+
+            Console.WriteLine("Namn på root enhet:");
+            var rootName = Console.ReadLine();
+
+            var ou = BocifModel.Current.OrganizationalUnits.GetAll(ViewPeriod.Now);
+
+            // Searches the whole unit hierarchy, not only top-level units; with duplicate names
+            // the first match in flattened order is used.
+            if (ou.Flatten(oo => oo.SubUnits).Any(o => o.Value.Name == rootName))
+            {
+                _rootUnit = ou.Flatten(oo => oo.SubUnits).First(o => o.Value.Name == rootName).Value;
+            }
+            else
+            {
+                // If no unit matches, _rootUnit stays null and the steps below still run unless
+                // MajorFuckUp stops execution.
+                MajorFuckUp(new Exception("Hittade ingen enhet med det namnet."));
+            }
+
+            // Order matters: the tree is built from items read back after creation, and projects
+            // need the finished tree.
+            CreateActivities();
+            CreateActivityTree();
+            CreateProjects();
+        }
+
+ 
+
+        private void CreateProjects()
+        {
+            for (int x = 0; x < _numberOfProjects; x++)
+            {
+                var name = "Project_" + x;
+
+                var newProject = new Project
+                {
+                    Name = name,
+                    Description = name,
+                    OrganizationalUnit = _rootUnit,
+                    Activities = _activityTree.ToArray(),
+                };
+
+                // A failed project is logged and skipped so the remaining projects are still
+                // attempted.
+                try
+                {
+                    Console.WriteLine("Skapar " + newProject.Name);
+                    BocifModel.Current.Project.Create(newProject);
+                    
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("Error creating "+ newProject.Name+e.Message);
+                }
+            }
+
+            Console.WriteLine("Klart!!");
+            Console.ReadLine();
+        }
+
+        private void CreateActivities()
+        {
+            // Top-level items get Level 0; with 3 activities the names are Activity_0 to
+            // Activity_2.
+            for (int x = 0; x < _numberOfActivities; x++)
+            {
+                var name = "Activity_" + x;
+
+                Console.WriteLine("Skapar " + name);
+
+                try
+                {
+                    BocifModel.Current.ActivityItem.Create(new ActivityItem
+                    {
+                        CreatedAt = DateTime.Now,
+                        CreatedAtSpecified = true,
+                        Description = name,
+                        Name = name,
+                        Level = 0,
+                        LevelSpecified = true,
+                        OrganizationalUnit = _rootUnit,
+                        UseLevel = false,
+                        UseLevelSpecified = true,
+                        IsAutoGenerated = false,
+                        IsAutoGeneratedSpecified = true,
+                        StartTime = DateTime.Today,
+                        StartTimeSpecified = true,
+                        EndTime = DateTime.MaxValue,
+                        EndTimeSpecified = true
+                    });
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("Error creating " + name+ e.Message);
+                }
+
+                
+            }
+
+            // Starts at 1 because level 0 is filled above; with 3 levels and 2 sub-level
+            // activities this creates Activity_1_0, Activity_1_1, Activity_2_0, Activity_2_1.
+            for (int x = 1; x < _numberOfLevels; x++)
+            {
+                for (int y = 0; y < _numberOfSubLevelActivities; y++)
+                {
+                    var name = "Activity_" + x + "_" + y;
+
+                    Console.WriteLine("Skapar " + name);
+
+                    try
+                    {
+                        BocifModel.Current.ActivityItem.Create(new ActivityItem
+                        {
+                            CreatedAt = DateTime.Now,
+                            CreatedAtSpecified = true,
+                            Description = name,
+                            Name = name,
+                            Level = x,
+                            LevelSpecified = true,
+                            OrganizationalUnit = _rootUnit,
+                            UseLevel = false,
+                            UseLevelSpecified = true,
+                            IsAutoGenerated = false,
+                            IsAutoGeneratedSpecified = true,
+                            StartTime = DateTime.Today,
+                            StartTimeSpecified = true,
+                            EndTime = DateTime.MaxValue,
+                            EndTimeSpecified = true
+                        });
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine("Error creating " + name+e.Message);
+
+                    }
+                    
+                }
+            }
+
+            // Reads all items back rather than keeping the created objects, so the tree includes
+            // every existing item with levels 0 to 4, not only the ones made in this run.
+            _activityItems = BocifModel.Current.ActivityItem.GetAll().ToList();
+        }
+
+        private void CreateActivityTree()
+        {
+            var l1 = new List<Activity>();
+
+            var l2 = new List<Activity>();
+
+            var l3 = new List<Activity>();
+
+            var l4 = new List<Activity>();
+
+            var l5 = new List<Activity>();
+
+            // Item Level 0 maps to l1, Level 1 to l2, and so on; items with Level above 4 are
+            // ignored.
+            foreach (var item in _activityItems.Where(o => o.Level == 0))
+            {
+                l1.Add(new Activity
+                {
+                    ActivityItem = item,
+                });
+            }
+
+            foreach (var item in _activityItems.Where(o => o.Level == 1))
+            {
+                l2.Add(new Activity
+                {
+                    ActivityItem = item,
+                });
+            }
+
+            foreach (var item in _activityItems.Where(o => o.Level == 2))
+            {
+                l3.Add(new Activity
+                {
+                    ActivityItem = item,
+                });
+            }
+
+            foreach (var item in _activityItems.Where(o => o.Level == 3))
+            {
+                l4.Add(new Activity
+                {
+                    ActivityItem = item,
+                });
+            }
+
+            foreach (var item in _activityItems.Where(o => o.Level == 4))
+            {
+                l5.Add(new Activity
+                {
+                    ActivityItem = item,
+                });
+            }
+
+            // Built bottom-up so each level's array is set before it is copied into the level
+            // above; every activity on a level shares the same children array. With 2 items on
+            // each of 5 levels a project sees 2^5 = 32 leaf paths.
+            if (l5.Any())
+            {
+                foreach (var activity in l4)
+                {
+                    activity.SubActivities = l5.ToArray();
+                }
+            }
+
+            if (l4.Any())
+            {
+                foreach (var activity in l3)
+                {
+                    activity.SubActivities = l4.ToArray();
+                }
+            }
+
+            if (l3.Any())
+            {
+                foreach (var activity in l2)
+                {
+                    activity.SubActivities = l3.ToArray();
+                }
+            }
+
+            // A missing level breaks the chain: if l2 is empty the top level gets no children even
+            // when deeper levels exist.
+            if (l2.Any())
+            {
+                foreach (var activity in l1)
+                {
+                    activity.SubActivities = l2.ToArray();
+                }
+            }
+
+            _activityTree = l1;
+
+        }
+    }
+}

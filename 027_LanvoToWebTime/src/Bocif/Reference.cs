@@ -1,0 +1,424 @@
+namespace LanvoTo.WebTime.Bocif {
+    using System;
+
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum ActivityAccountType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("None")]
+        None,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Hours")]
+        Hours = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Units")]
+        Units = 2,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum ActivityCompletionCondition {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("None")]
+        None,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Percent")]
+        Percent = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Hours")]
+        Hours = 2,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Units")]
+        Units = 3,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum ActivityRelationshipType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("FinishToStart")]
+        FinishToStart,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("StartToStart")]
+        StartToStart = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("FinishToFinish")]
+        FinishToFinish = 2,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum ActivitySchedulingModel {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("None")]
+        None,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Manual")]
+        Manual = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Automatic")]
+        Automatic = 2,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum ActivityStatus {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Inactive")]
+        Inactive,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Active")]
+        Active = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Completed")]
+        Completed = 2,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Cancelled")]
+        Cancelled = 3,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum ActivityType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Activity")]
+        Activity,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Grouping")]
+        Grouping = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Milestone")]
+        Milestone = 2,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Spacing")]
+        Spacing = 3,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum AdministrationDuty {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Attestant")]
+        Attestant,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum AlertLevel {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Error")]
+        Error,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Warning")]
+        Warning = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Information")]
+        Information = 2,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum AlertType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Attest")]
+        Attest,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("SelfAttest")]
+        SelfAttest = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Unknown")]
+        Unknown = 2,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum Availability {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Unknown")]
+        Unknown,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Available")]
+        Available = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("AvailableOffsite")]
+        AvailableOffsite = 2,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Unavailable")]
+        Unavailable = 3,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum CalendarDurationUnit {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Day")]
+        Day,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Week")]
+        Week = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Month")]
+        Month = 2,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Year")]
+        Year = 3,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum CalendarEventIndexOrder {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("FromStart")]
+        FromStart,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("FromEnd")]
+        FromEnd = 1,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", IncludeInSchema=false)]
+    public enum CalendarEventType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("AnyMonth")]
+        AnyMonth,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("AnyYear")]
+        AnyYear = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Month")]
+        Month = 2,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Year")]
+        Year = 3,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", IncludeInSchema=false)]
+    public enum EmployeeHistoryType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Create")]
+        Create,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Delete")]
+        Delete = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("EmployeeNumberChange")]
+        EmployeeNumberChange = 2,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("IdentificationChange")]
+        IdentificationChange = 3,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", IncludeInSchema=false)]
+    public enum EmployeeIdentifierType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("CurrentEmployee")]
+        CurrentEmployee,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("EmployeeNumber")]
+        EmployeeNumber = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Id")]
+        Id = 2,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Identification")]
+        Identification = 3,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Name")]
+        Name = 4,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", IncludeInSchema=false)]
+    public enum EmploymentHistoryType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("AutoReturnToCostCentreHome")]
+        AutoReturnToCostCentreHome,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("ContractChange")]
+        ContractChange = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Create")]
+        Create = 2,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Delete")]
+        Delete = 3,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("IsCostCentreEnabled")]
+        IsCostCentreEnabled = 4,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Lock")]
+        Lock = 5,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("WeeklyWorkingHours")]
+        WeeklyWorkingHours = 6,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum EventType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Create")]
+        Create,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Read")]
+        Read = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Update")]
+        Update = 2,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Delete")]
+        Delete = 3,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum ExportType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Employee")]
+        Employee,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Scala")]
+        Scala = 1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("LandeNia")]
+        LandeNia = 2,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("VismaProjekt")]
+        VismaProjekt = 3,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum Gender {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Female")]
+        Female,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Male")]
+        Male = 1,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime")]
+    public enum HistoricLockReason {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Attested")]
+        Attested,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Exported")]
+        Exported = 1,
+    }
+}

@@ -1,0 +1,29 @@
+namespace LanvoTo.WebTime.Bocif {
+    using System.Xml.Serialization;
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.ComponentModel.DesignerCategoryAttribute("code")]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="WeeklyScheduleEntryInterval")]
+    public class WeeklyScheduleEntryInterval {
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(DataType="time", Order = 0, ElementName="Start")]
+        public System.DateTime Start;
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlElementAttribute(DataType="time", Order = 1, ElementName="End")]
+        public System.DateTime End;
+
+        /// <remarks/>
+        public WeeklyScheduleEntryInterval() {
+        }
+
+        /// <remarks/>
+        public WeeklyScheduleEntryInterval(System.DateTime start, System.DateTime end) {
+            this.Start = start;
+            this.End = end;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace LanvoTo.WebTime.Fenterex {
+    /// <remarks/>
+    public interface IReportService {
+        /// <remarks/>
+        Report GetReport(OrganizationIdentifier oid, string name, string parameter, ViewPeriod period);
+    }
+}

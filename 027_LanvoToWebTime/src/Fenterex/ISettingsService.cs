@@ -1,0 +1,13 @@
+namespace LanvoTo.WebTime.Fenterex {
+    /// <remarks/>
+    public interface ISettingsService {
+        /// <remarks/>
+        Settings GetSettings(OrganizationIdentifier oid, ViewPeriod viewPeriod);
+
+        /// <remarks/>
+        Settings GetSettingsIncludeTerminalSoftware(OrganizationIdentifier oid, ViewPeriod viewPeriod);
+
+        /// <remarks/>
+        void UpdateSettings(OrganizationIdentifier oid, Settings settings, ViewPeriod viewPeriod);
+    }
+}

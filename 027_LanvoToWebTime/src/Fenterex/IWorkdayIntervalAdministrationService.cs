@@ -1,0 +1,7 @@
+namespace LanvoTo.WebTime.Fenterex {
+    /// <remarks/>
+    public interface IWorkdayIntervalAdministrationService {
+        /// <remarks/>
+        void UpdateWorkdayIntervalAdministration(OrganizationIdentifier oid, WorkdayIntervalAdministration administration, ViewPeriod period);
+    }
+}

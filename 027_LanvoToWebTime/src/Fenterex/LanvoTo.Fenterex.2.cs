@@ -1,0 +1,522 @@
+namespace LanvoTo.WebTime.Fenterex {
+    using System;
+    using System.Web.Services;
+    using System.Web.Services.Protocols;
+    using System.Xml.Serialization;
+    using System.CodeDom.Compiler;
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="ProximityReaderModels")]
+    public enum ProximityReaderModels {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("None")]
+        None,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Cotag")]
+        Cotag,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("EM4102")]
+        EM4102,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("MiFare")]
+        MiFare,
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Idesco")]
+        Idesco,
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Indala")]
+        Indala,
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("IdescoEM4102")]
+        IdescoEM4102,
+
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("MiFare7byte")]
+        MiFare7byte,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="MessageStatus")]
+    public enum MessageStatus {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Read")]
+        Read,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("UnRead")]
+        UnRead,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="MessageCategory")]
+    public enum MessageCategory {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("System")]
+        System,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Personal")]
+        Personal,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Inquiry")]
+        Inquiry,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Info")]
+        Info,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="NamedPeriodCategory")]
+    public enum NamedPeriodCategory {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Unknown")]
+        Unknown,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("CalendarDay")]
+        CalendarDay,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Workdays")]
+        Workdays,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Holidays")]
+        Holidays,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Rules")]
+        Rules,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("SpecialDays")]
+        SpecialDays,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Schedule")]
+        Schedule,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", IncludeInSchema=false, TypeName="OrganizationalUnitHistoryType")]
+    public enum OrganizationalUnitHistoryType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("CostCentreChange")]
+        CostCentreChange,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Create")]
+        Create,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Delete")]
+        Delete,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("IsAttestUnitChange")]
+        IsAttestUnitChange,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("IsPayrollUnitChange")]
+        IsPayrollUnitChange,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("IsSelfAttestUnitChange")]
+        IsSelfAttestUnitChange,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Lock")]
+        Lock,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Move")]
+        Move,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Rename")]
+        Rename,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("SubsidiaryChange")]
+        SubsidiaryChange,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="PayrollAccountCodePeriod")]
+    public enum PayrollAccountCodePeriod {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("PeriodBalance")]
+        PeriodBalance,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("CumulativeBalance")]
+        CumulativeBalance,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="PayrollAccountCodeGrouping")]
+    public enum PayrollAccountCodeGrouping {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Default")]
+        Default,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("ByDay")]
+        ByDay,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Continuous")]
+        Continuous,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("ByPeriod")]
+        ByPeriod,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("ContinuousFullDays")]
+        ContinuousFullDays,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="PayrollAccountCodeUnit")]
+    public enum PayrollAccountCodeUnit {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Default")]
+        Default,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Minutes")]
+        Minutes,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Hours")]
+        Hours,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("HoursMinutes")]
+        HoursMinutes,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("HoursHundreds")]
+        HoursHundreds,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Days")]
+        Days,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("DaysHours")]
+        DaysHours,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("DaysHoursMinutes")]
+        DaysHoursMinutes,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("DaysHoursHundreds")]
+        DaysHoursHundreds,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Percent")]
+        Percent,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("CalendarDays")]
+        CalendarDays,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Number")]
+        Number,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="PayrollAccountCodeRoundOffRule")]
+    public enum PayrollAccountCodeRoundOffRule {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Default")]
+        Default,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Truncate")]
+        Truncate,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Floor")]
+        Floor,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Ceiling")]
+        Ceiling,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Round")]
+        Round,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="PayrollAccountCodeCostCentreCodeMode")]
+    public enum PayrollAccountCodeCostCentreCodeMode {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("NotUsed")]
+        NotUsed,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("IfCostCentreCodeNotHome")]
+        IfCostCentreCodeNotHome,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Always")]
+        Always,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("AccountCodeOnlyIfCostCentreCodeNotHome")]
+        AccountCodeOnlyIfCostCentreCodeNotHome,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="PostalAddressType")]
+    public enum PostalAddressType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Home")]
+        Home,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Office")]
+        Office,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Other")]
+        Other,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="ProjectStatus")]
+    public enum ProjectStatus {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Inactive")]
+        Inactive,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Active")]
+        Active,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Completed")]
+        Completed,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Cancelled")]
+        Cancelled,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="RegistrationUsage")]
+    public enum RegistrationUsage {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Terminal")]
+        Terminal,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Manual")]
+        Manual,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("TerminalAndManual")]
+        TerminalAndManual,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="RegistrationReasonGroupFunction")]
+    public enum RegistrationReasonGroupFunction {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Registration")]
+        Registration,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("SchedulePlanning")]
+        SchedulePlanning,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("ScheduleSubstitution")]
+        ScheduleSubstitution,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="RegistrationDatePrompt")]
+    public enum RegistrationDatePrompt {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("None")]
+        None,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("From")]
+        From,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Range")]
+        Range,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="RegistrationSourceType")]
+    public enum RegistrationSourceType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Application")]
+        Application,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Web")]
+        Web,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Manual")]
+        Manual,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Automatic")]
+        Automatic,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Device")]
+        Device,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Terminal")]
+        Terminal,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("TouchTerminal")]
+        TouchTerminal,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="RegistrationType")]
+    public enum RegistrationType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Unknown")]
+        Unknown,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("AssumedEntry")]
+        AssumedEntry,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("AssumedExit")]
+        AssumedExit,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Entry")]
+        Entry,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Exit")]
+        Exit,
+    }
+
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", IncludeInSchema=false, TypeName="ResourceMembershipHistoryType")]
+    public enum ResourceMembershipHistoryType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("AttendenceScheduleChange")]
+        AttendenceScheduleChange,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("AttendenceSupplementScheduleChange")]
+        AttendenceSupplementScheduleChange,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Create")]
+        Create,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("DelegatedRightsChange")]
+        DelegatedRightsChange,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Delete")]
+        Delete,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("IsAttestDelegatedChange")]
+        IsAttestDelegatedChange,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("IsPayrollDelegatedChange")]
+        IsPayrollDelegatedChange,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("IsPrimaryChange")]
+        IsPrimaryChange,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Lock")]
+        Lock,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Move")]
+        Move,
+    }
+
+}

@@ -1,0 +1,335 @@
+namespace LanvoTo.WebTime.Fenterex {
+    using System.Xml.Serialization;
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="ScheduleStandardIntervalType")]
+    public enum ScheduleStandardIntervalType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Unknown")]
+        Unknown,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Attendence")]
+        Attendence,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Offsite")]
+        Offsite,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Absence")]
+        Absence,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("IllegalAbsence")]
+        IllegalAbsence,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("FlextimeDeposit")]
+        FlextimeDeposit,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("FlextimeWithdrawal")]
+        FlextimeWithdrawal,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Overtime")]
+        Overtime,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("NightAndHoliday")]
+        NightAndHoliday,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("PersonalTime")]
+        PersonalTime,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Break")]
+        Break,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("SickLeave")]
+        SickLeave,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("ParentalLeave")]
+        ParentalLeave,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("LeaveOfAbsence")]
+        LeaveOfAbsence,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Vacation")]
+        Vacation,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Supplement")]
+        Supplement,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("PlannedAttendence")]
+        PlannedAttendence,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("TotalAttendence")]
+        TotalAttendence,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("ParttimeOvertime")]
+        ParttimeOvertime,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("StaggeredWorkingHours")]
+        StaggeredWorkingHours,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("StandardWorkingTime1")]
+        StandardWorkingTime1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("StandardWorkingTime2")]
+        StandardWorkingTime2,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Aggregate1")]
+        Aggregate1,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Aggregate2")]
+        Aggregate2,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("AccountingPeriodBorder")]
+        AccountingPeriodBorder,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("ResultingAccountIntervals")]
+        ResultingAccountIntervals,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("OnCall")]
+        OnCall,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Inquiry")]
+        Inquiry,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Project")]
+        Project,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("SickInitialPeriod")]
+        SickInitialPeriod,
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="ScheduleSubstitutionReason")]
+    public enum ScheduleSubstitutionReason {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Unknown")]
+        Unknown,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Voluntary")]
+        Voluntary,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Involuntary")]
+        Involuntary,
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="StandardAccountType")]
+    public enum StandardAccountType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Unknown")]
+        Unknown,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Attendence")]
+        Attendence,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Absence")]
+        Absence,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Offsite")]
+        Offsite,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Flextime")]
+        Flextime,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Overtime")]
+        Overtime,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("NightAndHoliday")]
+        NightAndHoliday,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Supplement")]
+        Supplement,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("PlannedAttendence")]
+        PlannedAttendence,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("TotalAttendence")]
+        TotalAttendence,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("TimeBank")]
+        TimeBank,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Transfer")]
+        Transfer,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("ReimbursedSickLeave")]
+        ReimbursedSickLeave,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Project")]
+        Project,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("OnCall")]
+        OnCall,
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="TelephoneNumberType")]
+    public enum TelephoneNumberType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Home")]
+        Home,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Office")]
+        Office,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Fax")]
+        Fax,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Mobile")]
+        Mobile,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Other")]
+        Other,
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="TimeAccountResolution")]
+    public enum TimeAccountResolution {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Seconds")]
+        Seconds,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Days")]
+        Days,
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="WorkdayStatus")]
+    public enum WorkdayStatus {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Created")]
+        Created,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Unprocessed")]
+        Unprocessed,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Processed")]
+        Processed,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Estimate")]
+        Estimate,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Violation")]
+        Violation,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("NotProcessable")]
+        NotProcessable,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Future")]
+        Future,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("AttestNotNeeded")]
+        AttestNotNeeded,
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="WorkdayViolationLevel")]
+    public enum WorkdayViolationLevel {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Low")]
+        Low,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Medium")]
+        Medium,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("High")]
+        High,
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.lanvoto.se/2008/webTime", TypeName="WorkdayViolationType")]
+    public enum WorkdayViolationType {
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("None")]
+        None,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("Truancy")]
+        Truancy,
+        
+        /// <remarks/>
+        [System.Xml.Serialization.XmlEnumAttribute("DoctorsNoteRequired")]
+        DoctorsNoteRequired,
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+
+namespace LanvoTo.WebTime.Bocif.Client
+{
+    public class EmployeeClient : ResourceClient<Employee>, IEmployeeService
+    {
+
+        public EmployeeClient(HttpClient client) : base(client, "employee")
+        {
+        }
+
+        #region IEmployeeService
+
+        /// <summary>
+        /// ouId is not used; the employee is posted as given and the same instance is returned
+        /// unchanged.
+        /// </summary>
+        Employee IEmployeeService.CreateEmployee(OrganizationIdentifier oid, Identifier ouId, Employee employee, ViewPeriod period)
+        {
+            this.Post(oid, employee, period);
+            return employee;
+        }
+
+        Employee[] IEmployeeService.GetEmployees(OrganizationIdentifier oid, EmployeeIdentifier[] employeeIdentifiers, ViewPeriod period)
+        {
+            throw new NotImplementedException();
+        }
+
+        Employee[] IEmployeeService.GetEmployeesWithGroups(OrganizationIdentifier oid, EmployeeIdentifier[] employeeIdentifiers, ViewPeriod period)
+        {
+            throw new NotImplementedException();
+        }
+
+        // GET /Application232/organization/1/employee?i=group
+        Employee[] IEmployeeService.GetEmployeesWithInclude(OrganizationIdentifier oid, EmployeeIdentifier[] employeeIds, ViewPeriod period, string include)
+        {
+            // Returns a one-item array; with no identifiers GetIdentifier gives null, and the
+            // whole employee collection is then read as a single Employee.
+            return new Employee[] { this.Get(oid, period, include, this.GetIdentifier(employeeIds)) };
+        }
+
+        // GET /Application232/organization/1/employee?i=group
+        Employee[] IEmployeeService.GetEmployeesWithInclude(OrganizationIdentifier oid, EmployeeIdentifier[] employeeIds, ViewPeriod period, string include, bool writeToEventLog)
+        {
+            // The flag is sent as the matrix parameter ";writeToEventLog=true" only when set.
+            return new Employee[] { this.Get(oid, period, include, this.GetIdentifier(employeeIds), (writeToEventLog ? new Dictionary<string, string> { { "writeToEventLog", "true" } } : null)) };
+        }
+
+
+        void IEmployeeService.UpdateEmployee(OrganizationIdentifier oid, Employee employee, ViewPeriod period)
+        {
+            // No identifier is passed, so the PUT goes to the collection URI.
+            this.Put(oid, employee, period, null);
+        }
+
+        void IEmployeeService.DeleteEmployee(OrganizationIdentifier oid, Identifier employeeId, ViewPeriod period)
+        {
+            // Uses the public Delete, so oid and period are not sent.
+            this.Delete(GetIdentifierString(employeeId));
+        }
+
+        private string GetIdentifier(EmployeeIdentifier[] ids)
+        {
+            if (ids == null || ids.Length == 0)
+            {
+                return null;
+            }
+
+            if (ids.Length > 1)
+            {
+                throw new NotImplementedException();
+            }
+
+            // A PersonId becomes the fixed path segment "!" and its value is not used.
+            if (ids[0].ItemElementName == EmployeeIdentifierType.PersonId)
+            {
+                return "!";
+            }
+            else if (ids[0].ItemElementName == EmployeeIdentifierType.EmployeeId)
+            {
+                // If Item is not an Identifier, the cast gives null and GetIdentifierString then
+                // fails on it.
+                return this.GetIdentifierString(ids[0].Item as Identifier);
+            }
+
+            throw new NotSupportedException();
+        }
+
+        #endregion
+    }
+}

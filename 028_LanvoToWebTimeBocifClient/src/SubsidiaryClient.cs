@@ -1,0 +1,5 @@
+using System.Net.Http;
+
+namespace LanvoTo.WebTime.Bocif.Client
+{
+}

@@ -1,0 +1,26 @@
+using System;
+using LanvoTo.Contracts;
+using LanvoTo.Component.Access;
+
+namespace LanvoTo.WebTime.Bocif
+{
+	/// <summary>
+	/// Reports changes, and provides account balance and attest day status.
+	/// </summary>
+	public interface IAccountBalanceProvider {
+		/// <summary>
+		/// Reports changes which need accounting for.
+		/// </summary>
+		void AddTransaction( AccountTransaction transaction );
+
+		/// <summary>
+		/// Returns the balance for the given resource membership and account, at the given date.
+		/// </summary>
+		AccountBalance GetBalance( Int32 resourceMembershipId, Int32 accountId, DateTime date );
+
+		/// <summary>
+		/// Returns true if the given date is attested.
+		/// </summary>
+		bool IsAttestedDay( DateTime date );
+	}
+}

@@ -1,0 +1,14 @@
+namespace LanvoTo.WebTime.Bocif
+{
+	/// <summary>
+	/// Represents output format for report durations.
+	/// </summary>
+	public enum ReportDurationFormat
+	{
+		/// <summary>
+		/// Output either as decimal hours or as whole minutes.
+		/// </summary>
+		DecimalHours,
+		Minutes
+	}
+}

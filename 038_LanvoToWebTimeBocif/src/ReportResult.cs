@@ -1,0 +1,20 @@
+namespace LanvoTo.WebTime.Bocif
+{
+	/// <summary>
+	/// Ways the rows of a report can be ordered; employee numbers can be sorted numerically or as
+	/// text.
+	/// </summary>
+	public enum ReportSorting
+	{
+		None,
+		LastNameFirstName,
+		FirstNameLastName,
+		EmployeeNumberNumeric,
+		EmployeeNumberText,
+	}
+	public enum ReportSortingDirection
+	{
+		Ascending,
+		Descending
+	}
+}

@@ -1,0 +1,25 @@
+using PRITANEX.Shared.Orm;
+using PRITANEX.Shared.UI;
+using LanvoTo.Entities;
+using LanvoTo.Code;
+using PRITANEX.Shared.UI.Subscription;
+using LanvoTo.SSAS;
+using LanvoTo.Shared;
+using PRITANEX.Localization;
+
+namespace LanvoTo.WebTime.Bocif
+{
+	public class WorkdayIntervalAdministrationEntity
+	{
+		public int WorkpassId { get; set; }
+	}
+
+	/// <summary>
+	/// Identifies one resource membership within one organizational unit.
+	/// </summary>
+	public class WorkdayIntervalAdministrationSummaryEntity
+	{
+		public int ResourceMembershipId { get; set; }
+		public int OrganizationalUnitId { get; set; }
+	}
+}

@@ -1,0 +1,14 @@
+using PRITANEX.Shared.Orm;
+
+namespace LanvoTo.Entities
+{
+    /// <summary>
+    /// None is 0, the default for an unset value.
+    /// </summary>
+    public enum ActivityAccountType
+    {
+        None = 0,
+        Hours = 1,
+        Units = 2
+    }
+}

@@ -1,0 +1,15 @@
+using PRITANEX.Shared.Orm;
+
+namespace LanvoTo.Entities
+{
+    /// <summary>
+    /// Starts at 1, and None is an explicit value.
+    /// </summary>
+    public enum ActivityCompletionCondition
+    {
+        None = 1,
+        Percent = 2,
+        Hours = 3,
+        Units = 4
+    }
+}

@@ -1,0 +1,14 @@
+using PRITANEX.Shared.Orm;
+
+namespace LanvoTo.Entities
+{
+    /// <summary>
+    /// Starts at 1, and None is explicit.
+    /// </summary>
+    public enum ActivitySchedulingModel
+    {
+        None = 1,
+        Manual = 2,
+        Automatic = 3
+    }
+}

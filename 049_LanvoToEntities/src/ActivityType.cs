@@ -1,0 +1,15 @@
+using PRITANEX.Shared.Orm;
+
+namespace LanvoTo.Entities
+{
+    /// <summary>
+    /// Values start at 1, so 0 matches no type.
+    /// </summary>
+    public enum ActivityType
+    {
+        Activity = 1,
+        Grouping = 2,
+        Milestone = 3,
+        Spacing = 4
+    }
+}

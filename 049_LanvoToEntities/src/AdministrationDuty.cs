@@ -1,0 +1,12 @@
+using PRITANEX.Shared.Orm;
+
+namespace LanvoTo.Entities
+{
+    /// <summary>
+    /// Only value is 2, which matches AttestDuty.Attest.
+    /// </summary>
+    public enum AdministrationDuty
+    {
+        Attest = 2
+    }
+}

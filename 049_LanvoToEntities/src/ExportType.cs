@@ -1,0 +1,15 @@
+using PRITANEX.Shared.Orm;
+
+namespace LanvoTo.Entities
+{
+    /// <summary>
+    /// Employee is 0 and is the default.
+    /// </summary>
+    public enum ExportType
+    {
+        Employee = 0,
+        Scala = 1,
+        LandeNia = 2,
+        VismaProjekt = 3
+    }
+}

@@ -1,0 +1,13 @@
+using PRITANEX.Shared.Orm;
+
+namespace LanvoTo.Entities
+{
+    public enum MessageStatus
+    {
+        /// <summary>
+        /// Read is 0, so a default value counts as read.
+        /// </summary>
+        Read = 0,
+        UnRead = 1
+    }
+}

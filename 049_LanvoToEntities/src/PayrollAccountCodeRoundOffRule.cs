@@ -1,0 +1,19 @@
+namespace LanvoTo.Entities {
+    #region Enum
+
+    /// <summary>
+    /// Defines how values should by rounded off before aggregated into account codes.
+    /// </summary>
+    public enum PayrollAccountCodeRoundOffRule {
+        /// <summary>
+        /// Default (0) is the unset value, distinct from the four explicit rounding rules.
+        /// </summary>
+        Default = 0,
+        Truncate = 1,
+        Floor = 2,
+        Ceiling = 3,
+        Round = 4
+    }
+
+    #endregion    
+}

@@ -1,0 +1,14 @@
+namespace LanvoTo.Entities {
+    #region Enum
+
+    /// <summary>
+    /// Starts at 1, so zero is not a valid function.
+    /// </summary>
+    public enum ReasonGroupFunction {
+        Registration = 1,
+        SchedulePlanning = 2,
+        ScheduleSubstitution = 3
+    }
+
+    #endregion
+}

@@ -1,0 +1,27 @@
+namespace LanvoTo.Entities {
+    /// <summary>
+    /// Specifies the direction of the registration.
+    /// </summary>
+    public enum RegistrationDirection {
+        /// <summary>
+        /// The registration has not been classified yet.
+        /// </summary>
+        Unknown = 0,
+        /// <summary>
+        /// The registration is a valid entry registration.
+        /// </summary>
+        AssumedEntry = 1,
+        /// <summary>
+        /// The registration is a valid exit registration.
+        /// </summary>
+        AssumedExit = 2,
+        /// <summary>
+        /// The registration is an invalid entry registration due to another entry registration occurring before it.
+        /// </summary>
+        Entry = 3,
+        /// <summary>
+        /// The registration is an invalid exit registration due to another exit registration occurring before it.
+        /// </summary>
+        Exit = 4
+    }
+}

@@ -1,0 +1,17 @@
+namespace LanvoTo.Entities {
+    #region Enum
+
+    /// <summary>
+    /// Values are powers of two so they can be combined bitwise, even though the enum is not marked
+    /// as flags.
+    /// </summary>
+    public enum RoleUsage {
+        None = 0,
+        Global = 1,
+        OrganizationalUnit = 2,
+        Personal = 4,
+        Restriction = 8
+    }
+
+    #endregion
+}

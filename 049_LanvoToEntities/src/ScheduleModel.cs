@@ -1,0 +1,31 @@
+namespace LanvoTo.Entities {
+    #region Enum
+
+    /// <summary>
+    /// Specifies the different types of schedule models.
+    /// </summary>
+    public enum ScheduleModel {
+        /// <summary>
+        /// Schedule model is unknown.
+        /// </summary>
+        Uknown = 1,
+        /// <summary>
+        /// Schedule model follows seasons.
+        /// </summary>
+        Seasonal = 2,
+        /// <summary>
+        /// Schedule model is a number of shifts per planning period which not follows seasons.
+        /// </summary>
+        ShiftWeek = 3,
+        /// <summary>
+        /// Schedule model is have flexible work hours.
+        /// </summary>
+        Hourly = 4,
+        /// <summary>
+        /// Schedule model is a fixed weekly schedule which not follows seasons.
+        /// </summary>
+        Weekly = 5
+    }
+
+    #endregion
+}

@@ -1,0 +1,26 @@
+namespace LanvoTo.Entities {
+    #region Enum
+
+    /// <summary>
+    /// The levels rise with severity: Low is not tracked, Medium is tracked until attested, and
+    /// High is always tracked. Comparisons by value follow this order.
+    /// </summary>
+    public enum ViolationLevel {
+        /// <summary>
+        /// Is not tracked partly because it cannot be attested by the administrator. 
+        /// Examples are lateness and too few hours worked.
+        /// </summary>
+        Low = 0,
+        /// <summary>
+        /// Should be tracked, but can be attested by the administrator. Is not tracked 
+        /// when attested as long as it is not changed.
+        /// </summary>
+        Medium = 1,
+        /// <summary>
+        /// Should always be tracked. E.g. unauthorized absence.
+        /// </summary>
+        High = 2
+    }
+
+    #endregion
+}

@@ -1,0 +1,88 @@
+using System;
+using LanvoTo.WebTime.Bocif;
+using System.IO;
+using System.Xml.Serialization;
+using System.IO.Compression;
+using System.Diagnostics;
+
+namespace LanvoTo.CasaWin.Import
+{
+    /// <summary>
+    /// Writes objects as XML, either to a caller's stream or to a new gzip file whose name is built
+    /// from a prefix and the current local time.
+    /// </summary>
+    public class DocumentSerializer
+    {
+        public static void Serialize<T>(T entry, Stream outputStream)
+        {
+            XmlSerializer ser =
+                new XmlSerializer(typeof(T));
+            ser.Serialize(outputStream, entry);
+        }
+
+        /// <summary>
+        /// The override renames the array's root element and puts it in the webTime namespace.
+        /// Without it, XmlSerializer would use its default array root name.
+        /// </summary>
+        public static void Serialize<T>(string rootName, T[] entries, Stream outputStream)
+        {
+            XmlAttributeOverrides xmlOverrides = new XmlAttributeOverrides();
+            xmlOverrides.Add(typeof(T[]), new XmlAttributes { XmlRoot = new XmlRootAttribute { ElementName = rootName, Namespace = "http://www.lanvoto.se/2008/webTime" } });
+            XmlSerializer ser = new XmlSerializer(typeof(T[]), xmlOverrides);
+            ser.Serialize(outputStream, entries);
+        }
+
+        /// <summary>
+        /// Times only the write to the file. Building the entries has to be done before this is
+        /// called.
+        /// </summary>
+        public static Stopwatch SerializeWatch<T>(string rootName, T[] entries, string fileNamePrefix)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            Serialize(rootName, entries, fileNamePrefix);
+            sw.Stop();
+            return sw;
+        }
+
+        public static void Serialize<T>(string rootName, T[] entries, string fileNamePrefix)
+        {
+            string fileName = FileNameGZ(fileNamePrefix);
+            // CreateNew throws if the file already exists, so two calls with the same prefix in
+            // the same second fail instead of overwriting. Disposing the GZipStream flushes the
+            // gzip trailer and closes the underlying FileStream.
+            using (GZipStream gzip = new GZipStream(new FileStream(fileName, FileMode.CreateNew), CompressionMode.Compress))
+            {
+                Serialize(rootName, entries, gzip);
+            }
+        }
+
+
+        public static Stopwatch SerializeWatch<T>(T entry, string fileNamePrefix)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            Serialize(entry, fileNamePrefix);
+            sw.Stop();
+            return sw;
+        }
+
+        public static void Serialize<T>(T entry, string fileNamePrefix)
+        {
+            string fileName = FileNameGZ(fileNamePrefix);
+            using (GZipStream gzip = new GZipStream(new FileStream(fileName, FileMode.CreateNew), CompressionMode.Compress))
+            {
+                Serialize(entry, gzip);
+            }
+        }
+
+        private static string FileNameGZ(string fileNamePrefix)
+        {
+            string ext = ".xml.gz";
+            DateTime now = DateTime.Now;
+            // ToShortDateString follows the current culture, so the name can hold date separators
+            // such as '/' that are not valid in file names. For example, prefix "org" at 14:05:09
+            // gives "org-<date>-140509.xml.gz".
+            string fileName = string.Format("{0}-{1}-{2:HHmmss}{3}", fileNamePrefix, now.ToShortDateString(), now, ext);
+            return fileName;
+        }
+    }
+}

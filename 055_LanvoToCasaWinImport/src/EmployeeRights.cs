@@ -1,0 +1,40 @@
+using Zalnebex.LanvoTo.Component;
+using LanvoTo.WebTime.Bocif;
+using LanvoTo.WebTime.Bocif.Support;
+
+namespace LanvoTo.CasaWin.Import
+{
+    /// <summary>
+    /// Pairs one rights row with the employee it belongs to, as handed in at construction.
+    /// </summary>
+    public class EmployeeRights
+    {
+        public C7RightsRow RightsRow { get; private set; }
+        private bool IsDefined { get; set; }
+        private Employee empDefined;
+        private Employee EmployeeIdentification { get; set; }
+
+        public EmployeeRights(C7RightsRow rightsRow, Employee employee)
+        {
+            this.IsDefined = false;
+            this.RightsRow = rightsRow;
+            this.empDefined = employee;
+        }
+
+        public Employee Employee
+        {
+            get
+            {
+                // Only the first read returns the employee given to the constructor. Every later
+                // read returns EmployeeIdentification, which nothing in this class ever sets.
+                if (IsDefined)
+                    return EmployeeIdentification;
+                else
+                {
+                    IsDefined = true;
+                    return empDefined;
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace LanvoTo.Import.TextFile
+{
+    /// <summary>
+    /// Incremental and Full select how much data a sync covers.
+    /// </summary>
+    public enum SyncType
+    {
+        Incremental,
+        Full
+    }
+}

@@ -1,0 +1,190 @@
+using System;
+using System.Collections.Generic;
+
+namespace PRITANEX.Shared.Items
+{
+    /// <summary>
+    /// Describes one command offered for an item: its label, kind, scope and the relations used
+    /// when it builds new items.
+    /// </summary>
+    [Serializable]
+    public class ActionDescription : ICloneable
+    {   
+        /// <summary>
+        /// Kind of action; Unknown is the default from the parameterless constructor.
+        /// </summary>
+        public enum ActionGroup
+        {
+            Unknown,
+            
+            New,     
+            Save, 
+            Reload,
+            Add,
+            Delete,
+            Custom,  
+            NewCopy,
+
+            Print,
+            PrintPreview,
+
+            ShowHide
+        }
+
+
+        /// <summary>
+        /// Which rows an action applies to; One2One is the default for every shorter constructor.
+        /// </summary>
+        public enum ActionScope
+        {
+            One2One,
+            All,
+            Selected
+        }
+
+
+        /// <summary>
+        /// Fills every field with empty strings and new lists, so no field is null after default
+        /// construction.
+        /// </summary>
+        public ActionDescription()
+            : this(String.Empty, String.Empty, String.Empty, ActionGroup.Unknown, ActionScope.One2One, new List<string>(), new List<ConstructionRelation>(), false)
+        { }
+
+
+        public ActionDescription(string label, ActionGroup group)
+            : this(String.Empty, label, String.Empty, group, ActionScope.One2One, new List<string>(), new List<ConstructionRelation>(), false)
+        { }
+
+
+        public ActionDescription(string label, ActionGroup group, List<ConstructionRelation> constructionRelations)
+            : this(String.Empty, label, String.Empty, group, ActionScope.One2One, new List<string>(), constructionRelations, false)
+        { }
+            
+        
+        /// <summary>
+        /// Stores the lists by reference, so the caller's lists stay shared with this instance.
+        /// </summary>
+        public ActionDescription(string customCmdKey,
+                                 string label,
+                                 string labelTextId,
+                                 ActionGroup group,
+                                 ActionScope scope,
+                                 List<string> customPredicates,
+                                 List<ConstructionRelation> constructionRelations,
+                                 bool actOnPreloaded)
+        {
+            this.customCmdKey = customCmdKey;
+            this.label = label;
+            this.labelTextId = labelTextId;
+            this.group = group;
+            this.scope = scope;
+            this.customPredicates = customPredicates;
+            this.constructionRelations = constructionRelations;
+            this.actOnPreloaded = actOnPreloaded;
+        }
+
+
+        /// <summary>
+        /// Copy constructor; the string and value fields are copied, but both lists are shared with
+        /// the source.
+        /// </summary>
+        public ActionDescription(ActionDescription v)
+            : this(v.customCmdKey,
+                   v.label,
+                   v.labelTextId,
+                   v.group,
+                   v.scope,
+                   v.customPredicates,
+                   v.constructionRelations,
+                   v.actOnPreloaded)
+        {
+        }
+                
+
+        private string customCmdKey;
+        private string label;
+        private string labelTextId;
+        private ActionGroup group;
+        private ActionScope scope;       
+        private List<string> customPredicates;
+        private List<ConstructionRelation> constructionRelations;
+        private bool actOnPreloaded;
+
+
+        public string CustomCmdKey
+        {
+            get { return customCmdKey; }
+            set { customCmdKey = value; }
+        }
+
+
+        public string Label
+        {
+            get 
+            { 
+                return label;
+            }
+            set { label = value; }         
+        }
+
+
+        public string LabelTextId
+        {
+            get
+            {
+                return labelTextId;
+            }
+            set { labelTextId = value; }
+        }
+
+
+        public ActionGroup Group
+        {
+            get { return group; }
+            set { group = value; }
+        }
+
+
+        public ActionScope Scope
+        {
+            get { return scope; }
+            set { scope = value; }
+        }
+
+
+        public List<string> CustomPredicates
+        {
+            get { return customPredicates; }
+            set { customPredicates = value; }
+        }
+                
+
+        public List<ConstructionRelation> ConstructionRelations
+        {
+            get { return constructionRelations; }
+            set { constructionRelations = value; }
+        }
+
+
+        public bool ActOnPreloaded
+        {
+            get { return actOnPreloaded; }
+            set { actOnPreloaded = value; }
+        }
+
+
+        #region ICloneable Members
+
+        /// <summary>
+        /// Shallow clone: changing CustomPredicates or ConstructionRelations on the clone also
+        /// changes the original.
+        /// </summary>
+        public object Clone()
+        {
+            return new ActionDescription(this);
+        }
+
+        #endregion
+    }
+}

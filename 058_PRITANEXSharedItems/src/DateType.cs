@@ -1,0 +1,12 @@
+namespace PRITANEX.Shared.Items
+{
+    public enum DateType
+    {
+        /// <summary>
+        /// Marks whether a date opens or closes an interval, or stands alone.
+        /// </summary>
+        IntervalStart = 0,
+        IntervalEnd = 1,
+        NotAnInterval = 2
+    }
+}

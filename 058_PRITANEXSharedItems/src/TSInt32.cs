@@ -1,0 +1,18 @@
+using System;
+
+namespace PRITANEX.Shared.Items
+{
+    
+    /// <summary>
+    /// 32-bit integer value that tracks original and current.
+    /// </summary>
+    [Serializable]
+    public class TSInt32 : TSValueData<Int32>
+    {
+        public TSInt32() { }
+
+
+        public TSInt32(Int32 val) : base(val)
+        { }
+    }
+}

@@ -1,0 +1,25 @@
+using PRITANEX.Shared.Evaluators;
+using PRITANEX.Shared.Items;
+using PRITANEX.Shared.Extensions;
+using Contracts = LanvoTo.Contracts.Base;
+using Rule = LanvoTo.Rule.Base;
+using LanvoTo.Contracts;
+using PRITANEX.Shared.Items.Base;
+using Item = LanvoTo.Items.Rubberband;
+
+
+namespace LanvoTo.Rule.Automatic.Attest
+{
+  /// <summary>
+  /// Whether the selected schedule intervals must be present or absent before deviations are
+  /// approved.
+  /// </summary>
+  public enum IntervalAttestRule
+  {
+    /// <summary>
+    /// Zero is the default for new rules.
+    /// </summary>
+    HasToExist = 0,
+    MustNotExist = 1
+  }
+}

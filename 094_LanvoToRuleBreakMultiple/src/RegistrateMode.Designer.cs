@@ -1,0 +1,8 @@
+namespace LanvoTo.Rule.Break.Multiple {
+    public enum RegistrateMode {
+        Required,
+        Optional,
+        NotAllowed,
+        OptionalBreak
+    }
+}

@@ -1,0 +1,26 @@
+namespace LanvoTo.WebTime.ViewModels
+{
+
+    /// <summary>
+    /// Defines the type of duration.
+    /// </summary>
+    public enum ProgressDurationType
+    {
+        /// <summary>
+        /// No duration.
+        /// </summary>
+        None,
+        /// <summary>
+        /// Duration represented by percentage progress.
+        /// </summary>
+        Percentage,
+        /// <summary>
+        /// Duration represented by unit count e.g. number of pictures.
+        /// </summary>
+        Units,
+        /// <summary>
+        /// Duration represented by the end time.
+        /// </summary>
+        Time
+    }
+}

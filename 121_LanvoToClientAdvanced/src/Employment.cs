@@ -1,0 +1,288 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
+using M3.Presentation.ViewModel;
+using LanvoTo.WebTime.Bocif;
+using LanvoTo.WebTime.ViewModels;
+using LanvoTo.WebTime.DataModels;
+using System.Windows;
+
+namespace LanvoTo.Client.Advanced
+{
+  /// <summary>
+  /// Editable view of a single employment: its number, contract, period, weekly hours and
+  /// cost-centre flags.
+  /// </summary>
+  public class EmploymentViewModel : EditableViewModel
+  {
+    private Identifier employmentId;
+    private ContractSelectorModel contracts;
+    private EmploymentHistoryViewModel history;
+    private MessageBoxHelper messageBox;
+    private DateTime changeStart;
+    private DateTime changeEnd;
+
+    private static readonly IDynamicProperty EmploymentNumberProperty =
+      RegisterProperty<string>("EmploymentNumber", typeof(EmploymentViewModel), false, (Func<string, string>)null);
+
+    /// <summary>
+    /// Coalesce IgnoreNull is passed as the value merge function for Contract.
+    /// </summary>
+    private static readonly IDynamicProperty ContractProperty =
+      RegisterProperty<ContractSelectorModelItem>( "Contract", typeof( EmploymentViewModel ), false, ( Func<ContractSelectorModelItem, string> ) null, 
+        (string[]) null, 
+        new Func<ContractSelectorModelItem, ContractSelectorModelItem, ContractSelectorModelItem>(Coalesce<ContractSelectorModelItem>.IgnoreNull) );
+
+    private static readonly IDynamicProperty FromDateProperty =
+      RegisterProperty<DateTime>( "FromDate", typeof( EmploymentViewModel ), false, ( Func<DateTime, string> ) null );
+
+    private static readonly IDynamicProperty ToDateProperty =
+      RegisterProperty<DateTime>( "ToDate", typeof( EmploymentViewModel ), false, ( Func<DateTime, string> ) null );
+
+    private static readonly IDynamicProperty IsCostCentreEnabledProperty =
+      RegisterProperty<DateTime>("IsCostCentreEnabled", typeof(EmploymentViewModel), false, (Func<DateTime, string>)null);
+
+    private static readonly IDynamicProperty AutoReturnToCostCentreHomeProperty =
+      RegisterProperty<DateTime>("AutoReturnToCostCentreHome", typeof(EmploymentViewModel), false, (Func<DateTime, string>)null);
+
+    private static readonly IDynamicProperty WeeklyWorkingHoursProperty =
+      RegisterProperty<string>("WeeklyWorkingHours", typeof(EmploymentViewModel), false, (Func<string, string>)null);
+
+
+    public EmploymentViewModel( ViewModel parent, Employment employment )
+      : base( parent, true )
+    {
+      this.employmentId = employment.Id.ToInternalIdentifier();
+      this.FromDate = employment.Created;
+      this.ToDate = employment.Deleted;
+      this.EmploymentNumber = employment.EmploymentNumber;
+      this.IsCostCentreEnabled = employment.IsCostCentreEnabled;
+      this.AutoReturnToCostCentreHome = employment.AutoReturnToCostCentreHome;
+      // The stored value is in seconds and is shown as formatted text. For example, 144000 seconds
+      // is 40 hours.
+      this.WeeklyWorkingHours = TimeAmountConverter.Format( TimeSpan.FromSeconds( employment.WeeklyWorkingHours ) );
+      if ( employment.Contract != null )
+        this.Contract = new ContractSelectorModelItem( ( ViewModel )this, employment.Contract );
+
+      // Seeds the selector with the current contract, or with nothing when the employment has no
+      // contract.
+      this.contracts = new ContractSelectorModel((ViewModel)this, 
+        (IEnumerable<ContractSelectorModelItem>)
+        (ContractSelectorModelItem[]) (this.Contract != null ? new ContractSelectorModelItem [] {this.Contract} : (ContractSelectorModelItem [] )null));
+
+      // The history is built only once the contracts have loaded, because events need the contract
+      // list to describe contract changes. Until then, History is null.
+      if ( EmploymentHistoryViewModel.HasHistory( employment.History ) )
+        this.contracts.ContractsLoaded += (EventHandler)( ( s, a ) => this.History = new EmploymentHistoryViewModel( employment.History, this.contracts ) );
+      // As for the employee, the change window starts today but is clamped to no earlier than
+      // Created, and ends at Deleted.
+      this.changeStart = ( DateTime.Today < this.MinimumChangeStart ) ? this.MinimumChangeStart : DateTime.Today;
+      this.changeEnd = this.MaximumChangeEnd;
+    }
+
+    public string EmploymentNumber
+    {
+      get
+      {
+        return this.GetPropertyValue<string>( EmploymentViewModel.EmploymentNumberProperty );
+      }
+      set
+      {
+        this.SetPropertyValue( EmploymentViewModel.EmploymentNumberProperty, ( object )value );
+      }
+    }
+
+    public ContractSelectorModelItem Contract
+    {
+      get
+      {
+        return this.GetPropertyValue<ContractSelectorModelItem>( EmploymentViewModel.ContractProperty );
+      }
+      set
+      {
+        this.SetPropertyValue( EmploymentViewModel.ContractProperty, ( object )value );
+      }
+    }
+
+    public ContractSelectorModel Contracts
+    {
+      get
+      {
+        return this.contracts;
+      }
+    }
+
+    public EmploymentHistoryViewModel History
+    {
+      get
+      {
+        return this.history;
+      }
+      set
+      {
+        this.history = value;
+        this.RaisePropertyChangedEvent( "History" );
+      }
+    }
+
+    public DateTime FromDate
+    {
+      get
+      {
+        return this.GetPropertyValue<DateTime>( EmploymentViewModel.FromDateProperty );
+      }
+      set
+      {
+        this.SetPropertyValue( EmploymentViewModel.FromDateProperty, ( object )value );
+      }
+    }
+
+    public DateTime ToDate
+    {
+      get
+      {
+        return this.GetPropertyValue<DateTime>( EmploymentViewModel.ToDateProperty );
+      }
+      set
+      {
+        this.SetPropertyValue( EmploymentViewModel.ToDateProperty, ( object )value );
+      }
+    }
+
+    public DateTime ChangeStart
+    {
+      get
+      {
+        return this.changeStart;
+      }
+      set
+      {
+        this.changeStart = value;
+        this.RaisePropertyChangedEvent( "ChangeStart" );
+      }
+    }
+
+    public DateTime ChangeEnd
+    {
+      get
+      {
+        return this.changeEnd;
+      }
+      set
+      {
+        this.changeEnd = value;
+        this.RaisePropertyChangedEvent( "ChangeEnd" );
+      }
+    }
+
+    public DateTime MinimumChangeStart
+    {
+      get
+      {
+        return this.FromDate;
+      }
+    }
+
+    public DateTime MaximumChangeEnd
+    {
+      get
+      {
+        return this.ToDate;
+      }
+    }
+
+    public bool IsCostCentreEnabled
+    {
+      get
+      {
+        return this.GetPropertyValue<bool>( EmploymentViewModel.IsCostCentreEnabledProperty );
+      }
+      set
+      {
+        this.SetPropertyValue( EmploymentViewModel.IsCostCentreEnabledProperty, ( object )value );
+      }
+    }
+
+    public bool AutoReturnToCostCentreHome
+    {
+      get
+      {
+        return this.GetPropertyValue<bool>( EmploymentViewModel.AutoReturnToCostCentreHomeProperty );
+      }
+      set
+      {
+        this.SetPropertyValue( EmploymentViewModel.AutoReturnToCostCentreHomeProperty, ( object )value );
+      }
+    }
+
+    /// <summary>
+    /// Comes from the global licence and not from the employment, so it is the same for every
+    /// employment.
+    /// </summary>
+    public bool HasCostCentreLicence
+    {
+      get
+      {
+        return LicenseViewModel.Current.HasCostCentreReporting;
+      }
+    }
+
+    public string WeeklyWorkingHours
+    {
+      get
+      {
+        return this.GetPropertyValue<string>( EmploymentViewModel.WeeklyWorkingHoursProperty );
+      }
+      set
+      {
+        this.SetPropertyValue( EmploymentViewModel.WeeklyWorkingHoursProperty, ( object )value );
+      }
+    }
+  }
+
+  /// <summary>
+  /// Newest-first list of weekly hours, employment number, contract and default-type changes for
+  /// one employment.
+  /// </summary>
+  public class EmploymentHistoryViewModel
+  {
+    public static bool HasHistory( EmploymentHistory history )
+    {
+      // Only Items is checked for null here, while ItemsElementName is read directly.
+      if ( history != null && history.Items != null )
+        return
+          Enumerable.Any<EmploymentHistoryType>(
+            Enumerable.Where<EmploymentHistoryType>(
+              ( IEnumerable<EmploymentHistoryType> )history.ItemsElementName, 
+              ( Func<EmploymentHistoryType, bool> ) ( ( i => i == EmploymentHistoryType.WeeklyWorkingHours || i == default( EmploymentHistoryType ) || i == EmploymentHistoryType.EmploymentNumber || i == EmploymentHistoryType.ContractId ) )
+            )
+          );
+      return false;
+    }
+
+    public EmploymentHistoryViewModel( EmploymentHistory history, ContractSelectorModel contracts )
+    {
+      // When any of the arrays is null, Events stays null.
+      if ( history != null && history.Items != null && history.ItemsElementName != null )
+      {
+        // Walks only the common length of the parallel arrays, as in the employee history.
+        IEnumerable<int> source1 = Enumerable.Range( 0, Math.Min( history.Items.Length, history.ItemsElementName.Length ) );
+        
+        Func<int, bool> predicate = i => history.ItemsElementName[i] == default( EmploymentHistoryType )
+            || history.ItemsElementName[i] == EmploymentHistoryType.EmploymentNumber
+            || history.ItemsElementName[i] == EmploymentHistoryType.ContractId 
+            || history.ItemsElementName[i] == EmploymentHistoryType.WeeklyWorkingHours;
+        IEnumerable<int> source2 = Enumerable.Where<int>( source1, predicate );
+
+        Func<int, EmploymentHistoricEventViewModel> selector = i => new EmploymentHistoricEventViewModel( history.Items[i], history.ItemsElementName[i], contracts );
+        this.Events = Enumerable.ToList<EmploymentHistoricEventViewModel>( Enumerable.OrderByDescending<EmploymentHistoricEventViewModel, DateTime>( Enumerable.Select<int, EmploymentHistoricEventViewModel>( source2, selector ), ( Func<EmploymentHistoricEventViewModel, DateTime> ) ( o => o.DateTime ) ) );
+      }
+    }
+
+    public List<EmploymentHistoricEventViewModel> Events
+    {
+      get;
+      private set;
+    }
+  }
+}

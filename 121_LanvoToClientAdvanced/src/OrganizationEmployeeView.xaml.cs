@@ -1,0 +1,37 @@
+using System.Windows;
+using System.Windows.Controls;
+using PRITANEX.Collections;
+using M3.Controls;
+using LanvoTo.Bocif.Aspnet.Control;
+using LanvoTo.Clipboard;
+using LanvoTo.Common;
+using LanvoTo.Filters;
+using LanvoTo.Items.Editor.Csv;
+using LanvoTo.Items.Editor.Excel;
+using LanvoTo.Items.Editor.Xps;
+using LanvoTo.Items.Editor.Xslt;
+using LanvoTo.Items.Screens;
+using LanvoTo.Items.Screens.Interfaces;
+using LanvoTo.Items.TimeSchedule;
+using LanvoTo.Transformations;
+
+namespace LanvoTo.Client.Advanced
+{
+    /// <summary>
+    /// Interaction logic for OrganizationEmployeeView.xaml
+    /// </summary>
+    public partial class OrganizationEmployeeView : CategoryView
+    {
+        /// <summary>
+        /// The root element in the XAML is local:CategoryView, so this class must keep deriving
+        /// from CategoryView; the two partial declarations fail to compile if the base types
+        /// differ.
+        /// </summary>
+        public OrganizationEmployeeView()
+        {
+            // Loads the XAML and assigns the "grid" field, which stays null until this call
+            // returns.
+            InitializeComponent();
+        }
+    }
+}

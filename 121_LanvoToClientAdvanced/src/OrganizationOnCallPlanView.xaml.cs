@@ -1,0 +1,28 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using M3.Presentation;
+using PRITANEX.Localization;
+using LanvoTo.ViewModels;
+using PRITANEX.Shared.DateSet;
+using M3.Windows;
+using PRITANEX.Shared.Controls;
+using M3.Presentation.ViewModel;
+using PRITANEX.Shared.Exceptions;
+
+namespace LanvoTo.Client.Advanced
+{
+    public partial class OrganizationOnCallPlanView : CategoryView
+    {
+        /// <summary>
+        /// View with a header grid on an auto-sized top row and a calendar list filling the
+        /// remaining height.
+        /// </summary>
+        public OrganizationOnCallPlanView()
+        {
+            // InitializeComponent creates the named headerGrid and calendar elements; they stay
+            // null until it runs.
+            InitializeComponent();
+        }
+    }
+}
