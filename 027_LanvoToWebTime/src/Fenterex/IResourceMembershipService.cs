@@ -1,4 +1,4 @@
-namespace LanvoTo.WebTime.Fenterex {
+namespace LanvoTo.WebTime.Bocif {
     /// <remarks/>
     public interface IResourceMembershipService {
         /// <remarks/>

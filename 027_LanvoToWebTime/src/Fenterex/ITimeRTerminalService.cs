@@ -1,4 +1,4 @@
-namespace LanvoTo.WebTime.Fenterex {
+namespace LanvoTo.WebTime.Bocif {
     using System.Web.Services;
     using System.Web.Services.Protocols;
     using System.ComponentModel;

@@ -1,4 +1,4 @@
-namespace LanvoTo.WebTime.Fenterex
+namespace LanvoTo.WebTime.Bocif
 {
     /// <summary>
     /// Permission values exchanged with the time and attendance service. The string in each

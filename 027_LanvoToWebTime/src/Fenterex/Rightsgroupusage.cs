@@ -1,4 +1,4 @@
-namespace LanvoTo.WebTime.Fenterex
+namespace LanvoTo.WebTime.Bocif
 {
     /// <summary>
     /// This enum defines the scope a rights group applies to. Like RightsAttribute, the attribute

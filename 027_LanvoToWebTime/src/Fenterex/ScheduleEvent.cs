@@ -1,4 +1,4 @@
-namespace LanvoTo.WebTime.Fenterex {
+namespace LanvoTo.WebTime.Bocif {
     using System.Xml.Serialization;
     [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
     [System.SerializableAttribute()]

@@ -1,6 +1,6 @@
 using System;
 
-namespace LanvoTo.WebTime.Fenterex
+namespace LanvoTo.WebTime.Bocif
 {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
     [Serializable()]
