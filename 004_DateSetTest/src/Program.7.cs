@@ -500,22 +500,6 @@ namespace DateSetTest {
     }
 
     /// <summary>
-    /// This holds one parser input: the text, whether modulo applies, and the modulo value. The
-    /// value is 0 wherever the flag is false.
-    /// </summary>
-    struct TestNumber {
-      public string T;
-      public bool FlgModulo;
-      public int Modulo;
-
-      public TestNumber(string pstrNumbers, bool pflgModulo, int pintModulo) {
-        this.T = pstrNumbers;
-        this.FlgModulo = pflgModulo;
-        this.Modulo = pintModulo;        
-      }
-    }
-
-    /// <summary>
     /// The outer catch ends the whole run on any exception other than ParseNumberListException.
     /// That one is caught per entry, so the remaining inputs still print.
     /// </summary>

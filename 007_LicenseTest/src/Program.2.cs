@@ -26,16 +26,16 @@ namespace LicenseTest
                 LicenseFile inputLicenseObject = LicenseFileIO.Read(inputFile, out sigStatus);
                 switch (sigStatus)
                 {
-                    case LicenseVerifySignature.SignatureStatus.InvalidPublicKey:
+                    case LicenseVerifySignature.SignatureStatus.UnknownPublicKey:
                         Console.WriteLine("Unknown public key.");
                         break;
-                    case LicenseVerifySignature.SignatureStatus.SignatureFoundButNotValid:
+                    case LicenseVerifySignature.SignatureStatus.NotValid:
                         Console.WriteLine("Signature not found to be valid.");
                         break;
-                    case LicenseVerifySignature.SignatureStatus.SignatureNotFound:
+                    case LicenseVerifySignature.SignatureStatus.NotFound:
                         Console.WriteLine("No signature found.");
                         break;
-                    case LicenseVerifySignature.SignatureStatus.SignatureValid:
+                    case LicenseVerifySignature.SignatureStatus.Valid:
                         Console.WriteLine("A valid signature was found.");
                         break;
                     default:

@@ -44,7 +44,7 @@ namespace LicenseTest
 
             o.Name = "Prototyp/LicensedClass";
             o.LicenseId = 10000;
-            o.LicenseMode = LicenseMode.DateLicenseOnly;
+            o.LicenseMode = LicenseMode.LM_DEMO;
             o.ValidFrom = "2008-01-01";
             o.ValidTo = "2008-05-30";
             o.Version = new TSVersion();
@@ -58,7 +58,7 @@ namespace LicenseTest
             o.Name = "Prototyp/LicensedClass2";
             o.LicenseId = 10002;
             o.Version = new TSVersion();
-            o.LicenseMode = LicenseMode.ParameterLicenseOnly;
+            o.LicenseMode = LicenseMode.LM_STANDARD;
             o.ValidFrom = "2008-01-01";
             o.ValidTo = "2008-06-30";
 
@@ -84,7 +84,7 @@ namespace LicenseTest
             o.Name = "Prototyp/LicensedAppClass";
             o.LicenseId = 20001;
             o.Version = new TSVersion();
-            o.LicenseMode = LicenseMode.DateAndParameterLicense;
+            o.LicenseMode = LicenseMode.LM_DEBIT;
             o.ValidFrom = "2008-01-01";
             o.ValidTo = "2008-07-30";
 
@@ -127,7 +127,7 @@ namespace LicenseTest
         {
             period.ValidFrom = "2008-01-01";
             period.ValidTo = "2008-12-31";
-            period.LicenseMode = LicenseMode.DateAndParameterLicense;
+            period.LicenseMode = LicenseMode.LM_DEBIT;
         }
         public static void FillFileInfo(PRITANEX.License.FileInfo fileInfo)
         {

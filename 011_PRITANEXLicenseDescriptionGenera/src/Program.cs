@@ -20,8 +20,8 @@ namespace PRITANEX.License.DescriptionGenerator
 				processingDirectory = args[ 1 ];
 
 				DirectoryInfo di = new DirectoryInfo( processingDirectory );
-				FileInfo[] rgFiles = di.GetFiles( filter, SearchOption.TopDirectoryOnly );
-				foreach ( FileInfo fi in rgFiles )
+				System.IO.FileInfo[] rgFiles = di.GetFiles( filter, SearchOption.TopDirectoryOnly );
+				foreach ( System.IO.FileInfo fi in rgFiles )
 				{
 					// Only the file name is kept, because the full path is rebuilt from
 					// processingDirectory below.

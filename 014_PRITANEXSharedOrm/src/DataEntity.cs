@@ -301,9 +301,9 @@ namespace PRITANEX.Shared.Orm {
 					inputs.Add(allProps[i]);
 					if (i == operands.RowVersion.PropertyIndex) {
 						// The row version is always inserted as 0, whatever the entity holds.
-						values.Add(new LiteralOperand(0, allProps[i]));
+						values.Add(new LiteralOperand(0, allProps[i], false));
 					} else {
-						values.Add(new LiteralOperand(GetValue<object>(i), allProps[i]));
+						values.Add(new LiteralOperand(GetValue<object>(i), allProps[i], false));
 					}
 				}
 			}
@@ -331,14 +331,14 @@ namespace PRITANEX.Shared.Orm {
 				operands.RowVersion == curVers;
 			// add the new version
 			values.Add(new BinaryOperator(BinaryOperatorType.Assign, operands.RowVersion, 
-				new LiteralOperand(newVers, operands.RowVersion)));
+				new LiteralOperand(newVers, operands.RowVersion, false)));
 			// check every value for modifictions
 			for (int i=0; i<allProps.Length; i++) {
 				// Identity and row version are never written from the data array here.
 				if (i != operands.Id.PropertyIndex && i != operands.RowVersion.PropertyIndex) {
 					if (IsDirty(i)) {
 						values.Add(new BinaryOperator(BinaryOperatorType.Assign, allProps[i], 
-							new LiteralOperand(GetValue<object>(i), allProps[i])));
+							new LiteralOperand(GetValue<object>(i), allProps[i], false)));
 					}
 				}
 			}
@@ -410,7 +410,7 @@ namespace PRITANEX.Shared.Orm {
 				new SelectStatement(
 					operands.GetValueOperands(),
 					operands.Id == (int)id,
-					null, 1), null)) {
+					null, 1, null), null)) {
 				// Replaces all column data and clears the dirty flags, so pending changes are
 				// lost.
 				this.SetData(values);

@@ -8,9 +8,10 @@ using System.Collections;
 using System.Text;
 using System.Text.RegularExpressions;
 
-using PRITANEX.Shared.DbUpgrader;
+using DbUpgrader;
 
-using PRITANEX.Shared.DatabaseAdministrator;
+using DatabaseAdministrator;
+using TableLockHint = PRITANEX.Shared.Orm.TableLock;
 
 namespace PRITANEX.Shared.Orm
 {

@@ -524,6 +524,11 @@ namespace PRITANEX.Shared.DateSet
             return new WeekDayArgument(dates.IsoDayNo2DayName(isoDayOfWeek));
         }
 
+        public static WeekDayArgument CreateWeekDayArgument_Arg(WeekDayEnum weekDay)
+        {
+            return CreateWeekDayArgument_Arg((int)weekDay);
+        }
+
         /// <summary>
         /// Joined with "," and no space, the same as the numeric month list.
         /// </summary>

@@ -179,11 +179,11 @@ namespace LanvoTo.Component.Licensing
         {
             // Order matters: status is checked first, then null, so a bad signature is reported as
             // such rather than as a missing file.
-            if (status != LicenseVerifySignature.SignatureStatus.Ok)
+            if (status != LicenseVerifySignature.SignatureStatus.Valid)
                 throw new LicenseFileNotValidException(status);
 
             if (licenseFile == null)
-                throw new LicenseFileNotValidException(LicenseVerifySignature.SignatureStatus.None);
+                throw new LicenseFileNotValidException(LicenseVerifySignature.SignatureStatus.NotFound);
 
             // Dates are parsed with DateTime.Parse, so they follow the current culture; an
             // unparseable date throws FormatException instead of a license exception.
@@ -193,16 +193,16 @@ namespace LanvoTo.Component.Licensing
             if (DateTime.Parse(licenseFile.LicenseSystemPeriod.ValidTo) < DateTime.Now)
                 throw new LicenseDateRangeException(0, null);
 
-            // Only the three listed modes are accepted; None and any other value reject the whole
+            // Only the three listed modes are accepted; LM_NOLICENSE and any other value reject the whole
             // file.
             switch (licenseFile.LicenseSystemPeriod.LicenseMode)
             {
-                case LicenseMode.None:
+                case LicenseMode.LM_NOLICENSE:
                     throw new LicenseModeException("LicenseMode eq LM_NOLICENSE");
 
-                case LicenseMode.System_Trial:
-                case LicenseMode.System_Product:
-                case LicenseMode.System_Ev:
+                case LicenseMode.LM_DEMO:
+                case LicenseMode.LM_STANDARD:
+                case LicenseMode.LM_DEBIT:
                     break;
 
                 default:
@@ -282,7 +282,7 @@ namespace LanvoTo.Component.Licensing
             // as a whole stays loaded.
             if (DateTime.Parse(l.ValidFrom) > now || DateTime.Parse(l.ValidTo) < now)
                 return false;
-            if (l.LicenseMode == LicenseMode.None)
+            if (l.LicenseMode == LicenseMode.LM_NOLICENSE)
                 return false;
 
             return true;
@@ -319,7 +319,7 @@ namespace LanvoTo.Component.Licensing
             if (DateTime.Parse(l.ValidFrom) > now || DateTime.Parse(l.ValidTo) < now)
                 throw new LicenseNotPresentException(licenseId, l.Name);
 
-            if (l.LicenseMode == LicenseMode.None)
+            if (l.LicenseMode == LicenseMode.LM_NOLICENSE)
                 throw new LicenseModeException(string.Format("No license for this license object: {0}", l.Name));
 
             return licObj;

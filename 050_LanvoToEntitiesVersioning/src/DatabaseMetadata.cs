@@ -1,4 +1,3 @@
-using M3.Database.Operations;
 
 namespace LanvoTo.Entities.Versioning
 {

@@ -14,5 +14,11 @@ namespace PRITANEX.Shared.Items
 
         public TSInt16(Int16 val) : base(val)
         { }
+
+
+        public static implicit operator TSInt16(Int16 val)
+        {
+            return new TSInt16(val);
+        }
     }
 }

@@ -14,5 +14,11 @@ namespace PRITANEX.Shared.Items
 
         public TSInt32(Int32 val) : base(val)
         { }
+
+
+        public static implicit operator TSInt32(Int32 val)
+        {
+            return new TSInt32(val);
+        }
     }
 }

@@ -13,5 +13,11 @@ namespace PRITANEX.Shared.Items
 
         public TSString(string val) : base(val)
         { }
+
+
+        public static implicit operator TSString(string val)
+        {
+            return new TSString(val);
+        }
     }
 }

@@ -27,6 +27,13 @@ namespace PRITANEX.Shared.Items
         { }
 
 
+        public TSValueData(T val)
+            : base(ReferenceEquals(val, null), false, false)
+        {
+            currentVal = val;
+        }
+
+
         /// <summary>
         /// Before the first change the original is kept only as currentVal; it is copied into val
         /// here so overwriting currentVal keeps it.
@@ -75,6 +82,7 @@ namespace PRITANEX.Shared.Items
                     if (this.originalValueStatus == OriginalValueStatus.OriginalValue)
                     {
                         this.currentVal = this.val;
+                        this.currentValNull = false;
                     }
                     
                     // Note: originalValueStatus == OriginalValueSameAsCurrent => cur=val=nothing to do
@@ -83,7 +91,7 @@ namespace PRITANEX.Shared.Items
                 }
                 else
                 {
-                    if (this.IsNull)
+                    if (!this.IsNull)
                     {
                         this.IsNull = true;
                         this.currentVal = default(T);
@@ -103,6 +111,24 @@ namespace PRITANEX.Shared.Items
             return (ReferenceEquals(currentVal, null) ? 0 : currentVal.GetHashCode()) ^ (IsOriginalNull ? 0 : Val0.GetHashCode());
         }
         
+
+        protected override void KeepOriginal()
+        {
+            if (this.originalValueStatus == OriginalValueStatus.OriginalValueSameAsCurrent)
+            {
+                this.originalValueStatus = OriginalValueStatus.OriginalValue;
+                this.val = currentVal;
+            }
+        }
+
+
+        protected override bool ValueEquals(TSValue r, bool currentVal)
+        {
+            TSValueData<T> o = (TSValueData<T>)r;
+            T a = currentVal ? this.currentVal : Val0, b = currentVal ? o.currentVal : o.Val0;
+            return ReferenceEquals(a, null) ? ReferenceEquals(b, null) : a.Equals(b);
+        }
+
 
         /// <summary>
         /// Compares the original with the current value through IEquatable of T.

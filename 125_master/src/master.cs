@@ -324,7 +324,11 @@ namespace master
             if(m_domainAuth) {
                 tcpProperties["protectionLevel"] = "Sign";
             }
+            // The listening threads inherit this thread's principal: they must not serve anonymous callers as tssystem.
+            IPrincipal principal = Thread.CurrentPrincipal;
+            Thread.CurrentPrincipal = new GenericPrincipal(new GenericIdentity(String.Empty), null);
             TcpChannel tcpChannel = new TcpChannel(tcpProperties, binaryClientFormatter, serverSinkProvider);
+            Thread.CurrentPrincipal = principal;
             ChannelServices.RegisterChannel(tcpChannel, m_domainAuth);
 
             // To get remoting exceptions on client.

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using DatabaseAdministrator;
-using Metadata;
+using static DatabaseAdministrator.Metadata;
 
 namespace DatabaseAdministrator
 {

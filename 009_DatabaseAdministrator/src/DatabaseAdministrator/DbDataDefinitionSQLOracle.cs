@@ -1,6 +1,6 @@
 using System;
 using DatabaseAdministrator;
-using Metadata;
+using static DatabaseAdministrator.Metadata;
 
 namespace DatabaseAdministrator
 {

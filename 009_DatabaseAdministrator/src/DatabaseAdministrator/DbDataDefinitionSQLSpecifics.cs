@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using DatabaseAdministrator;
-using Metadata;
+using static DatabaseAdministrator.Metadata;
 
 namespace DatabaseAdministrator
 {
@@ -617,7 +617,7 @@ namespace DatabaseAdministrator
         /// <summary>
         /// metadata is not used. The constraint name is quoted through the provider's DDL object.
         /// </summary>
-        public virtual string GetSQLDDLDropTableRelation(Metadata.Metadata metadata, MetadataTable table, Metadata.ForeignKeyConstraint foreignKey)
+        public virtual string GetSQLDDLDropTableRelation(Metadata metadata, MetadataTable table, Metadata.ForeignKeyConstraint foreignKey)
         {
             string ddlDropTableRelation = null;
 
@@ -639,7 +639,7 @@ namespace DatabaseAdministrator
         /// must handle null. No referenced column list is emitted, so the server's default for the
         /// referenced key applies.
         /// </summary>
-        public virtual string GetSQLDDLAddTableRelation(Metadata.Metadata metadata, MetadataTable table, Metadata.ForeignKeyConstraint foreignKey)
+        public virtual string GetSQLDDLAddTableRelation(Metadata metadata, MetadataTable table, Metadata.ForeignKeyConstraint foreignKey)
         {
             string ddlAddTableRelation = null;
 

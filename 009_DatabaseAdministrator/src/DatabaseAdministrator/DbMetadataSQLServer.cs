@@ -270,7 +270,7 @@ namespace DatabaseAdministrator
                 if (mAutoIncrement != null)
                 {
                     // failureReason is replaced by the reason from Permitted.
-                    is_notSupported = ! mAutoIncrement.Permitted(out failureReason);
+                    is_notSupported = ! mAutoIncrement.Permitted(ref failureReason);
                 }
             }
 
@@ -362,9 +362,7 @@ namespace DatabaseAdministrator
             cmd = m_provider.ProviderFactory.CreateCommand();
             cmd.CommandTimeout = m_provider.CommandTimeout;
 
-            // The out parameter replaces cmd, so the command and timeout set above are not the
-            // ones executed.
-            GetColumnDefaultConstraintNameCommand(schemaName, tableName, columnName, out cmd);
+            GetColumnDefaultConstraintNameCommand(schemaName, tableName, columnName, ref cmd);
 
             object obj = m_provider.ExecuteSQLScalarCommand(cmd);
             // A null result leaves the default constraint name null.

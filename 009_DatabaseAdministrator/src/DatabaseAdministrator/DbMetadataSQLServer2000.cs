@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data.Common;
 using System.Data;
-using Metadata;
+using static DatabaseAdministrator.Metadata;
 using System.Data.SqlClient;
+using Constraint = DatabaseAdministrator.Metadata.Constraint;
 
 namespace DatabaseAdministrator
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data.Common;
 using System.Data.SqlClient;
 
-using Metadata;
+using static DatabaseAdministrator.Metadata;
 using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
 
@@ -67,8 +67,8 @@ namespace DatabaseAdministrator
 
             // The cast throws unless the admin connection is a SqlConnection, since SMO needs one.
             SqlConnection sqlConnection = (SqlConnection)m_provider.ConnectionAdmin;
-            // Assumes ConnectionAdmin is an SqlConnection
-            ServerConnection serverConnection = new ServerConnection(sqlConnection);
+            // SMO takes a Microsoft.Data.SqlClient connection; it is opened on the provider's connection string.
+            ServerConnection serverConnection = new ServerConnection(new Microsoft.Data.SqlClient.SqlConnection(m_provider.ConnectionStringBuilder.ConnectionString));
 
             Server server = new Server(serverConnection);
             string dbNameToInspect = catalog;

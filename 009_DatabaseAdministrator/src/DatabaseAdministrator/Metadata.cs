@@ -1,11 +1,11 @@
-using MetadataUpgrader;
+using static DatabaseAdministrator.MetadataUpgrader;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Text;
 using System.Xml.Serialization;
-using MyDebug;
+using static DatabaseAdministrator.MyDebug;
 using System.Reflection;
 using WorkList;
 

@@ -3,7 +3,7 @@ using System.Data;
 using System.Text;
 using System.Xml.Serialization;
 
-using Metadata;
+using static DatabaseAdministrator.Metadata;
 using WorkList;
 
 namespace DatabaseAdministrator

@@ -1,7 +1,7 @@
 using System;
 using System.Xml.Serialization;
 
-using Metadata;
+using static DatabaseAdministrator.Metadata;
 using WorkList;
 
 using System.Data;
@@ -542,7 +542,7 @@ public class
 
                                                 // Create the column associated with the constraint
 
-            int                                 o = Metadata.DbMetadataSpecifics.SearchIndexColumnStartingOrdinal;
+            int                                 o = DbMetadataSpecifics.SearchIndexColumnStartingOrdinal;
             // A single-column key gets the starting ordinal; the unique-constraint overload counts
             // up from it.
             Metadata.ConstraintColumn           constraintColumn = new Metadata.ConstraintColumn(o, columnName);

@@ -4,7 +4,7 @@ using System.Reflection;
 using System.Text;
 using System.Xml.Serialization;
 
-using Metadata;
+using static DatabaseAdministrator.Metadata;
 using WorkList;
 
 namespace DatabaseAdministrator

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using M3_Database;
 
 namespace DatabaseAdministrator
 {

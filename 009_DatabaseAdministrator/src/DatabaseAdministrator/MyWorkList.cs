@@ -1,5 +1,5 @@
 using System.IO.Ports;
-using Metadata;
+using static DatabaseAdministrator.Metadata;
 using WorkList;
 
 namespace DatabaseAdministrator

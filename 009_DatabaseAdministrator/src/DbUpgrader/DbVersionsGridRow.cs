@@ -99,6 +99,14 @@ namespace DbUpgrader
 		}
 
 		/// <summary>
+		/// Constructor when no conversion steps are needed.
+		/// </summary>
+		public DbVersionsGridRow(Version ProgramVersion, Metadata metadata)
+			: this(ProgramVersion, metadata, null, null)
+		{
+		}
+
+		/// <summary>
 		/// Constructor when post-step(S) are not needed...
 		/// </summary>
 		/// <param name="ProgramVersion"></param>

@@ -187,10 +187,9 @@ namespace LanvoTo.WebTime.Bocif
 				settings.ValidationType = ValidationType.Schema;
 			}
 
-			// Only the input stream is passed to XmlReader.Create, so settings, including schema
-			// validation, the cleared resolver and the read-only name table, is not applied to
-			// this reader.
-			using(XmlReader reader = XmlReader.Create(input))
+			// The settings bring schema validation, the cleared resolver and the read-only name
+			// table to this reader.
+			using(XmlReader reader = XmlReader.Create(input, settings))
 			{
 				return GetSerializer(type).Deserialize(reader);
 			}
