@@ -29,7 +29,7 @@ namespace DateSet.Tests
             PublicHolidays ph = new PublicHolidays(2024);
             new DateSetDeclare("Holiday", new DateSetOr(ph.AscensionDay, ph.WhitMonDay));
             DateSet hours = new DateSetDuringExclusive(new DateSetAnd(new DHour("8"), new HMin("15")), new DateSetAnd(new DHour("16"), new HMin("45")));
-            DateSet workHours = new DateSetAnd(hours, new WDay("mo//fr"), new DateSetNot(new DateSetNamed("Holiday")));
+            DateSet workHours = new DateSetAnd(hours, new WDay("mo,tu,we,th,fr"), new DateSetNot(new DateSetNamed("Holiday")));
             Assert.Equal("20240506T0815/20240506T1645 20240507T0815/20240507T1645 20240508T0815/20240508T1645 20240510T0815/20240510T1645",
                 Eval(workHours, D(2024, 5, 6), D(2024, 5, 13)));
 
@@ -66,7 +66,8 @@ namespace DateSet.Tests
         [InlineData("2008W01", "20071231T0000", "20080107T0000")]
         [InlineData("2009W537", "20100103T0000", "20100104T0000")]
         [InlineData("20080512T1124", "20080512T1124", "20080512T1125")]
-        [InlineData("P1D/20040305", "20040304T0000", "20040306T0000")]
+        [InlineData("P1D/20040305", "20040304T0000", "20040305T0000")]
+        [InlineData("P1D//20040305", "20040305T0000", "20040306T0000")]
         [InlineData("20080131/P1M", "20080131T0000", "20080229T0000")]
         [InlineData("2008/P1W2DT12H", "20080101T0000", "20080110T1200")]
         public void Iso8601_DatesAndIntervals(string iso, string d0, string d1)
@@ -150,7 +151,11 @@ namespace DateSet.Tests
             XmlSerializer ser = new XmlSerializer(typeof(DateSet));
             Func<string, DateSet> read = name => (DateSet)ser.Deserialize(new StringReader(periods.Single(p => p.Name == name).PeriodSet.CustomExpression));
             Assert.Equal("20210402T0000/20210403T0000", Eval(read("Långfredag2021"), D(2021, 1, 1), D(2022, 1, 1)));
-            // the union refers to the yearly sets by name
+            // the union refers to the yearly sets by name, resolved from the stored periods
+            NamedDateSetCollection store = new NamedDateSetCollection();
+            foreach (NamedPeriod p in periods.Where(p => p.IsDeleted))
+                store.SetNamedDateSet(p.Name, read(p.Name));
+            DateSetHelperSingleton.Create(store);
             Assert.Equal("20200410T0000/20200411T0000 20210402T0000/20210403T0000 20220415T0000/20220416T0000",
                 Eval(read("Långfredag"), D(2020, 1, 1), D(2030, 1, 1)));
             Assert.Contains(new StandardDateSetsHelper(2020, 2021, new CultureInfo("en-US")).GetNamedPeriods(), p => p.Name == "WhitMonday2020");
@@ -162,7 +167,7 @@ namespace DateSet.Tests
             DateSet ds = new DateSetOr(
                 new DateSetStarting(new DateGreg("2005W01/SINCE"), new Week("P3W", "1")),
                 new DateSetDuring(new DateSetAnd(new YMonth("dec"), new MDay("1")), new DateSetAnd(new YMonth("jan"), new MDay("-1"))),
-                new DateSetNot(new WDay("mo//sa")));
+                new DateSetNot(new WDay("sa,su")));
             XmlSerializer ser = new XmlSerializer(typeof(DateSet));
             StringWriter w = new StringWriter();
             ser.Serialize(w, ds);

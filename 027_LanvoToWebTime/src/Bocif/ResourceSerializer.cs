@@ -200,8 +200,8 @@ namespace LanvoTo.WebTime.Bocif
 namespace LanvoTo.WebTime.Bocif
 {
 	/// <summary>
-	/// Lookups go to the wrapped table. Any Add throws NotSupportedException, so a reader using it
-	/// fails on the first name not already present.
+	/// Lookups go to the wrapped table. Add returns the name already present there, or else the
+	/// name itself without storing it, so the shared table never grows.
 	/// </summary>
 	public class ReadOnlyNameTable : XmlNameTable
 	{
@@ -213,12 +213,12 @@ namespace LanvoTo.WebTime.Bocif
 
 		public override string Add(string array)
 		{
-			throw new NotSupportedException();
+			return baseTable.Get(array) ?? array;
 		}
 
 		public override string Add(char[] array, int offset, int length)
 		{
-			throw new NotSupportedException();
+			return baseTable.Get(array, offset, length) ?? new string(array, offset, length);
 		}
 
 		public override string Get(string array)
