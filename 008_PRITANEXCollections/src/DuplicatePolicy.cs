@@ -7,6 +7,9 @@ namespace PRITANEX.Collections
     {
         Ignore,
         ThrowException,
-        MarkAsRemoved
+        MarkAsRemoved,
+        Replace,
+        Last,
+        Separate
     }
 }

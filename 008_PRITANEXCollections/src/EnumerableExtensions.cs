@@ -32,7 +32,7 @@ namespace PRITANEX.Collections
 		/// A List&lt;T&gt; input is returned as the same instance, not a copy, so adding to the
 		/// result also changes the caller's list.
 		/// </summary>
-		public static List<T> ToList<T>(this IEnumerable<T> items)
+		public static List<T> ToList<T>(this IEnumerable<T> items, LinqFirst linqFirst = null)
 		{
 			if (items is List<T>)
 				return (List<T>)items;
@@ -154,20 +154,20 @@ namespace PRITANEX.Collections
 				return new V[0];
 		}
 
-		public static IEnumerable<TResult> Select<TSource, TResult>(this IEnumerable<TSource> list, Func<TSource, TResult> selector)
+		public static IEnumerable<TResult> Select<TSource, TResult>(this IEnumerable<TSource> list, Func<TSource, TResult> selector, LinqFirst linqFirst = null)
 		{
 			foreach (var item in list)
 				yield return selector(item);
 		}
 
-		public static IEnumerable<TResult> SelectMany<TSource, TResult>(this IEnumerable<TSource> list, Func<TSource, IEnumerable<TResult>> selector)
+		public static IEnumerable<TResult> SelectMany<TSource, TResult>(this IEnumerable<TSource> list, Func<TSource, IEnumerable<TResult>> selector, LinqFirst linqFirst = null)
 		{
 			foreach (var item in list)
 				foreach (var result in selector(item))
 					yield return result;
 		}
 
-		public static IEnumerable<T> Where<T>(this IEnumerable<T> list, Func<T, bool> predicate)
+		public static IEnumerable<T> Where<T>(this IEnumerable<T> list, Func<T, bool> predicate, LinqFirst linqFirst = null)
 		{
 			foreach (var item in list)
 				if (predicate(item))
@@ -186,7 +186,7 @@ namespace PRITANEX.Collections
 			}
 		}
 
-		public static IEnumerable<T> Append<T>(this IEnumerable<T> list, T item)
+		public static IEnumerable<T> Append<T>(this IEnumerable<T> list, T item, LinqFirst linqFirst = null)
 		{
 			foreach (var listItem in list)
 				yield return listItem;
@@ -198,7 +198,7 @@ namespace PRITANEX.Collections
 		/// Null sources count as empty. A null element throws, because it would be a Dictionary
 		/// key. Output order is the dictionary's key order.
 		/// </summary>
-		public static IEnumerable<T> Union<T>(this IEnumerable<T> list, IEnumerable<T> enumerable)
+		public static IEnumerable<T> Union<T>(this IEnumerable<T> list, IEnumerable<T> enumerable, LinqFirst linqFirst = null)
 		{
 			var results = new Dictionary<T, object>();
 			var value = new object();
@@ -218,7 +218,7 @@ namespace PRITANEX.Collections
 			return results.Keys;
 		}
 
-		public static IEnumerable<T> OfType<T>(this IEnumerable list)
+		public static IEnumerable<T> OfType<T>(this IEnumerable list, LinqFirst linqFirst = null)
 		{
 			foreach (var item in list)
 				if (item is T)
@@ -280,7 +280,7 @@ namespace PRITANEX.Collections
 		/// <summary>
 		/// With count 2, the third element is still pulled from the source before the loop stops.
 		/// </summary>
-		public static IEnumerable<T> Take<T>(this IEnumerable<T> list, int count)
+		public static IEnumerable<T> Take<T>(this IEnumerable<T> list, int count, LinqFirst linqFirst = null)
 		{
 			foreach (var item in list)
 			{
@@ -295,7 +295,7 @@ namespace PRITANEX.Collections
 		/// <summary>
 		/// A count of zero or less skips nothing.
 		/// </summary>
-		public static IEnumerable<T> Skip<T>(this IEnumerable<T> list, int count)
+		public static IEnumerable<T> Skip<T>(this IEnumerable<T> list, int count, LinqFirst linqFirst = null)
 		{
 			foreach (var item in list)
 			{
@@ -309,7 +309,7 @@ namespace PRITANEX.Collections
 		/// <summary>
 		/// Null elements throw as dictionary keys. The result is the dictionary's key collection.
 		/// </summary>
-		public static IEnumerable<T> Distinct<T>(this IEnumerable<T> list)
+		public static IEnumerable<T> Distinct<T>(this IEnumerable<T> list, LinqFirst linqFirst = null)
 		{
 			var results = new Dictionary<T, object>();
 			foreach (var item in list)
@@ -403,7 +403,7 @@ namespace PRITANEX.Collections
 		}
 
 		[DebuggerStepThrough()]
-		public static T First<T>(this IEnumerable<T> list)
+		public static T First<T>(this IEnumerable<T> list, LinqFirst linqFirst = null)
 		{
 			if (list is List<T>)
 			{
@@ -421,7 +421,7 @@ namespace PRITANEX.Collections
 		}
 
 		[DebuggerStepThrough()]
-		public static T First<T>(this IEnumerable<T> list, Predicate<T> predicate)
+		public static T First<T>(this IEnumerable<T> list, Predicate<T> predicate, LinqFirst linqFirst = null)
 		{
 			foreach (var item in list.Where(i => predicate(i)))
 				return item;
@@ -493,7 +493,7 @@ namespace PRITANEX.Collections
 		}
 		
 
-		public static bool Any<T>(this IEnumerable<T> items, Func<T, bool> predicate)
+		public static bool Any<T>(this IEnumerable<T> items, Func<T, bool> predicate, LinqFirst linqFirst = null)
 		{
 			foreach (var item in items)
 				if (predicate(item))
@@ -506,7 +506,7 @@ namespace PRITANEX.Collections
 		/// Only the non-generic ICollection gets the Count shortcut. Other inputs are enumerated up
 		/// to their first element.
 		/// </summary>
-		public static bool Any<T>(this IEnumerable<T> items)
+		public static bool Any<T>(this IEnumerable<T> items, LinqFirst linqFirst = null)
 		{
 			if (items is ICollection)
 				return ((ICollection)items).Count > 0;
@@ -532,7 +532,7 @@ namespace PRITANEX.Collections
 			return false;
 		}
 
-		public static bool All<T>(this IEnumerable<T> items, Func<T, bool> predicate)
+		public static bool All<T>(this IEnumerable<T> items, Func<T, bool> predicate, LinqFirst linqFirst = null)
 		{
 			foreach (var item in items)
 				if (!predicate(item))
@@ -660,7 +660,7 @@ namespace PRITANEX.Collections
 		/// The first item seeds the result, so all-negative input works. Empty input throws
 		/// ArgumentException.
 		/// </summary>
-		public static int Max(this IEnumerable<int> list)
+		public static int Max(this IEnumerable<int> list, LinqFirst linqFirst = null)
 		{
 			if (list == null)
 				throw new ArgumentNullException("list");
@@ -687,7 +687,7 @@ namespace PRITANEX.Collections
 			return returnValue;
 		}
 
-		public static decimal Sum(this IEnumerable<decimal> list)
+		public static decimal Sum(this IEnumerable<decimal> list, LinqFirst linqFirst = null)
 		{
 			var returnValue = 0M;
 			foreach (var item in list)
@@ -699,7 +699,7 @@ namespace PRITANEX.Collections
 		/// <summary>
 		/// Adds into a long, so two int.MaxValue values give 4294967294 instead of wrapping.
 		/// </summary>
-		public static long Sum(this IEnumerable<int> list)
+		public static long Sum(this IEnumerable<int> list, LinqFirst linqFirst = null)
 		{
 			var returnValue = 0L;
 			foreach (var item in list)
@@ -723,7 +723,7 @@ namespace PRITANEX.Collections
 		/// <summary>
 		/// A null source counts as 0.
 		/// </summary>
-		public static int Count<T>(this IEnumerable<T> items)
+		public static int Count<T>(this IEnumerable<T> items, LinqFirst linqFirst = null)
 		{
 			if (items == null)
 				return 0;

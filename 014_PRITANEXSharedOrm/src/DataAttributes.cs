@@ -30,10 +30,10 @@ namespace PRITANEX.Shared.Orm {
 		/// Index is the slot in the entity's data array, and the array grows to the largest index
 		/// plus one.
 		/// </summary>
-		public DataColumnAttribute(string name, int index, Type type) {
+		public DataColumnAttribute(string name, int index, Type data_type) {
 			this.name = name;
 			this.index = index;
-			this.type = type;
+			this.type = data_type;
 		}
 		string name;
 		int index;

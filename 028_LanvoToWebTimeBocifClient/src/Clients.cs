@@ -125,6 +125,22 @@ namespace LanvoTo.WebTime.Bocif.Client
 			return new[] { base.Get( oid, period, include, base.GetIdentifierString( employmentIds ) ) };
 		}
 
+		Employment[] IEmploymentService.GetEmployments( OrganizationIdentifier oid, Identifier[] employmentIds, ViewPeriod period, bool isPayrollRequest )
+		{
+			throw new NotSupportedException();
+		}
+
+		Employment[] IEmploymentService.GetEmploymentsWithInclude( OrganizationIdentifier oid, Identifier[] employmentIds, ViewPeriod period, string include, bool isPayrollRequest )
+		{
+			// The flag goes to the server's query context as "p=isPayrollRequest=true".
+			var queryContext = isPayrollRequest ? new Dictionary<string, string> { { "isPayrollRequest", "true" } } : null;
+			if( employmentIds == null )
+			{
+				return base.GetAll( period, include, null, queryContext );
+			}
+			return new[] { base.Get( base.GetIdentifierString( employmentIds ), period, include, null, queryContext ) };
+		}
+
 		void IEmploymentService.UpdateEmployment( OrganizationIdentifier oid, Employment employment, ViewPeriod period )
 		{
 			// The employment's own Id selects the resource being replaced, so Id must be set

@@ -72,12 +72,12 @@ namespace LanvoTo.WebTime.Bocif.Client
                 throw new NotImplementedException();
             }
 
-            // A PersonId becomes the fixed path segment "!" and its value is not used.
-            if (ids[0].ItemElementName == EmployeeIdentifierType.PersonId)
+            // A CurrentEmployee becomes the fixed path segment "!" and its value is not used.
+            if (ids[0].ItemElementName == EmployeeIdentifierType.CurrentEmployee)
             {
                 return "!";
             }
-            else if (ids[0].ItemElementName == EmployeeIdentifierType.EmployeeId)
+            else if (ids[0].ItemElementName == EmployeeIdentifierType.Id)
             {
                 // If Item is not an Identifier, the cast gives null and GetIdentifierString then
                 // fails on it.

@@ -14,6 +14,17 @@ namespace LanvoTo.WebTime.Bocif.Client
 	{
 		Login,
 		EmployeeNumber,
-		Identification
+		Identification,
+		// Names the client programs use for the same three ways of identification.
+		UserPassword = Login,
+		BasicAuthentication = Login,
+		HmacSha256 = Login,
+		EmployeeId = Login,
+		ExternalIdentifier = Login,
+		ExternalIdentity = Login,
+		PayrollNumber = EmployeeNumber,
+		Employee = EmployeeNumber,
+		SocialInsuranceNumber = Identification,
+		Barcode = Identification
 	}
 }

@@ -1,8 +1,6 @@
 using System.Diagnostics;
 using System.Xml.Serialization;
 
-using PRITANEX.Shared.Collections;
-using PRITANEX.Shared.Extensions;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Shared.DateSet;
 using PRITANEX.Shared.Converters;

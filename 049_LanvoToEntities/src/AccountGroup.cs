@@ -17,7 +17,7 @@ namespace LanvoTo.Entities
 	{
 		protected override EntityOperands GetOperands() { return Op; }
 
-		public static string CName_pk_accountGroup { get { return @"pk_accountGroup"; } }
+		public const string CName_pk_accountGroup = @"pk_accountGroup";
 		/// <summary>
 		/// Identity and row version have no setters, so only the ORM fills them, after insert or
 		/// load.
@@ -25,14 +25,14 @@ namespace LanvoTo.Entities
 		[DataColumn(CName_pk_accountGroup, 0, typeof(System.Int32?), IsIdentity = true)]
 		public override System.Int32? Id { get { return GetValue<System.Int32?>(0); } }
 
-		public static string CName_rowVersion { get { return @"rowVersion"; } }
+		public const string CName_rowVersion = @"rowVersion";
 		/// <summary>
 		/// Row version supports optimistic concurrency checks on update.
 		/// </summary>
 		[DataColumn(CName_rowVersion, 1, typeof(System.Int32?), IsRowVersion = true)]
 		public override System.Int32? RowVersion { get { return GetValue<System.Int32?>(1); } }
 
-		public static string CName_name { get { return @"name"; } }
+		public const string CName_name = @"name";
 		[DataColumn(CName_name, 2, typeof(System.String), MaxLength = 500)]
 		public System.String Name
 		{
@@ -40,7 +40,7 @@ namespace LanvoTo.Entities
 			set { SetValue(2, value); }
 		}
 
-		public static string CName_fk_parent { get { return @"fk_parent"; } }
+		public const string CName_fk_parent = @"fk_parent";
 		/// <summary>
 		/// Self-reference. Nothing shown stops a group from naming itself or a descendant as
 		/// parent, so code that walks Parent must guard against cycles.
@@ -52,7 +52,7 @@ namespace LanvoTo.Entities
 			set { SetValue(3, value); }
 		}
 
-		public static string CName_fk_accountDomain { get { return @"fk_accountDomain"; } }
+		public const string CName_fk_accountDomain = @"fk_accountDomain";
 		/// <summary>
 		/// Non-nullable, so every group needs a domain; an unset value reads as 0, not null.
 		/// </summary>

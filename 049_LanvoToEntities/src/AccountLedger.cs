@@ -16,15 +16,15 @@ namespace LanvoTo.Entities
 	{
 		protected override EntityOperands GetOperands() { return Op; }
 
-		public static string CName_pk_accountLedger { get { return @"pk_accountLedger"; } }
+		public const string CName_pk_accountLedger = @"pk_accountLedger";
 		[DataColumn(CName_pk_accountLedger, 0, typeof(System.Int32?), IsIdentity = true)]
 		public override System.Int32? Id { get { return GetValue<System.Int32?>(0); } }
 
-		public static string CName_rowVersion { get { return @"rowVersion"; } }
+		public const string CName_rowVersion = @"rowVersion";
 		[DataColumn(CName_rowVersion, 1, typeof(System.Int32?), IsRowVersion = true)]
 		public override System.Int32? RowVersion { get { return GetValue<System.Int32?>(1); } }
 
-		public static string CName_fk_accountPeriod { get { return @"fk_accountPeriod"; } }
+		public const string CName_fk_accountPeriod = @"fk_accountPeriod";
 		[DataColumn(CName_fk_accountPeriod, 2, typeof(System.Int32), IsForeign = true, ForeignType = typeof(AccountPeriod))]
 		public System.Int32 AccountPeriodId
 		{
@@ -32,7 +32,7 @@ namespace LanvoTo.Entities
 			set { SetValue(2, value); }
 		}
 
-		public static string CName_transactionTime { get { return @"transactionTime"; } }
+		public const string CName_transactionTime = @"transactionTime";
 		/// <summary>
 		/// Stored as Int32 and converted to DateTime by NullableDateTimeConverter; the encoding is
 		/// set by that converter, so compare raw column values only through it.
@@ -44,7 +44,7 @@ namespace LanvoTo.Entities
 			set { SetConvertedValue(3, value); }
 		}
 
-		public static string CName_amount { get { return @"amount"; } }
+		public const string CName_amount = @"amount";
 		/// <summary>
 		/// Signed Int32: a positive value credits the account and a negative one debits it.
 		/// </summary>
@@ -55,7 +55,7 @@ namespace LanvoTo.Entities
 			set { SetValue(4, value); }
 		}
 
-		public static string CName_sum { get { return @"sum"; } }
+		public const string CName_sum = @"sum";
 		/// <summary>
 		/// Int64 while Amount is Int32, so a running total over many entries does not overflow
 		/// where a single Amount would. Nothing here keeps it in step with the amounts; whoever
@@ -68,7 +68,7 @@ namespace LanvoTo.Entities
 			set { SetValue(5, value); }
 		}
 
-		public static string CName_fk_workPass { get { return @"fk_workPass"; } }
+		public const string CName_fk_workPass = @"fk_workPass";
 		/// <summary>
 		/// Optional link; entries without a work pass, such as manual ones, leave it null.
 		/// </summary>
@@ -79,7 +79,7 @@ namespace LanvoTo.Entities
 			set { SetValue(6, value); }
 		}
 
-		public static string CName_dirty { get { return @"dirty"; } }
+		public const string CName_dirty = @"dirty";
 		/// <summary>
 		/// A plain persisted flag. Its meaning is set by the code that reads it, not by the
 		/// mapping.
@@ -91,7 +91,7 @@ namespace LanvoTo.Entities
 			set { SetValue(7, value); }
 		}
 
-		public static string CName_fk_account { get { return @"fk_account"; } }
+		public const string CName_fk_account = @"fk_account";
 		/// <summary>
 		/// Nullable here, while AccountPeriod.AccountId is required, so the account can also be
 		/// reached through the period.
@@ -103,7 +103,7 @@ namespace LanvoTo.Entities
 			set { SetValue(8, value); }
 		}
 
-		public static string CName_fk_resourceMembershipId { get { return @"fk_resourceMembershipId"; } }
+		public const string CName_fk_resourceMembershipId = @"fk_resourceMembershipId";
 		[DataColumn(CName_fk_resourceMembershipId, 9, typeof(System.Int32?), IsNullable = true, IsForeign = true, ForeignType = typeof(ResourceMembershipOID))]
 		public System.Int32? ResourceMembershipId
 		{
@@ -111,7 +111,7 @@ namespace LanvoTo.Entities
 			set { SetValue(9, value); }
 		}
 
-		public static string CName_fk_activity { get { return @"fk_activity"; } }
+		public const string CName_fk_activity = @"fk_activity";
 		[DataColumn(CName_fk_activity, 10, typeof(System.Int32?), IsNullable = true, IsForeign = true, ForeignType = typeof(Activity))]
 		public System.Int32? ActivityId
 		{
@@ -119,7 +119,7 @@ namespace LanvoTo.Entities
 			set { SetValue(10, value); }
 		}
 
-		public static string CName_transactionEndTime { get { return @"transactionEndTime"; } }
+		public const string CName_transactionEndTime = @"transactionEndTime";
 		/// <summary>
 		/// Unlike TransactionTime this may be null, for entries that have no end.
 		/// </summary>
@@ -130,7 +130,7 @@ namespace LanvoTo.Entities
 			set { SetConvertedValue(11, value); }
 		}
 
-		public static string CName_isManual { get { return @"isManual"; } }
+		public const string CName_isManual = @"isManual";
 		[DataColumn(CName_isManual, 12, typeof(System.Boolean))]
 		public System.Boolean IsManual
 		{

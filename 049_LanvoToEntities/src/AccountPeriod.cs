@@ -17,15 +17,15 @@ namespace LanvoTo.Entities
 	{
 		protected override EntityOperands GetOperands() { return Op; }
 
-		public static string CName_pk_accountPeriod { get { return @"pk_accountPeriod"; } }
+		public const string CName_pk_accountPeriod = @"pk_accountPeriod";
 		[DataColumn(CName_pk_accountPeriod, 0, typeof(System.Int32?), IsIdentity = true)]
 		public override System.Int32? Id { get { return GetValue<System.Int32?>(0); } }
 
-		public static string CName_rowVersion { get { return @"rowVersion"; } }
+		public const string CName_rowVersion = @"rowVersion";
 		[DataColumn(CName_rowVersion, 1, typeof(System.Int32?), IsRowVersion = true)]
 		public override System.Int32? RowVersion { get { return GetValue<System.Int32?>(1); } }
 
-		public static string CName_from { get { return @"from"; } }
+		public const string CName_from = @"from";
 		/// <summary>
 		/// From is non-nullable DateTime although the converter is the nullable one; a null in the
 		/// column can't be shown here.
@@ -37,7 +37,7 @@ namespace LanvoTo.Entities
 			set { SetConvertedValue(2, value); }
 		}
 
-		public static string CName_to { get { return @"to"; } }
+		public const string CName_to = @"to";
 		/// <summary>
 		/// The column is declared without IsNullable, yet the property is DateTime?; a null To
 		/// reads as an open-ended period.
@@ -49,7 +49,7 @@ namespace LanvoTo.Entities
 			set { SetConvertedValue(3, value); }
 		}
 
-		public static string CName_fk_account { get { return @"fk_account"; } }
+		public const string CName_fk_account = @"fk_account";
 		/// <summary>
 		/// Required, unlike the nullable AccountId on ledger entries.
 		/// </summary>
@@ -60,7 +60,7 @@ namespace LanvoTo.Entities
 			set { SetValue(4, value); }
 		}
 
-		public static string CName_balanceIn { get { return @"balanceIn"; } }
+		public const string CName_balanceIn = @"balanceIn";
 		/// <summary>
 		/// Opening balance, Int64 to match AccountLedger.Sum. For example, BalanceIn 120 followed
 		/// by entries of +30 and -50 gives a closing total of 100.
@@ -72,7 +72,7 @@ namespace LanvoTo.Entities
 			set { SetValue(5, value); }
 		}
 
-		public static string CName_fk_resourceMembershipId { get { return @"fk_resourceMembershipId"; } }
+		public const string CName_fk_resourceMembershipId = @"fk_resourceMembershipId";
 		/// <summary>
 		/// Required, so each period belongs to exactly one membership.
 		/// </summary>

@@ -1,4 +1,3 @@
-using M3.Orm;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Collections;
 

@@ -18,7 +18,7 @@ namespace LanvoTo.Entities
 		/// Column names are exposed as static strings so queries and attributes share one spelling;
 		/// renaming the column means changing only this value.
 		/// </summary>
-		public static string CName_pk { get { return "pk"; } }
+		public const string CName_pk = "pk";
 		/// <summary>
 		/// Ordinal 0 is the identity column; it stays null until the row has been stored, so there
 		/// is no setter.
@@ -29,7 +29,7 @@ namespace LanvoTo.Entities
 			get { return GetValue<int?>(0); }
 		}
 
-		public static string CName_rowVersion { get { return "rowVersion"; } }
+		public const string CName_rowVersion = "rowVersion";
 		/// <summary>
 		/// Ordinal 1 is the row-version column used for concurrency checks; it is read-only here.
 		/// </summary>
@@ -92,7 +92,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static readonly Operands Op = new Operands(true);
 
-		public static string CName_fk_oid_OUId { get { return "fk_oid_OUId"; } }
+		public const string CName_fk_oid_OUId = "fk_oid_OUId";
 		/// <summary>
 		/// The only nullable foreign key in this table: an assignment may exist with no
 		/// organisational unit, so callers must handle a null Oid_OUId.
@@ -104,7 +104,7 @@ namespace LanvoTo.Entities
 			set { SetValue<int?>(2, value); }
 		}
 
-		public static string CName_fk_oid_EmpId { get { return "fk_oid_EmpId"; } }
+		public const string CName_fk_oid_EmpId = "fk_oid_EmpId";
 		[DataColumn(CName_fk_oid_EmpId, 3, typeof(int), IsForeign = true, ForeignType = typeof(EmployeeOID))]
 		public int Oid_EmpId
 		{
@@ -112,7 +112,7 @@ namespace LanvoTo.Entities
 			set { SetValue<int>(3, value); }
 		}
 
-		public static string CName_fk_RoleId { get { return "fk_RoleId"; } }
+		public const string CName_fk_RoleId = "fk_RoleId";
 		/// <summary>
 		/// Required foreign key; as a non-nullable int it reads 0 until a value is set.
 		/// </summary>

@@ -17,14 +17,14 @@ namespace LanvoTo.Entities
 		/// The key column here is pk_map rather than pk; queries that name columns must use this
 		/// value.
 		/// </summary>
-		public static string CName_pk_map { get { return "pk_map"; } }
+		public const string CName_pk_map = "pk_map";
 		[DataColumn(CName_pk_map, 0, typeof(int?), IsIdentity = true)]
 		public override int? Id
 		{
 			get { return GetValue<int?>(0); }
 		}
 
-		public static string CName_rowVersion { get { return "rowVersion"; } }
+		public const string CName_rowVersion = "rowVersion";
 		[DataColumn(CName_rowVersion, 1, typeof(int?), IsRowVersion = true)]
 		public override int? RowVersion
 		{
@@ -81,7 +81,7 @@ namespace LanvoTo.Entities
 		}
 		public static readonly Operands Op = new Operands(true);
 
-		public static string CName_fk_externalSystem { get { return "fk_externalSystem"; } }
+		public const string CName_fk_externalSystem = "fk_externalSystem";
 		[DataColumn(CName_fk_externalSystem, 2, typeof(int), IsForeign = true, ForeignType = typeof(ExternalSystem))]
 		public int ExternalSystemId
 		{
@@ -89,7 +89,7 @@ namespace LanvoTo.Entities
 			set { SetValue<int>(2, value); }
 		}
 
-		public static string CName_externalId { get { return "externalId"; } }
+		public const string CName_externalId = "externalId";
 		/// <summary>
 		/// Values longer than 50 characters exceed the declared column length.
 		/// </summary>
@@ -100,7 +100,7 @@ namespace LanvoTo.Entities
 			set { SetValue<string>(3, value); }
 		}
 
-		public static string CName_fk_oid_EmpId { get { return "fk_oid_EmpId"; } }
+		public const string CName_fk_oid_EmpId = "fk_oid_EmpId";
 		/// <summary>
 		/// Required link to the employee; reads 0 until set.
 		/// </summary>

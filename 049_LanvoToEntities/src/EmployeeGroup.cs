@@ -14,14 +14,14 @@ namespace LanvoTo.Entities
 			return Op;
 		}
 
-		public static string CName_pk_EmpGroup { get { return "pk_EmpGroup"; } }
+		public const string CName_pk_EmpGroup = "pk_EmpGroup";
 		[DataColumn(CName_pk_EmpGroup, 0, typeof(int?), IsIdentity = true)]
 		public override int? Id
 		{
 			get { return GetValue<int?>(0); }
 		}
 
-		public static string CName_rowVersion { get { return "rowVersion"; } }
+		public const string CName_rowVersion = "rowVersion";
 		[DataColumn(CName_rowVersion, 1, typeof(int?), IsRowVersion = true)]
 		public override int? RowVersion
 		{
@@ -95,7 +95,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static readonly Operands Op = new Operands(true);
 
-		public static string CName_name { get { return "name"; } }
+		public const string CName_name = "name";
 		/// <summary>
 		/// Values longer than 500 characters exceed the declared column length.
 		/// </summary>
@@ -106,7 +106,7 @@ namespace LanvoTo.Entities
 			set { SetValue<string>(2, value); }
 		}
 
-		public static string CName_fk_oid_OUId { get { return "fk_oid_OUId"; } }
+		public const string CName_fk_oid_OUId = "fk_oid_OUId";
 		/// <summary>
 		/// Unlike the role assignment table, this unit link is a non-nullable int, so every group
 		/// names a unit and reads 0 until set.

@@ -14,14 +14,14 @@ namespace LanvoTo.Entities
 			return Op;
 		}
 
-		public static string CName_pk_map { get { return "pk_map"; } }
+		public const string CName_pk_map = "pk_map";
 		[DataColumn(CName_pk_map, 0, typeof(int?), IsIdentity = true)]
 		public override int? Id
 		{
 			get { return GetValue<int?>(0); }
 		}
 
-		public static string CName_rowVersion { get { return "rowVersion"; } }
+		public const string CName_rowVersion = "rowVersion";
 		[DataColumn(CName_rowVersion, 1, typeof(int?), IsRowVersion = true)]
 		public override int? RowVersion
 		{
@@ -81,7 +81,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static readonly Operands Op = new Operands(true);
 
-		public static string CName_fk_externalSystem { get { return "fk_externalSystem"; } }
+		public const string CName_fk_externalSystem = "fk_externalSystem";
 		[DataColumn(CName_fk_externalSystem, 2, typeof(int), IsForeign = true, ForeignType = typeof(ExternalSystem))]
 		public int ExternalSystemId
 		{
@@ -89,7 +89,7 @@ namespace LanvoTo.Entities
 			set { SetValue<int>(2, value); }
 		}
 
-		public static string CName_externalId { get { return "externalId"; } }
+		public const string CName_externalId = "externalId";
 		/// <summary>
 		/// Values longer than 50 characters exceed the declared column length.
 		/// </summary>
@@ -100,7 +100,7 @@ namespace LanvoTo.Entities
 			set { SetValue<string>(3, value); }
 		}
 
-		public static string CName_fk_EmployeeGroup { get { return "fk_EmployeeGroup"; } }
+		public const string CName_fk_EmployeeGroup = "fk_EmployeeGroup";
 		/// <summary>
 		/// Target of EmployeeGroup's EmployeeGroupExternalIdByEmployeeGroup collection; renaming or
 		/// renumbering it breaks that reverse join.

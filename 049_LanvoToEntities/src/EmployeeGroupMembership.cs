@@ -13,14 +13,14 @@ namespace LanvoTo.Entities
 			return Op;
 		}
 
-		public static string CName_pk_EmpGroupMembership { get { return "pk_EmpGroupMembership"; } }
+		public const string CName_pk_EmpGroupMembership = "pk_EmpGroupMembership";
 		[DataColumn(CName_pk_EmpGroupMembership, 0, typeof(int?), IsIdentity = true)]
 		public override int? Id
 		{
 			get { return GetValue<int?>(0); }
 		}
 
-		public static string CName_rowVersion { get { return "rowVersion"; } }
+		public const string CName_rowVersion = "rowVersion";
 		[DataColumn(CName_rowVersion, 1, typeof(int?), IsRowVersion = true)]
 		public override int? RowVersion
 		{
@@ -81,7 +81,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static readonly Operands Op = new Operands(true);
 
-		public static string CName_fk_empId { get { return "fk_empId"; } }
+		public const string CName_fk_empId = "fk_empId";
 		/// <summary>
 		/// Required employee link; reads 0 until set.
 		/// </summary>
@@ -92,7 +92,7 @@ namespace LanvoTo.Entities
 			set { SetValue<int>(2, value); }
 		}
 
-		public static string CName_fk_empGroupId { get { return "fk_empGroupId"; } }
+		public const string CName_fk_empGroupId = "fk_empGroupId";
 		/// <summary>
 		/// Required group link, used by EmployeeGroup.EmployeeGroupMembershipByEmpGroupId to list
 		/// members.

@@ -1,7 +1,6 @@
 using System;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Shared.DateSet;
-using PRITANEX.Shared.Xml;
 using System.Diagnostics;
 using System.Xml.Serialization;
 namespace LanvoTo.Entities {

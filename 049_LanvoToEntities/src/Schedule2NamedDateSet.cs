@@ -1,6 +1,5 @@
 using System;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Orm.Descriptor;
 using System.Xml.Serialization;
 using PRITANEX.Shared.Converters;
 using System.Diagnostics;
