@@ -9,7 +9,7 @@ namespace PRITANEX.License
     public class LicenseRuntimeCaller
     {
         // COMPONENT activation
-        public static readonly string ServiceUri = "licensing.example/LicenseRuntime";
+        public static readonly string ServiceUri = "LanvoTo.zalnebex.se/LicenseRuntime";
 
         /// <summary>
         /// Static and set only through the constructor, so later Create calls with another instance

@@ -151,6 +151,14 @@ namespace PRITANEX.Logger
 
         }
 
+        public void ElapsedTime(string name, long milliseconds)
+
+        {
+
+            instance.DebugFormat("{0}: {1} ms", name, milliseconds);
+
+        }
+
 
 
         /// <summary>

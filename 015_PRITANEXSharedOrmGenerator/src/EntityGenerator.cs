@@ -1,6 +1,6 @@
 using System;
 
-using PRITANEX.Database.Databases.Sql;
+using DatabaseAdministrator;
 
 namespace PRITANEX.Shared.Orm.Generator
 {

@@ -170,7 +170,9 @@ namespace LanvoTo.Bocif.Server
                 {
                     try
                     {
-                        ((IDisposable)context.Response).Dispose();
+                        // Close, not IDisposable.Dispose: on Mono a Dispose after the handler closed the
+                        // output stream writes a second, empty response onto the kept-alive connection.
+                        context.Response.Close();
                     }
                     catch
                     {

@@ -8,7 +8,7 @@ using LanvoTo.Contracts;
 
 namespace LanvoTo.Component.CalcEngines
 {
-    public class CalcEngineManager : ComponentBase, ICalcEngineManager
+    public class CalcEngineManager : ComponentBase, IComponentControl, ICalcEngineManager
     {
         /// <summary>
         /// Also passed to the base constructor as this component's identity.

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace LanvoTo.Component.Contracts
 {
-    public class ContractManager : ComponentBase, IContractManager
+    public class ContractManager : ComponentBase, IComponentControl, IContractManager
     {
         public static string URI = "LanvoTo.zalnebex.se/Contracts/Manager";
 
@@ -67,6 +67,18 @@ namespace LanvoTo.Component.Contracts
         public override void stop(bool forced)
         {
             base.stop(forced);
+        }
+
+        public void RegisterContract(ContractTypeIdentifier id)
+        {
+            compatibleTypeIndex.Add(id, new List<RuleTypeIdentifier>());
+            contractTypes.Add(id);
+        }
+
+        public void RegisterRule(ContractTypeIdentifier contractId, RuleTypeIdentifier ruleId)
+        {
+            compatibleTypeIndex[contractId].Add(ruleId);
+            ruleTypes.Add(ruleId);
         }
 
         public ContractTypeIdentifier[] GetContractTypes()

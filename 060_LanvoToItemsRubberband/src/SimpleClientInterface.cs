@@ -3,7 +3,6 @@ using PRITANEX.Logger;
 using PRITANEX.Localization;
 using PRITANEX.Shared.DateSet;
 using PRITANEX.Shared.Items;
-using PRITANEX.Shared.Strings;
 using PRITANEX.Collections;
 using System;
 using System.Collections.Generic;
@@ -15,8 +14,7 @@ using System.Collections;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.Transformations;
 using LanvoTo.Items;
-using LanvoTo.Items.Bos;
-using LanvoTo.Items.IComponent;
+using TSTimeSpan = PRITANEX.Shared.Items.TSTimeSpan;
 
 namespace LanvoTo.Items.Rubberband
 {
@@ -390,7 +388,7 @@ namespace LanvoTo.Items.Rubberband
                 else if (fieldDescription.TSValueType == typeof(TSDate))
                 {
                     DateValueDescription dateValueDescription = fieldDescription.ValueDescription as DateValueDescription;
-                    if (dateValueDescription.DateType == DateType.DateTime)
+                    if (dateValueDescription.DateType == DateType.NotAnInterval)
                     {
                         if (!tsValue.IsNull)
                         {
@@ -409,19 +407,19 @@ namespace LanvoTo.Items.Rubberband
                             {
                                 fieldInfo.SetValue(resource, (dt));
                             }
-                            else if (dateValueDescription.DateType == DateType.Start && dateValueDescription.InclusiveDate)
+                            else if (dateValueDescription.DateType == DateType.IntervalStart && dateValueDescription.InclusiveDate)
                             {
                                 fieldInfo.SetValue(resource, dt.AddDays(1));
                             }
-                            else if (dateValueDescription.DateType == DateType.Start && !dateValueDescription.InclusiveDate)
+                            else if (dateValueDescription.DateType == DateType.IntervalStart && !dateValueDescription.InclusiveDate)
                             {
                                 fieldInfo.SetValue(resource, dt);
                             }
-                            else if (dateValueDescription.DateType == DateType.Stop && dateValueDescription.InclusiveDate)
+                            else if (dateValueDescription.DateType == DateType.IntervalEnd && dateValueDescription.InclusiveDate)
                             {
                                 fieldInfo.SetValue(resource, (object)dt);
                             }
-                            else if (dateValueDescription.DateType == DateType.Stop && !dateValueDescription.InclusiveDate)
+                            else if (dateValueDescription.DateType == DateType.IntervalEnd && !dateValueDescription.InclusiveDate)
                             {
 
                                 fieldInfo.SetValue(resource, dt.AddDays(-1));
@@ -486,11 +484,11 @@ namespace LanvoTo.Items.Rubberband
                         }
                         else if (fieldInfo.FieldType == typeof(Object))
                         {
-                            Operands operands = (fieldDescription.ValueDescription as DateSetValueDescription).Operands;
+                            DateSetOperands operands = (fieldDescription.ValueDescription as DateSetValueDescription).Operands;
 
                             // A field typed object takes only a single period. An empty set leaves
                             // the field unset, and more than one period throws.
-                            if ((operands & Operands.NamedPeriod) == Operands.NamedPeriod || ((operands & Operands.Period) == Operands.Period))
+                            if ((operands & DateSetOperands.Named) == DateSetOperands.Named || ((operands & DateSetOperands.Period) == DateSetOperands.Period))
                             {
                                 WebTime.Bocif.PeriodSet periodSet = DateSetToPeriodConverter.Convert((tsValue as TSDateSet).CurrentVal);
 
@@ -1066,7 +1064,7 @@ namespace LanvoTo.Items.Rubberband
             else if (fieldDescription.TSValueType == typeof(TSDate))
             {
                 DateValueDescription dateValueDescription = fieldDescription.ValueDescription as DateValueDescription;
-                if (dateValueDescription.DateType == DateType.DateTime)
+                if (dateValueDescription.DateType == DateType.NotAnInterval)
                 {
                     if (!ReferenceEquals(fieldValue, null) && isSpecified == true)
                         tsValue = new TSDate((System.DateTime)fieldValue);
@@ -1086,19 +1084,19 @@ namespace LanvoTo.Items.Rubberband
                         {
                             tsValue = new TSDate((dt));
                         }
-                        else if (dateValueDescription.DateType == DateType.Start && dateValueDescription.InclusiveDate)
+                        else if (dateValueDescription.DateType == DateType.IntervalStart && dateValueDescription.InclusiveDate)
                         {
                             tsValue = new TSDate(dt.AddDays(-1));
                         }
-                        else if (dateValueDescription.DateType == DateType.Start && !dateValueDescription.InclusiveDate)
+                        else if (dateValueDescription.DateType == DateType.IntervalStart && !dateValueDescription.InclusiveDate)
                         {
                             tsValue = new TSDate(dt);
                         }
-                        else if (dateValueDescription.DateType == DateType.Stop && dateValueDescription.InclusiveDate)
+                        else if (dateValueDescription.DateType == DateType.IntervalEnd && dateValueDescription.InclusiveDate)
                         {
                             tsValue = new TSDate(dt);
                         }
-                        else if (dateValueDescription.DateType == DateType.Stop && !dateValueDescription.InclusiveDate)
+                        else if (dateValueDescription.DateType == DateType.IntervalEnd && !dateValueDescription.InclusiveDate)
                         {
 
                             tsValue = new TSDate(dt.AddDays(1));
@@ -1475,7 +1473,7 @@ namespace LanvoTo.Items.Rubberband
 
         public List<Item> GetItems()
         {
-            return GetItems(null);
+            return GetItems((PredicateItem)null);
         }
 
         public int GetItemsCount()

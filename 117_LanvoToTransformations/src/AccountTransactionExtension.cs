@@ -54,18 +54,18 @@ namespace LanvoTo.Transformations
             if (accountTransaction is TimeAccountTransaction)
             {
                 var timeTransaction = accountTransaction as TimeAccountTransaction;
-                // An unspecified StandardType is reported as none rather than the enum's default
-                // value.
+                // An unspecified StandardType is reported as Unknown
+                // (no standard type).
                 if (timeTransaction.Account.StandardTypeSpecified)
                     return timeTransaction.Account.StandardType;
-                return StandardAccountType.none;
+                return StandardAccountType.Unknown;
             }
             if (accountTransaction is UnitAccountTransaction)
             {
                 var unitTransaction = accountTransaction as UnitAccountTransaction;
                 if (unitTransaction.Account.StandardTypeSpecified)
                     return unitTransaction.Account.StandardType;
-                return StandardAccountType.none;
+                return StandardAccountType.Unknown;
             }
             throw new InvalidOperationException( "Unknown AccountTransaction type." );
         }

@@ -288,7 +288,7 @@ namespace LanvoTo.Transformations
             int index = 1;
             CalendarEventUnit unit;
             CalendarEventInterval interval;
-            CalendarEventIndexOrder indexOrder = CalendarEventIndexOrder.From0;
+            CalendarEventIndexOrder indexOrder = CalendarEventIndexOrder.FromStart;
 
             if (!(yOrMDay is YDay || yOrMDay is MDay))
             {
@@ -315,7 +315,7 @@ namespace LanvoTo.Transformations
             {
                 interval = new CalendarEventInterval
                 {
-                    ItemElementName = (yOrMDay is YDay ? CalendarEventType.Year : CalendarEventType.MonthDay)
+                    ItemElementName = (yOrMDay is YDay ? CalendarEventType.AnyYear : CalendarEventType.AnyMonth)
                 };
             }
             else if (yOrMMonth is YMonth)
@@ -331,7 +331,7 @@ namespace LanvoTo.Transformations
                 // Only the first year of the Gregorian entry is kept.
                 interval = new CalendarEventInterval
                 {
-                    ItemElementName = CalendarEventType.Gregorian,
+                    ItemElementName = CalendarEventType.Year,
                     Item = ((DateGreg)yOrMMonth).TimeEntry.YearList[0]
                 };
             }
@@ -340,11 +340,11 @@ namespace LanvoTo.Transformations
                 return false;
             }
 
-            // Negative positions count from the end: -2 becomes index 2 with From1 ordering, while
-            // non-negative values keep From0.
+            // Negative positions count from the end: -2 becomes index 2 with FromEnd ordering, while
+            // non-negative values keep FromStart.
             if (index < 0)
             {
-                indexOrder = CalendarEventIndexOrder.From1;
+                indexOrder = CalendarEventIndexOrder.FromEnd;
                 index = Math.Abs(index);
             }
             calendarEvent = new CalendarEvent

@@ -100,13 +100,13 @@ namespace LanvoTo.Transformations
         public static DateSet ConvertPeriod( CalendarEvent calendarEvent )
         {
             // Figure out if we store as (negative) indices
-            var indexOrder = calendarEvent.IndexOrder == CalendarEventIndexOrder.Forward ? calendarEvent.Index : -calendarEvent.Index;
+            var indexOrder = calendarEvent.IndexOrder == CalendarEventIndexOrder.FromStart ? calendarEvent.Index : -calendarEvent.Index;
             // Unit is only used when its Item is an int; any other item type takes the
             // single-argument form.
             var nullableUnit = calendarEvent.Unit.Item as int?;
             DateSet result;
-            if (calendarEvent.Interval.ItemElementName == CalendarEventType.month ||
-                calendarEvent.Interval.ItemElementName == CalendarEventType.monthYear)
+            if (calendarEvent.Interval.ItemElementName == CalendarEventType.AnyMonth ||
+                calendarEvent.Interval.ItemElementName == CalendarEventType.Month)
             {
                 // Create event with day [of month]
                 if (nullableUnit != null)
@@ -114,11 +114,11 @@ namespace LanvoTo.Transformations
                 else
                     result = DateElement.CreateMDay( NumberArgument.CreateNumberArgument_Arg( indexOrder ) );
                 // Create interval with month [of year]
-                if (calendarEvent.Interval.ItemElementName == CalendarEventType.monthYear)
+                if (calendarEvent.Interval.ItemElementName == CalendarEventType.Month)
                     result = new DateSetAnd( result, DateElement.CreateYMonth( MonthArgument.CreateMonthArgument_Arg( (int)calendarEvent.Interval.Item ) ) );
             }
-            else if (calendarEvent.Interval.ItemElementName == CalendarEventType.yearDay ||
-                     calendarEvent.Interval.ItemElementName == CalendarEventType.year)
+            else if (calendarEvent.Interval.ItemElementName == CalendarEventType.Year ||
+                     calendarEvent.Interval.ItemElementName == CalendarEventType.AnyYear)
             {
                 // Create event with day [of year]
                 if (nullableUnit != null)
@@ -126,7 +126,7 @@ namespace LanvoTo.Transformations
                 else
                     result = DateElement.CreateYDay( NumberStringArgument.CreateNumberStringArgument_NArg( indexOrder ) );
                 // Create interval with year [Gregorian calendar]
-                if (calendarEvent.Interval.ItemElementName == CalendarEventType.yearDay)
+                if (calendarEvent.Interval.ItemElementName == CalendarEventType.Year)
                     result = new DateSetAnd( result, DateElement.CreateDateGreg( ISODateString.DP_Y( (int)calendarEvent.Interval.Item ) ) );
             }
             else
@@ -143,13 +143,13 @@ namespace LanvoTo.Transformations
         {
             switch (calendarDuration.Unit)
             {
-                case CalendarDurationUnit.day:
+                case CalendarDurationUnit.Day:
                     return DateElement.CreateDay( NumberArgument.CreateNumberArgument_Arg( calendarDuration.Count ) );
-                case CalendarDurationUnit.week:
+                case CalendarDurationUnit.Week:
                     return DateElement.CreateWeek( NumberArgument.CreateNumberArgument_Arg( calendarDuration.Count ) );
-                case CalendarDurationUnit.month:
+                case CalendarDurationUnit.Month:
                     return DateElement.CreateMonth( NumberArgument.CreateNumberArgument_Arg( calendarDuration.Count ) );
-                case CalendarDurationUnit.year:
+                case CalendarDurationUnit.Year:
                     return DateElement.CreateYear( NumberArgument.CreateNumberArgument_Arg( calendarDuration.Count ) );
                 default:
                     throw new NotSupportedException( "Unknown CalendarDuration unit." );

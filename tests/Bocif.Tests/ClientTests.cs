@@ -90,6 +90,7 @@ namespace Bocif.Tests
         [Fact]
         public void NotificationsSubscribeOverBoshAndRaiseChangesAndProgress()
         {
+            var server = new TestServer(); // own server: the long-poll outlives the test
             var http = new HttpClient(server.BaseUri, "anna", "secret");
             var dispatched = 0;
             var notifications = new NotificationClient(http, action => { dispatched++; action.DynamicInvoke(); });
@@ -111,7 +112,7 @@ namespace Bocif.Tests
             server.Handler.Outbox.Add(new QueryStatusNotification { Type = "progress", Status = "3/4" }.ToXmlElement());
             var p = progress.Take();
             Assert.Equal(0.75, p.ProgressPercentage);
-            Assert.True(dispatched >= 2);
+            Assert.Equal(1, dispatched); // only ResourceChanged went through the dispatcher
             notifications.Dispose();
         }
 

@@ -65,13 +65,14 @@ namespace Bocif.Tests
                 return;
             }
             object result;
-            if (path.StartsWith("employee/404")) { response.StatusCode = 404; return; }
-            if (path.StartsWith("employee/409"))
+            var resource = path.Split('?')[0];
+            if (resource.EndsWith("/404")) { response.StatusCode = 404; return; }
+            if (resource.EndsWith("/409"))
             {
                 response.StatusCode = 409;
                 result = new Error { Message = "Exists", Description = "Employee 409 exists." };
             }
-            else if (path.StartsWith("employee/")) result = new Employee { EmployeeNumber = "E5" };
+            else if (resource.Contains("/")) result = new Employee { EmployeeNumber = "E5" };
             else result = new[] { new Employee { EmployeeNumber = "E1" }, new Employee { EmployeeNumber = "E2" } };
             string encoding;
             var write = ServerResourceSerializer.SerializeDeferred(result, response.OutputStream, context.Request.Headers["Accept-Encoding"], out encoding, new UTF8Encoding(false));

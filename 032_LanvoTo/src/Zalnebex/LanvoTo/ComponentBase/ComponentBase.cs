@@ -14,7 +14,7 @@ namespace Zalnebex.LanvoTo.ComponentBase {
         /// <summary>
         /// Component type
         /// </summary>
-        public enum Type { Normal, Border, Server };
+        public enum Type { Normal, Border, Server, POJO, STATIC_COMPONENT, M3, Other, None, Essential, ComponentDoWorkFile, Control, Service, Simple, SimpleClient };
 
         /// <summary>
         /// The name of the component
@@ -67,6 +67,8 @@ namespace Zalnebex.LanvoTo.ComponentBase {
         /// Constructor
         /// </summary>
         /// <param name="name">Our name (and uri)</param>
+        public ComponentBase(String name) : this(name, Type.Normal, 1000, 1000) { }
+
         public ComponentBase(String name, Type type, uint heartBeat, uint shutDownTime) {
             m_name = name;
             m_type = type;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using PRITANEX.Shared.Items;
 using LanvoTo.WebTime.Bocif;
 using Zalnebex.LanvoTo.ComponentBase;
-using Zalnebex.LanvoTo.Component.LogObject;
+using static Zalnebex.LanvoTo.Component.LogObject;
 using Zalnebex.LanvoTo.Component;
 
 namespace LanvoTo.Component.Organization.Items.Services
