@@ -21,5 +21,5 @@ namespace LanvoTo.Contracts {
 
     }
 
-    public enum Availability { Unknown, Available, AvailableOffsite, Unavailable } 
+    public enum Availability { Unknown, Available, AvailableOffsite, Unavailable, UnAvailableEndsToday, _notSet = Unknown, AvailableOutside = AvailableOffsite, NotAvailable = Unavailable } 
 }

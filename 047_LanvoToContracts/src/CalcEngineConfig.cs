@@ -13,23 +13,6 @@ namespace LanvoTo.Contracts {
         public CalcEngineReferenceConfig References { get; set; }
     }
 
-    /// <summary>
-    /// Reference table of the schedule intervals a calc engine uses.
-    /// </summary>
-    [Serializable]
-    public class CalcEngineReferenceConfig {
-        public CalcEngineReference[] ScheduleIntervals { get; set; }
-    }
-
-    /// <summary>
-    /// One Value to Id pair in a calc engine reference table.
-    /// </summary>
-    [Serializable]
-    public class CalcEngineReference {
-        public int Value { get; set; }
-        public int Id { get; set; }
-    }
-
     [Serializable]
     public class CalcEngineTypeIdentifier {
         public string Name { get; set; }

@@ -123,6 +123,7 @@ namespace LanvoTo.Contracts {
         /// left to the implementation.
         /// </summary>
         IEnumerable<IWorkDay> WorkDayList(List<int> subTypeIdList);
+        IEnumerable<IWorkDay> WorkDayList();
         IEnumerable<T> WorkPassList<T>() where T : IWorkPass;
     }
 
@@ -171,7 +172,37 @@ namespace LanvoTo.Contracts {
         AccountRounding,
         Account2ResultingInterval,
         TimeGenerating,
-        OnCall
+        OnCall,
+        NoGroup,
+        CostCentreRegistrationRule,
+        // Names the callers use for the groups above.
+        PlannedAttendance = Attendence, MainSchedule = Attendence, Regular = Attendence,
+        Flex = Flextime,
+        MissingInterval = Overtime,
+        BreakInterval = Break, BreakRule = Break, FactualBreak = Break,
+        Attendance = Absence, NonOvertime = Absence, AbsenceDefinition = Absence,
+        IntervalSupplemental = Supplemental,
+        Any = InconvenientHours, Payroll = InconvenientHours,
+        AbsenceSick = PostProcessSickAbsence, Sickrule = PostProcessSickAbsence, SickHelper = PostProcessSickAbsence,
+        EmploymentSchedule = PartTimeOvertime,
+        AfterAllRules = TimeBank, FixedOverTime = TimeBank,
+        Time_Spans = TimeBankFromAccount, EvaluateRoundOffTimeOnAccounts = TimeBankFromAccount,
+        Transaction = AccountLimit, AccountFilter = AccountLimit,
+        AbsenceReason = AccountCoding,
+        AfterAllScheduleAndCollisionRules = SchemIntervalOvertimeBorder, Interval2Lunch = SchemIntervalOvertimeBorder,
+        AfterAllScheduleAndCollisionRules2 = SchemIntervalPartTimeOvertimeBorder, AttributExtraTime = SchemIntervalPartTimeOvertimeBorder,
+        TimeReductions = WorkTimeReduction, WorkTimeReductionCalculation = WorkTimeReduction,
+        MinimumBreak = CalledIn,
+        CalledInPieceWorkRule = CalledInPieceWork,
+        Registration = ForceReasonCode,
+        Schedule = AutomaticRegistration, RegistrationRounding = AutomaticRegistration,
+        IntervalType_Violation = AutomaticAttest, Validation = AutomaticAttest,
+        Inom_Avstamnings_Period = Border,
+        PresenceStatus = AttendanceStatus,
+        EndFlexTime = AccountRounding, Presence = AccountRounding,
+        Tid = Account2ResultingInterval,
+        dummy = TimeGenerating, AttendanceFlexTime = TimeGenerating,
+        Work = OnCall, OnCallIntervals = OnCall, OnCallCalculationRule = OnCall
     }
 
     /// <summary>
@@ -180,7 +211,11 @@ namespace LanvoTo.Contracts {
     public enum RegistrationDirection {
         Unknown,
         In,
-        Out
+        Out,
+        // Normal (and its other names) leaves the direction to be worked out from the order.
+        NOT_DEFINED = Unknown, None = Unknown, Normal = Unknown, Arrival = Unknown, Attendance = Unknown,
+        IN = In,
+        OUT = Out, Check_out = Out
     }
 
     /// <summary>
@@ -190,7 +225,10 @@ namespace LanvoTo.Contracts {
     public enum ViolationLevel {
         Low,
         Medium,
-        High
+        High,
+        Fox_1 = Low, Undefined = Low, Normal = Low, Violation_Information = Low,
+        Fox_2 = Medium, Warning = Medium,
+        Fox_3 = High, Error = High, Invalid = High
     }
 
     /// <summary>
@@ -199,7 +237,10 @@ namespace LanvoTo.Contracts {
     public enum ViolationType {
         None,
         Truancy,
-        DoctorsNoteRequired
+        DoctorsNoteRequired,
+        CONFLICT,
+        REGISTRATION_DIRECTION,
+        RULE_VIOLATION
     }
 
     /// <summary>
@@ -212,7 +253,14 @@ namespace LanvoTo.Contracts {
         ViolationFreePeriod,
         ViolationWorkDayLength,
         ViolationDailyRestingPeriod,
-        Complete
+        Complete,
+        NoLunchBreak,
+        Create = Created, Unchecked = Created,
+        IncompleteWorkPassList_FirstMissing = MissingStartSuspected,
+        IncompleteWorkPassList_EndMissing = MissingEndSuspected,
+        FreeTimeGap = ViolationFreePeriod,
+        WorkingDayToLong = ViolationWorkDayLength,
+        OK = Complete
     }
 
     /// <summary>
@@ -222,7 +270,14 @@ namespace LanvoTo.Contracts {
         Estimate,
         Violation,
         NotProcessable,
-        Future,
-        AttestNotNeeded
+        Future = NotProcessable,
+        AttestNotNeeded,
+        WARNING,
+        // The names the work pass providers map (OK, IGNORE, ERROR, WARNING, UNKNWON) and others.
+        UNKNWON = Estimate,
+        OK = AttestNotNeeded, Approved = AttestNotNeeded,
+        IGNORE = NotProcessable,
+        ERROR = Violation, Error = Violation, Unapproved = Violation,
+        Done = WARNING, Changed = WARNING, ViolationRule = WARNING
     }
 }

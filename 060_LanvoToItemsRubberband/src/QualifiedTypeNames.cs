@@ -49,7 +49,7 @@ namespace LanvoTo.Items.Rubberband
         {
             if (qtn == null)
             {
-                qtn = Create(new string[] { "LanvoTo.Items", "LanvoTo.Bocif" });
+                qtn = Create(new string[] { "PRITANEX.Shared.Items", "LanvoTo.Bocif" });
             }
             return qtn;
         }
@@ -58,7 +58,7 @@ namespace LanvoTo.Items.Rubberband
         {
             if (qtn == null)
             {
-                qtn = Create(new string[] { "LanvoTo.Items", "LanvoTo.Bocif" });
+                qtn = Create(new string[] { "PRITANEX.Shared.Items", "LanvoTo.Bocif" });
             }
             // Already-known names are kept; adding a type a second time does nothing.
             if (!qtn.dictionary.ContainsKey(t.FullName))
@@ -74,6 +74,9 @@ namespace LanvoTo.Items.Rubberband
 
         public Type GetType(string typeName)
         {
+            // Descriptions still name the item types by the framework's former root M3.
+            if (!dictionary.ContainsKey(typeName) && typeName.StartsWith("M3."))
+                typeName = "PRITANEX." + typeName.Substring(3);
             if (dictionary.ContainsKey(typeName))
             {
                 return dictionary[typeName];

@@ -118,7 +118,7 @@ namespace LanvoTo.Items.Rubberband
                var attr = attribute as GeneratedCodeAttribute;
                // Only types made by the named generator tool in this exact namespace are indexed.
                // Other types in the assembly are ignored.
-               if (attr.Tool.Equals("PRITANEX.ServiceTypeGenerator") && type.Namespace.Equals("LanvoTo.WebTime.Bocif"))
+               if ((attr.Tool.Equals("PRITANEX.ServiceTypeGenerator") || attr.Tool.Equals("M3.ServiceTypeGenerator")) && type.Namespace.Equals("LanvoTo.WebTime.Bocif"))
                {
                   this.Add(type);
                }

@@ -30,7 +30,7 @@ namespace LanvoTo.Transformations
                     // via "as", and only malformed XML is turned into ArgumentException.
                     return serializer.Deserialize( new StringReader( periodSet.CustomExpression ) ) as DateSet;
                 }
-                catch (XmlException e)
+                catch (InvalidOperationException e) when (e.InnerException is XmlException)
                 {
                     throw new ArgumentException("Invalid custom expression specified", e);
                 }

@@ -30,6 +30,7 @@ namespace Items.Tests
             item.ValueList.Add("Length", new TSTimeSpan(new TimeSpan(1, 30, 0)));
             item.ValueList.Add("From", new TSDate(new DateTime(2010, 5, 1)));
             item.ValueList.Add("Empty", new TSDecimal());
+            item.ValueList.Add("Days", new TSDateSet(new PRITANEX.Shared.DateSet.DateSetAnd(new PRITANEX.Shared.DateSet.WDay("mo,tu"), new PRITANEX.Shared.DateSet.DHour("8"))));
             item.ValueList.Add("Children", new TSItemList(new[] { child }));
             item.ValueList["Name"].SetCurrentValue("New");
 
@@ -49,6 +50,7 @@ namespace Items.Tests
             Assert.Equal(new TimeSpan(1, 30, 0), ((TSTimeSpan)r.ValueList["Length"]).CurrentVal);
             Assert.Equal(new DateTime(2010, 5, 1), ((TSDate)r.ValueList["From"]).CurrentVal);
             Assert.True(r.ValueList["Empty"].IsNull);
+            Assert.True(r.ValueList["Days"].Compare(item.ValueList["Days"], true));
             Item rc = Assert.Single(((TSItemList)r.ValueList["Children"]).CurrentValueList);
             Assert.True(rc.Match(child));
             Assert.Equal(item.ValueList["Children"].TsValueCounter, r.ValueList["Children"].TsValueCounter);

@@ -85,7 +85,7 @@ namespace Localization.Tests
             {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("sv-SE");
                 Assert.Equal("Antal", cache.ExpandTerm("Qty"));
-                Assert.Equal("Hej Anna", cache.GetText("Hello", "Anna"));
+                Assert.Equal("Hej 5", cache.GetText("Hello", 5));
                 Assert.Equal("Other", cache.ExpandTerm("Other"));
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
                 Assert.Equal("Quantity", cache.ExpandTerm("Qty"));

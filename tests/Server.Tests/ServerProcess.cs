@@ -32,7 +32,7 @@ namespace Server.Tests
             m_process.BeginErrorReadLine();
         }
 
-        // The shipped WebTimeServer.xml with another TCP port and the given components (file;name[;fail], '-' first = disabled).
+        // The shipped WebTimeServer.xml with another TCP port and only the given components (file;name[;fail], '-' first = disabled).
         public static string Config(int tcpPort, params string[] components)
         {
             XmlSerializer serializer = new XmlSerializer(typeof(Hosts));
@@ -41,6 +41,7 @@ namespace Server.Tests
                 hosts = (Hosts)serializer.Deserialize(s);
             hosts.m_tcpPort = tcpPort;
             hosts.m_tcpPortSpecified = tcpPort != 0;
+            hosts.m_hostComponents[0].m_component.Clear();
             foreach (string c in components)
             {
                 string[] p = c.TrimStart('-').Split(new[] { ';' }, 2);

@@ -98,9 +98,11 @@ namespace Thinktecture.Tools.Web.Services.CodeGeneration
                 RemoveAttribute(type, typeof(GeneratedCodeAttribute));
                 type.CustomAttributes.Insert(0, new CodeAttributeDeclaration(new CodeTypeReference(typeof(GeneratedCodeAttribute)),
                     new CodeAttributeArgument(new CodePrimitiveExpression(tool.Name)), new CodeAttributeArgument(new CodePrimitiveExpression(tool.Version.ToString()))));
-                if (options.GenerateSerializableTypes && type.IsClass && RemoveAttribute(type, typeof(SerializableAttribute)) >= 0 || type.IsClass)
-                    if (options.GenerateSerializableTypes)
-                        type.CustomAttributes.Insert(1, new CodeAttributeDeclaration(new CodeTypeReference(typeof(SerializableAttribute))));
+                if (options.GenerateSerializableTypes && type.IsClass)
+                {
+                    RemoveAttribute(type, typeof(SerializableAttribute));
+                    type.CustomAttributes.Insert(1, new CodeAttributeDeclaration(new CodeTypeReference(typeof(SerializableAttribute))));
+                }
             }
             contract.Imports.Add(new CodeNamespaceImport("System.Xml.Serialization"));
             contract.Imports.Add(new CodeNamespaceImport("System"));
@@ -188,18 +190,14 @@ namespace Thinktecture.Tools.Web.Services.CodeGeneration
             warnings.Add(e.Message);
         }
 
-        static int RemoveAttribute(CodeTypeDeclaration type, Type attribute)
+        static void RemoveAttribute(CodeTypeDeclaration type, Type attribute)
         {
             for (int i = type.CustomAttributes.Count - 1; i >= 0; i--)
             {
                 string name = type.CustomAttributes[i].Name;
                 if (name == attribute.FullName || name == attribute.Name || name == attribute.Name.Replace("Attribute", ""))
-                {
                     type.CustomAttributes.RemoveAt(i);
-                    return i;
-                }
             }
-            return -1;
         }
 
         static string ParameterName(string memberName)
@@ -208,13 +206,14 @@ namespace Thinktecture.Tools.Web.Services.CodeGeneration
         }
 
         /// <summary>
-        /// CRLF line ends, as in the Windows sources the generated files join.
+        /// CRLF line ends and braces on their own lines: ServiceTypeGenerator finds enum
+        /// declarations by "public enum Name\r\n".
         /// </summary>
         string Write(CodeNamespace ns)
         {
             using (StringWriter writer = new StringWriter { NewLine = "\r\n" })
             {
-                provider.GenerateCodeFromNamespace(ns, writer, new CodeGeneratorOptions());
+                provider.GenerateCodeFromNamespace(ns, writer, new CodeGeneratorOptions { BracingStyle = "C" });
                 return writer.ToString();
             }
         }

@@ -1,0 +1,3 @@
+// Logger names this assembly creates (LogHandler checks them in Debug builds).
+[assembly: PRITANEX.Logger.Register("SimpleClientEditor")]
+[assembly: PRITANEX.Logger.Register("SimpleClientInterface")]
