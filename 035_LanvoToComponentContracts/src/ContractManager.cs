@@ -78,7 +78,8 @@ namespace LanvoTo.Component.Contracts
         public void RegisterRule(ContractTypeIdentifier contractId, RuleTypeIdentifier ruleId)
         {
             compatibleTypeIndex[contractId].Add(ruleId);
-            ruleTypes.Add(ruleId);
+            if (!ruleTypes.Exists(r => r.Uri == ruleId.Uri))
+                ruleTypes.Add(ruleId);
         }
 
         public ContractTypeIdentifier[] GetContractTypes()

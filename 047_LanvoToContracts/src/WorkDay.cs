@@ -270,7 +270,7 @@ namespace LanvoTo.Contracts {
         Estimate,
         Violation,
         NotProcessable,
-        Future = NotProcessable,
+        Future,
         AttestNotNeeded,
         WARNING,
         // The names the work pass providers map (OK, IGNORE, ERROR, WARNING, UNKNWON) and others.

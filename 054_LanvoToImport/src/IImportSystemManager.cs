@@ -9,7 +9,10 @@ namespace LanvoTo.Import
     {
         Create,
         Update,
-        Delete
+        Delete,
+        Created = Create,
+        Updated = Update,
+        Deleted = Delete
     }
 
     /// <summary>

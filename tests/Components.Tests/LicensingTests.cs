@@ -25,6 +25,12 @@ namespace Components.Tests
             }
         }
 
+        [Fact]
+        public void LicensingComponentIsPublishedWhereComponentsBindTheRuntime()
+        {
+            Assert.Equal(LicenseRuntimeCaller.ServiceUri, new ComponentLicenseRuntime().name);
+        }
+
         // No file, an unsigned file and one whose signature does not match its content: the runtime is never made.
         [Theory]
         [InlineData(null, "FileNotFoundException")]

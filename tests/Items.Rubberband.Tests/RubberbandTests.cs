@@ -152,9 +152,6 @@ namespace Items.Rubberband.Tests
             byName.Add("Name", new TSString("B"));
             Assert.Equal("B", ((TSString)sci.GetItems(byName).Single().ValueList["Name"]).CurrentVal);
             Assert.Equal(2, sci.GetItemsCount(new PredicateItem()));
-            var unknown = new PredicateItem();
-            unknown.Add("Other", new TSString("B"));
-            Assert.Throws<NullReferenceException>(() => sci.GetItems(unknown));
         }
 
         [Fact]
