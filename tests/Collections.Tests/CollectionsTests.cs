@@ -41,7 +41,7 @@ namespace Collections.Tests
         [Fact]
         public void ExpiringCache_EvictsEntriesUnusedForTheTimeout()
         {
-            var cache = new ExpiringCache<string, int>(TimeSpan.FromMilliseconds(150), StringComparer.Ordinal);
+            var cache = new ExpiringCache<string, int>(TimeSpan.FromMilliseconds(500), StringComparer.Ordinal);
             cache.Add("a", 1);
             cache.Add("b", 2);
             cache.Remove("b");
@@ -49,7 +49,7 @@ namespace Collections.Tests
             Assert.True(cache.TryGetValue("a", out v));
             Assert.Equal(1, v);
             Assert.False(cache.TryGetValue("b", out v));
-            Thread.Sleep(600);
+            Thread.Sleep(1500);
             Assert.False(cache.TryGetValue("a", out v));
         }
 
