@@ -28,7 +28,21 @@ namespace PRITANEX.Shared.Items
             Print,
             PrintPreview,
 
-            ShowHide
+            ShowHide,
+            // "Ny regel från...": a new item copied from a chosen one
+            SpecialShowDialog = NewCopy,
+            // "Spara" under other names
+            UpdateStore = Save,
+            UpdateDatabase = Save,
+            EditOrCorrect = Save,
+            Default = Save,
+            LOWLEVELACTION = Save,
+            // "Ny ..." under other names
+            ModifyBeforePersist = New,
+            SETUP = New,
+            // "Ta bort" under other names
+            UpdateDatabaseDeferred = Delete,
+            TOPLEVELACTION = Delete,
         }
 
 

@@ -8,6 +8,9 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using PRITANEX.Localization;
+using Registration = LanvoTo.Contracts.Registration;
+using ScheduleIntervalType = LanvoTo.Contracts.ScheduleIntervalType;
+using AttendanceStatus = LanvoTo.Contracts.AttendanceStatus;
 
 namespace LanvoTo.Rule.Base
 {

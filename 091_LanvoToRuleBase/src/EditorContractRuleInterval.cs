@@ -76,7 +76,7 @@ namespace LanvoTo.Rule.Base
 								// not ContractRuleInterval.
 								ResourceTypeName = "LanvoTo.Rule.Base.ContractRuleIntervalWithId",
 								FieldName = "dummyId",
-								TSValueTypeName = "M3.Shared.Items.TSInt32",
+								TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
 								ValueDescription = new Int32ValueDescription
 								{
 									IsIdentity = true,
@@ -88,7 +88,7 @@ namespace LanvoTo.Rule.Base
 								ResourceTypeName = "LanvoTo.Rule.Base.ContractRuleIntervalWithId",
 								FieldName = "ContractRuleInterval.ScheduleInterval.Id",
 								FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-								TSValueTypeName = "M3.Shared.Items.TSRef",
+								TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
 								ValueDescription = new ReferenceValueDescription
 								{
 									Label = "Intervall",
@@ -108,7 +108,7 @@ namespace LanvoTo.Rule.Base
 								ResourceTypeName = "LanvoTo.Rule.Base.ContractRuleIntervalWithId",
 								FieldName = "ContractRuleInterval.ScheduleStandardInterval",
 								FieldName_IsSpecified = "ContractRuleInterval.ScheduleStandardIntervalSpecified",
-								TSValueTypeName = "M3.Shared.Items.TSEnum",
+								TSValueTypeName = "PRITANEX.Shared.Items.TSEnum",
 								ValueDescription = new EnumValueDescription
 								{
 									Label = "Standardintervalltyp",
@@ -125,7 +125,7 @@ namespace LanvoTo.Rule.Base
 							{
 								ResourceTypeName = "LanvoTo.Rule.Base.ContractRuleIntervalWithId",
 								FieldName = "ContractRuleInterval.Item.Id",
-								TSValueTypeName = "M3.Shared.Items.TSRef",
+								TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
 								ValueDescription = new ReferenceValueDescription
 								{
 									Label = "Konto",
@@ -144,7 +144,7 @@ namespace LanvoTo.Rule.Base
 							{
 								ResourceTypeName = "LanvoTo.Rule.Base.ContractRuleIntervalWithId",
 								FieldName = "ContractRuleInterval.RegistrationReason.Id",
-								TSValueTypeName = "M3.Shared.Items.TSRef",
+								TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
 								ValueDescription = new ReferenceValueDescription
 								{
 									Label = "Orsakskod",

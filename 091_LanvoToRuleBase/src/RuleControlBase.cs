@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Zalnebex.LanvoTo.Component;
-using Zalnebex.LanvoTo.Component.LogObject;
+using static Zalnebex.LanvoTo.Component.LogObject;
 using Zalnebex.LanvoTo.ComponentBase;
 using PRITANEX.Shared.DateSet;
 using PRITANEX.Shared.Items;

@@ -117,7 +117,7 @@ namespace LanvoTo.Rule.Base
                             // The identity field is hidden; it keys the rule but is never edited.
                             ResourceTypeName = "LanvoTo.WebTime.Bocif.ContractRule",
                             FieldName = "Id",   // Name on the field as it is in the datatype
-                            TSValueTypeName = "M3.Shared.Items.TSIdent", // TSValueType
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSIdent", // TSValueType
                             ValueDescription = new IdentValueDescription // ValueDescription		
                             {
                                 IsIdentity = true,
@@ -128,7 +128,7 @@ namespace LanvoTo.Rule.Base
                         {
                             ResourceTypeName = "LanvoTo.WebTime.Bocif.ContractRule",
                             FieldName = "Name",   // Name on the field as it is in the datatype
-                            TSValueTypeName = "M3.Shared.Items.TSString", // TSValueType
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSString", // TSValueType
                             ValueDescription = new StringValueDescription // ValueDescription		
                             {
                                 Label = "Namn",		// Editors label
@@ -146,7 +146,7 @@ namespace LanvoTo.Rule.Base
                         {     
                             ResourceTypeName = "LanvoTo.WebTime.Bocif.ContractRule",  
                             FieldName = "Type",
-                            TSValueTypeName = "M3.Shared.Items.TSString",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                             IsReadonly = true,
                             ValueDescription = new StringValueDescription
                             {
@@ -164,7 +164,7 @@ namespace LanvoTo.Rule.Base
                             ResourceTypeName = "LanvoTo.WebTime.Bocif.ContractRule",  
                             FieldName = "IsActive",
                             FieldName_IsSpecified = "IsActiveSpecified",
-                            TSValueTypeName = "M3.Shared.Items.TSBool",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                             ValueDescription = new BoolValueDescription
                             {
                                 Label = "Regeln är aktiv", // Editors label
@@ -179,7 +179,7 @@ namespace LanvoTo.Rule.Base
                         { 
                             ResourceTypeName = "LanvoTo.WebTime.Bocif.ContractRule",
                             FieldName = "Options",
-                            TSValueTypeName = "M3.Shared.Items.TSString",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                             ValueDescription = new StringValueDescription
                             {
                                 ToolTip = "toolTip",
@@ -196,7 +196,7 @@ namespace LanvoTo.Rule.Base
                                 ResourceTypeName = "LanvoTo.WebTime.Bocif.ContractRule",
                                 FieldName = "Options",
                                 FieldName_ReferenceMapCollection = "References",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "Options",
                                 GetChildValues = delegate(Object rule)
                                 {
@@ -238,7 +238,7 @@ namespace LanvoTo.Rule.Base
                         {
                             ResourceTypeName = "LanvoTo.WebTime.Bocif.ContractRule",
                             FieldName = "RuleInterval",
-                            TSValueTypeName = "M3.Shared.Items.TSItemList",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                             KeyValueList = "RuleInterval",
                             GetChildValues = delegate(Object rule)
                             {

@@ -80,7 +80,7 @@ namespace LanvoTo.Rule.Flex.Base
                                         // Ange Item-typen för varje rad.
                                         FieldName = "dummyId", // Ange FieldName för varje rad.
                                         // OBS! Nedanstående kopplas med FieldName.
-                                        TSValueTypeName = "M3.Shared.Items.TSInt32", // Se avsnitt TSValueTypeName.
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSInt32", // Se avsnitt TSValueTypeName.
                                         /* En ValueDescription anger fältets typ och inställningar samt vilka meta-klasser
                                          * som ska användas. Varje fältbeskrivning måste åtföljas med en ValueDescription. */
                                         ValueDescription = new Int32ValueDescription {Hidden = true, IsIdentity = true}
@@ -91,7 +91,7 @@ namespace LanvoTo.Rule.Flex.Base
                                         FieldName = "reasonId",
                                         FieldName_ReferenceMap =
                                             ReferenceMapCollection.RegistrationReasonMap,
-                                        TSValueTypeName = "M3.Shared.Items.TSRef",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                         ValueDescription =
                                             new ReferenceValueDescription
                                                 {
@@ -111,7 +111,7 @@ namespace LanvoTo.Rule.Flex.Base
                                     {
                                         ResourceTypeName = "LanvoTo.Rule.Flex.Base.FlexRuleIntervalReason",
                                         FieldName = "isPlusFlex",
-                                        TSValueTypeName = "M3.Shared.Items.TSBool", // Se avsnitt TSValueTypeName.
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSBool", // Se avsnitt TSValueTypeName.
                                         /* En ValueDescription anger fältets typ och inställningar samt vilka meta-klasser
                                          * som ska användas. Varje fältbeskrivning måste åtföljas med en ValueDescription. */
                                         ValueDescription =
@@ -129,7 +129,7 @@ namespace LanvoTo.Rule.Flex.Base
                                     {
                                         ResourceTypeName = "LanvoTo.Rule.Flex.Base.FlexRuleIntervalReason",
                                         FieldName = "isWholeDay",
-                                        TSValueTypeName = "M3.Shared.Items.TSBool", // Se avsnitt TSValueTypeName.
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSBool", // Se avsnitt TSValueTypeName.
                                         /* En ValueDescription anger fältets typ och inställningar samt vilka meta-klasser
                                          * som ska användas. Varje fältbeskrivning måste åtföljas med en ValueDescription. */
                                         ValueDescription =

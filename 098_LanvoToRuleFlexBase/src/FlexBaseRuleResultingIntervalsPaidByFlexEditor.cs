@@ -73,7 +73,7 @@ namespace LanvoTo.Rule.Flex.Base
                                         // Ange Item-typen för varje rad.
                                         FieldName = "dummyId", // Ange FieldName för varje rad.
                                         // OBS! Nedanstående kopplas med FieldName.
-                                        TSValueTypeName = "M3.Shared.Items.TSInt32", // Se avsnitt TSValueTypeName.
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSInt32", // Se avsnitt TSValueTypeName.
                                         /* En ValueDescription anger fältets typ och inställningar samt vilka meta-klasser
                                          * som ska användas. Varje fältbeskrivning måste åtföljas med en ValueDescription. */
                                         ValueDescription = new Int32ValueDescription {Hidden = true, IsIdentity = true}
@@ -84,7 +84,7 @@ namespace LanvoTo.Rule.Flex.Base
                                         FieldName = "IntervalSubTypeIdResultingInterval",
                                         FieldName_ReferenceMap =
                                             ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                        TSValueTypeName = "M3.Shared.Items.TSRef",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                         ValueDescription =
                                             new ReferenceValueDescription
                                                 {

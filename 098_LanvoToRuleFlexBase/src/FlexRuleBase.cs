@@ -6,6 +6,7 @@ using PRITANEX.Shared.DateSet;
 using LanvoTo.Contracts;
 using LanvoTo.Rule.Base;
 using LanvoTo.WebTime.Bocif;
+using Registration = LanvoTo.Contracts.Registration;
 
 namespace LanvoTo.Rule.Flex.Base
 {

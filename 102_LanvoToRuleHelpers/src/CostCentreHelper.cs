@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using LanvoTo.Entities;
 using LanvoTo.WebTime.Bocif;
+using Employment = LanvoTo.Entities.Employment;
 
 namespace LanvoTo.Rule.Helpers
 {

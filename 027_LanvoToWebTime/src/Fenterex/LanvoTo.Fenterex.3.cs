@@ -11,6 +11,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Unknown")]
         Unknown,
         
+        /// <remarks>Another name of Unknown, used by the rules' editors and the imports.</remarks>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        Undefined = Unknown,
+        
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Attendence")]
         Attendence,
