@@ -205,8 +205,8 @@ namespace LanvoTo.Component.Reports
 
         /// <summary>
         /// Draws one layout item at y = height and returns the next y. Data is matched by id and by
-        /// element name (Table, Header or Text). A missing data node returns 0, which makes the
-        /// next item start at the top of the page.
+        /// element name (Table, Header or Text). A missing data node leaves y where it was, so
+        /// the item is skipped.
         /// </summary>
         private double HandleItem(System.Xml.XmlDocument docData, double height, System.Xml.XmlNode item, string id)
         {
@@ -244,7 +244,7 @@ namespace LanvoTo.Component.Reports
 
             System.Xml.XmlNode dataNode = GetNodeWithID(docData, id);
             if (dataNode == null) 
-                return 0;
+                return height;
 
             switch (dataNode.Name)
             {

@@ -73,14 +73,27 @@ namespace Root.Reports
             return copy;
         }
 
+        private XFont xFont_Last;
+        private string sKey_Last;
+
+        /// <summary>The PDFsharp font for the current family, size and style (kept while they stay the same).</summary>
         internal XFont XFont()
         {
             XFontStyleEx style = XFontStyleEx.Regular;
             if (bBold) style |= XFontStyleEx.Bold;
             if (bItalic) style |= XFontStyleEx.Italic;
             if (bUnderline) style |= XFontStyleEx.Underline;
-            // WinAnsi keeps the page text readable byte by byte (as Report.NET's standard fonts are).
-            return new XFont(fontDef.sFamily, RT.rPointFromMM(rSizeMM), style, new XPdfFontOptions(PdfFontEncoding.WinAnsi));
+            double rSizePoint = RT.rPointFromMM(rSizeMM);
+            string sKey = fontDef.sFamily + "|" + rSizePoint.ToString("R") + "|" + style;
+            XFont font = xFont_Last;
+            if (font == null || sKey != sKey_Last)
+            {
+                // WinAnsi keeps the page text readable byte by byte (as Report.NET's standard fonts are).
+                font = new XFont(fontDef.sFamily, rSizePoint, style, new XPdfFontOptions(PdfFontEncoding.WinAnsi));
+                xFont_Last = font;
+                sKey_Last = sKey;
+            }
+            return font;
         }
 
         private double rFromDesignUnits(int units)
