@@ -5,7 +5,6 @@ using LanvoTo.Items.Rubberband;
 using PRITANEX.Shared.Items;
 using System.Collections.Generic;
 
-using Component = Zalnebex.LanvoTo.Component;
 
 using Zalnebex.LanvoTo.ComponentBase;
 
@@ -15,6 +14,8 @@ using Zalnebex.LanvoTo.ComponentBase;
 
 namespace LanvoTo.CalcEngine.Base
 {
+    using Component = Zalnebex.LanvoTo.Component;
+
     public abstract class CalcEngineControlBase : Zalnebex.LanvoTo.ComponentBase.ComponentBaseSimpleClient, Component.IComponentControl
                                                 , LanvoTo.Contracts.ICalcEngineControl
     {

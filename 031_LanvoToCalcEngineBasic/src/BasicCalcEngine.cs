@@ -9,6 +9,8 @@ using LanvoTo.CalcEngine.Base;
 using LanvoTo.Contracts;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.WebTime.Bocif;
+using ActivityProgress = LanvoTo.Contracts.ActivityProgress;
+using AccountTransaction = LanvoTo.Contracts.AccountTransaction;
 
 namespace LanvoTo.CalcEngine.Basic
 {

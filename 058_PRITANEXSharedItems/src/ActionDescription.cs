@@ -18,8 +18,11 @@ namespace PRITANEX.Shared.Items
             Unknown,
             
             New,     
+            NewEmpty = New,
             Save, 
+            SaveAndClose = Save,
             Reload,
+            Open = Reload,
             Add,
             Delete,
             Custom,  

@@ -787,5 +787,11 @@ namespace LanvoTo.WebTime.Bocif
         
         [global::System.Xml.Serialization.XmlEnumAttribute("Terminal_UpdateSoftware")]
         Terminal_UpdateSoftware,
+        
+        // Generic rights the editors and entity handlers name for the object they serve.
+        Read,
+        Create,
+        View,
+        Edit,
     }
 }

@@ -1,0 +1,2 @@
+// Loggers this part creates (CalcEngineBase).
+[assembly: PRITANEX.Logger.Register("calcengine")]

@@ -1,0 +1,2 @@
+// Loggers this part creates (BasicCalcEngine).
+[assembly: PRITANEX.Logger.Register("BasicCalcEngine")]
