@@ -10,6 +10,8 @@ namespace LanvoTo.Entities {
         Global = 1,
         OrganizationalUnit = 2,
         Personal = 4,
+        // The older name 122 gives a rights group granted without an organizational unit.
+        Timescort = Global,
         Restriction = 8
     }
 

@@ -38,6 +38,11 @@ namespace Zalnebex.LanvoTo.Component
          /// All sorts of stuff that's generally for debugging purposes.
          /// </summary>
          Debug,
+         /// <summary>
+         /// The names the configuration program (122) writes for Serious and Warning.
+         /// </summary>
+         Error = Serious,
+         Warn = Warning,
       }
 
       /// <summary>

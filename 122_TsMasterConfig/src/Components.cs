@@ -223,7 +223,7 @@ namespace TsMasterConfig
                 // cannot be instantiated.
                 foreach (CustomAttributeData attribute in CustomAttributeData.GetCustomAttributes(assembly))
                 {
-                    if (attribute.Constructor.DeclaringType.FullName == "M3.Logger.RegisterAttribute")
+                    if (attribute.Constructor.DeclaringType.FullName == "PRITANEX.Logger.RegisterAttribute")
                         yield return (string)attribute.ConstructorArguments[0].Value;
                 }
             }

@@ -2,13 +2,6 @@ using System;
 
 namespace TsMasterConfig
 {
-    public enum HostChange
-    {
-        Add,
-        Remove,
-        Updated
-    }
-
     public delegate void Importer(BocifClient client, Object importObject);
 
     /// <summary>
@@ -26,8 +19,4 @@ namespace TsMasterConfig
     }
 
     public delegate void HostsUpdatedEventHandler(object sender, HostsUpdatedEventArgs args);
-    /// <summary>
-    /// Builds a config node from an XML element when the settings are read.
-    /// </summary>
-    public delegate XmlConfigNode XmlConfigNodeFactory(System.Xml.XmlElement node);
 }

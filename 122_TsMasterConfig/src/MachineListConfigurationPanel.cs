@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
-using M3.Orm;
+using PRITANEX.Shared.Orm;
 
 
 namespace TsMasterConfig

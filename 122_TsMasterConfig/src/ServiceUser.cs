@@ -82,7 +82,7 @@ namespace TsMasterConfig
 				employee.Save();
 
 				// Create empty EmployeeHistory, as ClockingOid will not run without it
-				EmployeeHistory h = employee.EmployeeHistoryByOid_EmpId.New();
+				LanvoTo.Entities.EmployeeHistory h = employee.EmployeeHistoryByOid_EmpId.New();
 				h.EmpNo = "0";
 				h.Save();
 			}
