@@ -35,6 +35,11 @@ namespace LanvoTo.Config
         protected override void OnConfigurationStateChanged()
         {
             LicenseVerifySignature.SignatureStatus status;
+            if (!File.Exists(LicenseFilename))
+            {
+                licenseLabel.Text = LicenseFilename + " is missing: the server does not start without it.";
+                return;
+            }
             LicenseFile license = LicenseFileIO.Read(LicenseFilename, out status);
             if (license == null)
                 licenseLabel.Text = String.Format("{0}: {1}", LicenseFilename, status);
