@@ -51,6 +51,10 @@ namespace LanvoTo.CalcEngine.Basic
 
       ReferenceMapCollection referenceMaps = ReferenceMapCollection.Create(this.config.References);
 
+      // The default configuration leaves this list null as well; it is normalised to empty the same way.
+      if (this.configuration.scheduleInterval2AccountReference == null)
+        this.configuration.scheduleInterval2AccountReference = new BasicCalcEngineScheduelInterval2AccountReference[] { };
+
       foreach(BasicCalcEngineScheduelInterval2AccountReference sr in this.configuration.scheduleInterval2AccountReference)
       {
         // Configured ids are translated through the reference maps before they are used as keys.
