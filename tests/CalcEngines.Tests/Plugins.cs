@@ -20,7 +20,9 @@ namespace CalcEngines.Tests
         public void setup(IMaster master, IComponentManager cm, LogObject.Level logLevel, ulong logMask, string[] parameters)
         {
             m_cm = cm;
-            if (Array.IndexOf(parameters, "calc") >= 0) master.registerComponent(this, Environment.MachineName, m_name);
+            if (Array.IndexOf(parameters, "calc") < 0) return;
+            System.Runtime.Remoting.RemotingServices.Marshal(this, m_name);
+            master.registerComponent(this, Environment.MachineName, m_name);
         }
         public void start() { }
         public void secondStart() { }
@@ -56,10 +58,10 @@ namespace CalcEngines.Tests
     public class EngineProbe : Plugin
     {
         public EngineProbe() : base("test/CalcEngines/Probe") { }
-        public List<AccountTransaction> Calculate(CalcEngineConfig config, ActivityProgress activity, ResultingInterval[] intervals, Dictionary<string, List<int>> accounts)
+        public List<AccountTransaction> Calculate(CalcEngineConfig config, ActivityProgress activity, Tuple<int, double, double>[] intervals, Dictionary<string, List<int>> accounts)
         {
             ICalcEngine engine = m_cm.getComponent<ICalcEngineManager>(CalcEngineManager.URI).GetCalcEngine(config);
-            Provider provider = new Provider(intervals);
+            Provider provider = new Provider(Array.ConvertAll(intervals, i => EngineTests.Interval(i.Item1, i.Item2, i.Item3)));
             engine.Calculate(provider.Workpass, activity, accounts);
             return provider.Transactions;
         }
