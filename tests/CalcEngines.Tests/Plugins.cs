@@ -25,7 +25,7 @@ namespace CalcEngines.Tests
             master.registerComponent(this, Environment.MachineName, m_name);
         }
         public void start() { }
-        public void secondStart() { }
+        public virtual void secondStart() { }
         public void stop(bool forced) { }
         public string name { get { return m_name; } }
         public override object InitializeLifetimeService() { return null; }
@@ -58,6 +58,8 @@ namespace CalcEngines.Tests
     public class EngineProbe : Plugin
     {
         public EngineProbe() : base("test/CalcEngines/Probe") { }
+        // Registered last, so every component has started when this runs.
+        public override void secondStart() { Console.WriteLine("Calc probe ready."); }
         public List<AccountTransaction> Calculate(CalcEngineConfig config, ActivityProgress activity, Tuple<int, double, double>[] intervals, Dictionary<string, List<int>> accounts)
         {
             ICalcEngine engine = m_cm.getComponent<ICalcEngineManager>(CalcEngineManager.URI).GetCalcEngine(config);

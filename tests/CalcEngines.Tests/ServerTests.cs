@@ -19,7 +19,7 @@ namespace CalcEngines.Tests
         {
             Environment.SetEnvironmentVariable("LANG", "sv_SE.UTF-8");
             Server = new Server(10120, f => f != "LanvoTo.Component.Licensing.dll", "CalcEngines.Tests.dll;calc");
-            Server.WaitFor("failed to go");
+            Server.WaitFor("Calc probe ready.");
         }
         public void Dispose() { Server.Dispose(); }
     }
