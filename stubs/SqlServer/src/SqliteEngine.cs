@@ -21,6 +21,7 @@ namespace SqlServer
 		public List<Column> Columns;
 		public List<object[]> Rows;
 		public int RecordsAffected = -1;
+		public bool Browse;
 		public SqlError Error;
 	}
 
@@ -38,13 +39,16 @@ namespace SqlServer
 
 		public SqliteEngine(SqliteConnection connection) { Connection = connection; }
 
+		/// <summary>The names SQL Server keeps for constraints, which SQLite does not keep.</summary>
+		public const string Constraints = "__constraints";
+
 		public static SqliteConnection Open(string file)
 		{
 			var connection = new SqliteConnection("Data Source=" + file + ";Version=3;Default Timeout=60");
 			connection.Open();
 			using (var command = connection.CreateCommand())
 			{
-				command.CommandText = "PRAGMA foreign_keys=ON; PRAGMA busy_timeout=60000;";
+				command.CommandText = "PRAGMA foreign_keys=ON; PRAGMA busy_timeout=60000; create table if not exists [" + Constraints + "] (constraint_name text primary key collate nocase, table_name text collate nocase, constraint_type text)";
 				command.ExecuteNonQuery();
 			}
 			return connection;
@@ -55,9 +59,11 @@ namespace SqlServer
 		{
 			string db = Database.Replace("'", "''");
 			Execute("create temp view if not exists [INFORMATION_SCHEMA_SCHEMATA] as select '" + db + "' as CATALOG_NAME, 'dbo' as SCHEMA_NAME, 'dbo' as SCHEMA_OWNER");
-			Execute("create temp view if not exists [INFORMATION_SCHEMA_TABLES] as select '" + db + "' as TABLE_CATALOG, 'dbo' as TABLE_SCHEMA, name as TABLE_NAME, 'BASE TABLE' as TABLE_TYPE from main.sqlite_master where type = 'table' and name not like 'sqlite%'");
-			Execute("create temp view if not exists [SYS_TABLES] as select name, rowid as object_id, 1 as schema_id, 'U' as type from main.sqlite_master where type = 'table' and name not like 'sqlite%'");
-			Execute("create temp view if not exists [SYSOBJECTS] as select name, rowid as id, case type when 'table' then 'U' else 'I' end as xtype, 1 as uid from main.sqlite_master where name not like 'sqlite%'");
+			Execute("create temp view if not exists [INFORMATION_SCHEMA_TABLES] as select '" + db + "' as TABLE_CATALOG, 'dbo' as TABLE_SCHEMA, name as TABLE_NAME, 'BASE TABLE' as TABLE_TYPE from main.sqlite_master where type = 'table' and name not like 'sqlite%' and name not like '\\_\\_%' escape '\\'");
+			Execute("create temp view if not exists [INFORMATION_SCHEMA_TABLE_CONSTRAINTS] as select '" + db + "' as CONSTRAINT_CATALOG, 'dbo' as CONSTRAINT_SCHEMA, constraint_name as CONSTRAINT_NAME, '" + db + "' as TABLE_CATALOG, 'dbo' as TABLE_SCHEMA, table_name as TABLE_NAME, constraint_type as CONSTRAINT_TYPE from main.[" + Constraints + "]");
+			Execute("create temp view if not exists [INFORMATION_SCHEMA_CONSTRAINT_TABLE_USAGE] as select '" + db + "' as TABLE_CATALOG, 'dbo' as TABLE_SCHEMA, table_name as TABLE_NAME, '" + db + "' as CONSTRAINT_CATALOG, 'dbo' as CONSTRAINT_SCHEMA, constraint_name as CONSTRAINT_NAME from main.[" + Constraints + "]");
+			Execute("create temp view if not exists [SYS_TABLES] as select name, rowid as object_id, 1 as schema_id, 'U' as type from main.sqlite_master where type = 'table' and name not like 'sqlite%' and name not like '\\_\\_%' escape '\\'");
+			Execute("create temp view if not exists [SYSOBJECTS] as select name, rowid as id, case type when 'table' then 'U' else 'I' end as xtype, 1 as uid from main.sqlite_master where name not like 'sqlite%' and name not like '\\_\\_%' escape '\\'");
 			Execute("create temp view if not exists [SYS_DATABASES] as select '" + db + "' as name, 5 as database_id");
 			Execute("create temp view if not exists [SYS_SCHEMAS] as select 'dbo' as name, 1 as schema_id");
 			Execute("create temp view if not exists [SYS_SERVER_PRINCIPALS] as select 'sa' as name where 0");
@@ -150,7 +156,11 @@ namespace SqlServer
 			if (first.Is("create") && second == "table") sql = CreateTable(words);
 			else if (first.Is("alter") && second == "table") sql = AlterTable(words);
 			else if (first.Is("create") && (second == "index" || second == "unique" || second == "clustered" || second == "nonclustered")) sql = SqlRewriter.Rewrite(words.Where(t => !t.Is("clustered") && !t.Is("nonclustered")).ToList());
-			else if (first.Is("drop") && second == "table") sql = "drop table if exists " + SqlRewriter.Rewrite(words.Skip(2).ToList());
+			else if (first.Is("drop") && second == "table")
+			{
+				sql = "drop table if exists " + SqlRewriter.Rewrite(words.Skip(2).ToList());
+				Execute("delete from [" + Constraints + "] where table_name = '" + words.Last().Name.Replace("'", "''") + "'");
+			}
 			else sql = SqlRewriter.Rewrite(words);
 			if (sql == null) return new Result();
 			if (log != null) log("sqlite: " + sql);
@@ -179,6 +189,7 @@ namespace SqlServer
 						return result;
 					}
 					result.Columns = Describe(reader);
+					result.Browse = BrowseMode;
 					result.Rows = new List<object[]>();
 					while (!FormatOnly && reader.Read())
 					{
@@ -295,6 +306,7 @@ namespace SqlServer
 			{
 				if (definition[0].Is("constraint") || definition[0].Is("primary") || definition[0].Is("unique") || definition[0].Is("foreign"))
 				{
+					if (definition[0].Is("constraint")) Record(definition[1].Name, words[open - 1].Name, definition[2]);
 					parts.Add(null);
 					continue;
 				}
@@ -364,6 +376,7 @@ namespace SqlServer
 			{
 				string constraint = words[addIndex + 2].Name;
 				Token kind = words[addIndex + 3];
+				Record(constraint, table, kind);
 				if (kind.Is("primary") || kind.Is("unique"))
 				{
 					var columns = Columns(words, addIndex + 3);
@@ -391,10 +404,24 @@ namespace SqlServer
 			if (dropIndex >= 0 && words[dropIndex + 1].Is("constraint"))
 			{
 				Execute("drop index if exists [" + words[dropIndex + 2].Name + "]");
+				Record(words[dropIndex + 2].Name, null, null);
 				return null;
 			}
 			if (dropIndex >= 0 && words[dropIndex + 1].Is("column")) return "alter table [" + table + "] drop column [" + words[dropIndex + 2].Name + "]";
 			return null;
+		}
+
+		void Record(string constraint, string table, Token kind)
+		{
+			using (var command = Connection.CreateCommand())
+			{
+				command.CommandText = table == null ? "delete from [" + Constraints + "] where constraint_name = @c"
+					: "insert or replace into [" + Constraints + "] values (@c, @t, @k)";
+				command.Parameters.Add(new SqliteParameter("@c", constraint));
+				command.Parameters.Add(new SqliteParameter("@t", table));
+				command.Parameters.Add(new SqliteParameter("@k", kind == null ? null : kind.Is("primary") ? "PRIMARY KEY" : kind.Is("foreign") ? "FOREIGN KEY" : kind.Text.ToUpperInvariant()));
+				command.ExecuteNonQuery();
+			}
 		}
 
 		List<string> PrimaryKey(string table)

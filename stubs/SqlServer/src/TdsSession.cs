@@ -289,7 +289,7 @@ namespace SqlServer
 				if (result.Columns != null)
 				{
 					tokens.Add(ColumnMetadata(result.Columns));
-					if (engine.BrowseMode) tokens.AddRange(BrowseInfo(result.Columns));
+					if (result.Browse) tokens.AddRange(BrowseInfo(result.Columns));
 					foreach (object[] row in result.Rows) tokens.Add(Row(result.Columns, row));
 					tokens.Add(Done(rpc ? (byte)0xFF : (byte)0xFD, DoneCount | DoneMore, result.Rows.Count));
 				}
@@ -373,7 +373,7 @@ namespace SqlServer
 			foreach (Column c in columns)
 			{
 				w.Bytes(0, 0, 0, 0);
-				w.UShort(0x0001 | 0x0004 | (c.IsIdentity ? 0x0010 : 0));
+				w.UShort(0x0001 | 0x0008 | (c.IsIdentity ? 0x0010 : 0));
 				switch (TdsType(c.Type))
 				{
 					case 'i': w.Bytes(0x26, (byte)IntSize(c.Type)); break;
