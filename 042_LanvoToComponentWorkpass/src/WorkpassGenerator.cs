@@ -91,6 +91,7 @@ namespace LanvoTo.Component.Workpass
                                 }
 
                                 var nearestIntervalPeriod = FindClosestInterval(intervals, r.Time);
+                                r.WorkPassId = nearestIntervalPeriod.Id;
                                 r.Save();
                                 // Stop at the first employment that produced candidates. Later
                                 // periods are not considered.

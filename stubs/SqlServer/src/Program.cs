@@ -87,7 +87,7 @@ namespace SqlServer
 				{
 					command.CommandText = "PRAGMA journal_mode=WAL";
 					command.ExecuteNonQuery();
-					command.CommandText = "select count(*) from sqlite_master where type = 'table'";
+					command.CommandText = "select count(*) from sqlite_master where type = 'table' and name <> '" + SqliteEngine.Constraints + "'";
 					if (Convert.ToInt32(command.ExecuteScalar()) > 0 || settings.Schema == null) return;
 				}
 				var engine = new SqliteEngine(connection);
