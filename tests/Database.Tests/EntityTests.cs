@@ -89,7 +89,7 @@ namespace Database.Tests
 				{
 					Assert.Equal(5, c.Registration.Update(o => o.EmpId == empId, o => o.Deleted.Assign(true)));
 				}
-				Assert.Equal(0, c.Registration.Load(o => o.Deleted == true).Count());
+				Assert.Empty(c.Registration.Load(o => o.Deleted == true));
 				using (c.Database.BeginTransaction())
 				{
 					var first = c.Registration.LoadSingleOrNullForUpdate(o => o.Time == day.AddHours(7));
