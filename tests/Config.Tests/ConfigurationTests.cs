@@ -1,0 +1,59 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using master;
+using TsMasterConfig;
+using Xunit;
+using Zalnebex.LanvoTo.Component;
+
+namespace Config.Tests
+{
+    public class ConfigurationTests
+    {
+        static Hosts Read(string file)
+        {
+            using (FileStream s = File.OpenRead(file))
+                return (Hosts)new XmlSerializer(typeof(Hosts)).Deserialize(s);
+        }
+
+        [Fact]
+        public void EditedConfigurationStartsTheServer()
+        {
+            string file = Ui.ShippedCopy("job2.xml");
+            MainForm form = Ui.Open(file);
+            form.Page<TextBox>("Hosts", "portTextBox").Text = "10131";
+            form.Page<TextBox>("Hosts", "httpPrefixTextBox").Text = "http://localhost:10132/webtime/rest";
+            form.Page<TextBox>("Database", "connectionStringTextBox").Text = "Data Source=localhost,10133;Initial Catalog=WebTime;User ID=sa;Password=webtime";
+            form.Page<ListBox>("localhost", "componentsListBox").SelectedItem =
+                form.Page<ListBox>("localhost", "componentsListBox").Items.Cast<HostComponent>().Single(c => c.ComponentName == "LanvoTo.Component.Contracts");
+            form.Page<LogLevelControl>("localhost", "logLevelControl").Level = LogLevel.Warn;
+            Assert.True(form.Save(file), form.Status());
+
+            Hosts saved = Read(file);
+            Assert.Equal("http://localhost:10132/webtime/rest/", saved.m_httpPort);
+            Assert.Equal(LogObject.Level.Warning, saved.m_hostComponents[0].m_component.Single(c => c.m_fileName == "LanvoTo.Component.Contracts.dll").m_logLevel);
+            using (Process server = Process.Start(new ProcessStartInfo("mono", "WebTimeServer.exe -d -k" + Convert.ToBase64String(new byte[32]) + " job2.xml")
+                { WorkingDirectory = Ui.Dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+            {
+                StringBuilder output = new StringBuilder();
+                DataReceivedEventHandler collect = (s, e) => { lock (output) output.AppendLine(e.Data); };
+                server.OutputDataReceived += collect;
+                server.ErrorDataReceived += collect;
+                server.BeginOutputReadLine();
+                server.BeginErrorReadLine();
+                for (int i = 0; i < 300 && !output.ToString().Contains("failed to go"); i++)
+                    Thread.Sleep(100);
+                server.Kill();
+                string text = output.ToString();
+                Assert.Contains("tcp port:10131", text);
+                Assert.Contains("Database connection string:Data Source=localhost,10133;Initial Catalog=WebTime;User ID=sa;Password=webtime", text);
+                Assert.Contains("failed to go", text);
+            }
+        }
+    }
+}
