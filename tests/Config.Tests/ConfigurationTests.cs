@@ -55,5 +55,54 @@ namespace Config.Tests
                 Assert.Contains("failed to go", text);
             }
         }
+
+        [Fact]
+        public void ComponentFoundInTheServerFolderIsEnabledWithItsParameters()
+        {
+            string file = Ui.ShippedCopy("job3.xml");
+            MainForm form = Ui.Open(file);
+            ListBox components = form.Page<ListBox>("localhost", "componentsListBox");
+            Assert.Equal(new[] { "LanvoTo.Component.CalcEngines", "LanvoTo.Component.Contracts", "LanvoTo.Component.Licensing", "LanvoTo.Component.Payroll", "Zalnebex.LanvoTo.ComponentBase" },
+                components.Items.Cast<HostComponent>().Select(c => c.ComponentName).OrderBy(n => n));
+            components.SelectedItem = components.Items.Cast<HostComponent>().Single(c => c.ComponentName == "LanvoTo.Component.Licensing");
+            form.Page<CheckBox>("localhost", "enabledCheckBox").Checked = true;
+            form.Page<TextBox>("localhost", "parametersTextBox").Text = "a;b";
+            Assert.True(form.Save(file), form.Status());
+
+            XMLComponent licensing = Read(file).m_hostComponents[0].m_component.Last();
+            Assert.Equal("LanvoTo.Component.Licensing.dll", licensing.m_fileName);
+            Assert.True(licensing.m_enabled);
+            Assert.Equal("a;b", licensing.m_parameters);
+            Assert.Equal(LogObject.LOG_ALL, licensing.m_logMask);
+        }
+
+        // A field the page cannot read stops the save; the file stays as it was.
+        [Theory]
+        [InlineData("Mail", "textBoxPort", "25a")]
+        [InlineData("Database", "connectionStringTextBox", "no connection string")]
+        public void UnreadableFieldIsRefused(string page, string control, string text)
+        {
+            string file = Ui.ShippedCopy("refused.xml");
+            string before = File.ReadAllText(file);
+            MainForm form = Ui.Open(file);
+            form.Page<TextBox>("Hosts", "httpPrefixTextBox").Text = "http://localhost:10134/";
+            form.Page<TextBox>(page, control).Text = text;
+            Assert.False(form.Save(file));
+            Assert.StartsWith("Not saved: ", form.Status());
+            Assert.Equal(before, File.ReadAllText(file));
+        }
+
+        // The level names 122 writes are the ones the server host reads.
+        [Fact]
+        public void LogLevelNamesOfTheProgramAreReadByTheServer()
+        {
+            string file = Ui.ShippedCopy("levels.xml");
+            MainForm form = Ui.Open(file);
+            foreach (HostComponent component in form.ConfigurationState.Hosts.Single().Components)
+                component.LogLevel = (component.ComponentName.Contains("Payroll") ? LogLevel.Error : LogLevel.Warn).ToString();
+            Assert.True(form.Save(file), form.Status());
+            Assert.Equal(new[] { LogObject.Level.Serious, LogObject.Level.Warning },
+                Read(file).m_hostComponents[0].m_component.Select(c => c.m_logLevel).Distinct().OrderBy(l => l).ToArray());
+        }
     }
 }
