@@ -10,6 +10,7 @@ using master;
 using TsMasterConfig;
 using Xunit;
 using Zalnebex.LanvoTo.Component;
+using Database.Tests;
 
 namespace Config.Tests
 {
@@ -25,34 +26,39 @@ namespace Config.Tests
         public void EditedConfigurationStartsTheServer()
         {
             string file = Ui.ShippedCopy("job2.xml");
-            MainForm form = Ui.Open(file);
-            form.Page<TextBox>("Hosts", "portTextBox").Text = "10131";
-            form.Page<TextBox>("Hosts", "httpPrefixTextBox").Text = "http://localhost:10132/webtime/rest";
-            form.Page<TextBox>("Database", "connectionStringTextBox").Text = "Data Source=localhost,10133;Initial Catalog=WebTime;User ID=sa;Password=webtime";
-            form.Page<ListBox>("localhost", "componentsListBox").SelectedItem =
-                form.Page<ListBox>("localhost", "componentsListBox").Items.Cast<HostComponent>().Single(c => c.ComponentName == "LanvoTo.Component.Contracts");
-            form.Page<LogLevelControl>("localhost", "logLevelControl").Level = LogLevel.Warn;
-            Assert.True(form.Save(file), form.Status());
-
-            Hosts saved = Read(file);
-            Assert.Equal("http://localhost:10132/webtime/rest/", saved.m_httpPort);
-            Assert.Equal(LogObject.Level.Warning, saved.m_hostComponents[0].m_component.Single(c => c.m_fileName == "LanvoTo.Component.Contracts.dll").m_logLevel);
-            using (Process server = Process.Start(new ProcessStartInfo("mono", "WebTimeServer.exe -d -k" + Convert.ToBase64String(new byte[32]) + " job2.xml")
-                { WorkingDirectory = Ui.Dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+            using (StandIn database = new StandIn())
             {
-                StringBuilder output = new StringBuilder();
-                DataReceivedEventHandler collect = (s, e) => { lock (output) output.AppendLine(e.Data); };
-                server.OutputDataReceived += collect;
-                server.ErrorDataReceived += collect;
-                server.BeginOutputReadLine();
-                server.BeginErrorReadLine();
-                for (int i = 0; i < 300 && !output.ToString().Contains("failed to go"); i++)
-                    Thread.Sleep(100);
-                server.Kill();
-                string text = output.ToString();
-                Assert.Contains("tcp port:10131", text);
-                Assert.Contains("Database connection string:Data Source=localhost,10133;Initial Catalog=WebTime;User ID=sa;Password=webtime", text);
-                Assert.Contains("failed to go", text);
+                MainForm form = Ui.Open(file);
+                form.Page<TextBox>("Hosts", "portTextBox").Text = "10131";
+                form.Page<TextBox>("Hosts", "httpPrefixTextBox").Text = "http://localhost:10132/webtime/rest";
+                form.Page<TextBox>("Database", "connectionStringTextBox").Text = database.ConnectionString();
+                ListBox components = form.Page<ListBox>("localhost", "componentsListBox");
+                components.SelectedItem = components.Items.Cast<HostComponent>().Single(c => c.ComponentName == "LanvoTo.Component.Contracts");
+                form.Page<LogLevelControl>("localhost", "logLevelControl").Level = LogLevel.Warn;
+                Assert.True(form.Save(file), form.Status());
+
+                Hosts saved = Read(file);
+                Assert.Equal("http://localhost:10132/webtime/rest/", saved.m_httpPort);
+                Assert.Equal(LogObject.Level.Warning, saved.m_hostComponents[0].m_component.Single(c => c.m_fileName == "LanvoTo.Component.Contracts.dll").m_logLevel);
+                using (Process server = Process.Start(new ProcessStartInfo("mono", "WebTimeServer.exe -d -k" + Convert.ToBase64String(new byte[32]) + " job2.xml")
+                    { WorkingDirectory = Ui.Dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
+                {
+                    StringBuilder output = new StringBuilder();
+                    DataReceivedEventHandler collect = (s, e) => { lock (output) output.AppendLine(e.Data); };
+                    server.OutputDataReceived += collect;
+                    server.ErrorDataReceived += collect;
+                    server.BeginOutputReadLine();
+                    server.BeginErrorReadLine();
+                    for (int i = 0; i < 300 && !server.HasExited && !output.ToString().Contains("failed to go"); i++)
+                        Thread.Sleep(100);
+                    if (!server.HasExited)
+                        server.Kill();
+                    string text;
+                    lock (output) text = output.ToString();
+                    Assert.Contains("tcp port:10131", text);
+                    Assert.Contains("Database connection string:" + database.ConnectionString(), text);
+                    Assert.Contains("failed to go", text);
+                }
             }
         }
 
@@ -62,8 +68,10 @@ namespace Config.Tests
             string file = Ui.ShippedCopy("job3.xml");
             MainForm form = Ui.Open(file);
             ListBox components = form.Page<ListBox>("localhost", "componentsListBox");
-            Assert.Equal(new[] { "LanvoTo.Component.CalcEngines", "LanvoTo.Component.Contracts", "LanvoTo.Component.Licensing", "LanvoTo.Component.Payroll", "Zalnebex.LanvoTo.ComponentBase" },
-                components.Items.Cast<HostComponent>().Select(c => c.ComponentName).OrderBy(n => n));
+            // The server folder holds the shipped components.
+            Hosts shipped = Read(Path.Combine(Ui.Dir, "WebTimeServer.xml"));
+            Assert.Equal(shipped.m_hostComponents[0].m_component.Select(c => Path.GetFileNameWithoutExtension(c.m_fileName)).OrderBy(n => n).ToArray(),
+                components.Items.Cast<HostComponent>().Select(c => c.ComponentName).OrderBy(n => n).ToArray());
             components.SelectedItem = components.Items.Cast<HostComponent>().Single(c => c.ComponentName == "LanvoTo.Component.Licensing");
             form.Page<CheckBox>("localhost", "enabledCheckBox").Checked = true;
             form.Page<TextBox>("localhost", "parametersTextBox").Text = "a;b";
