@@ -29,11 +29,11 @@ namespace Config.Tests
             if (!String.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
                 return;
             int display = 90 + new Random().Next(9);
-            s_xvfb = Process.Start(new ProcessStartInfo("Xvfb", ":" + display + " -nolisten tcp") { UseShellExecute = false, RedirectStandardError = true });
+            // The shell ends the Xvfb when this process ends and its input closes.
+            s_xvfb = Process.Start(new ProcessStartInfo("sh", "-c \"Xvfb :" + display + " -nolisten tcp 2>/dev/null & read x; kill $!\"") { UseShellExecute = false, RedirectStandardInput = true });
             for (int i = 0; i < 100 && !File.Exists("/tmp/.X11-unix/X" + display); i++)
                 Thread.Sleep(100);
             Environment.SetEnvironmentVariable("DISPLAY", ":" + display);
-            AppDomain.CurrentDomain.ProcessExit += delegate { if (!s_xvfb.HasExited) s_xvfb.Kill(); };
         }
 
         // The shipped configuration without the licensing component (there is no licence here).
