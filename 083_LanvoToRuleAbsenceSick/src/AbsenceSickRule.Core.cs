@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using LanvoTo;
 using LanvoTo.Rule.Helpers;
-using LanvoTo.Scheduling.Stencil.Process;
 using LanvoTo.Contracts;
 using PRITANEX.Shared.DateSet;
 using PRITANEX.Shared.Items;

@@ -8,6 +8,7 @@ using LanvoTo.Contracts;
 using LanvoTo.Rule.Base;
 using LanvoTo.Rule.Helpers;
 using LanvoTo.WebTime.Bocif;
+using Registration = LanvoTo.Contracts.Registration;
 using LanvoTo.Items.Rubberband;
 
 namespace LanvoTo.Rule.Absence.Sick

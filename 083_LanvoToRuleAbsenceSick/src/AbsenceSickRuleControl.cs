@@ -3,7 +3,6 @@ using System.Resources;
 using Zalnebex.LanvoTo.Component;
 using Zalnebex.LanvoTo.ComponentBase;
 using LanvoTo.Contracts;
-using LanvoTo.IComponent;
 using LanvoTo.Items.Rubberband;
 
 namespace LanvoTo.Rule.Absence.Sick

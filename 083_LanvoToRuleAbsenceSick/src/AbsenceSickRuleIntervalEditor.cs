@@ -73,14 +73,14 @@ namespace LanvoTo.Rule.Absence.Sick
                                 // field binds to another type.
                                 ResourceTypeName = "LanvoTo.Rule.Absence.Sick.AbsenceSickRuleInterval",
                                 FieldName="dummyId",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription(){Hidden=true,IsIdentity=true}
                             },
                             new SimpleClientEditorFieldDescription(){
                                 ResourceTypeName = "LanvoTo.Rule.Absence.Sick.AbsenceSickRuleInterval",
                                 FieldName="IntervalSubTypeIdInterval",
                                 FieldName_ReferenceMap=ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Label = "Sjukintervall",
@@ -96,7 +96,7 @@ namespace LanvoTo.Rule.Absence.Sick
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Absence.Sick.AbsenceSickRuleInterval",
                                 FieldName="Rule",
-                                TSValueTypeName = "M3.Shared.Items.TSEnum",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSEnum",
                                 ValueDescription = new EnumValueDescription()
                                 {
                                     ToolTip = "Intervall",
@@ -122,7 +122,7 @@ namespace LanvoTo.Rule.Absence.Sick
                                 // here keeps endDay at or above startDay.
                                 ResourceTypeName = "LanvoTo.Rule.Absence.Sick.AbsenceSickRuleInterval",
                                 FieldName="startDay",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription(){Label = "Från och med dag",Min=new TSInt32(0),Max=new TSInt32(2000)
                                     , LabelTextId = "Text_Editor_AbsenceSickRuleInterval_StartDay"
                                     , ToolTipTextId = "Text_Editor_AbsenceSickRuleInterval_StartDay_ToolTip"
@@ -131,7 +131,7 @@ namespace LanvoTo.Rule.Absence.Sick
                             ,new SimpleClientEditorFieldDescription(){
                                 ResourceTypeName = "LanvoTo.Rule.Absence.Sick.AbsenceSickRuleInterval",
                                 FieldName="endDay",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription(){Label = "Till dag",Min=new TSInt32(0),Max=new TSInt32(2000)
                                     , LabelTextId = "Text_Editor_AbsenceSickRuleInterval_EndDay"
                                     , ToolTipTextId = "Text_Editor_AbsenceSickRuleInterval_EndDay_ToolTip"
@@ -140,7 +140,7 @@ namespace LanvoTo.Rule.Absence.Sick
                             ,new SimpleClientEditorFieldDescription(){
                                 ResourceTypeName = "LanvoTo.Rule.Absence.Sick.AbsenceSickRuleInterval",
                                 FieldName="isCalendarDay",
-                                TSValueTypeName = "M3.Shared.Items.TSBool",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                 ValueDescription = new BoolValueDescription(){Label = "Frånvaro även arbetsfria dagar",ToolTip="",Default=new TSBool(false)
                                     , LabelTextId = "Text_Editor_AbsenceSickRuleInterval_IsCalendarDay"
                                     , ToolTipTextId = "Text_Editor_AbsenceSickRuleInterval_IsCalendarDay_ToolTip"
@@ -149,7 +149,7 @@ namespace LanvoTo.Rule.Absence.Sick
                             ,new SimpleClientEditorFieldDescription(){
                                 ResourceTypeName = "LanvoTo.Rule.Absence.Sick.AbsenceSickRuleInterval",
                                 FieldName="demandAbsenceBeforeAndAfter",
-                                TSValueTypeName = "M3.Shared.Items.TSBool",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                 ValueDescription = new BoolValueDescription()
                                 {
                                     Label = "Frånvaron måste förekomma före och efter den arbetsfria perioden",

@@ -64,14 +64,14 @@ namespace LanvoTo.Rule.Absence.Sick
                                 // field binds to another type.
                                 ResourceTypeName = "LanvoTo.Rule.Absence.Sick.AbsenceSickRuleUnsocialWorkingHoursInterval",
                                 FieldName="dummyId",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription(){Hidden=true,IsIdentity=true}
                             },
                             new SimpleClientEditorFieldDescription(){
                                 ResourceTypeName = "LanvoTo.Rule.Absence.Sick.AbsenceSickRuleUnsocialWorkingHoursInterval",
                                 FieldName="IntervalSubTypeIdEffectiveUnsocialWorkingInterval",
                                 FieldName_ReferenceMap=ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Label = "OB intervall i det effektiva schemat",
@@ -87,7 +87,7 @@ namespace LanvoTo.Rule.Absence.Sick
                                 ResourceTypeName = "LanvoTo.Rule.Absence.Sick.AbsenceSickRuleUnsocialWorkingHoursInterval",
                                 FieldName="IntervalSubTypeIdSickInterval",
                                 FieldName_ReferenceMap=ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Label = "Sjukdomsintervall",
@@ -103,7 +103,7 @@ namespace LanvoTo.Rule.Absence.Sick
                                 ResourceTypeName = "LanvoTo.Rule.Absence.Sick.AbsenceSickRuleUnsocialWorkingHoursInterval",
                                 FieldName="IntervalSubTypeIdResultingInteval",
                                 FieldName_ReferenceMap=ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Label = "Sjuk-ob intervall",

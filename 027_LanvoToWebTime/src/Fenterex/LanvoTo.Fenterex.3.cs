@@ -15,6 +15,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         Undefined = Unknown,
         
+        /// <remarks>Another name of Unknown: the starting type of a new part-day absence row.</remarks>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        Unscheduled = Unknown,
+        
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Attendence")]
         Attendence,
