@@ -6,6 +6,8 @@ using LanvoTo.Contracts;
 using LanvoTo.Rule.Base;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.WebTime.Bocif;
+using Registration = LanvoTo.Contracts.Registration;
+using ScheduleIntervalType = LanvoTo.Contracts.ScheduleIntervalType;
 using PRITANEX.Localization;
 using PRITANEX.Collections;
 using PRITANEX.Shared.DateSet;

@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using PRITANEX.Shared.Items;
 using LanvoTo.Items;
-using LanvoTo.Integration;
 using LanvoTo.Items.Rubberband;
-using LanvoTo.Rule.Sick;
 using LanvoTo.Rule;
 
 namespace LanvoTo.Rule.Absence
@@ -72,7 +70,7 @@ namespace LanvoTo.Rule.Absence
                             // shown or edited by the user.
                             ResourceTypeName = "LanvoTo.Rule.Absence.PlannedAbsenceCalendarDay",
                               FieldName = "dummyId",
-                              TSValueTypeName = "M3.Shared.Items.TSInt32",
+                              TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                               ValueDescription = new Int32ValueDescription()
                               {
                                   Hidden = true,
@@ -86,7 +84,7 @@ namespace LanvoTo.Rule.Absence
                               ResourceTypeName = "LanvoTo.Rule.Absence.PlannedAbsenceCalendarDay",
                               FieldName = "IntervalSubTypeId",
                               FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                              TSValueTypeName = "M3.Shared.Items.TSRef",
+                              TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                               ValueDescription = new ReferenceValueDescription()
                               {
                                   Label = "Schemaintervall",
@@ -108,7 +106,7 @@ namespace LanvoTo.Rule.Absence
                               ResourceTypeName = "LanvoTo.Rule.Absence.PlannedAbsenceCalendarDay",
                               FieldName = "IntervalSubTypeIdNext",
                               FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                              TSValueTypeName = "M3.Shared.Items.TSRef",
+                              TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                               ValueDescription = new ReferenceValueDescription()
                               {
                                   Label = "Fortsättande schemaintervall",
@@ -129,7 +127,7 @@ namespace LanvoTo.Rule.Absence
                           {
                               ResourceTypeName = "LanvoTo.Rule.Absence.PlannedAbsenceCalendarDay",
                               FieldName = "demandAbsenceBeforeAndAfter",
-                              TSValueTypeName = "M3.Shared.Items.TSBool",
+                              TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                               ValueDescription = new BoolValueDescription()
                               {
                                   Label = "Frånvaron måste förekomma före och efter",

@@ -1,11 +1,8 @@
 using System;
 using PRITANEX.Shared.Items;
 using LanvoTo.Items;
-using LanvoTo.Integration;
-using LanvoTo.Contracts.Document;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.WebTime.Bocif;
-using LanvoTo.Rule.Sick;
 using LanvoTo.Rule;
 
 namespace LanvoTo.Rule.Absence

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using Zalnebex.LanvoTo.Component;
-using Zalnebex.LanvoTo.Component.LogObject;
+using static Zalnebex.LanvoTo.Component.LogObject;
 using Zalnebex.LanvoTo.ComponentBase;
 
 using LanvoTo.Contracts;

@@ -176,7 +176,7 @@ namespace LanvoTo.Rule.Absence
                                                                             // carries.
                                                                             ResourceTypeName="LanvoTo.Rule.Absence.AbsenceRuleConfiguration", 
                                                                             FieldName       ="dummyId", 
-                                                                            TSValueTypeName ="M3.Shared.Items.TSInt32",
+                                                                            TSValueTypeName ="PRITANEX.Shared.Items.TSInt32",
                                                                             ValueDescription=new Int32ValueDescription(){
                                                                                 Hidden=true,
                                                                                 IsIdentity=true
@@ -187,7 +187,7 @@ namespace LanvoTo.Rule.Absence
                                                                         {
                                                                             ResourceTypeName="LanvoTo.Rule.Absence.AbsenceRuleConfiguration", 
                                                                             FieldName       ="Header.Description", 
-                                                                            TSValueTypeName ="M3.Shared.Items.TSString",
+                                                                            TSValueTypeName ="PRITANEX.Shared.Items.TSString",
                                                                             ValueDescription=new StringValueDescription(){
                                                                                 Label           = "Beskrivning",
                                                                                 MaxLen          = 1024,
@@ -204,7 +204,7 @@ namespace LanvoTo.Rule.Absence
                                                                             ResourceTypeName="LanvoTo.Rule.Absence.AbsenceRuleConfiguration", 
                                                                             FieldName       ="Header.IntervalSubTypeIdPlannedAttendance", 
                                                                             FieldName_ReferenceMap =ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                                                            TSValueTypeName ="M3.Shared.Items.TSRef",
+                                                                            TSValueTypeName ="PRITANEX.Shared.Items.TSRef",
                                                                             ValueDescription=new ReferenceValueDescription(){
                                                                                 Label         = "Planerad närvaro",
                                                                                 One2Many      = true,
@@ -221,7 +221,7 @@ namespace LanvoTo.Rule.Absence
                                                                             ResourceTypeName="LanvoTo.Rule.Absence.AbsenceRuleConfiguration", 
                                                                             FieldName       ="Header.IntervalSubTypeIdAttendanceAccordingToPlan", 
                                                                             FieldName_ReferenceMap =ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                                                            TSValueTypeName ="M3.Shared.Items.TSRef",
+                                                                            TSValueTypeName ="PRITANEX.Shared.Items.TSRef",
                                                                             ValueDescription=new ReferenceValueDescription(){
                                                                                 Label         = "Närvaro enligt plan",
                                                                                 One2Many      = true,
@@ -237,7 +237,7 @@ namespace LanvoTo.Rule.Absence
                                                                             ResourceTypeName="LanvoTo.Rule.Absence.AbsenceRuleConfiguration", 
                                                                             FieldName       ="Header.IntervalSubTypeIdAttendance", 
                                                                             FieldName_ReferenceMap =ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                                                            TSValueTypeName ="M3.Shared.Items.TSRef",
+                                                                            TSValueTypeName ="PRITANEX.Shared.Items.TSRef",
                                                                             ValueDescription=new ReferenceValueDescription(){
                                                                                 Label         = "Total närvaro",
                                                                                 One2Many      = true,
@@ -253,7 +253,7 @@ namespace LanvoTo.Rule.Absence
                                                                             ResourceTypeName="LanvoTo.Rule.Absence.AbsenceRuleConfiguration", 
                                                                             FieldName       ="Header.IntervalSubTypeIdImproperAbsence", 
                                                                             FieldName_ReferenceMap =ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                                                            TSValueTypeName ="M3.Shared.Items.TSRef",
+                                                                            TSValueTypeName ="PRITANEX.Shared.Items.TSRef",
                                                                             ValueDescription=new ReferenceValueDescription(){
                                                                                 Label         = "Otillåten frånvaro",
                                                                                 One2Many      = true,
@@ -269,7 +269,7 @@ namespace LanvoTo.Rule.Absence
                                                                         {
                                                                             ResourceTypeName="LanvoTo.Rule.Absence.AbsenceRuleConfiguration", 
                                                                             FieldName       ="Header.attendanceOverridesPlannedAbsence", 
-                                                                            TSValueTypeName ="M3.Shared.Items.TSBool",
+                                                                            TSValueTypeName ="PRITANEX.Shared.Items.TSBool",
                                                                             ValueDescription=new BoolValueDescription(){
                                                                                 Label         = "Planerad heldagsfrånvaro gäller ej för dag med närvaro",
                                                                                 ToolTip       = "\r\n"
@@ -290,7 +290,7 @@ namespace LanvoTo.Rule.Absence
                                                                         {
                                                                             ResourceTypeName="LanvoTo.Rule.Absence.AbsenceRuleConfiguration", 
                                                                             FieldName       ="Header.roundToMinute", 
-                                                                            TSValueTypeName ="M3.Shared.Items.TSBool",
+                                                                            TSValueTypeName ="PRITANEX.Shared.Items.TSBool",
                                                                             ValueDescription=new BoolValueDescription(){
                                                                                 Label         = "Avrunda procentuellfrånvaro till närmaste minut",
                                                                                 ToolTip       = "\r\n"
@@ -308,7 +308,7 @@ namespace LanvoTo.Rule.Absence
                                                                         {
                                                                             ResourceTypeName="LanvoTo.Rule.Absence.AbsenceRuleConfiguration", 
                                                                             FieldName       ="excludingIntervals", 
-                                                                            TSValueTypeName ="M3.Shared.Items.TSItemList",
+                                                                            TSValueTypeName ="PRITANEX.Shared.Items.TSItemList",
 																			KeyValueList = "excludingIntervals",
 																			GetChildValues = getChildValues1,
 																			ChildEditor = resultingIntervalExcludingAbsence,
@@ -323,7 +323,7 @@ namespace LanvoTo.Rule.Absence
                                                                         {
                                                                             ResourceTypeName="LanvoTo.Rule.Absence.AbsenceRuleConfiguration", 
                                                                             FieldName       ="continuanceIntervals", 
-                                                                            TSValueTypeName ="M3.Shared.Items.TSItemList",
+                                                                            TSValueTypeName ="PRITANEX.Shared.Items.TSItemList",
 																			KeyValueList = "continuanceIntervals",
 																			GetChildValues = getChildValues2,
 																			ChildEditor = continuanceIntervalEditor,
@@ -338,7 +338,7 @@ namespace LanvoTo.Rule.Absence
                                                                         {
                                                                             ResourceTypeName="LanvoTo.Rule.Absence.AbsenceRuleConfiguration", 
                                                                             FieldName       ="parttimeAbsenc", 
-                                                                            TSValueTypeName ="M3.Shared.Items.TSItemList",
+                                                                            TSValueTypeName ="PRITANEX.Shared.Items.TSItemList",
 																			KeyValueList = "parttimeAbsenc",
 																			GetChildValues = getChildValues3,
 																			ChildEditor = parttimeAbsenceEditor,
@@ -354,7 +354,7 @@ namespace LanvoTo.Rule.Absence
                                                                         {
                                                                             ResourceTypeName="LanvoTo.Rule.Absence.AbsenceRuleConfiguration", 
                                                                             FieldName       ="plannedAbsenceCalendarDays", 
-                                                                            TSValueTypeName ="M3.Shared.Items.TSItemList",
+                                                                            TSValueTypeName ="PRITANEX.Shared.Items.TSItemList",
 																			KeyValueList = "plannedAbsenceCalendarDays",
 																			GetChildValues = getChildValues4,
 																			ChildEditor = plannedAbsenceCalendarDayEditor,
@@ -370,7 +370,7 @@ namespace LanvoTo.Rule.Absence
                                                                         {
                                                                             ResourceTypeName="LanvoTo.Rule.Absence.AbsenceRuleConfiguration", 
                                                                             FieldName       ="partdayAbsenceIntervalRule", 
-                                                                            TSValueTypeName ="M3.Shared.Items.TSItemList",
+                                                                            TSValueTypeName ="PRITANEX.Shared.Items.TSItemList",
                                                                             KeyValueList = "partdayAbsenceIntervalRule",
                                                                             GetChildValues = getChildValues5,
                                                                             ChildEditor = partdayAbsenceIntervalRule,

@@ -3,10 +3,8 @@ using PRITANEX.Localization;
 using PRITANEX.Shared.Items;
 using System;
 using System.Collections.Generic;
-using LanvoTo.Components;
 using LanvoTo.Items;
 using LanvoTo.Items.Rubberband;
-using LanvoTo.Items.Rubberband.Items;
 using LanvoTo.WebTime.Bocif;
 
 namespace LanvoTo.Rule.Absence
