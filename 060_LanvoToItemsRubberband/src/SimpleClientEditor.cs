@@ -492,8 +492,9 @@ namespace LanvoTo.Items.Rubberband
       public ItemDescription GetItemDescription()
       {
          // Without a default text cache there is nothing to localize. ItemDescription stays null
-         // until CreateItemDescription() has run.
-         if (object.ReferenceEquals(null, this.DefaultTextCache))
+         // until CreateItemDescription() has run. The invariant culture has no name, and
+         // CreateItemDescription keeps the texts for an empty language in ItemDescription.
+         if (object.ReferenceEquals(null, this.DefaultTextCache) || CultureInfo.CurrentUICulture.Name.Length == 0)
          {
             return this.ItemDescription;
          }

@@ -115,7 +115,8 @@ namespace LanvoTo.Items.Rubberband
         /// </summary>
         protected T getLocalComponent<T>(string name)
         {
-            foreach (IComponentControl ic in m_cm.getComponents(name))
+            // The component manager answers null for a name nothing registered.
+            foreach (IComponentControl ic in m_cm.getComponents(name) ?? new object[0])
                 return (T)(object)ic;
             log.Fatal("Local component {0} not found.", name);
             throw new System.ArgumentException();
