@@ -57,9 +57,9 @@ namespace LanvoTo.Rule.Absence
                     cur.IntervalSubTypeId = null;
                     cur.accountId = null;
                     cur.reasonId = null;
-                    // Unscheduled is the starting standard interval type; the enum field below is
+                    // Unknown is the starting standard interval type; the enum field below is
                     // not nullable, so a value must be set here.
-                    cur.ScheduleStandardInterval = ScheduleStandardIntervalType.Unscheduled;
+                    cur.ScheduleStandardInterval = ScheduleStandardIntervalType.Unknown;
                     return cur;
                 },
                 ResourceTypeName = typeof(PartDayAbsenceIntervalRule).FullName,

@@ -30,7 +30,7 @@ namespace LanvoTo.Rule.Base
                 // null.
                 t2.ContractRuleInterval = new ContractRuleInterval
                 {
-                    ScheduleStandardInterval = ScheduleStandardIntervalType.Undefined,
+                    ScheduleStandardInterval = ScheduleStandardIntervalType.Unknown,
                     ScheduleStandardIntervalSpecified = true,
                     Item = new Account(),
                     RegistrationReason = new RegistrationReason(),

@@ -11,14 +11,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Unknown")]
         Unknown,
         
-        /// <remarks>Another name of Unknown, used by the rules' editors and the imports.</remarks>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        Undefined = Unknown,
-        
-        /// <remarks>Another name of Unknown: the starting type of a new part-day absence row.</remarks>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        Unscheduled = Unknown,
-        
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Attendence")]
         Attendence,
