@@ -46,6 +46,8 @@ namespace PRITANEX.Shared.Items
             // "Ta bort" under other names
             UpdateDatabaseDeferred = Delete,
             TOPLEVELACTION = Delete,
+            // Names the payroll editors (064, 062-071) use.
+            Edit = Save, Create = New, CopyMove = NewCopy, Custom1 = Custom,
         }
 
 

@@ -7,6 +7,8 @@ namespace PRITANEX.Shared.Items
         /// </summary>
         IntervalStart = 0,
         IntervalEnd = 1,
-        NotAnInterval = 2
+        NotAnInterval = 2,
+        // A single date and time (payroll selection, 064).
+        DateAndTime = NotAnInterval
     }
 }

@@ -10,6 +10,7 @@ using LanvoTo.Items.Rubberband;
 
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.Contracts;
+using AccountTransaction = LanvoTo.WebTime.Bocif.AccountTransaction;
 
 using TimeService = LanvoTo.WebTime.Bocif;
 using LanvoTo.Transformations;

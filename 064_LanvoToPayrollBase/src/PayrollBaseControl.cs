@@ -11,7 +11,6 @@ using LanvoTo.Component.Organization.Items;
 using LanvoTo.Contracts;
 using LanvoTo.Items;
 using LanvoTo.Items.Rubberband;
-using LanvoTo.IComponent.EmploymentContextSystem.Items;
 using LanvoTo.Payroll;
 using LanvoTo.Transformations;
 using LanvoTo.WebTime.Bocif;
@@ -340,7 +339,7 @@ namespace LanvoTo.Payroll.Base
         {
             IOrganizationalUnitService ouService =
                 getLocalComponent<IOrganizationalUnitService>(
-                    OrganizationalUnitService.ServiceUri);
+                    "LanvoTo.zalnebex.se/Bocif/IOrganizationalUnitService");
 
             List<OrganizationalUnit> list = new List<OrganizationalUnit>();
             if (recursive)

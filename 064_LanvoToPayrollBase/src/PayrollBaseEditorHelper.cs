@@ -1,9 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using LanvoTo.Component.Organization.Items.Services;
 using LanvoTo.Items.Rubberband;
-using LanvoTo.Items.Rubberband.RubberbandValues;
 using LanvoTo.Payroll.Base;
 using LanvoTo.Transformations;
 using LanvoTo.WebTime.Bocif;
@@ -61,7 +59,7 @@ namespace LanvoTo.Payroll.Base
 					Parameters = resourcePredicate => new object[]{
 						OrganizationIdentifier.Default,
 						null,
-						LanvoTo.Component.Organization.Items.Services.MyViewPeriod.Test
+						ViewPeriod.Always
 					},
 					MethodName="GetPayrollSystems",
 					GetIterator=Iterator
@@ -77,7 +75,7 @@ namespace LanvoTo.Payroll.Base
 					return new object[]{
 						OrganizationIdentifier.Default,
 						ps,
-						LanvoTo.Component.Organization.Items.Services.MyViewPeriod.Test
+						ViewPeriod.Always
 					};
 				},
 				GetIdentity = r => {
@@ -103,7 +101,7 @@ namespace LanvoTo.Payroll.Base
 				Parameters = (item, resource) => new object[]{
 					OrganizationIdentifier.Default,
 					resource as LanvoTo.WebTime.Bocif.PayrollSystem,
-					LanvoTo.Component.Organization.Items.Services.MyViewPeriod.Test
+					ViewPeriod.Always
 				}
 			};
 
@@ -130,7 +128,7 @@ namespace LanvoTo.Payroll.Base
 					return new object[]{
 					OrganizationIdentifier.Default,
 					(LanvoTo.WebTime.Bocif.PayrollSystem)resource,
-					LanvoTo.Component.Organization.Items.Services.MyViewPeriod.Test
+					ViewPeriod.Always
 				};}
 			};
 

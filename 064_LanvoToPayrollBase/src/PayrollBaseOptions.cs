@@ -1,12 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
-using M3.Contracts;
-using Co = M3.Contracts;
 using PRITANEX.Shared;
 using PRITANEX.Shared.Items;
-using Shared.Container;
-using LanvoTo.WebTime.Contracts;
 using LanvoTo.WebTime;
 using LanvoTo.Payroll;
 using LanvoTo.WebTime.Bocif;

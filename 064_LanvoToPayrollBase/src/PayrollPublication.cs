@@ -5,7 +5,6 @@ using PRITANEX.Logger;
 using LanvoTo.Bocif;
 using LanvoTo.Component;
 using LanvoTo.Component.Organization;
-using LanvoTo.IComponent;
 using LanvoTo.Items;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.Payroll;

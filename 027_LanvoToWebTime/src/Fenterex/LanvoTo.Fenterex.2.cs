@@ -177,6 +177,8 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("CumulativeBalance")]
         CumulativeBalance,
+        // Names the payroll exports (064) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Period = PeriodBalance,
     }
 
     /// <remarks/>
@@ -204,6 +206,13 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("ContinuousFullDays")]
         ContinuousFullDays,
+        // Names the payroll exports (064, 062-071) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Date = ByDay,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DateInterval_Interval = Continuous,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DateInterval_and_Day = ContinuousFullDays,
+        [System.Xml.Serialization.XmlEnumAttribute("DateTime")] DateTime = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("DateInterval_Interval_and_Day")] DateInterval_Interval_and_Day = 101,
+        [System.Xml.Serialization.XmlEnumAttribute("EachTransaction")] EachTransaction = 102,
     }
 
     /// <remarks/>
@@ -259,6 +268,15 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Number")]
         Number,
+        // Names the payroll exports (052, 064, 062-071) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DecimalHour = HoursHundreds,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Minute = Minutes,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] LastDay = CalendarDays,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] WorkDay = Days,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DayHourMinute = DaysHoursMinutes,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DayCount = Number,
+        [System.Xml.Serialization.XmlEnumAttribute("TimeInterval")] TimeInterval = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("Hour")] Hour = 101,
     }
 
     /// <remarks/>
@@ -286,6 +304,13 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Round")]
         Round,
+        // Names the payroll exports (052, 064, 062-071) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] None = Default,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Decimal2 = Round,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Decimal2Truncate = Truncate,
+        [System.Xml.Serialization.XmlEnumAttribute("HalfAHour")] HalfAHour = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("DecimalHourRule")] DecimalHourRule = 101,
+        [System.Xml.Serialization.XmlEnumAttribute("NearestQuarter")] NearestQuarter = 102,
     }
 
     /// <remarks/>
@@ -309,6 +334,8 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("AccountCodeOnlyIfCostCentreCodeNotHome")]
         AccountCodeOnlyIfCostCentreCodeNotHome,
+        // Names the payroll exports (064, 062-071) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] NotHome = IfCostCentreCodeNotHome,
     }
 
     /// <remarks/>

@@ -426,6 +426,23 @@ namespace LanvoTo.WebTime.Bocif {
                 return this.IsPrimarySpecified && this.IsPrimary;
             }
         }
+
+        /// <summary>
+        /// Every account transaction of the membership's workday intervals (the payroll statistics read them).
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        public AccountTransaction[] AccountTransactions {
+            get {
+                System.Collections.Generic.List<AccountTransaction> all = new System.Collections.Generic.List<AccountTransaction>();
+                if (this.Workdays != null)
+                    foreach (Workday wd in this.Workdays)
+                        if (wd.WorkdayIntervals != null)
+                            foreach (WorkdayInterval wi in wd.WorkdayIntervals)
+                                if (wi.AccountTransactions != null)
+                                    all.AddRange(wi.AccountTransactions);
+                return all.ToArray();
+            }
+        }
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("M3.ServiceTypeGenerator", "1.0.0.0")]
