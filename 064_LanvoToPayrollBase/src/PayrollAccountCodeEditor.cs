@@ -182,7 +182,7 @@ namespace LanvoTo.Payroll.Base
 
                                     // den editor där ett konto kan editeras fram
 
-                                    Uri = "registry.example/RubberBand/AccountRegister"
+                                    Uri = "LanvoTo.zalnebex.se/RubberBand/AccountRegister"
                                 }
 
                             },

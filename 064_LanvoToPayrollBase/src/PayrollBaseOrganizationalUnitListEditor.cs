@@ -67,7 +67,7 @@ namespace LanvoTo.Payroll.Base
                                             Predicate = new PredicateCollection(new Relation("OrganizationalUnit.Id", "Id" ) ),
                                             ToolTip="Välj vilken enhet som lön skall köras för.",
                                             ToolTipTextId="Text_Editor_OrganizationalUnitList_OrganizationalUnit_ToolTip",
-                                            Uri="app.example/RubberBand/OrganisationalUnitList"
+                                            Uri="LanvoTo.zalnebex.se/RubberBand/OrganisationalUnitList"
                                             
                                         }
                                     },

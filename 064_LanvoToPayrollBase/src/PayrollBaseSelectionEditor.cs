@@ -183,7 +183,7 @@ namespace LanvoTo.Payroll.Base
                                             Predicate = new PredicateCollection(new Relation("OrganizationalUnit.Id", "Id")),
                                             ToolTip="Ange 'Ej vald' och välj enhet längre ned.",
                                             ToolTipTextId="Text_Editor_Selection_OrganizationalUnit_ToolTip",
-                                            Uri="app.example/RubberBand/OrganisationalUnitList"
+                                            Uri="LanvoTo.zalnebex.se/RubberBand/OrganisationalUnitList"
                                         }
                                     },
 
