@@ -487,9 +487,9 @@ namespace LanvoTo.Payroll.AGDA {
     } // AGDAPayrollService
 
     public class AGDAPayrollServiceControl: PayrollBaseControl {
-        const string serviceUri = "services.example/Payroll/AGDA";
-        const string resourceUri = "services.example/Bocif/IResourceMembershipService";
-        const string accountGroupUri = "services.example/Bocif/IAccountGroupService";
+        const string serviceUri = "LanvoTo.zalnebex.se/Payroll/AGDA";
+        const string resourceUri = "LanvoTo.zalnebex.se/Bocif/IResourceMembershipService";
+        const string accountGroupUri = "LanvoTo.zalnebex.se/Bocif/IAccountGroupService";
 
         public AGDAPayrollServiceControl()
             : base(serviceUri) {
@@ -525,7 +525,7 @@ namespace LanvoTo.Payroll.AGDA {
             AGDAPayrollService result = new AGDAPayrollService(configuration
                 , getLocalComponent<WebTime.Bocif.IResourceMembershipService>(resourceUri)
                 , getLocalComponent<WebTime.Bocif.IAccountGroupService>(accountGroupUri));
-            result.PayrollTransactionService = getLocalComponent<WebTime.Bocif.IPayrollTransactionService>("services.example/Bocif/IPayrollTransactionService");
+            result.PayrollTransactionService = getLocalComponent<WebTime.Bocif.IPayrollTransactionService>("LanvoTo.zalnebex.se/Bocif/IPayrollTransactionService");
             return result;
         }
     } // AGDAPayrollServiceControl

@@ -269,6 +269,17 @@ namespace LanvoTo.Payroll.Base
     {
         BeforeAccountCodes,
             AfterAccountCodes,
-        Never
+        Never,
+        // The payroll exports' names: those that write a schedule into the run's files place it before the pay types;
+        // the others write none.
+        PayrollFile = BeforeAccountCodes,
+        IntoFlexTimeFile = BeforeAccountCodes,
+        InSameDirectory = BeforeAccountCodes,
+        PayrollSchemaInFile = BeforeAccountCodes,
+        Within = BeforeAccountCodes,
+        EveryDay = 10,
+        Default = 11,
+        Consolid = 12,
+        Account_For = 13,
     }
 }

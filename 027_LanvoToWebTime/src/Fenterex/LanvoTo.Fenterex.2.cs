@@ -277,6 +277,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlIgnoreAttribute()] DayCount = Number,
         [System.Xml.Serialization.XmlEnumAttribute("TimeInterval")] TimeInterval = 100,
         [System.Xml.Serialization.XmlEnumAttribute("Hour")] Hour = 101,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DecimalNotation = HoursHundreds,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] HoursAndMinutes = HoursMinutes,
     }
 
     /// <remarks/>
@@ -336,6 +338,13 @@ namespace LanvoTo.WebTime.Bocif {
         AccountCodeOnlyIfCostCentreCodeNotHome,
         // Names the payroll exports (064, 062-071) use.
         [System.Xml.Serialization.XmlIgnoreAttribute()] NotHome = IfCostCentreCodeNotHome,
+        // Names the payroll exports 065 and 071 use (071 numbers them 0-3 as here).
+        [System.Xml.Serialization.XmlIgnoreAttribute()] None = NotUsed,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] OneInDay = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Split = Always,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] OneInPeriod = AccountCodeOnlyIfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] NotHomeCostCentre = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] NotHomeCostCentreOrDefault = AccountCodeOnlyIfCostCentreCodeNotHome,
     }
 
     /// <remarks/>
