@@ -48,6 +48,10 @@ namespace PRITANEX.Shared.Items
             TOPLEVELACTION = Delete,
             // Names the payroll editors (064, 062-071) use.
             Edit = Save, Create = New, CopyMove = NewCopy, Custom1 = Custom,
+            Ok = Save,
+            // The payroll editors 063, 066, 067 ("Spara", "Körning").
+            Secondary = Save, OkCancel = Save, SAVE = Save, Database = Save, Command = Save,
+            CUSTOM = Custom, CustomAction = Custom,
         }
 
 

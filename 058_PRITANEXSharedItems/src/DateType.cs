@@ -9,6 +9,10 @@ namespace PRITANEX.Shared.Items
         IntervalEnd = 1,
         NotAnInterval = 2,
         // A single date and time (payroll selection, 064).
-        DateAndTime = NotAnInterval
+        DateAndTime = NotAnInterval,
+        // Single dates in the payroll selections (066, 067).
+        Date = NotAnInterval,
+        Paydate = NotAnInterval,
+        OnlyDate = NotAnInterval
     }
 }

@@ -112,13 +112,13 @@ namespace LanvoTo.Payroll.Agresso {
                             // the editor has a key for each setup.
                             ResourceTypeName = "LanvoTo.Payroll.Agresso.AgressoPayrollOptions",
                             FieldName = "dummyId",
-                            TSValueTypeName = "M3.Shared.Items.TSInt32",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                             ValueDescription = new Int32ValueDescription { Hidden = true, IsIdentity = true }
                         },
                         new SimpleClientEditorFieldDescription {
                             ResourceTypeName = "LanvoTo.Payroll.Agresso.AgressoPayrollOptions",
                             FieldName = "InstanceName",
-                            TSValueTypeName = "M3.Shared.Items.TSString",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                             ValueDescription = new StringValueDescription {
                                 IsIdentity = false,
                                 ToolTip = "toolTip",
@@ -133,7 +133,7 @@ namespace LanvoTo.Payroll.Agresso {
                         new SimpleClientEditorFieldDescription {
                             ResourceTypeName = "LanvoTo.Payroll.Agresso.AgressoPayrollOptions",
                             FieldName = "UserSelection",
-                            TSValueTypeName = "M3.Shared.Items.TSItemList",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                             KeyValueList = "UserSelection",
                             GetChildValues = getUserSelection,
                             ChildEditor = userSelectionEditor,
@@ -142,7 +142,7 @@ namespace LanvoTo.Payroll.Agresso {
                         new SimpleClientEditorFieldDescription {
                             ResourceTypeName = "LanvoTo.Payroll.Agresso.AgressoPayrollOptions",
                             FieldName = "Config",
-                            TSValueTypeName = "M3.Shared.Items.TSItemList",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                             KeyValueList = "Config",
                             GetChildValues = getConfig,
                             ChildEditor = configEditor,

@@ -259,7 +259,7 @@ namespace LanvoTo.Payroll.Agresso
                                         Nullable = true,
                                         Predicate = new PredicateCollection(new Relation("OrganizationalUnit.Id", "Id")), 
                                         ToolTip = "Välj vilken enhet som lön skall köras för.",
-                                        Uri = "LanvoTo.vendor.example/RubberBand/OrganisationalUnitList"
+                                        Uri = "LanvoTo.zalnebex.se/RubberBand/OrganisationalUnitList"
                                     },
                                 },
                                 new SimpleClientEditorFieldDescription

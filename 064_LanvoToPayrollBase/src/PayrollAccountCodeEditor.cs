@@ -96,7 +96,7 @@ namespace LanvoTo.Payroll.Base
                                 // existing record without showing the id to the user.
                                 ResourceTypeName="LanvoTo.WebTime.Bocif.PayrollAccountCode",
                                 FieldName = "Id",
-                                TSValueTypeName="M3.Shared.Items.TSIdent",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSIdent",
                                 ValueDescription=new PRITANEX.Shared.Items.IdentValueDescription()
                                     {
                                         IsIdentity=true,
@@ -109,7 +109,7 @@ namespace LanvoTo.Payroll.Base
                                 ResourceTypeName="LanvoTo.WebTime.Bocif.PayrollAccountCode",
                                 FieldName = "IsActive",
                                 FieldName_IsSpecified="IsActiveSpecified",
-                                TSValueTypeName="M3.Shared.Items.TSBool",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSBool",
                                 ValueDescription =new PRITANEX.Shared.Items.BoolValueDescription()
                                     {
                                         ToolTip="Anger om den här översättningen används vid löneexporten.",
@@ -124,7 +124,7 @@ namespace LanvoTo.Payroll.Base
                             {
                                 ResourceTypeName="LanvoTo.WebTime.Bocif.PayrollAccountCode",
                                 FieldName = "Code",
-                                TSValueTypeName="M3.Shared.Items.TSString",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSString",
                                 ValueDescription=new PRITANEX.Shared.Items.StringValueDescription()
                                 {
                                     ToolTip="Ange koden i det externa systemet för det här kontot.",
@@ -144,7 +144,7 @@ namespace LanvoTo.Payroll.Base
                             {
                                 ResourceTypeName="LanvoTo.WebTime.Bocif.PayrollAccountCode",
                                 FieldName = "Description",
-                                TSValueTypeName="M3.Shared.Items.TSString",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSString",
                                 ValueDescription=new PRITANEX.Shared.Items.StringValueDescription()
                                 {
                                     ToolTip="Det här fältet finns som ett stöd för minnet, det används EJ av löneöverföringen.",
@@ -163,7 +163,7 @@ namespace LanvoTo.Payroll.Base
                             {
                                 ResourceTypeName="LanvoTo.WebTime.Bocif.PayrollAccountCode",
                                 FieldName = "Account.Id",
-                                TSValueTypeName="M3.Shared.Items.TSRef",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSRef",
 
                                 // endast TSValueTypeName räcker ej, man behöver ange meta-data
 
@@ -192,7 +192,7 @@ namespace LanvoTo.Payroll.Base
                                 ResourceTypeName="LanvoTo.WebTime.Bocif.PayrollAccountCode",
                                 FieldName = "Unit",
                                 FieldName_IsSpecified = "UnitSpecified",
-                                TSValueTypeName="M3.Shared.Items.TSEnum",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSEnum",
                                 ValueDescription = new PRITANEX.Shared.Items.EnumValueDescription()
                                 {
                                     ToolTip = "toolTip",
@@ -218,7 +218,7 @@ namespace LanvoTo.Payroll.Base
                                 ResourceTypeName="LanvoTo.WebTime.Bocif.PayrollAccountCode",
                                 FieldName = "RoundOffRule",
                                 FieldName_IsSpecified = "RoundOffRuleSpecified",
-                                TSValueTypeName="M3.Shared.Items.TSEnum",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSEnum",
                                 ValueDescription = new PRITANEX.Shared.Items.EnumValueDescription()
                                 {
                                     ToolTip = "toolTip",
@@ -246,7 +246,7 @@ namespace LanvoTo.Payroll.Base
                                 ResourceTypeName="LanvoTo.WebTime.Bocif.PayrollAccountCode",
                                 FieldName = "Grouping",
                                 FieldName_IsSpecified = "GroupingSpecified",
-                                TSValueTypeName="M3.Shared.Items.TSEnum",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSEnum",
                                 ValueDescription = new PRITANEX.Shared.Items.EnumValueDescription()
                                 {
                                     ToolTip = "",
@@ -271,7 +271,7 @@ namespace LanvoTo.Payroll.Base
                                 ResourceTypeName="LanvoTo.WebTime.Bocif.PayrollAccountCode",
                                 FieldName = "Period",
                                 FieldName_IsSpecified = "PeriodSpecified",
-                                TSValueTypeName="M3.Shared.Items.TSEnum",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSEnum",
                                 ValueDescription = new PRITANEX.Shared.Items.EnumValueDescription()
                                 {
                                     ToolTip = "",
@@ -302,7 +302,7 @@ namespace LanvoTo.Payroll.Base
                                 ResourceTypeName="LanvoTo.WebTime.Bocif.PayrollAccountCode",
                                 FieldName = "CostCentreMode",
                                 FieldName_IsSpecified = "CostCentreModeSpecified",
-                                TSValueTypeName="M3.Shared.Items.TSEnum",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSEnum",
                                 ValueDescription = new PRITANEX.Shared.Items.EnumValueDescription() 
                                 { 
                                     ToolTip = "",   

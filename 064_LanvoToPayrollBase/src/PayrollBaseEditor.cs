@@ -75,7 +75,7 @@ namespace LanvoTo.Payroll.Base
                                                 // has a key.
                                                 ResourceTypeName = "LanvoTo.Payroll.Base.PayrollBaseOptions", 
                                                 FieldName="dummyId",
-                                                TSValueTypeName="M3.Shared.Items.TSInt32",
+                                                TSValueTypeName="PRITANEX.Shared.Items.TSInt32",
                                                 ValueDescription= new Int32ValueDescription
                                                 {
                                                     Hidden = true,
@@ -85,7 +85,7 @@ namespace LanvoTo.Payroll.Base
                                             new SimpleClientEditorFieldDescription{
                                                 ResourceTypeName = "LanvoTo.Payroll.Base.PayrollBaseOptions", 
                                                 FieldName="InstanceName",
-                                                TSValueTypeName="M3.Shared.Items.TSString",
+                                                TSValueTypeName="PRITANEX.Shared.Items.TSString",
                                                 ValueDescription= new StringValueDescription
                                                 {
                                                     IsIdentity=false,
@@ -103,7 +103,7 @@ namespace LanvoTo.Payroll.Base
                                             new SimpleClientEditorFieldDescription{
                                                 ResourceTypeName = "LanvoTo.Payroll.Base.PayrollBaseOptions", 
                                                 FieldName="UserSelection",
-                                                TSValueTypeName="M3.Shared.Items.TSItemList",
+                                                TSValueTypeName="PRITANEX.Shared.Items.TSItemList",
                                                 KeyValueList="UserSelection",
                                                 GetChildValues = (o) =>
                                                 {
@@ -134,7 +134,7 @@ namespace LanvoTo.Payroll.Base
                                             new SimpleClientEditorFieldDescription{
                                                 ResourceTypeName = "LanvoTo.Payroll.Base.PayrollBaseOptions", 
                                                 FieldName="Config",
-                                                TSValueTypeName="M3.Shared.Items.TSItemList",
+                                                TSValueTypeName="PRITANEX.Shared.Items.TSItemList",
                                                 KeyValueList="Config",
                                                 GetChildValues = (o) =>
                                                 {

@@ -151,7 +151,7 @@ namespace LanvoTo.Payroll.Base
 						new SimpleClientEditorFieldDescription {
 							ResourceTypeName = "LanvoTo.WebTime.Bocif.PayrollSystem",
 							FieldName = "Id",
-							TSValueTypeName = "M3.Shared.Items.TSIdent",
+							TSValueTypeName = "PRITANEX.Shared.Items.TSIdent",
 							ValueDescription = new IdentValueDescription{
 								IsIdentity=true,
 								Hidden=true
@@ -161,7 +161,7 @@ namespace LanvoTo.Payroll.Base
 							ResourceTypeName = "LanvoTo.WebTime.Bocif.PayrollSystem",
 							FieldName = "IsActive",
 							FieldName_IsSpecified = "IsActiveSpecified",
-							TSValueTypeName = "M3.Shared.Items.TSBool",
+							TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
 							ValueDescription = new BoolValueDescription{
 								ToolTip= "Anger om den här löneexporten är aktiv.",
 								ToolTipTextId = "Text_Editor_Helper_IsActive_ToolTip",
@@ -173,7 +173,7 @@ namespace LanvoTo.Payroll.Base
 						new SimpleClientEditorFieldDescription {
 							ResourceTypeName = "LanvoTo.WebTime.Bocif.PayrollSystem",
 							FieldName = "Name",
-							TSValueTypeName = "M3.Shared.Items.TSString",
+							TSValueTypeName = "PRITANEX.Shared.Items.TSString",
 							ValueDescription = new StringValueDescription{
 								ToolTip= "toolTip",
                                 ToolTipTextId = "Text_Editor_Helper_Name_ToolTip",
@@ -190,7 +190,7 @@ namespace LanvoTo.Payroll.Base
 						new SimpleClientEditorFieldDescription {
 							ResourceTypeName = "LanvoTo.WebTime.Bocif.PayrollSystem",
 							FieldName = "Options",
-							TSValueTypeName = "M3.Shared.Items.TSItemList",
+							TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
 							KeyValueList="Options",
 							GetChildValues = r => {
 								List<Object> list = new List<Object>();
@@ -237,7 +237,7 @@ namespace LanvoTo.Payroll.Base
 						new SimpleClientEditorFieldDescription {
 							ResourceTypeName = "LanvoTo.WebTime.Bocif.PayrollSystem",
 							FieldName = "Options",
-							TSValueTypeName = "M3.Shared.Items.TSString",
+							TSValueTypeName = "PRITANEX.Shared.Items.TSString",
 							IsReadonly=true,
 							ValueDescription = new StringValueDescription{
                                 ToolTip= "toolTip",
@@ -253,7 +253,7 @@ namespace LanvoTo.Payroll.Base
                         new SimpleClientEditorFieldDescription {
                             ResourceTypeName = "LanvoTo.WebTime.Bocif.PayrollSystem",
                             FieldName = "Type",
-                            TSValueTypeName = "M3.Shared.Items.TSString",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                             IsReadonly=true,
                             ValueDescription = new StringValueDescription{
                                 ToolTip= "Namnet på lönesystemsmodellen.",
@@ -270,7 +270,7 @@ namespace LanvoTo.Payroll.Base
 						new SimpleClientEditorFieldDescription {
 							ResourceTypeName = "LanvoTo.WebTime.Bocif.PayrollSystem",
 							FieldName = "AccountCodes",
-							TSValueTypeName = "M3.Shared.Items.TSItemList",
+							TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
 							KeyValueList="AccountCodes",
                             GetChildValues = r => {
                                 // The account codes are copied into a new list before sorting, so

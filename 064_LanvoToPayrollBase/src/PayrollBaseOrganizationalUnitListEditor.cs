@@ -58,7 +58,7 @@ namespace LanvoTo.Payroll.Base
                                         // looked-up unit list.
                                         ResourceTypeName = "LanvoTo.Payroll.OrganizationalUnitEntry",
                                         FieldName = "OrganizationalUnit.Id",
-                                        TSValueTypeName = "M3.Shared.Items.TSRef",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                         ValueDescription = new ReferenceValueDescription()
                                         {
                                             Label = "Enhet",
@@ -77,7 +77,7 @@ namespace LanvoTo.Payroll.Base
                                     {
                                         ResourceTypeName = "LanvoTo.Payroll.OrganizationalUnitEntry",
                                         FieldName = "IncludeSubUnits",
-                                        TSValueTypeName = "M3.Shared.Items.TSBool",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                         ValueDescription = new BoolValueDescription()
                                         {
                                             Label="Inkludera underenheter",

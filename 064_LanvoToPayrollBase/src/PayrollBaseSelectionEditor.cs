@@ -88,7 +88,7 @@ namespace LanvoTo.Payroll.Base
                                         // identities.
                                         ResourceTypeName = "LanvoTo.Payroll.Base.PayrollBaseSelection",
                                         FieldName = "dummyId", 
-                                        TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                         ValueDescription = new Int32ValueDescription()
                                         {
                                             Hidden = true, IsIdentity = true,
@@ -100,7 +100,7 @@ namespace LanvoTo.Payroll.Base
                                     {
                                         ResourceTypeName = "LanvoTo.Payroll.Base.PayrollBaseSelection",
                                         FieldName = "Name",
-                                        TSValueTypeName = "M3.Shared.Items.TSString",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                         ValueDescription = new StringValueDescription()
                                         {
                                             IsIdentity = false,
@@ -118,7 +118,7 @@ namespace LanvoTo.Payroll.Base
                                     {
                                         ResourceTypeName = "LanvoTo.Payroll.Base.PayrollBaseSelection",
                                         FieldName = "Description",
-                                        TSValueTypeName = "M3.Shared.Items.TSString",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                         ValueDescription = new StringValueDescription()
                                         {
                                             Label = "Fri text; kan användas för att ange när den här parameteruppsättningen skall användas.",
@@ -136,7 +136,7 @@ namespace LanvoTo.Payroll.Base
                                     {
                                         ResourceTypeName = "LanvoTo.Payroll.Base.PayrollBaseSelection",
                                         FieldName = "IntervalStart",
-                                        TSValueTypeName = "M3.Shared.Items.TSDate",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSDate",
                                         ValueDescription = new DateValueDescription()
                                         {
                                             ToolTip = "Parameter IntervallStart anger periodens startdatum.",
@@ -154,7 +154,7 @@ namespace LanvoTo.Payroll.Base
                                     {
                                         ResourceTypeName = "LanvoTo.Payroll.Base.PayrollBaseSelection",
                                         FieldName = "IntervalEnd",
-                                        TSValueTypeName = "M3.Shared.Items.TSDate",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSDate",
                                         ValueDescription = new DateValueDescription()
                                         {
                                              ToolTip = "Parameter Intervallslut anger periodens slutdatum.",
@@ -174,7 +174,7 @@ namespace LanvoTo.Payroll.Base
                                     {
                                         ResourceTypeName = "LanvoTo.Payroll.Base.PayrollBaseSelection",
                                         FieldName = "OrganizationalUnit.Id",
-                                        TSValueTypeName = "M3.Shared.Items.TSRef",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                         ValueDescription = new ReferenceValueDescription()
                                         {
                                             Label = "Enhet",
@@ -191,7 +191,7 @@ namespace LanvoTo.Payroll.Base
                                     {
                                         ResourceTypeName = "LanvoTo.Payroll.Base.PayrollBaseSelection",
                                         FieldName = "OnlyAttestedData",
-                                        TSValueTypeName = "M3.Shared.Items.TSBool",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                         ValueDescription = new BoolValueDescription()
                                         {
                                             Label="Endast attesterat data",
@@ -206,7 +206,7 @@ namespace LanvoTo.Payroll.Base
                                     {
                                         ResourceTypeName = "LanvoTo.Payroll.Base.PayrollBaseSelection",
                                         FieldName = "IfPayrollFlagSet",
-                                        TSValueTypeName = "M3.Shared.Items.TSBool",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                         ValueDescription = new BoolValueDescription()
                                         {
                                             Label="Inkludera redan körda poster.",
@@ -221,7 +221,7 @@ namespace LanvoTo.Payroll.Base
                                     {
                                         ResourceTypeName = "LanvoTo.Payroll.Base.PayrollBaseSelection",
                                         FieldName = "SetPayrollFlag",
-                                        TSValueTypeName = "M3.Shared.Items.TSBool",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                         ValueDescription = new BoolValueDescription()
                                         {
                                             Label="Sätt flaggan som anger att lön är körd.",
@@ -236,7 +236,7 @@ namespace LanvoTo.Payroll.Base
                                     {
                                         ResourceTypeName = "LanvoTo.Payroll.Base.PayrollBaseSelection",
                                         FieldName = "OrganizationalUnits",
-                                        TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                         KeyValueList = "OrganizationalUnits",
                                         GetChildValues = r=>
                                         {

@@ -106,7 +106,7 @@ namespace LanvoTo.Payroll.Flex_v13
                       // InstanceName, which has IsIdentity set to false.
                       ResourceTypeName = "LanvoTo.Payroll.Flex_v13.Flex_v13Options",
                       FieldName = "dummyId",
-                      TSValueTypeName = "M3.Shared.Items.TSInt32",
+                      TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                       ValueDescription = new Int32ValueDescription
                       {
                         Hidden = true,
@@ -117,7 +117,7 @@ namespace LanvoTo.Payroll.Flex_v13
                     {
                       ResourceTypeName = "LanvoTo.Payroll.Flex_v13.Flex_v13Options",
                       FieldName = "InstanceName",
-                      TSValueTypeName = "M3.Shared.Items.TSString",
+                      TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                       ValueDescription = new StringValueDescription
                       {
                         IsIdentity = false,
@@ -136,7 +136,7 @@ namespace LanvoTo.Payroll.Flex_v13
                     {
                       ResourceTypeName = "LanvoTo.Payroll.Flex_v13.Flex_v13Options",
                       FieldName = "UserSelection",
-                      TSValueTypeName = "M3.Shared.Items.TSItemList",
+                      TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                       KeyValueList = "UserSelection",
                       GetChildValues = r =>
                         {
@@ -161,7 +161,7 @@ namespace LanvoTo.Payroll.Flex_v13
                     {
                       ResourceTypeName = "LanvoTo.Payroll.Flex_v13.Flex_v13Options",
                       FieldName = "Config",
-                      TSValueTypeName = "M3.Shared.Items.TSItemList",
+                      TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                       KeyValueList = "Config",
                       GetChildValues = r =>
                       {

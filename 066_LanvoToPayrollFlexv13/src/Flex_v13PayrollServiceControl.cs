@@ -58,7 +58,7 @@ namespace LanvoTo.Payroll.Flex_v13 {
 			editor.DefaultTextDomain = PayrollBaseTxt.ResourceManager.BaseName;
 			// The created interface is both stored as the base configuration interface and added
 			// to the list of client interfaces before setup runs.
-			simpleClientInterfaces.Add(clientInterfaceBaseConfiguration = new SimpleClientInterface(master, editor));
+			AddLocalizedClientInterface(clientInterfaceBaseConfiguration = new SimpleClientInterface(master, editor));
 			clientInterfaceBaseConfiguration.setup(master, cm, logLevel, logMask);
 			return clientInterfaceBaseConfiguration;
 		}

@@ -63,7 +63,7 @@ namespace LanvoTo.Payroll.Heroma
             // editor is built, so the editor's serializer can handle both when reading or writing
             // selections and their child units.
             RegistrateExtraTypes.Registrate(new Type[] { typeof(HeromaSelection) });
-            RegistrateExtraTypes.Registrate(new Type[] { typeof(LanvoTo.WebTime.Bocif.OrganizationalUnitEntry) });
+            RegistrateExtraTypes.Registrate(new Type[] { typeof(LanvoTo.Payroll.OrganizationalUnitEntry) });
 
             // ResourceTypeName must match the HeromaSelection type name used in every field
             // description below, and ItemName casts each row to HeromaSelection, so only that type
@@ -145,7 +145,7 @@ namespace LanvoTo.Payroll.Heroma
                          // properties and only gives the editor an integer key for the record.
                          ResourceTypeName = "LanvoTo.Payroll.Heroma.HeromaSelection",
                          FieldName = "dummyId",
-                         TSValueTypeName = "M3.Shared.Items.TSInt32",
+                         TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                          ValueDescription = new PRITANEX.Shared.Items.Int32ValueDescription()
 			{
                 Hidden = true,
@@ -156,7 +156,7 @@ namespace LanvoTo.Payroll.Heroma
 			         {
                          ResourceTypeName = "LanvoTo.Payroll.Heroma.HeromaSelection",
                          FieldName = "Name",
-                         TSValueTypeName = "M3.Shared.Items.TSString",
+                         TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                          ValueDescription = new PRITANEX.Shared.Items.StringValueDescription()
 			{
                 IsIdentity = false,
@@ -175,7 +175,7 @@ namespace LanvoTo.Payroll.Heroma
 			         {
                          ResourceTypeName = "LanvoTo.Payroll.Heroma.HeromaSelection",
                          FieldName = "Description",
-                         TSValueTypeName = "M3.Shared.Items.TSString",
+                         TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                          ValueDescription = new PRITANEX.Shared.Items.StringValueDescription()
 			{
                 Label = "Beskrivning",
@@ -193,7 +193,7 @@ namespace LanvoTo.Payroll.Heroma
 			         {
                          ResourceTypeName = "LanvoTo.Payroll.Heroma.HeromaSelection",
                          FieldName = "IntervalStart",
-                         TSValueTypeName = "M3.Shared.Items.TSDate",
+                         TSValueTypeName = "PRITANEX.Shared.Items.TSDate",
                          ValueDescription = new PRITANEX.Shared.Items.DateValueDescription()
 			{
                 ToolTip = "Parameter IntervallStart anger periodens startdatum.",
@@ -210,7 +210,7 @@ namespace LanvoTo.Payroll.Heroma
 			         {
                          ResourceTypeName = "LanvoTo.Payroll.Heroma.HeromaSelection",
                          FieldName = "IntervalEnd",
-                         TSValueTypeName = "M3.Shared.Items.TSDate",
+                         TSValueTypeName = "PRITANEX.Shared.Items.TSDate",
                          ValueDescription = new PRITANEX.Shared.Items.DateValueDescription()
 			{
                 ToolTip = "Parameter Intervallslut anger periodens slutdatum.",
@@ -229,7 +229,7 @@ namespace LanvoTo.Payroll.Heroma
 			         {
                          ResourceTypeName = "LanvoTo.Payroll.Heroma.HeromaSelection",
                          FieldName = "IdNumber",
-                         TSValueTypeName = "M3.Shared.Items.TSString",
+                         TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                          ValueDescription = new PRITANEX.Shared.Items.StringValueDescription()
 			{
                 Label = "Id nummer",
@@ -247,7 +247,7 @@ namespace LanvoTo.Payroll.Heroma
 			         {
                          ResourceTypeName = "LanvoTo.Payroll.Heroma.HeromaSelection",
                          FieldName = "Company",
-                         TSValueTypeName = "M3.Shared.Items.TSString",
+                         TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                          ValueDescription = new PRITANEX.Shared.Items.StringValueDescription()
 			{
                 Label = "Företag",
@@ -265,7 +265,7 @@ namespace LanvoTo.Payroll.Heroma
 			         {
                          ResourceTypeName = "LanvoTo.Payroll.Heroma.HeromaSelection",
                          FieldName = "Corporation",
-                         TSValueTypeName = "M3.Shared.Items.TSString",
+                         TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                          ValueDescription = new PRITANEX.Shared.Items.StringValueDescription()
 			{
                 Label = "Bolag",
@@ -283,7 +283,7 @@ namespace LanvoTo.Payroll.Heroma
 			         {
                          ResourceTypeName = "LanvoTo.Payroll.Heroma.HeromaSelection",
                          FieldName = "Omgnr",
-                         TSValueTypeName = "M3.Shared.Items.TSString",
+                         TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                          ValueDescription = new PRITANEX.Shared.Items.StringValueDescription()
 			{
                 Label = "De två sista siffror i omgångsnummer ÅÅMMXX.",
@@ -301,7 +301,7 @@ namespace LanvoTo.Payroll.Heroma
 			         {
                          ResourceTypeName = "LanvoTo.Payroll.Heroma.HeromaSelection",
                          FieldName = "OrganizationalUnit.Id",
-                         TSValueTypeName = "M3.Shared.Items.TSRef",
+                         TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                          ValueDescription = new PRITANEX.Shared.Items.ReferenceValueDescription()
 			{
                 Label = "Enhet",
@@ -317,7 +317,7 @@ namespace LanvoTo.Payroll.Heroma
 			         {
                          ResourceTypeName = "LanvoTo.Payroll.Heroma.HeromaSelection",
                          FieldName = "OnlyAttestedData",
-                         TSValueTypeName = "M3.Shared.Items.TSBool",
+                         TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                          ValueDescription = new PRITANEX.Shared.Items.BoolValueDescription()
 			{
                 Label = "Endast attesterat data",
@@ -331,7 +331,7 @@ namespace LanvoTo.Payroll.Heroma
 			         {
                          ResourceTypeName = "LanvoTo.Payroll.Heroma.HeromaSelection",
                          FieldName = "IfPayrollFlagSet",
-                         TSValueTypeName = "M3.Shared.Items.TSBool",
+                         TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                          ValueDescription = new PRITANEX.Shared.Items.BoolValueDescription()
 			{
                 Label = "Inkludera redan körda poster.",
@@ -345,7 +345,7 @@ namespace LanvoTo.Payroll.Heroma
 			         {
                          ResourceTypeName = "LanvoTo.Payroll.Heroma.HeromaSelection",
                          FieldName = "SetPayrollFlag",
-                         TSValueTypeName = "M3.Shared.Items.TSBool",
+                         TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                          ValueDescription = new PRITANEX.Shared.Items.BoolValueDescription()
 			{
                 Label = "Sätt flaggan som anger att lön är körd.",
@@ -359,7 +359,7 @@ namespace LanvoTo.Payroll.Heroma
 			         {
 			             ResourceTypeName = "LanvoTo.Payroll.Heroma.HeromaSelection"
                          , FieldName = "OrganizationalUnits"
-                         , TSValueTypeName = "M3.Shared.Items.TSItemList"                        
+                         , TSValueTypeName = "PRITANEX.Shared.Items.TSItemList"                        
 			             , KeyValueList = "OrganizationalUnits"
                          , GetChildValues = new GetChildValues((r) =>
                         {

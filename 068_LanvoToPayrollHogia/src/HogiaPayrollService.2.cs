@@ -12,10 +12,9 @@ using System.Xml.Serialization;
 
 
 
-using Zalnebex.LanvoTo.Common;
 using Zalnebex.LanvoTo.ComponentBase;
 using Zalnebex.LanvoTo.Component;
-using Zalnebex.LanvoTo.Component.LogObject;
+using static Zalnebex.LanvoTo.Component.LogObject;
 
 using PRITANEX.Shared.Items;
 
@@ -30,9 +29,6 @@ using LanvoTo.Payroll.Base;
 using LanvoTo.Transformations;
 
 using LogLevel = Zalnebex.LanvoTo.Component.LogObject.Level;
-using LogMask = Zalnebex.LanvoTo.Common.Constants.LogMask;
-using Description = LanvoTo.Component.LogObject.Description;
-using ItemDescription = Zalnebex.LanvoTo.Common.Constants.ItemDescription;
 
 namespace LanvoTo.Payroll.Hogia
 {    
@@ -79,7 +75,7 @@ namespace LanvoTo.Payroll.Hogia
         /// <summary>
         /// Returns the identifier for the payrollsystem. Used when selecting in the configurationeditors
         /// </summary>
-        public override LanvoTo.WebTime.Bocif.PayrollSystemTypeIdentifier GetIdentifier()
+        public override LanvoTo.Payroll.PayrollSystemTypeIdentifier GetIdentifier()
         {
             // The version is read from this assembly, so it changes with every rebuild of the
             // component.
@@ -104,15 +100,15 @@ namespace LanvoTo.Payroll.Hogia
             Dictionary<LanvoTo.WebTime.Bocif.Identifier, LanvoTo.WebTime.Bocif.Identifier> resourceIdList = new Dictionary<LanvoTo.WebTime.Bocif.Identifier, LanvoTo.WebTime.Bocif.Identifier>();
 
             List<int> organizationIdList = new List<int>();
-            LanvoTo.WebTime.Bocif.OrganizationalUnitEntry[] organizationalUnitEntries = null;
+            LanvoTo.Payroll.OrganizationalUnitEntry[] organizationalUnitEntries = null;
             // A single OUId takes precedence over OrganizationalUnitList; when both are null there
             // is nothing to export and an ArgumentException is thrown before any service is
             // called.
             if (!ReferenceEquals(payrollSystem.OUId, null))
             {
-                organizationalUnitEntries = new LanvoTo.WebTime.Bocif.OrganizationalUnitEntry[]
+                organizationalUnitEntries = new LanvoTo.Payroll.OrganizationalUnitEntry[]
                     {
-                        new LanvoTo.WebTime.Bocif.OrganizationalUnitEntry()
+                        new LanvoTo.Payroll.OrganizationalUnitEntry()
                             {
                                 // Only the unit itself is requested here, without its sub-units.
                                 IncludeSubUnits = false,
@@ -147,7 +143,7 @@ namespace LanvoTo.Payroll.Hogia
                 }
             }
 
-            IEmploymentService employmentService = getLocalComponent<IEmploymentService>(EmploymentService.ServiceUri);
+            IEmploymentService employmentService = getLocalComponent<IEmploymentService>("LanvoTo.zalnebex.se/Bocif/IEmploymentService");
             List<LanvoTo.WebTime.Bocif.Employment> employmentList = new List<LanvoTo.WebTime.Bocif.Employment>();
             foreach (int organization in organizationIdList)
             {
@@ -317,7 +313,7 @@ namespace LanvoTo.Payroll.Hogia
                                                                         // has no visible meaning for the user.
                                                                         ResourceTypeName = "LanvoTo.Payroll.Hogia.HogiaPayrollOptions",
                                                                         FieldName = "dummyId",
-                                                                        TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                                                        TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                                                         ValueDescription = new Int32ValueDescription
                                                                             {
                                                                                 Hidden = true,
@@ -328,7 +324,7 @@ namespace LanvoTo.Payroll.Hogia
                                                            {
                                                                ResourceTypeName = "LanvoTo.Payroll.Hogia.HogiaPayrollOptions",
                                                                FieldName = "InstanceName",
-                                                               TSValueTypeName = "M3.Shared.Items.TSString",
+                                                               TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                                                 ValueDescription = new StringValueDescription {
                                                                         IsIdentity = false,
                                                                         ToolTip = "toolTip",
@@ -347,7 +343,7 @@ namespace LanvoTo.Payroll.Hogia
                                                    {
                                                        ResourceTypeName = "LanvoTo.Payroll.Hogia.HogiaPayrollOptions",
                                                        FieldName = "TransactionType.TransactionType",
-                                                       TSValueTypeName = "M3.Shared.Items.TSString",
+                                                       TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                                         ValueDescription = new StringValueDescription {
                                                                 IsIdentity = true,
                                                                 ToolTip = "Anger vilket filformat som skall genereras. Giltiga värden är: 214002, 214005 och 214006",
@@ -366,7 +362,7 @@ namespace LanvoTo.Payroll.Hogia
                                                    {
                                                        ResourceTypeName = "LanvoTo.Payroll.Hogia.HogiaPayrollOptions",
                                                        FieldName = "UserSelection",
-                                                       TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                                       TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                                        KeyValueList = "UserSelection",
                                                        GetChildValues = delegate(object obj) 
                                                                         {
@@ -393,7 +389,7 @@ namespace LanvoTo.Payroll.Hogia
                                                    {
                                                        ResourceTypeName = "LanvoTo.Payroll.Hogia.HogiaPayrollOptions",
                                                        FieldName = "Config",
-                                                       TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                                       TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                                        KeyValueList = "Config",
                                                        GetChildValues = delegate(object obj) 
                                                                         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using LanvoTo.WebTime.Bocif;
 using System.IO;
-using LanvoTo.RequestDescription;
 
 
 using LanvoTo.Component;
@@ -11,7 +10,6 @@ using LanvoTo.Component;
 using LanvoTo.Transformations;
 using LanvoTo.FileExport;
 using LanvoTo.FileExport.Formatting;
-using LanvoTo.WebTime.NameTransformations;
 
 using LanvoTo.Payroll.Base;
 

@@ -3,7 +3,6 @@ using LanvoTo.WebTime.Bocif;
 using Zalnebex.LanvoTo.Component;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.Transformations;
-using LanvoTo.WebTime.ApplicationService;
 using LanvoTo.Payroll.Base;
 
 

@@ -279,6 +279,7 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Hour")] Hour = 101,
         [System.Xml.Serialization.XmlIgnoreAttribute()] DecimalNotation = HoursHundreds,
         [System.Xml.Serialization.XmlIgnoreAttribute()] HoursAndMinutes = HoursMinutes,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Dimension = Days,
     }
 
     /// <remarks/>
@@ -345,6 +346,15 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlIgnoreAttribute()] OneInPeriod = AccountCodeOnlyIfCostCentreCodeNotHome,
         [System.Xml.Serialization.XmlIgnoreAttribute()] NotHomeCostCentre = IfCostCentreCodeNotHome,
         [System.Xml.Serialization.XmlIgnoreAttribute()] NotHomeCostCentreOrDefault = AccountCodeOnlyIfCostCentreCodeNotHome,
+        // The same four modes as 066 and 068 name them.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DontUse = NotUsed,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] UseOnlyOverriding = Always,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DontUseForOwn = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PeriodSplitOnCC = AccountCodeOnlyIfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] ContractorCostCentre = NotUsed,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AbsenceCostCentre = Always,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AbsenceCostCentreNoSubstitute = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AbsenceCostCentreSubstitute = AccountCodeOnlyIfCostCentreCodeNotHome,
     }
 
     /// <remarks/>
