@@ -1,0 +1,130 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using LanvoTo.Payroll;
+using LanvoTo.WebTime.Bocif;
+using Xunit;
+using static Payroll.Tests.Data;
+
+namespace Payroll.Tests
+{
+    // Job 2: the run action of each payroll system, for January 2024 and the unit of Data.Unit(), writes
+    // the payroll file in the system's layout with the data stored.
+    public class FormatTests
+    {
+        static readonly PayrollAccountCode[] Codes =
+        {
+            Code("110", Attendance, PayrollAccountCodeUnit.DecimalHour), Code("310", Overtime, PayrollAccountCodeUnit.DecimalHour),
+            Code("400", Absence, PayrollAccountCodeUnit.DecimalHour), Code("500", Flex, PayrollAccountCodeUnit.DecimalHour),
+        };
+
+        static string Export(Run run, Func<PayrollSystem, Memberships, IPayrollSystem> make, params PayrollAccountCode[] codes)
+        {
+            Memberships m = new Memberships(Unit());
+            string message = make(Data.System("Lon", Options(Period.Start, Period.End), codes.Length == 0 ? Codes : codes), m).PayrollAction(Id(50), Period);
+            Assert.Contains("Lönekörningen har gått klart!", message);
+            return message;
+        }
+
+        [Fact]
+        public void HuldtLillevikWritesFixedWidthRecords()
+        {
+            using (Run run = new Run())
+            {
+                Export(run, (s, m) => new LanvoTo.Payroll.HuldtLillevik.HuldtLillevikPayrollService(s, m, null));
+                string[] lines = run.Lines("_Lon.txt");
+                Assert.Equal(6, lines.Length);
+                // AnstNr 6, Löneart 5, Avd/Projekt/Element1-5 (7 x 12), Datum DDMMYY, Antal 10 (hours and hundredths)
+                string first = lines[0];
+                Assert.Equal("001001", first.Substring(0, 6));
+                Assert.Equal("00110", first.Substring(6, 5));
+                Assert.Equal("080124", first.Substring(95, 6));
+                Assert.Equal("0000000800", first.Substring(101, 10));
+                Assert.Equal("0000000150", lines[5].Substring(101, 10));
+                Assert.Equal("00500", lines[5].Substring(6, 5));
+            }
+        }
+
+        [Fact]
+        public void LandeNiaWritesCommaSeparatedRecords()
+        {
+            using (Run run = new Run())
+            {
+                Export(run, (s, m) => new LanvoTo.Payroll.LandeNia.LandeNiaPayrollService(s, m, null));
+                Assert.Equal(new[]
+                {
+                    "1001,,110,000008.00,20240108,20240108,,,", "1001,,110,000006.00,20240109,20240109,,,", "1001,,310,000001.00,20240109,20240109,,,",
+                    "1001,,400,000002.00,20240109,20240109,,,", "1002,,110,000008.00,20240108,20240108,,,", "1002,,500,000001.50,20240108,20240108,,,",
+                }, run.Lines("_Lon.txt"));
+            }
+        }
+
+        [Fact]
+        public void IScalaWritesLinesEndingInPlus()
+        {
+            using (Run run = new Run())
+            {
+                Export(run, (s, m) => new LanvoTo.Payroll.iScala.iScalaPayrollService(s, m, null));
+                string[] lines = run.Lines("_Lon.txt");
+                Assert.Equal(6, lines.Length);
+                Assert.All(lines, l => Assert.EndsWith("+", l.TrimEnd()));
+                Assert.StartsWith("00100100 0310 ", lines[2]);
+                Assert.Contains("0000001.00", lines[2]);
+                Assert.Contains("0000001.50", lines[5]);
+            }
+        }
+
+        [Fact]
+        public void KontekWritesRowsetTransactionsAndSchedule()
+        {
+            using (Run run = new Run())
+            {
+                Export(run, (s, m) => new LanvoTo.Payroll.Kontek.KontekPayrollService(s, m, null));
+                Assert.Contains("<z:Tidtransar Transtyp='1' AnstId='1001' Kod='400' DatumFrom='20240109' DatumTom='20240109' Antal='2.00' Kostnadsstalle='' />", run.File("_Lon.txt"));
+                Assert.Contains("<z:Tidtransar Transtyp='1' AnstId='1002' Kod='500' DatumFrom='20240108' DatumTom='20240108' Antal='1.50' Kostnadsstalle='' />", run.File("_Lon.txt"));
+                Assert.Contains("<z:Tidtransar Transtyp='10' AnstId='1001' Datum='20240109' Timmar='8.00'/>", run.File("_Schema.txt"));
+            }
+        }
+
+        [Fact]
+        public void AgdaWritesOneScheduleRowPerDay()
+        {
+            using (Run run = new Run())
+            {
+                Export(run, (s, m) => new LanvoTo.Payroll.AGDA.AGDAPayrollService(s, m, null));
+                string[] rows = run.Lines("_Schema.txt");
+                // 8 + 9 days of the period up to each employee's last workday; schedule minutes on worked days
+                Assert.Equal(17, rows.Length);
+                Assert.StartsWith("00000000100120240108480", rows[7]);
+                Assert.StartsWith("00000000100120240107000", rows[6]);
+            }
+        }
+
+        [Fact]
+        public void AgressoWritesTimeScheduleAndAbsenceFiles()
+        {
+            using (Run run = new Run())
+            {
+                Export(run, (s, m) => new LanvoTo.Payroll.Agresso.AgressoPayrollService(s, m, null));
+                Assert.Contains(";1001;;110;;;;;;;;6.00;;20240109;20240109;;", run.Lines("_Lon.txt"));
+                Assert.Contains(";1001;;0800-1600;;20240108", run.Lines("_Schema.txt"));
+                Assert.Equal(new[] { ";1001;;400;;;;;;;;2.00;;20240109;20240109;1400;1600;;;2.00;25.00" }, run.Lines("_Absence.txt"));
+            }
+        }
+
+        [Fact]
+        public void FlexWritesHeaderAndTabSeparatedTransactions()
+        {
+            using (Run run = new Run())
+            {
+                Export(run, (s, m) => new LanvoTo.Payroll.Flex_v13.Flex_v13PayrollService(s, m, null));
+                string[] lines = run.Lines("_Lon.txt");
+                Assert.Equal("Version: 1.3 | Skapad av webTime", lines[0]);
+                // a full scheduled day counts as one day, a part of the day as hours
+                Assert.Equal("1001\t110\t\t\t\t\t\t\t\t\t\t\t1\tdgr\t\t\t20240108\t20240108", lines[4].TrimEnd('\t'));
+                Assert.Equal("1001\t110\t\t\t\t\t\t\t\t\t\t\t6.00\ttim\t\t\t20240109\t20240109", lines[5].TrimEnd('\t'));
+                Assert.Contains("1001;8,00;20240109;08:00;20240109;16:00;00;", run.Lines("_Schema.txt"));
+            }
+        }
+    }
+}
