@@ -126,5 +126,32 @@ namespace Payroll.Tests
                 Assert.Contains("1001;8,00;20240109;08:00;20240109;16:00;00;", run.Lines("_Schema.txt"));
             }
         }
+        [Fact]
+        public void HeromaWritesAttendanceWithClosingRecordAndAbsenceHeader()
+        {
+            using (Run run = new Run())
+            {
+                var o = LanvoTo.Payroll.Heroma.HeromaOptions.Default;
+                o.UserSelection.IntervalStart = Period.Start;
+                o.UserSelection.IntervalEnd = Period.End;
+                o.UserSelection.IdNumber = "12";
+                o.UserSelection.Company = "C1";
+                o.UserSelection.Corporation = "K1";
+                o.Config.encode = null;
+                o.Config.PublishPathSchedule = global::System.IO.Path.Combine(run.Dir, "out");
+                o.Config.PublishFileNameSchedule = "franvaro.txt";
+                global::System.IO.Directory.CreateDirectory(o.Config.PublishPathSchedule);
+                Type service = typeof(LanvoTo.Payroll.Heroma.HeromaOptions).Assembly.GetType("LanvoTo.Payroll.Heroma.HeromaPayrollService");
+                IPayrollSystem sys = (IPayrollSystem)Activator.CreateInstance(service, new object[] { Data.System("Lon", o, Codes), new Memberships(Unit()), null });
+                Assert.Contains("Lönekörningen har gått klart!", sys.PayrollAction(Id(50), Period));
+                string[] lines = run.Lines("_Lon.txt");
+                // overtime and absence (Leave_of_Absence) are "Närvaro" in Heroma's table; plain attendance is not in it
+                Assert.Equal(3, lines.Length);
+                Assert.StartsWith("000000001001;0012;;0310;1.00;0;0;2024-01-09;2024-01-09;", lines[0]);
+                Assert.Contains(";webTime;;C1;K1;", lines[0]);
+                Assert.Equal("999999999999;9999;SLUTPOST;SLUT;2;", lines[2]);
+                Assert.StartsWith("Personnr;Namn;Löneart;Benämning;From;Tom;", run.File("franvaro.txt"));
+            }
+        }
     }
 }
