@@ -153,5 +153,30 @@ namespace Payroll.Tests
                 Assert.StartsWith("Personnr;Namn;Löneart;Benämning;From;Tom;", run.File("franvaro.txt"));
             }
         }
+        [Fact]
+        public void HogiaWritesFramedRecordsWithPersonSchedules()
+        {
+            using (Run run = new Run())
+            {
+                var o = LanvoTo.Payroll.Hogia.HogiaPayrollOptions.Default;
+                o.UserSelection.IntervalStart = Period.Start;
+                o.UserSelection.IntervalEnd = Period.End;
+                o.Config.encode = null;
+                o.TransactionType.TransactionType = "214006";
+                Employments e = new Employments(Unit());
+                IPayrollSystem sys = new LanvoTo.Payroll.Hogia.HogiaPayrollService(Data.System("Lon", o, Code("L110", Attendance, PayrollAccountCodeUnit.DecimalHour),
+                    Code("A400", Absence, PayrollAccountCodeUnit.DecimalHour)), new Memberships(Unit()), e, e);
+                Assert.Contains("Lönekörningen har gått klart!", sys.PayrollAction(Id(50), Period));
+                string[] lines = run.Lines("_Lon.txt");
+                Assert.Equal("000000", lines.First());
+                Assert.Equal("999999", lines.Last());
+                Assert.Contains("\t\tAnställningsnummer=1002", lines);
+                // KO_LÖNE_203: type, employee, code, amount, dates and times, and the share of the day's schedule
+                string absence = lines.Single(l => l.StartsWith("21400600000001001A400"));
+                Assert.StartsWith("21400600000001001A400 0000002000000000000000000000000000002024010908:002024010916:002024010920240109", absence);
+                Assert.Equal("025.00", absence.Trim().Substring(absence.Trim().Length - 6));
+                Assert.StartsWith("Filhuvud", run.File("_Schema.txt").TrimStart());
+            }
+        }
     }
 }
