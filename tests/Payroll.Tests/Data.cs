@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using LanvoTo.Payroll.Base;
 using LanvoTo.WebTime.Bocif;
 
-[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Payroll.Tests
 {
