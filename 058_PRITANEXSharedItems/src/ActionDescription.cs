@@ -46,6 +46,11 @@ namespace PRITANEX.Shared.Items
             // "Ta bort" under other names
             UpdateDatabaseDeferred = Delete,
             TOPLEVELACTION = Delete,
+            // Names the rule editors 097-109 use, by their action labels ("Spara", "Ny ...", "Ta bort").
+            ActionsPersist = Save, Component = Save, Verify = Save, Edit = Save, Normal = Save,
+            SaveAndHistory = Save, SaveCancel = Save, Primary = Save,
+            Actions = New, Build = New, Create = New,
+            ActionsDestructive = Delete, Destroy = Delete,
         }
 
 

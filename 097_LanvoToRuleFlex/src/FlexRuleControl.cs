@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Zalnebex.LanvoTo;
+using ComponentBase = Zalnebex.LanvoTo.ComponentBase;
 using Zalnebex.LanvoTo.Component;
 using LanvoTo.Rule.Base;
 using LanvoTo.Rule.Flex.Base;

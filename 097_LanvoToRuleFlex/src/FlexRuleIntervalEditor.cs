@@ -2,7 +2,6 @@ using PRITANEX.Shared.Items;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanvoTo.IComponent;
 using LanvoTo.Items;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.Rule.Flex.Base;

@@ -237,6 +237,10 @@ namespace LanvoTo.Rule.Flex.Base
         /// 7 is First | Last | Other (1+2+4), so All matches any position. A new flag would need a
         /// new bit and an updated All.
         /// </summary>
-        All = 7       // Any subinterval of the day
+        All = 7,      // Any subinterval of the day
+
+        // Other names of Other used by 097 and 099; not written to the configuration XML.
+        [System.Xml.Serialization.XmlIgnore] In = Other,
+        [System.Xml.Serialization.XmlIgnore] Single = Other,
     }
 }

@@ -87,7 +87,7 @@ namespace LanvoTo.Rule.Flex.Conditional {
                 // item while the form stays unchanged.
                 ResourceTypeName = "LanvoTo.Rule.Flex.Conditional.FlexRuleConditionalInterval",
                 FieldName = "dummyId",
-                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                 ValueDescription = new Int32ValueDescription{
                   Hidden = true,
                   IsIdentity = true,
@@ -97,7 +97,7 @@ namespace LanvoTo.Rule.Flex.Conditional {
                 ResourceTypeName = "LanvoTo.Rule.Flex.Conditional.FlexRuleConditionalInterval",
                 FieldName = "condition",
                 FieldName_ReferenceMap = ReferenceMapCollection.NamedPeriodMap,
-                TSValueTypeName = "M3.Shared.Items.TSDateSet",
+                TSValueTypeName = "PRITANEX.Shared.Items.TSDateSet",
                 ValueDescription = new DateSetValueDescription {
                   Label = "Datumregel",
                   ToolTip = "Ange för vilka datumregler som flexregeln gäller.",
@@ -110,7 +110,7 @@ namespace LanvoTo.Rule.Flex.Conditional {
                 ResourceTypeName = "LanvoTo.Rule.Flex.Conditional.FlexRuleConditionalInterval",
                 FieldName = "IntervalSubTypeIdParent",
                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                TSValueTypeName = "M3.Shared.Items.TSRef",
+                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                 ValueDescription = new ReferenceValueDescription {
                   Label = "Intervall med flex",
                   One2Many = true,
@@ -127,7 +127,7 @@ namespace LanvoTo.Rule.Flex.Conditional {
                 ResourceTypeName = "LanvoTo.Rule.Flex.Conditional.FlexRuleConditionalInterval",
                 FieldName = "IntervalSubTypeIdFlex",
                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                TSValueTypeName = "M3.Shared.Items.TSRef",
+                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                 ValueDescription = new ReferenceValueDescription {
                   Label = "Flex intervall",
                   One2Many = true,
@@ -143,7 +143,7 @@ namespace LanvoTo.Rule.Flex.Conditional {
               new SimpleClientEditorFieldDescription {
                 ResourceTypeName = "LanvoTo.Rule.Flex.Conditional.FlexRuleConditionalInterval",
                 FieldName = "intervalOrder",
-                TSValueTypeName = "M3.Shared.Items.TSEnum",
+                TSValueTypeName = "PRITANEX.Shared.Items.TSEnum",
                 ValueDescription = new EnumValueDescription {
                   ToolTip = "toolTip",
                   Label = "Berörda intervall (om flera av samma typ)",
@@ -167,7 +167,7 @@ namespace LanvoTo.Rule.Flex.Conditional {
                 // tolerances are limited to between 0 and 10 hours.
                 ResourceTypeName = "LanvoTo.Rule.Flex.Conditional.FlexRuleConditionalInterval",
                 FieldName = "StartInterval.plusFlex",
-                TSValueTypeName = "M3.Shared.Items.TSTimeSpan",
+                TSValueTypeName = "PRITANEX.Shared.Items.TSTimeSpan",
                 ValueDescription = new TimeSpanValueDescription {
                   Label = "Plus flex",
                   Min = new TSTimeSpan(TimeSpan.FromHours(0)),
@@ -179,7 +179,7 @@ namespace LanvoTo.Rule.Flex.Conditional {
               new SimpleClientEditorFieldDescription {
                 ResourceTypeName = "LanvoTo.Rule.Flex.Conditional.FlexRuleConditionalInterval",
                 FieldName = "StartInterval.minusFlex",
-                TSValueTypeName = "M3.Shared.Items.TSTimeSpan",
+                TSValueTypeName = "PRITANEX.Shared.Items.TSTimeSpan",
                 ValueDescription = new TimeSpanValueDescription {
                   Label = "Minus flex",
                   Min = new TSTimeSpan(TimeSpan.FromHours(0)),
@@ -200,7 +200,7 @@ namespace LanvoTo.Rule.Flex.Conditional {
                 // EndInterval range.
                 ResourceTypeName = "LanvoTo.Rule.Flex.Conditional.FlexRuleConditionalInterval",
                 FieldName = "EndInterval.plusFlex",
-                TSValueTypeName = "M3.Shared.Items.TSTimeSpan",
+                TSValueTypeName = "PRITANEX.Shared.Items.TSTimeSpan",
                 ValueDescription = new TimeSpanValueDescription {
                   Label = "Plus flex",
                   Min = new TSTimeSpan(TimeSpan.FromHours(0)),
@@ -212,7 +212,7 @@ namespace LanvoTo.Rule.Flex.Conditional {
               new SimpleClientEditorFieldDescription {
                 ResourceTypeName = "LanvoTo.Rule.Flex.Conditional.FlexRuleConditionalInterval",
                 FieldName = "EndInterval.minusFlex",
-                TSValueTypeName = "M3.Shared.Items.TSTimeSpan",
+                TSValueTypeName = "PRITANEX.Shared.Items.TSTimeSpan",
                 ValueDescription = new TimeSpanValueDescription {
                   Label = "Minus flex",
                   Min = new TSTimeSpan(TimeSpan.FromHours(0)),
@@ -234,7 +234,7 @@ namespace LanvoTo.Rule.Flex.Conditional {
                 ResourceTypeName = "LanvoTo.Rule.Flex.Conditional.FlexRuleConditionalInterval",
                 FieldName = "IntervalSubTypeIdPlusFlex",
                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                TSValueTypeName = "M3.Shared.Items.TSRef",
+                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                 ValueDescription = new ReferenceValueDescription {
                   Label = "Plus-Flex intervall",
                   Nullable = true,
@@ -252,7 +252,7 @@ namespace LanvoTo.Rule.Flex.Conditional {
                 ResourceTypeName = "LanvoTo.Rule.Flex.Conditional.FlexRuleConditionalInterval",
                 FieldName = "IntervalSubTypeIdMinusFlex",
                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                TSValueTypeName = "M3.Shared.Items.TSRef",
+                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                 ValueDescription = new ReferenceValueDescription {
                   Label = "Minus-Flex intervall",
                   Nullable = true,

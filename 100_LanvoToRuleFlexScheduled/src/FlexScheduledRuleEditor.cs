@@ -100,7 +100,7 @@ namespace LanvoTo.Rule.Flex.Scheduled
                                 // starts with that id.
                                 ResourceTypeName = "LanvoTo.Rule.Flex.Scheduled.FlexScheduledRuleConfiguration",
                                 FieldName = "dummyId",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription()
                                 {
                                     Hidden = true,
@@ -111,7 +111,7 @@ namespace LanvoTo.Rule.Flex.Scheduled
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Flex.Scheduled.FlexScheduledRuleConfiguration",
                                 FieldName = "Header.Description",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription()
                                 {
                                     Label = "Beskrivning",
@@ -128,7 +128,7 @@ namespace LanvoTo.Rule.Flex.Scheduled
                                 ResourceTypeName = "LanvoTo.Rule.Flex.Scheduled.FlexScheduledRuleConfiguration",
                                 FieldName = "Header.IntervalSubTypeIdPlannedAttendance",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Label = "Planerad närvaro",
@@ -145,7 +145,7 @@ namespace LanvoTo.Rule.Flex.Scheduled
                                 ResourceTypeName = "LanvoTo.Rule.Flex.Scheduled.FlexScheduledRuleConfiguration",
                                 FieldName = "Header.IntervalSubTypeIdAttendanceAccordingToPlan",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Label = "Närvaro enligt plan",
@@ -162,7 +162,7 @@ namespace LanvoTo.Rule.Flex.Scheduled
                                 ResourceTypeName = "LanvoTo.Rule.Flex.Scheduled.FlexScheduledRuleConfiguration",
                                 FieldName = "Header.IntervalSubTypeIdAttendance",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Label = "Total närvaro",
@@ -178,7 +178,7 @@ namespace LanvoTo.Rule.Flex.Scheduled
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Flex.Scheduled.FlexScheduledRuleConfiguration",
                                 FieldName = "flexCancelationReasons",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "flexCancelationReasons",
                                 GetChildValues = r =>
                                 {
@@ -208,7 +208,7 @@ namespace LanvoTo.Rule.Flex.Scheduled
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Flex.Scheduled.FlexScheduledRuleConfiguration",
                                 FieldName = "flexSelectionReasons",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "flexSelectionReasons",
                                 GetChildValues = r =>
                                 {
@@ -236,7 +236,7 @@ namespace LanvoTo.Rule.Flex.Scheduled
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Flex.Scheduled.FlexScheduledRuleConfiguration",
                                 FieldName = "resultingIntervalsPaidByFlex",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "resultingIntervalsPaidByFlex",
                                 GetChildValues = r =>
                                 {
@@ -277,7 +277,7 @@ namespace LanvoTo.Rule.Flex.Scheduled
                                 ResourceTypeName = "LanvoTo.Rule.Flex.Scheduled.FlexScheduledRuleConfiguration",
                                 FieldName = "Header.IntervalSubTypeIdFlexPlanned",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Label = "Schemaintervall för planerad flex",
@@ -294,7 +294,7 @@ namespace LanvoTo.Rule.Flex.Scheduled
                                 ResourceTypeName = "LanvoTo.Rule.Flex.Scheduled.FlexScheduledRuleConfiguration",
                                 FieldName = "Header.IntervalSubTypeIdPlusFlex",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Label = "Plus-Flex intervall",
@@ -311,7 +311,7 @@ namespace LanvoTo.Rule.Flex.Scheduled
                                 ResourceTypeName = "LanvoTo.Rule.Flex.Scheduled.FlexScheduledRuleConfiguration",
                                 FieldName = "Header.IntervalSubTypeIdMinusFlex",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Label = "Minus-Flex intervall",

@@ -7,6 +7,7 @@ using LanvoTo.Rule.Overtime.Base;
 using System.Xml;
 using LanvoTo.Rule.Base;
 using LanvoTo.WebTime.Bocif;
+using Registration = LanvoTo.Contracts.Registration;
 using LanvoTo.Items.Rubberband;
 using PRITANEX.Localization;
 
@@ -30,27 +31,27 @@ namespace LanvoTo.Rule.Overtime
             var rbm = ReferenceMapCollection.Create(this.config.References);
 
             //Lookup and replace intervaltypes and namedperiods 
-            configuration.Header.IntervalSubTypeIdAttendance = rbm.GetMapFk<int?>(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalSubTypeIdAttendance);
-            configuration.Header.IntervalSubTypeIdPlannedAttendance = rbm.GetMapFk<int?>(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalSubTypeIdPlannedAttendance);
-            configuration.Header.IntervalSubTypeIdFullTime = rbm.GetMapFk<int?>(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalSubTypeIdFullTime);
-            configuration.Header.IntervalSubTypeIdStaggeredWorkingHours = rbm.GetMapFk<int?>(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalSubTypeIdStaggeredWorkingHours);
-            configuration.Header.IntervalSubTypeIdTransfer = rbm.GetMapFk<int?>(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalSubTypeIdTransfer);
-            configuration.Header.IntervalSubTypeIdTransfer2 = rbm.GetMapFk<int?>(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalSubTypeIdTransfer2);
-            configuration.Header.IntervalIdOvertimeRounding = rbm.GetMapFk<int?>(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalIdOvertimeRounding);
-            configuration.Header.IntervalSubTypeIdThresholdTransfer = rbm.GetMapFk<int?>(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalSubTypeIdThresholdTransfer);
+            configuration.Header.IntervalSubTypeIdAttendance = rbm.GetMapFk(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalSubTypeIdAttendance);
+            configuration.Header.IntervalSubTypeIdPlannedAttendance = rbm.GetMapFk(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalSubTypeIdPlannedAttendance);
+            configuration.Header.IntervalSubTypeIdFullTime = rbm.GetMapFk(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalSubTypeIdFullTime);
+            configuration.Header.IntervalSubTypeIdStaggeredWorkingHours = rbm.GetMapFk(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalSubTypeIdStaggeredWorkingHours);
+            configuration.Header.IntervalSubTypeIdTransfer = rbm.GetMapFk(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalSubTypeIdTransfer);
+            configuration.Header.IntervalSubTypeIdTransfer2 = rbm.GetMapFk(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalSubTypeIdTransfer2);
+            configuration.Header.IntervalIdOvertimeRounding = rbm.GetMapFk(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalIdOvertimeRounding);
+            configuration.Header.IntervalSubTypeIdThresholdTransfer = rbm.GetMapFk(ReferenceMapCollection.ScheduleIntervalTypeMap, configuration.Header.IntervalSubTypeIdThresholdTransfer);
 
             if (!object.ReferenceEquals(configuration.Intervals, null))
             {
                 foreach (var interval in configuration.Intervals)
                 {
-                    interval.IntervalSubTypeIdPlannedAttendance = rbm.GetMapFk<int?>(ReferenceMapCollection.ScheduleIntervalTypeMap, interval.IntervalSubTypeIdPlannedAttendance);
+                    interval.IntervalSubTypeIdPlannedAttendance = rbm.GetMapFk(ReferenceMapCollection.ScheduleIntervalTypeMap, interval.IntervalSubTypeIdPlannedAttendance);
 
                     foreach (var item in interval.condition.GetDateSetNamed())
                     {
                         var dsn = item as DateSetNamed;
                         if (!object.ReferenceEquals(dsn, null))
                         {
-                            dsn.Id = rbm.GetMapFk<int?>(ReferenceMapCollection.NamedPeriodMap, dsn.Id);
+                            dsn.Id = rbm.GetMapFk(ReferenceMapCollection.NamedPeriodMap, dsn.Id);
                         }
                     }
 
@@ -62,14 +63,14 @@ namespace LanvoTo.Rule.Overtime
             {
                 foreach (var interval in configuration.IntervalsRelative)
                 {
-                    interval.IntervalSubTypeIdOvertime = rbm.GetMapFk<int?>(ReferenceMapCollection.ScheduleIntervalTypeMap, interval.IntervalSubTypeIdOvertime);
+                    interval.IntervalSubTypeIdOvertime = rbm.GetMapFk(ReferenceMapCollection.ScheduleIntervalTypeMap, interval.IntervalSubTypeIdOvertime);
 
                     foreach (var item in interval.condition.GetDateSetNamed())
                     {
                         var dsn = item as DateSetNamed;
                         if (!object.ReferenceEquals(dsn, null))
                         {
-                            dsn.Id = rbm.GetMapFk<int?>(ReferenceMapCollection.NamedPeriodMap, dsn.Id);
+                            dsn.Id = rbm.GetMapFk(ReferenceMapCollection.NamedPeriodMap, dsn.Id);
                         }
                     }
 
@@ -101,7 +102,7 @@ namespace LanvoTo.Rule.Overtime
                     // Only the first config per key is kept, using the comparer's key.
                     if (!map.ContainsKey(RuleIntervalKeyComparer.GetKeyFromRuleIntervalConfig(item)))
                     {
-                        map.Add(LanvoTo.Rule.Base.RuleIntervalKeyComparer.GetKeyFromRuleIntervalConfig(item), item);
+                        map.Add(RuleIntervalKeyComparer.GetKeyFromRuleIntervalConfig(item), item);
                     }
                 }
             }
@@ -110,7 +111,7 @@ namespace LanvoTo.Rule.Overtime
             {
                 foreach (var item in configuration.ExcludeIntervalSubtypes)
                 {
-                    item.IntervalSubTypeId = rbm.GetMapFk<int?>(ReferenceMapCollection.ScheduleIntervalTypeMap, item.IntervalSubTypeId);
+                    item.IntervalSubTypeId = rbm.GetMapFk(ReferenceMapCollection.ScheduleIntervalTypeMap, item.IntervalSubTypeId);
                     // A duplicate or unmapped subtype throws here: Add rejects a repeated key, and
                     // .Value fails on null.
                     excludedIntervalSubtypeIds.Add(item.IntervalSubTypeId.Value, item.IntervalSubTypeId.Value);
@@ -132,7 +133,7 @@ namespace LanvoTo.Rule.Overtime
             {
                 foreach (var item in configuration.ReasonCodeAttributes)
                 {
-                    item.reasonId = rbm.GetMapFk<int?>(ReferenceMapCollection.RegistrationReasonMap, item.reasonId);
+                    item.reasonId = rbm.GetMapFk(ReferenceMapCollection.RegistrationReasonMap, item.reasonId);
                 }
                 isolatedReasons = configuration.ReasonCodeAttributes.Where(a => a.reasonId.HasValue && a.attribute == ReasonCodeAttribute.Isolated).Select(a => a.reasonId.Value).IndexDistinct(k => k, v => v);
                 noRoundingReaons = configuration.ReasonCodeAttributes.Where(a => a.reasonId.HasValue && a.attribute == ReasonCodeAttribute.NoRounding).Select(a => a.reasonId.Value).IndexDistinct(k => k, v => v);
@@ -591,7 +592,7 @@ namespace LanvoTo.Rule.Overtime
                                 if (configuration.Header.emitOvertimeIntervalsIfReasonMatched)
                                 {
                                     {
-                                        if (!map.ContainsKey(LanvoTo.Rule.Base.RuleIntervalKeyComparer.GetKeyFromParameters(item.Key, reasonId)))
+                                        if (!map.ContainsKey(RuleIntervalKeyComparer.GetKeyFromParameters(item.Key, reasonId)))
                                         {
                                             continue;
                                         }

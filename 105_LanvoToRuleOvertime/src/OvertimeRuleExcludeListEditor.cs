@@ -57,14 +57,14 @@ namespace LanvoTo.Rule.Overtime
                                 // OvertimeRuleIntervalSubtypeToExclude and must match it exactly.
                                 // Renaming or moving the class means updating every copy here.
                                 ResourceTypeName = "LanvoTo.Rule.Overtime.Base.OvertimeRuleIntervalSubtypeToExclude",
-                                FieldName = "dummyId", TSValueTypeName = "M3.Shared.Items.TSInt32", ValueDescription = new Int32ValueDescription() {Hidden = true, IsIdentity = true}
+                                FieldName = "dummyId", TSValueTypeName = "PRITANEX.Shared.Items.TSInt32", ValueDescription = new Int32ValueDescription() {Hidden = true, IsIdentity = true}
                             },
                             new SimpleClientEditorFieldDescription()
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Overtime.Base.OvertimeRuleIntervalSubtypeToExclude",
                                 FieldName = "IntervalSubTypeId",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription() 
                                 {
                                     Label = "Exkluderat intervall", LabelTextId = "Text_Editor_ExcludedInterval_IntervalSchedule",

@@ -58,14 +58,14 @@ namespace LanvoTo.Rule.Overtime
                                 // editor here. Its resource type string has to match the full
                                 // OvertimeRuleInterval type name.
                                 ResourceTypeName = "LanvoTo.Rule.Overtime.Base.OvertimeRuleInterval",
-                                FieldName = "dummyId", TSValueTypeName = "M3.Shared.Items.TSInt32", ValueDescription = new Int32ValueDescription() {Hidden = true, IsIdentity = true}
+                                FieldName = "dummyId", TSValueTypeName = "PRITANEX.Shared.Items.TSInt32", ValueDescription = new Int32ValueDescription() {Hidden = true, IsIdentity = true}
                             },
                             new SimpleClientEditorFieldDescription()
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Overtime.Base.OvertimeRuleInterval",
                                 FieldName = "condition",
                                 FieldName_ReferenceMap = ReferenceMapCollection.NamedPeriodMap,
-                                TSValueTypeName = "M3.Shared.Items.TSDateSet",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSDateSet",
                                 ValueDescription = new DateSetValueDescription() 
                                 {
                                     Label="Datumregel", LabelTextId = "Text_Editor_Interval_Condition",
@@ -78,7 +78,7 @@ namespace LanvoTo.Rule.Overtime
                                 ResourceTypeName = "LanvoTo.Rule.Overtime.Base.OvertimeRuleInterval",
                                 FieldName = "IntervalSubTypeIdPlannedAttendance",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription() 
                                 {
                                     Label = "Intervall", LabelTextId = "Text_Editor_Interval_IntervalSchedule",

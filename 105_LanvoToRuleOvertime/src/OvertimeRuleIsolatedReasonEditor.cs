@@ -83,14 +83,14 @@ namespace LanvoTo.Rule.Overtime
                                 // ReasonCode2Attribute in full. All of them must change together
                                 // if the type is renamed or moved.
                                 ResourceTypeName = "LanvoTo.Rule.Overtime.Base.ReasonCode2Attribute",
-                                FieldName = "dummyId", TSValueTypeName = "M3.Shared.Items.TSInt32", ValueDescription = new Int32ValueDescription() {Hidden = true, IsIdentity = true}
+                                FieldName = "dummyId", TSValueTypeName = "PRITANEX.Shared.Items.TSInt32", ValueDescription = new Int32ValueDescription() {Hidden = true, IsIdentity = true}
                             },
                             new SimpleClientEditorFieldDescription()
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Overtime.Base.ReasonCode2Attribute",
                                 FieldName = "reasonId",
                                 FieldName_ReferenceMap = ReferenceMapCollection.RegistrationReasonMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription() 
                                 {
                                     Label = "Orsakskod", LabelTextId = "Text_Editor_ReasonCodeOption_ReasonCode",
@@ -105,7 +105,7 @@ namespace LanvoTo.Rule.Overtime
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Overtime.Base.ReasonCode2Attribute",
                                 FieldName = "attribute",
-                                TSValueTypeName = "M3.Shared.Items.TSEnum",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSEnum",
                                 ValueDescription = new EnumValueDescription()
                                 {
                                     ToolTip="toolTip", ToolTipTextId = "Text_Editor_ReasonCodeOption_ToolTipProperty",

@@ -87,7 +87,7 @@ namespace LanvoTo.Rule.Overtime
 									// preloaded item without showing the id.
 									ResourceTypeName = "LanvoTo.Rule.Overtime.Base.OvertimeRelativeRuleInterval",
 									FieldName = "dummyId",
-									TSValueTypeName = "M3.Shared.Items.TSInt32",
+									TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
 									ValueDescription = new Int32ValueDescription{
 										Hidden = true,
 										IsIdentity = true

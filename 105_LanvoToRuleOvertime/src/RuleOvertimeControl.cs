@@ -1,14 +1,10 @@
 using Zalnebex.LanvoTo.Component;
 using Zalnebex.LanvoTo.ComponentBase;
-using Zalnebex.LanvoTo.Messages;
 using PRITANEX.Collections;
 using PRITANEX.Shared.DateSet;
 using System.Collections.Generic;
 using LanvoTo.Contracts;
-using LanvoTo.Contracts.Component;
 using LanvoTo.Rule.Base;
-using LanvoTo.Items.Messages;
-using LanvoTo.Items.Messages.Item;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.Items;
 using LanvoTo.Rule.Overtime.Base;

@@ -9,6 +9,7 @@ using LanvoTo.Items.Rubberband;
 using LanvoTo.Rule.Base;
 using LanvoTo.Rule.Overtime.Base;
 using LanvoTo.WebTime.Bocif;
+using Registration = LanvoTo.Contracts.Registration;
 
 namespace LanvoTo.Rule.Overtime.Relative
 {

@@ -7,6 +7,7 @@ using PRITANEX.Localization;
 using LanvoTo.Rule.Base;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.WebTime.Bocif;
+using Registration = LanvoTo.Contracts.Registration;
 
 namespace LanvoTo.Rule.PartTimeOvertime
 {

@@ -4,7 +4,7 @@ using Zalnebex.LanvoTo.Component;
 using Zalnebex.LanvoTo.ComponentBase;
 using LanvoTo.Contracts;
 using LanvoTo.Rule.Base;
-using Zalnebex.LanvoTo.Component.LogObject;
+using static Zalnebex.LanvoTo.Component.LogObject;
 using PRITANEX.Shared.Items;
 using LanvoTo.Items.Rubberband;
 using PRITANEX.Collections;
