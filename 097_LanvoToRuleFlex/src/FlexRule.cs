@@ -186,7 +186,7 @@ namespace LanvoTo.Rule.Flex
                             // least one of First, Last or In with the position of this interval.
                             if (   (flex.intervalOrder & order & (IntervalSubTypeOrder.First))>0
                                 || (flex.intervalOrder & order & (IntervalSubTypeOrder.Last))>0
-                                || (flex.intervalOrder & order & (IntervalSubTypeOrder.In))>0)
+                                || (flex.intervalOrder & order & (IntervalSubTypeOrder.Other))>0)
                             {
                                // A start range of zero on both sides gives no window. Example:
                                // plus 15 min and minus 10 min on a start of 08:00 gives a window

@@ -239,8 +239,7 @@ namespace LanvoTo.Rule.Flex.Base
         /// </summary>
         All = 7,      // Any subinterval of the day
 
-        // Other names of Other used by 097 and 099; not written to the configuration XML.
-        [System.Xml.Serialization.XmlIgnore] In = Other,
-        [System.Xml.Serialization.XmlIgnore] Single = Other,
+        // The day's only interval, both first and last (099); not written to the configuration XML.
+        [System.Xml.Serialization.XmlIgnore] Single = First | Last,
     }
 }

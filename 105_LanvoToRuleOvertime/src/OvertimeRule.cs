@@ -137,7 +137,7 @@ namespace LanvoTo.Rule.Overtime
                 }
                 isolatedReasons = configuration.ReasonCodeAttributes.Where(a => a.reasonId.HasValue && a.attribute == ReasonCodeAttribute.Isolated).Select(a => a.reasonId.Value).IndexDistinct(k => k, v => v);
                 noRoundingReaons = configuration.ReasonCodeAttributes.Where(a => a.reasonId.HasValue && a.attribute == ReasonCodeAttribute.NoRounding).Select(a => a.reasonId.Value).IndexDistinct(k => k, v => v);
-                noStaggeredReaons = configuration.ReasonCodeAttributes.Where(a => a.reasonId.HasValue && a.attribute == ReasonCodeAttribute.NoStaggeredWorkingHours).Select(a => a.reasonId.Value).IndexDistinct(k => k, v => v);
+                noStaggeredReaons = configuration.ReasonCodeAttributes.Where(a => a.reasonId.HasValue && a.attribute == ReasonCodeAttribute.NoStaggered).Select(a => a.reasonId.Value).IndexDistinct(k => k, v => v);
             }
 
 

@@ -23,9 +23,9 @@ namespace LanvoTo.Rule.Overtime
             // the same source.
             LocalizedEnum.RegisterType(new Dictionary<ReasonCodeAttribute, string>()
                 {
-                    {ReasonCodeAttribute.FOR_REGPOINT, "Gäller endast vid registreringspunkten"},
-                    {ReasonCodeAttribute.NON_ROUNDING, "Avrunda ej"},
-                    {ReasonCodeAttribute.BEFORETIME_INTERVAL, "Intervallet används ej för förskjuten tid"  },
+                    {ReasonCodeAttribute.Isolated, "Gäller endast vid registreringspunkten"},
+                    {ReasonCodeAttribute.NoRounding, "Avrunda ej"},
+                    {ReasonCodeAttribute.NoStaggered, "Intervallet används ej för förskjuten tid"  },
                 }
             );
         }
@@ -59,10 +59,10 @@ namespace LanvoTo.Rule.Overtime
                     ReasonCode2Attribute obj = r as ReasonCode2Attribute;
                     obj.dummyId = 0;
                     obj.reasonId = null;
-                    // New rows default to FOR_REGPOINT, so the attribute field never starts empty.
+                    // New rows default to Isolated, so the attribute field never starts empty.
                     // reasonId starts as null and must be chosen before saving, because the
                     // reference is not nullable.
-                    obj.attribute = ReasonCodeAttribute.FOR_REGPOINT;
+                    obj.attribute = ReasonCodeAttribute.Isolated;
                     return obj;
                 },
                 ResourceTypeName = "LanvoTo.Rule.Overtime.Base.ReasonCode2Attribute",

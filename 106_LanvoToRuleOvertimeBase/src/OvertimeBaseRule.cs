@@ -150,12 +150,7 @@ namespace LanvoTo.Rule.Overtime.Base
     {
         Isolated,
         NoRounding,
-        NoStaggered,
-        // Other names of the members above, used by 105; not written to the configuration XML.
-        [XmlIgnore] FOR_REGPOINT = Isolated,
-        [XmlIgnore] NON_ROUNDING = NoRounding,
-        [XmlIgnore] BEFORETIME_INTERVAL = NoStaggered,
-        [XmlIgnore] NoStaggeredWorkingHours = NoStaggered,
+        NoStaggered
     }
 
 
