@@ -18,10 +18,13 @@ namespace PRITANEX.Shared.Items
             Unknown,
             
             New,     
+            Secondary = New, First = New, Create = New,
             Save, 
+            Upper = Save, Commit = Save, Primary = Save, Second = Save, KeepClosed = Save, RuleConfigurationSaveGroup = Save,
             Reload,
             Add,
             Delete,
+            Destructive = Delete, Fifth = Delete,
             Custom,  
             NewCopy,
 

@@ -8,7 +8,6 @@ using PRITANEX.Localization;
 using PRITANEX.Collections;
 using LanvoTo.Rule.Base;
 using LanvoTo.Items.Rubberband;
-using LanvoTo.Items.Rules;
 using LanvoTo.WebTime.Bocif;
 
 namespace LanvoTo.Rule.Border

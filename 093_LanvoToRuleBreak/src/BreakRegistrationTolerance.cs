@@ -1,7 +1,6 @@
 using System;
 using LanvoTo.Rule.Base;
 using LanvoTo.Contracts;
-using M3.Time.DateSets;
 using LanvoTo.Bocif;
 
 namespace LanvoTo.Rule.Break

@@ -4,19 +4,13 @@ using PRITANEX.Collections;
 using PRITANEX.Localization;
 using PRITANEX.Shared.DateSet;
 
-using Zalnebex.LanvoTo.BocifIComponentControl;
 using Zalnebex.LanvoTo.Component;
 using Zalnebex.LanvoTo.ComponentBase;
-using Zalnebex.LanvoTo.Contract;
 
 using LanvoTo.Contracts;
-using LanvoTo.IComponent;
-using LanvoTo.IComponent.Rule;
 using LanvoTo.Rule.Base;
 using LanvoTo.Items;
 using LanvoTo.Items.Rubberband;
-using LanvoTo.Localization.Break;
-using LanvoTo.Localization;
 
 namespace LanvoTo.Rule.Break {
    public class BreakRuleControl : RuleControlBase {

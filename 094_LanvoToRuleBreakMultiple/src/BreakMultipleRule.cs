@@ -6,6 +6,7 @@ using LanvoTo.Contracts;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.Rule.Base;
 using LanvoTo.WebTime.Bocif;
+using Registration = LanvoTo.Contracts.Registration;
 using PRITANEX.Collections;
 using PRITANEX.Localization;
 
@@ -103,14 +104,14 @@ namespace LanvoTo.Rule.Break.Multiple {
                 // unchanged. Attendance and breaks are added only in the branches below, so they
                 // are never added twice.
                 suggestedSchedule.AddRange(
-                    workDay.List().
+                    workDay.List<EffectiveScheduleInterval>().
                     Where(e =>
                         e.IntervalSubTypeId !=
                             configuration.Header.IntervalSubTypeIdPlannedAttendance &&
                         !plannedBreakIntervals.Contains(e.IntervalSubTypeId)).ToList());
 
                 var intervals =
-                    workDay.List().
+                    workDay.List<EffectiveScheduleInterval>().
                     Where(e =>
                         e.IntervalSubTypeId ==
                             configuration.Header.IntervalSubTypeIdPlannedAttendance).ToList();
@@ -121,7 +122,7 @@ namespace LanvoTo.Rule.Break.Multiple {
                 }
 
                 var breakPeriods =
-                    workDay.List().Where(e =>
+                    workDay.List<EffectiveScheduleInterval>().Where(e =>
                         plannedBreakIntervals.Contains(e.IntervalSubTypeId)).ToList();
 
                 foreach (var b in breakPeriods) {

@@ -1,28 +1,17 @@
 using PRITANEX.Collections;
 using PRITANEX.Shared.DateSet;
 using PRITANEX.Shared.Items;
-using PRITANEX.Shared.Schedule;
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using DateTime = PRITANEX.Shared.Schedule.DateTime;
-using Date = PRITANEX.Shared.Schedule.Date;
-using Time = PRITANEX.Shared.Schedule.Time;
 
-using Rule = LanvoTo.Items.Rubberband.RuleConfigurationEditor.Rule;
 using Items = PRITANEX.Shared.Items;
-using Connections = LanvoTo.Items.Connections;
-using Specification = LanvoTo.Items.Specification;
 using Rubberband = LanvoTo.Items.Rubberband;
-using Descriptions = PRITANEX.Shared.Items.Descriptions;
 using DataSet = PRITANEX.Shared.DateSet.DateSet;
-using TimeSpan = PRITANEX.Shared.Time.TimeSpan;
-using Ref = PRITANEX.Shared.Items.ReferenceValue;
 using System.Reflection;
 using System.CodeDom;
 using System.Diagnostics;
 using LanvoTo.Rule.Base;
-using Confg = LanvoTo.Items.Rubberband.RuleConfigurationEditor;
 using LanvoTo.Items.Rubberband;
 using EnumsTxt = LanvoTo.Rule.Break.Multiple.BreakMultipleRuleEnumsTxt;
 

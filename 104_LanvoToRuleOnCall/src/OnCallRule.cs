@@ -7,6 +7,7 @@ using PRITANEX.Collections;
 using PRITANEX.Localization;
 using PRITANEX.Shared.DateSet;
 using LanvoTo.WebTime.Bocif;
+using Registration = LanvoTo.Contracts.Registration;
 
 namespace LanvoTo.Rule.OnCall
 {
