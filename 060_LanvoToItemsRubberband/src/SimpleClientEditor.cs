@@ -491,9 +491,9 @@ namespace LanvoTo.Items.Rubberband
       /// </returns>
       public ItemDescription GetItemDescription()
       {
-         // Without a default text cache there is nothing to localize. ItemDescription stays null
-         // until CreateItemDescription() has run.
-         if (object.ReferenceEquals(null, this.DefaultTextCache))
+         // Without a default text cache, or under the invariant culture (no name), there is nothing
+         // to localize. ItemDescription stays null until CreateItemDescription() has run.
+         if (object.ReferenceEquals(null, this.DefaultTextCache) || CultureInfo.CurrentUICulture.Name.Length == 0)
          {
             return this.ItemDescription;
          }
