@@ -154,7 +154,7 @@ namespace Rules.BreakOnCall.Tests
             Assert.Empty(fields.Where(f => !string.IsNullOrEmpty(f.LabelTextId) && string.IsNullOrEmpty(texts.GetString(f.LabelTextId))).Select(f => f.LabelTextId));
         }
 
-        static IRule Create(IRuleControl control, object configuration)
+        internal static IRule Create(IRuleControl control, object configuration)
         {
             StringWriter xml = new StringWriter();
             new XmlSerializer(configuration.GetType()).Serialize(xml, configuration);
