@@ -491,8 +491,9 @@ namespace LanvoTo.Items.Rubberband
       /// </returns>
       public ItemDescription GetItemDescription()
       {
-         // Without a default text cache, or under the invariant culture (no name), there is nothing
-         // to localize. ItemDescription stays null until CreateItemDescription() has run.
+         // Without a default text cache there is nothing to localize. ItemDescription stays null
+         // until CreateItemDescription() has run. The invariant culture has no name, and
+         // CreateItemDescription keeps the texts for an empty language in ItemDescription.
          if (object.ReferenceEquals(null, this.DefaultTextCache) || CultureInfo.CurrentUICulture.Name.Length == 0)
          {
             return this.ItemDescription;
