@@ -67,7 +67,7 @@ namespace LanvoTo.Rule.Break
 								// the record's identity in the editor.
 								ResourceTypeName = "LanvoTo.Rule.Break.BreakRuleInterval",
 								FieldName = "dummyId",
-								TSValueTypeName = "M3.Shared.Items.TSInt32",
+								TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
 								ValueDescription = new Int32ValueDescription { Hidden = true, IsIdentity = true }
 							},
 
@@ -76,7 +76,7 @@ namespace LanvoTo.Rule.Break
 								ResourceTypeName = "LanvoTo.Rule.Break.BreakRuleInterval",
 								FieldName = "condition",
 								FieldName_ReferenceMap = ReferenceMapCollection.NamedPeriodMap,
-								TSValueTypeName = "M3.Shared.Items.TSDateSet",
+								TSValueTypeName = "PRITANEX.Shared.Items.TSDateSet",
 								ValueDescription =
 									new DateSetValueDescription
 									{
@@ -93,7 +93,7 @@ namespace LanvoTo.Rule.Break
 								ResourceTypeName = "LanvoTo.Rule.Break.BreakRuleInterval",
 								FieldName = "IntervalSubTypeIdPlannedAttendance",
 								FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-								TSValueTypeName = "M3.Shared.Items.TSRef",
+								TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
 
 								ValueDescription = new ReferenceValueDescription
 								{

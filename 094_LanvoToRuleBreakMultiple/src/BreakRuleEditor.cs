@@ -95,7 +95,7 @@ namespace LanvoTo.Rule.Break.Multiple
                                 // sets it to 1.
                                 ResourceTypeName = "LanvoTo.Rule.Break.Multiple.BreakMultipleRuleConfiguration" ,
                                 FieldName = "dummyId",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription()
                                 {
                                     Hidden = true,
@@ -106,7 +106,7 @@ namespace LanvoTo.Rule.Break.Multiple
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Break.Multiple.BreakMultipleRuleConfiguration" ,
                                 FieldName = "Header.Description",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new PRITANEX.Shared.Items.StringValueDescription()
                                 {
                                     Label = "Beskrivning",
@@ -124,7 +124,7 @@ namespace LanvoTo.Rule.Break.Multiple
                                 ResourceTypeName = "LanvoTo.Rule.Break.Multiple.BreakMultipleRuleConfiguration" ,
                                 FieldName = "Header.IntervalSubTypeIdPlannedAttendance",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Label = "Schemaintervall planerad närvaro",
@@ -144,7 +144,7 @@ namespace LanvoTo.Rule.Break.Multiple
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Break.Multiple.BreakMultipleRuleConfiguration" ,
                                 FieldName = "Intervals",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "Intervals",
                                 GetChildValues = r =>
                                 {
@@ -170,7 +170,7 @@ namespace LanvoTo.Rule.Break.Multiple
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Break.Multiple.BreakMultipleRuleConfiguration" ,
                                 FieldName = "BreakSettings",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "BreakSettings",
                                 GetChildValues = r =>
                                 {

@@ -44,7 +44,7 @@ namespace LanvoTo.Rule.Break.Multiple
                                 // business meaning and is never shown to the user.
                                 ResourceTypeName="LanvoTo.Rule.Break.Multiple.BreakMultipleRuleInterval",
                                 FieldName="dummyId",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new PRITANEX.Shared.Items.Int32ValueDescription()
                                 {
                                     Hidden = true,
@@ -56,7 +56,7 @@ namespace LanvoTo.Rule.Break.Multiple
                                 ResourceTypeName="LanvoTo.Rule.Break.Multiple.BreakMultipleRuleInterval",
                                 FieldName="condition",
                                 FieldName_ReferenceMap = ReferenceMapCollection.NamedPeriodMap,
-                                TSValueTypeName = "M3.Shared.Items.TSDateSet",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSDateSet",
                                 ValueDescription = new PRITANEX.Shared.Items.DateSetValueDescription
                                 {
                                     Label="Datumregel",
@@ -71,7 +71,7 @@ namespace LanvoTo.Rule.Break.Multiple
                                 ResourceTypeName="LanvoTo.Rule.Break.Multiple.BreakMultipleRuleInterval",
                                 FieldName="IntervalSubTypeIdPlannedAttendance",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new PRITANEX.Shared.Items.ReferenceValueDescription
                                 {
                                     Label="Intervall",

@@ -99,7 +99,7 @@ namespace LanvoTo.Rule.OnCall
 			                              						            				ResourceTypeName =
 			                              						            					"LanvoTo.Rule.OnCall.OnCallRuleConfiguration",
 			                              						            				FieldName = "dummyId",
-			                              						            				TSValueTypeName = "M3.Shared.Items.TSInt32",
+			                              						            				TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
 			                              						            				ValueDescription =
 			                              						            					new Int32ValueDescription
 			                              						            						{Hidden = true, IsIdentity = true}
@@ -111,7 +111,7 @@ namespace LanvoTo.Rule.OnCall
 			                              						            				FieldName =
 			                              						            					"Header.Description",
 			                              						            				TSValueTypeName =
-			                              						            					"M3.Shared.Items.TSString",
+			                              						            					"PRITANEX.Shared.Items.TSString",
 			                              						            				ValueDescription =
 			                              						            					new
 			                              						            						StringValueDescription
@@ -148,7 +148,7 @@ namespace LanvoTo.Rule.OnCall
 			                              						            					ReferenceMapCollection.
 			                              						            					ScheduleIntervalTypeMap,
 			                              						            				TSValueTypeName =
-			                              						            					"M3.Shared.Items.TSRef",
+			                              						            					"PRITANEX.Shared.Items.TSRef",
 			                              						            				ValueDescription =
 			                              						            					new
 			                              						            						ReferenceValueDescription
@@ -194,7 +194,7 @@ namespace LanvoTo.Rule.OnCall
 			                              						            				FieldName =
 			                              						            					"Intervals",
 			                              						            				TSValueTypeName =
-			                              						            					"M3.Shared.Items.TSItemList",
+			                              						            					"PRITANEX.Shared.Items.TSItemList",
 			                              						            				KeyValueList =
 			                              						            					"Intervals",
 			                              						            				GetChildValues = delegate(object r)
@@ -240,7 +240,7 @@ namespace LanvoTo.Rule.OnCall
 			                              						            				FieldName =
 			                              						            					"DisqualifyingIntervals",
 			                              						            				TSValueTypeName =
-			                              						            					"M3.Shared.Items.TSItemList",
+			                              						            					"PRITANEX.Shared.Items.TSItemList",
 			                              						            				KeyValueList =
 			                              						            					"DisqualifyingIntervals",
 			                              						            				GetChildValues = delegate(object r)

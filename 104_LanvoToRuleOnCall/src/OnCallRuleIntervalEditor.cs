@@ -68,7 +68,7 @@ namespace LanvoTo.Rule.OnCall
 			                              						            				ResourceTypeName =
 			                              						            					"LanvoTo.Rule.OnCall.OnCallRuleInterval",
 			                              						            				FieldName = "dummyId",
-			                              						            				TSValueTypeName = "M3.Shared.Items.TSInt32",
+			                              						            				TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
 			                              						            				ValueDescription =
 			                              						            					new Int32ValueDescription
 			                              						            						{Hidden = true, IsIdentity = true}
@@ -82,7 +82,7 @@ namespace LanvoTo.Rule.OnCall
 			                              						            					ReferenceMapCollection.
 			                              						            					ScheduleIntervalTypeMap,
 			                              						            				TSValueTypeName =
-			                              						            					"M3.Shared.Items.TSRef",
+			                              						            					"PRITANEX.Shared.Items.TSRef",
 			                              						            				ValueDescription =
 			                              						            					new
 			                              						            						ReferenceValueDescription

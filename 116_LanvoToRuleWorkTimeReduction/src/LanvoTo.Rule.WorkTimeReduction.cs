@@ -49,7 +49,7 @@ namespace LanvoTo.Rule.WorkTimeReduction
                             new SimpleClientEditorFieldDescription { 
                                 ResourceTypeName = "LanvoTo.Rule.WorkTimeReduction.WorkTimeReductionRuleConfiguration",
                                 FieldName = "dummyId",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription { 
                                     Hidden = true,
                                     IsIdentity = true
@@ -58,7 +58,7 @@ namespace LanvoTo.Rule.WorkTimeReduction
                             new SimpleClientEditorFieldDescription { 
                                 ResourceTypeName = "LanvoTo.Rule.WorkTimeReduction.WorkTimeReductionRuleConfiguration",
                                 FieldName = "Header.Description",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription { 
                                     Label = "Beskrivning",
                                     MaxLen = 0x400,
@@ -72,7 +72,7 @@ namespace LanvoTo.Rule.WorkTimeReduction
                             new SimpleClientEditorFieldDescription { 
                                 ResourceTypeName = "LanvoTo.Rule.WorkTimeReduction.WorkTimeReductionRuleConfiguration",
                                 FieldName = "Header.timeReductionXMLCoded",
-                                TSValueTypeName = "M3.Shared.Items.TSTimeSpan",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSTimeSpan",
                                 ValueDescription = new PRITANEX.Shared.Items.TimeSpanValueDescription { 
                                     Label = "Arbetstidsförkortning per period",
                                     Min = new TSTimeSpan(TimeSpan.FromHours(0.0)),
@@ -85,7 +85,7 @@ namespace LanvoTo.Rule.WorkTimeReduction
                             new SimpleClientEditorFieldDescription { 
                                 ResourceTypeName = "LanvoTo.Rule.WorkTimeReduction.WorkTimeReductionRuleConfiguration",
                                 FieldName = "Header.periodLengthXMLCoded",
-                                TSValueTypeName = "M3.Shared.Items.TSTimeSpan",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSTimeSpan",
                                 ValueDescription = new PRITANEX.Shared.Items.TimeSpanValueDescription { 
                                     Label = "Period längd",
                                     Min = new TSTimeSpan(TimeSpan.FromHours(0.0)),
@@ -99,7 +99,7 @@ namespace LanvoTo.Rule.WorkTimeReduction
                                 ResourceTypeName = "LanvoTo.Rule.WorkTimeReduction.WorkTimeReductionRuleConfiguration",
                                 FieldName = "Header.IntervalSubTypeIdReferenceHours",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription { 
                                     Label = "Schemaintervall för arbetstidsförkortnings grundande tid",
                                     One2Many = true,
@@ -114,7 +114,7 @@ namespace LanvoTo.Rule.WorkTimeReduction
                                 ResourceTypeName = "LanvoTo.Rule.WorkTimeReduction.WorkTimeReductionRuleConfiguration",
                                 FieldName = "Header.IntervalSubTypeIdQualifyingHours",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription { 
                                     Label = "Schemaintervall för arbetad tid som ger arbetstidsförkortning",
                                     One2Many = true,
@@ -129,7 +129,7 @@ namespace LanvoTo.Rule.WorkTimeReduction
                                 ResourceTypeName = "LanvoTo.Rule.WorkTimeReduction.WorkTimeReductionRuleConfiguration",
                                 FieldName = "Header.IntervalSubTypeIdReusltingHours",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription { 
                                     Label = "Utfallen arbetstidsförkortning",
                                     One2Many = true,
