@@ -9,6 +9,8 @@ using LanvoTo.CalcEngine.Base;
 using LanvoTo.Contracts;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.WebTime.Bocif;
+using ActivityProgress = LanvoTo.Contracts.ActivityProgress;
+using AccountTransaction = LanvoTo.Contracts.AccountTransaction;
 
 namespace LanvoTo.CalcEngine.Basic
 {
@@ -48,6 +50,10 @@ namespace LanvoTo.CalcEngine.Basic
       }
 
       ReferenceMapCollection referenceMaps = ReferenceMapCollection.Create(this.config.References);
+
+      // The default configuration leaves this list null as well; it is normalised to empty the same way.
+      if (this.configuration.scheduleInterval2AccountReference == null)
+        this.configuration.scheduleInterval2AccountReference = new BasicCalcEngineScheduelInterval2AccountReference[] { };
 
       foreach(BasicCalcEngineScheduelInterval2AccountReference sr in this.configuration.scheduleInterval2AccountReference)
       {
