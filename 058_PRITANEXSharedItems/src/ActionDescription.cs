@@ -19,10 +19,9 @@ namespace PRITANEX.Shared.Items
             
             New,     
             Secondary = New, First = New, Create = New,
-            Save, 
-            Upper = Save, Commit = Save, Primary = Save, Second = Save, KeepClosed = Save, RuleConfigurationSaveGroup = Save,
             NewEmpty = New,
             Save, 
+            Upper = Save, Commit = Save, Primary = Save, Second = Save, KeepClosed = Save, RuleConfigurationSaveGroup = Save,
             SaveAndClose = Save,
             Reload,
             Open = Reload,

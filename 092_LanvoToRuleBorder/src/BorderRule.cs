@@ -92,7 +92,7 @@ namespace LanvoTo.Rule.Border
                 Start = e.D0,
                 End = e.D1,
                 IntervalSubTypeId = (int)configuration.Header.IntervalSubTypeIdBorder,
-                IntervalStandardTypeId = GetScheduleStandardIntervalTypeId(ScheduleStandardIntervalType.Beraknad_arbetstid),
+                IntervalStandardTypeId = GetScheduleStandardIntervalTypeId(ScheduleStandardIntervalType.AccountingPeriodBorder),
                 ResourceMembershipId = resourceMemberShipId,                
             }));
 

@@ -156,7 +156,7 @@ namespace LanvoTo.Rule.OnCall
                                         Start = intToAdd.D0,
                                         End = intToAdd.D1,
                                         IntervalSubTypeId = e.IntervalSubTypeId,
-                                        IntervalStandardTypeId = (Int32)ScheduleStandardIntervalType.Work,
+                                        IntervalStandardTypeId = (Int32)ScheduleStandardIntervalType.Attendence,
                                         ResourceMembershipId = rm,
                                     });
                             }

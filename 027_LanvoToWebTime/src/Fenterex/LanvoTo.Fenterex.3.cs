@@ -15,10 +15,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Attendence")]
         Attendence,
         
-        /// <remarks>Another name of Attendence (planned work), used by the on-call rule (104).</remarks>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        Work = Attendence,
-        
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Offsite")]
         Offsite,
@@ -110,10 +106,6 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("AccountingPeriodBorder")]
         AccountingPeriodBorder,
-        
-        /// <remarks>Another name of AccountingPeriodBorder, used by the border rule (092).</remarks>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        Beraknad_arbetstid = AccountingPeriodBorder,
         
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("ResultingAccountIntervals")]
