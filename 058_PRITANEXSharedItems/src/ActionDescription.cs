@@ -28,7 +28,19 @@ namespace PRITANEX.Shared.Items
             Print,
             PrintPreview,
 
-            ShowHide
+            ShowHide,
+            // Names the rule editors 084-090 use, by their action labels ("Spara", "Ny", "Ta bort").
+            Regular = Save,
+            save = Save,
+            Ok = Save,
+            LocalDataManage = Save,
+            PrimaryMaster = Save,
+            Action_Group_Save = Save,
+            Store = Save,
+            action = Save,
+            CreateNew = New,
+            Reset = New,
+            CreateNewDelete = Delete,
         }
 
 

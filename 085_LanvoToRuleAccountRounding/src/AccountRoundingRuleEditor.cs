@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using LanvoTo.Items.Rubberband;
 using PRITANEX.Shared.Items;
-using System.Drawing.Drawing2D;
-using M3.EntryPoint.Clients.Windows.Controls.Items;
 
 namespace LanvoTo.Rule.Account.Rounding
 {

@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
-using LanvoTo.Bocif.CanteenTimeContract;
 using LanvoTo.Contracts;
 using LanvoTo.Rule.Base;
-using LanvoTo.Items.DeviationCause;
 using PRITANEX.Collections;
 using LanvoTo.Items.Rubberband;
-using LanvoTo.Rule.Flextime;
 using LanvoTo.WebTime.Bocif;
+using AccountTransaction = LanvoTo.Contracts.AccountTransaction;
 
 namespace LanvoTo.Rule.Account.Rounding
 {

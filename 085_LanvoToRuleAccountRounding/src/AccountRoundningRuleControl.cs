@@ -1,6 +1,4 @@
 using System;
-using LanvoTo.Rule.Flextime;
-using LanvoTo.Rule.FlexTime;
 
 using Zalnebex.LanvoTo.Component;
 using LanvoTo.Contracts;

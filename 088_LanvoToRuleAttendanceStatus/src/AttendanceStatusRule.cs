@@ -4,7 +4,7 @@ using LanvoTo.Contracts;
 using LanvoTo.Items.Rubberband;
 using PRITANEX.Localization;
 using LanvoTo.Rule.Base;
-using LanvoTo.WebTime.Bocif;
+using ScheduleStandardIntervalType = LanvoTo.WebTime.Bocif.ScheduleStandardIntervalType;
 using PRITANEX.Collections;
 using PRITANEX.Shared.DateSet;
 

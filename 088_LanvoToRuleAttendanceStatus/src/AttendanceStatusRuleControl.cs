@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using Zalnebex.LanvoTo.Component;
 using Zalnebex.LanvoTo.ComponentBase;
 using PRITANEX.Collections;
-using PRITANEX.Localization.Base;
-using PRITANEX.Shared.Base;
 using PRITANEX.Shared.Items;
 using LanvoTo.Contracts;
 using LanvoTo.Items.Rubberband;

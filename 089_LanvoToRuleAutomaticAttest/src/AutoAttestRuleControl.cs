@@ -8,7 +8,7 @@ using System.ComponentModel;
 using System.Resources;
 using Zalnebex.LanvoTo.ComponentBase;
 using Zalnebex.LanvoTo.Component;
-using Zalnebex.LanvoTo.Component.LogObject;
+using static Zalnebex.LanvoTo.Component.LogObject;
 
 namespace LanvoTo.Rule.Automatic.Attest
 {

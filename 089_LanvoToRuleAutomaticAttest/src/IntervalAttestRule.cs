@@ -1,10 +1,6 @@
-using PRITANEX.Shared.Evaluators;
 using PRITANEX.Shared.Items;
-using PRITANEX.Shared.Extensions;
-using Contracts = LanvoTo.Contracts.Base;
 using Rule = LanvoTo.Rule.Base;
 using LanvoTo.Contracts;
-using PRITANEX.Shared.Items.Base;
 using Item = LanvoTo.Items.Rubberband;
 
 

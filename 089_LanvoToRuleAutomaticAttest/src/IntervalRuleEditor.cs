@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Item = LanvoTo.Items.Rubberband;
-using PRITANEX.Shared.Items.Base;
 using PRITANEX.Shared.Items;
-using PRITANEX.Shared.Utils;
 
 
 namespace LanvoTo.Rule.Automatic.Attest

@@ -9,6 +9,8 @@ using LanvoTo.Items.Rubberband;
 
 namespace LanvoTo.Rule.Automatic.Registration
 {
+    using Registration = LanvoTo.Contracts.Registration;
+
     public class AutomaticRegistrationRule : BaseRule, IRule
     {
         #region Fields
