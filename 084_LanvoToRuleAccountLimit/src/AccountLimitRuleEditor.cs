@@ -80,7 +80,7 @@ namespace LanvoTo.Rule.Account.Limit
                         ToolTip = "Den här regeln kontroller ett kontos värde mot ett max- eller min-värde.", 
                         Collapsed = false,
                         FieldList = new List<SimpleClientEditorFieldDescription>{
-                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName="dummyId", TSValueTypeName="M3.Shared.Items.TSInt32", 
+                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName="dummyId", TSValueTypeName="PRITANEX.Shared.Items.TSInt32", 
                                 ValueDescription=new Int32ValueDescription() { Hidden=true, IsIdentity=true } },
                             new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.Description",  TSValueTypeName = typeof(TSString).FullName, 
                                 ValueDescription=new StringValueDescription() {
@@ -93,7 +93,7 @@ namespace LanvoTo.Rule.Account.Limit
                                     ToolTipTextId = "Text_Editor_AccountLimitRuleConfiguration_Header_Description_ToolTip"
                                 }
                             },
-                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.accountToLimit", FieldName_ReferenceMap=ReferenceMapCollection.AccountMap, TSValueTypeName = "M3.Shared.Items.TSRef", 
+                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.accountToLimit", FieldName_ReferenceMap=ReferenceMapCollection.AccountMap, TSValueTypeName = "PRITANEX.Shared.Items.TSRef", 
                                 ValueDescription=new ReferenceValueDescription() {
                                     Label = "Konto att kontrollera",
                                     One2Many = true,
@@ -104,7 +104,7 @@ namespace LanvoTo.Rule.Account.Limit
                                     ToolTipTextId = "Text_Editor_AccountLimitRuleConfiguration_Header_AccountToLimit_ToolTip"
                                 }
                             },
-                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.maxLimit", TSValueTypeName = "M3.Shared.Items.TSBool", 
+                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.maxLimit", TSValueTypeName = "PRITANEX.Shared.Items.TSBool", 
                                 ValueDescription=new BoolValueDescription() {
                                     Label = "Gränsvärde är det maximala tillåtna värdet.",
                                     ToolTip = "Om vald anger gränsvärde det maximalt tillåtna värdet, annars anger gränsvärdet det minsta tillåtna värdet.",
@@ -113,7 +113,7 @@ namespace LanvoTo.Rule.Account.Limit
                                     ToolTipTextId = "Text_Editor_AccountLimitRuleConfiguration_Header_MaxLimit_ToolTip"
                                 }
                             },
-                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.limitXmlCoded", TSValueTypeName = "M3.Shared.Items.TSTimeSpan", 
+                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.limitXmlCoded", TSValueTypeName = "PRITANEX.Shared.Items.TSTimeSpan", 
                                 ValueDescription=new TimeSpanValueDescription() {
                                     Label = "Gränsvärde",
                                     Nullable = false,
@@ -123,7 +123,7 @@ namespace LanvoTo.Rule.Account.Limit
                                     ToolTipTextId = "Text_Editor_AccountLimitRuleConfiguration_Header_LimitXmlCoded_ToolTip"
                                 }
                             },
-                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.transferAccount", FieldName_ReferenceMap=ReferenceMapCollection.AccountMap, TSValueTypeName = "M3.Shared.Items.TSRef", 
+                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.transferAccount", FieldName_ReferenceMap=ReferenceMapCollection.AccountMap, TSValueTypeName = "PRITANEX.Shared.Items.TSRef", 
                                 ValueDescription=new ReferenceValueDescription() {
                                     Label = "Avrundningskonto (absolutbelopp)",
                                     Nullable=true,
@@ -135,7 +135,7 @@ namespace LanvoTo.Rule.Account.Limit
                                     ToolTipTextId = "Text_Editor_AccountLimitRuleConfiguration_Header_TransferAccount_ToolTip"
                                 }
                             },
-                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.diffAccount", FieldName_ReferenceMap=ReferenceMapCollection.AccountMap, TSValueTypeName = "M3.Shared.Items.TSRef", 
+                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.diffAccount", FieldName_ReferenceMap=ReferenceMapCollection.AccountMap, TSValueTypeName = "PRITANEX.Shared.Items.TSRef", 
                                 ValueDescription=new ReferenceValueDescription() {
                                     Label = "Avrundningskonto (med tecken)",
                                     Nullable=true,
@@ -147,7 +147,7 @@ namespace LanvoTo.Rule.Account.Limit
                                     ToolTipTextId = "Text_Editor_AccountLimitRuleConfiguration_Header_DiffAccount_ToolTip"
                                 }
                             },
-                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.IntervalSubTypeIdBorder", FieldName_ReferenceMap=ReferenceMapCollection.ScheduleIntervalTypeMap, TSValueTypeName = "M3.Shared.Items.TSRef", 
+                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.IntervalSubTypeIdBorder", FieldName_ReferenceMap=ReferenceMapCollection.ScheduleIntervalTypeMap, TSValueTypeName = "PRITANEX.Shared.Items.TSRef", 
                                 ValueDescription=new ReferenceValueDescription() {
                                     Label = "Schemintervall för avstämingspunkt",
                                     One2Many = true,
@@ -159,7 +159,7 @@ namespace LanvoTo.Rule.Account.Limit
                                     ToolTipTextId = "Text_Editor_AccountLimitRuleConfiguration_Header_IntervalSubTypeIdBorder_ToolTip"
                                 }
                             },
-                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.generateWarning", TSValueTypeName = "M3.Shared.Items.TSBool", 
+                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.generateWarning", TSValueTypeName = "PRITANEX.Shared.Items.TSBool", 
                                 ValueDescription=new BoolValueDescription() {
                                     Label = "Överföring måste godkännas",
                                     Default = new TSBool(false),
@@ -167,7 +167,7 @@ namespace LanvoTo.Rule.Account.Limit
                                     ToolTipTextId = "Text_Editor_AccountLimitRuleConfiguration_Header_GenerateWarning_ToolTip"
                                 }
                             },
-                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.calcOrder", TSValueTypeName = "M3.Shared.Items.TSInt32", 
+                            new SimpleClientEditorFieldDescription{ResourceTypeName = typeof(AccountLimitRuleConfiguration).FullName, FieldName = "Header.calcOrder", TSValueTypeName = "PRITANEX.Shared.Items.TSInt32", 
                                 ValueDescription=new Int32ValueDescription() { 
                                     Label = "Beräkningsordning",
                                     ToolTip = "Anger i vilken ordning som de olika reglerna skall behandlas, lägre värde behandlas före högre värde.",

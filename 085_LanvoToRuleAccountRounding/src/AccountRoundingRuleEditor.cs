@@ -78,21 +78,21 @@ namespace LanvoTo.Rule.Account.Rounding
                                 // 1.
                                 ResourceTypeName = "LanvoTo.Rule.Account.Rounding.AccountRoundingRuleConfiguration",
                                 FieldName = "dummyId",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription =  new Int32ValueDescription{Hidden = true, IsIdentity = true}
                             },
                              new SimpleClientEditorFieldDescription
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Account.Rounding.AccountRoundingRuleConfiguration",
                                 FieldName = "Header.Description",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription =  new StringValueDescription{Label = "Beskrivning", MaxLen = 1024, MinLen=0, Nullable=true, ToolTip="Skriv en text som ger bra stöd för minnet!"}
                             }, 
                              new SimpleClientEditorFieldDescription
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Account.Rounding.AccountRoundingRuleConfiguration",
                                 FieldName = "Header.operation",
-                                TSValueTypeName = "M3.Shared.Items.TSEnum",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSEnum",
                                 ValueDescription =  new EnumValueDescription{Label="Ange operation",ToolTip="Används för att tala om hur resultatkontot skall avrundas.", Default=LocalizedEnum.GetName(AccountRoundingOperation.RoundMinutesNearast),Values=new List<string>(LocalizedEnum.GetNames(typeof(AccountRoundingOperation)))}
                             }, 
                             new SimpleClientEditorFieldDescription
@@ -100,14 +100,14 @@ namespace LanvoTo.Rule.Account.Rounding
                                 ResourceTypeName = "LanvoTo.Rule.Account.Rounding.AccountRoundingRuleConfiguration",
                                 FieldName = "Header.accountToRoundOff",
                                 FieldName_ReferenceMap = ReferenceMapCollection.AccountMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription =  new ReferenceValueDescription { Label="Konto att avrunda", One2Many = true, Predicate = new PredicateCollection(new Relation[] { new Relation("Header.accountToRoundOff", "Id") }),ToolTip="Anger vilket konto som skall avrundas.", Uri="LanvoTo.zalnebex.se/RubberBand/TimeAccountRegister"}
                             },
                              new SimpleClientEditorFieldDescription
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Account.Rounding.AccountRoundingRuleConfiguration",
                                 FieldName = "Header.minutesToRoundTo",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription =  new Int32ValueDescription{Label="Minut att avrunda till", Default=0,ToolTip="Anger den minut som värdet skall avrundas till.", Max=100000, Min=0}
                             },
                              new SimpleClientEditorFieldDescription
@@ -115,7 +115,7 @@ namespace LanvoTo.Rule.Account.Rounding
                                 ResourceTypeName = "LanvoTo.Rule.Account.Rounding.AccountRoundingRuleConfiguration",
                                 FieldName = "Header.transferAccount",
                                 FieldName_ReferenceMap = ReferenceMapCollection.AccountMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription =  new ReferenceValueDescription {Label="Avrundningskonto (absolutbelopp)", One2Many = true, Predicate = new PredicateCollection(new Relation[] { new Relation("Header.transferAccount", "Id") }),ToolTip="Om ett konto anges här kommer det överskjutande eller underskjutande absolutbeloppet av värdet att överförs till här angivet konto.", Uri="LanvoTo.zalnebex.se/RubberBand/TimeAccountRegister", Nullable = true}
                             },
                              new SimpleClientEditorFieldDescription
@@ -123,7 +123,7 @@ namespace LanvoTo.Rule.Account.Rounding
                                 ResourceTypeName = "LanvoTo.Rule.Account.Rounding.AccountRoundingRuleConfiguration",
                                 FieldName = "Header.diffAccount",
                                 FieldName_ReferenceMap = ReferenceMapCollection.AccountMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription =  new ReferenceValueDescription {Label="Avrundningskonto (med tecken)", One2Many = true, Predicate = new PredicateCollection(new Relation[] { new Relation("Header.diffAccount", "Id") }),ToolTip="Om ett konto anges här kommer det överskjutande eller underskjutande värdet att överförs till här angivet konto.", Uri="LanvoTo.zalnebex.se/RubberBand/TimeAccountRegister", Nullable = true}
                             },
                              new SimpleClientEditorFieldDescription
@@ -131,14 +131,14 @@ namespace LanvoTo.Rule.Account.Rounding
                                 ResourceTypeName = "LanvoTo.Rule.Account.Rounding.AccountRoundingRuleConfiguration",
                                 FieldName = "Header.IntervalSubTypeIdBorder",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription =  new ReferenceValueDescription {Label="Schemintervall för avstämingspunkt", One2Many = true, Predicate = new PredicateCollection(new Relation[] { new Relation("Header.IntervalSubTypeIdBorder", "Id") }),ToolTip="Anger schemaintervall för avstämningspunkt", Uri="LanvoTo.zalnebex.se/RubberBand/ScheduleIntervalType", Nullable = true}
                             },
                              new SimpleClientEditorFieldDescription
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Account.Rounding.AccountRoundingRuleConfiguration",
                                 FieldName = "Header.calcOrder",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription =  new Int32ValueDescription{Label = "Beräkningsordning", Default = 0, ToolTip="Anger i vilken ordning som de olika reglerna skall behandlas, lägre värde behandlas före högre värde.", Max=100000, Min=0}
                              }
                         }

@@ -105,7 +105,7 @@ namespace LanvoTo.Rule.AccountCoding
                                 // configuration needs an identity value; new items get 1.
                                 ResourceTypeName = typeof(AccountCodingRuleConfiguration).FullName,
                                 FieldName = "dummyId",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription()
                                 {
                                     Hidden = true,
@@ -116,7 +116,7 @@ namespace LanvoTo.Rule.AccountCoding
                             {
                                 ResourceTypeName = typeof(AccountCodingRuleConfiguration).FullName,
                                 FieldName = "Header.Description",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription()
                                 {
                                     Label = "Beskrivning",
@@ -133,7 +133,7 @@ namespace LanvoTo.Rule.AccountCoding
                                 ResourceTypeName = typeof(AccountCodingRuleConfiguration).FullName,
                                 FieldName = "Header.resultAccountId",
                                 FieldName_ReferenceMap = ReferenceMapCollection.AccountMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Label = "Resultat konto",
@@ -149,7 +149,7 @@ namespace LanvoTo.Rule.AccountCoding
                             {
                                 ResourceTypeName = typeof(AccountCodingRuleConfiguration).FullName,
                                 FieldName = "Header.addResultAccountIfNotZero",
-                                TSValueTypeName = "M3.Shared.Items.TSBool",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                 ValueDescription = new BoolValueDescription()
                                 {
                                     Label = "Lägg till resultatkontot om skiljt från 0",
@@ -164,7 +164,7 @@ namespace LanvoTo.Rule.AccountCoding
                                 ResourceTypeName = typeof(AccountCodingRuleConfiguration).FullName,
                                 FieldName = "Header.ruleActivatingRegistrationReasonCode",
                                 FieldName_ReferenceMap = ReferenceMapCollection.RegistrationReasonMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Label = "Orsakskod som aktiverar regeln",
@@ -181,7 +181,7 @@ namespace LanvoTo.Rule.AccountCoding
                             {
                                 ResourceTypeName = typeof(AccountCodingRuleConfiguration).FullName,
                                 FieldName = "Header.operation",
-                                TSValueTypeName = "M3.Shared.Items.TSEnum",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSEnum",
                                 ValueDescription = new EnumValueDescription()
                                 {
                                     Label = "Ange operation",
@@ -197,7 +197,7 @@ namespace LanvoTo.Rule.AccountCoding
                             {
                                 ResourceTypeName = typeof(AccountCodingRuleConfiguration).FullName,
                                 FieldName = "Header.startBorderValueXMLCoded",
-                                TSValueTypeName = "M3.Shared.Items.TSTimeSpan",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSTimeSpan",
                                 ValueDescription = new TimeSpanValueDescription()
                                 {
                                     Label = "Gränsvärde för resultatkontots startvärde",
@@ -212,7 +212,7 @@ namespace LanvoTo.Rule.AccountCoding
                             {
                                 ResourceTypeName = typeof(AccountCodingRuleConfiguration).FullName,
                                 FieldName = "Header.borderValueXMLCoded",
-                                TSValueTypeName = "M3.Shared.Items.TSTimeSpan",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSTimeSpan",
                                 ValueDescription = new TimeSpanValueDescription()
                                 {
                                     Label = "Gränsvärde för omkontering",
@@ -227,7 +227,7 @@ namespace LanvoTo.Rule.AccountCoding
                             {
                                 ResourceTypeName = typeof(AccountCodingRuleConfiguration).FullName,
                                 FieldName = "Header.accountCodingOrder",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription()
                                 {
                                     Label = "Beräkningsordning",
@@ -243,7 +243,7 @@ namespace LanvoTo.Rule.AccountCoding
                             {
                                 ResourceTypeName = typeof(AccountCodingRuleConfiguration).FullName,
                                 FieldName = "terms",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "terms",
                                 GetChildValues = new GetChildValues((object r) =>
                                 {

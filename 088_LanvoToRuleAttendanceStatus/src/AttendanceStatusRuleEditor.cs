@@ -87,7 +87,7 @@ namespace LanvoTo.Rule.Attendance.Status
                                                                              // has a key for the single configuration item.
                                                                              ResourceTypeName = typeof(AttendanceStatusRuleConfiguration).FullName,
                                                                              FieldName = "dummyId",
-                                                                             TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                                                             TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                                                              ValueDescription = new Int32ValueDescription
                                                                                                     {
                                                                                                         Hidden = true, IsIdentity = true
@@ -97,7 +97,7 @@ namespace LanvoTo.Rule.Attendance.Status
                                                                          {
                                                                              ResourceTypeName = typeof(AttendanceStatusRuleConfiguration).FullName,
                                                                              FieldName = "Header.Description",
-                                                                             TSValueTypeName = "M3.Shared.Items.TSString",
+                                                                             TSValueTypeName = "PRITANEX.Shared.Items.TSString",
 
                                                                              ValueDescription = new StringValueDescription
                                                                                                     {
@@ -118,7 +118,7 @@ namespace LanvoTo.Rule.Attendance.Status
                                                                              FieldName =
                                                                                  "Header.IntervalSubTypeIdPlannedAttendance",
                                                                              FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                                                             TSValueTypeName = "M3.Shared.Items.TSRef",
+                                                                             TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                                                              ValueDescription = new ReferenceValueDescription
                                                                                                     {
                                                                                                         Label =
@@ -138,7 +138,7 @@ namespace LanvoTo.Rule.Attendance.Status
                                                                          {
                                                                              ResourceTypeName = typeof(AttendanceStatusRuleConfiguration).FullName,
                                                                              FieldName = "intervalsubtype2AttendanceStatus",
-                                                                             TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                                                             TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                                                              KeyValueList="intervalsubtype2AttendanceStatus",
                                                                              GetChildValues =
                                                                                  (r) =>

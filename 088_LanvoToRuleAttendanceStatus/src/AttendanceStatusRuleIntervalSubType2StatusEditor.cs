@@ -69,7 +69,7 @@ namespace LanvoTo.Rule.Attendance.Status
                                                                                         // not edit.
                                                                                         ResourceTypeName = typeof (IntervalSubType2AttendanceStatus).FullName,
                                                                                         FieldName = "dummyId",
-                                                                                        TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                                                                        TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                                                                         ValueDescription = new Int32ValueDescription
                                                                                                                {
                                                                                                                    Hidden = true, IsIdentity = true
@@ -81,7 +81,7 @@ namespace LanvoTo.Rule.Attendance.Status
                                                                                         ResourceTypeName = typeof (IntervalSubType2AttendanceStatus).FullName,
                                                                                         FieldName = "IntervalSubTypeId",
                                                                                         FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                                                                        TSValueTypeName = "M3.Shared.Items.TSRef",
+                                                                                        TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                                                                         ValueDescription = new ReferenceValueDescription
                                                                                                                {
                                                                                                                    Label = "Schemaintervall",
@@ -101,7 +101,7 @@ namespace LanvoTo.Rule.Attendance.Status
                                                                                     {
                                                                                         ResourceTypeName = typeof (IntervalSubType2AttendanceStatus).FullName,
                                                                                         FieldName = "Status",
-                                                                                        TSValueTypeName = "M3.Shared.Items.TSEnum",
+                                                                                        TSValueTypeName = "PRITANEX.Shared.Items.TSEnum",
 
                                                                                         ValueDescription =
                                                                                             new EnumValueDescription

@@ -58,7 +58,7 @@ namespace LanvoTo.Rule.Automatic.Attest
                                 // defaults set dummyId.
                                 ResourceTypeName = "LanvoTo.Rule.Automatic.Attest.RuleConfiguration",
 								FieldName = "dummyId",
-								TSValueTypeName = "M3.Shared.Items.TSInt32",
+								TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
 
 								ValueDescription = new Int32ValueDescription { Hidden = true,  IsIdentity = true }
 							},
@@ -67,7 +67,7 @@ namespace LanvoTo.Rule.Automatic.Attest
 							{
                                 ResourceTypeName = "LanvoTo.Rule.Automatic.Attest.RuleConfiguration",
 								FieldName = "Header.Description",
-								TSValueTypeName = "M3.Shared.Items.TSString",										
+								TSValueTypeName = "PRITANEX.Shared.Items.TSString",										
 
 								ValueDescription = new StringValueDescription ()
 								{
@@ -87,7 +87,7 @@ namespace LanvoTo.Rule.Automatic.Attest
 							{
                                 ResourceTypeName = "LanvoTo.Rule.Automatic.Attest.RuleConfiguration",
 								FieldName = "IntervalRules",
-								TSValueTypeName = "M3.Shared.Items.TSItemList",
+								TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
 
 								KeyValueList = "IntervalRules" ,
 

@@ -73,7 +73,7 @@ namespace LanvoTo.Rule.Automatic.Attest
                                 // bind to IntervalRule members by FieldName.
                                 ResourceTypeName = "LanvoTo.Rule.Automatic.Attest.IntervalRule",
                                 FieldName = "dummyId",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription{Hidden=true, IsIdentity=true}
                               }
                             },{new Item.SimpleClientEditorFieldDescription
@@ -84,7 +84,7 @@ namespace LanvoTo.Rule.Automatic.Attest
                                  ResourceTypeName = "LanvoTo.Rule.Automatic.Attest.IntervalRule",
                                  FieldName = "intervalSubtypeId",
                                  FieldName_ReferenceMap= Item.ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                 TSValueTypeName = "M3.Shared.Items.TSRef",
+                                 TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                  ValueDescription = 
                                    new ReferenceValueDescription
                                    {
@@ -105,7 +105,7 @@ namespace LanvoTo.Rule.Automatic.Attest
                                  // static constructor.
                                  ResourceTypeName = "LanvoTo.Rule.Automatic.Attest.IntervalRule",
                                  FieldName = "intervalAttestRule",
-                                 TSValueTypeName = "M3.Shared.Items.TSEnum",
+                                 TSValueTypeName = "PRITANEX.Shared.Items.TSEnum",
                                  ValueDescription =
                                    new EnumValueDescription
                                    { ToolTip = "Ange om schemaintervallet måste finnas eller om det inte får finnas.",

@@ -62,7 +62,7 @@ namespace LanvoTo.Rule.Automatic.Registration
                 au.ResourceTypeName = typeof(RuleConfiguration).FullName;
                 // Hidden identity field; the user never sees or edits it.
                 au.FieldName = "dummyId";
-                au.TSValueTypeName = "M3.Shared.Items.TSInt32";
+                au.TSValueTypeName = "PRITANEX.Shared.Items.TSInt32";
                 au.ValueDescription = new Int32ValueDescription
                 {
                     Hidden = true,
@@ -74,7 +74,7 @@ namespace LanvoTo.Rule.Automatic.Registration
                 SimpleClientEditorFieldDescription au = new SimpleClientEditorFieldDescription();
                 au.ResourceTypeName = typeof(RuleConfiguration).FullName;
                 au.FieldName = "Header.Description";
-                au.TSValueTypeName = "M3.Shared.Items.TSString";
+                au.TSValueTypeName = "PRITANEX.Shared.Items.TSString";
                 au.ValueDescription = new StringValueDescription
                 {
                     Label = "Beskrivning",
@@ -96,7 +96,7 @@ namespace LanvoTo.Rule.Automatic.Registration
                 // Uses the same map that ReMapReferences uses when the rule is created, so stored
                 // ids are translated consistently.
                 au.FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap;
-                au.TSValueTypeName = "M3.Shared.Items.TSRef";
+                au.TSValueTypeName = "PRITANEX.Shared.Items.TSRef";
                 au.ValueDescription = new ReferenceValueDescription
                 {
                     Label = "Planerad närvaro",
