@@ -23,7 +23,7 @@ namespace Rules.AccountsAttendance.Tests
             Assert.Equal(Rules, shipped.Where(f => f.StartsWith("LanvoTo.Rule.")));
 
             string[] extra = new[] { "Rules.AccountsAttendance.Tests.dll;standins" }.Concat(Rules.Select(f => f + ";")).ToArray();
-            using (Server server = new Server(10120, f => f != "LanvoTo.Component.Licensing.dll" && !f.StartsWith("LanvoTo.Rule."), extra))
+            using (Server server = new Server(10188, f => f != "LanvoTo.Component.Licensing.dll" && !f.StartsWith("LanvoTo.Rule."), extra))
             {
                 Assert.True(server.WaitFor("failed to go"), server.Output);
                 Assert.DoesNotContain("failed to start", server.Output);
