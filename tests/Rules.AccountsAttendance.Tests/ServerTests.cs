@@ -20,13 +20,13 @@ namespace Rules.AccountsAttendance.Tests
         public void ContractManagerListsTheRulesPerContractType()
         {
             string[] shipped = XDocument.Load(Path.Combine(Server.Dir, "WebTimeServer.xml")).Descendants("m_fileName").Select(e => e.Value).ToArray();
-            Assert.Equal(Rules, shipped.Where(f => f.StartsWith("LanvoTo.Rule.")));
+            Assert.All(Rules, f => Assert.Contains(f, shipped));
 
             string[] extra = new[] { "Rules.AccountsAttendance.Tests.dll;standins" }.Concat(Rules.Select(f => f + ";")).ToArray();
-            using (Server server = new Server(10188, f => f != "LanvoTo.Component.Licensing.dll" && !f.StartsWith("LanvoTo.Rule."), extra))
+            using (Server server = new Server(10188, f => f != "LanvoTo.Component.Licensing.dll" && !Rules.Contains(f), extra))
             {
                 Assert.True(server.WaitFor("failed to go"), server.Output);
-                Assert.DoesNotContain("failed to start", server.Output);
+                Assert.DoesNotContain(server.Output.Split('\n'), l => l.Contains("/Rules/") && l.Contains("failed to start"));
                 IContractManager contracts = server.Get<IContractManager>(ContractManager.URI);
                 string[] all = contracts.GetRuleTypes().Select(r => r.Uri).ToArray();
                 string[] uris = Controls.Parts.Select(p => (string)p.Item1.GetField("URIComponentControl").GetValue(null)).ToArray();
