@@ -35,6 +35,18 @@ namespace PRITANEX.Shared.Items
             PrintPreview,
 
             ShowHide,
+            // Names the rule editors 084-090 use, by their action labels ("Spara", "Ny", "Ta bort").
+            Regular = Save,
+            save = Save,
+            Ok = Save,
+            LocalDataManage = Save,
+            PrimaryMaster = Save,
+            Action_Group_Save = Save,
+            Store = Save,
+            action = Save,
+            CreateNew = New,
+            Reset = New,
+            CreateNewDelete = Delete,
             // "Ny regel från...": a new item copied from a chosen one
             SpecialShowDialog = NewCopy,
             // "Spara" under other names
