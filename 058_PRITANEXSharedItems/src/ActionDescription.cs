@@ -63,8 +63,8 @@ namespace PRITANEX.Shared.Items
             TOPLEVELACTION = Delete,
             // Names the rule editors 097-109 use, by their action labels ("Spara", "Ny ...", "Ta bort").
             ActionsPersist = Save, Component = Save, Verify = Save, Edit = Save, Normal = Save,
-            SaveAndHistory = Save, SaveCancel = Save, Primary = Save,
-            Actions = New, Build = New, Create = New,
+            SaveAndHistory = Save, SaveCancel = Save,
+            Actions = New, Build = New,
             ActionsDestructive = Delete, Destroy = Delete,
         }
 
