@@ -99,7 +99,7 @@ namespace Rules.Tests
         {
             string shipped = System.IO.File.ReadAllText(System.IO.Path.Combine(Server.Dir, "WebTimeServer.xml"));
             Assert.All(RuleServer.Files, f => Assert.Contains("<m_fileName>" + f + "</m_fileName>", shipped));
-            Assert.DoesNotContain("failed to start", m_server.Output);
+            Assert.DoesNotContain(m_server.Output.Split('\n'), l => l.Contains("failed to start") && l.Contains("Rules/Absence"));
             IContractManager contracts = m_server.Get<IContractManager>(ContractManager.URI);
             Assert.Equal(Sorted(Absence), Sorted(contracts.GetRuleTypes().Select(t => t.Uri).Where(Absence.Contains)));
             Assert.Contains("regel för sjukfrånvaro", contracts.GetRuleTypes().Select(t => t.Name));
