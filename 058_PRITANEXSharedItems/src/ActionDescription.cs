@@ -46,6 +46,12 @@ namespace PRITANEX.Shared.Items
             // "Ta bort" under other names
             UpdateDatabaseDeferred = Delete,
             TOPLEVELACTION = Delete,
+            // The rule editors 095-115 ("Spara")
+            create_update = Save, UserUpdate = Save, UpdateOrInsert = Save, SaveGroup = Save, Super = Save, ActionEdit = Save,
+            // The rule editors 095-115 ("Ny ...", "Nytt ...")
+            AddChild = New, UserNew = New, NewGroup = New, ActionNew = New,
+            // The rule editors 095-115 ("Ta bort")
+            UserDelete = Delete, DeleteGroup = Delete, ActionDelete = Delete,
         }
 
 

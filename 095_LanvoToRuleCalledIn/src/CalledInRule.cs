@@ -8,6 +8,7 @@ using LanvoTo.Contracts;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.Rule.Base;
 using LanvoTo.WebTime.Bocif;
+using Registration = LanvoTo.Contracts.Registration;
 using System.Xml;
 
 namespace LanvoTo.Rule.CalledIn

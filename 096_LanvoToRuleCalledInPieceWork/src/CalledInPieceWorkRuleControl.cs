@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using PRITANEX.Shared.Items;
-using CalculateType = LanvoTo.Contracts.ResultingIntervalCalculateType;
 using PRITANEX.Localization;
-using LanvoTo.Rule.Infrastructure;
 using Zalnebex.LanvoTo.ComponentBase;
 using Zalnebex.LanvoTo.Component;
 using LanvoTo.Rule.Base;

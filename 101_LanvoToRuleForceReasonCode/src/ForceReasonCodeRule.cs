@@ -7,6 +7,7 @@ using LanvoTo.Contracts;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.Rule.Base;
 using LanvoTo.WebTime.Bocif;
+using Registration = LanvoTo.Contracts.Registration;
 using PRITANEX.Collections;
 
 namespace LanvoTo.Rule.Force.ReasonCode

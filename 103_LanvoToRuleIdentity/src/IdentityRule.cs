@@ -7,6 +7,8 @@ using LanvoTo.Contracts;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.Rule.Base;
 using LanvoTo.WebTime.Bocif;
+using Registration = LanvoTo.Contracts.Registration;
+using ScheduleIntervalType = LanvoTo.Contracts.ScheduleIntervalType;
 
 namespace LanvoTo.Rule.Identity
 {

@@ -8,6 +8,7 @@ namespace LanvoTo.Rule.TimeBank
     using LanvoTo.Items.Rubberband;
     using LanvoTo.Rule.Base;
     using LanvoTo.WebTime.Bocif;
+    using Registration = LanvoTo.Contracts.Registration;
 
     /// <summary>
     /// Adds one weighted time-bank interval per matching source interval; the source intervals

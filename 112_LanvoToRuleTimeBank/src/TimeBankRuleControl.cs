@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Zalnebex.LanvoTo.Component;
-using Zalnebex.LanvoTo.Component.LogObject;
+using static Zalnebex.LanvoTo.Component.LogObject;
 using Zalnebex.LanvoTo.ComponentBase;
 
 namespace LanvoTo.Rule.TimeBank

@@ -7,7 +7,7 @@ using LanvoTo.Items.Rubberband;
 using PRITANEX.Shared.Items;
 using LanvoTo.Rule.Base;
 using Zalnebex.LanvoTo.Component;
-using Zalnebex.LanvoTo.Component.LogObject;
+using static Zalnebex.LanvoTo.Component.LogObject;
 using System.Collections;
 
 namespace LanvoTo.Rule.TimeBank.Account

@@ -9,6 +9,7 @@ using PRITANEX.Localization;
 using PRITANEX.Shared.DateSet;
 
 using LanvoTo.WebTime.Bocif;
+using Registration = LanvoTo.Contracts.Registration;
 using LanvoTo.Items.Rubberband;
 
 using Zalnebex.LanvoTo.ComponentBase;
