@@ -92,7 +92,7 @@ namespace LanvoTo.Rule.CalledIn
                                 // dummyId stays with the item even though it is never shown.
                                 ResourceTypeName= "LanvoTo.Rule.CalledIn.CalledInRuleConfiguration",
                                 FieldName="dummyId",
-                                TSValueTypeName="M3.Shared.Items.TSInt32",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription
                                                     {
                                                         Hidden = true,
@@ -103,7 +103,7 @@ namespace LanvoTo.Rule.CalledIn
                             {
                                 ResourceTypeName= "LanvoTo.Rule.CalledIn.CalledInRuleConfiguration",
                                 FieldName="Header.Description",
-                                TSValueTypeName="M3.Shared.Items.TSString",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription
                                     {
                                         Label = "Beskrivning",
@@ -119,7 +119,7 @@ namespace LanvoTo.Rule.CalledIn
                             {
                                 ResourceTypeName= "LanvoTo.Rule.CalledIn.CalledInRuleConfiguration",
                                 FieldName="Header.minimumCompensationXmlCoded",
-                                TSValueTypeName="M3.Shared.Items.TSTimeSpan",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSTimeSpan",
                                 ValueDescription = new TimeSpanValueDescription
                                     {
                                         Label = "Minimum ersättning (tid)",
@@ -135,7 +135,7 @@ namespace LanvoTo.Rule.CalledIn
                                 ResourceTypeName= "LanvoTo.Rule.CalledIn.CalledInRuleConfiguration",
                                 FieldName="Header.IntervalSubTypeIdPlannedAttendance",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName="M3.Shared.Items.TSRef",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription
                                     {
                                         Label = "Planerad närvaro",
@@ -152,7 +152,7 @@ namespace LanvoTo.Rule.CalledIn
                             {
                                 ResourceTypeName= "LanvoTo.Rule.CalledIn.CalledInRuleConfiguration",
                                 FieldName="Header.minimumDistanceToPlannedAttendanceXmlCoded",
-                                TSValueTypeName="M3.Shared.Items.TSTimeSpan",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSTimeSpan",
                                 ValueDescription = new TimeSpanValueDescription
                                     {
                                         Label = "Min tid till planerat närvarointervall för att inställelseersättning skall utgå",
@@ -167,7 +167,7 @@ namespace LanvoTo.Rule.CalledIn
                             {
                                 ResourceTypeName= "LanvoTo.Rule.CalledIn.CalledInRuleConfiguration",
                                 FieldName="registrationReasons",
-                                TSValueTypeName="M3.Shared.Items.TSItemList",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList="registrationReasons",
                                 GetChildValues = r =>
                                                      {
@@ -201,7 +201,7 @@ namespace LanvoTo.Rule.CalledIn
                             {
                                 ResourceTypeName= "LanvoTo.Rule.CalledIn.CalledInRuleConfiguration",
                                 FieldName="intervalMap",
-                                TSValueTypeName="M3.Shared.Items.TSItemList",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList="intervalMap",
                                 GetChildValues = r =>
                                                      {
@@ -230,7 +230,7 @@ namespace LanvoTo.Rule.CalledIn
                             {
                                 ResourceTypeName= "LanvoTo.Rule.CalledIn.CalledInRuleConfiguration",
                                 FieldName="unitCompensationMap",
-                                TSValueTypeName="M3.Shared.Items.TSItemList",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList="unitCompensationMap",
                                 GetChildValues = r =>
                                                      {

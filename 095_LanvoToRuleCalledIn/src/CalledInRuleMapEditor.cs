@@ -70,7 +70,7 @@ namespace LanvoTo.Rule.CalledIn
                                 // a missing id.
                                 ResourceTypeName= "LanvoTo.Rule.CalledIn.CalledInRuleMap",
                                 FieldName="dummyId",
-                                TSValueTypeName="M3.Shared.Items.TSInt32",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription
                                                     {
                                                         Hidden = true,
@@ -82,7 +82,7 @@ namespace LanvoTo.Rule.CalledIn
                                 ResourceTypeName= "LanvoTo.Rule.CalledIn.CalledInRuleMap",
                                 FieldName="intervalSubTypeIdOvertime",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName="M3.Shared.Items.TSRef",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription
                                     {
                                         Label = "Schemaintervall övertid",
@@ -99,7 +99,7 @@ namespace LanvoTo.Rule.CalledIn
                                 ResourceTypeName= "LanvoTo.Rule.CalledIn.CalledInRuleMap",
                                 FieldName="intervalSubtypeIdExtra",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName="M3.Shared.Items.TSRef",
+                                TSValueTypeName="PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription
                                     {
                                         Label = "Schemaintervall inställelse",

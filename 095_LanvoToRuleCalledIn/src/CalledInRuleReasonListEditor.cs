@@ -70,7 +70,7 @@ namespace LanvoTo.Rule.CalledIn
 															// is a reference.
 															ResourceTypeName = "LanvoTo.Rule.CalledIn.CalledInRuleRegistrationReason",
 															FieldName = "dummyId",
-															TSValueTypeName = "M3.Shared.Items.TSInt32",
+															TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
 															ValueDescription = new Int32ValueDescription
 																	       	{
 																	       		Hidden = true,
@@ -83,7 +83,7 @@ namespace LanvoTo.Rule.CalledIn
 													    	ResourceTypeName = "LanvoTo.Rule.CalledIn.CalledInRuleRegistrationReason",
 															FieldName = "reasonId",
 															FieldName_ReferenceMap = ReferenceMapCollection.RegistrationReasonMap,
-															TSValueTypeName = "M3.Shared.Items.TSRef",
+															TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
 															ValueDescription = new ReferenceValueDescription
 																	       	{
 																	       		Label = "Orsakskod",

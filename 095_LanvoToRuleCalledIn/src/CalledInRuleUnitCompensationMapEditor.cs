@@ -80,7 +80,7 @@ namespace LanvoTo.Rule.CalledIn
 															// NewDefaultValues delegate clears it for new rows.
 															ResourceTypeName = "LanvoTo.Rule.CalledIn.CalledInUnitCompensationMap",
 															FieldName = "dummyId",
-															TSValueTypeName = "M3.Shared.Items.TSInt32",
+															TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
 															ValueDescription = new Int32ValueDescription
 																	       	{
 																	       		Hidden = true,
@@ -93,7 +93,7 @@ namespace LanvoTo.Rule.CalledIn
 													    	ResourceTypeName = "LanvoTo.Rule.CalledIn.CalledInUnitCompensationMap",
 															FieldName = "intervalSubTypeIdOvertime",
 															FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-															TSValueTypeName = "M3.Shared.Items.TSRef",
+															TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
 															ValueDescription = new ReferenceValueDescription
 																	       	{
 																	       		Label = "Schemaintervall övertid",
@@ -113,7 +113,7 @@ namespace LanvoTo.Rule.CalledIn
 														ResourceTypeName = "LanvoTo.Rule.CalledIn.CalledInUnitCompensationMap",
 														FieldName = "intervalSubtypeIdExtra",
 														FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-														TSValueTypeName = "M3.Shared.Items.TSRef",
+														TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
 														ValueDescription = new ReferenceValueDescription
 																       	{
 																       		Label = "Schemaintervall för enhetsinställelse",
@@ -131,7 +131,7 @@ namespace LanvoTo.Rule.CalledIn
 													{
 														ResourceTypeName = "LanvoTo.Rule.CalledIn.CalledInUnitCompensationMap",
 														FieldName = "ScheduleStandardInterval",
-														TSValueTypeName = "M3.Shared.Items.TSEnum",
+														TSValueTypeName = "PRITANEX.Shared.Items.TSEnum",
 														ValueDescription = new EnumValueDescription
 																       	{
 																       		ToolTip = "Standardintervalltyp",
@@ -150,7 +150,7 @@ namespace LanvoTo.Rule.CalledIn
 														ResourceTypeName = "LanvoTo.Rule.CalledIn.CalledInUnitCompensationMap",
 														FieldName = "accountIdUnit",
 														FieldName_ReferenceMap = ReferenceMapCollection.AccountMap,
-														TSValueTypeName = "M3.Shared.Items.TSRef",
+														TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
 														ValueDescription = new ReferenceValueDescription
 																       	{
 																       		Label = "Enhetskonto",
@@ -170,7 +170,7 @@ namespace LanvoTo.Rule.CalledIn
 														ResourceTypeName = "LanvoTo.Rule.CalledIn.CalledInUnitCompensationMap",
 														FieldName = "reasonId",
 														FieldName_ReferenceMap = ReferenceMapCollection.RegistrationReasonMap,
-														TSValueTypeName = "M3.Shared.Items.TSRef",
+														TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
 														ValueDescription = new ReferenceValueDescription
 																       	{
 																       		Label = "Orsakskod",

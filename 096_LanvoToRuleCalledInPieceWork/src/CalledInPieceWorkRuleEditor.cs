@@ -83,7 +83,7 @@ namespace LanvoTo.Rule.CalledIn.PieceWork
                                 // strings.
                                 ResourceTypeName = "LanvoTo.Rule.CalledIn.PieceWork.CalledInPieceWorkRuleConfiguration",
                                 FieldName = "dummyId",
-                                TSValueTypeName= "M3.Shared.Items.TSInt32",
+                                TSValueTypeName= "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription { Hidden = true, 
                                     IsIdentity = true }
                             },
@@ -91,7 +91,7 @@ namespace LanvoTo.Rule.CalledIn.PieceWork
                             {
                                 ResourceTypeName = "LanvoTo.Rule.CalledIn.PieceWork.CalledInPieceWorkRuleConfiguration",
                                 FieldName = "Header.Description",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription
                                 {
                                     Label = "Beskrivning",
@@ -107,7 +107,7 @@ namespace LanvoTo.Rule.CalledIn.PieceWork
                             {
                                 ResourceTypeName = "LanvoTo.Rule.CalledIn.PieceWork.CalledInPieceWorkRuleConfiguration",
                                 FieldName = "ReasonAccounts",
-                                TSValueTypeName= "M3.Shared.Items.TSItemList",
+                                TSValueTypeName= "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "ReasonAccounts",
                                 GetChildValues = (r) => {
                                     // A null ReasonAccounts array yields an empty list rather than

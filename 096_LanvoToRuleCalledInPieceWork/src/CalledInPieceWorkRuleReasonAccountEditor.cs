@@ -68,7 +68,7 @@ namespace LanvoTo.Rule.CalledIn.PieceWork
                                 // The reason id is the identity of a link.
                                 ResourceTypeName = "LanvoTo.Rule.CalledIn.PieceWork.CalledInPieceWorkRuleRegistrationReason",
                                 FieldName = "reasonId",
-                                TSValueTypeName= "M3.Shared.Items.TSRef",
+                                TSValueTypeName= "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription
                                 {
                                     Label = "Orsakskod",
@@ -86,7 +86,7 @@ namespace LanvoTo.Rule.CalledIn.PieceWork
                                 ResourceTypeName = "LanvoTo.Rule.CalledIn.PieceWork.CalledInPieceWorkRuleRegistrationReason",
                                 FieldName = "accountId",
                                 FieldName_ReferenceMap = ReferenceMapCollection.AccountMap, 
-                                TSValueTypeName= "M3.Shared.Items.TSRef",
+                                TSValueTypeName= "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription
                                 {
                                     Label = "Konto",

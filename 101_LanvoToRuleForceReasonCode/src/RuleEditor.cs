@@ -84,7 +84,7 @@ namespace LanvoTo.Rule.Force.ReasonCode
                             // RuleConfigurationHeader means updating these strings as well.
                             ResourceTypeName = typeof(RuleConfiguration).FullName,
                             FieldName = "dummyId",
-                            TSValueTypeName = "M3.Shared.Items.TSInt32",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                             ValueDescription = new Int32ValueDescription
                             {
                                 Hidden = true,
@@ -95,7 +95,7 @@ namespace LanvoTo.Rule.Force.ReasonCode
                         {
                             ResourceTypeName = typeof(RuleConfiguration).FullName,
                             FieldName = "Header.Description",
-                            TSValueTypeName = "M3.Shared.Items.TSString",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                             ValueDescription = new StringValueDescription
                             {
                                 Label = "Beskrivning",
@@ -113,7 +113,7 @@ namespace LanvoTo.Rule.Force.ReasonCode
                         ResourceTypeName = typeof(RuleConfiguration).FullName,
                         FieldName = "Header.IntervalSubTypeIdPlannedAttendance",
                         FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                        TSValueTypeName = "M3.Shared.Items.TSRef",
+                        TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                         ValueDescription = new ReferenceValueDescription
                         {
                             Label = "Planerad närvaro",
@@ -134,7 +134,7 @@ namespace LanvoTo.Rule.Force.ReasonCode
                         ResourceTypeName = typeof(RuleConfiguration).FullName,
                         FieldName = "Header.IntervalSubTypeIdFlex",
                         FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                        TSValueTypeName = "M3.Shared.Items.TSRef",
+                        TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                         ValueDescription = new ReferenceValueDescription
                         {
                             Label = "Schemaintervall för planerad flex",
@@ -155,7 +155,7 @@ namespace LanvoTo.Rule.Force.ReasonCode
                     {
                         ResourceTypeName = typeof(RuleConfiguration).FullName,
                         FieldName = "Header.checkAbsence",
-                        TSValueTypeName = "M3.Shared.Items.TSBool",
+                        TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                         ValueDescription = new BoolValueDescription
                         {
                             Label = "Kontrollera fasttidsintervall",
@@ -170,7 +170,7 @@ namespace LanvoTo.Rule.Force.ReasonCode
                     {
                         ResourceTypeName = typeof(RuleConfiguration).FullName,
                         FieldName = "Header.checkExtraTime",
-                        TSValueTypeName = "M3.Shared.Items.TSBool",
+                        TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                         ValueDescription = new BoolValueDescription
                         {
                             Label = "Kontrollera extra-tid",
@@ -185,7 +185,7 @@ namespace LanvoTo.Rule.Force.ReasonCode
                     {
                         ResourceTypeName = typeof(RuleConfiguration).FullName,
                         FieldName = "Header.preLength",
-                        TSValueTypeName = "M3.Shared.Items.TSTimeSpan",
+                        TSValueTypeName = "PRITANEX.Shared.Items.TSTimeSpan",
                         ValueDescription = new TimeSpanValueDescription
                         {
                             Label = "Tid innan NU",
@@ -203,7 +203,7 @@ namespace LanvoTo.Rule.Force.ReasonCode
                     {
                         ResourceTypeName = typeof(RuleConfiguration).FullName,
                         FieldName = "Header.postLength",
-                        TSValueTypeName = "M3.Shared.Items.TSTimeSpan",
+                        TSValueTypeName = "PRITANEX.Shared.Items.TSTimeSpan",
                         ValueDescription = new TimeSpanValueDescription
                         {
                             Label = "Tid efter NU",

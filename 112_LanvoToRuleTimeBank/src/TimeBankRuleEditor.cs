@@ -94,7 +94,7 @@ namespace LanvoTo.Rule.TimeBank
                                     // New rules start at 1, new terms at 0.
                                     ResourceTypeName = "LanvoTo.Rule.TimeBank.TimeBankRuleConfiguration",
                                     FieldName = "dummyId",
-                                    TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                     ValueDescription =
                                          new Int32ValueDescription
                                          {
@@ -106,7 +106,7 @@ namespace LanvoTo.Rule.TimeBank
                                 {
                                     ResourceTypeName = "LanvoTo.Rule.TimeBank.TimeBankRuleConfiguration",
                                     FieldName = "Header.Description",
-                                    TSValueTypeName = "M3.Shared.Items.TSString",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                     ValueDescription =
                                          new StringValueDescription
                                          {
@@ -124,7 +124,7 @@ namespace LanvoTo.Rule.TimeBank
                                     ResourceTypeName = "LanvoTo.Rule.TimeBank.TimeBankRuleConfiguration",
                                     FieldName = "Header.IntervalSubTypeIdResult",
                                     FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                    TSValueTypeName = "M3.Shared.Items.TSRef",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                     ValueDescription =
                                         new ReferenceValueDescription
                                         {
@@ -141,7 +141,7 @@ namespace LanvoTo.Rule.TimeBank
                                 {
                                     ResourceTypeName = "LanvoTo.Rule.TimeBank.TimeBankRuleConfiguration",
                                     FieldName = "Header.intervalsFromEffectiveSchema",
-                                    TSValueTypeName = "M3.Shared.Items.TSBool",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                     ValueDescription =
                                         new BoolValueDescription
                                         {
@@ -156,7 +156,7 @@ namespace LanvoTo.Rule.TimeBank
                                 {
                                     ResourceTypeName = "LanvoTo.Rule.TimeBank.TimeBankRuleConfiguration",
                                     FieldName = "Header.isSchemIntervalOvertimeBorder",
-                                    TSValueTypeName = "M3.Shared.Items.TSBool",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                     ValueDescription =
                                         new BoolValueDescription
                                         {
@@ -171,7 +171,7 @@ namespace LanvoTo.Rule.TimeBank
                                 {
                                     ResourceTypeName = "LanvoTo.Rule.TimeBank.TimeBankRuleConfiguration",
                                     FieldName = "Header.isSchemIntervalPartTimeOvertimeBorder",
-                                    TSValueTypeName = "M3.Shared.Items.TSBool",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                     ValueDescription =
                                         new BoolValueDescription
                                         {
@@ -186,7 +186,7 @@ namespace LanvoTo.Rule.TimeBank
                                 {
                                     ResourceTypeName = "LanvoTo.Rule.TimeBank.TimeBankRuleConfiguration",
                                     FieldName = "Header.calcOrder",
-                                    TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                     ValueDescription =
                                          new Int32ValueDescription
                                          {
@@ -203,7 +203,7 @@ namespace LanvoTo.Rule.TimeBank
                                 {
                                     ResourceTypeName = "LanvoTo.Rule.TimeBank.TimeBankRuleConfiguration",
                                     FieldName = "terms",
-                                    TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                     KeyValueList = "terms",
                                     GetChildValues =
                                         (r) =>

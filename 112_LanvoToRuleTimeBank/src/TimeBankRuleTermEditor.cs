@@ -75,7 +75,7 @@ namespace LanvoTo.Rule.TimeBank
                                 {
                                     ResourceTypeName = "LanvoTo.Rule.TimeBank.TimeBankRuleTerm",
                                     FieldName = "dummyId",
-                                    TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                     ValueDescription =
                                          new Int32ValueDescription
                                          {
@@ -88,7 +88,7 @@ namespace LanvoTo.Rule.TimeBank
                                     ResourceTypeName = "LanvoTo.Rule.TimeBank.TimeBankRuleTerm",
                                     FieldName = "IntervalSubTypeId",
                                     FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                    TSValueTypeName = "M3.Shared.Items.TSRef",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                     ValueDescription =
                                         new ReferenceValueDescription
                                         {
@@ -105,7 +105,7 @@ namespace LanvoTo.Rule.TimeBank
                                 {
                                     ResourceTypeName = "LanvoTo.Rule.TimeBank.TimeBankRuleTerm",
                                     FieldName = "factor",
-                                    TSValueTypeName = "M3.Shared.Items.TSDecimal",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSDecimal",
                                     ValueDescription =
                                          new DecimalValueDescription
                                          {

@@ -92,7 +92,7 @@ namespace LanvoTo.Rule.TimeBank.Account
                                 // rule ignores it.
                                 ResourceTypeName = "LanvoTo.Rule.TimeBank.Account.TimeBankRuleConfiguration",
                                 FieldName = "dummyId",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription
                                 {
                                     Hidden = true, IsIdentity = true,
@@ -102,7 +102,7 @@ namespace LanvoTo.Rule.TimeBank.Account
                             {
                                 ResourceTypeName = "LanvoTo.Rule.TimeBank.Account.TimeBankRuleConfiguration",
                                 FieldName = "Header.Description",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription
                                 {
                                     Label = "Beskrivning", MaxLen  = 1024, MinLen = 0, Nullable = true,
@@ -116,7 +116,7 @@ namespace LanvoTo.Rule.TimeBank.Account
                                 ResourceTypeName = "LanvoTo.Rule.TimeBank.Account.TimeBankRuleConfiguration",
                                 FieldName = "Header.resultAccountId",
                                 FieldName_ReferenceMap = ReferenceMapCollection.AccountMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription
                                 {
                                     Label = "Resultat konto", One2Many = true,
@@ -133,7 +133,7 @@ namespace LanvoTo.Rule.TimeBank.Account
                             {
                                 ResourceTypeName = "LanvoTo.Rule.TimeBank.Account.TimeBankRuleConfiguration",
                                 FieldName = "Header.calcOrder",
-                                TSValueTypeName= "M3.Shared.Items.TSInt32",
+                                TSValueTypeName= "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription
                                 {
                                     Label = "Beräkningsordning", Default = new TSInt32(0),
@@ -149,7 +149,7 @@ namespace LanvoTo.Rule.TimeBank.Account
                             {
                                 ResourceTypeName = "LanvoTo.Rule.TimeBank.Account.TimeBankRuleConfiguration",
                                 FieldName = "terms",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "terms",
                                 GetChildValues = new GetChildValues(item =>
                                 {
@@ -178,7 +178,7 @@ namespace LanvoTo.Rule.TimeBank.Account
                             {
                                 ResourceTypeName = "LanvoTo.Rule.TimeBank.Account.TimeBankRuleConfiguration",
                                 FieldName = "unitTerms",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "unitTerms",
                                 GetChildValues = new GetChildValues(item =>
                                 {

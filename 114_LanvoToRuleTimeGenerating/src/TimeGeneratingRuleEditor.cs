@@ -82,7 +82,7 @@ namespace LanvoTo.Rule.TimeGenerating
                                     // TimeGeneratingRuleConfigurationHeader exactly.
                                     ResourceTypeName = "LanvoTo.Rule.TimeGenerating.TimeGeneratingRuleConfiguration",
                                     FieldName = "Header.Description",
-                                    TSValueTypeName = "M3.Shared.Items.TSString",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                     ValueDescription = new StringValueDescription()
                                     {
                                         Label = "Beskrivning",
@@ -99,7 +99,7 @@ namespace LanvoTo.Rule.TimeGenerating
                                     ResourceTypeName = "LanvoTo.Rule.TimeGenerating.TimeGeneratingRuleConfiguration",
                                     FieldName = "Header.ResultAccountId",
                                     FieldName_ReferenceMap = ReferenceMapCollection.AccountMap,
-                                    TSValueTypeName = "M3.Shared.Items.TSRef", 
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSRef", 
                                     ValueDescription = new ReferenceValueDescription()
                                     {
                                         Label = "Resultat konto",
@@ -118,7 +118,7 @@ namespace LanvoTo.Rule.TimeGenerating
                                 {
                                     ResourceTypeName = "LanvoTo.Rule.TimeGenerating.TimeGeneratingRuleConfiguration",
                                     FieldName = "Header.TimeAmount",
-                                    TSValueTypeName = "M3.Shared.Items.TSTimeSpan", 
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSTimeSpan", 
                                     ValueDescription = new TimeSpanValueDescription()
                                     {
                                         Label = "Tidsmängd",
@@ -133,7 +133,7 @@ namespace LanvoTo.Rule.TimeGenerating
                                     ResourceTypeName = "LanvoTo.Rule.TimeGenerating.TimeGeneratingRuleConfiguration",
                                     FieldName = "Header.DateInterval",
                                     FieldName_ReferenceMap = ReferenceMapCollection.NamedPeriodMap,
-                                    TSValueTypeName = "M3.Shared.Items.TSDateSet",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSDateSet",
                                     ValueDescription = new DateSetValueDescription()
                                     {
                                         Label = "Datumregel",
@@ -147,7 +147,7 @@ namespace LanvoTo.Rule.TimeGenerating
                                 {
                                     ResourceTypeName = "LanvoTo.Rule.TimeGenerating.TimeGeneratingRuleConfiguration",
                                     FieldName = "Header.CalcOrder",
-                                    TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                     ValueDescription = new Int32ValueDescription()
                                     {
                                         Label = "Beräkningsordning",

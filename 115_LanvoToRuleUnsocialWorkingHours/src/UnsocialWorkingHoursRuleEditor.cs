@@ -158,7 +158,7 @@ namespace LanvoTo.Rule.UnsocialWorkingHours
                                                     {
                                                       ResourceTypeName = "LanvoTo.Rule.UnsocialWorkingHours.UnsocialWorkingHoursRuleConfiguration",
                                                       FieldName = "Header.EvaluationOrder",
-                                                      TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                                      TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                                       ValueDescription = new Int32ValueDescription()
                                                       {
                                                         Label = "Beräkningsordning",
@@ -188,7 +188,7 @@ namespace LanvoTo.Rule.UnsocialWorkingHours
                                                       // identity.
                                                       ResourceTypeName = "LanvoTo.Rule.UnsocialWorkingHours.UnsocialWorkingHoursRuleConfiguration",
                                                       FieldName = "dummyId",
-                                                      TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                                      TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                                       ValueDescription = new Int32ValueDescription()
                                                       {
                                                         Hidden = true,
@@ -200,7 +200,7 @@ namespace LanvoTo.Rule.UnsocialWorkingHours
                                                     {
                                                       ResourceTypeName = "LanvoTo.Rule.UnsocialWorkingHours.UnsocialWorkingHoursRuleConfiguration",
                                                       FieldName = "Header.Description",
-                                                      TSValueTypeName = "M3.Shared.Items.TSString",
+                                                      TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                                       ValueDescription = new StringValueDescription()
                                                       {
                                                         Label = "Beskrivning",
@@ -217,7 +217,7 @@ namespace LanvoTo.Rule.UnsocialWorkingHours
                                                            ResourceTypeName = "LanvoTo.Rule.UnsocialWorkingHours.UnsocialWorkingHoursRuleConfiguration",
                                                            FieldName = "Header.IntervalSubTypeIdPlannedAttendance",
                                                             FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                                            TSValueTypeName = "M3.Shared.Items.TSRef",
+                                                            TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                                             ValueDescription = new ReferenceValueDescription()
                                                             {
                                                                      Label ="Planerad närvaro",
@@ -234,7 +234,7 @@ namespace LanvoTo.Rule.UnsocialWorkingHours
                                                     {
                                                       ResourceTypeName = "LanvoTo.Rule.UnsocialWorkingHours.UnsocialWorkingHoursRuleConfiguration",
                                                       FieldName = "Header.allAttendance",
-                                                      TSValueTypeName = "M3.Shared.Items.TSBool",
+                                                      TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                                       ValueDescription = new BoolValueDescription()
                                                       {
                                                         Label = "All närvarotid ger ob",
@@ -248,7 +248,7 @@ namespace LanvoTo.Rule.UnsocialWorkingHours
                                                     {
                                                       ResourceTypeName = "LanvoTo.Rule.UnsocialWorkingHours.UnsocialWorkingHoursRuleConfiguration",
                                                       FieldName = "Intervals",
-                                                      TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                                      TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                                       KeyValueList = "Intervals",
                                                       GetChildValues = getChildrenIntervals,
                                                       SetChildValue = setChildrenIntervals,
@@ -264,7 +264,7 @@ namespace LanvoTo.Rule.UnsocialWorkingHours
                                                     {
                                                       ResourceTypeName = "LanvoTo.Rule.UnsocialWorkingHours.UnsocialWorkingHoursRuleConfiguration",
                                                       FieldName = "QuilifyingIntervals",               
-                                                      TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                                      TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                                       KeyValueList = "QuilifyingIntervals",
                                                       GetChildValues = getChildren,
                                                       SetChildValue = setChildren,

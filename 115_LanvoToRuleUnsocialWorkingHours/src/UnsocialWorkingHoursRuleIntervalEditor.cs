@@ -78,7 +78,7 @@ namespace LanvoTo.Rule.UnsocialWorkingHours
                                                       // value the passed item had.
                                                       ResourceTypeName = "LanvoTo.Rule.UnsocialWorkingHours.UnsocialWorkingHoursRuleInterval",
                                                       FieldName = "dummyId",
-                                                      TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                                      TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                                       ValueDescription = new Int32ValueDescription()
                                                       {
                                                         Hidden = true,
@@ -92,7 +92,7 @@ namespace LanvoTo.Rule.UnsocialWorkingHours
                                                       ResourceTypeName = "LanvoTo.Rule.UnsocialWorkingHours.UnsocialWorkingHoursRuleInterval",
                                                       FieldName = "condition",
                                                       FieldName_ReferenceMap = ReferenceMapCollection.NamedPeriodMap,
-                                                      TSValueTypeName = "M3.Shared.Items.TSDateSet",
+                                                      TSValueTypeName = "PRITANEX.Shared.Items.TSDateSet",
                                                       ValueDescription = new DateSetValueDescription
                                                       {
                                                         Label = "Datumregel",
@@ -109,7 +109,7 @@ namespace LanvoTo.Rule.UnsocialWorkingHours
                                                            ResourceTypeName = "LanvoTo.Rule.UnsocialWorkingHours.UnsocialWorkingHoursRuleInterval",
                                                            FieldName = "IntervalSubTypeIdPlannedAttendance",
                                                             FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                                            TSValueTypeName = "M3.Shared.Items.TSRef",
+                                                            TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                                             ValueDescription = new ReferenceValueDescription()
                                                             {
                                                                      Label ="Intervall",
