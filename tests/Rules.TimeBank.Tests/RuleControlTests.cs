@@ -62,6 +62,13 @@ namespace Rules.TimeBank.Tests
         public static IComponentManager Cm { get { return s_started.Value.Item1; } }
         public static RuleControlBase[] All { get { return s_started.Value.Item2; } }
 
+        // The rule the started control of that type creates from the configuration (exported ids as in Config).
+        public static IRule Create(Type control, object configuration)
+        {
+            int i = Array.FindIndex(Parts, p => p.Item1 == control);
+            return All[i].CreateRule(Config((string)Parts[i].Item1.GetField("URIComponentControl").GetValue(null), Xml(configuration)));
+        }
+
         public static string Xml(object configuration)
         {
             StringWriter writer = new StringWriter();
