@@ -18,13 +18,16 @@ namespace PRITANEX.Shared.Items
             Unknown,
             
             New,     
+            Secondary = New, First = New, Create = New,
             NewEmpty = New,
             Save, 
+            Upper = Save, Commit = Save, Primary = Save, Second = Save, KeepClosed = Save, RuleConfigurationSaveGroup = Save,
             SaveAndClose = Save,
             Reload,
             Open = Reload,
             Add,
             Delete,
+            Destructive = Delete, Fifth = Delete,
             Custom,  
             NewCopy,
 
@@ -32,6 +35,18 @@ namespace PRITANEX.Shared.Items
             PrintPreview,
 
             ShowHide,
+            // Names the rule editors 084-090 use, by their action labels ("Spara", "Ny", "Ta bort").
+            Regular = Save,
+            save = Save,
+            Ok = Save,
+            LocalDataManage = Save,
+            PrimaryMaster = Save,
+            Action_Group_Save = Save,
+            Store = Save,
+            action = Save,
+            CreateNew = New,
+            Reset = New,
+            CreateNewDelete = Delete,
             // "Ny regel från...": a new item copied from a chosen one
             SpecialShowDialog = NewCopy,
             // "Spara" under other names

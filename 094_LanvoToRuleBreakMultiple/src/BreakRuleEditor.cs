@@ -1,28 +1,17 @@
 using PRITANEX.Collections;
 using PRITANEX.Shared.DateSet;
 using PRITANEX.Shared.Items;
-using PRITANEX.Shared.Schedule;
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using DateTime = PRITANEX.Shared.Schedule.DateTime;
-using Date = PRITANEX.Shared.Schedule.Date;
-using Time = PRITANEX.Shared.Schedule.Time;
 
-using Rule = LanvoTo.Items.Rubberband.RuleConfigurationEditor.Rule;
 using Items = PRITANEX.Shared.Items;
-using Connections = LanvoTo.Items.Connections;
-using Specification = LanvoTo.Items.Specification;
 using Rubberband = LanvoTo.Items.Rubberband;
-using Descriptions = PRITANEX.Shared.Items.Descriptions;
 using DataSet = PRITANEX.Shared.DateSet.DateSet;
-using TimeSpan = PRITANEX.Shared.Time.TimeSpan;
-using Ref = PRITANEX.Shared.Items.ReferenceValue;
 using System.Reflection;
 using System.CodeDom;
 using System.Diagnostics;
 using LanvoTo.Rule.Base;
-using Confg = LanvoTo.Items.Rubberband.RuleConfigurationEditor;
 using LanvoTo.Items.Rubberband;
 using EnumsTxt = LanvoTo.Rule.Break.Multiple.BreakMultipleRuleEnumsTxt;
 
@@ -106,7 +95,7 @@ namespace LanvoTo.Rule.Break.Multiple
                                 // sets it to 1.
                                 ResourceTypeName = "LanvoTo.Rule.Break.Multiple.BreakMultipleRuleConfiguration" ,
                                 FieldName = "dummyId",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription()
                                 {
                                     Hidden = true,
@@ -117,7 +106,7 @@ namespace LanvoTo.Rule.Break.Multiple
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Break.Multiple.BreakMultipleRuleConfiguration" ,
                                 FieldName = "Header.Description",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new PRITANEX.Shared.Items.StringValueDescription()
                                 {
                                     Label = "Beskrivning",
@@ -135,7 +124,7 @@ namespace LanvoTo.Rule.Break.Multiple
                                 ResourceTypeName = "LanvoTo.Rule.Break.Multiple.BreakMultipleRuleConfiguration" ,
                                 FieldName = "Header.IntervalSubTypeIdPlannedAttendance",
                                 FieldName_ReferenceMap = ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Label = "Schemaintervall planerad närvaro",
@@ -155,7 +144,7 @@ namespace LanvoTo.Rule.Break.Multiple
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Break.Multiple.BreakMultipleRuleConfiguration" ,
                                 FieldName = "Intervals",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "Intervals",
                                 GetChildValues = r =>
                                 {
@@ -181,7 +170,7 @@ namespace LanvoTo.Rule.Break.Multiple
                             {
                                 ResourceTypeName = "LanvoTo.Rule.Break.Multiple.BreakMultipleRuleConfiguration" ,
                                 FieldName = "BreakSettings",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "BreakSettings",
                                 GetChildValues = r =>
                                 {
