@@ -18,13 +18,16 @@ namespace PRITANEX.Shared.Items
             Unknown,
             
             New,     
+            Secondary = New, First = New, Create = New,
             NewEmpty = New,
             Save, 
+            Upper = Save, Commit = Save, Primary = Save, Second = Save, KeepClosed = Save, RuleConfigurationSaveGroup = Save,
             SaveAndClose = Save,
             Reload,
             Open = Reload,
             Add,
             Delete,
+            Destructive = Delete, Fifth = Delete,
             Custom,  
             NewCopy,
 
@@ -32,6 +35,18 @@ namespace PRITANEX.Shared.Items
             PrintPreview,
 
             ShowHide,
+            // Names the rule editors 084-090 use, by their action labels ("Spara", "Ny", "Ta bort").
+            Regular = Save,
+            save = Save,
+            Ok = Save,
+            LocalDataManage = Save,
+            PrimaryMaster = Save,
+            Action_Group_Save = Save,
+            Store = Save,
+            action = Save,
+            CreateNew = New,
+            Reset = New,
+            CreateNewDelete = Delete,
             // "Ny regel från...": a new item copied from a chosen one
             SpecialShowDialog = NewCopy,
             // "Spara" under other names
@@ -52,6 +67,17 @@ namespace PRITANEX.Shared.Items
             // The payroll editors 063, 066, 067 ("Spara", "Körning").
             Secondary = Save, OkCancel = Save, SAVE = Save, Database = Save, Command = Save,
             CUSTOM = Custom, CustomAction = Custom,
+            // Names the rule editors 097-109 use, by their action labels ("Spara", "Ny ...", "Ta bort").
+            ActionsPersist = Save, Component = Save, Verify = Save, Edit = Save, Normal = Save,
+            SaveAndHistory = Save, SaveCancel = Save,
+            Actions = New, Build = New,
+            ActionsDestructive = Delete, Destroy = Delete,
+            // The rule editors 095-115 ("Spara")
+            create_update = Save, UserUpdate = Save, UpdateOrInsert = Save, SaveGroup = Save, Super = Save, ActionEdit = Save,
+            // The rule editors 095-115 ("Ny ...", "Nytt ...")
+            AddChild = New, UserNew = New, NewGroup = New, ActionNew = New,
+            // The rule editors 095-115 ("Ta bort")
+            UserDelete = Delete, DeleteGroup = Delete, ActionDelete = Delete,
         }
 
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Item = LanvoTo.Items.Rubberband;
-using PRITANEX.Shared.Items.Base;
 using PRITANEX.Shared.Items;
-using PRITANEX.Shared.Utils;
 
 
 namespace LanvoTo.Rule.Automatic.Attest
@@ -75,7 +73,7 @@ namespace LanvoTo.Rule.Automatic.Attest
                                 // bind to IntervalRule members by FieldName.
                                 ResourceTypeName = "LanvoTo.Rule.Automatic.Attest.IntervalRule",
                                 FieldName = "dummyId",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription{Hidden=true, IsIdentity=true}
                               }
                             },{new Item.SimpleClientEditorFieldDescription
@@ -86,7 +84,7 @@ namespace LanvoTo.Rule.Automatic.Attest
                                  ResourceTypeName = "LanvoTo.Rule.Automatic.Attest.IntervalRule",
                                  FieldName = "intervalSubtypeId",
                                  FieldName_ReferenceMap= Item.ReferenceMapCollection.ScheduleIntervalTypeMap,
-                                 TSValueTypeName = "M3.Shared.Items.TSRef",
+                                 TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                  ValueDescription = 
                                    new ReferenceValueDescription
                                    {
@@ -107,7 +105,7 @@ namespace LanvoTo.Rule.Automatic.Attest
                                  // static constructor.
                                  ResourceTypeName = "LanvoTo.Rule.Automatic.Attest.IntervalRule",
                                  FieldName = "intervalAttestRule",
-                                 TSValueTypeName = "M3.Shared.Items.TSEnum",
+                                 TSValueTypeName = "PRITANEX.Shared.Items.TSEnum",
                                  ValueDescription =
                                    new EnumValueDescription
                                    { ToolTip = "Ange om schemaintervallet måste finnas eller om det inte får finnas.",

@@ -8,7 +8,6 @@ using PRITANEX.Localization;
 using PRITANEX.Collections;
 using LanvoTo.Rule.Base;
 using LanvoTo.Items.Rubberband;
-using LanvoTo.Items.Rules;
 using LanvoTo.WebTime.Bocif;
 
 namespace LanvoTo.Rule.Border
@@ -93,7 +92,7 @@ namespace LanvoTo.Rule.Border
                 Start = e.D0,
                 End = e.D1,
                 IntervalSubTypeId = (int)configuration.Header.IntervalSubTypeIdBorder,
-                IntervalStandardTypeId = GetScheduleStandardIntervalTypeId(ScheduleStandardIntervalType.Beraknad_arbetstid),
+                IntervalStandardTypeId = GetScheduleStandardIntervalTypeId(ScheduleStandardIntervalType.AccountingPeriodBorder),
                 ResourceMembershipId = resourceMemberShipId,                
             }));
 

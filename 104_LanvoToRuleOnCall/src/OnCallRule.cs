@@ -7,6 +7,7 @@ using PRITANEX.Collections;
 using PRITANEX.Localization;
 using PRITANEX.Shared.DateSet;
 using LanvoTo.WebTime.Bocif;
+using Registration = LanvoTo.Contracts.Registration;
 
 namespace LanvoTo.Rule.OnCall
 {
@@ -155,7 +156,7 @@ namespace LanvoTo.Rule.OnCall
                                         Start = intToAdd.D0,
                                         End = intToAdd.D1,
                                         IntervalSubTypeId = e.IntervalSubTypeId,
-                                        IntervalStandardTypeId = (Int32)ScheduleStandardIntervalType.Work,
+                                        IntervalStandardTypeId = (Int32)ScheduleStandardIntervalType.Attendence,
                                         ResourceMembershipId = rm,
                                     });
                             }
