@@ -62,10 +62,9 @@ namespace PRITANEX.Shared.Items
             UpdateDatabaseDeferred = Delete,
             TOPLEVELACTION = Delete,
             // Names the payroll editors (064, 062-071) use.
-            Edit = Save, Create = New, CopyMove = NewCopy, Custom1 = Custom,
-            Ok = Save,
+            CopyMove = NewCopy, Custom1 = Custom,
             // The payroll editors 063, 066, 067 ("Spara", "Körning").
-            Secondary = Save, OkCancel = Save, SAVE = Save, Database = Save, Command = Save,
+            OkCancel = Save, SAVE = Save, Database = Save, Command = Save,
             CUSTOM = Custom, CustomAction = Custom,
             // Names the rule editors 097-109 use, by their action labels ("Spara", "Ny ...", "Ta bort").
             ActionsPersist = Save, Component = Save, Verify = Save, Edit = Save, Normal = Save,
