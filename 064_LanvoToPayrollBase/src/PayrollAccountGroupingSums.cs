@@ -104,7 +104,7 @@ namespace LanvoTo.Payroll.Base
             nowork = 0;
             foreach (ScheduleInterval si in ScheduleIntervals(wd))
             {
-                if (si.StandardType == ScheduleStandardIntervalType.WorkSchedule)
+                if (si.StandardType == ScheduleStandardIntervalType.PlannedAttendence)
                     sum += si.End - si.Start;
                 else
                     nowork++;
@@ -169,7 +169,7 @@ namespace LanvoTo.Payroll.Base
                 dayValue = TimeSpan.Zero;
                 foreach (ScheduleInterval si in ScheduleIntervals(wd))
                 {
-                    if (si.StandardType != ScheduleStandardIntervalType.WorkSchedule)
+                    if (si.StandardType != ScheduleStandardIntervalType.PlannedAttendence)
                         continue;
                     if (scheduleStart == DateTime.MinValue || si.Start < scheduleStart)
                         scheduleStart = si.Start;

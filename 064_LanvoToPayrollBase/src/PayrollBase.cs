@@ -1427,7 +1427,7 @@ namespace LanvoTo.Payroll.Base
 						}
 						day = wd.Date.ToShortDateString();
 
-						List<ScheduleInterval> intervals = wd.WorkdayIntervals.SelectMany(o=> o.ResultingIntervals.Where(i => i.StandardType == ScheduleStandardIntervalType.WorkSchedule)).ToList();
+						List<ScheduleInterval> intervals = wd.WorkdayIntervals.SelectMany(o=> o.ResultingIntervals.Where(i => i.StandardType == ScheduleStandardIntervalType.PlannedAttendence)).ToList();
 						List<ScheduleInterval> resultingIntervals = new List<ScheduleInterval>();
 						// A day without work-schedule intervals gets a zero-length record, unless
 						// the previous interval already ended on that date.

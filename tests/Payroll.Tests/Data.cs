@@ -66,7 +66,7 @@ namespace Payroll.Tests
             {
                 Time = date, TimeSpecified = true,
                 Administration = new WorkdayIntervalAdministration { Payroll = new WorkdayIntervalPayroll { IsProcessed = false, IsProcessedSpecified = true, CanChangeIsProcessed = true, CanChangeIsProcessedSpecified = true } },
-                ResultingIntervals = scheduled ? new[] { new ScheduleInterval { Start = date.AddHours(8), End = date.AddHours(16), Length = XmlConvert.ToString(TimeSpan.FromHours(8)), StandardType = ScheduleStandardIntervalType.WorkSchedule } } : new ScheduleInterval[0],
+                ResultingIntervals = scheduled ? new[] { new ScheduleInterval { Start = date.AddHours(8), End = date.AddHours(16), Length = XmlConvert.ToString(TimeSpan.FromHours(8)), StandardType = ScheduleStandardIntervalType.PlannedAttendence } } : new ScheduleInterval[0],
                 AccountTransactions = transactions.Select(t => (AccountTransaction)new TimeAccountTransaction { TransactionTime = date + t.From, Amount = XmlConvert.ToString(t.Amount),
                     Account = new TimeAccount { Id = Id(t.Account), StandardType = StandardTypeOf(t.Account), StandardTypeSpecified = true } }).ToArray(),
             };

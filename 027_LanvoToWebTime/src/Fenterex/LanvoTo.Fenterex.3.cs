@@ -126,9 +126,6 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("SickInitialPeriod")]
         SickInitialPeriod,
-        /// <remarks>Another name of PlannedAttendence (the planned work schedule), used by the payroll exports (064).</remarks>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        WorkSchedule = PlannedAttendence,
     }
     
     /// <remarks/>

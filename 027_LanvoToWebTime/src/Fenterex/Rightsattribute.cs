@@ -793,8 +793,8 @@ namespace LanvoTo.WebTime.Bocif
         Create,
         View,
         Edit,
-        // Rights the payroll system editors (064) name.
-        [global::System.Xml.Serialization.XmlIgnoreAttribute()] USER_PAYROLL_CONFIGURATION = PayrollSystem_Update,
+        // Rights the payroll system editors (064) name (stored by name: no aliases).
+        [global::System.Xml.Serialization.XmlEnumAttribute("USER_PAYROLL_CONFIGURATION")] USER_PAYROLL_CONFIGURATION = 1002,
         [global::System.Xml.Serialization.XmlEnumAttribute("CONFIG_SYSTEM_MANAGEMENT")] CONFIG_SYSTEM_MANAGEMENT = 1000,
         [global::System.Xml.Serialization.XmlEnumAttribute("SYSTEM_MANAGEMENT")] SYSTEM_MANAGEMENT = 1001,
     }
