@@ -3,12 +3,8 @@ using System.Collections.Generic;
 
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Orm.Extension;
-using LanvoTo.Server;
-using M3.Orm;
 
 using LanvoTo.Entities;
-using LanvoTo.Rule;
 using LanvoTo.Rule.Absence.Sick;
 using LanvoTo.Contracts;
 

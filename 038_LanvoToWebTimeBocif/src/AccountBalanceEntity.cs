@@ -2,7 +2,6 @@ using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
 using LanvoTo.Bocif;
 using PRITANEX.Localization;
-using LanvoTo.Common;
 using LanvoTo.WebTime;
 
 namespace LanvoTo.WebTime.Bocif

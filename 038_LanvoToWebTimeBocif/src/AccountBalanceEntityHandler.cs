@@ -6,7 +6,6 @@ using System;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Contracts;
 using PRITANEX.Collections;
-using M3.Helpers;
 
 namespace LanvoTo.WebTime.Bocif {
 	public class AccountBalanceEntityHandler : ManagedEntityHandler<AccountBalanceEntity, AccountBalance, ResourceFilter> {

@@ -4,14 +4,10 @@ using System.Collections.Generic;
 using System.Xml;
 using PRITANEX.Collections;
 using PRITANEX.Localization;
-using PRITANEX.Shared.Boss.Data;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Component.Organization;
 using LanvoTo.Component;
-using LanvoTo.Component.Timetable;
 using LanvoTo.Entities;
-using LanvoTo.Entities.Payroll.EmployeeResourceDates;
-using LanvoTo.Reports.Rules.WorkedHoursReport;
 using PRITANEX.Logger;
 using LanvoTo.Transformations;
 

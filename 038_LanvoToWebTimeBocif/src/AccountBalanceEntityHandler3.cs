@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using LanvoTo.Bocif;
-using LanvoTo.Common;
 using LanvoTo.Entities;
 using PRITANEX.Collections;
 using PRITANEX.Localization;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using PRITANEX.Collections;
-using PRITANEX.Shared.Localization;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Shared.Remoting;
 using LanvoTo.Bocif.Server;

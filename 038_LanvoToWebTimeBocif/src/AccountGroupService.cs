@@ -1,26 +1,12 @@
 using LanvoTo.Entities;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Bocif;
-using Line = LanvoTo.Contracts.Attestation.Line;
-using Day = LanvoTo.Contracts.Attestation.Day;
 using LanvoTo.Transformations;
 using PRITANEX.Logger;
-using PRITANEX.Shared.Orm.Runtime;
-using PRITANEX.Shared.Orm.Sql;
-using Report = LanvoTo.WebTime.Report;
-using LanvoTo.Entities.Helpers.WorkTimeReduction;
-using LanvoTo.Entities.Helpers;
 using LanvoTo.Entities.OnCall;
-using LanvoTo.Entities.Misc;
-using LanvoTo.Entities.Bas;
-using LanvoTo.Entities.Import;
-using LanvoTo.Entities.Resources.Json;
-using OrganizationUnit = LanvoTo.Entities.OrganizationUnit;
 using LanvoTo.Contracts;
-using PRITANEX.Shared.Orm.Sql.Postgre;
 using System.Windows.Forms;
-using LanvoTo.Component.DataTypes.Parameter;
-using Resource = LanvoTo.Bocif.Resource;
+using Resource = LanvoTo.WebTime.Bocif.Resource;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -5,11 +5,7 @@ using LanvoTo.Entities;
 using LanvoTo.Bocif;
 using System.Collections;
 using System.Text.RegularExpressions;
-using LanvoTo.WebTime.BocifWeb;
 using LanvoTo.Rule.Helpers;
-using M3;
-using LanvoTo.Bocif.SqlFilters;
-using LanvoTo.WebTime.RuleSet;
 using PRITANEX.Collections;
 
 #endregion

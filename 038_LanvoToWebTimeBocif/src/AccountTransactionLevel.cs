@@ -1,9 +1,7 @@
-using M3;
 using PRITANEX.Logger;
 using LanvoTo.Bocif;
 using LanvoTo.Bocif.Server;
 using LanvoTo.Entities;
-using LanvoTo.IComponent;
 using LanvoTo.Import;
 using LanvoTo.Payroll;
 using LanvoTo.Rule.Absence;

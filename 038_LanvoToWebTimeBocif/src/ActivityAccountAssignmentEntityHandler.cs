@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LanvoTo.IComponent;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Collections;
 using PRITANEX.Logger;

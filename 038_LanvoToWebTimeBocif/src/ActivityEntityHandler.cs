@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.Windows.Forms;
-using M3.Remoting;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
@@ -13,7 +12,7 @@ using PRITANEX.Collections;
 
 namespace LanvoTo.WebTime.Bocif
 {
-    public class ActivityEntityHandler : HierarchicalEntityHandler<Entities.Activity, WebtimeResources.Activity, IdentifierResourceFilter>
+    public class ActivityEntityHandler : HierarchicalEntityHandler<Entities.Activity, LanvoTo.WebTime.Bocif.Activity, IdentifierResourceFilter>
     {
         private const string ReservedProjectAccountDomain = "ReservedAccountDomain - WebtimeTimeProjectAccounts";
 
@@ -40,7 +39,7 @@ namespace LanvoTo.WebTime.Bocif
             if (reservedProjectAccountDomain == null)
             {
                 // skapa kontodomän för timeprojekt + reservera
-                Resource.AccountDomain.Create(new WebtimeResources.AccountDomain
+                Resource.AccountDomain.Create(new LanvoTo.WebTime.Bocif.AccountDomain
                 {
                     Name = ReservedProjectAccountDomain, AllowMultipleAccountAssignmentsToActivityFromDomain = true, AllowMultipleAccountAssignmentsToActivityFromDomainSpecified = true
                 });
@@ -54,7 +53,7 @@ namespace LanvoTo.WebTime.Bocif
             }
         }
 
-        protected override IEnumerable<string> GetCacheKeys(WebtimeResources.Activity resource)
+        protected override IEnumerable<string> GetCacheKeys(LanvoTo.WebTime.Bocif.Activity resource)
         {
             if (resource.Id != null)
             {
@@ -65,7 +64,7 @@ namespace LanvoTo.WebTime.Bocif
             }
         }
 
-        protected override Entities.Activity CreateEntity(WebtimeResources.Activity resource)
+        protected override Entities.Activity CreateEntity(LanvoTo.WebTime.Bocif.Activity resource)
         {
             var timerData = new Dictionary<string, object>();
 
@@ -84,7 +83,7 @@ namespace LanvoTo.WebTime.Bocif
             }
             else
             {
-                throw ValueMissingException.ForResource<WebtimeResources.Activity>("Project");
+                throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.Activity>("Project");
             }
 
             var ouId = QueryContext.Entities.Project.LoadDirect(v => v.OUOId, o => o.Id == projectId, null, 1).FirstOrNull();
@@ -141,7 +140,7 @@ namespace LanvoTo.WebTime.Bocif
                 }
             }
 
-            Notify.ResourceCreated<Entities.Activity, WebtimeResources.Activity, IdentifierResourceFilter>(this, entity.Id.Value);
+            Notify.ResourceCreated<Entities.Activity, LanvoTo.WebTime.Bocif.Activity, IdentifierResourceFilter>(this, entity.Id.Value);
             //set the new object's id as filter
             Filter.Id.Set(entity.Id.Value);
 
@@ -168,7 +167,7 @@ namespace LanvoTo.WebTime.Bocif
             return entity;
         }
 
-        private bool HasAccount(WebtimeResources.Activity activity)
+        private bool HasAccount(LanvoTo.WebTime.Bocif.Activity activity)
         {
             Account newAccount = QueryContext.Entities.Account.Load(o => o.Name == activity.Name).FirstOrNull();
 
@@ -176,7 +175,7 @@ namespace LanvoTo.WebTime.Bocif
             return true;
         }
 
-        private bool CreateAccount(WebtimeResources.Activity activity)
+        private bool CreateAccount(LanvoTo.WebTime.Bocif.Activity activity)
         {
             var accountObj = QueryContext.Entities.Account.New();
             accountObj.AccountGroupId = this._reservedProjectAccountDomainId;
@@ -204,7 +203,7 @@ namespace LanvoTo.WebTime.Bocif
             }
         }
 
-        protected override void UpdateEntity(WebtimeResources.Activity resource, Entities.Activity entity)
+        protected override void UpdateEntity(LanvoTo.WebTime.Bocif.Activity resource, Entities.Activity entity)
         {
             this.LoadStandardAccounts();
 
@@ -266,14 +265,14 @@ namespace LanvoTo.WebTime.Bocif
             {
                 Authorization.AssertOrganizationalUnitRight(entity.Project.OUOId, RightsAttribute.ManageActivity);
                 entity.Save();
-                Notify.ResourceUpdated<Entities.Activity, WebtimeResources.Activity, IdentifierResourceFilter>(this, entity.Id.Value);
+                Notify.ResourceUpdated<Entities.Activity, LanvoTo.WebTime.Bocif.Activity, IdentifierResourceFilter>(this, entity.Id.Value);
             }
 
             // if the created resource was a complex object (own url) the subresources were not created, do that now
             Resource.Activity.UpdateSubCollection(resource.SubActivities, this.UpdateContext);
         }
 
-        protected override void DeleteEntity(WebtimeResources.Activity resourceToDelete, Entities.Activity entityToDelete)
+        protected override void DeleteEntity(LanvoTo.WebTime.Bocif.Activity resourceToDelete, Entities.Activity entityToDelete)
         {
             Filter.Id.Set(entityToDelete.Id.Value);
 
@@ -311,10 +310,10 @@ namespace LanvoTo.WebTime.Bocif
 
             entityToDelete.Delete();
 
-            Notify.ResourceDeleted<Entities.Activity, WebtimeResources.Activity, IdentifierResourceFilter>(this, this.Filter.Id.Value);
+            Notify.ResourceDeleted<Entities.Activity, LanvoTo.WebTime.Bocif.Activity, IdentifierResourceFilter>(this, this.Filter.Id.Value);
         }
 
-        private ActivityType GetActivityType(WebtimeResources.Activity resource)
+        private ActivityType GetActivityType(LanvoTo.WebTime.Bocif.Activity resource)
         {
             if (!resource.TypeSpecified)
             {
@@ -325,7 +324,7 @@ namespace LanvoTo.WebTime.Bocif
 
         private int? GetParentActivityId()
         {
-            return QueryContext.ViewFilter.GetFilterAt<Entities.Activity, WebtimeResources.Activity, IdentifierResourceFilter>(Resource.Activity, 1).Id;
+            return QueryContext.ViewFilter.GetFilterAt<Entities.Activity, LanvoTo.WebTime.Bocif.Activity, IdentifierResourceFilter>(Resource.Activity, 1).Id;
         }
 
         public override EntityQuery GetQuery()
@@ -430,38 +429,38 @@ namespace LanvoTo.WebTime.Bocif
             {
                 QueryContext.ViewFilter.Current.AddNext(Resource.ActivityItem);
             }
-            q.ActivityItemQuery = QueryContext.ViewFilter.TryGetQuery<Entities.ActivityItem, WebtimeResources.ActivityItem, IdentifierResourceFilter>(Resource.ActivityItem);
-            q.ActivityAccountAssignmentQuery = QueryContext.ViewFilter.TryGetQuery<Entities.ActivityAccountAssignment, WebtimeResources.ActivityAccountAssignment, ResourceFilter>(Resource.ActivityAccountAssignment);
-            q.CalcEngineQuery = QueryContext.ViewFilter.TryGetQuery<Entities.CalcEngineInstance, WebtimeResources.CalcEngine, NameIdResourceFilter>(Resource.CalcEngine);
-            q.ActivityProgressQuery = QueryContext.ViewFilter.TryGetQuery<Entities.ProjectReporting, WebtimeResources.ActivityProgress, IdentifierResourceFilter>(Resource.ActivityProgress);
+            q.ActivityItemQuery = QueryContext.ViewFilter.TryGetQuery<Entities.ActivityItem, LanvoTo.WebTime.Bocif.ActivityItem, IdentifierResourceFilter>(Resource.ActivityItem);
+            q.ActivityAccountAssignmentQuery = QueryContext.ViewFilter.TryGetQuery<Entities.ActivityAccountAssignment, LanvoTo.WebTime.Bocif.ActivityAccountAssignment, ResourceFilter>(Resource.ActivityAccountAssignment);
+            q.CalcEngineQuery = QueryContext.ViewFilter.TryGetQuery<Entities.CalcEngineInstance, LanvoTo.WebTime.Bocif.CalcEngine, NameIdResourceFilter>(Resource.CalcEngine);
+            q.ActivityProgressQuery = QueryContext.ViewFilter.TryGetQuery<Entities.ProjectReporting, LanvoTo.WebTime.Bocif.ActivityProgress, IdentifierResourceFilter>(Resource.ActivityProgress);
 
-            q.ProjectQuery = QueryContext.ViewFilter.TryGetQuery<Entities.Project, WebtimeResources.Project, IdentifierResourceFilter>(Resource.Project);
-            q.AccountTransactionsQuery = QueryContext.ViewFilter.TryGetQuery<Entities.AccountLedger, WebtimeResources.AccountTransaction, ResourceFilter>(Resource.AccountTransaction);
+            q.ProjectQuery = QueryContext.ViewFilter.TryGetQuery<Entities.Project, LanvoTo.WebTime.Bocif.Project, IdentifierResourceFilter>(Resource.Project);
+            q.AccountTransactionsQuery = QueryContext.ViewFilter.TryGetQuery<Entities.AccountLedger, LanvoTo.WebTime.Bocif.AccountTransaction, ResourceFilter>(Resource.AccountTransaction);
 
             return q;
         }
 
-        private static string GetAmount(IEnumerable<WebtimeResources.AccountTransaction> accountTransactions)
+        private static string GetAmount(IEnumerable<LanvoTo.WebTime.Bocif.AccountTransaction> accountTransactions)
         {
             if (accountTransactions == null || !accountTransactions.Any())
             {
                 return null;
             }
 
-            var totalDuration = accountTransactions.Where(o => o is WebtimeResources.TimeAccountTransaction).Select(o => o.AmountTS()).Sum();
+            var totalDuration = accountTransactions.Where(o => o is LanvoTo.WebTime.Bocif.TimeAccountTransaction).Select(o => o.AmountTS()).Sum();
 
             return XmlConvert.ToString(totalDuration);
         }
 
-        private static WebtimeResources.EmployeeAccountTransaction[] GetEmployeeTransactions(
-                IList<WebtimeResources.AccountTransaction> accountTransactions,
-                IEnumerable<WebtimeResources.ActivityProgress> registrations, IList<int> ouIds)
+        private static LanvoTo.WebTime.Bocif.EmployeeAccountTransaction[] GetEmployeeTransactions(
+                IList<LanvoTo.WebTime.Bocif.AccountTransaction> accountTransactions,
+                IEnumerable<LanvoTo.WebTime.Bocif.ActivityProgress> registrations, IList<int> ouIds)
         {
             if ((accountTransactions == null || !accountTransactions.Any())
                 && (registrations == null || !registrations.Any())
                 )
             {
-                return new WebtimeResources.EmployeeAccountTransaction[0];
+                return new LanvoTo.WebTime.Bocif.EmployeeAccountTransaction[0];
             }
 
             if (ouIds == null)
@@ -469,13 +468,13 @@ namespace LanvoTo.WebTime.Bocif
                 ouIds = new List<int>();
             }
 
-            var empTrans = new List<WebtimeResources.EmployeeAccountTransaction>();
+            var empTrans = new List<LanvoTo.WebTime.Bocif.EmployeeAccountTransaction>();
 
-            List<WebtimeResources.ResourceMembership> resources;
+            List<LanvoTo.WebTime.Bocif.ResourceMembership> resources;
 
             if (ouIds.Any())
             {
-                resources = !accountTransactions.AnyAndNotNull() ? new List<WebtimeResources.ResourceMembership>()
+                resources = !accountTransactions.AnyAndNotNull() ? new List<LanvoTo.WebTime.Bocif.ResourceMembership>()
                         : accountTransactions.Where(o => o.ResourceMembership != null
                                                                 && ouIds.Contains(o.ResourceMembership.OrganizationalUnit.Id.ToInternalId().Value))
                                 .Select(o => o.ResourceMembership)
@@ -485,7 +484,7 @@ namespace LanvoTo.WebTime.Bocif
             {
                 resources = accountTransactions.AnyAndNotNull()
                             ? accountTransactions.Where(o => o.ResourceMembership != null).Select(o => o.ResourceMembership).DistinctOrNull(o => o.Id).ToList()
-                            : new List<WebtimeResources.ResourceMembership>();
+                            : new List<LanvoTo.WebTime.Bocif.ResourceMembership>();
             }
 
             if (registrations != null && registrations.Any())
@@ -512,14 +511,14 @@ namespace LanvoTo.WebTime.Bocif
             {
                 if (resource.Employment != null && resource.Employment.Employee != null)
                 {
-                    var transactions = new List<WebtimeResources.AccountTransaction>();
+                    var transactions = new List<LanvoTo.WebTime.Bocif.AccountTransaction>();
 
                     if ((accountTransactions != null) && accountTransactions.Any())
                     {
-                        transactions = accountTransactions.Where(o => o.ResourceMembership == resource).Select(o => (WebtimeResources.AccountTransaction)new WebtimeResources.TimeAccountTransaction
+                        transactions = accountTransactions.Where(o => o.ResourceMembership == resource).Select(o => (LanvoTo.WebTime.Bocif.AccountTransaction)new LanvoTo.WebTime.Bocif.TimeAccountTransaction
                         {
-                            Amount = ((WebtimeResources.TimeAccountTransaction) o).Amount,
-                            Period = ((WebtimeResources.TimeAccountTransaction) o).Period,
+                            Amount = ((LanvoTo.WebTime.Bocif.TimeAccountTransaction) o).Amount,
+                            Period = ((LanvoTo.WebTime.Bocif.TimeAccountTransaction) o).Period,
                             TransactionTime = o.TransactionTime,
                             IsManual = o.IsManual,
                             IsManualSpecified = o.IsManualSpecified
@@ -529,17 +528,17 @@ namespace LanvoTo.WebTime.Bocif
                     if ((registrations != null) && registrations.Any())
                     {
                         var unitTransactions = registrations.Where(o => (o.UnitAmount > 0 || o.SecondUnitAmount > 0) && o.ResourceMembership.Id.ToInternalId().Value == resource.Id.ToInternalId().Value)
-                            .Select(o => new WebtimeResources.UnitAccountTransaction
+                            .Select(o => new LanvoTo.WebTime.Bocif.UnitAccountTransaction
                         {
                             Amount = o.UnitAmount,
                             SecondAmount = o.SecondUnitAmount,
                             TransactionTime = o.StartOrTime
                         }).ToList().ToArray();
 
-                        transactions.AddRange(unitTransactions.Select(o => (WebtimeResources.AccountTransaction)o));
+                        transactions.AddRange(unitTransactions.Select(o => (LanvoTo.WebTime.Bocif.AccountTransaction)o));
                     }
 
-                    var et = new WebtimeResources.EmployeeAccountTransaction
+                    var et = new LanvoTo.WebTime.Bocif.EmployeeAccountTransaction
                     {
                         Employee = resource.Employment.Employee,
                         AccountTransactions = transactions.ToList().ToArray()
@@ -551,7 +550,7 @@ namespace LanvoTo.WebTime.Bocif
 
             if (!empTrans.Any())
             {
-                return new WebtimeResources.EmployeeAccountTransaction[0];
+                return new LanvoTo.WebTime.Bocif.EmployeeAccountTransaction[0];
             }
 
 
@@ -563,23 +562,23 @@ namespace LanvoTo.WebTime.Bocif
         /// </summary>
         /// <param name="childId">The activity id of the most child activity.</param>
         /// <returns>List of activity where the first element is the most child and the last is the most parent.</returns>
-        public static List<WebtimeResources.Activity> GetParentActivities(int childId)
+        public static List<LanvoTo.WebTime.Bocif.Activity> GetParentActivities(int childId)
         {
             Include<Entities.Activity.Operands> include = new Include<Entities.Activity.Operands>(i => i.ParentActivityOrNull &
                                                                                                         i.ProjectOrNull &
                                                                                                         i.ActivityItemOrNull);
 
-            List<WebtimeResources.Activity> returnResources = new List<WebtimeResources.Activity>();
+            List<LanvoTo.WebTime.Bocif.Activity> returnResources = new List<LanvoTo.WebTime.Bocif.Activity>();
             Entities.Activity activity = QueryContext.Entities.Activity.Load(a => a.Id == childId, include).FirstOrNull();
 
             if (activity.ParentActivityId == null)
             {
-                returnResources.Add(new WebtimeResources.Activity
+                returnResources.Add(new LanvoTo.WebTime.Bocif.Activity
                 {
                     Id = activity.Id.ToIdentifierArray(),
                     Type = activity.ActivityType.ToResourceType(),
                     TypeSpecified = true,
-                    Project = new WebtimeResources.Project
+                    Project = new LanvoTo.WebTime.Bocif.Project
                     {
                         Id = activity.Project.Id.ToIdentifierArray(),
                         Name = activity.Project.Name,
@@ -590,16 +589,16 @@ namespace LanvoTo.WebTime.Bocif
                 return returnResources;
             }
             
-            returnResources.Add(new WebtimeResources.Activity
+            returnResources.Add(new LanvoTo.WebTime.Bocif.Activity
             {
                 Id = activity.Id.ToIdentifierArray(),
-                ActivityItem = new WebtimeResources.ActivityItem
+                ActivityItem = new LanvoTo.WebTime.Bocif.ActivityItem
                 {
                     CreatedAt = activity.ActivityItem.CreatedTime,
                     Id = activity.ActivityItem.Id.ToIdentifierArray(),
                     Name = activity.ActivityItem.Name,
                     Description = activity.ActivityItem.Description,
-                    CreatedBy = new WebtimeResources.Employee { Id = activity.ActivityItem.Oid_EmpIdOperatorId.ToIdentifierArray() },
+                    CreatedBy = new LanvoTo.WebTime.Bocif.Employee { Id = activity.ActivityItem.Oid_EmpIdOperatorId.ToIdentifierArray() },
                     StartTime = activity.ActivityItem.StartTime.HasValue ? activity.ActivityItem.StartTime.Value : DateTime.MinValue,
                     EndTime = activity.ActivityItem.EndTime.HasValue ? activity.ActivityItem.EndTime.Value : DateTime.MaxValue,
                     StartTimeSpecified = true,
@@ -609,14 +608,14 @@ namespace LanvoTo.WebTime.Bocif
                     TerminalCode = activity.ActivityItem.TerminalCode,
                     AccountType = activity.ActivityItem.AccountType.ToResourceType(),
                     AccountTypeSpecified = true,
-                    OrganizationalUnit = new WebtimeResources.OrganizationalUnit
+                    OrganizationalUnit = new LanvoTo.WebTime.Bocif.OrganizationalUnit
                     {
                         Id = activity.ActivityItem.OUOId.ToIdentifierArray()
                     }
                 },
                 Type = activity.ActivityType.ToResourceType(),
                 TypeSpecified = true,
-                Project = new WebtimeResources.Project
+                Project = new LanvoTo.WebTime.Bocif.Project
                 {
                     Id = activity.Project.Id.ToIdentifierArray(),
                     Name = activity.Project.Name,
@@ -628,16 +627,16 @@ namespace LanvoTo.WebTime.Bocif
             while (activity.ParentActivityId != null)
             {
                 activity = QueryContext.Entities.Activity.Load(a => a.Id == activity.ParentActivityId.Value, include).FirstOrNull();
-                returnResources.Add(new WebtimeResources.Activity
+                returnResources.Add(new LanvoTo.WebTime.Bocif.Activity
                 {
                     Id = activity.Id.ToIdentifierArray(),
-                    ActivityItem = activity.ActivityItem != null ? new WebtimeResources.ActivityItem
+                    ActivityItem = activity.ActivityItem != null ? new LanvoTo.WebTime.Bocif.ActivityItem
                                    {
                                        CreatedAt = activity.ActivityItem.CreatedTime,
                                        Id = activity.ActivityItem.Id.ToIdentifierArray(),
                                        Name = activity.ActivityItem.Name,
                                        Description = activity.ActivityItem.Description,
-                                       CreatedBy = new WebtimeResources.Employee { Id = activity.ActivityItem.Oid_EmpIdOperatorId.ToIdentifierArray() },
+                                       CreatedBy = new LanvoTo.WebTime.Bocif.Employee { Id = activity.ActivityItem.Oid_EmpIdOperatorId.ToIdentifierArray() },
                                        StartTime = activity.ActivityItem.StartTime.HasValue ? activity.ActivityItem.StartTime.Value : DateTime.MinValue,
                                        EndTime = activity.ActivityItem.EndTime.HasValue ? activity.ActivityItem.EndTime.Value : DateTime.MaxValue,
                                        StartTimeSpecified = true,
@@ -647,14 +646,14 @@ namespace LanvoTo.WebTime.Bocif
                                        TerminalCode = activity.ActivityItem.TerminalCode,
                                        AccountType = activity.ActivityItem.AccountType.ToResourceType(),
                                        AccountTypeSpecified = true,
-                                       OrganizationalUnit = new WebtimeResources.OrganizationalUnit
+                                       OrganizationalUnit = new LanvoTo.WebTime.Bocif.OrganizationalUnit
                                        {
                                            Id = activity.ActivityItem.OUOId.ToIdentifierArray()
                                        }
-                } : new WebtimeResources.ActivityItem(),
+                } : new LanvoTo.WebTime.Bocif.ActivityItem(),
                     Type = activity.ActivityType.ToResourceType(),
                     TypeSpecified = true,
-                    Project = new WebtimeResources.Project
+                    Project = new LanvoTo.WebTime.Bocif.Project
                     {
                         Id = activity.Project.Id.ToIdentifierArray(),
                         Name = activity.Project.Name,
@@ -691,9 +690,9 @@ namespace LanvoTo.WebTime.Bocif
             return idList;
         }
 
-        private static Dictionary<WebtimeResources.Activity, List<WebtimeResources.Activity>> GetSubTreeLeafsWithParentPath(WebtimeResources.Activity activity)
+        private static Dictionary<LanvoTo.WebTime.Bocif.Activity, List<LanvoTo.WebTime.Bocif.Activity>> GetSubTreeLeafsWithParentPath(LanvoTo.WebTime.Bocif.Activity activity)
         {
-            return GetSubTreeLeafsWithParentPath(activity, new List<WebtimeResources.Activity>());
+            return GetSubTreeLeafsWithParentPath(activity, new List<LanvoTo.WebTime.Bocif.Activity>());
         }
 
         /// <summary>
@@ -703,12 +702,12 @@ namespace LanvoTo.WebTime.Bocif
         /// </summary>
         /// <param name="activity">An activity with potential children and parents.</param>
         /// <param name="parentPath">For the first call you should only pass an empty list but in recursion the collected path will be passed.</param>
-        private static Dictionary<WebtimeResources.Activity, List<WebtimeResources.Activity>> GetSubTreeLeafsWithParentPath(WebtimeResources.Activity activity, List<WebtimeResources.Activity> parentPath)
+        private static Dictionary<LanvoTo.WebTime.Bocif.Activity, List<LanvoTo.WebTime.Bocif.Activity>> GetSubTreeLeafsWithParentPath(LanvoTo.WebTime.Bocif.Activity activity, List<LanvoTo.WebTime.Bocif.Activity> parentPath)
         {
-            List<WebtimeResources.Activity> newParentPath = new List<WebtimeResources.Activity>(parentPath);
+            List<LanvoTo.WebTime.Bocif.Activity> newParentPath = new List<LanvoTo.WebTime.Bocif.Activity>(parentPath);
             newParentPath.Add(activity);
 
-            Dictionary<WebtimeResources.Activity, List<WebtimeResources.Activity>> returnDict = new Dictionary<WebtimeResources.Activity, List<WebtimeResources.Activity>>();
+            Dictionary<LanvoTo.WebTime.Bocif.Activity, List<LanvoTo.WebTime.Bocif.Activity>> returnDict = new Dictionary<LanvoTo.WebTime.Bocif.Activity, List<LanvoTo.WebTime.Bocif.Activity>>();
 
             if ((activity.SubActivities == null) || (0 == activity.SubActivities.Length))
             {
@@ -716,9 +715,9 @@ namespace LanvoTo.WebTime.Bocif
             }
             else
             {
-                foreach (WebtimeResources.Activity subActivity in activity.SubActivities)
+                foreach (LanvoTo.WebTime.Bocif.Activity subActivity in activity.SubActivities)
                 {
-                    foreach (KeyValuePair<WebtimeResources.Activity, List<WebtimeResources.Activity>> resultPair in GetSubTreeLeafsWithParentPath(subActivity, newParentPath))
+                    foreach (KeyValuePair<LanvoTo.WebTime.Bocif.Activity, List<LanvoTo.WebTime.Bocif.Activity>> resultPair in GetSubTreeLeafsWithParentPath(subActivity, newParentPath))
                     {
                         returnDict.Add(resultPair.Key, resultPair.Value);
                     }
@@ -727,19 +726,19 @@ namespace LanvoTo.WebTime.Bocif
             return returnDict;
         }
         
-        public static WebtimeResources.Activity CurrentActivities(int projectId)
+        public static LanvoTo.WebTime.Bocif.Activity CurrentActivities(int projectId)
         {
             Dictionary<int?, Entities.Activity> dict = QueryContext.Entities.Activity.Load(a => a.ProjectId == projectId, i => i.ProjectOrNull & i.ActivityItemOrNull).IndexDistinct(v => v.Id);
             return CurrentActivities(dict);
         }
 
-        public static WebtimeResources.Activity CurrentActivities(string projectTerminalCode)
+        public static LanvoTo.WebTime.Bocif.Activity CurrentActivities(string projectTerminalCode)
         {
             Dictionary<int?, Entities.Activity> dict = QueryContext.Entities.Activity.Load(a => a.Project.TerminalCode == projectTerminalCode, i => i.ProjectOrNull & i.ActivityItemOrNull).IndexDistinct(v => v.Id);
             return CurrentActivities(dict);
         }
 
-        private static WebtimeResources.Activity CurrentActivities(Dictionary<int?, Entities.Activity> activities)
+        private static LanvoTo.WebTime.Bocif.Activity CurrentActivities(Dictionary<int?, Entities.Activity> activities)
         {
             // first, find toplevel parent (e.g. no parent)
             Entities.Activity root = activities.Values.Where(a => !a.ParentActivityId.HasValue).FirstOrNull();
@@ -757,15 +756,15 @@ namespace LanvoTo.WebTime.Bocif
                       root);
 
             // Now convert tree back to Resource object
-            WebtimeResources.Activity activity = tree.AsResource(new Func<Entities.Activity, WebtimeResources.Activity>(e =>
+            LanvoTo.WebTime.Bocif.Activity activity = tree.AsResource(new Func<Entities.Activity, LanvoTo.WebTime.Bocif.Activity>(e =>
             {
                 if (e.ActivityItem == null)
                 {
-                    return new WebtimeResources.Activity
+                    return new LanvoTo.WebTime.Bocif.Activity
                     {
-                        ActivityItem = new WebtimeResources.ActivityItem(),
+                        ActivityItem = new LanvoTo.WebTime.Bocif.ActivityItem(),
                         Id = e.Id.ToIdentifierArray(),
-                        Project = new WebtimeResources.Project
+                        Project = new LanvoTo.WebTime.Bocif.Project
                         {
                             Id = new[] { new Identifier { Value = e.Project.Id.Value.ToString() } },
                             Name = e.Project.Name,
@@ -774,15 +773,15 @@ namespace LanvoTo.WebTime.Bocif
                         }
                     };
                 }
-                return new WebtimeResources.Activity
+                return new LanvoTo.WebTime.Bocif.Activity
                 {
                     Id = e.Id.ToIdentifierArray(),
-                    ActivityItem = new WebtimeResources.ActivityItem
+                    ActivityItem = new LanvoTo.WebTime.Bocif.ActivityItem
                     {
                         Id = e.ActivityItem.Id.ToIdentifierArray(),
                         Name = e.ActivityItem.Name,
                         Description = e.ActivityItem.Description,
-                        CreatedBy = new WebtimeResources.Employee { Id = e.ActivityItem.Oid_EmpIdOperatorId.ToIdentifierArray() },
+                        CreatedBy = new LanvoTo.WebTime.Bocif.Employee { Id = e.ActivityItem.Oid_EmpIdOperatorId.ToIdentifierArray() },
                         StartTime = e.ActivityItem.StartTime ?? DateTime.MinValue,
                         EndTime = e.ActivityItem.EndTime ?? DateTime.MaxValue,
                         StartTimeSpecified = true,
@@ -792,9 +791,9 @@ namespace LanvoTo.WebTime.Bocif
                         AccountType = e.ActivityItem.AccountType.ToResourceType(),
                         AccountTypeSpecified = true,
                         TerminalCode = e.ActivityItem.TerminalCode,
-                        OrganizationalUnit = e.ActivityItem.OUOId.HasValue ? new WebtimeResources.OrganizationalUnit { Id = e.ActivityItem.OUOId.ToIdentifierArray() } : null
+                        OrganizationalUnit = e.ActivityItem.OUOId.HasValue ? new LanvoTo.WebTime.Bocif.OrganizationalUnit { Id = e.ActivityItem.OUOId.ToIdentifierArray() } : null
                     },
-                    Project = new WebtimeResources.Project
+                    Project = new LanvoTo.WebTime.Bocif.Project
                     {
                         Id = new[] { new Identifier { Value = e.Project.Id.Value.ToString() } },
                         Name = e.Project.Name,
@@ -810,17 +809,17 @@ namespace LanvoTo.WebTime.Bocif
         {
             public IEnumerable<Entities.Activity> Query { get; set; }
 
-            public EntityHandler<Entities.ActivityAccountAssignment, WebtimeResources.ActivityAccountAssignment, ResourceFilter>.EntityQuery ActivityAccountAssignmentQuery { get; set; }
+            public EntityHandler<Entities.ActivityAccountAssignment, LanvoTo.WebTime.Bocif.ActivityAccountAssignment, ResourceFilter>.EntityQuery ActivityAccountAssignmentQuery { get; set; }
 
-            public EntityHandler<Entities.CalcEngineInstance, WebtimeResources.CalcEngine, NameIdResourceFilter>.EntityQuery CalcEngineQuery { get; set; }
+            public EntityHandler<Entities.CalcEngineInstance, LanvoTo.WebTime.Bocif.CalcEngine, NameIdResourceFilter>.EntityQuery CalcEngineQuery { get; set; }
 
-            public EntityHandler<Entities.ProjectReporting, WebtimeResources.ActivityProgress, IdentifierResourceFilter>.EntityQuery ActivityProgressQuery { get; set; }
+            public EntityHandler<Entities.ProjectReporting, LanvoTo.WebTime.Bocif.ActivityProgress, IdentifierResourceFilter>.EntityQuery ActivityProgressQuery { get; set; }
 
-            public EntityHandler<Entities.Project, WebtimeResources.Project, IdentifierResourceFilter>.EntityQuery ProjectQuery { get; set; }
+            public EntityHandler<Entities.Project, LanvoTo.WebTime.Bocif.Project, IdentifierResourceFilter>.EntityQuery ProjectQuery { get; set; }
 
-            public EntityHandler<Entities.ActivityItem, WebtimeResources.ActivityItem, IdentifierResourceFilter>.EntityQuery ActivityItemQuery { get; set; }
+            public EntityHandler<Entities.ActivityItem, LanvoTo.WebTime.Bocif.ActivityItem, IdentifierResourceFilter>.EntityQuery ActivityItemQuery { get; set; }
 
-            public EntityHandler<Entities.AccountLedger, WebtimeResources.AccountTransaction, ResourceFilter>.EntityQuery AccountTransactionsQuery { get; set; }
+            public EntityHandler<Entities.AccountLedger, LanvoTo.WebTime.Bocif.AccountTransaction, ResourceFilter>.EntityQuery AccountTransactionsQuery { get; set; }
 
             public List<int> OuIds { get; set; }
 
@@ -830,12 +829,12 @@ namespace LanvoTo.WebTime.Bocif
 
             private static Comparison<Entities.Activity> positionComparer = (a, b) => a.Position.CompareTo(b.Position);
 
-            protected override IEnumerable<KeyValuePair<Entities.Activity, WebtimeResources.Activity>> GetResultsInternal()
+            protected override IEnumerable<KeyValuePair<Entities.Activity, LanvoTo.WebTime.Bocif.Activity>> GetResultsInternal()
             {
                 var activities = Query.ToList();
 
                 {
-                    Func<WebtimeResources.Activity, Entities.Activity, WebtimeResources.Activity> converter;
+                    Func<LanvoTo.WebTime.Bocif.Activity, Entities.Activity, LanvoTo.WebTime.Bocif.Activity> converter;
 
                     {
                         var calcEngines = CalcEngineQuery.GetIndexedDistinctResultsOrNull(c => c.Id.Value);
@@ -849,7 +848,7 @@ namespace LanvoTo.WebTime.Bocif
                         Entities.Activity[] activityCache = new Entities.Activity[5];
 
                         // short resource for an ancestor activity
-                        Func<Entities.Activity, int?, WebtimeResources.Activity> toAncestorResource = (ancestor, ancestorId) => ancestor == null ? null : new WebtimeResources.Activity
+                        Func<Entities.Activity, int?, LanvoTo.WebTime.Bocif.Activity> toAncestorResource = (ancestor, ancestorId) => ancestor == null ? null : new LanvoTo.WebTime.Bocif.Activity
                         {
                             Id = ancestorId.ToIdentifierArray(),
                             ActivityItem = activityItem.GetValueOrNull(ancestor.ActivityItemId),
@@ -865,7 +864,7 @@ namespace LanvoTo.WebTime.Bocif
                                 {
                                     return null;
                                 }
-                                return new WebtimeResources.Activity
+                                return new LanvoTo.WebTime.Bocif.Activity
                                 {
                                     Id = e.Id.ToIdentifierArray(),
                                     ActivityItem = activityItem.GetValueOrNull(e.ActivityItemId),
@@ -887,10 +886,10 @@ namespace LanvoTo.WebTime.Bocif
                                 {
                                     return null;
                                 }
-                                WebtimeResources.Activity wa;
+                                LanvoTo.WebTime.Bocif.Activity wa;
 
                                 {
-                                    wa = new WebtimeResources.Activity
+                                    wa = new LanvoTo.WebTime.Bocif.Activity
                                     {
                                         Id = e.Id.ToIdentifierArray(),
                                         ActivityItem = activityItem.GetValueOrNull(e.ActivityItemId),
@@ -902,7 +901,7 @@ namespace LanvoTo.WebTime.Bocif
                                         StatusSpecified = true,
                                         Start = e.StartTime ?? DateTime.MinValue,
                                         StartSpecified = e.StartTime.HasValue,
-                                        Project = new WebtimeResources.Project { Id = e.ProjectId.ToIdentifierArray(), Name = e.Project.Name, TerminalCode = e.Project.TerminalCode },
+                                        Project = new LanvoTo.WebTime.Bocif.Project { Id = e.ProjectId.ToIdentifierArray(), Name = e.Project.Name, TerminalCode = e.Project.TerminalCode },
                                         CalcEngine = calcEngines.GetValueOrNull(e.CalculationEngineId),
                                         Progress = progress.GetArrayOrEmpty(e.Id),
                                         DeleteMe = false,

@@ -2,18 +2,13 @@ using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
 using LanvoTo.Entities;
-using LanvoTo.IComponent;
 using LanvoTo.Contracts;
 using LanvoTo.Transformations;
 using System.Globalization;
 using System.Xml;
-using LanvoTo.Contracts.Errors;
 using LanvoTo.Component;
 using PRITANEX.Shared;
-using PRITANEX.Shared.Date;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.SharedEntities;
-using LanvoTo.Entities.Helpers;
 
 
 

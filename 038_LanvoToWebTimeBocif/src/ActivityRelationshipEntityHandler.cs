@@ -1,5 +1,4 @@
 using LanvoTo.Entities;
-using LanvoTo.WebTime.Authentication;
 
 namespace LanvoTo.WebTime.Bocif
 {

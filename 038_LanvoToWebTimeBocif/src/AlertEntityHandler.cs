@@ -4,7 +4,6 @@ using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
-using LanvoTo.WebTime.Authentication;
 using AttestDuty = LanvoTo.Entities.AttestDuty;
 
 namespace LanvoTo.WebTime.Bocif

@@ -1,30 +1,18 @@
 using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
-using M3.Configuration;
 using PRITANEX.Localization;
 using PRITANEX.Shared.DateSet;
-using PRITANEX.Shared.Fmt;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Orm.Processors;
-using PRITANEX.Shared.Protocol;
 using LanvoTo.Entities;
-using M3.Commons.Remoting;
 using PRITANEX.Logger;
-using PRITANEX.Shared.Rule.Reporting;
 using LanvoTo.Bocif;
 using LanvoTo.Bocif.Server;
 
-using NoAttestReport = LanvoTo.Component.Reports.NoAttestReport;
-using NoSelfAttestReport = LanvoTo.Component.Reports.NoSelfAttestReport;
 using LanvoTo.Contracts;
 using File = System.IO.File;
 using LanvoTo.Component.Reports;
 using LanvoTo.Transformations;
-using WorkpassReport = LanvoTo.Component.Reports.WorkpassReport;
-using EntityHandler = LanvoTo.Bocif.EntityHandler;
-using EntityHandlers = LanvoTo.Bocif.EntityHandlers;
-using Employee = LanvoTo.Entities.Employee;
 using WorkpassStatus = LanvoTo.Entities.WorkpassStatus;
 
 namespace LanvoTo.WebTime.Bocif

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using LanvoTo.Entities;
-using LanvoTo.SSAS;
 using System.Web;
 using System.Xml.Serialization;
 using LanvoTo.Transformations;
-using M3;
 using PRITANEX.Shared.Orm;
-using LanvoTo.Code;
-using L = PRITANEX.Localization.Localization;
 using LanvoTo.Contracts;
 
 namespace LanvoTo.WebTime.Bocif

@@ -6,7 +6,6 @@ using PRITANEX.Shared.Orm;
 using LanvoTo.Component;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
-using WebTimeConfig;
 using System.Xml;
 using System.IO;
 

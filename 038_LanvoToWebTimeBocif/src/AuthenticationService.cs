@@ -7,7 +7,6 @@ using LanvoTo.Entities;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Collections;
 using PRITANEX.Shared;
-using Utility = PRITANEX.Shared.Utility;
 using PRITANEX.Logger;
 
 namespace LanvoTo.WebTime.Bocif

@@ -2,7 +2,7 @@ using System;
 using Zalnebex.LanvoTo.Component;
 using Zalnebex.LanvoTo.ComponentBase;
 using LanvoTo.Bocif;
-using Zalnebex.LanvoTo.Component.LogObject;
+using static Zalnebex.LanvoTo.Component.LogObject;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using PRITANEX.Collections;
 using PRITANEX.Logger;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Orm.Query;
 
 using LanvoTo.Contracts;
 using LanvoTo.Entities;

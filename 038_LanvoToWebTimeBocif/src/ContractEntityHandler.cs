@@ -5,8 +5,7 @@ using PRITANEX.Shared;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Contracts;
 using LanvoTo.Entities;
-using Account = LanvoTo.WebTime.ResourceModel.Account;
-using Contract = LanvoTo.WebTime.ResourceModel.Contract;
+using Contract = LanvoTo.WebTime.Bocif.Contract;
 using IdentifierTransformations = LanvoTo.Transformations.IdentifierTransformations;
 
 namespace LanvoTo.WebTime.Bocif

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using LanvoTo.Entities;
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
-using LanvoTo.WebTime.Handlers;
-using LanvoTo.Bocif.CalculateClient;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using LanvoTo.Entities;
-using LanvoTo.Localization;
-using LanvoTo.Setup;
 using LanvoTo.Transformations;
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;

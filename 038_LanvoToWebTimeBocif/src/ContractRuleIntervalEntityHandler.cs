@@ -1,19 +1,14 @@
 using PRITANEX.Collections;
 using PRITANEX.Localization;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Orm.Spi;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using LanvoTo;
 using LanvoTo.Entities;
 using LanvoTo.Rule.Absence;
-using LanvoTo.Rule.Absence.Sick.Account;
 using LanvoTo.Rule.Helpers;
-using LanvoTo.Rule.OnCall.Account;
-using LanvoTo.Rule.WorkTimeReduction.Entitlement;
 using LanvoTo.Transformations;
-using PRITANEX.Shared.Orm.Interceptors;
 
 namespace LanvoTo.WebTime.Bocif 
 {

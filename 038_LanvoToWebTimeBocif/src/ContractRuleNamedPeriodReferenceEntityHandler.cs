@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Rights;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
 

@@ -8,7 +8,6 @@ using LanvoTo.Contracts;
 using LanvoTo.Entities;
 
 using Include = PRITANEX.Shared.Orm.Include<LanvoTo.Entities.Schedule.Operands>;
-using LanvoTo.Component.WorkRules;
 
 namespace LanvoTo.WebTime.Bocif
 {

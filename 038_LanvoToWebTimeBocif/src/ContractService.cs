@@ -2,14 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PRITANEX.Collections;
-using M3.Orm;
-using PRITANEX.Shared.Date;
 using LanvoTo.Bocif;
-using LanvoTo.Context;
-using LanvoTo.Diagnostics;
 using LanvoTo.Entities;
 using LanvoTo.Rule.Base;
-using LanvoTo.Services.Export;
 using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
 using System.Collections;
-using LanvoTo.Entities.Validation;
 using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LanvoTo.WebTime.Models;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -1,5 +1,4 @@
 using System;
-using LanvoTo.WebTime.Models;
 
 namespace LanvoTo.WebTime.Bocif
 {

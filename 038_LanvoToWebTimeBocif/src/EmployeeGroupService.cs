@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
-using M3.Orm;
 using LanvoTo.Bocif;
-using LanvoTo.Context;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
 

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
-using M3.Orm;
 using LanvoTo.Bocif;
-using LanvoTo.Context;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
-using LanvoTo.Diagnostics;
-using LanvoTo.Services.Export;
 
 
 namespace LanvoTo.WebTime.Bocif

@@ -10,8 +10,6 @@ using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
 using LanvoTo.Rule.Base;
 using LanvoTo.Transformations;
-using LanvoTo.Shared.Time;
-using LanvoTo.Helpers;
 using System.Collections;
 
 namespace LanvoTo.WebTime.Bocif

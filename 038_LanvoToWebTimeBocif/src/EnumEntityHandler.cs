@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using PRITANEX.Collections;
-using PRITANEX.Collections.Linq;
 namespace LanvoTo.WebTime.Bocif
 {
     /// <summary>

@@ -1,10 +1,6 @@
-using M3.Remoting;
-using LanvoTo.Utilities;
 using LanvoTo.Entities;
 using LanvoTo.Component.Reports;
 using System.Xml;
-using M3.Orm;
-using M3.Linqify;
 using PRITANEX.License;
 using PRITANEX.Localization;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PRITANEX.Logger;
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
-using LanvoTo.IComponent;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -10,7 +10,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Xml;
-using M3.Bocif.DataSource;
 using PRITANEX.Collections;
 using PRITANEX.Localization;
 using PRITANEX.Shared.DateSet;

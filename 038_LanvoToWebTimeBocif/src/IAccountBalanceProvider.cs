@@ -1,6 +1,5 @@
 using System;
 using LanvoTo.Contracts;
-using LanvoTo.Component.Access;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -1,8 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LanvoTo.Component.Access;
-using M3.Orm;
-using LanvoTo.Entities.Access;
 
 namespace LanvoTo.WebTime.Bocif
 {

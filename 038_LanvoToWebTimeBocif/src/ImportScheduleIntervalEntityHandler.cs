@@ -6,7 +6,6 @@ using PRITANEX.Shared.Orm;
 using LanvoTo.Component;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
-using WebTimeConfig;
 using ImportScheduleIntervalEntity = LanvoTo.Entities.ImportScheduleInterval;
 using ImportSystemEntity = LanvoTo.Entities.ImportSystem;
 using IntervalSubTypeEntity = LanvoTo.Entities.IntervalSubType;

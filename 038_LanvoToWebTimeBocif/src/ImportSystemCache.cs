@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
 using LanvoTo.Import;
-using LanvoTo.Transformations.ViewCreators;
 using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif

@@ -5,13 +5,10 @@ using System.Data;
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
 using LanvoTo;
-using LanvoTo.Components.Organization;
 using LanvoTo.Entities;
-using LanvoTo.EntityHandlers;
 using LanvoTo.Transformations;
 using LanvoTo.WebTime;
 using LanvoTo.WebTime.Bocif;
-using LanvoTo.WebTime.Bocif.Payroll;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -4,9 +4,7 @@ using LanvoTo.Bocif;
 using LanvoTo.Contracts;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
-using M3.Remoting.Services;
 using PRITANEX.Collections;
-using M3.Orm;
 using PRITANEX.Shared.Orm;
 
 namespace LanvoTo.WebTime.Bocif

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
-using PRITANEX.Localization.Trace;
-using PRITANEX.Shared.Expressions;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Component.Organization;
 using LanvoTo.Entities;
@@ -11,9 +9,6 @@ using System.Net.Mail;
 using System.Net;
 using System.Collections;
 using PRITANEX.License;
-using PRITANEX.License.SystemConfiguration;
-using WebTimeConfig;
-using M3.TypeHelpers;
 
 namespace LanvoTo.WebTime.Bocif
 {

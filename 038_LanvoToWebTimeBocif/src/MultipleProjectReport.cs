@@ -1,24 +1,14 @@
-using M3;
 using PRITANEX.Collections;
-using PRITANEX.Collections.Specialized;
-using M3.Framework;
 using PRITANEX.License;
 using PRITANEX.Localization;
 using PRITANEX.Logger;
-using M3.Orm.Base;
-using M3.Remoting;
-using NTech.Sqo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using LanvoTo.Component.Reports;
-using LanvoTo.Component.Transfers;
-using LanvoTo.Contracts.Transfers;
 using LanvoTo.Entities;
-using LanvoTo.Localization;
 using LanvoTo.Transformations;
-using TSBTE = LanvoTo.Bocif.LanvoToBocifObjectModelLanvoTo;
 
 
 namespace LanvoTo.WebTime.Bocif

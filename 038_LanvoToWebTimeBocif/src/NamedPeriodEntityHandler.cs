@@ -4,7 +4,6 @@ using System.Linq;
 using LanvoTo.Entities;
 using NamedDateSet = LanvoTo.Entities.NamedDateSet;
 using NamedDateSetExternalId = LanvoTo.Entities.NamedDateSetExternalId;
-using LanvoTo.Payroll.DateSetCalculate;
 using LanvoTo.Transformations;
 using LanvoTo.Bocif.Server;
 using PRITANEX.Collections;

@@ -1,4 +1,3 @@
-using LanvoTo.Component.Progress;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -1,13 +1,11 @@
 using System;
 using LanvoTo.Bocif;
-using LanvoTo.Calendar;
 using PRITANEX.Collections;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.Transformations;
 using PRITANEX.License;
 using PRITANEX.Logger;
 using PRITANEX.Shared.Orm;
-using LanvoTo.Rule;
 using LanvoTo.Entities;
 
 namespace LanvoTo.WebTime.Bocif

@@ -4,7 +4,6 @@ namespace LanvoTo.WebTime.Bocif
     using System.Collections.Generic;
     using System.Text;
 
-    using Component.Reports;
     using PRITANEX.Collections;
     using Transformations;
 

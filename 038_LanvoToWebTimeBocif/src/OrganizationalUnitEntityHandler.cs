@@ -9,7 +9,6 @@ using PRITANEX.Shared;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Collections;
 using PRITANEX.Logger;
-using LanvoTo.ComponentFramework;
 using LanvoTo.Entities;
 using LanvoTo.Bocif.Server;
 
@@ -495,7 +494,7 @@ namespace LanvoTo.WebTime.Bocif
             query.AdministrationSummaryQuery = QueryContext.ViewFilter.TryGetQuery<WorkdayIntervalAdministrationSummaryEntity, WorkdayIntervalAdministrationSummary, ResourceFilter>(Resource.WorkdayIntervalAdministrationSummary);
             query.EmployeeGroupQuery = QueryContext.ViewFilter.TryGetQuery<global::LanvoTo.Entities.EmployeeGroup, EmployeeGroup, IdentifierResourceFilter>(Resource.EmployeeGroup);
             query.PermissionQuery = QueryContext.ViewFilter.TryGetQuery<IOuRoleAssignment, Permission, IdentifierResourceFilter>(Resource.Permission);
-            query.ProjectQuery = QueryContext.ViewFilter.TryGetQuery<global::LanvoTo.Entities.Project, global::LanvoTo.WebTime.Project, IdentifierResourceFilter>(Resource.Project);
+            query.ProjectQuery = QueryContext.ViewFilter.TryGetQuery<global::LanvoTo.Entities.Project, global::LanvoTo.WebTime.Bocif.Project, IdentifierResourceFilter>(Resource.Project);
             query.TerminalQuery = QueryContext.ViewFilter.TryGetQuery<Terminal, TimeRTerminal, TerminalResourceFilter>(Resource.Terminal);
             query.StatisticsQuery = QueryContext.ViewFilter.TryGetQuery<OrganizationalUnitKey, OrganizationalUnitStatistics, ResourceFilter>(Resource.OrganizationalUnitStatistics);
 
@@ -768,7 +767,7 @@ namespace LanvoTo.WebTime.Bocif
             { get; set; }
             public EntityHandler<IOuRoleAssignment, Permission, IdentifierResourceFilter>.EntityQuery PermissionQuery
             { get; set; }
-            public EntityHandler<global::LanvoTo.Entities.Project, global::LanvoTo.WebTime.Project, IdentifierResourceFilter>.EntityQuery ProjectQuery
+            public EntityHandler<global::LanvoTo.Entities.Project, global::LanvoTo.WebTime.Bocif.Project, IdentifierResourceFilter>.EntityQuery ProjectQuery
             { get; set; }
             public EntityHandler<Terminal, TimeRTerminal, TerminalResourceFilter>.EntityQuery TerminalQuery
             { get; set; }
@@ -844,11 +843,11 @@ namespace LanvoTo.WebTime.Bocif
                 var administrationSummary = AdministrationSummaryQuery.GetIndexedResultsOrNull(i => i.OrganizationalUnitId);
                 var employeeGroups = EmployeeGroupQuery == null ? null : EmployeeGroupQuery.GetIndexedResults(k => k.Oid_OUId);
                 var permissions = PermissionQuery == null ? null : PermissionQuery.GetIndexedResults(k => k.Oid_OUId == null ? rootIndex : k.Oid_OUId.Value);
-                List<global::LanvoTo.WebTime.Project> projects = null;
+                List<global::LanvoTo.WebTime.Bocif.Project> projects = null;
                 var projects_ = ProjectQuery.GetResourcesOrNull();
                 if (projects_ != null)
                 {
-                    projects = new List<global::LanvoTo.WebTime.Project>();
+                    projects = new List<global::LanvoTo.WebTime.Bocif.Project>();
                     foreach (var p in projects_)
                     {
                         // Only projects whose unit lies on the path from the requested unit up to

@@ -1,13 +1,7 @@
 using PRITANEX.Collections;
-using M3.Remoting.Descriptors;
 using PRITANEX.Shared.Orm;
-using M3.Remoting.Marshall;
 using LanvoTo.Entities;
-using LanvoTo.Rights;
 using LanvoTo.WebTime.Bocif;
-using LanvoTo.WebTime.Common;
-using LanvoTo.WebTime.Common.Common;
-using entity = LanvoTo.Entities.OrganizationalUnit;
 
 namespace LanvoTo.WebTime.Bocif
 {

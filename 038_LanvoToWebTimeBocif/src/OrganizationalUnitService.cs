@@ -4,7 +4,6 @@ using LanvoTo.Bocif;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
 using PRITANEX.Collections;
-using PRITANEX.Shared.Orm.EntityDescription;
 using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif

@@ -5,9 +5,7 @@ using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Bocif;
 using LanvoTo.Entities;
-using LanvoTo.Rights;
 using LanvoTo.WebTime.Bocif;
-using LanvoTo.WebTime.Common.Common;
 using entity = LanvoTo.Entities.OUOID;
 
 namespace LanvoTo.WebTime.Bocif

@@ -3,7 +3,6 @@ using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
-using LanvoTo.Utility;
 using LanvoTo.WebTime;
 
 namespace LanvoTo.WebTime.Bocif
@@ -235,7 +234,7 @@ namespace LanvoTo.WebTime.Bocif
                 var accounts = AccountQuery.GetIndexedDistinctResultsOrNull<int, LanvoTo.Entities.Account, WebTime.Account, WebTime.NameIdResourceFilter>(a => a.Id.Value);
                 // All enum fields are sent with their Specified flags set, so clients can tell
                 // stored values from defaults.
-                return list.Select(a => QueryResult(a, new LanvoTo.WebTime.PayrollAccountCode
+                return list.Select(a => QueryResult(a, new LanvoTo.WebTime.Bocif.PayrollAccountCode
                 {
                     Id = a.Id.Value.ToIdentifierArray(),
                     IsActive = a.Active,

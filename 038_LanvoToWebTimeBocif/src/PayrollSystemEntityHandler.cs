@@ -6,7 +6,6 @@ using LanvoTo.Entities;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Collections;
 using LanvoTo.Bocif;
-using LanvoTo.Security;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LanvoTo.Payroll;
-using LanvoTo.Utility;
 using PRITANEX.Collections;
 
 namespace LanvoTo.WebTime.Bocif

@@ -1,37 +1,19 @@
 using PRITANEX.Localization;
 using PRITANEX.License;
 using PRITANEX.Logger;
-using M3.Remoting;
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using LanvoTo.Bocif.Server;
-using LanvoTo.Component.Employees;
-using LanvoTo.Component.Place;
-using LanvoTo.Component.OrganizationUnit;
-using LanvoTo.Component.Projects;
-using LanvoTo.Component.Schedule.Service;
-using LanvoTo.Component.TimeCode;
-using LanvoTo.Component.Users;
 using LanvoTo.Component.Reports;
-using LanvoTo.Component.Duties;
 using PRITANEX.Shared.DateSet;
 using PRITANEX.Collections;
-using M3.Orm;
 using LanvoTo.Entities;
-using LanvoTo.Component.Resource;
 using LanvoTo.Payroll;
 using LanvoTo.Rule.Base;
 using LanvoTo.Rule.Helpers;
-using LanvoTo.Component.Axis;
 using LanvoTo.Component;
-using LanvoTo.Entities.Template;
-using LanvoTo.Customer;
-using LanvoTo.Entities.Readers;
 using LanvoTo.Transformations;
-using User = LanvoTo.Entities.User;
-using Calendar = LanvoTo.Entities.Calendar;
-using LanvoTo.Import.Employee;
 
 namespace LanvoTo.WebTime.Bocif
 {

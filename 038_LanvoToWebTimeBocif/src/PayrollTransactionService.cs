@@ -3,13 +3,10 @@ using System.Windows.Forms;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Logger;
 using PRITANEX.Localization;
-using M3.Remoting;
 using PRITANEX.Collections;
 using PRITANEX.License;
-using LanvoTo.Local;
 using LanvoTo.Bocif;
 using LanvoTo.Entities;
-using LanvoTo.Error;
 using System.Data.Linq;
 
 namespace LanvoTo.WebTime.Bocif

@@ -8,7 +8,7 @@ using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif
 {
-    public class PersonnelLedgerEntityHandler : ManagedEntityHandler<PersonnelLedger, Resources.PersonnelLedger, NameIdResourceFilter>
+    public class PersonnelLedgerEntityHandler : ManagedEntityHandler<PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger, NameIdResourceFilter>
     {
         public PersonnelLedgerEntityHandler()
         {
@@ -19,7 +19,7 @@ namespace LanvoTo.WebTime.Bocif
             GetIdentifiers = (resource) => resource.Id;
         }
 
-        protected override IEnumerable<string> GetCacheKeys(Resources.PersonnelLedger resource)
+        protected override IEnumerable<string> GetCacheKeys(LanvoTo.WebTime.Bocif.PersonnelLedger resource)
         {
             // A resource without identifiers or name produces no cache key for that part.
             if (resource.Id != null)
@@ -32,7 +32,7 @@ namespace LanvoTo.WebTime.Bocif
                 yield return CacheKey("Name", resource.Name);
         }
 
-        protected override PersonnelLedger CreateEntity(Resources.PersonnelLedger resource)
+        protected override PersonnelLedger CreateEntity(LanvoTo.WebTime.Bocif.PersonnelLedger resource)
         {
             Authorization.AssertGlobalRight(RightsAttribute.OnCallCreatePersonnelLedger);
             PersonnelLedger PersonnelLedger = QueryContext.Entities.PersonnelLedger.New();
@@ -40,10 +40,10 @@ namespace LanvoTo.WebTime.Bocif
             // Name and Description are both required on create. In an update, Description may be
             // left out but not sent empty.
             if (string.IsNullOrEmpty(resource.Name))
-                throw ValueMissingException.ForResource<Resources.PersonnelLedger>("ArbetsplatsId");
+                throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.PersonnelLedger>("ArbetsplatsId");
 
             if (string.IsNullOrEmpty(resource.Description))
-                throw ValueMissingException.ForResource<Resources.PersonnelLedger>("Name");
+                throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.PersonnelLedger>("Name");
 
             PersonnelLedger.Name = resource.Name;
             PersonnelLedger.Details = resource.Description;
@@ -70,7 +70,7 @@ namespace LanvoTo.WebTime.Bocif
             return PersonnelLedger;
         }
 
-        protected override void UpdateEntity(Resources.PersonnelLedger resource, PersonnelLedger entity)
+        protected override void UpdateEntity(LanvoTo.WebTime.Bocif.PersonnelLedger resource, PersonnelLedger entity)
         {
             var firstRegistration = QueryContext.Entities.PersonnelLedgerRegistration.Load(o => o.PersonnelLedgerId == entity.Id, s => s.Time.Ascending()).FirstOrNull();
             // The last registration is fetched only when a first one exists. With no registrations
@@ -86,7 +86,7 @@ namespace LanvoTo.WebTime.Bocif
             if (resource.Description != null && entity.Details != resource.Description)
             {
                 if (string.IsNullOrEmpty(resource.Description))
-                    throw ValueMissingException.ForResource<Resources.PersonnelLedger>("Name");
+                    throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.PersonnelLedger>("Name");
                 entity.Details = resource.Description;
                 checkForDuplicates = true;
             }
@@ -128,7 +128,7 @@ namespace LanvoTo.WebTime.Bocif
             Notify.ResourceUpdated(this, Filter.Id.Value);
         }
 
-        protected override void DeleteEntity(Resources.PersonnelLedger resourceToDelete, PersonnelLedger entityToDelete)
+        protected override void DeleteEntity(LanvoTo.WebTime.Bocif.PersonnelLedger resourceToDelete, PersonnelLedger entityToDelete)
         {
             // Deletion is refused while any registration references the ledger. This is checked
             // before the remove right.
@@ -143,7 +143,7 @@ namespace LanvoTo.WebTime.Bocif
             Notify.ResourceDeleted(this, Filter.Id.Value);
         }
 
-        public override EntityHandler<PersonnelLedger, Resources.PersonnelLedger, NameIdResourceFilter>.EntityQuery GetQuery()
+        public override EntityHandler<PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger, NameIdResourceFilter>.EntityQuery GetQuery()
         {
             // Callers without the view right get an empty result instead of an exception, so
             // listings quietly show nothing.
@@ -168,14 +168,14 @@ namespace LanvoTo.WebTime.Bocif
             public IEnumerable<PersonnelLedger> Query { get; set; }
             public EntityHandler<PersonnelLedgerRegistration, Resources.PersonnelLedgerRegistration, ResourceFilter>.EntityQuery PersonnelLedgerRegistrationQuery { get; set; }
 
-            protected override IEnumerable<KeyValuePair<PersonnelLedger, Resources.PersonnelLedger>> GetResultsInternal()
+            protected override IEnumerable<KeyValuePair<PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger>> GetResultsInternal()
             {
                 // Registrations are grouped by ledger id once, so each ledger below takes its own
                 // group without a query per ledger.
                 var registrations = PersonnelLedgerRegistrationQuery.GetIndexedResultsOrNull(r => r.PersonnelLedgerId);
                 foreach (var personnelLedger in Query)
                 {
-                    var resource = new Resources.PersonnelLedger()
+                    var resource = new LanvoTo.WebTime.Bocif.PersonnelLedger()
                         {
                             Id = IdentifierTransformations.ToIdentifierArray(personnelLedger.Id),
                             Name = personnelLedger.Name,
@@ -192,7 +192,7 @@ namespace LanvoTo.WebTime.Bocif
                                     OrgNo = (personnelLedger.Company != null ? personnelLedger.Company.OrganisationNr : null)
                                 }
                         };
-                    yield return new KeyValuePair<PersonnelLedger, Resources.PersonnelLedger>(personnelLedger, resource);
+                    yield return new KeyValuePair<PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger>(personnelLedger, resource);
                 }
             }
         }

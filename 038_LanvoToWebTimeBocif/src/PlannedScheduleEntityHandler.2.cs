@@ -1,7 +1,5 @@
 using System;
-using M3.Bocif.Server;
 using LanvoTo.Entities;
-using LanvoTo.WebTime.Models;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -3,20 +3,15 @@
 using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
-using M3.Principal;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Bocif.Server;
 using LanvoTo.Component;
 using LanvoTo.Component.Organization;
 using LanvoTo.Entities;
-using LanvoTo.Exceptions;
-using LanvoTo.IComponent;
 using LanvoTo.Import;
 using LanvoTo.Rule.Helpers;
 using LanvoTo.Transformations;
-using Employment = LanvoTo.Bocif.Employment;
-using ItemFilter = M3.Bocif.Server.TableHandler.Filter;
-using OnCall = LanvoTo.Bocif.OnCall;
+using Employment = LanvoTo.WebTime.Bocif.Employment;
 
 #endregion
 

@@ -1,16 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using M3.Bocif;
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
-using M3.Rule.Orm;
 using PRITANEX.License;
 using PRITANEX.Localization;
 using PRITANEX.Logger;
-using LanvoTo.Local;
 using LanvoTo.Entities;
-using LanvoTo.Rule;
-using LanvoTo.Error;
 using LanvoTo.Bocif;
 using LanvoTo.Transformations;
 using System.Windows.Forms;

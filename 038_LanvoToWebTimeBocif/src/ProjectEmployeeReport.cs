@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LanvoTo.Component.Entity;
 using LanvoTo.Component.Reports;
-using M3.Bocif.Server;
 using PRITANEX.Collections;
 using System.Xml;
 using LanvoTo.Entities;

@@ -6,9 +6,7 @@ using PRITANEX.Collections;
 using PRITANEX.License;
 using LanvoTo.Component.Reports;
 using LanvoTo.Entities;
-using LanvoTo.Entities.Client;
 using LanvoTo.Transformations;
-using LanvoTo.WebTime.Component;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -8,18 +8,17 @@ namespace LanvoTo.WebTime.Bocif
   using PRITANEX.Logger;
   using PRITANEX.Shared;
   using PRITANEX.Shared.Orm;
-  using PRITANEX.Shared.Orm.Search;
   using LanvoTo.Bocif;
   using LanvoTo.Bocif.Server;
   using LanvoTo.Entities;
   using LanvoTo.Transformations;
-  using Activity = LanvoTo.Activity;
-  using OrganizationalUnit = LanvoTo.OrganizationalUnit;
+  using Activity = LanvoTo.WebTime.Bocif.Activity;
+  using OrganizationalUnit = LanvoTo.WebTime.Bocif.OrganizationalUnit;
 
   /// <summary>
   /// The entity crud handler for <see cref="LanvoTo.Entities.Project"/>.
   /// </summary>
-  public class ProjectEntityHandler : ManagedEntityHandler<Project, LanvoTo.Project, IdentifierResourceFilter>
+  public class ProjectEntityHandler : ManagedEntityHandler<Project, LanvoTo.WebTime.Bocif.Project, IdentifierResourceFilter>
   {
     /// <summary>
     /// Log for project events, named "resource.project".
@@ -82,7 +81,7 @@ namespace LanvoTo.WebTime.Bocif
     }
 
     /// <inheritdoc/>
-    protected override IEnumerable<string> GetCacheKeys(LanvoTo.Project resource)
+    protected override IEnumerable<string> GetCacheKeys(LanvoTo.WebTime.Bocif.Project resource)
     {
       if (resource.Id != null)
       {
@@ -99,7 +98,7 @@ namespace LanvoTo.WebTime.Bocif
     }
 
     /// <inheritdoc/>
-    protected override Project CreateEntity(LanvoTo.Project resource)
+    protected override Project CreateEntity(LanvoTo.WebTime.Bocif.Project resource)
     {
       // A null terminal code is stored as an empty string. An empty code is never checked for
       // uniqueness, so many projects can share it.
@@ -121,7 +120,7 @@ namespace LanvoTo.WebTime.Bocif
       }
       else
       {
-        throw ValueMissingException.ForResource<LanvoTo.Project>("OrganizationalUnit");
+        throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.Project>("OrganizationalUnit");
       }
 
       // The add right is checked against the target unit before anything is saved, so a refused
@@ -136,7 +135,7 @@ namespace LanvoTo.WebTime.Bocif
       }
       else if (String.IsNullOrEmpty(resource.Name))
       {
-        throw ValueMissingException.ForResource<LanvoTo.Project>("Name");
+        throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.Project>("Name");
       }
       else
       {
@@ -183,7 +182,7 @@ namespace LanvoTo.WebTime.Bocif
 
       // Every created project gets a root activity. An explicit RootActivity wins, then the first
       // listed activity, and otherwise a default activity that is linked back to this resource.
-      LanvoTo.Activity activity = new Activity();
+      LanvoTo.WebTime.Bocif.Activity activity = new Activity();
       if (resource.RootActivity != null)
       {
         activity = resource.RootActivity;
@@ -194,7 +193,7 @@ namespace LanvoTo.WebTime.Bocif
       }
       else
       {
-        activity = new LanvoTo.Activity
+        activity = new LanvoTo.WebTime.Bocif.Activity
         {
           Type = LanvoTo.ActivityType.Default,
           TypeSpecified = true,
@@ -241,7 +240,7 @@ namespace LanvoTo.WebTime.Bocif
     }
 
     /// <inheritdoc />
-    protected override void UpdateEntity(LanvoTo.Project resource, Project entity)
+    protected override void UpdateEntity(LanvoTo.WebTime.Bocif.Project resource, Project entity)
     {
       Authorization.AssertOrganizationalUnitRight(entity.OUOId, RightsAttribute.ProjectChange);
 
@@ -392,7 +391,7 @@ namespace LanvoTo.WebTime.Bocif
     }
 
     /// <inheritdoc />
-    protected override void DeleteEntity(LanvoTo.Project resourceToDelete, Project entityToDelete)
+    protected override void DeleteEntity(LanvoTo.WebTime.Bocif.Project resourceToDelete, Project entityToDelete)
     {
       // Deleting requires both the remove right and the advanced-tools delete right on the
       // project's unit.
@@ -657,13 +656,13 @@ namespace LanvoTo.WebTime.Bocif
         }
       }
 
-      query.OuQuery = this.QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.OUOID, LanvoTo.OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit);
+      query.OuQuery = this.QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.OUOID, LanvoTo.WebTime.Bocif.OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit);
       query.ActivityQuery = this.QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Activity, Activity, IdentifierResourceFilter>(Resource.Activity);
       return query;
     }
 
     /// <inheritdoc />
-    public class ProjectEntityQuery : EntityHandler<Project, LanvoTo.Project, IdentifierResourceFilter>.EntityQuery
+    public class ProjectEntityQuery : EntityHandler<Project, LanvoTo.WebTime.Bocif.Project, IdentifierResourceFilter>.EntityQuery
     {
       /// <inheritdoc />
       public IEnumerable<Project> Query { get; set; }
@@ -672,13 +671,13 @@ namespace LanvoTo.WebTime.Bocif
       public EntityHandler<LanvoTo.Entities.OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>.EntityQuery OuQuery { get; set; }
 
       /// <inheritdoc />
-      public EntityHandler<LanvoTo.Entities.Activity, LanvoTo.Activity, IdentifierResourceFilter>.EntityQuery ActivityQuery { get; set; }
+      public EntityHandler<LanvoTo.Entities.Activity, LanvoTo.WebTime.Bocif.Activity, IdentifierResourceFilter>.EntityQuery ActivityQuery { get; set; }
 
       /// <inheritdoc />
-      public EntityHandler<LanvoTo.Entities.ActivityRelationship, LanvoTo.ActivityRelationship, ResourceFilter>.EntityQuery RelationshipQuery { get; set; }
+      public EntityHandler<LanvoTo.Entities.ActivityRelationship, LanvoTo.WebTime.Bocif.ActivityRelationship, ResourceFilter>.EntityQuery RelationshipQuery { get; set; }
 
       /// <inheritdoc />
-      protected override IEnumerable<KeyValuePair<Project, LanvoTo.Project>> GetResultsInternal()
+      protected override IEnumerable<KeyValuePair<Project, LanvoTo.WebTime.Bocif.Project>> GetResultsInternal()
       {
         // Activities are keyed by project id. If any project had two activities in this query,
         // ToDictionary would throw.
@@ -688,7 +687,7 @@ namespace LanvoTo.WebTime.Bocif
         var roots = this.Query.Where(p => Authorization.TryAssertOrganizationalUnitRight(p.OUOId, RightsAttribute.ProjectRead)).OrderBy(p => p.Name, StringComparer.CurrentCulture);
         foreach (var pair in roots.WithResources(p =>
           {
-            var resource = new LanvoTo.Project
+            var resource = new LanvoTo.WebTime.Bocif.Project
             {
               Id = p.GetIdentifiers(),
               Name = p.Name,

@@ -2,14 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LanvoTo.Component.Reports;
-using LanvoTo.Contracts.ResourceReportViews;
 using LanvoTo.Entities;
-using M3.Linqify;
 using PRITANEX.Collections;
-using M3.Orm.Querying;
-using M3.Orm;
 using PRITANEX.License;
-using M3.Orm.Loading;
 using PRITANEX.Localization;
 
 namespace LanvoTo.WebTime.Bocif

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using M3;
 using PRITANEX.Collections;
-using M3.DataAccess;
 using PRITANEX.License;
 using LanvoTo.Component;
 using LanvoTo.Transformations;

@@ -7,10 +7,8 @@ using PRITANEX.Logger;
 using PRITANEX.Localization;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Shared.Remoting;
-using M3.Remoting;
 using LanvoTo.Bocif;
 using LanvoTo.Entities;
-using LanvoTo.Error;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using PRITANEX.Logger;
 using PRITANEX.Collections;
-using LanvoTo.Error;
 namespace LanvoTo.WebTime.Bocif
 {
 	/// <summary>

@@ -1,5 +1,4 @@
 using System;
-using LanvoTo.Localization;
 using PRITANEX.Localization;
 using LanvoTo.Entities;
 

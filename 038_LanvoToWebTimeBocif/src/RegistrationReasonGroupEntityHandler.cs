@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using LanvoTo.Entities;
-using LanvoTo.Localization;
 using LanvoTo.Transformations;
 using PRITANEX.Collections;
 using PRITANEX.Localization;

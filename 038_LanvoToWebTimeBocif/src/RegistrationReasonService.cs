@@ -4,12 +4,10 @@ using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Remoting.Bocif;
 using LanvoTo.Bocif;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
-using M3.Resource;
-using Resource = M3.Resource.ResourceEntities;
+using Resource = LanvoTo.WebTime.Bocif.Resource;
 
 #endregion //Using Directives
 

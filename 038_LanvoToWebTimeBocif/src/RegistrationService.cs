@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using PRITANEX.Localization;
-using PRITANEX.Shared.Orm.Interfaces;
 using LanvoTo.Bocif;
 using LanvoTo.Contracts;
 using LanvoTo.Entities;

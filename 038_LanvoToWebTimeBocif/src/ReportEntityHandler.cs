@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
-using M3.Linqify;
-using M3.Orm;
-using M3.Orm.Querying;
-using M3.Remoting;
 using PRITANEX.Shared.DateSet;
 using LanvoTo.Bocif;
 using LanvoTo.Component.Reports;
 using LanvoTo.Contracts;
 using LanvoTo.Entities;
-using WebTimeConfig.ResultBuilder;
 
 namespace LanvoTo.WebTime.Bocif
 {

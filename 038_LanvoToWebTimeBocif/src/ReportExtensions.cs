@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Text;
 using PRITANEX.Collections;
-using M3.Remoting;
 using LanvoTo.Bocif;
 using LanvoTo.Component;
 using LanvoTo.Component.Reports;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using M3;
 using PRITANEX.Collections;
 
 using PRITANEX.Localization;

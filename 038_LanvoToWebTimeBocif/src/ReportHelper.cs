@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using M3;
 using PRITANEX.Collections;
 using LanvoTo;
 using LanvoTo.Transformations;

@@ -1,5 +1,4 @@
 using System;
-using LanvoTo.Utilities;
 using LanvoTo.Bocif.Server;
 using PRITANEX.Localization;
 

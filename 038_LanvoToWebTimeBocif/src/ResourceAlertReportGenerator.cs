@@ -10,7 +10,6 @@ using LanvoTo;
 using LanvoTo.Component.Reports;
 using PRITANEX.Collections;
 using LanvoTo.Transformations;
-using M3.Extensions;
 
 #endregion
 namespace LanvoTo.WebTime.Bocif
@@ -27,7 +26,6 @@ namespace LanvoTo.WebTime.Bocif
     using LanvoTo.Component.Reports;
     using LanvoTo.Transformations;
 
-    using M3.Extensions;
     using PRITANEX.Collections;
     using PRITANEX.Localization;
 

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using M3;
 using PRITANEX.Collections;
 using PRITANEX.Logger;
-using M3.Orm;
 using LanvoTo.Component.Reports;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;

@@ -4,7 +4,6 @@ using System.IO;
 using System.Text;
 using PRITANEX.Collections;
 using PRITANEX.Localization;
-using M3.Remoting;
 using PRITANEX.Shared.Remoting;
 using PRITANEX.Logger;
 using LanvoTo.Bocif;

@@ -1,4 +1,3 @@
-using M3.Orm.Linq;
 using PRITANEX.Shared.Orm;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Orm.Tables;
 using LanvoTo.Entities;
 
 namespace LanvoTo.WebTime.Bocif

@@ -2,13 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using PRITANEX.Collections;
-using M3.Orm;
 using PRITANEX.License;
 using LanvoTo.Component.Reports;
 using LanvoTo.Entities;
-using LanvoTo.Customer;
-using LanvoTo.Component.SelectableResources;
-using LanvoTo.Entities.Readers;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
-using M3.Orm.Linq;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Collections;
 using PRITANEX.Shared.DateSet;

@@ -6,7 +6,6 @@ using PRITANEX.Logger;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
 using LanvoTo.Import;
-using LanvoTo.Rule;
 using LanvoTo.Transformations;
 
 

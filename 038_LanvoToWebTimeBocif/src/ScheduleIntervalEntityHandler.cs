@@ -4,7 +4,6 @@ using System.Linq;
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
-using PRITANEX.Shared.Xml;
 using LanvoTo.Transformations;
 using System.Xml;
 using LanvoTo.Bocif;

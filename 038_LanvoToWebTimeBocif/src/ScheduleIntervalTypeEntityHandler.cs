@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using M3.Bocif;
 using PRITANEX.Collections;
-using PRITANEX.Shared.Files;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
 using LanvoTo.Payroll;

@@ -5,7 +5,6 @@ using PRITANEX.Shared.Orm;
 
 using LanvoTo.Bocif;
 using LanvoTo.Rule.Base;
-using LanvoTo.Rule.Base.Planning.ScheduleIntervalTypes;
 using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif

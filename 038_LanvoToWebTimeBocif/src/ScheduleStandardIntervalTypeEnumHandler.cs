@@ -1,4 +1,3 @@
-using M3.Bocif;
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;

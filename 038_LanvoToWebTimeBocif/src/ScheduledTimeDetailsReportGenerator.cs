@@ -7,12 +7,9 @@ using LanvoTo.Entities;
 using PRITANEX.Collections;
 using LanvoTo.Import;
 using LanvoTo.Payroll;
-using LanvoTo.Component.Reports.Internal;
-using LanvoTo.Import.Logic;
 using System.Data;
 using System.Text;
 using PRITANEX.License;
-using LanvoTo.Contracts.DataImport;
 
 namespace LanvoTo.WebTime.Bocif
 {

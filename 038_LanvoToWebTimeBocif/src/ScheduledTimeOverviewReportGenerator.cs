@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using PRITANEX.Collections;
 using PRITANEX.License;
-using M3.Remoting;
 using LanvoTo.Bocif;
 using LanvoTo.Component;
 using LanvoTo.Component.Reports;

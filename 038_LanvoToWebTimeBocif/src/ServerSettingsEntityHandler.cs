@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using PRITANEX.Collections;
 using PRITANEX.Logger;
 using PRITANEX.Shared.Orm;
-using M3.Resources;
 using LanvoTo.Entities;
 using LanvoTo.Bocif;
 using LanvoTo.Bocif.Server;

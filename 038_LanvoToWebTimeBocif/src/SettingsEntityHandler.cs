@@ -5,11 +5,9 @@ using PRITANEX.Collections;
 using PRITANEX.Localization;
 using LanvoTo.Entities;
 using LanvoTo.Bocif;
-using M3.Remoting;
 using LanvoTo.Bocif.Server;
 using LanvoTo.Contracts;
 using LanvoTo.Transformations;
-using Settings = LanvoTo.Contracts.Settings;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Shared.DateSet;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using LanvoTo.Entities;
-using PRITANEX.Collections.Linq;
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
 namespace LanvoTo.WebTime.Bocif

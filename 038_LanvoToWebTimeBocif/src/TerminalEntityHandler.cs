@@ -4,24 +4,15 @@ using System.Linq;
 
 // Add using for every class that you use, for instance using Hr.Classes.Entity;
 using PRITANEX.Shared;
-using PRITANEX.Shared.Data;
 using PRITANEX.Shared.DateSet;
-using PRITANEX.Shared.Logging;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Orm.CodeGeneration.Patterns;
 using System.IO;
-using RegAdm;
 using System.Xml.Serialization;
 using LanvoTo;
-using LanvoTo.Collections;
 using PRITANEX.License;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
-using B = LanvoTo.Entities.Base;
-using TS = PRITANEX.Shared.Orm.TypeSet;
 using DS = PRITANEX.Shared.DateSet;
-using DR = PRITANEX.Shared.Orm.DataRange;
-using C = LanvoTo.Collections;
 
 
 namespace LanvoTo.WebTime.Bocif

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using PRITANEX.Collections;
 using PRITANEX.Logger;
-using M3.Resources;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
 using LanvoTo.Bocif;
-using M3.Remoting;
 using LanvoTo.Bocif.Server;
 using LanvoTo.Contracts;
 

@@ -5,8 +5,6 @@ using System.Linq;
 
 using LanvoTo.Entities;
 
-using M3;
-using M3.Orm;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Logger;
 using PRITANEX.Collections;

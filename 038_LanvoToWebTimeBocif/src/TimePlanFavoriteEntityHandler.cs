@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using PRITANEX.Collections;
 using PRITANEX.Localization;
 using PRITANEX.Shared.Orm;
-using LanvoTo.Component.Absence;
 using LanvoTo.Transformations;
 using LanvoTo.WebTime.Bocif;
-using LanvoTo.Helpers;
 using Entities = LanvoTo.Entities;
-using LanvoTo.Reporting;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
 using PRITANEX.Localization;
-using M3.Orm;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using M3;
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
-using LanvoTo.WebTime.Shared;
-using LanvoTo.IComponent;
 using Entities = LanvoTo.Entities;
-using LanvoTo.WebTime.Bocif.Helpers;
 
 
 namespace LanvoTo.WebTime.Bocif

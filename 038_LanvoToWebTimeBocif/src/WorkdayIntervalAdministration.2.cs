@@ -1,10 +1,5 @@
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.UI;
 using LanvoTo.Entities;
-using LanvoTo.Code;
-using PRITANEX.Shared.UI.Subscription;
-using LanvoTo.SSAS;
-using LanvoTo.Shared;
 using PRITANEX.Localization;
 
 namespace LanvoTo.WebTime.Bocif

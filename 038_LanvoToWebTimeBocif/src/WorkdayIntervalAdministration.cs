@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using LanvoTo.Entities;
 using System.Web;
-using LanvoTo.Code;
-using M3;
 using PRITANEX.Collections;
-using LanvoTo.SSAS;
 using PRITANEX.Localization;
 using PRITANEX.Shared.Orm;
 

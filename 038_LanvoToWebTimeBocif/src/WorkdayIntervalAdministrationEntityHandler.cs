@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanvoTo.BoFramework.Server.Administration;
 using LanvoTo.Entities;
 using PRITANEX.Collections;
 using PRITANEX.Logger;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Localization;
-using LanvoTo.Collections;
-using M3.Remoting;
-using LanvoTo.Contracts.ErrorHandling;
 using LanvoTo.Transformations;
-using LanvoTo.Utils;
 
 using Operator = PRITANEX.Shared.Orm.Operator;
 

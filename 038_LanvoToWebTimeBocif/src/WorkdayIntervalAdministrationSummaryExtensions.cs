@@ -1,15 +1,9 @@
 using System;
 using PRITANEX.Shared.Orm;
-using LanvoTo.WebTime.BocifObjects;
 using System.Collections.Generic;
 using LanvoTo.WebTime;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
-using LanvoTo.WebTime.Generic;
-using PRITANEX.Shared.UI;
-using PRITANEX.Shared.UI.Subscription;
-using M3;
-using LanvoTo.Shared;
 using PRITANEX.Collections;
 
 namespace LanvoTo.WebTime.Bocif

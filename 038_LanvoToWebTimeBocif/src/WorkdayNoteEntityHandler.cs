@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using PRITANEX.Collections;
 using PRITANEX.Logger;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Orm.Tables;
-using PRITANEX.Shared.Pipeline;
 using LanvoTo.Entities;
 
 namespace LanvoTo.WebTime.Bocif

@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
-using M3;
 using PRITANEX.Collections;
 using PRITANEX.Logger;
-using M3.Orm;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Bocif;
 using LanvoTo.Component;
 using LanvoTo.Entities;
-using LanvoTo.WebTime.Configuration;
 namespace LanvoTo.WebTime.Bocif
 {
 	public partial class WorkpassCalculator

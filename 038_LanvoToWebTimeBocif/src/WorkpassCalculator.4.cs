@@ -13,7 +13,6 @@ using LanvoTo.Rule.Absence;
 using LanvoTo.Rule.WorkTimeReduction;
 using LanvoTo.Rule.Helpers;
 using LanvoTo.Bocif;
-using LanvoTo.Bocif.Server.Entities;
 using LanvoTo.Payroll;
 
 namespace LanvoTo.WebTime.Bocif

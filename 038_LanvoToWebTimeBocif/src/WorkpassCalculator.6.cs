@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using PRITANEX.Collections;
-using M3.Orm;
 using PRITANEX.Shared.Converters;
 using PRITANEX.Shared.DateSet;
 using PRITANEX.Shared.Orm;
@@ -11,16 +10,13 @@ using PRITANEX.Logger;
 
 using LanvoTo.Contracts;
 using LanvoTo.Entities;
-using LanvoTo.Component.Config;
 using LanvoTo.Payroll;
-using LanvoTo.Rule.MealFlat;
 using LanvoTo.Rule.Helpers;
 using LanvoTo.Rule.Overtime;
 using LanvoTo.Rule.OnCall;
 using LanvoTo.Rule.Absence;
 using LanvoTo.Rule.Absence.Sick;
 using LanvoTo.Rule.WorkTimeReduction;
-using LanvoTo.Rule.SelfDeclarationSickLeave;
 using LanvoTo.Component.Reports;
 
 namespace LanvoTo.WebTime.Bocif

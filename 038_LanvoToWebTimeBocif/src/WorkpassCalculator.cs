@@ -6,26 +6,17 @@ using LanvoTo;
 using LanvoTo.Bocif;
 using PRITANEX.Collections;
 using PRITANEX.Logger;
-using M3.Orm;
-using M3.Remoting;
 using PRITANEX.Shared.DateSet;
-using PRITANEX.Shared.Debug;
-using PRITANEX.Shared.Note;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Component;
-using LanvoTo.Component._Deprecated;
-using LanvoTo.Component.Config;
-using LanvoTo.Component.Planning;
 using LanvoTo.Contracts;
 using LanvoTo.Entities;
 using LanvoTo.Payroll;
-using LanvoTo.Rule;
 using LanvoTo.Rule.Absence;
 using LanvoTo.Rule.Absence.Sick;
 using LanvoTo.Rule.Helpers;
 using LanvoTo.Rule.OnCall;
 using LanvoTo.Rule.Base;
-using LanvoTo.Component.AbsenceConsumption;
 
 namespace LanvoTo.WebTime.Bocif
 {

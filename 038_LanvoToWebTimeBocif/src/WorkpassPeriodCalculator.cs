@@ -5,7 +5,6 @@ namespace LanvoTo.WebTime.Bocif
     using PRITANEX.Collections;
     using PRITANEX.Logger;
     using PRITANEX.Shared.Orm;
-    using Rule.Helpers;
     using LanvoTo.Contracts;
     using entities = LanvoTo.Entities;
     using System.Collections.Generic;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 using LanvoTo.Contracts;
 using PRITANEX.Collections;
-using LanvoTo.Component.Time;
 
 namespace LanvoTo.WebTime.Bocif
 {

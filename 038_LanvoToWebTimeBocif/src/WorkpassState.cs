@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
-using M3.Orm;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Contracts;
 using LanvoTo.Entities;

@@ -1,27 +1,18 @@
 using PRITANEX.Collections;
 using PRITANEX.Logger;
-using PRITANEX.Shared.Fmt;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Orm.Processors;
-using PRITANEX.Shared.Protocol;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using LanvoTo.Entities;
-using M3.Commons.Remoting;
 using PRITANEX.License;
 using PRITANEX.Shared.DateSet;
 using LanvoTo.Bocif.Server;
 using LanvoTo.Component.Reports;
 using LanvoTo.Component;
-using LanvoTo.Rule.Nilobr;
 using LanvoTo.Component.Import;
-using LanvoTo.Component.Import.Adapters;
 using LanvoTo.Bocif;
-using LanvoTo.Component.Import.Csv;
-using Type = LanvoTo.Entities.Type;
 using LanvoTo.Component.Payroll;
-using Unit = LanvoTo.Payroll.Unit;
 using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif

@@ -6,7 +6,7 @@ using PRITANEX.Collections;
 using LanvoTo.Transformations;
 using LanvoTo.Entities;
 
-namespace LanvoTo.CynoTia.Bocif
+namespace LanvoTo.WebTime.Bocif
 {
     public class AccountGroupEntityHandler : ManagedEntityHandler<
         LanvoTo.Entities.AccountGroup,

@@ -11,11 +11,10 @@ using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
 
 using LanvoTo.Component.Reports;
-using LanvoTo.Rights2;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
 
-namespace  LanvoTo.WebTime.Fenterex
+namespace LanvoTo.WebTime.Bocif
 {
 	public class OthersRightsGenerator : HeaderedReportGenerator
 	{

@@ -6,10 +6,9 @@ using PRITANEX.License;
 using PRITANEX.Localization;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
-using M3.Orm;
 using LanvoTo.Component.Reports;
 
-namespace LanvoTo.WebTime.Fenterex
+namespace LanvoTo.WebTime.Bocif
 {
     public class ResourceTimeRegisterReportGenerator : HeaderedReportGenerator
     {

@@ -11,7 +11,7 @@ using LanvoTo.Component.Reports;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
 
-namespace LanvoTo.WebTime.Fenterex
+namespace LanvoTo.WebTime.Bocif
 {
 	/// <summary>
 	/// Prints one two-column table of workday notes per employee in the selection, under a shared

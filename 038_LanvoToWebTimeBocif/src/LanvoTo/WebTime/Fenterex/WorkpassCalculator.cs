@@ -1,9 +1,5 @@
-using Fenterex.Common.Constants;
-using Fenterex.Common.Entities.HashTables;
 using PRITANEX.Collections;
 using PRITANEX.Logger;
-using M3.Orm;
-using M3.Remoting;
 using PRITANEX.Shared.DateSet;
 using System;
 using System.Collections;
@@ -12,26 +8,19 @@ using System.IO;
 using System.Web;
 using LanvoTo.Component;
 using LanvoTo.Component.Organization;
-using LanvoTo.Component.ReportData;
-using LanvoTo.Component.Reports.ReportColumns.Absence;
 using LanvoTo.Contracts;
 using LanvoTo.Entities;
-using LanvoTo.Entities.HashTables;
-using LanvoTo.ReportLogic;
 using LanvoTo.Rule.Absence;
 using LanvoTo.Rule.Absence.Sick;
 using LanvoTo.Rule.Helpers;
-using LanvoTo.ViewEntities.ReportViewEntities;
-using WebTimeConfig;
 using LanvoTo.Rule.WorkTimeReduction;
 using LanvoTo.Import;
-using LanvoTo.Organization.Common;
 using system = global::System;
 
-using QueryContext = LanvoTo.Entities.entities;
+using QueryContext = LanvoTo.WebTime.Bocif.QueryContext;
 using PRITANEX.Shared.Orm;
 
-namespace LanvoTo.WebTime.Fenterex
+namespace LanvoTo.WebTime.Bocif
 {
     public partial class WorkpassCalculator
     {
