@@ -19,7 +19,7 @@ namespace LanvoTo.WebTime.Bocif
         {
             // Prepare
 
-            Func<AccountPeriod.Operands, Operator> predicate = o => null;
+            Func<LanvoTo.Entities.AccountPeriod.Operands, Operator> predicate = o => null;
 
             // Get accounts that have account posts valid during the view period. These accounts are displayed with a
             // zero balance if their balance is zero.
@@ -81,14 +81,14 @@ namespace LanvoTo.WebTime.Bocif
         /// before the date, plus that period's latest ledger entry at or before the date. A null
         /// date means no upper bound.
         /// </summary>
-        private static IEnumerable<AccountBalanceRow> GetBalanceAt(Func<AccountPeriod.Operands, Operator> predicate, DateTime? date)
+        private static IEnumerable<AccountBalanceRow> GetBalanceAt(Func<LanvoTo.Entities.AccountPeriod.Operands, Operator> predicate, DateTime? date)
         {
-            AccountPeriod.Operands ap = AccountPeriod.Op;
+            LanvoTo.Entities.AccountPeriod.Operands ap = AccountPeriod.Op;
 
             // If an account period is valid both before and after a given transaction time then we should not include 
             // the time period
 
-            AccountPeriod.Operands before = new AccountPeriod.Operands((PropertyOperand)null, ap, true).WithFilter(f => f.AccountId == ap.AccountId &
+            LanvoTo.Entities.AccountPeriod.Operands before = new LanvoTo.Entities.AccountPeriod.Operands((PropertyOperand)null, ap, true).WithFilter(f => f.AccountId == ap.AccountId &
                 f.ResourceMembershipId == ap.ResourceMembershipId & ap.From < f.From);
 
             // The last ledger entry shall be within the transaction time of the view filter

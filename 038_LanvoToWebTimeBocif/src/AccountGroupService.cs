@@ -3,7 +3,6 @@ using PRITANEX.Shared.Orm;
 using LanvoTo.Bocif;
 using LanvoTo.Transformations;
 using PRITANEX.Logger;
-using LanvoTo.Entities.OnCall;
 using LanvoTo.Contracts;
 using System.Windows.Forms;
 using Resource = LanvoTo.WebTime.Bocif.Resource;

@@ -10,7 +10,7 @@ using IdentifierTransformations = LanvoTo.Transformations.IdentifierTransformati
 
 namespace LanvoTo.WebTime.Bocif
 {
-   public class ContractEntityHandler : ManagedEntityHandler<Entities.Contract, WebTime.ResourceModel.Contract, NameIdResourceFilter>
+   public class ContractEntityHandler : ManagedEntityHandler<Entities.Contract, WebTime.Bocif.Contract, NameIdResourceFilter>
 	{
       private Include<Entities.Contract.Operands> include = new Include<Entities.Contract.Operands>(i => i.RalnerelInstanceOrNullByContract);
 
@@ -27,7 +27,7 @@ namespace LanvoTo.WebTime.Bocif
 
 			ExternalIdentifiers = new ExternalIdentifierHandler
 			                      {
-			                         Current = entity => entity.ContractExternalIdByContract.Select(e => new ResourceModel.Identifier {Value = e.ExternalId, Source = e.ExternalSystem.Name}),
+			                         Current = entity => entity.ContractExternalIdByContract.Select(e => new Bocif.Identifier {Value = e.ExternalId, Source = e.ExternalSystem.Name}),
 			                         Load = (id, system) => QueryContext.Entities.ContractExternalId.LoadSingleOrNull(o => o.ExternalId == id & o.ExternalSystemId == system),
 			                         Delete = (entity, system) => QueryContext.Entities.ContractExternalId.Delete(o => o.ContractId == entity.Id.Value & o.ExternalSystemId == system),
 			                         Create = (entity, id, system) =>
@@ -360,14 +360,14 @@ namespace LanvoTo.WebTime.Bocif
        {
           public IEnumerable<Entities.Contract> Query { get; set; }
           public EntityHandler<Contract2ReasonGroup, ContractReasonGroup, ResourceFilter>.EntityQuery ReasonGroupQuery { get; set; }
-		  public EntityHandler<AccountGroup, ResourceModel.AccountGroup, IdentifierResourceFilter>.EntityQuery AccountGroupQuery { get; set; }
+		  public EntityHandler<AccountGroup, Bocif.AccountGroup, IdentifierResourceFilter>.EntityQuery AccountGroupQuery { get; set; }
 		  public EntityHandler<Contract2NamedDateSet, NamedPeriodReference, ResourceFilter>.EntityQuery NamedPeriodReferenceQuery { get; set; }
 		  public EntityHandler<Contract2IntervalSubType, ScheduleIntervalTypeReference, ResourceFilter>.EntityQuery ScheduleIntervalReferenceQuery { get; set; }
           public EntityHandler<Contract2Account, AccountReference, ResourceFilter>.EntityQuery AccountReferenceQuery { get; set; }
           public EntityHandler<Contract2RegistrationReason, RegistrationReasonReference, ResourceFilter>.EntityQuery RegistrationReasonReferenceQuery { get; set; }
           public EntityHandler<RalnerelInstance, ContractRule, IdentifierResourceFilter>.EntityQuery RuleQuery { get; set; }
 
-          protected override IEnumerable<KeyValuePair<Entities.Contract, WebTime.ResourceModel.Contract>> GetResultsInternal()
+          protected override IEnumerable<KeyValuePair<Entities.Contract, WebTime.Bocif.Contract>> GetResultsInternal()
 			{
 				var contracts = Query.ToList();
 
@@ -405,8 +405,8 @@ namespace LanvoTo.WebTime.Bocif
                     // The options string is rebuilt from the type's configuration, so it can
                     // differ from the stored text.
                     var contractConfiguration = contractTypeIdentifier.Type.GetConfiguration(contractEntity.Config, contractReferences);
-					yield return new KeyValuePair<Entities.Contract, WebTime.ResourceModel.Contract>(
-					   contractEntity, new WebTime.ResourceModel.Contract
+					yield return new KeyValuePair<Entities.Contract, WebTime.Bocif.Contract>(
+					   contractEntity, new WebTime.Bocif.Contract
                           {
 							  Name = contractEntity.Name, 
 							  Type = contractTypeIdentifier.Name, 
@@ -424,7 +424,7 @@ namespace LanvoTo.WebTime.Bocif
           /// defines no manual accounts, and otherwise only groups that contain at least one manual
           /// account, each trimmed to those accounts.
           /// </summary>
-          private ResourceModel.AccountGroup[] GetManualTransactionGroups(int contractId, ResourceModel.AccountGroup[] accountGroups)
+          private Bocif.AccountGroup[] GetManualTransactionGroups(int contractId, Bocif.AccountGroup[] accountGroups)
 		  {
 		      if (accountGroups == null)
 		      {
@@ -442,7 +442,7 @@ namespace LanvoTo.WebTime.Bocif
 	        return
 		        accountGroups
 		          .Where(g => g.Items != null && g.Items.Any(a => manualAccountIds.Contains(IdentifierTransformations.ToInternalId(a.Id).Value)))
-		          .Select(g => new ResourceModel.AccountGroup
+		          .Select(g => new Bocif.AccountGroup
                              {
                                 Id = g.Id,
 		                            Name = g.Name,

@@ -272,7 +272,7 @@ namespace LanvoTo.WebTime.Bocif
 			return intervals;
 		}
 
-		private static void RecurseSchedule(List<ScheduledInterval> intervals, Schedule topSchedule, DateSet baseDateSet, TimeCollection period)
+		private static void RecurseSchedule(List<ScheduledInterval> intervals, LanvoTo.Entities.Schedule topSchedule, DateSet baseDateSet, TimeCollection period)
 		{
 			// This prunes a whole subtree when its combined validity has no time inside the
 			// period.
@@ -299,7 +299,7 @@ namespace LanvoTo.WebTime.Bocif
 				RegisterNamedSetDependencies(topSchedule.Id.Value, dateSet.GetDateSetNamed());
 			}
 
-			foreach (Schedule schedule in topSchedule.ScheduleByParent)
+			foreach (LanvoTo.Entities.Schedule schedule in topSchedule.ScheduleByParent)
 			{
 				var dateSet = schedule.Valid;
 				if (baseDateSet != null)

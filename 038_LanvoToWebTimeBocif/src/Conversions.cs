@@ -13,33 +13,33 @@ namespace LanvoTo.WebTime.Bocif
         /// Any value outside the listed members, such as an unchecked cast, throws instead of being
         /// stored.
         /// </summary>
-        public static LanvoTo.Entities.PayrollAccountCodeUnit ToEntityType(this WebTime.PayrollAccountCodeUnit unit)
+        public static LanvoTo.Entities.PayrollAccountCodeUnit ToEntityType(this WebTime.Bocif.PayrollAccountCodeUnit unit)
         {
             switch (unit)
             {
-                case WebTime.PayrollAccountCodeUnit.Day:
+                case WebTime.Bocif.PayrollAccountCodeUnit.Day:
                     return LanvoTo.Entities.PayrollAccountCodeUnit.Day;
-                case WebTime.PayrollAccountCodeUnit.Hour:
+                case WebTime.Bocif.PayrollAccountCodeUnit.Hour:
                     return LanvoTo.Entities.PayrollAccountCodeUnit.Hour;
-                case WebTime.PayrollAccountCodeUnit.Minute:
+                case WebTime.Bocif.PayrollAccountCodeUnit.Minute:
                     return LanvoTo.Entities.PayrollAccountCodeUnit.Minute;
-                case WebTime.PayrollAccountCodeUnit.Money:
+                case WebTime.Bocif.PayrollAccountCodeUnit.Money:
                     return LanvoTo.Entities.PayrollAccountCodeUnit.Money;
-                case WebTime.PayrollAccountCodeUnit.Moment:
+                case WebTime.Bocif.PayrollAccountCodeUnit.Moment:
                     return LanvoTo.Entities.PayrollAccountCodeUnit.Moment;
-                case WebTime.PayrollAccountCodeUnit.Quantity:
+                case WebTime.Bocif.PayrollAccountCodeUnit.Quantity:
                     return LanvoTo.Entities.PayrollAccountCodeUnit.Quantity;
-                case WebTime.PayrollAccountCodeUnit.Time:
+                case WebTime.Bocif.PayrollAccountCodeUnit.Time:
                     return LanvoTo.Entities.PayrollAccountCodeUnit.Time;
-                case WebTime.PayrollAccountCodeUnit.Week:
+                case WebTime.Bocif.PayrollAccountCodeUnit.Week:
                     return LanvoTo.Entities.PayrollAccountCodeUnit.Week;
-                case WebTime.PayrollAccountCodeUnit.Text:
+                case WebTime.Bocif.PayrollAccountCodeUnit.Text:
                     return LanvoTo.Entities.PayrollAccountCodeUnit.Text;
-                case WebTime.PayrollAccountCodeUnit.Fraction:
+                case WebTime.Bocif.PayrollAccountCodeUnit.Fraction:
                     return LanvoTo.Entities.PayrollAccountCodeUnit.Fraction;
-                case WebTime.PayrollAccountCodeUnit.Unknown:
+                case WebTime.Bocif.PayrollAccountCodeUnit.Unknown:
                     return LanvoTo.Entities.PayrollAccountCodeUnit.Unknown;
-                case WebTime.PayrollAccountCodeUnit.Percent:
+                case WebTime.Bocif.PayrollAccountCodeUnit.Percent:
                     return LanvoTo.Entities.PayrollAccountCodeUnit.Percent;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeUnit));
@@ -50,34 +50,34 @@ namespace LanvoTo.WebTime.Bocif
         /// Reading back throws for a stored unit the service enum does not list, which fails the
         /// whole query result.
         /// </summary>
-        public static WebTime.PayrollAccountCodeUnit ToResourceType(this LanvoTo.Entities.PayrollAccountCodeUnit unit)
+        public static WebTime.Bocif.PayrollAccountCodeUnit ToResourceType(this LanvoTo.Entities.PayrollAccountCodeUnit unit)
         {
             switch (unit)
             {
                 case LanvoTo.Entities.PayrollAccountCodeUnit.Day:
-                    return WebTime.PayrollAccountCodeUnit.Day;
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Day;
                 case LanvoTo.Entities.PayrollAccountCodeUnit.Hour:
-                    return WebTime.PayrollAccountCodeUnit.Hour;
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Hour;
                 case LanvoTo.Entities.PayrollAccountCodeUnit.Minute:
-                    return WebTime.PayrollAccountCodeUnit.Minute;
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Minute;
                 case LanvoTo.Entities.PayrollAccountCodeUnit.Money:
-                    return WebTime.PayrollAccountCodeUnit.Money;
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Money;
                 case LanvoTo.Entities.PayrollAccountCodeUnit.Moment:
-                    return WebTime.PayrollAccountCodeUnit.Moment;
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Moment;
                 case LanvoTo.Entities.PayrollAccountCodeUnit.Quantity:
-                    return WebTime.PayrollAccountCodeUnit.Quantity;
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Quantity;
                 case LanvoTo.Entities.PayrollAccountCodeUnit.Time:
-                    return WebTime.PayrollAccountCodeUnit.Time;
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Time;
                 case LanvoTo.Entities.PayrollAccountCodeUnit.Week:
-                    return WebTime.PayrollAccountCodeUnit.Week;
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Week;
                 case LanvoTo.Entities.PayrollAccountCodeUnit.Text:
-                    return WebTime.PayrollAccountCodeUnit.Text;
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Text;
                 case LanvoTo.Entities.PayrollAccountCodeUnit.Fraction:
-                    return WebTime.PayrollAccountCodeUnit.Fraction;
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Fraction;
                 case LanvoTo.Entities.PayrollAccountCodeUnit.Unknown:
-                    return WebTime.PayrollAccountCodeUnit.Unknown;
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Unknown;
                 case LanvoTo.Entities.PayrollAccountCodeUnit.Percent:
-                    return WebTime.PayrollAccountCodeUnit.Percent;
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Percent;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeUnit));
             }
@@ -93,39 +93,39 @@ namespace LanvoTo.WebTime.Bocif
         /// <summary>
         /// Unlisted values throw with a localized message rather than mapping to Null.
         /// </summary>
-        public static LanvoTo.Entities.PayrollAccountCodeGrouping ToEntityType(this WebTime.PayrollAccountCodeGrouping grouping)
+        public static LanvoTo.Entities.PayrollAccountCodeGrouping ToEntityType(this WebTime.Bocif.PayrollAccountCodeGrouping grouping)
         {
             switch (grouping)
             {
-                case WebTime.PayrollAccountCodeGrouping.Null:
+                case WebTime.Bocif.PayrollAccountCodeGrouping.Null:
                     return LanvoTo.Entities.PayrollAccountCodeGrouping.Null;
-                case WebTime.PayrollAccountCodeGrouping.WageType:
+                case WebTime.Bocif.PayrollAccountCodeGrouping.WageType:
                     return LanvoTo.Entities.PayrollAccountCodeGrouping.WageType;
-                case WebTime.PayrollAccountCodeGrouping.Project:
+                case WebTime.Bocif.PayrollAccountCodeGrouping.Project:
                     return LanvoTo.Entities.PayrollAccountCodeGrouping.Project;
-                case WebTime.PayrollAccountCodeGrouping.Control:
+                case WebTime.Bocif.PayrollAccountCodeGrouping.Control:
                     return LanvoTo.Entities.PayrollAccountCodeGrouping.Control;
-                case WebTime.PayrollAccountCodeGrouping.ProjectByIntervalLength:
+                case WebTime.Bocif.PayrollAccountCodeGrouping.ProjectByIntervalLength:
                     return LanvoTo.Entities.PayrollAccountCodeGrouping.ProjectByIntervalLength;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeGrouping));
             }
         }
 
-        public static WebTime.PayrollAccountCodeGrouping ToResourceType(this LanvoTo.Entities.PayrollAccountCodeGrouping grouping)
+        public static WebTime.Bocif.PayrollAccountCodeGrouping ToResourceType(this LanvoTo.Entities.PayrollAccountCodeGrouping grouping)
         {
             switch (grouping)
             {
                 case LanvoTo.Entities.PayrollAccountCodeGrouping.Null:
-                    return WebTime.PayrollAccountCodeGrouping.Null;
+                    return WebTime.Bocif.PayrollAccountCodeGrouping.Null;
                 case LanvoTo.Entities.PayrollAccountCodeGrouping.WageType:
-                    return WebTime.PayrollAccountCodeGrouping.WageType;
+                    return WebTime.Bocif.PayrollAccountCodeGrouping.WageType;
                 case LanvoTo.Entities.PayrollAccountCodeGrouping.Project:
-                    return WebTime.PayrollAccountCodeGrouping.Project;
+                    return WebTime.Bocif.PayrollAccountCodeGrouping.Project;
                 case LanvoTo.Entities.PayrollAccountCodeGrouping.Control:
-                    return WebTime.PayrollAccountCodeGrouping.Control;
+                    return WebTime.Bocif.PayrollAccountCodeGrouping.Control;
                 case LanvoTo.Entities.PayrollAccountCodeGrouping.ProjectByIntervalLength:
-                    return WebTime.PayrollAccountCodeGrouping.ProjectByIntervalLength;
+                    return WebTime.Bocif.PayrollAccountCodeGrouping.ProjectByIntervalLength;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeGrouping));
             }
@@ -140,39 +140,39 @@ namespace LanvoTo.WebTime.Bocif
         /// <summary>
         /// Unlisted values throw rather than falling back to NoRound.
         /// </summary>
-        public static LanvoTo.Entities.PayrollAccountCodeRoundOffRule ToEntityType(this WebTime.PayrollAccountCodeRoundOffRule roundOffRule)
+        public static LanvoTo.Entities.PayrollAccountCodeRoundOffRule ToEntityType(this WebTime.Bocif.PayrollAccountCodeRoundOffRule roundOffRule)
         {
             switch (roundOffRule)
             {
-                case WebTime.PayrollAccountCodeRoundOffRule.Round:
+                case WebTime.Bocif.PayrollAccountCodeRoundOffRule.Round:
                     return LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Round;
-                case WebTime.PayrollAccountCodeRoundOffRule.NoRound:
+                case WebTime.Bocif.PayrollAccountCodeRoundOffRule.NoRound:
                     return LanvoTo.Entities.PayrollAccountCodeRoundOffRule.NoRound;
-                case WebTime.PayrollAccountCodeRoundOffRule.NoThresholdDown:
+                case WebTime.Bocif.PayrollAccountCodeRoundOffRule.NoThresholdDown:
                     return LanvoTo.Entities.PayrollAccountCodeRoundOffRule.NoThresholdDown;
-                case WebTime.PayrollAccountCodeRoundOffRule.NoThresholdUp:
+                case WebTime.Bocif.PayrollAccountCodeRoundOffRule.NoThresholdUp:
                     return LanvoTo.Entities.PayrollAccountCodeRoundOffRule.NoThresholdUp;
-                case WebTime.PayrollAccountCodeRoundOffRule.Up:
+                case WebTime.Bocif.PayrollAccountCodeRoundOffRule.Up:
                     return LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Up;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeRoundOffRule));
             }
         }
 
-        public static WebTime.PayrollAccountCodeRoundOffRule ToResourceType(this LanvoTo.Entities.PayrollAccountCodeRoundOffRule roundOffRule)
+        public static WebTime.Bocif.PayrollAccountCodeRoundOffRule ToResourceType(this LanvoTo.Entities.PayrollAccountCodeRoundOffRule roundOffRule)
         {
             switch (roundOffRule)
             {
                 case LanvoTo.Entities.PayrollAccountCodeRoundOffRule.NoRound:
-                    return WebTime.PayrollAccountCodeRoundOffRule.NoRound;
+                    return WebTime.Bocif.PayrollAccountCodeRoundOffRule.NoRound;
                 case LanvoTo.Entities.PayrollAccountCodeRoundOffRule.NoThresholdDown:
-                    return WebTime.PayrollAccountCodeRoundOffRule.NoThresholdDown;
+                    return WebTime.Bocif.PayrollAccountCodeRoundOffRule.NoThresholdDown;
                 case LanvoTo.Entities.PayrollAccountCodeRoundOffRule.NoThresholdUp:
-                    return WebTime.PayrollAccountCodeRoundOffRule.NoThresholdUp;
+                    return WebTime.Bocif.PayrollAccountCodeRoundOffRule.NoThresholdUp;
                 case LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Round:
-                    return WebTime.PayrollAccountCodeRoundOffRule.Round;
+                    return WebTime.Bocif.PayrollAccountCodeRoundOffRule.Round;
                 case LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Up:
-                    return WebTime.PayrollAccountCodeRoundOffRule.Up;
+                    return WebTime.Bocif.PayrollAccountCodeRoundOffRule.Up;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeRoundOffRule));
             }
@@ -189,27 +189,27 @@ namespace LanvoTo.WebTime.Bocif
         /// Any other value throws, so adding a period to one enum needs a case here and in the
         /// reverse method.
         /// </summary>
-        public static LanvoTo.Entities.PayrollAccountCodePeriod ToEntityType(this WebTime.PayrollAccountCodePeriod period)
+        public static LanvoTo.Entities.PayrollAccountCodePeriod ToEntityType(this WebTime.Bocif.PayrollAccountCodePeriod period)
         {
             switch (period)
             {
-                case WebTime.PayrollAccountCodePeriod.All:
+                case WebTime.Bocif.PayrollAccountCodePeriod.All:
                     return LanvoTo.Entities.PayrollAccountCodePeriod.All;
-                case WebTime.PayrollAccountCodePeriod.Week:
+                case WebTime.Bocif.PayrollAccountCodePeriod.Week:
                     return LanvoTo.Entities.PayrollAccountCodePeriod.Week;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodePeriod));
             }
         }
 
-        public static WebTime.PayrollAccountCodePeriod ToResourceType(this LanvoTo.Entities.PayrollAccountCodePeriod period)
+        public static WebTime.Bocif.PayrollAccountCodePeriod ToResourceType(this LanvoTo.Entities.PayrollAccountCodePeriod period)
         {
             switch (period)
             {
                 case LanvoTo.Entities.PayrollAccountCodePeriod.All:
-                    return WebTime.PayrollAccountCodePeriod.All;
+                    return WebTime.Bocif.PayrollAccountCodePeriod.All;
                 case LanvoTo.Entities.PayrollAccountCodePeriod.Week:
-                    return WebTime.PayrollAccountCodePeriod.Week;
+                    return WebTime.Bocif.PayrollAccountCodePeriod.Week;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodePeriod));
             }
@@ -225,17 +225,17 @@ namespace LanvoTo.WebTime.Bocif
         /// <summary>
         /// Ignore maps to Skip, which is also what a new code gets when no mode is sent.
         /// </summary>
-        public static LanvoTo.Entities.PayrollAccountCodeCostCentreCodeMode ToEntityType(this WebTime.PayrollAccountCodeCostCentreCodeMode mode)
+        public static LanvoTo.Entities.PayrollAccountCodeCostCentreCodeMode ToEntityType(this WebTime.Bocif.PayrollAccountCodeCostCentreCodeMode mode)
         {
             switch (mode)
             {
-                case WebTime.PayrollAccountCodeCostCentreCodeMode.Ignore:
+                case WebTime.Bocif.PayrollAccountCodeCostCentreCodeMode.Ignore:
                     return LanvoTo.Entities.PayrollAccountCodeCostCentreCodeMode.Skip;
-                case WebTime.PayrollAccountCodeCostCentreCodeMode.AccountData:
+                case WebTime.Bocif.PayrollAccountCodeCostCentreCodeMode.AccountData:
                     return LanvoTo.Entities.PayrollAccountCodeCostCentreCodeMode.Use;
-                case WebTime.PayrollAccountCodeCostCentreCodeMode.PayrollAccountCode:
+                case WebTime.Bocif.PayrollAccountCodeCostCentreCodeMode.PayrollAccountCode:
                     return LanvoTo.Entities.PayrollAccountCodeCostCentreCodeMode.Override;
-                case WebTime.PayrollAccountCodeCostCentreCodeMode.Default:
+                case WebTime.Bocif.PayrollAccountCodeCostCentreCodeMode.Default:
                     return LanvoTo.Entities.PayrollAccountCodeCostCentreCodeMode.UseDefault;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeCostCentreCodeMode));
@@ -246,20 +246,20 @@ namespace LanvoTo.WebTime.Bocif
         /// Inverse of the mapping above; the pair must stay symmetric so a read followed by a write
         /// keeps the stored mode.
         /// </summary>
-        public static WebTime.PayrollAccountCodeCostCentreCodeMode ToResourceType(this LanvoTo.Entities.PayrollAccountCodeCostCentreCodeMode mode)
+        public static WebTime.Bocif.PayrollAccountCodeCostCentreCodeMode ToResourceType(this LanvoTo.Entities.PayrollAccountCodeCostCentreCodeMode mode)
         {
             switch (mode)
             {
                 case LanvoTo.Entities.PayrollAccountCodeCostCentreCodeMode.Skip:
-                    return WebTime.PayrollAccountCodeCostCentreCodeMode.Ignore;
+                    return WebTime.Bocif.PayrollAccountCodeCostCentreCodeMode.Ignore;
                 case LanvoTo.Entities.PayrollAccountCodeCostCentreCodeMode.Use:
-                    return WebTime.PayrollAccountCodeCostCentreCodeMode.AccountData;
+                    return WebTime.Bocif.PayrollAccountCodeCostCentreCodeMode.AccountData;
                 case LanvoTo.Entities.PayrollAccountCodeCostCentreCodeMode.Override:
 
-                    return WebTime.PayrollAccountCodeCostCentreCodeMode.PayrollAccountCode;
+                    return WebTime.Bocif.PayrollAccountCodeCostCentreCodeMode.PayrollAccountCode;
                 case LanvoTo.Entities.PayrollAccountCodeCostCentreCodeMode.UseDefault:
 
-                    return WebTime.PayrollAccountCodeCostCentreCodeMode.Default;
+                    return WebTime.Bocif.PayrollAccountCodeCostCentreCodeMode.Default;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeCostCentreCodeMode));
 

@@ -281,7 +281,7 @@ namespace LanvoTo.WebTime.Bocif
                 // The absence schedule is updated through its own handler, filtered to this
                 // employment's current individual absence schedule, so an existing schedule is
                 // updated in place and not duplicated.
-                var scheduleId = QueryContext.ViewFilter.GetHandler<Schedule, PlannedSchedule, PlannedScheduleResourceFilter, int>(Resource.PlannedSchedule,
+                var scheduleId = QueryContext.ViewFilter.GetHandler<LanvoTo.Entities.Schedule, PlannedSchedule, PlannedScheduleResourceFilter, int>(Resource.PlannedSchedule,
                     eh => eh.CreateOrUpdate(employment.PlannedSchedule.Absence.Item),
                     f => f.IndividualScheduleId == employmentOid.ScheduleAbsenceId &&
                         f.IndividualScheduleType == IndividualScheduleType.Absence);
@@ -572,7 +572,7 @@ namespace LanvoTo.WebTime.Bocif
 
             public EntityHandler<EmployeeOID, Employee, EmployeeIdentifierResourceFilter>.EntityQuery EmployeeQuery { get; set; }
             public EntityHandler<Entities.Company, Subsidiary, NameIdResourceFilter>.EntityQuery SubsidiaryQuery { get; set; }
-            public EntityHandler<Schedule, PlannedSchedule, PlannedScheduleResourceFilter>.EntityQuery ScheduleQuery { get; set; }
+            public EntityHandler<LanvoTo.Entities.Schedule, PlannedSchedule, PlannedScheduleResourceFilter>.EntityQuery ScheduleQuery { get; set; }
             public EntityHandler<Entities.Contract, Contract, NameIdResourceFilter>.EntityQuery ContractQuery { get; set; }
             public EntityHandler<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>.EntityQuery ResourceQuery { get; set; }
             public EntityHandler<AttendanceStatusKey, AttendanceStatus, ResourceFilter>.EntityQuery AttendanceQuery { get; set; }
@@ -745,7 +745,7 @@ namespace LanvoTo.WebTime.Bocif
 
             query.EmployeeQuery = QueryContext.ViewFilter.TryGetQuery<EmployeeOID, Employee, EmployeeIdentifierResourceFilter>(Resource.Employee);
             query.SubsidiaryQuery = QueryContext.ViewFilter.TryGetQuery<Entities.Company, Subsidiary, NameIdResourceFilter>(Resource.Subsidiary);
-            query.ScheduleQuery = QueryContext.ViewFilter.TryGetQuery<Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(Resource.PlannedSchedule);
+            query.ScheduleQuery = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(Resource.PlannedSchedule);
             query.ContractQuery = QueryContext.ViewFilter.TryGetQuery<Entities.Contract, Contract, NameIdResourceFilter>(Resource.Contract);
             query.ResourceQuery = QueryContext.ViewFilter.TryGetQuery<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>(Resource.ResourceMembership);
             query.AttendanceQuery = QueryContext.ViewFilter.TryGetQuery<AttendanceStatusKey, AttendanceStatus, ResourceFilter >(Resource.AttendanceStatus);

@@ -17,7 +17,6 @@ using PRITANEX.Shared.Orm;
 using LanvoTo.Component;
 using LanvoTo.Entities;
 using PRITANEX.Shared;
-using DataTable=PRITANEX.Shared.Orm.DataTable;
 
 #endregion
 
@@ -464,7 +463,7 @@ namespace LanvoTo.WebTime.Bocif
         /// skipped. An entry with no subtype id takes its Item from the standard type, so
         /// DefaultIntervalSubTypeId must then be set.
         /// </summary>
-        public override PlannedSchedule Get(Schedule schedule, Dictionary<Int32, ScheduleIntervalType> types)
+        public override PlannedSchedule Get(LanvoTo.Entities.Schedule schedule, Dictionary<Int32, ScheduleIntervalType> types)
           { var standardTypes = EnumCache.Get<ScheduleStandardIntervalTypeEnumHandler>(false);
             
             // Some contracts can exist in different ways. Eliminate doubles.

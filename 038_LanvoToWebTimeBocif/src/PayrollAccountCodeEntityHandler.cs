@@ -7,7 +7,7 @@ using LanvoTo.WebTime;
 
 namespace LanvoTo.WebTime.Bocif
 {
-    public class PayrollAccountCodeEntityHandler : ManagedEntityHandler<LanvoTo.Entities.PayrollAccountCode, WebTime.PayrollAccountCode, ResourceFilter>
+    public class PayrollAccountCodeEntityHandler : ManagedEntityHandler<LanvoTo.Entities.PayrollAccountCode, WebTime.Bocif.PayrollAccountCode, ResourceFilter>
     {
         /// <summary>
         /// Loading goes by id first, or by the natural key of payroll system, account name, account
@@ -33,7 +33,7 @@ namespace LanvoTo.WebTime.Bocif
         /// These keys must match the two lookups in the loader so a resource created in this
         /// request is found again by id or by natural key.
         /// </summary>
-        protected override IEnumerable<string> GetCacheKeys(WebTime.PayrollAccountCode r)
+        protected override IEnumerable<string> GetCacheKeys(WebTime.Bocif.PayrollAccountCode r)
         {
             // Cache for id
             if (r.Id != null)
@@ -50,7 +50,7 @@ namespace LanvoTo.WebTime.Bocif
         /// Needs the configuration write right and a payroll system from the view filter; a missing
         /// system, account or empty code throws before anything is saved.
         /// </summary>
-        protected override LanvoTo.Entities.PayrollAccountCode CreateEntity(WebTime.PayrollAccountCode resource)
+        protected override LanvoTo.Entities.PayrollAccountCode CreateEntity(WebTime.Bocif.PayrollAccountCode resource)
         {
             Utility.Authorization.AssertGlobalRight(Rights.PayrollSystemConfigRight);
 
@@ -58,14 +58,14 @@ namespace LanvoTo.WebTime.Bocif
 
             // PayrollSystem
             if (PayrollSystemId == null)
-                throw WebTime.ValueMissingException.ForResource<WebTime.PayrollAccountCode>("PayrollSystem");
+                throw WebTime.Bocif.ValueMissingException.ForResource<WebTime.Bocif.PayrollAccountCode>("PayrollSystem");
             // The payroll system comes from the view filter, not from the resource, so a code is
             // always created under the filtered system.
             entity.PayrollSystemId = PayrollSystemId.Value;
 
             // Account
             if (resource.Account == null)
-                throw WebTime.ValueMissingException.ForResource<WebTime.PayrollAccountCode>("Account");
+                throw WebTime.Bocif.ValueMissingException.ForResource<WebTime.Bocif.PayrollAccountCode>("Account");
             // The account is created or updated first so its id exists before this code points at
             // it.
             entity.AccountId = Resource.Account.CreateOrUpdate(resource.Account);
@@ -76,34 +76,34 @@ namespace LanvoTo.WebTime.Bocif
                 entity.Active = resource.IsActive;
             // PayrollAccountCodeUnit
             if (!resource.UnitSpecified)
-                entity.Unit = default(WebTime.PayrollAccountCodeUnit).ToEntityType();
+                entity.Unit = default(WebTime.Bocif.PayrollAccountCodeUnit).ToEntityType();
             else
                 entity.Unit = resource.Unit.ToEntityType();
             // PayrollAccountCodeRoundOffRule
             if (!resource.RoundOffRuleSpecified)
-                entity.RoundOffRule = WebTime.PayrollAccountCodeRoundOffRule.NoRound.ToEntityType();
+                entity.RoundOffRule = WebTime.Bocif.PayrollAccountCodeRoundOffRule.NoRound.ToEntityType();
             else
                 entity.RoundOffRule = resource.RoundOffRule.ToEntityType();
             // PayrollAccountCodePeriod
             if (!resource.PeriodSpecified)
-                entity.Period = default(WebTime.PayrollAccountCodePeriod).ToEntityType();
+                entity.Period = default(WebTime.Bocif.PayrollAccountCodePeriod).ToEntityType();
             else
                 entity.Period = resource.Period.ToEntityType();
             // PayrollAccountCodeGrouping
             if (!resource.GroupingSpecified)
-                entity.Grouping = WebTime.PayrollAccountCodeGrouping.Null.ToEntityType();
+                entity.Grouping = WebTime.Bocif.PayrollAccountCodeGrouping.Null.ToEntityType();
             else
                 entity.Grouping = resource.Grouping.ToEntityType();
 
             // PayrollAccountCodeCostCentreCode
             if (!resource.CostCentreModeSpecified)
-                entity.CostCentreMode = WebTime.PayrollAccountCodeCostCentreCodeMode.Ignore.ToEntityType();
+                entity.CostCentreMode = WebTime.Bocif.PayrollAccountCodeCostCentreCodeMode.Ignore.ToEntityType();
             else
                 entity.CostCentreMode = resource.CostCentreMode.ToEntityType();
 
             // Code
             if (string.IsNullOrEmpty(resource.Code))
-                throw WebTime.ValueMissingException.ForResource<WebTime.PayrollAccountCode>("Code");
+                throw WebTime.Bocif.ValueMissingException.ForResource<WebTime.Bocif.PayrollAccountCode>("Code");
             // Null and empty codes were rejected above, so every stored code is non-empty.
             entity.Code = resource.Code;
             // Tekst
@@ -125,7 +125,7 @@ namespace LanvoTo.WebTime.Bocif
         /// Only fields sent in the request and different from the stored value are assigned, so
         /// untouched fields keep their values and the entity stays clean.
         /// </summary>
-        protected override void UpdateEntity(WebTime.PayrollAccountCode resource, LanvoTo.Entities.PayrollAccountCode entity)
+        protected override void UpdateEntity(WebTime.Bocif.PayrollAccountCode resource, LanvoTo.Entities.PayrollAccountCode entity)
         {
             if (resource.Description != null && resource.Description != entity.Description)
                 entity.Description = resource.Description;
@@ -174,7 +174,7 @@ namespace LanvoTo.WebTime.Bocif
         /// Notification uses the filtered payroll system, so deleting requires that filter to be
         /// set or Value throws.
         /// </summary>
-        protected override void DeleteEntity(WebTime.PayrollAccountCode resourceToDelete, LanvoTo.Entities.PayrollAccountCode entityToDelete)
+        protected override void DeleteEntity(WebTime.Bocif.PayrollAccountCode resourceToDelete, LanvoTo.Entities.PayrollAccountCode entityToDelete)
         {
             Utility.Authorization.AssertGlobalRight(Rights.PayrollSystemConfigRight);
 
@@ -191,7 +191,7 @@ namespace LanvoTo.WebTime.Bocif
         /// </summary>
         int? PayrollSystemId
         {
-            get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.PayrollSystem, WebTime.PayrollSystem, WebTime.NameIdResourceFilter>(Resource.PayrollSystem).Id; }
+            get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.PayrollSystem, WebTime.Bocif.PayrollSystem, WebTime.Bocif.NameIdResourceFilter>(Resource.PayrollSystem).Id; }
         }
 
         #endregion
@@ -212,7 +212,7 @@ namespace LanvoTo.WebTime.Bocif
                     ? QueryContext.Entities.PayrollAccountCode.Load(o => o.PayrollSystemId == PayrollSystemId.Value)
                     : QueryContext.Entities.PayrollAccountCode.Load(),
 
-                AccountQuery = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Account, WebTime.Account, WebTime.NameIdResourceFilter>(Resource.Account)
+                AccountQuery = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Account, WebTime.Bocif.Account, WebTime.Bocif.NameIdResourceFilter>(Resource.Account)
             };
         }
 
@@ -223,15 +223,15 @@ namespace LanvoTo.WebTime.Bocif
         public class PayrollAccountCodeEntityQuery : EntityQuery
         {
             public IEnumerable<LanvoTo.Entities.PayrollAccountCode> Query { get; set; }
-            public EntityHandler<LanvoTo.Entities.Account, WebTime.Account, NameIdResourceFilter>.EntityQuery AccountQuery { get; set; }
+            public EntityHandler<LanvoTo.Entities.Account, WebTime.Bocif.Account, NameIdResourceFilter>.EntityQuery AccountQuery { get; set; }
 
-            protected override IEnumerable<KeyValuePair<LanvoTo.Entities.PayrollAccountCode, WebTime.PayrollAccountCode>> GetResultsInternal()
+            protected override IEnumerable<KeyValuePair<LanvoTo.Entities.PayrollAccountCode, WebTime.Bocif.PayrollAccountCode>> GetResultsInternal()
             {
                 // Materialised before the account index is built so the code query runs once.
                 var list = Query.ToList();
                 // Null when no account query is in the view filter; then every result has a null
                 // account.
-                var accounts = AccountQuery.GetIndexedDistinctResultsOrNull<int, LanvoTo.Entities.Account, WebTime.Account, WebTime.NameIdResourceFilter>(a => a.Id.Value);
+                var accounts = AccountQuery.GetIndexedDistinctResultsOrNull<int, LanvoTo.Entities.Account, WebTime.Bocif.Account, WebTime.Bocif.NameIdResourceFilter>(a => a.Id.Value);
                 // All enum fields are sent with their Specified flags set, so clients can tell
                 // stored values from defaults.
                 return list.Select(a => QueryResult(a, new LanvoTo.WebTime.Bocif.PayrollAccountCode

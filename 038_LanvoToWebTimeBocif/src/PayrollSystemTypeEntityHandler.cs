@@ -8,7 +8,7 @@ namespace LanvoTo.WebTime.Bocif
     /// Exposes the payroll system types as read-only resources; they carry no entity, so the entity
     /// type parameter is object.
     /// </summary>
-    public class PayrollSystemTypeEntityHandler : ManagedEntityHandler<object, WebTime.PayrollSystemType, WebTime.ResourceFilter>
+    public class PayrollSystemTypeEntityHandler : ManagedEntityHandler<object, WebTime.Bocif.PayrollSystemType, WebTime.Bocif.ResourceFilter>
     {
         #region Queries
 
@@ -23,13 +23,13 @@ namespace LanvoTo.WebTime.Bocif
 
         public class PayrollSystemTypeEntityQuery : EntityQuery
         {
-            protected override IEnumerable<KeyValuePair<object, WebTime.PayrollSystemType>> GetResultsInternal()
+            protected override IEnumerable<KeyValuePair<object, WebTime.Bocif.PayrollSystemType>> GetResultsInternal()
             {
                 // Each cached type becomes a resource with only name and version; the entity key
                 // is null because types have no stored row.
                 return QueryContext.PayrollCache.Types.Select(p =>
                 {
-                    WebTime.PayrollSystemType type = new WebTime.PayrollSystemType();
+                    WebTime.Bocif.PayrollSystemType type = new WebTime.Bocif.PayrollSystemType();
 
                     type.Name = p.Name;
                     type.Version = p.Version;

@@ -159,14 +159,14 @@ namespace LanvoTo.WebTime.Bocif
            else
                query.Query = QueryContext.Entities.PersonnelLedger.Load(o => (ResourceContext.PersonnelLedgerId != null ? o.Id == ResourceContext.PersonnelLedgerId.Value : null) && o.StartTime < periodEnd && (o.EndTime == null || o.EndTime > periodStart));
 
-            query.PersonnelLedgerRegistrationQuery = QueryContext.ViewFilter.TryGetQuery<PersonnelLedgerRegistration, Resources.PersonnelLedgerRegistration, ResourceFilter>(Resource.PersonnelLedgerRegistration);
+            query.PersonnelLedgerRegistrationQuery = QueryContext.ViewFilter.TryGetQuery<PersonnelLedgerRegistration, LanvoTo.WebTime.Bocif.PersonnelLedgerRegistration, ResourceFilter>(Resource.PersonnelLedgerRegistration);
             return query;
         }
 
         class PersonnelLedgerQuery : EntityQuery
         {
             public IEnumerable<PersonnelLedger> Query { get; set; }
-            public EntityHandler<PersonnelLedgerRegistration, Resources.PersonnelLedgerRegistration, ResourceFilter>.EntityQuery PersonnelLedgerRegistrationQuery { get; set; }
+            public EntityHandler<PersonnelLedgerRegistration, LanvoTo.WebTime.Bocif.PersonnelLedgerRegistration, ResourceFilter>.EntityQuery PersonnelLedgerRegistrationQuery { get; set; }
 
             protected override IEnumerable<KeyValuePair<PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger>> GetResultsInternal()
             {
@@ -185,7 +185,7 @@ namespace LanvoTo.WebTime.Bocif
                             End = personnelLedger.EndTime.HasValue ? personnelLedger.EndTime.Value : DateTime.MaxValue,
                             EndSpecified = true,
                             PersonnelLedgerRegistrations = registrations.GetArrayOrEmpty(personnelLedger.Id.Value),
-                            Company = new Resources.Company()
+                            Company = new LanvoTo.WebTime.Bocif.Company()
                                 {
                                     Id = IdentifierTransformations.ToIdentifierArray(personnelLedger.CompanyId),
                                     Name = (personnelLedger.Company != null ? personnelLedger.Company.Name : null),

@@ -21,7 +21,7 @@ namespace LanvoTo.WebTime.Bocif
 	///   	Handler for schedule templates.
 	/// </summary>
 	public class PlannedScheduleEntityHandler
-		: EntityHandler<Schedule, PlannedSchedule, PlannedScheduleResourceFilter>
+		: EntityHandler<LanvoTo.Entities.Schedule, PlannedSchedule, PlannedScheduleResourceFilter>
 	{
 		#region Static Fields
 
@@ -88,7 +88,7 @@ namespace LanvoTo.WebTime.Bocif
 			bool createNew = false;
 
 			// Try to load an existing schedule entity (only if we sent an id or if we are trying to create a new hourly schedule).
-			Schedule entity = null;
+			LanvoTo.Entities.Schedule entity = null;
 			int? sEntityId = schedule.Id.ToInternalId();
 			ScheduleModelHelper helper = PlannedScheduleEntityHandler.GetHelper(schedule);
 			
@@ -234,17 +234,17 @@ namespace LanvoTo.WebTime.Bocif
 				{
 					if (entity.IsShared)
 					{
-						Notify.ResourceUpdated<Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(this,
+						Notify.ResourceUpdated<LanvoTo.Entities.Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(this,
 									entity.Id.Value, period);
 					}
 					else if (ResourceContext.EmploymentId != null)
 					{
-						Notify.SubResourceUpdated<EmploymentOID, Employment, IdentifierResourceFilter, Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(Resource.Employment,
+						Notify.SubResourceUpdated<EmploymentOID, Employment, IdentifierResourceFilter, LanvoTo.Entities.Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(Resource.Employment,
 						ResourceContext.EmploymentId.Value, this, period);
 					}
 					else if (ResourceContext.ResourceMembershipId != null)
 					{
-						Notify.SubResourceUpdated<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter, Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(Resource.ResourceMembership,
+						Notify.SubResourceUpdated<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter, LanvoTo.Entities.Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(Resource.ResourceMembership,
 						ResourceContext.ResourceMembershipId.Value, this, period);
 					}
 				}
@@ -278,7 +278,7 @@ namespace LanvoTo.WebTime.Bocif
 			}
 
 			// Load the schedule object to be deleted.
-			Schedule schedule = null;
+			LanvoTo.Entities.Schedule schedule = null;
             int? entityId = resourceToDelete.Id.ToInternalId();
 			if (entityId != null)
 				schedule = QueryContext.Entities.Schedule.LoadById(entityId.Value, true);
@@ -328,7 +328,7 @@ namespace LanvoTo.WebTime.Bocif
 			// Get query of entities to delete depending on the current scope where only employee and employments are allowed to use the method.
 			// This query will use the value on the employment/employee parameter, not the value from the filter itself.
 
-			IEnumerable<Schedule> entitiesToDelete;
+			IEnumerable<LanvoTo.Entities.Schedule> entitiesToDelete;
 
 			if (QueryContext.ViewFilter.PreviousIs(Resource.Employment))
 			{
@@ -358,13 +358,13 @@ namespace LanvoTo.WebTime.Bocif
 				throw new NotSupportedException();
 			}
 
-			foreach(Schedule sched in entitiesToDelete)
+			foreach(LanvoTo.Entities.Schedule sched in entitiesToDelete)
 			{
 				DeleteSchedule(sched);
 			}
 		}
 
-		private void DeleteSchedule(Schedule scheduleEntity)
+		private void DeleteSchedule(LanvoTo.Entities.Schedule scheduleEntity)
 		{
 			// Operation only allowed if resource is a shared schedule and we have the right to modify global schedules.
 			// or if it is a individual schedule.
@@ -389,15 +389,15 @@ namespace LanvoTo.WebTime.Bocif
 		public override EntityQuery GetQuery()
 		{
 			bool includeDetails = QueryContext.ViewFilter.TryGetQuery(Resource.PlannedScheduleDetails) != null;
-			Include<Schedule.Operands> include = null;
+			Include<LanvoTo.Entities.Schedule.Operands> include = null;
 			
 			if (includeDetails)
 			{
-				include = new Include<Schedule.Operands>(i => i.ScheduleEntryOrNullByParentSchedule);
+				include = new Include<LanvoTo.Entities.Schedule.Operands>(i => i.ScheduleEntryOrNullByParentSchedule);
 			}
 			else
 			{
-				include = new Include<Schedule.Operands>(i => i.ScheduleExternalIdOrNullBySchedule & i.ScheduleExternalIdOrNullBySchedule.ExternalSystemOrNull);
+				include = new Include<LanvoTo.Entities.Schedule.Operands>(i => i.ScheduleExternalIdOrNullBySchedule & i.ScheduleExternalIdOrNullBySchedule.ExternalSystemOrNull);
 			}
 
 			PlannedScheduleQuery query = new PlannedScheduleQuery();
@@ -573,7 +573,7 @@ namespace LanvoTo.WebTime.Bocif
 						return EmptyQuery;
 					}
 
-					query.RegularQuery = new Schedule[1] { QueryContext.Entities.Schedule.LoadById(ResourceContext.PlannedScheduleId.Value, true, include) };
+					query.RegularQuery = new LanvoTo.Entities.Schedule[1] { QueryContext.Entities.Schedule.LoadById(ResourceContext.PlannedScheduleId.Value, true, include) };
 				}
 				else
 				{
@@ -611,19 +611,19 @@ namespace LanvoTo.WebTime.Bocif
 				set;
 			}
 
-			public IEnumerable<Schedule> RegularQuery
+			public IEnumerable<LanvoTo.Entities.Schedule> RegularQuery
 			{
 				get;
 				set;
 			}
 
-            public IEnumerable<Schedule> SupplementalQuery
+            public IEnumerable<LanvoTo.Entities.Schedule> SupplementalQuery
             {
                 get;
                 set;
             }
 
-			public IEnumerable<Schedule> AbsenceQuery
+			public IEnumerable<LanvoTo.Entities.Schedule> AbsenceQuery
 			{
 				get;
 				set;
@@ -648,39 +648,39 @@ namespace LanvoTo.WebTime.Bocif
 
 				if (RegularQuery != null)
 				{
-					foreach (Schedule modelSchedule in Sort(RegularQuery))
+					foreach (LanvoTo.Entities.Schedule modelSchedule in Sort(RegularQuery))
 					{
 						ScheduleIntervalType[] types = GetIntervalTypes(intervalTypes, ResourceMembershipId, EmploymentId, LanvoTo.Contracts.IntervalGroup.Regular);
 
-						yield return new KeyValuePair<Schedule, PlannedSchedule>(modelSchedule,
+						yield return new KeyValuePair<LanvoTo.Entities.Schedule, PlannedSchedule>(modelSchedule,
 							GetSchedule(modelSchedule, intervalTypes, types));
 					}
 				}
 
                 if (SupplementalQuery != null)
                 {
-                    foreach (Schedule modelSchedule in Sort(SupplementalQuery))
+                    foreach (LanvoTo.Entities.Schedule modelSchedule in Sort(SupplementalQuery))
                     {
                         ScheduleIntervalType[] types = GetIntervalTypes(intervalTypes, ResourceMembershipId, EmploymentId, LanvoTo.Contracts.IntervalGroup.Supplemental);
 
-                        yield return new KeyValuePair<Schedule, PlannedSchedule>(modelSchedule,
+                        yield return new KeyValuePair<LanvoTo.Entities.Schedule, PlannedSchedule>(modelSchedule,
                             GetSchedule(modelSchedule, intervalTypes, types));
                     }
                 }
 
 				if (AbsenceQuery != null)
 				{
-					foreach (Schedule modelSchedule in Sort(AbsenceQuery))
+					foreach (LanvoTo.Entities.Schedule modelSchedule in Sort(AbsenceQuery))
 					{
 						ScheduleIntervalType[] types = GetIntervalTypes(intervalTypes, ResourceMembershipId, EmploymentId, LanvoTo.Contracts.IntervalGroup.Absence);
 
-						yield return new KeyValuePair<Schedule, PlannedSchedule>(modelSchedule,
+						yield return new KeyValuePair<LanvoTo.Entities.Schedule, PlannedSchedule>(modelSchedule,
 							GetSchedule(modelSchedule, intervalTypes, types));
 					}
 				}
 			}
 
-			private static IEnumerable<Schedule> Sort(IEnumerable<Schedule> schedules)
+			private static IEnumerable<LanvoTo.Entities.Schedule> Sort(IEnumerable<LanvoTo.Entities.Schedule> schedules)
 			{
 				return schedules.OrderBy(
 					(a, b) => StringComparer.CurrentCultureIgnoreCase.Compare(a.Name, b.Name)
@@ -739,7 +739,7 @@ namespace LanvoTo.WebTime.Bocif
 				return new ScheduleIntervalType[0];
 			}
 
-			private PlannedSchedule GetSchedule(Schedule schedule, Dictionary<int, ScheduleIntervalType> typeIndex, ScheduleIntervalType[] types)
+			private PlannedSchedule GetSchedule(LanvoTo.Entities.Schedule schedule, Dictionary<int, ScheduleIntervalType> typeIndex, ScheduleIntervalType[] types)
 			{
 				PlannedSchedule result = IncludeDetails ?
 					PlannedScheduleEntityHandler.GetHelper(schedule.ScheduleModel).Get(schedule, typeIndex)

@@ -669,7 +669,7 @@ namespace LanvoTo.WebTime.Bocif
       public EntityHandler<EmploymentOID, Employment, IdentifierResourceFilter>.EntityQuery EmploymentQuery { get; set; }
       public EntityHandler<OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>.EntityQuery OrganizationalUnitQuery { get; set; }
       public EntityHandler<Role, RightsGroup, NameIdResourceFilter>.EntityQuery RightsGroupQuery { get; set; }
-      public EntityHandler<Schedule, PlannedSchedule, PlannedScheduleResourceFilter>.EntityQuery PlannedScheduleQuery { get; set; }
+      public EntityHandler<LanvoTo.Entities.Schedule, PlannedSchedule, PlannedScheduleResourceFilter>.EntityQuery PlannedScheduleQuery { get; set; }
       public EntityHandler<ScheduleSwap, ScheduleSubstitution, ResourceFilter>.EntityQuery ScheduleSubstitutionQuery { get; set; }
       public EntityHandler<AccountBalanceEntity, AccountBalance, ResourceFilter>.EntityQuery AccountBalanceQuery { get; set; }
       public EntityHandler<WorkdayIntervalAdministrationSummaryEntity, WorkdayIntervalAdministrationSummary, ResourceFilter>.EntityQuery AdministrationSummaryQuery { get; set; }

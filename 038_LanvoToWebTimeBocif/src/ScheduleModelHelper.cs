@@ -36,7 +36,7 @@ namespace LanvoTo.WebTime.Bocif
         /// <param name="schedule">The existing 3N schedule</param>
         /// <param name="types">Mapping between 3N schedule interval type IDs and entities</param>
         /// <returns>The 3N planned schedule</returns>
-        public abstract PlannedSchedule Get(Schedule schedule, Dictionary<int, ScheduleIntervalType> types);
+        public abstract PlannedSchedule Get(LanvoTo.Entities.Schedule schedule, Dictionary<int, ScheduleIntervalType> types);
 
         /// <summary>
         /// Creates a new schedule (without saving it anywhere)

@@ -225,7 +225,7 @@ namespace LanvoTo.WebTime.Bocif
     /// Builds a reference to the schedule with only id, name and sharing flag; a null schedule
     /// gives null, and an unknown model raises an exception.
     /// </summary>
-    public static ScheduleCollection GetSchedule(Schedule schedule)
+    public static ScheduleCollection GetSchedule(LanvoTo.Entities.Schedule schedule)
     {
       if (schedule == null)
         return null;

@@ -8,7 +8,7 @@ using LanvoTo.Import;
 
 namespace LanvoTo.WebTime.Bocif
 {
-    public class SearchServce : BocifService, ISearchService
+    public class SearchServce : LanvoTo.Bocif.BocifService, ISearchService
     {
         public static readonly string ServiceUri = "services.example/Bocif/ISearchServce";
 

@@ -84,7 +84,7 @@ namespace LanvoTo.WebTime.Bocif
         private void CreateScheduleSeason(ScheduleSeason season, int parentScheduleId, List<DateSetNamed> nameReferences)
         {
             //  Create a new schedule to represent the sub schedule
-            Schedule scheduleEntity = QueryContext.Entities.Schedule.New();
+            LanvoTo.Entities.Schedule scheduleEntity = QueryContext.Entities.Schedule.New();
             scheduleEntity.Name = season.Name;
             scheduleEntity.ParentId = parentScheduleId;
             scheduleEntity.IsShared = false;

@@ -17,10 +17,10 @@ namespace LanvoTo.WebTime.Bocif
     /// Combines server settings and terminal settings into one resource, and delegates each part to
     /// its own handler.
     /// </summary>
-    public class SettingsEntityHandler : ManagedEntityHandler<LanvoTo.Entities.Settings, Contracts.Settings, IdentifierResourceFilter>
+    public class SettingsEntityHandler : ManagedEntityHandler<LanvoTo.Entities.Settings, Bocif.Settings, IdentifierResourceFilter>
     {
 
-        protected override LanvoTo.Entities.Settings CreateEntity(Contracts.Settings resource)
+        protected override LanvoTo.Entities.Settings CreateEntity(Bocif.Settings resource)
         {
             // The right is checked before either part is written, so a caller without it changes
             // nothing.
@@ -55,16 +55,16 @@ namespace LanvoTo.WebTime.Bocif
             public EntityHandler<LanvoTo.Entities.Settings, ServerSettings, ResourceFilter>.EntityQuery ServerSettingsQuery { get; set; }
             public EntityHandler<LanvoTo.Entities.Settings, TimeRTerminalSettings, IdentifierResourceFilter>.EntityQuery TerminalSettingsQuery { get; set; }
 
-            protected override IEnumerable<KeyValuePair<LanvoTo.Entities.Settings, Contracts.Settings>> GetResultsInternal()
+            protected override IEnumerable<KeyValuePair<LanvoTo.Entities.Settings, Bocif.Settings>> GetResultsInternal()
             {
                 // Always yields exactly one result, with a null entity key, even when neither part
                 // is stored.
-                var result = new Contracts.Settings();
+                var result = new Bocif.Settings();
 
                 result.ServerSettings = ServerSettingsQuery.GetFirstResourceOrNull();
                 result.TimeRTerminalSettings = TerminalSettingsQuery.GetFirstResourceOrNull();
 
-                yield return new KeyValuePair<LanvoTo.Entities.Settings, Contracts.Settings>(null, result);
+                yield return new KeyValuePair<LanvoTo.Entities.Settings, Bocif.Settings>(null, result);
             }
         }
 

@@ -10,7 +10,7 @@ using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif
 {
-    public class SettingsService : BocifService, ISettingsService
+    public class SettingsService : LanvoTo.Bocif.BocifService, ISettingsService
     {
         public static readonly string ServiceUri = "services.example/Bocif/ISettingsService";
 
@@ -22,9 +22,9 @@ namespace LanvoTo.WebTime.Bocif
         /// Like GetSettings, but also loads the application and operating-system software of the
         /// terminals.
         /// </summary>
-        public Contracts.Settings GetSettingsIncludeTerminalSoftware(OrganizationIdentifier oid, ViewPeriod viewPeriod)
+        public Bocif.Settings GetSettingsIncludeTerminalSoftware(OrganizationIdentifier oid, ViewPeriod viewPeriod)
         {
-            Contracts.Settings ret;
+            Bocif.Settings ret;
 
             // When a context already exists it is reused, and the oid and viewPeriod arguments are
             // ignored.
@@ -35,14 +35,14 @@ namespace LanvoTo.WebTime.Bocif
                 {
                     // The nodes are added parent first; each child hangs below the node that was
                     // returned for its parent.
-                    var setting = QueryContext.ViewFilter.Root.AddNext<Entities.Settings, Contracts.Settings, IdentifierResourceFilter>(Resource.Setting);
+                    var setting = QueryContext.ViewFilter.Root.AddNext<Entities.Settings, Bocif.Settings, IdentifierResourceFilter>(Resource.Setting);
                     var settingTerminal = setting.AddNext(Resource.TerminalSetting);
                     settingTerminal.AddNext(Resource.TerminalAppSoftware);
                     settingTerminal.AddNext(Resource.TerminalOsSoftware);
                     settingTerminal.AddNext(Resource.TerminalTimeZone);
 
                     // Returns the first settings resource, or null when none is found.
-                    ret = QueryContext.ViewFilter.TryGetQuery<Entities.Settings, Contracts.Settings, IdentifierResourceFilter>(Resource.Setting)
+                    ret = QueryContext.ViewFilter.TryGetQuery<Entities.Settings, Bocif.Settings, IdentifierResourceFilter>(Resource.Setting)
                         .GetResources().FirstOrNull();
                 }
             }
@@ -54,13 +54,13 @@ namespace LanvoTo.WebTime.Bocif
                 {
                     using (QueryContext.Entities.Database.BeginBatch())
                     {
-                        var setting = QueryContext.ViewFilter.Root.AddNext<Entities.Settings, Contracts.Settings, IdentifierResourceFilter>(Resource.Setting);
+                        var setting = QueryContext.ViewFilter.Root.AddNext<Entities.Settings, Bocif.Settings, IdentifierResourceFilter>(Resource.Setting);
                         var settingTerminal = setting.AddNext(Resource.TerminalSetting);
                         settingTerminal.AddNext(Resource.TerminalAppSoftware);
                         settingTerminal.AddNext(Resource.TerminalOsSoftware);
                         settingTerminal.AddNext(Resource.TerminalTimeZone);
 
-                        ret = QueryContext.ViewFilter.TryGetQuery<Entities.Settings, Contracts.Settings, IdentifierResourceFilter>(Resource.Setting)
+                        ret = QueryContext.ViewFilter.TryGetQuery<Entities.Settings, Bocif.Settings, IdentifierResourceFilter>(Resource.Setting)
                             .GetResources().FirstOrNull();
                     }
                 }
@@ -73,9 +73,9 @@ namespace LanvoTo.WebTime.Bocif
         /// Loads the settings with terminal settings and time zones only, without any terminal
         /// software.
         /// </summary>
-        public Contracts.Settings GetSettings(OrganizationIdentifier oid, ViewPeriod viewPeriod)
+        public Bocif.Settings GetSettings(OrganizationIdentifier oid, ViewPeriod viewPeriod)
         {
-            Contracts.Settings ret;
+            Bocif.Settings ret;
 
             // When a context already exists it is reused, and the oid and viewPeriod arguments are
             // ignored.
@@ -83,11 +83,11 @@ namespace LanvoTo.WebTime.Bocif
             {
                 using (QueryContext.Entities.Database.BeginBatch())
                 {
-                    var setting = QueryContext.ViewFilter.Root.AddNext<Entities.Settings, Contracts.Settings, IdentifierResourceFilter>(Resource.Setting);
+                    var setting = QueryContext.ViewFilter.Root.AddNext<Entities.Settings, Bocif.Settings, IdentifierResourceFilter>(Resource.Setting);
                     var settingTerminal = setting.AddNext(Resource.TerminalSetting);
                     settingTerminal.AddNext(Resource.TerminalTimeZone);
 
-                    ret = QueryContext.ViewFilter.TryGetQuery<Entities.Settings, Contracts.Settings, IdentifierResourceFilter>(Resource.Setting)
+                    ret = QueryContext.ViewFilter.TryGetQuery<Entities.Settings, Bocif.Settings, IdentifierResourceFilter>(Resource.Setting)
                         .GetResources().FirstOrNull();
                 }
             }
@@ -97,11 +97,11 @@ namespace LanvoTo.WebTime.Bocif
                 {
                     using (QueryContext.Entities.Database.BeginBatch())
                     {
-                        var setting = QueryContext.ViewFilter.Root.AddNext<Entities.Settings, Contracts.Settings, IdentifierResourceFilter>(Resource.Setting);
+                        var setting = QueryContext.ViewFilter.Root.AddNext<Entities.Settings, Bocif.Settings, IdentifierResourceFilter>(Resource.Setting);
                         var settingTerminal = setting.AddNext(Resource.TerminalSetting);
                         settingTerminal.AddNext(Resource.TerminalTimeZone);
 
-                        ret = QueryContext.ViewFilter.TryGetQuery<Entities.Settings, Contracts.Settings, IdentifierResourceFilter>(Resource.Setting)
+                        ret = QueryContext.ViewFilter.TryGetQuery<Entities.Settings, Bocif.Settings, IdentifierResourceFilter>(Resource.Setting)
                             .GetResources().FirstOrNull();
                     }
                 }
@@ -113,7 +113,7 @@ namespace LanvoTo.WebTime.Bocif
         /// <summary>
         /// Always opens its own context and transaction, even if a context is already current.
         /// </summary>
-        public void UpdateSettings(OrganizationIdentifier oid, Contracts.Settings settings, ViewPeriod period)
+        public void UpdateSettings(OrganizationIdentifier oid, Bocif.Settings settings, ViewPeriod period)
         {
             using (QueryContext.Create(this, oid, period, "ISettingsService.UpdateSettings"))
             {

@@ -8,8 +8,8 @@ namespace LanvoTo.WebTime.Bocif
 {
     public class SubsidiaryEntityHandler : ManagedEntityHandler<Company, Subsidiary, NameIdResourceFilter>
     {
-        private Include<Company.Operands> include = 
-            new Include<Company.Operands>(i => i.CompanyExternalIdOrNullByCompany & i.CompanyExternalIdOrNullByCompany.ExternalSystemOrNull);
+        private Include<LanvoTo.Entities.Company.Operands> include = 
+            new Include<LanvoTo.Entities.Company.Operands>(i => i.CompanyExternalIdOrNullByCompany & i.CompanyExternalIdOrNullByCompany.ExternalSystemOrNull);
 
         public SubsidiaryEntityHandler()
         {
@@ -127,7 +127,7 @@ namespace LanvoTo.WebTime.Bocif
             return new SubsidiaryQuery
                 {
                     Query = QueryContext.Entities.Company.Load(predicate: null, include:
-                        new Include<Company.Operands>(i => i.CompanyExternalIdOrNullByCompany & i.CompanyExternalIdOrNullByCompany.ExternalSystemOrNull)),
+                        new Include<LanvoTo.Entities.Company.Operands>(i => i.CompanyExternalIdOrNullByCompany & i.CompanyExternalIdOrNullByCompany.ExternalSystemOrNull)),
                 };
         }
 

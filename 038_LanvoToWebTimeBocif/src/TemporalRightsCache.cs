@@ -245,7 +245,7 @@ namespace LanvoTo.WebTime.Bocif {
         /// and employee, so one membership with several unit rows adds up the rights of all its
         /// units.
         /// </summary>
-        private void CacheTemporalRights(Predicate<ResourceMembership.Operands> predicate) {
+        private void CacheTemporalRights(PRITANEX.Shared.Orm.Predicate<LanvoTo.Entities.ResourceMembership.Operands> predicate) {
             var memberships = QueryContext.Entities.ResourceMembership.LoadDirect(
                 v => v.Oid_OUId | v.Oid_ResourceMembershipId | v.Oid_ResourceMembershipOrNull.Oid_EmploymentId | v.Oid_ResourceMembershipOrNull.Oid_EmploymentOrNull.EmpId | v.RoleMaskId | v.RoleMaskFromPrimaryId | v.IsPrimary | v.From | v.To,
                 predicate, null, null, null,

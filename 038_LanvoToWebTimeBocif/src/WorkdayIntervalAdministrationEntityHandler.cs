@@ -20,12 +20,12 @@ namespace LanvoTo.WebTime.Bocif
         /// so WorkpassInfo.Attestant stays null.
         /// </summary>
         static bool UseAdministrationMembership = false;
-        static Include<AttestLedger.Operands> include = (i => i.Oid_EmpIdAttestant);
+        static Include<LanvoTo.Entities.AttestLedger.Operands> include = (i => i.Oid_EmpIdAttestant);
         /// <summary>
         /// The attestant employee is pulled in by the include, and its Password and Details columns
         /// are left out of every ledger query below.
         /// </summary>
-        static Exclude<AttestLedger.Operands> exclude = (e => e.Oid_EmpIdAttestant.Password | e.Oid_EmpIdAttestant.Details);
+        static Exclude<LanvoTo.Entities.AttestLedger.Operands> exclude = (e => e.Oid_EmpIdAttestant.Password | e.Oid_EmpIdAttestant.Details);
         /// <summary>
         /// Picks the membership sub-record that is valid on the workpass's account date. A null
         /// From or To means open-ended, and To is exclusive. For example, a record running From 1
