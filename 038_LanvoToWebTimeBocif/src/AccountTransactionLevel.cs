@@ -6,7 +6,6 @@ using LanvoTo.Import;
 using LanvoTo.Payroll;
 using LanvoTo.Rule.Absence;
 using LanvoTo.Rule.Absence.Sick;
-using LanvoTo.Rule.Base;
 using LanvoTo.Rule.OnCall;
 
 namespace LanvoTo.WebTime.Bocif

@@ -4,7 +4,6 @@ using System.Linq;
 using PRITANEX.Collections;
 using LanvoTo.Bocif;
 using LanvoTo.Entities;
-using LanvoTo.Rule.Base;
 using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif

@@ -8,7 +8,6 @@ using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
 
 using LanvoTo.Entities;
-using LanvoTo.Rule.Base;
 using LanvoTo.Transformations;
 using System.Collections;
 

@@ -10,7 +10,6 @@ using PRITANEX.Shared.DateSet;
 using PRITANEX.Collections;
 using LanvoTo.Entities;
 using LanvoTo.Payroll;
-using LanvoTo.Rule.Base;
 using LanvoTo.Rule.Helpers;
 using LanvoTo.Component;
 using LanvoTo.Transformations;

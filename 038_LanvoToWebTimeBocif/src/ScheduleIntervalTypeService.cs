@@ -4,7 +4,6 @@ using System.Linq;
 using PRITANEX.Shared.Orm;
 
 using LanvoTo.Bocif;
-using LanvoTo.Rule.Base;
 using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif

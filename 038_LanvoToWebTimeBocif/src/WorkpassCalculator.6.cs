@@ -12,7 +12,6 @@ using LanvoTo.Contracts;
 using LanvoTo.Entities;
 using LanvoTo.Payroll;
 using LanvoTo.Rule.Helpers;
-using LanvoTo.Rule.Overtime;
 using LanvoTo.Rule.OnCall;
 using LanvoTo.Rule.Absence;
 using LanvoTo.Rule.Absence.Sick;

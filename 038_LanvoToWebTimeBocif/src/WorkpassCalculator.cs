@@ -16,7 +16,6 @@ using LanvoTo.Rule.Absence;
 using LanvoTo.Rule.Absence.Sick;
 using LanvoTo.Rule.Helpers;
 using LanvoTo.Rule.OnCall;
-using LanvoTo.Rule.Base;
 
 namespace LanvoTo.WebTime.Bocif
 {
