@@ -18,10 +18,16 @@ namespace PRITANEX.Shared.Items
             Unknown,
             
             New,     
+            NewEmpty = New,
             Save, 
+            SaveAndClose = Save,
+            Secondary = New, First = New, Create = New,
+            Upper = Save, Commit = Save, Primary = Save, Second = Save, KeepClosed = Save, RuleConfigurationSaveGroup = Save,
             Reload,
+            Open = Reload,
             Add,
             Delete,
+            Destructive = Delete, Fifth = Delete,
             Custom,  
             NewCopy,
 
