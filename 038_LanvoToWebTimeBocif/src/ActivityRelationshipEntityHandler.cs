@@ -1,4 +1,5 @@
 using LanvoTo.Entities;
+using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif
 {
@@ -35,6 +36,22 @@ namespace LanvoTo.WebTime.Bocif
         public class ActivityRelationshipEntityQuery : EntityQuery
         {
             public System.Collections.Generic.IEnumerable<LanvoTo.Entities.ActivityRelationship> Query { get; set; }
+
+            protected override System.Collections.Generic.IEnumerable<System.Collections.Generic.KeyValuePair<LanvoTo.Entities.ActivityRelationship, ActivityRelationship>> GetResultsInternal()
+            {
+                if (Query == null)
+                    yield break;
+
+                foreach (var relationship in Query)
+                {
+                    yield return QueryResult(relationship, new ActivityRelationship
+                    {
+                        Source = new Activity { Id = IdentifierTransformations.ToIdentifierArray(relationship.SourceId) },
+                        Target = new Activity { Id = IdentifierTransformations.ToIdentifierArray(relationship.TargetId) },
+                        Type = (ActivityRelationshipType)relationship.Type
+                    });
+                }
+            }
         }
     }
 }

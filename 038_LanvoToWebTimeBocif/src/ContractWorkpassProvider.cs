@@ -21,9 +21,9 @@ namespace LanvoTo.WebTime.Bocif
 		private bool isEmptyWorkday;
 		private List<EffectiveScheduleInterval> intervals;
 		private List<EffectiveScheduleInterval> addedIntervals;
-		private List<Registration> registrations;
-		private List<AccountTransaction> manualTransactions;
-		private List<ActivityProgress> activityProgressTimeAmounts;
+		private List<LanvoTo.Contracts.Registration> registrations;
+		private List<LanvoTo.Contracts.AccountTransaction> manualTransactions;
+		private List<LanvoTo.Contracts.ActivityProgress> activityProgressTimeAmounts;
 		private List<int> attendanceIntervalIds;
 		private INamedDateSetProvider dateSetProvider;
 		private IAccountBalanceProvider accountBalanceProvider;
@@ -31,7 +31,7 @@ namespace LanvoTo.WebTime.Bocif
 		private LanvoTo.Entities.ViolationType violationType;
 		private LanvoTo.Entities.ViolationLevel violationLevel;
 		private List<ResultingInterval> resultingIntervals;
-		private List<AccountTransaction> resultingTransactions;
+		private List<LanvoTo.Contracts.AccountTransaction> resultingTransactions;
 		private int resourceMembershipId;
 		/// <summary>
 		/// These shared empty arrays and the empty list are returned to every caller when nothing
@@ -39,15 +39,15 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		private static LanvoTo.Contracts.AccountTransaction[] emptyTransactions = new LanvoTo.Contracts.AccountTransaction[0];
 		private static LanvoTo.Contracts.Registration[] emptyRegistrations = new LanvoTo.Contracts.Registration[0];
-		private static ActivityProgress[] emptyActivityProgressTimeAmount = new ActivityProgress[0];
+		private static LanvoTo.Contracts.ActivityProgress[] emptyActivityProgressTimeAmount = new LanvoTo.Contracts.ActivityProgress[0];
 		private static List<LanvoTo.Contracts.AccountTransaction> emptyManualTransactions = new List<LanvoTo.Contracts.AccountTransaction>();
 
-		public List<AccountTransaction> ResultingTransactions
+		public List<LanvoTo.Contracts.AccountTransaction> ResultingTransactions
 			{
 			get { return resultingTransactions; }
 			}
 
-		public List<AccountTransaction> ManualTransactions
+		public List<LanvoTo.Contracts.AccountTransaction> ManualTransactions
 			{
 			get
 				{
@@ -110,7 +110,7 @@ namespace LanvoTo.WebTime.Bocif
 			};
 			}
 
-		public ContractWorkpassProvider(Registration registration, List<EffectiveScheduleInterval> intervals, List<EffectiveScheduleInterval> addedIntervals, INamedDateSetProvider dateSetProvider, IAccountBalanceProvider accountBalanceProvider, int resourceMembershipId)
+		public ContractWorkpassProvider(LanvoTo.Contracts.Registration registration, List<EffectiveScheduleInterval> intervals, List<EffectiveScheduleInterval> addedIntervals, INamedDateSetProvider dateSetProvider, IAccountBalanceProvider accountBalanceProvider, int resourceMembershipId)
 			{
 			// A registration workpass starts as a single point in time, and To grows as later
 			// registrations are added.
@@ -133,7 +133,7 @@ namespace LanvoTo.WebTime.Bocif
 			};
 			}
 
-		public ContractWorkpassProvider(AccountTransaction transaction, List<EffectiveScheduleInterval> intervals, List<EffectiveScheduleInterval> addedIntervals, INamedDateSetProvider dateSetProvider, IAccountBalanceProvider accountBalanceProvider, int resourceMembershipId)
+		public ContractWorkpassProvider(LanvoTo.Contracts.AccountTransaction transaction, List<EffectiveScheduleInterval> intervals, List<EffectiveScheduleInterval> addedIntervals, INamedDateSetProvider dateSetProvider, IAccountBalanceProvider accountBalanceProvider, int resourceMembershipId)
 			{
 			this.From = this.WorkpassTime = transaction.Time;
 			this.To = transaction.Time;
@@ -158,7 +158,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// <summary>
 		/// Usually an Activity Progress with only TimeAmount defined.
 		/// </summary>
-		public ContractWorkpassProvider(ActivityProgress activityProgressTimeAmount, List<EffectiveScheduleInterval> intervals, List<EffectiveScheduleInterval> addedIntervals, INamedDateSetProvider dateSetProvider, IAccountBalanceProvider accountBalanceProvider, int resourceMembershipId)
+		public ContractWorkpassProvider(LanvoTo.Contracts.ActivityProgress activityProgressTimeAmount, List<EffectiveScheduleInterval> intervals, List<EffectiveScheduleInterval> addedIntervals, INamedDateSetProvider dateSetProvider, IAccountBalanceProvider accountBalanceProvider, int resourceMembershipId)
 			{
 			this.From = this.WorkpassTime = activityProgressTimeAmount.From;
 			this.To = activityProgressTimeAmount.From;
@@ -391,16 +391,16 @@ namespace LanvoTo.WebTime.Bocif
 			return false;
 			}
 
-		public void AddRegistration(Registration registration)
+		public void AddRegistration(LanvoTo.Contracts.Registration registration)
 			{
 			if (registrations == null)
 				{
-				registrations = new List<Registration>();
+				registrations = new List<LanvoTo.Contracts.Registration>();
 				}
 
 			// A copy is stored, so later changes the caller makes to the registration do not
 			// affect this workpass.
-			registrations.Add(new Registration {
+			registrations.Add(new LanvoTo.Contracts.Registration {
 				Time = registration.Time,
 				WorkpassId = registration.WorkpassId,
 				Direction = registration.Direction,
@@ -429,10 +429,10 @@ namespace LanvoTo.WebTime.Bocif
 			manualTransactions.Add(transaction);
 			}
 
-		public void AddProjectActivityProgressTimeAmount(ActivityProgress activityProgress)
+		public void AddProjectActivityProgressTimeAmount(LanvoTo.Contracts.ActivityProgress activityProgress)
 			{
 			if (activityProgressTimeAmounts == null)
-				activityProgressTimeAmounts = new List<ActivityProgress>();
+				activityProgressTimeAmounts = new List<LanvoTo.Contracts.ActivityProgress>();
 			activityProgressTimeAmounts.Add(activityProgress);
 			}
 
@@ -460,7 +460,7 @@ namespace LanvoTo.WebTime.Bocif
 			addedIntervals.Add(scheduleInterval);
 			}
 
-		Registration[] IContractWorkpassProvider.GetRegistrations()
+		LanvoTo.Contracts.Registration[] IContractWorkpassProvider.GetRegistrations()
 			{
 			return registrations == null ? emptyRegistrations : registrations.ToArray();
 			}
@@ -470,7 +470,7 @@ namespace LanvoTo.WebTime.Bocif
 			return manualTransactions == null ? emptyTransactions : manualTransactions.ToArray();
 			}
 
-		public ActivityProgress[] GetActivityProgressTimeAmount()
+		public LanvoTo.Contracts.ActivityProgress[] GetActivityProgressTimeAmount()
 			{
 			return activityProgressTimeAmounts == null ? emptyActivityProgressTimeAmount : activityProgressTimeAmounts.ToArray();
 			}
@@ -493,7 +493,7 @@ namespace LanvoTo.WebTime.Bocif
 		void IContractWorkpassProvider.AddAccountTransaction(LanvoTo.Contracts.AccountTransaction transaction)
 			{
 			if (resultingTransactions == null)
-				resultingTransactions = new List<AccountTransaction>();
+				resultingTransactions = new List<LanvoTo.Contracts.AccountTransaction>();
 			resultingTransactions.Add(transaction);
 
       // The transaction is also fed to the balance provider, so later GetBalance and
@@ -520,7 +520,7 @@ namespace LanvoTo.WebTime.Bocif
 			return accountBalanceProvider.GetBalance(resourceMembershipId, accountId, WorkpassTime).TimeAmount.Value;
 			}
 
-		public AccountBalance GetBalance(int accountId)
+		public LanvoTo.Contracts.AccountBalance GetBalance(int accountId)
 			{
 			return accountBalanceProvider.GetBalance(resourceMembershipId, accountId, WorkpassTime);
 			}
@@ -907,11 +907,11 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		public void MergeWith(ContractWorkpassProvider other)
 			{
-			MergeList<Registration>(ref registrations, other.registrations);
+			MergeList<LanvoTo.Contracts.Registration>(ref registrations, other.registrations);
 			MergeList<LanvoTo.Contracts.AccountTransaction>(ref manualTransactions, other.manualTransactions);
 			MergeList<ResultingInterval>(ref resultingIntervals, other.resultingIntervals);
 			MergeList<LanvoTo.Contracts.AccountTransaction>(ref resultingTransactions, other.resultingTransactions);
-			MergeList<ActivityProgress>(ref activityProgressTimeAmounts, other.activityProgressTimeAmounts);
+			MergeList<LanvoTo.Contracts.ActivityProgress>(ref activityProgressTimeAmounts, other.activityProgressTimeAmounts);
 			}
 
 		/// <summary>

@@ -66,9 +66,9 @@ namespace LanvoTo.WebTime.Bocif
 			return new IRule[0];
 		}
 
-		public ScheduleIntervalType[] GetIntervalsForGroup(IntervalGroup group)
+		public LanvoTo.Contracts.ScheduleIntervalType[] GetIntervalsForGroup(IntervalGroup group)
 		{
-			return new ScheduleIntervalType[0];
+			return new LanvoTo.Contracts.ScheduleIntervalType[0];
 		}
 
 		public int[] GetStandardIntervalsForGroup(IntervalGroup group)
@@ -101,7 +101,7 @@ namespace LanvoTo.WebTime.Bocif
 			return new WorkDayOptions();
 		}
 
-		public AccountPeriod GetAccountPeriodForTransaction(int accountId, DateTime transactionTime)
+		public LanvoTo.Contracts.AccountPeriod GetAccountPeriodForTransaction(int accountId, DateTime transactionTime)
 		{
 			throw new NotImplementedException();
 		}
@@ -120,12 +120,12 @@ namespace LanvoTo.WebTime.Bocif
 		/// An out parameter must be assigned, so expiry is set to "none". Attendance status is
 		/// returned unchanged.
 		/// </summary>
-		public void CalculateWorkpass(List<object> helpers, IContractWorkpasProviderCollection contractWorkpassCollection, IWorkDayCollection workdayCollection, DateTime from, DateTime to, out DateTime? expiresAt, ref AttendanceStatus attendanceStatus, int employmentId)
+		public void CalculateWorkpass(List<object> helpers, IContractWorkpasProviderCollection contractWorkpassCollection, IWorkDayCollection workdayCollection, DateTime from, DateTime to, out DateTime? expiresAt, ref LanvoTo.Contracts.AttendanceStatus attendanceStatus, int employmentId)
 		{
 			expiresAt = null;
 		}
 
-        public void CalculateWorkpass(List<object> helpers, List<IContractWorkpassProvider> workpassProviders, DateTime from, DateTime to, out DateTime? expiresAt, ref AttendanceStatus attendanceStatus, int employmentId)
+        public void CalculateWorkpass(List<object> helpers, List<IContractWorkpassProvider> workpassProviders, DateTime from, DateTime to, out DateTime? expiresAt, ref LanvoTo.Contracts.AttendanceStatus attendanceStatus, int employmentId)
 		{
 			expiresAt = null;
 		}
@@ -133,19 +133,19 @@ namespace LanvoTo.WebTime.Bocif
         public void SetStandardIntervalMap(Dictionary<ScheduleStandardIntervalType, int> map)
 		{ }
 
-        public void CreateWorkpassProviders(IContractWorkpasProviderCollection contractWorkpassCollection, IContractWorkpassProviderCreator providerCreator, List<EffectiveScheduleInterval> intervals, List<Registration> registrations, List<AccountTransaction> manualTransactions, ViewPeriod savePeriod, bool oncallWorkpass)
+        public void CreateWorkpassProviders(IContractWorkpasProviderCollection contractWorkpassCollection, IContractWorkpassProviderCreator providerCreator, List<EffectiveScheduleInterval> intervals, List<LanvoTo.Contracts.Registration> registrations, List<LanvoTo.Contracts.AccountTransaction> manualTransactions, ViewPeriod savePeriod, bool oncallWorkpass)
 		{ }
 
 		public void PostWorkpassCreator(List<object> helpers, IContractWorkpasProviderCollection contractWorkpassCollection, IContractWorkpassProviderCreator providerCreator, IWorkDayCollection workDayCollection,
 			DateTime from, DateTime to)
 		{ }
 
-        public List<IContractWorkpassProvider> CostCentreCalculation(List<object> helpers, List<IContractWorkpassProvider> contractWorkpassList, IContractWorkpasProviderCollection contractWorkpassCollection, IContractWorkpassProviderCreator providerCreator, System.Collections.Generic.List<CostCentreRegistration> costCentreRegistrations, DateTime from, DateTime to)
+        public List<IContractWorkpassProvider> CostCentreCalculation(List<object> helpers, List<IContractWorkpassProvider> contractWorkpassList, IContractWorkpasProviderCollection contractWorkpassCollection, IContractWorkpassProviderCreator providerCreator, System.Collections.Generic.List<LanvoTo.Contracts.CostCentreRegistration> costCentreRegistrations, DateTime from, DateTime to)
 		{
 			return new List<IContractWorkpassProvider>();
 		}
 
-		public void ProjectActivityCalcAutomatic(List<ActivityProgress> activityReportingAndProgress, List<IContractWorkpassProvider> workPassProviders, ActivityProgress lastActivity, DateTime periodStart)
+		public void ProjectActivityCalcAutomatic(List<LanvoTo.Contracts.ActivityProgress> activityReportingAndProgress, List<IContractWorkpassProvider> workPassProviders, LanvoTo.Contracts.ActivityProgress lastActivity, DateTime periodStart)
 		{
 			
 		}

@@ -95,5 +95,16 @@ namespace LanvoTo.WebTime.Bocif
                 QueryContext.Entities.Database.Commit();
             }
         }
+
+        public void DeleteEmployeeGroup(OrganizationIdentifier oid, Identifier employeeGroupId, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(IEmployeeGroupService).Name + ".DeleteEmployeeGroup"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                ServiceResourceCalls.DeleteByIdentifier(Resource.EmployeeGroup, employeeGroupId);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
     }
 }

@@ -117,5 +117,32 @@ namespace LanvoTo.WebTime.Bocif
                 QueryContext.Entities.Database.Commit();
             }
         }
+
+        public Employee CreateEmployee(OrganizationIdentifier oid, Identifier ouId, Employee employee, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(IEmployeeService).Name + ".CreateEmployee"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                // The employee is created under the given unit's node, so its handler runs in that unit's scope.
+                if (!object.ReferenceEquals(ouId, null))
+                    QueryContext.ViewFilter.Current = QueryContext.ViewFilter.Root.AddNext(Resource.OrganizationalUnit, f => f.InternalId == ouId.ToInternalId());
+                var handler = Resource.Employee;
+                int id = handler.Create(employee);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+                return new Employee { Id = id.ToIdentifierArray() };
+            }
+        }
+
+        public void DeleteEmployee(OrganizationIdentifier oid, Identifier employeeId, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(IEmployeeService).Name + ".DeleteEmployee"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                ServiceResourceCalls.DeleteByIdentifier(Resource.Employee, employeeId);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
     }
 }

@@ -113,5 +113,28 @@ namespace LanvoTo.WebTime.Bocif
                 }
             }
         }
+
+        public Employment CreateEmployment(OrganizationIdentifier oid, Employment employment, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(IEmploymentService).Name + ".CreateEmployment"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                int id = Resource.Employment.Create(employment);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+                return new Employment { Id = id.ToIdentifierArray() };
+            }
+        }
+
+        public void DeleteEmployment(OrganizationIdentifier oid, Identifier employmentId, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(IEmploymentService).Name + ".DeleteEmployment"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                ServiceResourceCalls.DeleteByIdentifier(Resource.Employment, employmentId);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
     }
 }

@@ -9,6 +9,7 @@ using System.Net.Mail;
 using System.Net;
 using System.Collections;
 using PRITANEX.License;
+using PRITANEX.Shared.Crypto;
 
 namespace LanvoTo.WebTime.Bocif
 {

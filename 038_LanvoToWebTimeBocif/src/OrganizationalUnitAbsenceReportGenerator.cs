@@ -3,6 +3,7 @@ namespace LanvoTo.WebTime.Bocif
     using System;
     using System.Collections.Generic;
     using System.Text;
+    using Component.Reports;
 
     using PRITANEX.Collections;
     using Transformations;

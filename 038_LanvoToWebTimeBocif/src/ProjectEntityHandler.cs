@@ -13,7 +13,6 @@ namespace LanvoTo.WebTime.Bocif
   using LanvoTo.Entities;
   using LanvoTo.Transformations;
   using Activity = LanvoTo.WebTime.Bocif.Activity;
-  using OrganizationalUnit = LanvoTo.WebTime.Bocif.OrganizationalUnit;
 
   /// <summary>
   /// The entity crud handler for <see cref="LanvoTo.Entities.Project"/>.

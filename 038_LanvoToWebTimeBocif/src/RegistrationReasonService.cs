@@ -119,5 +119,49 @@ namespace LanvoTo.WebTime.Bocif
 		}
 
 		#endregion Delete
+
+		public void UpdateReasonGroup(OrganizationIdentifier oid, RegistrationReasonGroup group, ViewPeriod period)
+		{
+			using (QueryContext.Create(this, oid, period, typeof(IRegistrationReasonService).Name + ".UpdateReasonGroup"))
+			using (QueryContext.Entities.Database.BeginTransaction())
+			{
+				Resource.RegistrationReasonGroup.Update(group);
+				QueryContext.Commit();
+				QueryContext.Entities.Database.Commit();
+			}
+		}
+
+		public void UpdateReasonGroups(OrganizationIdentifier oid, RegistrationReasonGroup[] groups, ViewPeriod period)
+		{
+			using (QueryContext.Create(this, oid, period, typeof(IRegistrationReasonService).Name + ".UpdateReasonGroups"))
+			using (QueryContext.Entities.Database.BeginTransaction())
+			{
+				Resource.RegistrationReasonGroup.UpdateCollection(groups);
+				QueryContext.Commit();
+				QueryContext.Entities.Database.Commit();
+			}
+		}
+
+		public void DeleteReasonGroupById(OrganizationIdentifier oid, Identifier id, ViewPeriod period)
+		{
+			using (QueryContext.Create(this, oid, period, typeof(IRegistrationReasonService).Name + ".DeleteReasonGroupById"))
+			using (QueryContext.Entities.Database.BeginTransaction())
+			{
+				ServiceResourceCalls.DeleteByIdentifier(Resource.RegistrationReasonGroup, id);
+				QueryContext.Commit();
+				QueryContext.Entities.Database.Commit();
+			}
+		}
+
+		public void DeleteReasonGroupByName(OrganizationIdentifier oid, string name, RegistrationReasonGroup group, ViewPeriod period)
+		{
+			using (QueryContext.Create(this, oid, period, typeof(IRegistrationReasonService).Name + ".DeleteReasonGroupByName"))
+			using (QueryContext.Entities.Database.BeginTransaction())
+			{
+				Resource.RegistrationReasonGroup.Delete(new RegistrationReasonGroup { Name = name });
+				QueryContext.Commit();
+				QueryContext.Entities.Database.Commit();
+			}
+		}
 	}
 }

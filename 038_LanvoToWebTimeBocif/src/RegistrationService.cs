@@ -120,5 +120,43 @@ namespace LanvoTo.WebTime.Bocif
             return result;
         }
         #endregion
+
+        public Registration[] GetRegistrationsForEmployees(OrganizationIdentifier oid, Identifier[] employees, ViewPeriod viewPeriod)
+        {
+            using (QueryContext.Create(this, oid, viewPeriod, typeof(IRegistrationService).Name + ".GetRegistrationsForEmployees"))
+            using (QueryContext.Entities.Database.BeginBatch())
+            {
+                // Each employee's registrations in the view period, employee after employee.
+                var result = new List<Registration>();
+                foreach (var employee in employees)
+                {
+                    var employeeId = employee.ToInternalId();
+                    QueryContext.ViewFilter.Root.AddNext(Resource.Employee, f => f.InternalIdentifier == employeeId).AddNext(Resource.Registration);
+                    QueryContext.ViewFilter.Current = QueryContext.ViewFilter.Root.Next[0];
+                    result.AddRange(QueryContext.ViewFilter.TryGetQuery(Resource.Registration).GetResources());
+                    QueryContext.ViewFilter.Clear();
+                }
+                return result.ToArray();
+            }
+        }
+
+        public Registration[] GetRegistrationsForTerminals(OrganizationIdentifier oid, Identifier[] terminals, ViewPeriod viewPeriod)
+        {
+            using (QueryContext.Create(this, oid, viewPeriod, typeof(IRegistrationService).Name + ".GetRegistrationsForTerminals"))
+            using (QueryContext.Entities.Database.BeginBatch())
+            {
+                // Each terminal's registrations in the view period, terminal after terminal.
+                var result = new List<Registration>();
+                foreach (var terminal in terminals)
+                {
+                    var terminalId = terminal.ToInternalId();
+                    QueryContext.ViewFilter.Root.AddNext(Resource.Terminal, f => f.Id == terminalId).AddNext(Resource.Registration);
+                    QueryContext.ViewFilter.Current = QueryContext.ViewFilter.Root.Next[0];
+                    result.AddRange(QueryContext.ViewFilter.TryGetQuery(Resource.Registration).GetResources());
+                    QueryContext.ViewFilter.Clear();
+                }
+                return result.ToArray();
+            }
+        }
     }
 }

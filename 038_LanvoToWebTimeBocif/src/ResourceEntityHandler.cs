@@ -300,11 +300,11 @@ namespace LanvoTo.WebTime.Bocif
 
       if (resource.OrganizationalUnit != null)
       {
-        modifiedProperties[ResourceMembership.Op.Oid_OUId] = resource.OrganizationalUnit.Id.ToInternalId().Value;
+        modifiedProperties[LanvoTo.Entities.ResourceMembership.Op.Oid_OUId] = resource.OrganizationalUnit.Id.ToInternalId().Value;
       }
       else if (ResourceContext.OrganizationalUnitId != null)
       {
-        modifiedProperties[ResourceMembership.Op.Oid_OUId] = ResourceContext.OrganizationalUnitId.Value;
+        modifiedProperties[LanvoTo.Entities.ResourceMembership.Op.Oid_OUId] = ResourceContext.OrganizationalUnitId.Value;
       }
 
       if (resource.PlannedSchedule != null)
@@ -317,13 +317,13 @@ namespace LanvoTo.WebTime.Bocif
         {
           var currentAttendanceScheduleId = history == null ? default(int?) : history.ScheduleIdRegularId;
 
-          modifiedProperties[ResourceMembership.Op.ScheduleIdRegularId] = QueryContext.ViewFilter.GetHandler(Resource.PlannedSchedule,
+          modifiedProperties[LanvoTo.Entities.ResourceMembership.Op.ScheduleIdRegularId] = QueryContext.ViewFilter.GetHandler(Resource.PlannedSchedule,
               eh => eh.CreateOrUpdate(resource.PlannedSchedule.Attendance.Item),
               f => f.IndividualScheduleId == currentAttendanceScheduleId & f.IndividualScheduleType == IndividualScheduleType.Attendance);
 
           // The schedule right is only needed when an existing schedule is replaced by another id;
           // setting the first one needs no right.
-          if(currentAttendanceScheduleId != null && !currentAttendanceScheduleId.Value.Equals(modifiedProperties[ResourceMembership.Op.ScheduleIdRegularId]))
+          if(currentAttendanceScheduleId != null && !currentAttendanceScheduleId.Value.Equals(modifiedProperties[LanvoTo.Entities.ResourceMembership.Op.ScheduleIdRegularId]))
           {
             Authorization.AssertResourceMembershipRight(resourceOid.Id.Value, RightsAttribute.ChangeMembershipScheduleAppointment);
           }
@@ -333,11 +333,11 @@ namespace LanvoTo.WebTime.Bocif
         {
           var currentSupplementalScheduleId = history == null ? default(int?) : history.ScheduleIdSupplementalId;
 
-          modifiedProperties[ResourceMembership.Op.ScheduleIdSupplementalId] = QueryContext.ViewFilter.GetHandler(Resource.PlannedSchedule,
+          modifiedProperties[LanvoTo.Entities.ResourceMembership.Op.ScheduleIdSupplementalId] = QueryContext.ViewFilter.GetHandler(Resource.PlannedSchedule,
               eh => eh.CreateOrUpdate(resource.PlannedSchedule.AttendanceSupplement.Item),
               f => f.IndividualScheduleId == currentSupplementalScheduleId & f.IndividualScheduleType == IndividualScheduleType.Supplemental);
 
-          if(currentSupplementalScheduleId != null && !currentSupplementalScheduleId.Value.Equals(modifiedProperties[ResourceMembership.Op.ScheduleIdSupplementalId]))
+          if(currentSupplementalScheduleId != null && !currentSupplementalScheduleId.Value.Equals(modifiedProperties[LanvoTo.Entities.ResourceMembership.Op.ScheduleIdSupplementalId]))
           {
             Authorization.AssertResourceMembershipRight(resourceOid.Id.Value, RightsAttribute.ChangeMembershipSupplementalScheduleAppointment);
           }
@@ -346,39 +346,39 @@ namespace LanvoTo.WebTime.Bocif
 
       if (resource.DelegatedRights != null)
       {
-        modifiedProperties[ResourceMembership.Op.RoleMaskId] = (resource.DelegatedRights.Rights != null) ? Resource.RightsGroup.CreateOrUpdate(resource.DelegatedRights.Rights) : default(int?);
+        modifiedProperties[LanvoTo.Entities.ResourceMembership.Op.RoleMaskId] = (resource.DelegatedRights.Rights != null) ? Resource.RightsGroup.CreateOrUpdate(resource.DelegatedRights.Rights) : default(int?);
       }
 
       if (resource.RightsFromPrimary != null)
       {
-        modifiedProperties[ResourceMembership.Op.RoleMaskFromPrimaryId] = (resource.RightsFromPrimary.Rights != null) ? Resource.RightsGroup.CreateOrUpdate(resource.RightsFromPrimary.Rights) : default(int?);
+        modifiedProperties[LanvoTo.Entities.ResourceMembership.Op.RoleMaskFromPrimaryId] = (resource.RightsFromPrimary.Rights != null) ? Resource.RightsGroup.CreateOrUpdate(resource.RightsFromPrimary.Rights) : default(int?);
       }
 
       if (resource.IsPrimarySpecified)
       {
-        modifiedProperties[ResourceMembership.Op.IsPrimary] = resource.IsPrimary;
+        modifiedProperties[LanvoTo.Entities.ResourceMembership.Op.IsPrimary] = resource.IsPrimary;
 
         // A primary membership carries no delegated rights, so turning IsPrimary on clears
         // RoleMaskId even if DelegatedRights set it above.
         if (resource.IsPrimary)
         {
-          modifiedProperties[ResourceMembership.Op.RoleMaskId] = null;
+          modifiedProperties[LanvoTo.Entities.ResourceMembership.Op.RoleMaskId] = null;
         }
       }
 
       if (resource.IsOnCallEnabledSpecified)
       {
-        modifiedProperties[ResourceMembership.Op.IsOnCallEnabled] = resource.IsOnCallEnabled;
+        modifiedProperties[LanvoTo.Entities.ResourceMembership.Op.IsOnCallEnabled] = resource.IsOnCallEnabled;
       }
 
       if (resource.IsAttestationDelegatedSpecified)
       {
-        modifiedProperties[ResourceMembership.Op.IsAttestDelegated] = resource.IsAttestationDelegated;
+        modifiedProperties[LanvoTo.Entities.ResourceMembership.Op.IsAttestDelegated] = resource.IsAttestationDelegated;
       }
 
       if (resource.IsPayrollDelegatedSpecified)
       {
-        modifiedProperties[ResourceMembership.Op.IsPayrollDelegated] = resource.IsPayrollDelegated;
+        modifiedProperties[LanvoTo.Entities.ResourceMembership.Op.IsPayrollDelegated] = resource.IsPayrollDelegated;
       }
 
       if (resource.History == null)
@@ -444,18 +444,18 @@ namespace LanvoTo.WebTime.Bocif
 
       // A move to another unit needs the right and fails if any approved workpass lies in the view
       // period.
-      if (table.HasBeenUpdated(ResourceMembership.Op.Oid_OUId))
+      if (table.HasBeenUpdated(LanvoTo.Entities.ResourceMembership.Op.Oid_OUId))
       {
         Authorization.AssertResourceMembershipRight(resourceOid.Id.Value, RightsAttribute.ChangeMembershipOu);
         AssertNoAttestedWorkpass(resourceOid.Id.Value, QueryContext.ViewPeriod);
       }
 
-      if (table.HasBeenUpdated(ResourceMembership.Op.IsAttestDelegated) ||
-          table.HasBeenUpdated(ResourceMembership.Op.IsPayrollDelegated) ||
-          table.HasBeenUpdated(ResourceMembership.Op.IsPrimary) ||
-          table.HasBeenUpdated(ResourceMembership.Op.RoleMaskId) ||
-          table.HasBeenUpdated(ResourceMembership.Op.RoleMaskFromPrimaryId) ||
-          table.HasBeenUpdated(ResourceMembership.Op.IsPayrollDelegated))
+      if (table.HasBeenUpdated(LanvoTo.Entities.ResourceMembership.Op.IsAttestDelegated) ||
+          table.HasBeenUpdated(LanvoTo.Entities.ResourceMembership.Op.IsPayrollDelegated) ||
+          table.HasBeenUpdated(LanvoTo.Entities.ResourceMembership.Op.IsPrimary) ||
+          table.HasBeenUpdated(LanvoTo.Entities.ResourceMembership.Op.RoleMaskId) ||
+          table.HasBeenUpdated(LanvoTo.Entities.ResourceMembership.Op.RoleMaskFromPrimaryId) ||
+          table.HasBeenUpdated(LanvoTo.Entities.ResourceMembership.Op.IsPayrollDelegated))
       {
         Authorization.AssertResourceMembershipRight(resourceOid.Id.Value, RightsAttribute.ChangeMembershipAppointment);
       }
@@ -468,7 +468,7 @@ namespace LanvoTo.WebTime.Bocif
         Notify.ResourceUpdated(this, resourceOid.Id.Value);
         // Each unit the membership has been in, with its valid period, is told of the change; null
         // units are skipped.
-        foreach (var value in table.GetHistoricValues(ResourceMembership.Op.Oid_OUId).Where(h => h.Value != null))
+        foreach (var value in table.GetHistoricValues(LanvoTo.Entities.ResourceMembership.Op.Oid_OUId).Where(h => h.Value != null))
         {
           Notify.SubResourceUpdated(Resource.OrganizationalUnit, (int) value.Value, this, value.ValidPeriod);
         }
@@ -483,7 +483,7 @@ namespace LanvoTo.WebTime.Bocif
 
       // A new regular schedule marks every day from the view start to today as changed and makes
       // the passes in the view period invalid.
-      if (table.HasBeenUpdated(ResourceMembership.Op.ScheduleIdRegularId))
+      if (table.HasBeenUpdated(LanvoTo.Entities.ResourceMembership.Op.ScheduleIdRegularId))
       {
         // A view period starting after today adds no dates.
         for (var date = QueryContext.ViewPeriod.Start.Date; date <= DateTime.Today; date = date.AddDays(1))
@@ -724,7 +724,7 @@ namespace LanvoTo.WebTime.Bocif
     /// History of a membership over the properties from GetProperties; other properties get no
     /// history.
     /// </summary>
-    public class ResourceMembershipHistoryTable : HistoryTable<ResourceMembershipOID, ResourceMembership, ResourceHistory>
+    public class ResourceMembershipHistoryTable : HistoryTable<ResourceMembershipOID, LanvoTo.Entities.ResourceMembership, ResourceHistory>
     {
       public ResourceMembershipHistoryTable(ResourceMembershipOID oid)
         : base(oid, oid.ResourceMembershipByOid_ResourceMembershipId)
@@ -735,8 +735,8 @@ namespace LanvoTo.WebTime.Bocif
       {
         return new PropertyOperand[]
                {
-                 ResourceMembership.Op.Oid_OUId, ResourceMembership.Op.ScheduleIdRegularId, ResourceMembership.Op.ScheduleIdSupplementalId, ResourceMembership.Op.RoleMaskId, ResourceMembership.Op.RoleMaskFromPrimaryId,
-                 ResourceMembership.Op.IsAttestDelegated, ResourceMembership.Op.IsPayrollDelegated, ResourceMembership.Op.IsPrimary, ResourceMembership.Op.IsOnCallEnabled
+                 LanvoTo.Entities.ResourceMembership.Op.Oid_OUId, LanvoTo.Entities.ResourceMembership.Op.ScheduleIdRegularId, LanvoTo.Entities.ResourceMembership.Op.ScheduleIdSupplementalId, LanvoTo.Entities.ResourceMembership.Op.RoleMaskId, LanvoTo.Entities.ResourceMembership.Op.RoleMaskFromPrimaryId,
+                 LanvoTo.Entities.ResourceMembership.Op.IsAttestDelegated, LanvoTo.Entities.ResourceMembership.Op.IsPayrollDelegated, LanvoTo.Entities.ResourceMembership.Op.IsPrimary, LanvoTo.Entities.ResourceMembership.Op.IsOnCallEnabled
                };
       }
 
@@ -776,7 +776,7 @@ namespace LanvoTo.WebTime.Bocif
             return KeyValuePair.New(ResourceMembershipHistoryType.Delete, (HistoricEvent) new HistoricDeleteEvent { Time = change.Time });
 
           case HistoricChangeType.Change:
-            if (change.Property.Equals(ResourceMembership.Op.Oid_OUId))
+            if (change.Property.Equals(LanvoTo.Entities.ResourceMembership.Op.Oid_OUId))
             {
               return KeyValuePair.New(ResourceMembershipHistoryType.Move, (HistoricEvent) new HistoricMoveEvent
                                                                           {
@@ -793,7 +793,7 @@ namespace LanvoTo.WebTime.Bocif
                                                                           });
             }
 
-            if (change.Property.Equals(ResourceMembership.Op.ScheduleIdRegularId))
+            if (change.Property.Equals(LanvoTo.Entities.ResourceMembership.Op.ScheduleIdRegularId))
             {
               return KeyValuePair.New(ResourceMembershipHistoryType.Schedule, (HistoricEvent) new HistoricPlannedScheduleChangeEvent
                                                                               {
@@ -809,7 +809,7 @@ namespace LanvoTo.WebTime.Bocif
                                                                               });
             }
 
-            if (change.Property.Equals(ResourceMembership.Op.ScheduleIdSupplementalId))
+            if (change.Property.Equals(LanvoTo.Entities.ResourceMembership.Op.ScheduleIdSupplementalId))
             {
               return KeyValuePair.New(ResourceMembershipHistoryType.SupplementalSchedule, (HistoricEvent) new HistoricPlannedScheduleChangeEvent
                                                                                           {
@@ -825,7 +825,7 @@ namespace LanvoTo.WebTime.Bocif
                                                                                           });
             }
             
-            if (change.Property.Equals(ResourceMembership.Op.RoleMaskId))
+            if (change.Property.Equals(LanvoTo.Entities.ResourceMembership.Op.RoleMaskId))
             {
               return KeyValuePair.New(ResourceMembershipHistoryType.DelegatedRights, (HistoricEvent) new HistoricDelegatedRightsChangeEvent
                                                                                      {
@@ -835,7 +835,7 @@ namespace LanvoTo.WebTime.Bocif
                                                                                      });
             }
 
-            if (change.Property.Equals(ResourceMembership.Op.IsAttestDelegated))
+            if (change.Property.Equals(LanvoTo.Entities.ResourceMembership.Op.IsAttestDelegated))
             {
               return KeyValuePair.New(ResourceMembershipHistoryType.AttestedDelegated, (HistoricEvent) new HistoricValueChangeEvent
                                                                                        {
@@ -845,7 +845,7 @@ namespace LanvoTo.WebTime.Bocif
                                                                                        });
             }
 
-            if (change.Property.Equals(ResourceMembership.Op.IsPayrollDelegated))
+            if (change.Property.Equals(LanvoTo.Entities.ResourceMembership.Op.IsPayrollDelegated))
             {
               return KeyValuePair.New(ResourceMembershipHistoryType.PayrollDelegated, (HistoricEvent) new HistoricValueChangeEvent
                                                                                       {
@@ -855,7 +855,7 @@ namespace LanvoTo.WebTime.Bocif
                                                                                       });
             }
 
-            if (change.Property.Equals(ResourceMembership.Op.IsPrimary))
+            if (change.Property.Equals(LanvoTo.Entities.ResourceMembership.Op.IsPrimary))
             {
               return KeyValuePair.New(ResourceMembershipHistoryType.IsPrimary, (HistoricEvent) new HistoricValueChangeEvent
                                                                                {
@@ -901,32 +901,32 @@ namespace LanvoTo.WebTime.Bocif
                 // Inherited moves are left out here.
                 if (moveEvent.InheritedFrom == null) //Inherited events should be discarded.
                 {
-                  yield return GetHistoricChange(changeTime, ResourceMembership.Op.Oid_OUId, moveEvent);
+                  yield return GetHistoricChange(changeTime, LanvoTo.Entities.ResourceMembership.Op.Oid_OUId, moveEvent);
                 }
                 break;
 
               case ResourceMembershipHistoryType.Schedule:
-                yield return GetHistoricChange(changeTime, ResourceMembership.Op.ScheduleIdRegularId, (HistoricPlannedScheduleChangeEvent) history.Items[i]);
+                yield return GetHistoricChange(changeTime, LanvoTo.Entities.ResourceMembership.Op.ScheduleIdRegularId, (HistoricPlannedScheduleChangeEvent) history.Items[i]);
                 break;
 
               case ResourceMembershipHistoryType.SupplementalSchedule:
-                yield return GetHistoricChange(changeTime, ResourceMembership.Op.ScheduleIdSupplementalId, (HistoricPlannedScheduleChangeEvent) history.Items[i]);
+                yield return GetHistoricChange(changeTime, LanvoTo.Entities.ResourceMembership.Op.ScheduleIdSupplementalId, (HistoricPlannedScheduleChangeEvent) history.Items[i]);
                 break;
 
               case ResourceMembershipHistoryType.DelegatedRights:
-                yield return GetHistoricChange(changeTime, ResourceMembership.Op.RoleMaskId, (HistoricDelegatedRightsChangeEvent) history.Items[i]);
+                yield return GetHistoricChange(changeTime, LanvoTo.Entities.ResourceMembership.Op.RoleMaskId, (HistoricDelegatedRightsChangeEvent) history.Items[i]);
                 break;
 
               case ResourceMembershipHistoryType.AttestedDelegated:
-                yield return GetHistoricChange(changeTime, ResourceMembership.Op.IsAttestDelegated, (HistoricValueChangeEvent) history.Items[i]);
+                yield return GetHistoricChange(changeTime, LanvoTo.Entities.ResourceMembership.Op.IsAttestDelegated, (HistoricValueChangeEvent) history.Items[i]);
                 break;
 
               case ResourceMembershipHistoryType.PayrollDelegated:
-                yield return GetHistoricChange(changeTime, ResourceMembership.Op.IsPayrollDelegated, (HistoricValueChangeEvent) history.Items[i]);
+                yield return GetHistoricChange(changeTime, LanvoTo.Entities.ResourceMembership.Op.IsPayrollDelegated, (HistoricValueChangeEvent) history.Items[i]);
                 break;
 
               case ResourceMembershipHistoryType.IsPrimary:
-                yield return GetHistoricChange(changeTime, ResourceMembership.Op.IsPrimary, (HistoricValueChangeEvent) history.Items[i]);
+                yield return GetHistoricChange(changeTime, LanvoTo.Entities.ResourceMembership.Op.IsPrimary, (HistoricValueChangeEvent) history.Items[i]);
                 break;
 
               default:

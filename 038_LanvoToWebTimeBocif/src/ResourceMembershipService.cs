@@ -90,5 +90,15 @@ namespace LanvoTo.WebTime.Bocif
 
         #endregion
 
+        public void DeleteResourceMembership(OrganizationIdentifier oid, Identifier resourceMembershipId, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(IResourceMembershipService).Name + ".DeleteResourceMembership"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                ServiceResourceCalls.DeleteByIdentifier(Resource.ResourceMembership, resourceMembershipId);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
     }
 }

@@ -108,5 +108,50 @@ namespace LanvoTo.WebTime.Bocif
         }
         #endregion
 
+        public void UpdateRightsGroup(OrganizationIdentifier oid, RightsGroup rightsGroup, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(IRightsGroupService).Name + ".UpdateRightsGroup"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                Resource.RightsGroup.Update(rightsGroup);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
+
+        public void UpdateRightsGroups(OrganizationIdentifier oid, RightsGroup[] rightsGroups, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(IRightsGroupService).Name + ".UpdateRightsGroups"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                // The given groups replace the stored ones: matching groups are updated, new ones created, the others deleted.
+                Resource.RightsGroup.UpdateCollection(rightsGroups);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
+
+        public void DeleteRightsGroupById(OrganizationIdentifier oid, Identifier rightsGroupId, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(IRightsGroupService).Name + ".DeleteRightsGroupById"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                ServiceResourceCalls.DeleteByIdentifier(Resource.RightsGroup, rightsGroupId);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
+
+        public void DeleteRightsGroupByName(OrganizationIdentifier oid, RightsGroup rightsGroup, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(IRightsGroupService).Name + ".DeleteRightsGroupByName"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                // The group is found by its name alone.
+                Resource.RightsGroup.Delete(new RightsGroup { Name = rightsGroup.Name });
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
     }
 }

@@ -4,6 +4,7 @@ namespace LanvoTo.WebTime.Bocif
 	using System.Linq;
 	using System.Text;
 	using System.Xml.XPath;
+	using LanvoTo.Component.Reports;
 
 	public class SelectedPersonnelLedgerReport : HeaderedReportGenerator
 	{

@@ -91,5 +91,49 @@ namespace LanvoTo.WebTime.Bocif
                 QueryContext.Entities.Database.Commit();
             }
         }
+
+        public void UpdateTerminalApplicationSoftware(OrganizationIdentifier oid, TimeRSoftware software, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(ITerminalApplicationSoftwareService).Name + ".UpdateTerminalApplicationSoftware"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                Resource.TerminalAppSoftware.Update(software);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
+
+        public void UpdateTerminalApplicationSoftware(OrganizationIdentifier oid, TimeRSoftware[] softwares, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(ITerminalApplicationSoftwareService).Name + ".UpdateTerminalApplicationSoftware"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                Resource.TerminalAppSoftware.UpdateCollection(softwares);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
+
+        public void DeleteTerminalApplicationSoftwareById(OrganizationIdentifier oid, Identifier softwareId, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(ITerminalApplicationSoftwareService).Name + ".DeleteTerminalApplicationSoftwareById"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                ServiceResourceCalls.DeleteByIdentifier(Resource.TerminalAppSoftware, softwareId);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
+
+        public void DeleteTerminalApplicationSoftwareByName(OrganizationIdentifier oid, TimeRSoftware software, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(ITerminalApplicationSoftwareService).Name + ".DeleteTerminalApplicationSoftwareByName"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                Resource.TerminalAppSoftware.Delete(new TimeRSoftware { Name = software.Name });
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
     }
 }

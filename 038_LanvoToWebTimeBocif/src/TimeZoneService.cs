@@ -86,5 +86,36 @@ namespace LanvoTo.WebTime.Bocif
                 QueryContext.Entities.Database.Commit();
             }
         }
+
+        public TimeRTimeZone[] GetTimeZones(OrganizationIdentifier oid, ViewPeriod viewPeriod)
+        {
+            using (QueryContext.Create(this, oid, viewPeriod, typeof(ITimeZone).Name + ".GetTimeZones"))
+            using (QueryContext.Entities.Database.BeginBatch())
+            {
+                return ServiceResourceCalls.GetByIdentifiers<TimeRTimeZone>(Resource.TerminalTimeZone, null, null);
+            }
+        }
+
+        public void UpdateTimeZones(OrganizationIdentifier oid, TimeRTimeZone[] timeZones, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(ITimeZone).Name + ".UpdateTimeZones"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                Resource.TerminalTimeZone.UpdateCollection(timeZones);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
+
+        public void DeleteTimeZoneById(OrganizationIdentifier oid, Identifier timeZonId, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(ITimeZone).Name + ".DeleteTimeZoneById"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                ServiceResourceCalls.DeleteByIdentifier(Resource.TerminalTimeZone, timeZonId);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
     }
 }

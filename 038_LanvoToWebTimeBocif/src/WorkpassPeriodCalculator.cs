@@ -6,6 +6,7 @@ namespace LanvoTo.WebTime.Bocif
     using PRITANEX.Logger;
     using PRITANEX.Shared.Orm;
     using LanvoTo.Contracts;
+    using Rule.Helpers;
     using entities = LanvoTo.Entities;
     using System.Collections.Generic;
     using System.Diagnostics;

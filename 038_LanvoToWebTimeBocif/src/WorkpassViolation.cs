@@ -10,9 +10,7 @@ using PRITANEX.Shared.DateSet;
 using LanvoTo.Bocif.Server;
 using LanvoTo.Component.Reports;
 using LanvoTo.Component;
-using LanvoTo.Component.Import;
 using LanvoTo.Bocif;
-using LanvoTo.Component.Payroll;
 using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif
