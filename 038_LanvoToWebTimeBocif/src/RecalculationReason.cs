@@ -7,6 +7,9 @@ namespace LanvoTo.WebTime.Bocif
 	{
 		Invalidation = 0,
 		Expiry = 1,
-		Future = 2
+		Future = 2,
+		// Names the server business layer (038) uses.
+		Attestation = 3,
+		Unknown = 4,
 	}
 }

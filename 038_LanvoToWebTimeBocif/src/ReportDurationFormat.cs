@@ -9,6 +9,8 @@ namespace LanvoTo.WebTime.Bocif
 		/// Output either as decimal hours or as whole minutes.
 		/// </summary>
 		DecimalHours,
-		Minutes
+		Minutes,
+		// Names the server business layer (038) uses.
+		Decimal = 2,
 	}
 }

@@ -11,6 +11,8 @@ namespace LanvoTo.WebTime.Bocif
 		FirstNameLastName,
 		EmployeeNumberNumeric,
 		EmployeeNumberText,
+		// Names the server business layer (038) uses.
+		NONE = None,
 	}
 	public enum ReportSortingDirection
 	{

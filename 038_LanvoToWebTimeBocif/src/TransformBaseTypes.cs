@@ -17,7 +17,12 @@ namespace LanvoTo.WebTime.Bocif
 		/// <summary>
 		/// Mark the workpasses as invalid and save the exception message.
 		/// </summary>
-		MarkAsInvalid
+		MarkAsInvalid,
+		// Names the server business layer (038) uses.
+		DoNotThrow = 2,
+		Fail = 3,
+		Recalc = 4,
+		Rescalculate = 5,
 	}
 
 	/// <summary>
@@ -36,6 +41,8 @@ namespace LanvoTo.WebTime.Bocif
 		/// <summary>
 		/// Absence schedule collection.
 		/// </summary>
-		Absence=2
+		Absence=2,
+		// Names the server business layer (038) uses.
+		Regular = 3,
 	}
 }

@@ -215,7 +215,12 @@ namespace LanvoTo.Contracts {
         // Normal (and its other names) leaves the direction to be worked out from the order.
         NOT_DEFINED = Unknown, None = Unknown, Normal = Unknown, Arrival = Unknown, Attendance = Unknown,
         IN = In,
-        OUT = Out, Check_out = Out
+        OUT = Out, Check_out = Out,
+        // Names the server business layer (038) uses.
+        AssumedIn = 3,
+        AssumedOut = 4,
+        ManualIn = 5,
+        ManualOut = 6,
     }
 
     /// <summary>
@@ -278,6 +283,9 @@ namespace LanvoTo.Contracts {
         OK = AttestNotNeeded, Approved = AttestNotNeeded,
         IGNORE = NotProcessable,
         ERROR = Violation, Error = Violation, Unapproved = Violation,
-        Done = WARNING, Changed = WARNING, ViolationRule = WARNING
+        Done = WARNING, Changed = WARNING, ViolationRule = WARNING,
+        // Names the server business layer (038) uses.
+        InvalidAttestation = 6,
+        NotCompleted = 7,
     }
 }

@@ -8,6 +8,8 @@ namespace LanvoTo.Entities
     public enum AccountPropterties
     {
         Standard = 0,
-        Privileged = 1
+        Privileged = 1,
+        // Names the server business layer (038) uses.
+        None = 2,
     }
 }

@@ -10,6 +10,8 @@ namespace LanvoTo.Entities
         None = 1,
         Percent = 2,
         Hours = 3,
-        Units = 4
+        Units = 4,
+        // Names the server business layer (038) uses.
+        Progress100 = 5,
     }
 }

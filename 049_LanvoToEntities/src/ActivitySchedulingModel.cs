@@ -9,6 +9,8 @@ namespace LanvoTo.Entities
     {
         None = 1,
         Manual = 2,
-        Automatic = 3
+        Automatic = 3,
+        // Names the server business layer (038) uses.
+        LinearSchedule = 4,
     }
 }

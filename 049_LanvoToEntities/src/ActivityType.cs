@@ -10,6 +10,9 @@ namespace LanvoTo.Entities
         Activity = 1,
         Grouping = 2,
         Milestone = 3,
-        Spacing = 4
+        Spacing = 4,
+        // Names the server business layer (038) uses.
+        GroupLevel = 5,
+        LeafLevel = 6,
     }
 }

@@ -9,6 +9,10 @@ namespace LanvoTo.Entities
     {
         None = 1,
         From = 2,
-        Range = 3
+        Range = 3,
+        // Names the server business layer (038) uses.
+        No = 4,
+        Optional = 5,
+        Yes = 6,
     }
 }

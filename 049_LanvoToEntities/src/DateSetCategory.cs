@@ -13,6 +13,13 @@ namespace LanvoTo.Entities
         VacationDays = 3,
         Rules = 4,
         SpecialDays = 5,
-        Schedule = 6
+        Schedule = 6,
+        // Names the server business layer (038) uses.
+        Activity = 7,
+        Company = 8,
+        Membership = 9,
+        Public = 10,
+        ResourceMembership = 11,
+        Unit = 12,
     }
 }

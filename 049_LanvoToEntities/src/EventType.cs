@@ -10,6 +10,11 @@ namespace LanvoTo.Entities
         Create = 0,
         Read = 1,
         Update = 2,
-        Delete = 3
+        Delete = 3,
+        // Names the server business layer (038) uses.
+        Debug = 4,
+        Error = 5,
+        Information = 6,
+        Warning = 7,
     }
 }

@@ -10,6 +10,11 @@ namespace LanvoTo.Entities
         Employee = 0,
         Scala = 1,
         LandeNia = 2,
-        VismaProjekt = 3
+        VismaProjekt = 3,
+        // Names the server business layer (038) uses.
+        ADInformation = 4,
+        AttendanceEmployee = 5,
+        AttendanceResult = 6,
+        None = 7,
     }
 }

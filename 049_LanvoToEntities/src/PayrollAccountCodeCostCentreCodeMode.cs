@@ -8,7 +8,12 @@ namespace LanvoTo.Entities {
         NotUsed = 0,
         IfCostCentreCodeNotHome = 1,
         Always = 2,
-        AccountCodeOnlyIfCostCentreCodeNotHome = 3
+        AccountCodeOnlyIfCostCentreCodeNotHome = 3,
+        // Names the server business layer (038) uses.
+        Override = 4,
+        Skip = 5,
+        Use = 6,
+        UseDefault = 7,
     }
 
     #endregion

@@ -19,7 +19,13 @@ namespace LanvoTo.Entities {
         /// <summary>
         /// Like <see cref="Continuous"/>> but rounded to nearest day. Cannot be used when <see cref="PayrollAccountCodePeriod"/> is <see cref="PayrollAccountCodePeriod.CumulativeBalance"/>.
         /// </summary>
-        ContinuousFullDays = 4
+        ContinuousFullDays = 4,
+        // Names the server business layer (038) uses.
+        Control = 5,
+        Null = 6,
+        Project = 7,
+        ProjectByIntervalLength = 8,
+        WageType = 9,
     }
 
     #endregion

@@ -14,7 +14,10 @@ namespace LanvoTo.Entities {
         /// <summary>
         /// The time debts belong to the period in which they occurred while the credits count towards the current period (i.e. The cumulative balance of the time bank).
         /// </summary>
-        CumulativeBalance = 1
+        CumulativeBalance = 1,
+        // Names the server business layer (038) uses.
+        All = 2,
+        Week = 3,
     }
 
     #endregion

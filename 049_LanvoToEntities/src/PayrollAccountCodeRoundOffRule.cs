@@ -12,7 +12,12 @@ namespace LanvoTo.Entities {
         Truncate = 1,
         Floor = 2,
         Ceiling = 3,
-        Round = 4
+        Round = 4,
+        // Names the server business layer (038) uses.
+        NoRound = 5,
+        NoThresholdDown = 6,
+        NoThresholdUp = 7,
+        Up = 8,
     }
 
     #endregion    

@@ -87,7 +87,19 @@ namespace LanvoTo.Entities {
         /// <summary>
         /// Special mode to indicate that account codes of this type do not need to work with time at all.
         /// </summary>
-        Number = 11
+        Number = 11,
+        // Names the server business layer (038) uses.
+        Day = 12,
+        Fraction = 13,
+        Hour = 14,
+        Minute = 15,
+        Moment = 16,
+        Money = 17,
+        Quantity = 18,
+        Text = 19,
+        Time = 20,
+        Unknown = 21,
+        Week = 22,
     }
 
     #endregion
@@ -101,7 +113,14 @@ namespace LanvoTo.Entities {
     public enum ViolationType {
         None = 0,
         Truancy = 1,
-        DoctorsNoteRequired = 2
+        DoctorsNoteRequired = 2,
+        // Names the server business layer (038) uses.
+        Conflict = 3,
+        OvertimeError = 4,
+        RegistrationDirection = 5,
+        RestTimeError = 6,
+        RuleViolation = 7,
+        Violation = 8,
     }
 
     #endregion
@@ -123,7 +142,21 @@ namespace LanvoTo.Entities {
         /// <summary>
         /// Workpass with system defined content for on call.
         /// </summary>
-        OnCall = 2
+        OnCall = 2,
+        // Names the server business layer (038) uses.
+        Absence = 3,
+        AdjustedWorkTime = 4,
+        Attendance = 5,
+        EMPTY_WORKDAY = 6,
+        EmptyWorkday = 7,
+        Normal = 8,
+        ON_CALL = 9,
+        Ordinary = 10,
+        Regular = 11,
+        WorkDay = 12,
+        WorkPass = 13,
+        WorkSummary = 14,
+        WorkTime = 15,
     }
     #endregion
 
@@ -140,7 +173,29 @@ namespace LanvoTo.Entities {
         Violation = 5,
         NotProcessable = 6,
         Future = 7,
-        AttestNotNeeded = 8
+        AttestNotNeeded = 8,
+        // Names the server business layer (038) uses.
+        Absent = 9,
+        AbsentWorkday = 10,
+        Approved = 11,
+        Auto = 12,
+        Error = 13,
+        Existing = 14,
+        Ignore = 15,
+        Imported = 16,
+        Irrelevant = 17,
+        Locked = 18,
+        NotCalculated = 19,
+        Ok = 20,
+        Unknown = 21,
+        Updated = 22,
+        UpdatedWithJournalNotAllowed = 23,
+        UpdatingRequired = 24,
+        UpdatingRequiredAndJournalNotAllowed = 25,
+        UpdatingStopped = 26,
+        UpdatingStoppedAndJournalNotAllowed = 27,
+        Violations = 28,
+        Warning = 29,
     }
 
     #endregion

@@ -11,7 +11,12 @@ namespace LanvoTo.Entities {
         Inactive = 1,
         Active = 2,
         Completed = 3,
-        Cancelled = 4
+        Cancelled = 4,
+        // Names the server business layer (038) uses.
+        Finished = 5,
+        Planned = 6,
+        Reservation = 7,
+        Started = 8,
     }
 
     #endregion

@@ -7,7 +7,11 @@ namespace LanvoTo.Entities {
     public enum ReasonGroupFunction {
         Registration = 1,
         SchedulePlanning = 2,
-        ScheduleSubstitution = 3
+        ScheduleSubstitution = 3,
+        // Names the server business layer (038) uses.
+        NotSet = 4,
+        SystemSick = 5,
+        SystemWorkTimeReduction = 6,
     }
 
     #endregion

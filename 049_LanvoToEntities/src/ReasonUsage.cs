@@ -16,7 +16,9 @@ namespace LanvoTo.Entities {
         /// <summary>
         /// Reason can be used in terminal and manual registration.
         /// </summary>
-        TerminalAndManual = 2
+        TerminalAndManual = 2,
+        // Names the server business layer (038) uses.
+        Attendance = 3,
     }
 
     #endregion

@@ -22,6 +22,16 @@ namespace LanvoTo.Entities {
         /// <summary>
         /// The registration is an invalid exit registration due to another exit registration occurring before it.
         /// </summary>
-        Exit = 4
+        Exit = 4,
+        // Names the server business layer (038) uses.
+        Association = 5,
+        AssumedIn = 6,
+        AssumedOut = 7,
+        CheckIn = 8,
+        CheckOut = 9,
+        ManualIn = 10,
+        ManualOut = 11,
+        Normal = 12,
+        Unspecified = 13,
     }
 }

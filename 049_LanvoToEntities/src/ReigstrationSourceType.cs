@@ -32,7 +32,16 @@ namespace LanvoTo.Entities {
         /// <summary>
         /// Registration came from DeviceWebSockSvr.
         /// </summary>
-        Device = 7
+        Device = 7,
+        // Names the server business layer (038) uses.
+        Import = 8,
+        Mail = 9,
+        Manual = 10,
+        Normal = 11,
+        PopUp = 12,
+        Portal = 13,
+        PortalOverInterface = 14,
+        Wap = 15,
 
 
     }

@@ -12,7 +12,12 @@ namespace LanvoTo.Entities {
         Personal = 4,
         // The older name 122 gives a rights group granted without an organizational unit.
         Timescort = Global,
-        Restriction = 8
+        Restriction = 8,
+        // Names the server business layer (038) uses.
+        ComponentRule = 9,
+        Default = 10,
+        WebConnectRule = 11,
+        WebMergeRule = 12,
     }
 
     #endregion

@@ -24,7 +24,17 @@ namespace LanvoTo.Entities {
         /// <summary>
         /// Schedule model is a fixed weekly schedule which not follows seasons.
         /// </summary>
-        Weekly = 5
+        Weekly = 5,
+        // Names the server business layer (038) uses.
+        Custom = 6,
+        CustomSchedule = 7,
+        Individual = 8,
+        IntervalsFlat = 9,
+        IntervalsFlatEffective = 10,
+        WeeklySchedule = 11,
+        WorkFullTree = 12,
+        WorkFullTreeEffective = 13,
+        WorkSingleLevel = 14,
     }
 
     #endregion

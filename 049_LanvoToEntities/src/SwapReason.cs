@@ -16,7 +16,12 @@ namespace LanvoTo.Entities {
         /// <summary>
         /// Schedule has been swapped forcefully.
         /// </summary>
-        Forced = 3
+        Forced = 3,
+        // Names the server business layer (038) uses.
+        Holiday = 4,
+        Scheduled = 5,
+        Sick = 6,
+        SwapUseWithoutApproval = 7,
     }
 
     #endregion

@@ -19,7 +19,14 @@ namespace LanvoTo.Entities {
         /// <summary>
         /// Should always be tracked. E.g. unauthorized absence.
         /// </summary>
-        High = 2
+        High = 2,
+        // Names the server business layer (038) uses.
+        CommonViolation = 3,
+        Fox_1 = 4,
+        Fox_2 = 5,
+        Fox_3 = 6,
+        IndividualViolation = 7,
+        NoViolation = 8,
     }
 
     #endregion

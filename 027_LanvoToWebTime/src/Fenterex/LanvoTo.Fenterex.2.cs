@@ -57,6 +57,9 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("UnRead")]
         UnRead,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Failure")] Failure = 2,
+        [System.Xml.Serialization.XmlEnumAttribute("Success")] Success = 3,
     }
 
     /// <remarks/>
@@ -80,6 +83,12 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Info")]
         Info,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("AbsenceRequest")] AbsenceRequest = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("AbsenceState")] AbsenceState = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("DailyWorkCategory")] DailyWorkCategory = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("SystemMessage")] SystemMessage = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("TypeWork")] TypeWork = 8,
     }
 
     /// <remarks/>
@@ -115,6 +124,15 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Schedule")]
         Schedule,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Activity")] Activity = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("Company")] Company = 8,
+        [System.Xml.Serialization.XmlEnumAttribute("Membership")] Membership = 9,
+        [System.Xml.Serialization.XmlEnumAttribute("None")] None = 10,
+        [System.Xml.Serialization.XmlEnumAttribute("Public")] Public = 11,
+        [System.Xml.Serialization.XmlEnumAttribute("ResourceMembership")] ResourceMembership = 12,
+        [System.Xml.Serialization.XmlEnumAttribute("Standard")] Standard = 13,
+        [System.Xml.Serialization.XmlEnumAttribute("Unit")] Unit = 14,
     }
 
     /// <remarks/>
@@ -162,6 +180,13 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("SubsidiaryChange")]
         SubsidiaryChange,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("CompanyId")] CompanyId = 10,
+        [System.Xml.Serialization.XmlEnumAttribute("CostCentreId")] CostCentreId = 11,
+        [System.Xml.Serialization.XmlEnumAttribute("IsAttestUnit")] IsAttestUnit = 12,
+        [System.Xml.Serialization.XmlEnumAttribute("IsPayroll")] IsPayroll = 13,
+        [System.Xml.Serialization.XmlEnumAttribute("IsSelfAttest")] IsSelfAttest = 14,
+        [System.Xml.Serialization.XmlEnumAttribute("Name")] Name = 15,
     }
 
     /// <remarks/>
@@ -177,6 +202,9 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("CumulativeBalance")]
         CumulativeBalance,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("All")] All = 2,
+        [System.Xml.Serialization.XmlEnumAttribute("Week")] Week = 3,
     }
 
     /// <remarks/>
@@ -204,6 +232,12 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("ContinuousFullDays")]
         ContinuousFullDays,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Control")] Control = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Null")] Null = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("Project")] Project = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("ProjectByIntervalLength")] ProjectByIntervalLength = 8,
+        [System.Xml.Serialization.XmlEnumAttribute("WageType")] WageType = 9,
     }
 
     /// <remarks/>
@@ -259,6 +293,18 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Number")]
         Number,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Day")] Day = 12,
+        [System.Xml.Serialization.XmlEnumAttribute("Fraction")] Fraction = 13,
+        [System.Xml.Serialization.XmlEnumAttribute("Hour")] Hour = 14,
+        [System.Xml.Serialization.XmlEnumAttribute("Minute")] Minute = 15,
+        [System.Xml.Serialization.XmlEnumAttribute("Moment")] Moment = 16,
+        [System.Xml.Serialization.XmlEnumAttribute("Money")] Money = 17,
+        [System.Xml.Serialization.XmlEnumAttribute("Quantity")] Quantity = 18,
+        [System.Xml.Serialization.XmlEnumAttribute("Text")] Text = 19,
+        [System.Xml.Serialization.XmlEnumAttribute("Time")] Time = 20,
+        [System.Xml.Serialization.XmlEnumAttribute("Unknown")] Unknown = 21,
+        [System.Xml.Serialization.XmlEnumAttribute("Week")] Week = 22,
     }
 
     /// <remarks/>
@@ -286,6 +332,11 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Round")]
         Round,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("NoRound")] NoRound = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("NoThresholdDown")] NoThresholdDown = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("NoThresholdUp")] NoThresholdUp = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("Up")] Up = 8,
     }
 
     /// <remarks/>
@@ -309,6 +360,11 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("AccountCodeOnlyIfCostCentreCodeNotHome")]
         AccountCodeOnlyIfCostCentreCodeNotHome,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("AccountData")] AccountData = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Default")] Default = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Ignore")] Ignore = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("PayrollAccountCode")] PayrollAccountCode = 7,
     }
 
     /// <remarks/>
@@ -351,6 +407,11 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Cancelled")]
         Cancelled,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Current")] Current = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Finished")] Finished = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Planned")] Planned = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("Reservation")] Reservation = 7,
     }
 
     /// <remarks/>
@@ -389,6 +450,10 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("ScheduleSubstitution")]
         ScheduleSubstitution,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("None")] None = 3,
+        [System.Xml.Serialization.XmlEnumAttribute("SystemSick")] SystemSick = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("SystemWorkTimeReduction")] SystemWorkTimeReduction = 5,
     }
 
     /// <remarks/>
@@ -408,6 +473,10 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Range")]
         Range,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("No")] No = 3,
+        [System.Xml.Serialization.XmlEnumAttribute("Optional")] Optional = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Yes")] Yes = 5,
     }
 
     /// <remarks/>
@@ -443,6 +512,14 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("TouchTerminal")]
         TouchTerminal,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Fjernregistrering")] Fjernregistrering = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("Import")] Import = 8,
+        [System.Xml.Serialization.XmlEnumAttribute("Interface")] Interface = 9,
+        [System.Xml.Serialization.XmlEnumAttribute("Mail")] Mail = 10,
+        [System.Xml.Serialization.XmlEnumAttribute("PopUp")] PopUp = 11,
+        [System.Xml.Serialization.XmlEnumAttribute("Portal")] Portal = 12,
+        [System.Xml.Serialization.XmlEnumAttribute("Wap")] Wap = 13,
     }
 
     /// <remarks/>
@@ -470,6 +547,19 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Exit")]
         Exit,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Association")] Association = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Breakdown")] Breakdown = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("Breakup")] Breakup = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("CheckIn")] CheckIn = 8,
+        [System.Xml.Serialization.XmlEnumAttribute("CheckOut")] CheckOut = 9,
+        [System.Xml.Serialization.XmlEnumAttribute("IN")] IN = 10,
+        [System.Xml.Serialization.XmlEnumAttribute("IN_CORRECTION")] IN_CORRECTION = 11,
+        [System.Xml.Serialization.XmlEnumAttribute("Leave")] Leave = 12,
+        [System.Xml.Serialization.XmlEnumAttribute("Normal")] Normal = 13,
+        [System.Xml.Serialization.XmlEnumAttribute("Present")] Present = 14,
+        [System.Xml.Serialization.XmlEnumAttribute("Unspecified")] Unspecified = 15,
+        [System.Xml.Serialization.XmlEnumAttribute("WholeDayAbsence")] WholeDayAbsence = 16,
     }
 
     /// <remarks/>
@@ -517,6 +607,13 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Move")]
         Move,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("AttestedDelegated")] AttestedDelegated = 10,
+        [System.Xml.Serialization.XmlEnumAttribute("DelegatedRights")] DelegatedRights = 11,
+        [System.Xml.Serialization.XmlEnumAttribute("IsPrimary")] IsPrimary = 12,
+        [System.Xml.Serialization.XmlEnumAttribute("PayrollDelegated")] PayrollDelegated = 13,
+        [System.Xml.Serialization.XmlEnumAttribute("Schedule")] Schedule = 14,
+        [System.Xml.Serialization.XmlEnumAttribute("SupplementalSchedule")] SupplementalSchedule = 15,
     }
 
 }
