@@ -83,7 +83,7 @@ namespace LanvoTo.WebTime.Bocif
         /// </summary>
         private static IEnumerable<AccountBalanceRow> GetBalanceAt(Func<LanvoTo.Entities.AccountPeriod.Operands, Operator> predicate, DateTime? date)
         {
-            LanvoTo.Entities.AccountPeriod.Operands ap = AccountPeriod.Op;
+            LanvoTo.Entities.AccountPeriod.Operands ap = LanvoTo.Entities.AccountPeriod.Op;
 
             // If an account period is valid both before and after a given transaction time then we should not include 
             // the time period

@@ -153,7 +153,7 @@ namespace LanvoTo.WebTime.Bocif
 			return false;
 		}
 
-		public void AddTransaction(AccountTransaction transaction)
+		public void AddTransaction(LanvoTo.Contracts.AccountTransaction transaction)
 		{
 			//Alright, first off, check if we are shifting attested date
 			//Because if we are, we need to update the running amount
@@ -212,7 +212,7 @@ namespace LanvoTo.WebTime.Bocif
 			}		
 		}
 
-		public AccountBalance GetBalance(int resourceMembershipId, int accountId, DateTime date)
+		public LanvoTo.Contracts.AccountBalance GetBalance(int resourceMembershipId, int accountId, DateTime date)
 		{
 			//Alright, first off, check if we are shifting attested date
 			HandleAttestedDays(accountId, date);
@@ -232,7 +232,7 @@ namespace LanvoTo.WebTime.Bocif
 
 			// Result is the running balance plus the current day's stored amount; e.g. 3600 s plus
 			// 1800 s gives 1 h 30 min.
-			var res = new AccountBalance() {
+			var res = new LanvoTo.Contracts.AccountBalance() {
 				AccountId = accountId,
 				ResourceMembershipId = resourceMembershipId,
 				TimeAmount = balance.IsUnit ? default(TimeSpan?) : TimeSpan.FromSeconds(balance.Amount + daycount),

@@ -76,7 +76,7 @@ namespace LanvoTo.WebTime.Bocif
             // gets a row.
             Authorization.AssertGlobalRight(RightsAttribute.AssignActivityToAccount);
 
-            var assignment = this.QueryContext.Entities.ActivityAccountAssignment.New();
+            var assignment = QueryContext.Entities.ActivityAccountAssignment.New();
 
             // Validate parameters and read ids from resource
             int? accountId = CoalesceAccountId(resource);

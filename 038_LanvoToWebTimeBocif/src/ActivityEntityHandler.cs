@@ -149,7 +149,7 @@ namespace LanvoTo.WebTime.Bocif
                 int isoStart = Environment.TickCount;
                 try
                 {
-                    this.Resource.Activity.CreateSubCollection(resource.SubActivities, this.UpdateContext);
+                    Resource.Activity.CreateSubCollection(resource.SubActivities, this.UpdateContext);
                 }
                 finally
                 {
@@ -276,7 +276,7 @@ namespace LanvoTo.WebTime.Bocif
         {
             Filter.Id.Set(entityToDelete.Id.Value);
 
-            this.Resource.Activity.DeleteCollection();
+            Resource.Activity.DeleteCollection();
 
             //Om aktiviteten används i något sammanhang
             var ledger = QueryContext.Entities.AccountLedger.Load(o => o.ActivityId == entityToDelete.Id.Value);

@@ -37,7 +37,7 @@ namespace LanvoTo.WebTime.Bocif
         protected override Contract2ReasonGroup CreateEntity(ContractReasonGroup resource)
         {
             Authorization.AssertGlobalRight(RightsAttribute.ManageEmployees);
-            var contract2ReasonGroup = this.QueryContext.Entities.Contract2ReasonGroup.New();
+            var contract2ReasonGroup = QueryContext.Entities.Contract2ReasonGroup.New();
 
             if (ResourceContext.ContractId == null)
                 throw ValueMissingException.ForResource<ContractReasonGroup>("Contract");

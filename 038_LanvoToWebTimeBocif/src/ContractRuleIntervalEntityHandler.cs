@@ -22,7 +22,7 @@ namespace LanvoTo.WebTime.Bocif
 		{
 			get 
 			{
-			  return this.QueryContext.ViewFilter.GetFilter<RalnerelInstance, ContractRule, IdentifierResourceFilter>(Resource.ContractRule).Id;
+			  return QueryContext.ViewFilter.GetFilter<RalnerelInstance, ContractRule, IdentifierResourceFilter>(Resource.ContractRule).Id;
 			}
 		}
 		#endregion
@@ -32,7 +32,7 @@ namespace LanvoTo.WebTime.Bocif
 		{
 			get 
 			{
-			  return this.QueryContext.ViewFilter.GetFilter<Entities.Contract, Contract, NameIdResourceFilter>(Resource.Contract).Id;
+			  return QueryContext.ViewFilter.GetFilter<Entities.Contract, Contract, NameIdResourceFilter>(Resource.Contract).Id;
 			}
 		}
 		#endregion
@@ -57,7 +57,7 @@ namespace LanvoTo.WebTime.Bocif
 
 						if (r.ScheduleInterval.Id.ToInternalId().HasValue && registrationId.HasValue)
 						{
-							return this.QueryContext.Entities.RalnerelIntervalRule.Load(
+							return QueryContext.Entities.RalnerelIntervalRule.Load(
 							                                  o => 
 							                                       (o.RalnerelInstanceId == this.RuleId.Value
 							                                        & o.ReasonId == registrationId
@@ -70,7 +70,7 @@ namespace LanvoTo.WebTime.Bocif
 						// instead; a null Code or Text is compared as it stands.
 						if (r.ScheduleInterval.Id.ToInternalId().HasValue && r.RegistrationReason != null)
 						{
-							return this.QueryContext.Entities.RalnerelIntervalRule.Load(
+							return QueryContext.Entities.RalnerelIntervalRule.Load(
 							                                  o => 
 							                                       (o.RalnerelInstanceId == this.RuleId.Value
 							                                        & o.Reason.Code == r.RegistrationReason.Code 
@@ -84,7 +84,7 @@ namespace LanvoTo.WebTime.Bocif
 						    && !string.IsNullOrEmpty(r.ScheduleInterval.Category)
 						    && r.RegistrationReason != null)
 						{
-							return this.QueryContext.Entities.RalnerelIntervalRule.Load(
+							return QueryContext.Entities.RalnerelIntervalRule.Load(
 							                                  o => 
 							                                       (o.RalnerelInstanceId == this.RuleId.Value
 							                                        & o.IntervalSubType.Name == r.ScheduleInterval.Name
@@ -101,7 +101,7 @@ namespace LanvoTo.WebTime.Bocif
 						    && !string.IsNullOrEmpty(r.ScheduleInterval.Category)
 						    && r.RegistrationReason == null)
 						{
-							return this.QueryContext.Entities.RalnerelIntervalRule.Load(
+							return QueryContext.Entities.RalnerelIntervalRule.Load(
 							                                  o => 
 							                                       (o.RalnerelInstanceId == this.RuleId.Value
 							                                        & o.IntervalSubType.Name == r.ScheduleInterval.Name

@@ -102,7 +102,7 @@ namespace LanvoTo.WebTime.Bocif
         /// </summary>
         public void LogEvent(string eventText, EventType type, string employeeId, string emplymentId, string resourcemembershipId)
         {
-            var log = this.QueryContext.Entities.EventLog.New();
+            var log = QueryContext.Entities.EventLog.New();
             // Local server time is stored, and the listing and period deletes compare against this
             // value.
             log.CreatedAt = DateTime.Now;

@@ -12,25 +12,25 @@ namespace LanvoTo.WebTime.Bocif
       var q = new FileExportEntityQuery();
       if (this.Filter.Id.HasValue)
       {
-        q.Query = this.QueryContext.Entities.FileExport.Load(o => o.Id == this.Filter.Id.Value);
+        q.Query = QueryContext.Entities.FileExport.Load(o => o.Id == this.Filter.Id.Value);
       }
       else
       {
-        q.Query = this.QueryContext.Entities.FileExport.Load();
+        q.Query = QueryContext.Entities.FileExport.Load();
       }
       return q;
     }
 
     protected override LanvoTo.Entities.FileExport CreateEntity(WebTime.Bocif.FileExport resource)
     {
-      var fileExport = this.QueryContext.Entities.FileExport.New();
+      var fileExport = QueryContext.Entities.FileExport.New();
 
       fileExport.Name = resource.Name;
       fileExport.Type = this.GetEntityExportType(resource.Type);
       fileExport.Details = resource.Details;
 
       fileExport.Save();
-      this.Resource.EventLog.LogEvent(string.Format("Filexport {0} skapad.", fileExport.Name), EventType.Information);
+      Resource.EventLog.LogEvent(string.Format("Filexport {0} skapad.", fileExport.Name), EventType.Information);
       Notify.ResourceCreated(this, fileExport.Id.Value);
       return fileExport;
     }
@@ -55,7 +55,7 @@ namespace LanvoTo.WebTime.Bocif
       if (entity.IsDirty())
       {
         entity.Save();
-        this.Resource.EventLog.LogEvent(string.Format("Filexport {0} ändrad.", entity.Name), EventType.Modification);
+        Resource.EventLog.LogEvent(string.Format("Filexport {0} ändrad.", entity.Name), EventType.Modification);
       }
 
       Notify.ResourceUpdated(this, entity.Id.Value);
@@ -65,7 +65,7 @@ namespace LanvoTo.WebTime.Bocif
     {
       var id = entityToDelete.Id.Value;
       entityToDelete.Delete();
-      this.Resource.EventLog.LogEvent(string.Format("Filexport {0} raderad.", entityToDelete.Name), EventType.Deletion);
+      Resource.EventLog.LogEvent(string.Format("Filexport {0} raderad.", entityToDelete.Name), EventType.Deletion);
       Notify.ResourceDeleted(this, id);
     }
 

@@ -10,12 +10,12 @@ namespace LanvoTo.WebTime.Bocif
 		/// <summary>
 		/// Reports changes which need accounting for.
 		/// </summary>
-		void AddTransaction( AccountTransaction transaction );
+		void AddTransaction( LanvoTo.Contracts.AccountTransaction transaction );
 
 		/// <summary>
 		/// Returns the balance for the given resource membership and account, at the given date.
 		/// </summary>
-		AccountBalance GetBalance( Int32 resourceMembershipId, Int32 accountId, DateTime date );
+		LanvoTo.Contracts.AccountBalance GetBalance( Int32 resourceMembershipId, Int32 accountId, DateTime date );
 
 		/// <summary>
 		/// Returns true if the given date is attested.

@@ -13,10 +13,10 @@ namespace LanvoTo.WebTime.Bocif
     {
       this.Loader = new EntityLoader
       {
-        LoadById = id => this.QueryContext.Entities.ImportSystem.Load(o => o.Id == id).FirstOrNull(),
+        LoadById = id => QueryContext.Entities.ImportSystem.Load(o => o.Id == id).FirstOrNull(),
         LoadByOther =
           resource =>
-          !string.IsNullOrEmpty(resource.Name) ? this.QueryContext.Entities.ImportSystem.Load(o => o.Name == resource.Name).FirstOrNull() : null
+          !string.IsNullOrEmpty(resource.Name) ? QueryContext.Entities.ImportSystem.Load(o => o.Name == resource.Name).FirstOrNull() : null
       };
 
       this.GetIdentifiers = resource => resource.Id;
@@ -42,7 +42,7 @@ namespace LanvoTo.WebTime.Bocif
     {
       this.Authorization.AssertGlobalRight(RightsAttribute.ImportManageConfig);
 
-      var entity = this.QueryContext.Entities.ImportSystem.New();
+      var entity = QueryContext.Entities.ImportSystem.New();
 
       if (string.IsNullOrEmpty(importSystem.Name))
       {
@@ -56,7 +56,7 @@ namespace LanvoTo.WebTime.Bocif
       {
         throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.ImportSystem>("Type");
       }
-      entity.Uri = this.QueryContext.ImportCache.GetUriFromName(importSystem.Type);
+      entity.Uri = QueryContext.ImportCache.GetUriFromName(importSystem.Type);
       if (string.IsNullOrEmpty(entity.Uri))
       {
         throw new InvalidValueException(this.Localization.GetText(Texts.UnknownImportSystem));
@@ -68,7 +68,7 @@ namespace LanvoTo.WebTime.Bocif
       entity.Save();
 
       this.Filter.Id.Set(entity.Id.Value);
-      this.Resource.ImportScheduleInterval.CreateCollection(importSystem.ScheduleIntervals);
+      Resource.ImportScheduleInterval.CreateCollection(importSystem.ScheduleIntervals);
 
       Notify.ResourceCreated(this, entity.Id.Value);
       this.NotifyImportManager(entity.Id.Value, ImportSystemUpdateType.Created);
@@ -93,9 +93,9 @@ namespace LanvoTo.WebTime.Bocif
         entity.State = importSystem.State;
       }
 
-      if (importSystem.Type != null && importSystem.Type != this.QueryContext.ImportCache.GetNameFromUri(entity.Uri))
+      if (importSystem.Type != null && importSystem.Type != QueryContext.ImportCache.GetNameFromUri(entity.Uri))
       {
-        entity.Uri = this.QueryContext.ImportCache.GetUriFromName(importSystem.Type);
+        entity.Uri = QueryContext.ImportCache.GetUriFromName(importSystem.Type);
       }
 
       if (importSystem.IsActiveSpecified && importSystem.IsActive != entity.Active)
@@ -110,7 +110,7 @@ namespace LanvoTo.WebTime.Bocif
         this.Authorization.AssertGlobalRight(RightsAttribute.ImportManageConfigSave);
       }
 
-      this.Resource.ImportScheduleInterval.UpdateCollection(importSystem.ScheduleIntervals);
+      Resource.ImportScheduleInterval.UpdateCollection(importSystem.ScheduleIntervals);
 
       if (entity.Save())
       {
@@ -123,7 +123,7 @@ namespace LanvoTo.WebTime.Bocif
     {
       this.Authorization.AssertGlobalRight(RightsAttribute.ImportManageConfigDelete);
       this.Filter.Id.Set(entityToDelete.Id.Value);
-      this.Resource.ImportScheduleInterval.DeleteCollection();
+      Resource.ImportScheduleInterval.DeleteCollection();
       entityToDelete.Delete();
 
       Notify.ResourceDeleted(this, this.Filter.Id.Value);
@@ -135,13 +135,13 @@ namespace LanvoTo.WebTime.Bocif
       if (type != ImportSystemUpdateType.Deleted)
       {
         var query = new ImportSystemQuery();
-        query.Query = this.QueryContext.Entities.ImportSystem.Load(i => i.Id == id);
+        query.Query = QueryContext.Entities.ImportSystem.Load(i => i.Id == id);
         var resource = query.GetFirstResourceOrNull();
-        this.QueryContext.ImportCache.ConfigurationUpdated(resource, type);
+        QueryContext.ImportCache.ConfigurationUpdated(resource, type);
       }
       else
       {
-        this.QueryContext.ImportCache.ConfigurationUpdated(new LanvoTo.WebTime.Bocif.ImportSystem { Id = id.ToIdentifierArray() }, type);
+        QueryContext.ImportCache.ConfigurationUpdated(new LanvoTo.WebTime.Bocif.ImportSystem { Id = id.ToIdentifierArray() }, type);
       }
     }
 
@@ -155,14 +155,14 @@ namespace LanvoTo.WebTime.Bocif
       var q = new ImportSystemQuery();
       if (this.Filter.Id.HasValue)
       {
-        q.Query = this.QueryContext.Entities.ImportSystem.Load(o => o.Id == this.Filter.Id.Value);
+        q.Query = QueryContext.Entities.ImportSystem.Load(o => o.Id == this.Filter.Id.Value);
       }
       else
       {
-        q.Query = this.QueryContext.Entities.ImportSystem.Load();
+        q.Query = QueryContext.Entities.ImportSystem.Load();
       }
 
-      q.ScheduleIntervalQuery = this.QueryContext.ViewFilter.TryGetQuery(this.Resource.ImportScheduleInterval);
+      q.ScheduleIntervalQuery = QueryContext.ViewFilter.TryGetQuery(Resource.ImportScheduleInterval);
 
       return q;
     }
@@ -191,7 +191,7 @@ namespace LanvoTo.WebTime.Bocif
                     Name = ext.Name,
                     Options = ext.Config,
                     State = ext.State,
-                    Type = this.QueryContext.ImportCache.GetNameFromUri(ext.Uri),
+                    Type = QueryContext.ImportCache.GetNameFromUri(ext.Uri),
                     ScheduleIntervals = scheduleIntervalLookup.GetArrayOrEmpty(ext.Id.Value)
                 });
         }

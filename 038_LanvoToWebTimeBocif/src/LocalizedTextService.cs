@@ -116,7 +116,7 @@ namespace LanvoTo.WebTime.Bocif
                     }
                     foreach (var add in diff.Added)
                     {
-                        Text entity = DataContext.Text.New();
+                        LanvoTo.Entities.Text entity = DataContext.Text.New();
                         entity.DomainId = domain;
                         entity.LanguageId = language;
                         entity.IsCustoom = false;
@@ -140,7 +140,7 @@ namespace LanvoTo.WebTime.Bocif
             string currentLangugage = CultureInfo.CurrentUICulture.Name;
             return DataContext.Text
                 .Load(t => t.DomainId == domain & t.LanguageId.In(this.defaultLanguage, currentLangugage))
-                .OrderBy(new Comparison<Text>(this.textComparer.Compare))
+                .OrderBy(new Comparison<LanvoTo.Entities.Text>(this.textComparer.Compare))
                 .IndexDistinct(t => t.TextId, t => t.TextValue);
         }
     }

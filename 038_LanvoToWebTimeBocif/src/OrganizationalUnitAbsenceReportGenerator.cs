@@ -71,7 +71,7 @@ namespace LanvoTo.WebTime.Bocif
         public override object GetData()
         {
             // Avoid recalculation of balance.
-            this.QueryContext.Parameters.Add("ignoreBalance", "true");
+            QueryContext.Parameters.Add("ignoreBalance", "true");
 
             // The path string selects which related data is loaded with each membership;
             // GenerateReportData reads employee, workdays, intervals, transactions and accounts

@@ -8,7 +8,7 @@ using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif
 {
-    public class PersonnelLedgerEntityHandler : ManagedEntityHandler<PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger, NameIdResourceFilter>
+    public class PersonnelLedgerEntityHandler : ManagedEntityHandler<LanvoTo.Entities.PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger, NameIdResourceFilter>
     {
         public PersonnelLedgerEntityHandler()
         {
@@ -32,10 +32,10 @@ namespace LanvoTo.WebTime.Bocif
                 yield return CacheKey("Name", resource.Name);
         }
 
-        protected override PersonnelLedger CreateEntity(LanvoTo.WebTime.Bocif.PersonnelLedger resource)
+        protected override LanvoTo.Entities.PersonnelLedger CreateEntity(LanvoTo.WebTime.Bocif.PersonnelLedger resource)
         {
             Authorization.AssertGlobalRight(RightsAttribute.OnCallCreatePersonnelLedger);
-            PersonnelLedger PersonnelLedger = QueryContext.Entities.PersonnelLedger.New();
+            LanvoTo.Entities.PersonnelLedger PersonnelLedger = QueryContext.Entities.PersonnelLedger.New();
 
             // Name and Description are both required on create. In an update, Description may be
             // left out but not sent empty.
@@ -45,32 +45,32 @@ namespace LanvoTo.WebTime.Bocif
             if (string.IsNullOrEmpty(resource.Description))
                 throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.PersonnelLedger>("Name");
 
-            PersonnelLedger.Name = resource.Name;
-            PersonnelLedger.Details = resource.Description;
+            LanvoTo.Entities.PersonnelLedger.Name = resource.Name;
+            LanvoTo.Entities.PersonnelLedger.Details = resource.Description;
 
             if (resource.StartSpecified)
-                PersonnelLedger.StartTime = resource.Start;
+                LanvoTo.Entities.PersonnelLedger.StartTime = resource.Start;
 
             if (resource.EndSpecified)
-                PersonnelLedger.EndTime = resource.End;
+                LanvoTo.Entities.PersonnelLedger.EndTime = resource.End;
 
             // Name and Details are unique across ledgers. A clash on either one rejects creation
             // before anything is saved.
-            if (QueryContext.Entities.PersonnelLedger.Load(o => o.Name == PersonnelLedger.Name || o.Details == PersonnelLedger.Details).Any())
+            if (QueryContext.Entities.PersonnelLedger.Load(o => o.Name == LanvoTo.Entities.PersonnelLedger.Name || o.Details == LanvoTo.Entities.PersonnelLedger.Details).Any())
                 throw new InvalidValueException("Det finns redan en personal liggare med samma namn eller arbetsplatsid.");
             if (resource.Company != null)
-                PersonnelLedger.CompanyId = resource.Company.Id.ToInternalId().Value;
+                LanvoTo.Entities.PersonnelLedger.CompanyId = resource.Company.Id.ToInternalId().Value;
 
-            PersonnelLedger.Save();
+            LanvoTo.Entities.PersonnelLedger.Save();
             Resource.EventLog.LogEvent(string.Format("Ny personalliggare {0} skapad.", resource.Name), EventType.Information);
             // The filter is pointed at the new id so the created ledger can be loaded and returned
             // afterwards.
-            Filter.Id.Set(PersonnelLedger.Id);
+            Filter.Id.Set(LanvoTo.Entities.PersonnelLedger.Id);
             Notify.ResourceCreated(this, Filter.Id.Value);
-            return PersonnelLedger;
+            return LanvoTo.Entities.PersonnelLedger;
         }
 
-        protected override void UpdateEntity(LanvoTo.WebTime.Bocif.PersonnelLedger resource, PersonnelLedger entity)
+        protected override void UpdateEntity(LanvoTo.WebTime.Bocif.PersonnelLedger resource, LanvoTo.Entities.PersonnelLedger entity)
         {
             var firstRegistration = QueryContext.Entities.PersonnelLedgerRegistration.Load(o => o.PersonnelLedgerId == entity.Id, s => s.Time.Ascending()).FirstOrNull();
             // The last registration is fetched only when a first one exists. With no registrations
@@ -128,7 +128,7 @@ namespace LanvoTo.WebTime.Bocif
             Notify.ResourceUpdated(this, Filter.Id.Value);
         }
 
-        protected override void DeleteEntity(LanvoTo.WebTime.Bocif.PersonnelLedger resourceToDelete, PersonnelLedger entityToDelete)
+        protected override void DeleteEntity(LanvoTo.WebTime.Bocif.PersonnelLedger resourceToDelete, LanvoTo.Entities.PersonnelLedger entityToDelete)
         {
             // Deletion is refused while any registration references the ledger. This is checked
             // before the remove right.
@@ -143,7 +143,7 @@ namespace LanvoTo.WebTime.Bocif
             Notify.ResourceDeleted(this, Filter.Id.Value);
         }
 
-        public override EntityHandler<PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger, NameIdResourceFilter>.EntityQuery GetQuery()
+        public override EntityHandler<LanvoTo.Entities.PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger, NameIdResourceFilter>.EntityQuery GetQuery()
         {
             // Callers without the view right get an empty result instead of an exception, so
             // listings quietly show nothing.
@@ -165,10 +165,10 @@ namespace LanvoTo.WebTime.Bocif
 
         class PersonnelLedgerQuery : EntityQuery
         {
-            public IEnumerable<PersonnelLedger> Query { get; set; }
+            public IEnumerable<LanvoTo.Entities.PersonnelLedger> Query { get; set; }
             public EntityHandler<PersonnelLedgerRegistration, LanvoTo.WebTime.Bocif.PersonnelLedgerRegistration, ResourceFilter>.EntityQuery PersonnelLedgerRegistrationQuery { get; set; }
 
-            protected override IEnumerable<KeyValuePair<PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger>> GetResultsInternal()
+            protected override IEnumerable<KeyValuePair<LanvoTo.Entities.PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger>> GetResultsInternal()
             {
                 // Registrations are grouped by ledger id once, so each ledger below takes its own
                 // group without a query per ledger.
@@ -192,7 +192,7 @@ namespace LanvoTo.WebTime.Bocif
                                     OrgNo = (personnelLedger.Company != null ? personnelLedger.Company.OrganisationNr : null)
                                 }
                         };
-                    yield return new KeyValuePair<PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger>(personnelLedger, resource);
+                    yield return new KeyValuePair<LanvoTo.Entities.PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger>(personnelLedger, resource);
                 }
             }
         }

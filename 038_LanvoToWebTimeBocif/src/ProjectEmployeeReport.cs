@@ -49,10 +49,10 @@ namespace LanvoTo.WebTime.Bocif
         public ProjectEmployeeReport(string parameter)
             : base(parameter)
         {
-            this.QueryContext.ViewFilter.Current.AddNext<Settings, Settings, IdentifierResourceFilter>(Resource.Setting).AddFromString("serversetting");
+            QueryContext.ViewFilter.Current.AddNext<Settings, Settings, IdentifierResourceFilter>(Resource.Setting).AddFromString("serversetting");
 
             var query = QueryContext.ViewFilter.TryGetQuery<Settings, Settings, IdentifierResourceFilter>(Resource.Setting);
-            this.QueryContext.Commit();
+            QueryContext.Commit();
             // This takes the first settings resource and expects the query to return at least one.
             this._settings = query.GetResourcesOrNull().First();
             this._useProjectUnit = _settings.ServerSettings.UseProjectUnitRegistration;

@@ -161,8 +161,8 @@ namespace LanvoTo.WebTime.Bocif
       // Loads employment, unit with cost centre, and workday intervals with their account
       // transactions and accounts in one query, which the hour sums read later.
       var r = "employment|organizationalunit/costcentre|workday/workdayinterval/accounttransaction/account";
-      QueryContext.ViewFilter.Current.AddNext<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>(this.Resource.ResourceMembership).AddFromString(r);
-      var query = QueryContext.ViewFilter.TryGetQuery<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>(this.Resource.ResourceMembership);
+      QueryContext.ViewFilter.Current.AddNext<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>(Resource.ResourceMembership).AddFromString(r);
+      var query = QueryContext.ViewFilter.TryGetQuery<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>(Resource.ResourceMembership);
       // Commits the query context before its results are read.
       QueryContext.Commit();
       return query.GetResourcesOrNull().ToList();

@@ -6,7 +6,7 @@ using LanvoTo.WebTime.Bocif;
 
 namespace LanvoTo.WebTime.Bocif
 {
-    public class SubsidiaryEntityHandler : ManagedEntityHandler<Company, Subsidiary, NameIdResourceFilter>
+    public class SubsidiaryEntityHandler : ManagedEntityHandler<LanvoTo.Entities.Company, Subsidiary, NameIdResourceFilter>
     {
         private Include<LanvoTo.Entities.Company.Operands> include = 
             new Include<LanvoTo.Entities.Company.Operands>(i => i.CompanyExternalIdOrNullByCompany & i.CompanyExternalIdOrNullByCompany.ExternalSystemOrNull);
@@ -56,7 +56,7 @@ namespace LanvoTo.WebTime.Bocif
                 yield return CacheKey("Name", subsidiary.Name);
         }
 
-        protected override Company CreateEntity(Subsidiary resource)
+        protected override LanvoTo.Entities.Company CreateEntity(Subsidiary resource)
         {
             Authorization.AssertGlobalRight(RightsAttribute.CreateSubsidiary);
 
@@ -83,7 +83,7 @@ namespace LanvoTo.WebTime.Bocif
             return company;
         }
 
-        protected override void UpdateEntity(Subsidiary resource, Company entity)
+        protected override void UpdateEntity(Subsidiary resource, LanvoTo.Entities.Company entity)
         {
             // A null field means "leave unchanged"; an empty string is not null and does overwrite
             // the stored value.
@@ -106,7 +106,7 @@ namespace LanvoTo.WebTime.Bocif
             Resource.Employment.UpdateCollection(resource.Employments);
         }
 
-        protected override void DeleteEntity(Subsidiary resourceToDelete, Company entityToDelete)
+        protected override void DeleteEntity(Subsidiary resourceToDelete, LanvoTo.Entities.Company entityToDelete)
         {
             Authorization.AssertGlobalRight(RightsAttribute.DeleteSubsidiary);
 
@@ -133,9 +133,9 @@ namespace LanvoTo.WebTime.Bocif
 
         private class SubsidiaryQuery : EntityQuery
         {
-            public IEnumerable<Company> Query { get; set; }
+            public IEnumerable<LanvoTo.Entities.Company> Query { get; set; }
 
-            protected override IEnumerable<KeyValuePair<Company, Subsidiary>> GetResultsInternal()
+            protected override IEnumerable<KeyValuePair<LanvoTo.Entities.Company, Subsidiary>> GetResultsInternal()
             {
                 foreach (var entity in Query)
                 {
@@ -146,7 +146,7 @@ namespace LanvoTo.WebTime.Bocif
                         Orgnr = entity.OrganisationNr,
                     };
 
-                    yield return new KeyValuePair<Company, Subsidiary>(entity, resource);
+                    yield return new KeyValuePair<LanvoTo.Entities.Company, Subsidiary>(entity, resource);
                 }
             }
         }

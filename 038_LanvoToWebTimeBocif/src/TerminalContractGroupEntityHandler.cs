@@ -18,38 +18,38 @@ namespace LanvoTo.WebTime.Bocif
         {
             // Every hierarchy, role and employment lookup below is evaluated at a single point in
             // time, so a query without a start cannot be answered.
-            if (!this.QueryContext.ViewPeriod.StartSpecified)
+            if (!QueryContext.ViewPeriod.StartSpecified)
             {
                 throw new ArgumentException(Localization.GetText(Texts.StartMustBeSpecifiedForTerminalContractGroupQuery));
             }
 
             var query = new TerminalContractGroupEntityQuery();
-            query.Time = this.QueryContext.ViewPeriod.Start;
-            query.ViewFilter = this.QueryContext.ViewFilter.Current;
+            query.Time = QueryContext.ViewPeriod.Start;
+            query.ViewFilter = QueryContext.ViewFilter.Current;
 
             int terminalId;
             // The terminal is identified either by its serial number or, failing that, by a
             // terminal id passed as the "getany" filter parameter. With neither present the query
             // is rejected.
-            if (this.ResourceContext.TerminalSerialNo != null)
+            if (ResourceContext.TerminalSerialNo != null)
             {
                 OUHistory.Operands ouh = OUHistory.Op;
-                query.OuHierarcyQuery = this.QueryContext.Entities.Load(ouh.Oid_OUId | ouh.Oid_parentId, ouh.ValidAt(query.Time), v => new KeyValuePair<int, int?>((int)v[0], (int?)v[1]));
+                query.OuHierarcyQuery = QueryContext.Entities.Load(ouh.Oid_OUId | ouh.Oid_parentId, ouh.ValidAt(query.Time), v => new KeyValuePair<int, int?>((int)v[0], (int?)v[1]));
 
-                query.TerminalOuQuery = this.QueryContext.Entities.Load(Terminal.Op.Oid_OUId, Terminal.Op.SerialNo == this.ResourceContext.TerminalSerialNo.Value, v => (int)v[0]);
+                query.TerminalOuQuery = QueryContext.Entities.Load(Terminal.Op.Oid_OUId, Terminal.Op.SerialNo == ResourceContext.TerminalSerialNo.Value, v => (int)v[0]);
 
-                query.AccountBalanceQuery = this.QueryContext.ViewFilter.TryGetQuery<AccountBalanceEntity, AccountBalance, ResourceFilter>(Resource.AccountBalance);
+                query.AccountBalanceQuery = QueryContext.ViewFilter.TryGetQuery<AccountBalanceEntity, LanvoTo.Contracts.AccountBalance, ResourceFilter>(Resource.AccountBalance);
             }
             else if (this.Filter.HasParameters && this.Filter.Parameters.ContainsKey("getany"))
             {
                 OUHistory.Operands ouh = OUHistory.Op;
-                query.OuHierarcyQuery = this.QueryContext.Entities.Load(ouh.Oid_OUId | ouh.Oid_parentId, ouh.ValidAt(query.Time), v => new KeyValuePair<int, int?>((int)v[0], (int?)v[1]));
+                query.OuHierarcyQuery = QueryContext.Entities.Load(ouh.Oid_OUId | ouh.Oid_parentId, ouh.ValidAt(query.Time), v => new KeyValuePair<int, int?>((int)v[0], (int?)v[1]));
 
                 // Convert.ToInt32 throws if the parameter is not numeric.
                 terminalId = Convert.ToInt32(this.Filter.Parameters["getany"]);
-                query.TerminalOuQuery = this.QueryContext.Entities.Load<int>(Terminal.Op.Oid_OUId, null, null, terminalId, null, v => (int)v[0]);
+                query.TerminalOuQuery = QueryContext.Entities.Load<int>(Terminal.Op.Oid_OUId, null, null, terminalId, null, v => (int)v[0]);
 
-                query.AccountBalanceQuery = this.QueryContext.ViewFilter.TryGetQuery<AccountBalanceEntity, AccountBalance, ResourceFilter>(Resource.AccountBalance);
+                query.AccountBalanceQuery = QueryContext.ViewFilter.TryGetQuery<AccountBalanceEntity, LanvoTo.Contracts.AccountBalance, ResourceFilter>(Resource.AccountBalance);
             }
             else
             {
@@ -71,7 +71,7 @@ namespace LanvoTo.WebTime.Bocif
 
             public IEnumerable<int> TerminalOuQuery { get; set; }
 
-            public EntityHandler<AccountBalanceEntity, AccountBalance, ResourceFilter>.EntityQuery AccountBalanceQuery { get; set; }
+            public EntityHandler<AccountBalanceEntity, LanvoTo.Contracts.AccountBalance, ResourceFilter>.EntityQuery AccountBalanceQuery { get; set; }
 
             public DateTime Time { get; set; }
 
@@ -93,10 +93,10 @@ namespace LanvoTo.WebTime.Bocif
                 List<int> groups = this.TerminalOuQuery.Select(o => ouHierarchy.IndexOf(o)).Where(o => o >= 0).ToList();
 
                 // Now, load all account balances for employees that could be applicable
-                ListDictionary<int, AccountBalance> accountBalanceDictionary = new ListDictionary<int, AccountBalance>();
+                ListDictionary<int, LanvoTo.Contracts.AccountBalance> accountBalanceDictionary = new ListDictionary<int, LanvoTo.Contracts.AccountBalance>();
                 if (this.AccountBalanceQuery != null)
                 {
-                    foreach (AccountBalance ab in this.AccountBalanceQuery)
+                    foreach (LanvoTo.Contracts.AccountBalance ab in this.AccountBalanceQuery)
                     {
                         // One membership can have several balances, so this is a list per key. The
                         // key is the resource membership id, which is matched below against each
@@ -107,7 +107,7 @@ namespace LanvoTo.WebTime.Bocif
 
                 // Prepare list of contract information
                 Dictionary<int, Object> contractInfo = new Dictionary<int, Object>();
-                EntityHandler<LanvoTo.Entities.Contract, Contract, NameIdResourceFilter>.EntityQuery cq = this.QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Contract, Contract, NameIdResourceFilter>(Resource.Contract);
+                EntityHandler<LanvoTo.Entities.Contract, Contract, NameIdResourceFilter>.EntityQuery cq = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Contract, Contract, NameIdResourceFilter>(Resource.Contract);
                 if (cq != null)
                 {
                     foreach (Contract c in cq)
@@ -163,7 +163,7 @@ namespace LanvoTo.WebTime.Bocif
                 LanvoTo.Entities.ResourceMembership.Operands rm = LanvoTo.Entities.ResourceMembership.Op;
                 // Memberships are sorted by ResourceOID before grouping, so each employment's list
                 // is in ascending ResourceOID order. The lookups below rely on that order.
-                var resourceDict = this.QueryContext.Entities.Load(rm.Oid_EmploymentId | rm.From | rm.To | rm.Oid_ResourceOID, null, data => new ResourceMembershipRecord(data))
+                var resourceDict = QueryContext.Entities.Load(rm.Oid_EmploymentId | rm.From | rm.To | rm.Oid_ResourceOID, null, data => new ResourceMembershipRecord(data))
                     .OrderBy(v => v.ResourceOID)
                     .GroupToDictionary(v => v.EmploymentId.Value);
 
@@ -252,7 +252,7 @@ namespace LanvoTo.WebTime.Bocif
 
                 // The column order must match the indexes read by the TerminalEmployeeRecord
                 // constructor.
-                return this.QueryContext.Entities.Load(emp.Id | emp.FirstName | emp.MiddleName | emp.LastName |
+                return QueryContext.Entities.Load(emp.Id | emp.FirstName | emp.MiddleName | emp.LastName |
                                                        emp.Signature | eh.Identification | eh.EmpNo | em.Id | em.ContractId | egr.Oid_OUId | rag.Denied | em.Oid_EmploymentId,
                                                        rag.AttributeId == attributeId & eh.ValidAt(this.Time) & em.ValidAt(this.Time) & (egr.Oid_OUId.In(ous) | egr.Oid_OUId.IsNull()),
                                                        data => new TerminalEmployeeRecord(data));
@@ -271,7 +271,7 @@ namespace LanvoTo.WebTime.Bocif
                 LanvoTo.Entities.Employee2OURoleAssignment.Operands er = emp.Employee2OURoleAssignmentByOid_EmpId;
                 LanvoTo.Entities.RoleGrantedAttribute.Operands rag = er.Role.RoleGrantedAttributeByRoleId;
 
-                return this.QueryContext.Entities.Load(emp.Id | emp.FirstName | emp.MiddleName | emp.LastName |
+                return QueryContext.Entities.Load(emp.Id | emp.FirstName | emp.MiddleName | emp.LastName |
                                                        emp.Signature | eh.Identification | eh.EmpNo | em.Id | em.ContractId | er.Oid_OUId | rag.Denied | em.Oid_EmploymentId,
                                                        rag.AttributeId == attributeId & eh.ValidAt(this.Time) & em.ValidAt(this.Time) & (er.Oid_OUId.In(ous) | er.Oid_OUId.IsNull()),
                                                        data => new TerminalEmployeeRecord(data));

@@ -262,8 +262,8 @@ namespace LanvoTo.WebTime.Bocif
             // A null query cannot be listed, so it fails early.
             if (q.Query == null)
                 throw new NotSupportedException();
-            q.AppQuery = QueryContext.ViewFilter.TryGetQuery<TerminalAppVer, TimeRSoftware, NameResourceFilter>(this.Resource.TerminalAppSoftware);
-            q.OsQuery = QueryContext.ViewFilter.TryGetQuery<TerminalOSVer, TimeRSoftware, NameResourceFilter>(this.Resource.TerminalOsSoftware);
+            q.AppQuery = QueryContext.ViewFilter.TryGetQuery<TerminalAppVer, TimeRSoftware, NameResourceFilter>(Resource.TerminalAppSoftware);
+            q.OsQuery = QueryContext.ViewFilter.TryGetQuery<TerminalOSVer, TimeRSoftware, NameResourceFilter>(Resource.TerminalOsSoftware);
             q.ContractGroups = QueryContext.ViewFilter.TryGetQuery<Object, TerminalContractGroup, ResourceFilter>(Resource.TerminalContractGroup);
             return q;
 		}

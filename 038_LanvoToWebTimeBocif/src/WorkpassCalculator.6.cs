@@ -95,7 +95,7 @@ namespace LanvoTo.WebTime.Bocif
       if (serializedPeriod != null)
         expiredAt = serializedPeriod.ExpiresAt;
 
-      var employmentPeriodStart = QueryContext.Entities.LoadSingleOrDefault<DateTime?>(Employment.Op.From.Min(), Employment.Op.Oid_EmploymentId == _employmentId, d => (DateTime?)new NullableDateTimeConverter().ConvertFromEntity(d[0]));
+      var employmentPeriodStart = QueryContext.Entities.LoadSingleOrDefault<DateTime?>(LanvoTo.Entities.Employment.Op.From.Min(), LanvoTo.Entities.Employment.Op.Oid_EmploymentId == _employmentId, d => (DateTime?)new NullableDateTimeConverter().ConvertFromEntity(d[0]));
 
       if (serializedPeriod == null && period == null)
         return null;

@@ -99,7 +99,7 @@ namespace LanvoTo.WebTime.Bocif
 
             #endregion
 
-            #region Registration and manual balance transactions
+            #region LanvoTo.Contracts.Registration and manual balance transactions
 
             var registrations = GetRegistrations();
 
@@ -150,7 +150,7 @@ namespace LanvoTo.WebTime.Bocif
                 _costCentreHelper
             };
             DateTime? savedTo = null;
-            AttendanceStatus attendanceStatus = null;
+            LanvoTo.Contracts.AttendanceStatus attendanceStatus = null;
 
             _contract.CalculateWorkpass(calculationData, workpassProviders, workDays, _period.Start, _period.End, out savedTo, ref _attendanceStatus, _employmentId);
 
@@ -204,7 +204,7 @@ namespace LanvoTo.WebTime.Bocif
                             lastActivity.From = lastActivity.From.AddSeconds(1D);
                         }
 
-                        this.ProjectActivityCalcAutomatic(new List<ActivityProgress> { lastActivity }, providers, workpassProviders, lastActivity, _period.Start);
+                        this.ProjectActivityCalcAutomatic(new List<LanvoTo.Contracts.ActivityProgress> { lastActivity }, providers, workpassProviders, lastActivity, _period.Start);
 
                         _stats.Record("P");
                     }
@@ -415,7 +415,7 @@ namespace LanvoTo.WebTime.Bocif
         /// day's providers. A single project account is matched directly, and several are matched
         /// as a set.
         /// </summary>
-        private void ProjectActivityCalcAutomatic(List<ActivityProgress> activityReportingAndProgress, List<ContractWorkpassProvider> workpassProviders, IContractWorkpassProviderCreator providerCreator, ActivityProgress lastActivity, DateTime periodStart)
+        private void ProjectActivityCalcAutomatic(List<LanvoTo.Contracts.ActivityProgress> activityReportingAndProgress, List<ContractWorkpassProvider> workpassProviders, IContractWorkpassProviderCreator providerCreator, LanvoTo.Contracts.ActivityProgress lastActivity, DateTime periodStart)
         {
             if (activityReportingAndProgress.Count == 0 && lastActivity == null)
             {
@@ -546,7 +546,7 @@ namespace LanvoTo.WebTime.Bocif
         /// where the factor is not positive. Example: intervals 08:00-12:00 and 13:00-17:00 against
         /// 10:00-14:00 give 2h + 1h = 3h. A zero sum books nothing.
         /// </summary>
-        private void AddProjectDurationTransactions(ActivityProgress activityProgress, List<IContractWorkpassProvider> providers, DateTime start, DateTime end, int projectId)
+        private void AddProjectDurationTransactions(LanvoTo.Contracts.ActivityProgress activityProgress, List<IContractWorkpassProvider> providers, DateTime start, DateTime end, int projectId)
         {
             ResultingIntervalOperand[] transactionResultingIntervalOperands;
             if (projectId != 0)
@@ -591,7 +591,7 @@ namespace LanvoTo.WebTime.Bocif
         }
 
         private void AddProjectTransaction(
-            ActivityProgress activityProgress,
+            LanvoTo.Contracts.ActivityProgress activityProgress,
             IContractWorkpassProvider provider,
             DateTime start,
             DateTime end,
@@ -599,7 +599,7 @@ namespace LanvoTo.WebTime.Bocif
             bool isDuration,
             int? count = null)
         {
-            var accounts = new Dictionary<int, AccountTransaction>();
+            var accounts = new Dictionary<int, LanvoTo.Contracts.AccountTransaction>();
             var activities = new Dictionary<int, string>();
 
             // The booking starts at the later of the attendance start and the activity start.
@@ -729,7 +729,7 @@ namespace LanvoTo.WebTime.Bocif
             }
         }
 
-        private void ProjectCreateWorkpassProviders(ContractWorkpassProviderCollection workpassProviderCollection, List<ActivityProgress> activityReportingAndProgress)
+        private void ProjectCreateWorkpassProviders(ContractWorkpassProviderCollection workpassProviderCollection, List<LanvoTo.Contracts.ActivityProgress> activityReportingAndProgress)
         {
             var activityReportingAndProgress1 = activityReportingAndProgress.Where(p => p is ActivityProgressTimeAmount).ToList();
             foreach (ActivityProgressTimeAmount activityProgressTimeAmount in activityReportingAndProgress1)
@@ -857,7 +857,7 @@ namespace LanvoTo.WebTime.Bocif
         /// Gets all active cost centre registrations that intersects the calculation period.
         /// </summary>
         /// <returns></returns>
-        private List<CostCentreRegistration> GetCostCentreRegistrations()
+        private List<LanvoTo.Contracts.CostCentreRegistration> GetCostCentreRegistrations()
         {
             ViewPeriod searchRange = new ViewPeriod(this._period.NullableStart, this._period.NullableEnd);
 
@@ -884,7 +884,7 @@ namespace LanvoTo.WebTime.Bocif
                         o.Time.InDateTimeRangeEndInclusive(searchRange)
                     ,
                     s => s.Time.Ascending())
-                    .Select(a => new CostCentreRegistration()
+                    .Select(a => new LanvoTo.Contracts.CostCentreRegistration()
                     {
                         ResourceMembershipId = a.ResourceMembershipId,
                         Time = a.Time
@@ -894,7 +894,7 @@ namespace LanvoTo.WebTime.Bocif
             return cc;
         }
 
-        private List<ActivityProgress> GetActivityProgress()
+        private List<LanvoTo.Contracts.ActivityProgress> GetActivityProgress()
         {
             ViewPeriod searchRange = new ViewPeriod(this._period.NullableStart, this._period.NullableEnd);
             // The search start is truncated to the whole minute, so entries at hh:mm:00 are found
@@ -917,7 +917,7 @@ namespace LanvoTo.WebTime.Bocif
             return activityProgress;
         }
 
-        private ActivityProgress GetLastActivityProgress()
+        private LanvoTo.Contracts.ActivityProgress GetLastActivityProgress()
         {
             ViewPeriod searchRange = new ViewPeriod(this._period.NullableStart, this._period.NullableEnd);
 
@@ -937,7 +937,7 @@ namespace LanvoTo.WebTime.Bocif
             return activityProgress;
         }
 
-        private ActivityProgress Create(entities.ProjectReporting entity)
+        private LanvoTo.Contracts.ActivityProgress Create(entities.ProjectReporting entity)
         {
             if (entity.TimeAmount != null)
             {
@@ -964,7 +964,7 @@ namespace LanvoTo.WebTime.Bocif
             }
         }
 
-        private List<Registration> GetRegistrations()
+        private List<LanvoTo.Contracts.Registration> GetRegistrations()
         {
             ViewPeriod searchRange = new ViewPeriod(this._period.NullableStart, this._period.NullableEnd);
 
@@ -981,7 +981,7 @@ namespace LanvoTo.WebTime.Bocif
                     exRegistrationPred,
                     TableLock.ExclusiveLock,
                     s => s.Time.Ascending())
-                    .Select(r => new Registration()
+                    .Select(r => new LanvoTo.Contracts.Registration()
                     {
                         RegistrationId = r.Id.Value,
                         IsDeleted = r.Deleted,
@@ -993,7 +993,7 @@ namespace LanvoTo.WebTime.Bocif
                     })
                     .ToList();
 
-            var forget = new List<Registration>();
+            var forget = new List<LanvoTo.Contracts.Registration>();
 
             foreach (var registration in manualRegistrations)
             {
@@ -1019,7 +1019,7 @@ namespace LanvoTo.WebTime.Bocif
             return manualRegistrations;
         }
 
-        private List<AccountTransaction> GetManualTransactions()
+        private List<LanvoTo.Contracts.AccountTransaction> GetManualTransactions()
         {
             ViewPeriod searchRange = new ViewPeriod(this._period.NullableStart, this._period.NullableEnd);
             PRITANEX.Shared.Orm.Predicate<entities.AccountTransaction.Operands> exTransactionPred = o => o.ResourceMembershipId == this._primaryResourceMembershipId
@@ -1033,7 +1033,7 @@ namespace LanvoTo.WebTime.Bocif
             var transactions = QueryContext.Entities.AccountTransaction.Load(exTransactionPred,
                     s => s.TransactionTime.Ascending(),
                     i => i.Account)
-                    .Select(a => new AccountTransaction()
+                    .Select(a => new LanvoTo.Contracts.AccountTransaction()
                     {
                         ResourceMembershipId = a.ResourceMembershipId,
                         TransactionId = a.Id.Value,
@@ -1099,7 +1099,7 @@ namespace LanvoTo.WebTime.Bocif
             return transactions;
         }
 
-        private AttendanceStatus GetCurrentAttendanceStatus(int employmentId)
+        private LanvoTo.Contracts.AttendanceStatus GetCurrentAttendanceStatus(int employmentId)
         {
               var status = QueryContext.Entities.PlannedIntervalPeriod.Load(o => o.Oid_EmploymentId == employmentId);
               var pi = status.FirstOrNull();
@@ -1108,7 +1108,7 @@ namespace LanvoTo.WebTime.Bocif
                   // With no registration at all, a fixed early date is used.
                   var lastWorkPass = QueryContext.Entities.Registration.Load(o => o.Emp.EmploymentOIDByEmpId.Id == employmentId, 
                       s => s.Time.Descending(), 1).FirstOrNull();
-                  var attendanceStatus = new AttendanceStatus()
+                  var attendanceStatus = new LanvoTo.Contracts.AttendanceStatus()
                   {
                       Availability = (Availability)pi.CurrentAttendanceStatus,
                       IntervalSubtypeId = pi.CurrentAttendanceIntervalId,
@@ -1250,9 +1250,9 @@ namespace LanvoTo.WebTime.Bocif
                 var days = endDay - startDay;
                 var day = startDay.Date;
                 _invalidDays = new List<DateTime>();
-                var currentWorkpassTransactions = providersToSave.Where(w => w != null && w.ResultingTransactions != null).Select(r => new KeyValuePair<DateTime, List<AccountTransaction>>(r.WorkpassTime.Date, r.ResultingTransactions.Where(t => !t.IsProject).ToList())).Index(k => k.Key, k => k.Value);
+                var currentWorkpassTransactions = providersToSave.Where(w => w != null && w.ResultingTransactions != null).Select(r => new KeyValuePair<DateTime, List<LanvoTo.Contracts.AccountTransaction>>(r.WorkpassTime.Date, r.ResultingTransactions.Where(t => !t.IsProject).ToList())).Index(k => k.Key, k => k.Value);
 
-                var previousWorkpassTransactions = currentState.WorkpassResults.Where(w => w != null && w.ResultingTransactions != null).Select(r => new KeyValuePair<DateTime, List<AccountTransaction>>(r.Workpass.AccountDate.Date, r.ResultingTransactions.Where(t => !t.IsProject).ToList())).Index(k => k.Key, k => k.Value);
+                var previousWorkpassTransactions = currentState.WorkpassResults.Where(w => w != null && w.ResultingTransactions != null).Select(r => new KeyValuePair<DateTime, List<LanvoTo.Contracts.AccountTransaction>>(r.Workpass.AccountDate.Date, r.ResultingTransactions.Where(t => !t.IsProject).ToList())).Index(k => k.Key, k => k.Value);
                 for (int i = 0; i <= days.Days; i++)
                 {
                     if (this._attestedDays[day])
@@ -1605,7 +1605,7 @@ namespace LanvoTo.WebTime.Bocif
             QueryContext.Entities.Workpass.Delete(o => o.Id == workpass.Id.Value);
         }
 
-        public AttendanceStatus AttendanceStatus
+        public LanvoTo.Contracts.AttendanceStatus AttendanceStatus
         {
             get { return _attendanceStatus; }
         }
@@ -1870,7 +1870,7 @@ namespace LanvoTo.WebTime.Bocif
         private Dictionary<DateTime, bool> _attestedDays = null;
         private Dictionary<DateTime, DateTime> _intersectingDays = null;
 
-        private AttendanceStatus _attendanceStatus;
+        private LanvoTo.Contracts.AttendanceStatus _attendanceStatus;
         private bool _isRemoveLookaHeadActive;
         private OrganizationLicensing _licence;
         private DateTime _contractStart;

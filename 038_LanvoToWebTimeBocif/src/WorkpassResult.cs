@@ -51,9 +51,9 @@ namespace LanvoTo.WebTime.Bocif
 			// Replaces null transaction lists on both this and the updated object with empty
 			// lists, so this check mutates its inputs.
 			if (this.ResultingTransactions == null)
-				this.ResultingTransactions = new List<AccountTransaction>();
+				this.ResultingTransactions = new List<LanvoTo.Contracts.AccountTransaction>();
 			if (updated.ResultingTransactions == null)
-				updated.ResultingTransactions = new List<AccountTransaction>();
+				updated.ResultingTransactions = new List<LanvoTo.Contracts.AccountTransaction>();
 			return 
 				WorkpassKeyComparer.MergeInstance.Equals(this.Workpass,updated.Workpass) &&
 				Equals(Registrations, updated.Registrations) &&
@@ -84,8 +84,8 @@ namespace LanvoTo.WebTime.Bocif
 			if (a == null && b == null)return true;			
 			if (a == null) return false;
 			if (b == null) return false;
-			if (a is Registration && b is Registration) return Equals((Registration)a, (Registration)b);
-			if (a is AccountTransaction && b is AccountTransaction) return Equals((AccountTransaction)a, (AccountTransaction)b);
+			if (a is LanvoTo.Contracts.Registration && b is LanvoTo.Contracts.Registration) return Equals((LanvoTo.Contracts.Registration)a, (LanvoTo.Contracts.Registration)b);
+			if (a is LanvoTo.Contracts.AccountTransaction && b is LanvoTo.Contracts.AccountTransaction) return Equals((LanvoTo.Contracts.AccountTransaction)a, (LanvoTo.Contracts.AccountTransaction)b);
 			if (a is ResultingInterval && b is ResultingInterval) return Equals((ResultingInterval)a, (ResultingInterval)b);
 			return a.Equals(b);
 		}
@@ -93,7 +93,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// <summary>
 		/// Only the id and assumed direction matter; time and recorded direction are ignored.
 		/// </summary>
-		public static bool Equals(Registration a, Registration b)
+		public static bool Equals(LanvoTo.Contracts.Registration a, LanvoTo.Contracts.Registration b)
 		{
 			return a.RegistrationId == b.RegistrationId
 			  && a.AssumedDirection == b.AssumedDirection;				
@@ -103,7 +103,7 @@ namespace LanvoTo.WebTime.Bocif
 	    /// Matches on account, calendar day and either an equal time amount or an equal unit
 	    /// amount; two transactions with both amounts null never compare equal.
 	    /// </summary>
-	    public static bool Equals(AccountTransaction a, AccountTransaction b)
+	    public static bool Equals(LanvoTo.Contracts.AccountTransaction a, LanvoTo.Contracts.AccountTransaction b)
 	    {
 	        return a.AccountId == b.AccountId
 	               && a.Time.Date == b.Time.Date
@@ -152,8 +152,8 @@ namespace LanvoTo.WebTime.Bocif
 		private static int GetHashCode(object obj)
 		{
 			if (obj == null) return 0;
-			if (obj is Registration) return GetHashCode((Registration)obj);
-			if (obj is AccountTransaction) return GetHashCode((AccountTransaction)obj);
+			if (obj is LanvoTo.Contracts.Registration) return GetHashCode((LanvoTo.Contracts.Registration)obj);
+			if (obj is LanvoTo.Contracts.AccountTransaction) return GetHashCode((LanvoTo.Contracts.AccountTransaction)obj);
 			if (obj is ResultingInterval) return GetHashCode((ResultingInterval)obj);
 			return obj.GetHashCode();
 		}
@@ -172,12 +172,12 @@ namespace LanvoTo.WebTime.Bocif
 		}
 
 
-		private static int GetHashCode(Registration registration)
+		private static int GetHashCode(LanvoTo.Contracts.Registration registration)
 		{
 			return registration.RegistrationId ^ (int)registration.AssumedDirection;				
 		}
 
-		private static int GetHashCode(AccountTransaction transaction)
+		private static int GetHashCode(LanvoTo.Contracts.AccountTransaction transaction)
 		{
 			// Only the time amount is hashed when present, and the unit hash is XORed with 1 so it
 			// differs from a time hash of the same value; the date is not hashed, which is
@@ -197,12 +197,12 @@ namespace LanvoTo.WebTime.Bocif
 			sb.AppendFormat("WP: {0}, rm={1}, status={2}, invalid={3}, text={4}\r\n", Workpass.AccountDate, Workpass.ResourceMembershipId, Workpass.Status, Workpass.IsInvalid, Workpass.ErrorText);
 
 			if (Registrations != null && Registrations.Count > 0) {
-				foreach (Registration registration in Registrations)
+				foreach (LanvoTo.Contracts.Registration registration in Registrations)
 					sb.AppendFormat("  R: {0}, direction={1}, assumedDirection={2}\r\n", registration.RegistrationId, registration.Direction, registration.AssumedDirection);
 			}
 
 			if (ManualTransactions != null && ManualTransactions.Count > 0) {
-				foreach (AccountTransaction tf in ManualTransactions) {
+				foreach (LanvoTo.Contracts.AccountTransaction tf in ManualTransactions) {
 					sb.AppendFormat("  MT: {0}, account={1}, amount=[{2}/{3}]\r\n", tf.Time, tf.AccountId, tf.TimeAmount ?? TimeSpan.Zero, tf.UnitAmount ?? 0);
 				}
 			}
@@ -231,28 +231,28 @@ namespace LanvoTo.WebTime.Bocif
 
 		public WorkpassKey Workpass { get; set; }
 
-		public List<Registration> Registrations { get; set; }		
+		public List<LanvoTo.Contracts.Registration> Registrations { get; set; }		
 
-		public List<AccountTransaction> ManualTransactions { get; set; }
+		public List<LanvoTo.Contracts.AccountTransaction> ManualTransactions { get; set; }
 
 		public List<ResultingInterval> ResultingIntervals { get; set; }
 
-		public List<AccountTransaction> ResultingTransactions { get; set; }
+		public List<LanvoTo.Contracts.AccountTransaction> ResultingTransactions { get; set; }
 
-		public List<ActivityProgress> ActivityProgress { get; set; }
+		public List<LanvoTo.Contracts.ActivityProgress> ActivityProgress { get; set; }
 	}
 
 	/// <summary>
 	/// Same rule as WorkpassResult's transaction comparison but without the date, so transactions
 	/// on different days can match.
 	/// </summary>
-	public class WorkpassResultTransactionComparer:IEqualityComparer<AccountTransaction> {
-		public bool Equals(AccountTransaction a, AccountTransaction b) {			
+	public class WorkpassResultTransactionComparer:IEqualityComparer<LanvoTo.Contracts.AccountTransaction> {
+		public bool Equals(LanvoTo.Contracts.AccountTransaction a, LanvoTo.Contracts.AccountTransaction b) {			
 			return a.AccountId == b.AccountId
 				&& ((a.TimeAmount != null && b.TimeAmount != null && a.TimeAmount.Value == b.TimeAmount.Value)
 				|| (a.UnitAmount != null && b.UnitAmount != null && a.UnitAmount.Value == b.UnitAmount.Value));
 		}
-		public int GetHashCode(AccountTransaction transaction) {
+		public int GetHashCode(LanvoTo.Contracts.AccountTransaction transaction) {
 			return (transaction.TimeAmount != null ? transaction.TimeAmount.Value.GetHashCode() : transaction.UnitAmount != null ? transaction.UnitAmount.Value.GetHashCode() ^ 1 : 0) ^ transaction.AccountId.GetHashCode();
 		}		
 	}

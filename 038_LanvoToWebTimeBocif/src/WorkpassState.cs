@@ -14,10 +14,10 @@ namespace LanvoTo.WebTime.Bocif
     /// </summary>
     public class WorkpassState
     {
-        private readonly ListDictionary<long, Registration> registrationIndex;
-        private readonly ListDictionary<long, AccountTransaction> manualTransactionIndex;
+        private readonly ListDictionary<long, LanvoTo.Contracts.Registration> registrationIndex;
+        private readonly ListDictionary<long, LanvoTo.Contracts.AccountTransaction> manualTransactionIndex;
         private readonly ListDictionary<int, ResultingInterval> resultingIntervalIndex;
-        private readonly ListDictionary<int, AccountTransaction> accountTransactionIndex;
+        private readonly ListDictionary<int, LanvoTo.Contracts.AccountTransaction> accountTransactionIndex;
 
         private readonly IEnumerable<Workpass> workpasses;
 
@@ -25,8 +25,8 @@ namespace LanvoTo.WebTime.Bocif
 
         public WorkpassState(
             int employmentId,
-            List<Registration> registrations,
-            List<AccountTransaction> manualTransactions, 
+            List<LanvoTo.Contracts.Registration> registrations,
+            List<LanvoTo.Contracts.AccountTransaction> manualTransactions, 
             ViewPeriod period,
             ViewPeriod periodDays, 
             bool isReduceLookAhead, 
@@ -99,7 +99,7 @@ namespace LanvoTo.WebTime.Bocif
                     typeFactory: d =>
                     {
                         int workpassId = (int) d[0];
-                        AccountTransaction accountTransaction = new AccountTransaction
+                        LanvoTo.Contracts.AccountTransaction accountTransaction = new LanvoTo.Contracts.AccountTransaction
                         {
                             AccountId = (int) d[1]
                             , Time = (DateTime) d[2]
@@ -112,7 +112,7 @@ namespace LanvoTo.WebTime.Bocif
                             , ActivityId = (int?) d[5]
                         };
 
-                        return new KeyValuePair<int, AccountTransaction>(workpassId, accountTransaction);
+                        return new KeyValuePair<int, LanvoTo.Contracts.AccountTransaction>(workpassId, accountTransaction);
 
                     })
                 .Index(a => a.Key, a => a.Value);
@@ -168,11 +168,11 @@ namespace LanvoTo.WebTime.Bocif
         /// Same unit rule as the projection in the constructor, but it reads the shift's navigation
         /// property and sets no ActivityId.
         /// </summary>
-        private List<AccountTransaction> GetAccountTransactions(Workpass workpass)
+        private List<LanvoTo.Contracts.AccountTransaction> GetAccountTransactions(Workpass workpass)
         {
             return workpass
                 .AccountLedgerByWorkPass
-                .Select(l => new AccountTransaction
+                .Select(l => new LanvoTo.Contracts.AccountTransaction
                 {
                     AccountId = l.AccountId.Value
                     , Time = l.TransactionTime
