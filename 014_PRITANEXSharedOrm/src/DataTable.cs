@@ -47,6 +47,12 @@ namespace PRITANEX.Shared.Orm
 			return Load(values, null, predicate, sort, count, groups, typeFactory, true); 
 		}
 
+		public IEnumerable<TResult> Load<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> sort,
+			EntityValues<O> groups, TypeFactory<TResult> typeFactory)
+		{
+			return Load(values, null, predicate, sort, null, groups, typeFactory, true);
+		}
+
         public IEnumerable<TResult> LoadForUpdate<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> sort, 
             int? count, EntityValues<O> groups, TypeFactory<TResult> typeFactory)
         {
@@ -107,15 +113,15 @@ namespace PRITANEX.Shared.Orm
 			return LoadById(id, throwOnError, null);
 		}
 
-		public T LoadById(int id, bool throwOnError, Include<O> including)
+		public T LoadById(int id, bool throwOnError, Include<O> include)
 		{
             IEnumerable<T> result;
-            if (including == null) {
+            if (include == null) {
                 // The plain path caps the query at one row. The including path cannot use a row
                 // cap, because one root may span several rows.
                 result = LoadInternal(o => o.Id == id, null, null, 1, null, null);
             } else {
-                result = LoadInternalIncluding(o => o.Id == id, null, null, null, including, null);
+                result = LoadInternalIncluding(o => o.Id == id, null, null, null, include, null);
             }
 			foreach (var instance in result)
 				return instance;
@@ -178,9 +184,9 @@ namespace PRITANEX.Shared.Orm
             return LoadInternal(predicate, null, null, null, null, null);
         }
 
-		public IEnumerable<T> LoadExcluding(Predicate<O> predicate, Exclude<O> excluding)
+		public IEnumerable<T> LoadExcluding(Predicate<O> predicate, Exclude<O> exclude)
 		{
-			return LoadInternal(predicate, null, null, null, null, excluding);
+			return LoadInternal(predicate, null, null, null, null, exclude);
 		}
 
         public IEnumerable<T> Load(Predicate<O> predicate, Sort<O> sort)
@@ -208,9 +214,9 @@ namespace PRITANEX.Shared.Orm
 			return LoadInternal(predicate, TableLock.Update | TableLock.RowLock, sort, null, null, null);
 		}
 
-        public IEnumerable<T> LoadForUpdate(Predicate<O> predicate, Include<O> including)
+        public IEnumerable<T> LoadForUpdate(Predicate<O> predicate, Include<O> include)
         {
-            return LoadInternalIncluding(predicate, TableLock.Update, null, null, including, null);
+            return LoadInternalIncluding(predicate, TableLock.Update, null, null, include, null);
         }
 
 		public IEnumerable<T> Load(string commandText)
@@ -219,7 +225,7 @@ namespace PRITANEX.Shared.Orm
 		}
 
         private IEnumerable<T> LoadInternal(Predicate<O> predicate, TableLock? tableLock, Sort<O> sort, int? count, 
-            ValueOperandCollection groups, Exclude<O> excluding, string commandText = null)
+            ValueOperandCollection groups, Exclude<O> exclude, string commandText = null)
         {
             O o = this.operands;
             if (tableLock.HasValue) {
@@ -228,8 +234,8 @@ namespace PRITANEX.Shared.Orm
             }
 
             ValueOperandCollection query = o.GetValueOperands();
-			if (excluding != null) {
-	            var excludeMap = excluding(o);
+			if (exclude != null) {
+	            var excludeMap = exclude(o);
 	            var projection = new ValueOperandCollection(query.Count);
 	            // Excluded columns are replaced by a null placeholder rather than removed. Column
 	            // positions then still line up with the property indexes SetData uses.
@@ -265,42 +271,42 @@ namespace PRITANEX.Shared.Orm
 			}
 		}
 
-        public IEnumerable<T> Load(Predicate<O> predicate, Include<O> including)
+        public IEnumerable<T> Load(Predicate<O> predicate, Include<O> include)
         {
-            return Load(predicate, null, null, null, including, null);
+            return Load(predicate, null, null, null, include, null);
         }
 
-        public IEnumerable<T> Load(Predicate<O> predicate, Sort<O> sort, Include<O> including)
+        public IEnumerable<T> Load(Predicate<O> predicate, Sort<O> sort, Include<O> include)
         {
-            return Load(predicate, null, sort, null, including, null);
+            return Load(predicate, null, sort, null, include, null);
         }
 
-        public IEnumerable<T> LoadForUpdate(Predicate<O> predicate, Sort<O> sort, Include<O> including)
+        public IEnumerable<T> LoadForUpdate(Predicate<O> predicate, Sort<O> sort, Include<O> include)
         {
-            return Load(predicate, TableLock.Update, sort, null, including, null);
+            return Load(predicate, TableLock.Update, sort, null, include, null);
         }
 
-        public IEnumerable<T> Load(Predicate<O> predicate, Sort<O> sort, int? count, Include<O> including)
+        public IEnumerable<T> Load(Predicate<O> predicate, Sort<O> sort, int? count, Include<O> include)
         {
-            return Load(predicate, null, sort, count, including, null);
+            return Load(predicate, null, sort, count, include, null);
         }
 
-		public IEnumerable<T> Load(Predicate<O> predicate, Sort<O> sort, int? count, Include<O> including, Exclude<O> excluding)
+		public IEnumerable<T> Load(Predicate<O> predicate, Sort<O> sort, int? count, Include<O> include, Exclude<O> exclude)
         {
-            return Load(predicate, null, sort, count, including, excluding);
+            return Load(predicate, null, sort, count, include, exclude);
         }
 
         public IEnumerable<T> Load(Predicate<O> predicate, TableLock? tableLock, Sort<O> sort, 
-			int? count, Include<O> including, Exclude<O> excluding)
+			int? count, Include<O> include, Exclude<O> exclude)
         {
-            if (including != null)
-                return LoadInternalIncluding(predicate, tableLock, sort, count, including, excluding);
+            if (include != null)
+                return LoadInternalIncluding(predicate, tableLock, sort, count, include, exclude);
 
-			return LoadInternal(predicate, tableLock, sort, count, null, excluding, null);
+			return LoadInternal(predicate, tableLock, sort, count, null, exclude, null);
         }
 
 		public IEnumerable<T> LoadInternalIncluding(Predicate<O> predicate, TableLock? tableLock, Sort<O> sort, 
-            int? count, Include<O> including, Exclude<O> excluding)
+            int? count, Include<O> include, Exclude<O> exclude)
         {
             O o = this.operands;
             if (tableLock.HasValue) {
@@ -310,9 +316,9 @@ namespace PRITANEX.Shared.Orm
 
             Dictionary<ValueOperand, object> excludeMap = null;
 
-	        if (excluding != null) {
+	        if (exclude != null) {
                 excludeMap = new Dictionary<ValueOperand, object>();
-		        foreach (var valueOperand in excluding(o))
+		        foreach (var valueOperand in exclude(o))
 			        excludeMap[valueOperand] = null;
             }
 
@@ -329,7 +335,7 @@ namespace PRITANEX.Shared.Orm
             var includeContext = new IncludeContext();
 		    includeContext.Operands = o;
 
-            var childContexts = including(o);
+            var childContexts = include(o);
             var contextChilds = new IncludeContext[childContexts.Count];
             for (int i = 0; i < childContexts.Count; ++i) {
                 contextChilds[i] = new IncludeContext();
@@ -633,11 +639,11 @@ namespace PRITANEX.Shared.Orm
             return container;            
         }
 
-        public T New(Include<O> including)
+        public T New(Include<O> include)
         {
             T entity = New();
 
-            foreach (var localOperator in including(operands)) {
+            foreach (var localOperator in include(operands)) {
                 var relation = localOperator.GetRelation();
                 // Only includes that carry a relation get a collection. Other operands are
                 // ignored.

@@ -209,6 +209,19 @@ namespace PRITANEX.Shared.Orm
 			if (object.ReferenceEquals(left, null)) return right;
 			return new BinaryOperator(BinaryOperatorType.And, left, right);
 		}
+
+		/// <summary>
+		/// Neither true nor false, so a &amp;&amp; b and a || b build the same condition as a &amp; b and a | b.
+		/// </summary>
+		public static bool operator true(Operator op)
+		{
+			return false;
+		}
+
+		public static bool operator false(Operator op)
+		{
+			return false;
+		}
 	}
 
 
