@@ -296,6 +296,49 @@ namespace PRITANEX.Shared.Orm
             return Load(predicate, null, sort, count, include, exclude);
         }
 
+		// The forms the business layer (038) calls: positional lock and sort, named include/exclude, and value
+		// loads with named ordering/take/withValues/factory; each passes on to the full load.
+		public IEnumerable<T> Load(Predicate<O> predicate, TableLock? tableLock, Sort<O> sort)
+		{
+			return Load(predicate, tableLock, sort, null, null, null);
+		}
+
+		public IEnumerable<T> Load(Predicate<O> predicate, Sort<O> sort, int? count)
+		{
+			return Load(predicate, null, sort, count, null, null);
+		}
+
+		public IEnumerable<T> Load(Predicate<O> predicate, TableLock? tableLock, Sort<O> sort, int? count, Include<O> include)
+		{
+			return Load(predicate, tableLock, sort, count, include, null);
+		}
+
+		public IEnumerable<T> Load(Predicate<O> predicate, Include<O> include, Exclude<O> exclude)
+		{
+			return Load(predicate, null, null, null, include, exclude);
+		}
+
+		public IEnumerable<T> Load(Sort<O> sort, Include<O> include)
+		{
+			return Load(null, null, sort, null, include, null);
+		}
+
+		public IEnumerable<T> Load(Include<O> includes, Sort<O> sort)
+		{
+			return Load(null, null, sort, null, includes, null);
+		}
+
+		public IEnumerable<TResult> Load<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> ordering = null, int? take = null,
+			EntityValues<O> withValues = null, TypeFactory<TResult> factory = null)
+		{
+			return Load(values, null, predicate, ordering, take, withValues, factory, true);
+		}
+
+		public IEnumerable<TResult> Load<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> sort, TypeFactory<TResult> typeFactory)
+		{
+			return Load(values, null, predicate, sort, null, null, typeFactory, true);
+		}
+
         public IEnumerable<T> Load(Predicate<O> predicate, TableLock? tableLock, Sort<O> sort, 
 			int? count, Include<O> include, Exclude<O> exclude)
         {

@@ -21,7 +21,7 @@ namespace LanvoTo.WebTime.Bocif
 			TableLock? tableLock = null;
 			// Without the queue right the handler returns an empty query rather than throwing, so
 			// callers see no entries instead of an error.
-			if (!Authorization.TryAssertGlobalRight(RightsAttribute.Rights.Kalkylkön))
+			if (!Authorization.TryAssertGlobalRight(Rights.Kalkylkön))
 			{
 				return EmptyQuery;
 			}

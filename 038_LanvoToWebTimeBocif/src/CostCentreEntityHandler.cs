@@ -34,7 +34,7 @@ namespace LanvoTo.WebTime.Bocif
 
 		protected override LanvoTo.Entities.CostCentre CreateEntity(CostCentre resource)
 		{
-			Authorization.AssertGlobalRight(RightsAttribute.Rights.SkapaKostnadsställe);
+			Authorization.AssertGlobalRight(Rights.SkapaKostnadsställe);
 			LanvoTo.Entities.CostCentre entity = QueryContext.Entities.CostCentre.New();
 			// The entity is created before the name check, so a missing name throws after New has
 			// been called.
@@ -69,7 +69,7 @@ namespace LanvoTo.WebTime.Bocif
 			// effective change succeeds without it.
 			if (entity.IsDirty())
 			{
-				Authorization.AssertGlobalRight(RightsAttribute.Rights.AndraKostnadsställe);
+				Authorization.AssertGlobalRight(Rights.AndraKostnadsställe);
 			}
 
 			entity.Save();
@@ -79,7 +79,7 @@ namespace LanvoTo.WebTime.Bocif
 
 		protected override void DeleteEntity(CostCentre resourceToDelete, LanvoTo.Entities.CostCentre entityToDelete)
 		{
-			Authorization.AssertGlobalRight(RightsAttribute.Rights.RaderaKostnadsställe);
+			Authorization.AssertGlobalRight(Rights.RaderaKostnadsställe);
 
 			// The id is captured before Delete so the deletion notice can still carry it.
 			Filter.Id.Set(entityToDelete.Id);
@@ -92,7 +92,7 @@ namespace LanvoTo.WebTime.Bocif
 
 		public override EntityQuery GetQuery()
 		{
-			if (!Authorization.TryAssertGlobalRight(RightsAttribute.Rights.SeKostnadsställen)) return EmptyQuery;
+			if (!Authorization.TryAssertGlobalRight(Rights.SeKostnadsställen)) return EmptyQuery;
 			return new CostCentreQuery() { Query = QueryContext.Entities.CostCentre.Load() };
 		}
 

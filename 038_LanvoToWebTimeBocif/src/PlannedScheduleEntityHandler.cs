@@ -141,7 +141,7 @@ namespace LanvoTo.WebTime.Bocif
 				// If it is a global schedule, assert that we have right to modify that.
 				if (isShared)
 				{
-					Authorization.AssertGlobalRight(Entities.Right.CreateSharedSchedule);
+					Authorization.AssertGlobalRight(Right.CreateSharedSchedule);
 				}
 				if (isShared && string.IsNullOrEmpty(schedule.Name))
 					throw ValueMissingException.ForResource<PlannedSchedule>("Name");
@@ -199,7 +199,7 @@ namespace LanvoTo.WebTime.Bocif
 				if (entity.IsShared)
 				{
 					// Assert the update-right for global schedules.
-					Authorization.AssertGlobalRight(Entities.Right.UpdateGlobalSchedule);
+					Authorization.AssertGlobalRight(Right.UpdateGlobalSchedule);
 				}
 				else if (!createNew && Filter.IndividualScheduleType != null)
 				{
@@ -207,14 +207,14 @@ namespace LanvoTo.WebTime.Bocif
 					{
 						if (Filter.IndividualScheduleType.Value == IndividualScheduleType.Absence)
 							Authorization.AssertEmploymentRight(ResourceContext.EmploymentId.Value,
-							Entities.Right.UpdateEmploymentAbsenceSchedule);
+							Right.UpdateEmploymentAbsenceSchedule);
 					}
 					else if (ResourceContext.ResourceMembershipId != null)
 					{
 						if (Filter.IndividualScheduleType.Value == IndividualScheduleType.Regular)
-							Authorization.AssertResourceMembershipRight(ResourceContext.ResourceMembershipId.Value, Entities.Right.UpdateRegularIndividualSchedule);
+							Authorization.AssertResourceMembershipRight(ResourceContext.ResourceMembershipId.Value, Right.UpdateRegularIndividualSchedule);
 						else if (Filter.IndividualScheduleType.Value == IndividualScheduleType.Supplemental)
-							Authorization.AssertResourceMembershipRight(ResourceContext.ResourceMembershipId.Value, Entities.Right.UpdateSupplementalIndividualSchedule);
+							Authorization.AssertResourceMembershipRight(ResourceContext.ResourceMembershipId.Value, Right.UpdateSupplementalIndividualSchedule);
 					}
 				}
 				if (entity.ScheduleModel == ScheduleModel.Individual)
@@ -370,7 +370,7 @@ namespace LanvoTo.WebTime.Bocif
 			// or if it is a individual schedule.
 			if(scheduleEntity.IsShared)
 			{
-				Authorization.AssertGlobalRight(Entities.Right.DeleteGlobalSchedule);
+				Authorization.AssertGlobalRight(Right.DeleteGlobalSchedule);
 			}
 			
 			int scheduleId = scheduleEntity.Id.Value;
@@ -537,7 +537,7 @@ namespace LanvoTo.WebTime.Bocif
 				else if (ResourceContext.OrganizationalUnitId != null)
 				{
 					if (!Authorization.TryAssertOrganizationalUnitRight(
-							ResourceContext.OrganizationalUnitId.Value, Entities.Right.GetOrganizationUnitSchedules))
+							ResourceContext.OrganizationalUnitId.Value, Right.GetOrganizationUnitSchedules))
 					{
 						return EmptyQuery;
 					}
@@ -568,7 +568,7 @@ namespace LanvoTo.WebTime.Bocif
 				}
 				else if (ResourceContext.PlannedScheduleId != null)
 				{
-					if (!Authorization.TryAssertGlobalRight(Entities.Right.GetGlobalSchedules))
+					if (!Authorization.TryAssertGlobalRight(Right.GetGlobalSchedules))
 					{
 						return EmptyQuery;
 					}
@@ -577,7 +577,7 @@ namespace LanvoTo.WebTime.Bocif
 				}
 				else
 				{
-					if (!Authorization.TryAssertGlobalRight(Entities.Right.GetGlobalSchedules))
+					if (!Authorization.TryAssertGlobalRight(Right.GetGlobalSchedules))
 					{
 						return EmptyQuery;
 					}
@@ -749,7 +749,7 @@ namespace LanvoTo.WebTime.Bocif
 						s => s.ScheduleExternalIdBySchedule,
 						e => e.ExternalId,
 						k => k.ExternalSystem.Name,
-						Authorization.TryAssertGlobalRight(Entities.Right.GetExternalIdentifiers)
+						Authorization.TryAssertGlobalRight(Right.GetExternalIdentifiers)
 					);
 
 				result.IsSharedSpecified = true;

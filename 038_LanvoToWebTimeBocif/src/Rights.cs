@@ -6,7 +6,7 @@ using System.Text;
 
 namespace LanvoTo.WebTime.Bocif
 {
-    public struct Rights
+    public partial struct Rights
     {
         public static Rights Create<T>(IEnumerable<T> list, Func<T, bool> predicate, Func<T, int?> attribute)
         {

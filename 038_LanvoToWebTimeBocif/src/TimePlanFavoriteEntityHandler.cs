@@ -36,7 +36,7 @@ namespace LanvoTo.WebTime.Bocif
 			}
 			else
 			{
-				query.Query = QueryContext.Entities.TimePlanFavorite.Load(searchPredicate: null, include: timePlanInfo);
+				query.Query = QueryContext.Entities.TimePlanFavorite.Load(predicate: null, include: timePlanInfo);
 			}
 
 			// Either lookup query may be null when the view does not request that resource, so
