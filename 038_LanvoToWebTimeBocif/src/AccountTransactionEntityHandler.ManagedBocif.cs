@@ -251,7 +251,7 @@ namespace LanvoTo.WebTime.Bocif
         public override EntityQuery GetQuery()
         {
             var accountQuery = new AccountTransactionEntityQuery();
-            Predicate<AccountLedger.Operands> predicate = null;
+            PRITANEX.Shared.Orm.Predicate<AccountLedger.Operands> predicate = null;
             var transactionValues = new EntityValues<AccountLedger.Operands>(g => g.AccountId | g.ResourceMembershipId);
             if (ResourceContext.ResourceMembershipId != null)
             {

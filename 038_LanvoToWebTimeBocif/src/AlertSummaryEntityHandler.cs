@@ -15,6 +15,8 @@ using LanvoTo.Component.Reports;
 using LanvoTo.Transformations;
 using WorkpassStatus = LanvoTo.Entities.WorkpassStatus;
 
+using ViolationLevel = LanvoTo.Entities.ViolationLevel;
+
 namespace LanvoTo.WebTime.Bocif
 {
 	/// <summary>

@@ -23,7 +23,7 @@ namespace LanvoTo.WebTime.Bocif {
 
             var entityQuery = new AttendanceStatusEntityQuery();
             var period = new ViewPeriod(now, now);
-            Predicate<PlannedIntervalPeriod.Operands> predicate = null;
+            PRITANEX.Shared.Orm.Predicate<PlannedIntervalPeriod.Operands> predicate = null;
 
             // The branches are checked from narrowest to widest scope, and the first scope set in
             // ResourceContext is the one used.

@@ -268,7 +268,7 @@ namespace LanvoTo.WebTime.Bocif
             else if (ResourceContext.OrganizationalUnitId.HasValue)
                 query.Query = QueryContext.Entities.EmployeeGroup.Load(o => o.Oid_OUId == ResourceContext.OrganizationalUnitId.Value, include);
             else
-                query.Query = QueryContext.Entities.EmployeeGroup.Load((Predicate<EmployeeGroupEntity.Operands>)null, include);
+                query.Query = QueryContext.Entities.EmployeeGroup.Load((PRITANEX.Shared.Orm.Predicate<EmployeeGroupEntity.Operands>)null, include);
 
             return query;
         }

@@ -12,7 +12,7 @@ namespace LanvoTo.WebTime.Bocif
         /// The first call per type creates and preloads the handler under a global lock, so callers
         /// wait while another type loads.
         /// </summary>
-        public static T Get<T>(bool withLock) where T : IEnumEntityHandler, new()
+        public static T Get<T>(bool withLock = false) where T : IEnumEntityHandler, new()
         {
             T retval;
 

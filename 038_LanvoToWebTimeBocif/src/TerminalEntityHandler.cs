@@ -258,7 +258,7 @@ namespace LanvoTo.WebTime.Bocif
             else if (ResourceContext.OrganizationalUnitId.HasValue)
                 q.Query = QueryContext.Entities.Terminal.Load(o => o.Oid_OUId == ResourceContext.OrganizationalUnitId.Value, include);
             else
-                q.Query = QueryContext.Entities.Terminal.Load((Predicate<Terminal.Operands>) null, include);
+                q.Query = QueryContext.Entities.Terminal.Load((PRITANEX.Shared.Orm.Predicate<Terminal.Operands>) null, include);
             // A null query cannot be listed, so it fails early.
             if (q.Query == null)
                 throw new NotSupportedException();

@@ -26,7 +26,7 @@ namespace LanvoTo.WebTime.Bocif
 		public int CurrentEmployeeId { get; set; }
 
 		public List<AttestantInfo> Attestant { get; set; }
-		public List<AttestLedger> Attests { get; set; }
+		public List<LanvoTo.Entities.AttestLedger> Attests { get; set; }
 		public List<OUHistory> AttestPath { get; set; }
 
 		public bool NeedsRecalculation { get; set; }
@@ -206,7 +206,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// Removes the entry from the in-memory list before deleting it, so the recalculation check
 		/// sees the list without it.
 		/// </summary>
-		public void DeleteAttestLedgerEntry(AttestLedger attestEntry)
+		public void DeleteAttestLedgerEntry(LanvoTo.Entities.AttestLedger attestEntry)
 		{
 			Attests.Remove(attestEntry);
 			attestEntry.Delete();

@@ -472,7 +472,7 @@ namespace LanvoTo.WebTime.Bocif
 
         public class WorkdayIntervalAdministrationEntityQuery : EntityQuery
         {
-            public IEnumerable<AttestLedger> Query { get; set; }
+            public IEnumerable<LanvoTo.Entities.AttestLedger> Query { get; set; }
             public IEnumerable<WorkpassInfo> WorkpassQuery { get; set; }
             public IEnumerable<OUHistory> OrganizationalUnitQuery { get; set; }
 

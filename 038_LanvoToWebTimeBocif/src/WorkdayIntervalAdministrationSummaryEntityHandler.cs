@@ -122,7 +122,7 @@ namespace LanvoTo.WebTime.Bocif
 
 		public class WorkdayIntervalAdministrationSummaryEntityQuery : EntityHandler<WorkdayIntervalAdministrationSummaryEntity, WorkdayIntervalAdministrationSummary, ResourceFilter>.EntityQuery
 		{
-			public IEnumerable<AttestLedger> Query { get; set; }
+			public IEnumerable<LanvoTo.Entities.AttestLedger> Query { get; set; }
 			public IEnumerable<WorkpassInfo> WorkpassQuery { get; set; }
 			public IEnumerable<OUHistory> OrganizationalUnitQuery { get; set; }
 

@@ -15,6 +15,9 @@ using LanvoTo.Rule.Helpers;
 using LanvoTo.Bocif;
 using LanvoTo.Payroll;
 
+using WorkpassStatus = LanvoTo.Entities.WorkpassStatus;
+using RegistrationDirection = LanvoTo.Entities.RegistrationDirection;
+
 namespace LanvoTo.WebTime.Bocif
 {
 	public partial class WorkpassCalculator

@@ -6,6 +6,9 @@ using PRITANEX.Shared.Orm;
 using PRITANEX.Logger;
 using PRITANEX.Collections;
 
+using WorkpassStatus = LanvoTo.Entities.WorkpassStatus;
+using RegistrationDirection = LanvoTo.Entities.RegistrationDirection;
+
 namespace LanvoTo.WebTime.Bocif
 {
   public partial class WorkpassCalculator

@@ -18,6 +18,9 @@ using LanvoTo.Rule.Absence.Sick;
 using LanvoTo.Rule.WorkTimeReduction;
 using LanvoTo.Component.Reports;
 
+using WorkpassStatus = LanvoTo.Entities.WorkpassStatus;
+using RegistrationDirection = LanvoTo.Entities.RegistrationDirection;
+
 namespace LanvoTo.WebTime.Bocif
 {
   public partial class WorkpassCalculator

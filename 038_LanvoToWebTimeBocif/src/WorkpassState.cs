@@ -32,9 +32,9 @@ namespace LanvoTo.WebTime.Bocif
             bool isReduceLookAhead, 
             bool onCallWorkpasses)
         {
-            Predicate<Workpass.Operands> workpassFilter;
-            Predicate<ResultingIntervals.Operands> resultingIntervalFilter;
-            Predicate<AccountLedger.Operands> accountTransactionFilter;
+            PRITANEX.Shared.Orm.Predicate<Workpass.Operands> workpassFilter;
+            PRITANEX.Shared.Orm.Predicate<ResultingIntervals.Operands> resultingIntervalFilter;
+            PRITANEX.Shared.Orm.Predicate<AccountLedger.Operands> accountTransactionFilter;
 
             // Registrations without a shift are keyed under long.MaxValue, which no shift Id
             // matches, so they never appear in any result. A null list leaves the index null.

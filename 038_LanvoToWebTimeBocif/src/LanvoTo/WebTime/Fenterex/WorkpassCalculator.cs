@@ -20,6 +20,9 @@ using system = global::System;
 using QueryContext = LanvoTo.WebTime.Bocif.QueryContext;
 using PRITANEX.Shared.Orm;
 
+using WorkpassStatus = LanvoTo.Entities.WorkpassStatus;
+using RegistrationDirection = LanvoTo.Entities.RegistrationDirection;
+
 namespace LanvoTo.WebTime.Bocif
 {
     public partial class WorkpassCalculator
