@@ -169,7 +169,7 @@ namespace LanvoTo.WebTime.Bocif
 
         private bool HasAccount(LanvoTo.WebTime.Bocif.Activity activity)
         {
-            Account newAccount = QueryContext.Entities.Account.Load(o => o.Name == activity.Name).FirstOrNull();
+            LanvoTo.Entities.Account newAccount = QueryContext.Entities.Account.Load(o => o.Name == activity.Name).FirstOrNull();
 
             if (newAccount == null) return false;
             return true;
@@ -287,7 +287,7 @@ namespace LanvoTo.WebTime.Bocif
             }
 
             int projectAccountId = EnumCache.Get<StandardAccountTypeEnumHandler>(false).GetId(StandardAccountType.Project);
-            Account account = QueryContext.Entities.Account.Load(o => o.DefaultAccountTypeId == projectAccountId
+            LanvoTo.Entities.Account account = QueryContext.Entities.Account.Load(o => o.DefaultAccountTypeId == projectAccountId
                                                                       & o.Name == resourceToDelete.Name).FirstOrNull();
             if (account != null)
             {

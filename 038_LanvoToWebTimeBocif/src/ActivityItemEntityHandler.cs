@@ -110,7 +110,7 @@ namespace LanvoTo.WebTime.Bocif
 
                 // An account already holding the new name would clash with the rename, so the
                 // update stops before anything is changed.
-                Account result = QueryContext.Entities.Account.Load(o => o.Name == (string)resource.Name).FirstOrNull();
+                LanvoTo.Entities.Account result = QueryContext.Entities.Account.Load(o => o.Name == (string)resource.Name).FirstOrNull();
                 if (result != null)
                 {
                     throw new InvalidValueException("Det finns redan ett tidkonto med samma namn.");
@@ -122,7 +122,7 @@ namespace LanvoTo.WebTime.Bocif
                 // step.
                 try
                 {
-                    Account aa = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == (string)entity.Name);
+                    LanvoTo.Entities.Account aa = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == (string)entity.Name);
                     aa.Name = resource.Name;
                     isRenamed = aa.Save();
                     if (!isRenamed)
@@ -165,7 +165,7 @@ namespace LanvoTo.WebTime.Bocif
                    if (isRenamed)
                    {
                        //Rename current account back to original workAccount name.
-                       Account ao = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == (string)resource.Name);
+                       LanvoTo.Entities.Account ao = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == (string)resource.Name);
                        ao.Name = originalName;
                        var bSaved2 = ao.Save();
                        if (!bSaved2)
@@ -181,7 +181,7 @@ namespace LanvoTo.WebTime.Bocif
                if (isRenamed)
                {
                     //Rename current account back to original workAccount name.
-                    Account ao = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == (string)resource.Name);
+                    LanvoTo.Entities.Account ao = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == (string)resource.Name);
                     ao.Name = originalName;
                     var bSaved1 = ao.Save();
                     if (!bSaved1)

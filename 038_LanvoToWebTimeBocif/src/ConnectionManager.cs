@@ -323,11 +323,12 @@ namespace LanvoTo.WebTime.Bocif
             }
             finally
             {
-                // The response is always disposed, which completes the HTTP exchange, including
-                // error and empty replies.
+                // The response is always closed, which completes the HTTP exchange, including
+                // error and empty replies. Close, not IDisposable.Dispose: on Mono a Dispose after the
+                // output stream was closed writes a second, empty response onto the kept-alive connection.
                 if (ctx != null)
                 {
-                    ((IDisposable)ctx.Response).Dispose();
+                    ctx.Response.Close();
                 }
             }
         }

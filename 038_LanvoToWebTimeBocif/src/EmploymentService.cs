@@ -6,7 +6,7 @@ namespace LanvoTo.WebTime.Bocif
 
     public class EmploymentService : LanvoTo.Bocif.BocifService, IEmploymentService
     {
-        public static readonly string ServiceUri = "LanvoTo.example/Bocif/IEmploymentService";
+        public static readonly string ServiceUri = "LanvoTo.zalnebex.se/Bocif/IEmploymentService";
 
         public EmploymentService()
             : base(ServiceUri)

@@ -23,7 +23,7 @@ namespace LanvoTo.WebTime.Bocif
         /// <summary>
         /// Defines the URI where the service can be found
         /// </summary>
-        public static readonly string ServiceUri = "LanvoTo.example/Bocif/IOrganizationService";
+        public static readonly string ServiceUri = "LanvoTo.zalnebex.se/Bocif/IOrganizationService";
 
         protected override void OnStart()
         {

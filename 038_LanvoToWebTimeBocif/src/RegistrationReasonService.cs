@@ -15,7 +15,7 @@ namespace LanvoTo.WebTime.Bocif
 {
 	public class RegistrationReasonService : BocifService, IRegistrationReasonService
 	{
-		public static readonly string ServiceUri = "LanvoTo.service.example/Bocif/IRegistrationReasonService";
+		public static readonly string ServiceUri = "LanvoTo.zalnebex.se/Bocif/IRegistrationReasonService";
 
 		public RegistrationReasonService()
 			: base(ServiceUri)

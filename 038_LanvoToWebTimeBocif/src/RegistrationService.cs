@@ -14,7 +14,7 @@ namespace LanvoTo.WebTime.Bocif
     /// </summary>
     public class RegistrationService : BocifService, IRegistrationService
     {
-        public static readonly string ServiceUri = "LanvoTo.example/Bocif/IRegistrationService";
+        public static readonly string ServiceUri = "LanvoTo.zalnebex.se/Bocif/IRegistrationService";
 
         public RegistrationService()
             : base(RegistrationService.ServiceUri)

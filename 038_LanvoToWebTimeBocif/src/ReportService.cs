@@ -9,7 +9,7 @@ namespace LanvoTo.WebTime.Bocif
 {
     public class ReportService : BocifService, IReportService
     {
-        public static readonly string ServiceUri = "LanvoTo.example/Bocif/IReportService";
+        public static readonly string ServiceUri = "LanvoTo.zalnebex.se/Bocif/IReportService";
 
         public ReportService()
             : base(ReportService.ServiceUri)

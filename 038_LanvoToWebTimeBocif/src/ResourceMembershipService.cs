@@ -10,7 +10,7 @@ namespace LanvoTo.WebTime.Bocif
 {
     public class ResourceMembershipService : BocifService, IResourceMembershipService
     {
-        public static readonly string ServiceUri = "LanvoTo.example/Bocif/IResourceMembershipService";
+        public static readonly string ServiceUri = "LanvoTo.zalnebex.se/Bocif/IResourceMembershipService";
 
         public ResourceMembershipService()
             : base(ResourceMembershipService.ServiceUri)

@@ -10,7 +10,7 @@ namespace LanvoTo.WebTime.Bocif
 {
     public class RightsGroupService : BocifService, IRightsGroupService
     {
-        public static readonly string ServiceUri = "LanvoTo.example/Bocif/IRightsGroupService";
+        public static readonly string ServiceUri = "LanvoTo.zalnebex.se/Bocif/IRightsGroupService";
 
         public RightsGroupService()
             : base(RightsGroupService.ServiceUri)

@@ -10,7 +10,7 @@ namespace LanvoTo.WebTime.Bocif
 {
     public class SearchServce : LanvoTo.Bocif.BocifService, ISearchService
     {
-        public static readonly string ServiceUri = "services.example/Bocif/ISearchServce";
+        public static readonly string ServiceUri = "LanvoTo.zalnebex.se/Bocif/ISearchService";
 
         public SearchServce() : base(ServiceUri)
         {

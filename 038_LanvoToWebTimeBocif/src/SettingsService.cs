@@ -12,7 +12,7 @@ namespace LanvoTo.WebTime.Bocif
 {
     public class SettingsService : LanvoTo.Bocif.BocifService, ISettingsService
     {
-        public static readonly string ServiceUri = "services.example/Bocif/ISettingsService";
+        public static readonly string ServiceUri = "LanvoTo.zalnebex.se/Bocif/ISettingsService";
 
         public SettingsService() : base(ServiceUri)
         {
