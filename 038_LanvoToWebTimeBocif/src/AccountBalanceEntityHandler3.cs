@@ -119,7 +119,7 @@ namespace LanvoTo.WebTime.Bocif
         {
             public IEnumerable<AccountBalanceRow> BalanceQuery { get; set; }
             public IEnumerable<AccountBalanceRow> BalanceForwardQuery { get; set; }
-            public EntityHandler<Account, Account, NameIdResourceFilter>.EntityQuery AccountQuery { get; set; }
+            public EntityHandler<LanvoTo.Entities.Account, Account, NameIdResourceFilter>.EntityQuery AccountQuery { get; set; }
 
             protected override IEnumerable<KeyValuePair<AccountBalanceEntity, AccountBalance>> GetResultsInternal()
             {

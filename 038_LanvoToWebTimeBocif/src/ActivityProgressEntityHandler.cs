@@ -81,7 +81,7 @@ namespace LanvoTo.WebTime.Bocif
             var resourcememberShipId = progress.ResourceMembership != null ? progress.ResourceMembership.Id.ToInternalId() : null;
             if (!resourcememberShipId.HasValue)
             {
-                return QueryContext.ViewFilter.GetFilter<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>(LanvoTo.IComponent.Resource.ResourceMembership).Id;
+                return QueryContext.ViewFilter.GetFilter<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>(Resource.ResourceMembership).Id;
             }
 
             return resourcememberShipId;
@@ -311,7 +311,7 @@ namespace LanvoTo.WebTime.Bocif
             }
 
             // Falls back to the activity id of the second entry in the view filter chain.
-            return (int?)QueryContext.ViewFilter.GetFilterAt<Entities.Activity, Activity, IdentifierResourceFilter>(LanvoTo.IComponent.Resource.Activity, 1).Id;
+            return (int?)QueryContext.ViewFilter.GetFilterAt<Entities.Activity, Activity, IdentifierResourceFilter>(Resource.Activity, 1).Id;
         }
 
         private static Activity GetActivityById(int id, Activity activity)
@@ -675,7 +675,7 @@ namespace LanvoTo.WebTime.Bocif
             Resource.EventLog.LogEvent(String.Format("Projekt registering {0} skapad.", entity.From.ToString("yyyy-MM-dd HH:mm")), EventType.Create, resourceId: resourceId.Value.ToString());
 
             Notify.ResourceCreated(this, entity.Id.Value);
-            Notify.SubResourceUpdated<EmployeeOID, Employee, EmployeeIdentifierResourceFilter, LanvoTo.Entities.ProjectReporting, ActivityProgress, IdentifierResourceFilter>(LanvoTo.IComponent.Resource.Employee, entity.ResourceMembershipO.Oid_Employment.EmpId, this);
+            Notify.SubResourceUpdated<EmployeeOID, Employee, EmployeeIdentifierResourceFilter, LanvoTo.Entities.ProjectReporting, ActivityProgress, IdentifierResourceFilter>(Resource.Employee, entity.ResourceMembershipO.Oid_Employment.EmpId, this);
 
 
             var futurePa = QueryContext.Entities.ProjectReporting.Load(o => o.ResourceMembershipOId == entity.ResourceMembershipOId & o.TimeAmount == null & o.From > entity.From, new PRITANEX.Shared.Orm.Sort<ProjectReporting.Operands>(o => o.From.Ascending()), 1).FirstOrNull();
@@ -744,7 +744,7 @@ namespace LanvoTo.WebTime.Bocif
             if (entity.Save())
             {
                 Notify.ResourceCreated(this, entity.Id.Value);
-                Notify.SubResourceUpdated<EmployeeOID, Employee, EmployeeIdentifierResourceFilter, LanvoTo.Entities.ProjectReporting, ActivityProgress, IdentifierResourceFilter>(LanvoTo.IComponent.Resource.Employee, entity.ResourceMembershipO.Oid_Employment.EmpId, this);
+                Notify.SubResourceUpdated<EmployeeOID, Employee, EmployeeIdentifierResourceFilter, LanvoTo.Entities.ProjectReporting, ActivityProgress, IdentifierResourceFilter>(Resource.Employee, entity.ResourceMembershipO.Oid_Employment.EmpId, this);
 
                 var futurePa = QueryContext.Entities.ProjectReporting.Load(o => o.ResourceMembershipOId == entity.ResourceMembershipOId & o.TimeAmount == null & o.From > entity.From, new PRITANEX.Shared.Orm.Sort<ProjectReporting.Operands>(o => o.From.Ascending()), 1).FirstOrNull();
                 var periodEnd = futurePa == null ? (DateTime.Now < entity.From ? entity.From : DateTime.Now) : futurePa.From;
@@ -762,7 +762,7 @@ namespace LanvoTo.WebTime.Bocif
             // navigation is still loaded.
             var id = entityToDelete.Id.Value;
 
-            Notify.SubResourceUpdated<EmployeeOID, Employee, EmployeeIdentifierResourceFilter, LanvoTo.Entities.ProjectReporting, ActivityProgress, IdentifierResourceFilter>(LanvoTo.IComponent.Resource.Employee, entityToDelete.ResourceMembershipO.Oid_Employment.EmpId, this);
+            Notify.SubResourceUpdated<EmployeeOID, Employee, EmployeeIdentifierResourceFilter, LanvoTo.Entities.ProjectReporting, ActivityProgress, IdentifierResourceFilter>(Resource.Employee, entityToDelete.ResourceMembershipO.Oid_Employment.EmpId, this);
 
             entityToDelete.Delete();
 

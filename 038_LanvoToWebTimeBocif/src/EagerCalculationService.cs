@@ -15,8 +15,8 @@ namespace LanvoTo.WebTime.Bocif
     public class EagerCalculationService : BocifService
     {
 
-        private Type employmentType;
-        private Type workdayIntervalType;
+        private System.Type employmentType;
+        private System.Type workdayIntervalType;
         private Type settingsType;
         private SortedList<DateTime, object> expiryList;
         private Thread worker;

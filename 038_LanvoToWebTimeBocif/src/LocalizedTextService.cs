@@ -155,7 +155,7 @@ namespace LanvoTo.WebTime.Bocif
         private static object loaderLock = new object();
         private static LocalizedTextCache textCache;
 
-        public static string GetText(Texts text, params object[] terms)
+        public static string GetText(this Texts text, params object[] terms)
         {
             return Localization.TextCache.GetText(text.ToString(), terms);
         }

@@ -33,10 +33,10 @@ namespace LanvoTo.WebTime.Bocif
         {
             // The settings filter is registered and committed before it is read. First() throws if
             // no setting is returned.
-            QueryContext.ViewFilter.Current.AddNext<Settings, Settings, IdentifierResourceFilter>(Resource.Setting)
+            QueryContext.ViewFilter.Current.AddNext<LanvoTo.Entities.Settings, Settings, IdentifierResourceFilter>(Resource.Setting)
                                 .AddFromString("serversetting");
 
-            var settingQuery = QueryContext.ViewFilter.TryGetQuery<Settings, Settings, IdentifierResourceFilter>(Resource.Setting);
+            var settingQuery = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Settings, Settings, IdentifierResourceFilter>(Resource.Setting);
             QueryContext.Commit();
             _settings = settingQuery.GetResourcesOrNull().First();
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Diagnostics;
+using LanvoTo.Transformations;
 using PRITANEX.Shared;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Collections;
@@ -487,7 +488,7 @@ namespace LanvoTo.WebTime.Bocif
                 SetDescendingUnitFilter();
             }
 
-            query.SubsidiaryQuery = QueryContext.ViewFilter.TryGetQuery<Company, Subsidiary, NameIdResourceFilter>(Resource.Subsidiary);
+            query.SubsidiaryQuery = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Company, Subsidiary, NameIdResourceFilter>(Resource.Subsidiary);
             query.CostCentreQuery = QueryContext.ViewFilter.TryGetQuery<global::LanvoTo.Entities.CostCentre, CostCentre, NameIdResourceFilter>(Resource.CostCentre);
             query.ResourceQuery = QueryContext.ViewFilter.TryGetQuery<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>(Resource.ResourceMembership);
             query.AdministrationMembershipQuery = QueryContext.ViewFilter.TryGetQuery<OUAdministrationMembership, AdministrationMembership, ResourceFilter>(Resource.AdministrationMembership);
@@ -753,7 +754,7 @@ namespace LanvoTo.WebTime.Bocif
             { get; set; }
             public bool IsFullTreeQuery
             { get; set; }
-            public EntityHandler<Company, Subsidiary, NameIdResourceFilter>.EntityQuery SubsidiaryQuery
+            public EntityHandler<LanvoTo.Entities.Company, Subsidiary, NameIdResourceFilter>.EntityQuery SubsidiaryQuery
             { get; set; }
             public EntityHandler<global::LanvoTo.Entities.CostCentre, CostCentre, NameIdResourceFilter>.EntityQuery CostCentreQuery
             { get; set; }

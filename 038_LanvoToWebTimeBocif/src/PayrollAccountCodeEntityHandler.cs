@@ -52,7 +52,7 @@ namespace LanvoTo.WebTime.Bocif
         /// </summary>
         protected override LanvoTo.Entities.PayrollAccountCode CreateEntity(WebTime.Bocif.PayrollAccountCode resource)
         {
-            Utility.Authorization.AssertGlobalRight(Rights.PayrollSystemConfigRight);
+            Authorization.AssertGlobalRight(Rights.PayrollSystemConfigRight);
 
             var entity = QueryContext.Entities.PayrollAccountCode.New();
 
@@ -159,7 +159,7 @@ namespace LanvoTo.WebTime.Bocif
             // The write right is checked only when something changed, so a no-op update needs just
             // read access.
             if (entity.IsDirty())
-                Utility.Authorization.AssertGlobalRight(Rights.PayrollSystemConfigRight);
+                Authorization.AssertGlobalRight(Rights.PayrollSystemConfigRight);
             
             // Subscribers of the owning payroll system are notified only when the save reports a
             // change.
@@ -176,7 +176,7 @@ namespace LanvoTo.WebTime.Bocif
         /// </summary>
         protected override void DeleteEntity(WebTime.Bocif.PayrollAccountCode resourceToDelete, LanvoTo.Entities.PayrollAccountCode entityToDelete)
         {
-            Utility.Authorization.AssertGlobalRight(Rights.PayrollSystemConfigRight);
+            Authorization.AssertGlobalRight(Rights.PayrollSystemConfigRight);
 
             entityToDelete.Delete();
 
@@ -203,7 +203,7 @@ namespace LanvoTo.WebTime.Bocif
         /// </summary>
         public override EntityQuery GetQuery()
         {
-            if (!Utility.Authorization.TryAssertGlobalRight(Rights.PayrollSystemConfigRead))
+            if (!Authorization.TryAssertGlobalRight(Rights.PayrollSystemConfigRead))
                 return EmptyQuery;
 
             return new PayrollAccountCodeEntityQuery

@@ -15,7 +15,7 @@ namespace LanvoTo.WebTime.Bocif
         public override EntityQuery GetQuery()
         {
             // Missing read right yields an empty result rather than an error.
-            if (!Utility.Authorization.TryAssertGlobalRight(Rights.PayrollSystemConfigRead))
+            if (!Authorization.TryAssertGlobalRight(Rights.PayrollSystemConfigRead))
                 return EmptyQuery;
 
             return new PayrollSystemTypeEntityQuery();

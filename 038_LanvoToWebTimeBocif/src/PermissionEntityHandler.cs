@@ -216,7 +216,7 @@ namespace LanvoTo.WebTime.Bocif
             }
             else
             {
-                int? empGroupId = QueryContext.ViewFilter.GetFilter<EmployeeGroup, EmployeeGroup, IdentifierResourceFilter>(Resource.EmployeeGroup).Id;
+                int? empGroupId = QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.EmployeeGroup, EmployeeGroup, IdentifierResourceFilter>(Resource.EmployeeGroup).Id;
 
                 if (empGroupId.HasValue)
                 {
@@ -248,7 +248,7 @@ namespace LanvoTo.WebTime.Bocif
         public override EntityQuery GetQuery()
         {
             EmployeeIdentifierResourceFilter employeeFilter = (EmployeeIdentifierResourceFilter)QueryContext.ViewFilter.GetFilter<EmployeeOID, Employee, EmployeeIdentifierResourceFilter>(Resource.Employee);
-            IdentifierResourceFilter employeeGroupFilter = (IdentifierResourceFilter)QueryContext.ViewFilter.GetFilter<EmployeeGroup, EmployeeGroup, IdentifierResourceFilter>(Resource.EmployeeGroup);
+            IdentifierResourceFilter employeeGroupFilter = (IdentifierResourceFilter)QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.EmployeeGroup, EmployeeGroup, IdentifierResourceFilter>(Resource.EmployeeGroup);
             OrganizationalUnitResourceFilter ouFilter = (OrganizationalUnitResourceFilter)QueryContext.ViewFilter.GetFilter<OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit);
 
             PermissionEntityQuery query = new PermissionEntityQuery();
@@ -263,7 +263,7 @@ namespace LanvoTo.WebTime.Bocif
             }
 
 
-            if (QueryContext.ViewFilter.PreviousIs<EmployeeGroup, EmployeeGroup, IdentifierResourceFilter>(Resource.EmployeeGroup) && ouFilter.HasValue)
+            if (QueryContext.ViewFilter.PreviousIs<LanvoTo.Entities.EmployeeGroup, EmployeeGroup, IdentifierResourceFilter>(Resource.EmployeeGroup) && ouFilter.HasValue)
             {
 
                 if (!Authorization.TryAssertOrganizationalUnitRight(ouFilter.InternalId.Value, RightsAttribute.RightRoleRead))
@@ -291,7 +291,7 @@ namespace LanvoTo.WebTime.Bocif
                 query.EmployeeGroupQuery = QueryContext.Entities.EmpGroup2OURoleAssignment.Load(
                     o => o.Oid_EmpGroupId == employeeGroupFilter.Id.Value, grpRoleInlcude);
             }
-            else if (employeeFilter.HasValue && QueryContext.ViewFilter.PreviousIs<EmployeeGroup, EmployeeGroup, IdentifierResourceFilter>(Resource.EmployeeGroup))
+            else if (employeeFilter.HasValue && QueryContext.ViewFilter.PreviousIs<LanvoTo.Entities.EmployeeGroup, EmployeeGroup, IdentifierResourceFilter>(Resource.EmployeeGroup))
             {
                 if (!Authorization.TryAssertEmployeeRight(employeeFilter.InternalIdentifier.Value, RightsAttribute.RightRoleRead))
                 {
@@ -355,7 +355,7 @@ namespace LanvoTo.WebTime.Bocif
 
 
             query.EmployeeMemberQuery = QueryContext.ViewFilter.TryGetQuery<EmployeeOID, Employee, EmployeeIdentifierResourceFilter>(Resource.Employee);
-            query.EmployeeGroupMemberQuery = QueryContext.ViewFilter.TryGetQuery<EmployeeGroup, EmployeeGroup, IdentifierResourceFilter>(Resource.EmployeeGroup);
+            query.EmployeeGroupMemberQuery = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.EmployeeGroup, EmployeeGroup, IdentifierResourceFilter>(Resource.EmployeeGroup);
             query.OrganizationalUnitQuery = QueryContext.ViewFilter.TryGetQuery<OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit);
 
             return query;
@@ -379,7 +379,7 @@ namespace LanvoTo.WebTime.Bocif
                 set;
             }
 
-            public EntityHandler<EmployeeGroup, EmployeeGroup, IdentifierResourceFilter>.EntityQuery EmployeeGroupMemberQuery
+            public EntityHandler<LanvoTo.Entities.EmployeeGroup, EmployeeGroup, IdentifierResourceFilter>.EntityQuery EmployeeGroupMemberQuery
             {
                 get;
                 set;

@@ -49,9 +49,9 @@ namespace LanvoTo.WebTime.Bocif
         public ProjectEmployeeReport(string parameter)
             : base(parameter)
         {
-            QueryContext.ViewFilter.Current.AddNext<Settings, Settings, IdentifierResourceFilter>(Resource.Setting).AddFromString("serversetting");
+            QueryContext.ViewFilter.Current.AddNext<LanvoTo.Entities.Settings, Settings, IdentifierResourceFilter>(Resource.Setting).AddFromString("serversetting");
 
-            var query = QueryContext.ViewFilter.TryGetQuery<Settings, Settings, IdentifierResourceFilter>(Resource.Setting);
+            var query = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Settings, Settings, IdentifierResourceFilter>(Resource.Setting);
             QueryContext.Commit();
             // This takes the first settings resource and expects the query to return at least one.
             this._settings = query.GetResourcesOrNull().First();

@@ -1252,6 +1252,41 @@ namespace LanvoTo.WebTime.Bocif
 			// Or(a, And(b, c)).
 			return new ResourceFilterBinaryBooleanExpression() { Left = left, Right = right, Operator = ResourceFilterBinaryBooleanOperator.Or };
 		}
+
+		/// <summary>
+		/// Used as a condition (filter.Id != null), a comparison is evaluated against the filter's current values.
+		/// </summary>
+		public static implicit operator bool(ResourceFilterExpression expression)
+		{
+			return !object.ReferenceEquals(expression, null) && expression.Evaluate();
+		}
+
+		internal virtual bool Evaluate()
+		{
+			var binary = this as ResourceFilterBinaryBooleanExpression;
+			if (binary != null)
+				return binary.Operator == ResourceFilterBinaryBooleanOperator.And
+					? binary.Left.Evaluate() && binary.Right.Evaluate()
+					: binary.Left.Evaluate() || binary.Right.Evaluate();
+
+			var comparison = this as ResourceFilterBinaryOperandExpression;
+			if (comparison == null)
+				return false;
+			bool equal = object.Equals(ValueOf(comparison.Left), ValueOf(comparison.Right));
+			return comparison.Operator == ResourceFilterBinaryComparisonOperator.Equals ? equal : !equal;
+		}
+
+		private static object ValueOf(ResourceFilterOperand operand)
+		{
+			var literal = operand as ResourceFilterObjectLiteralOperand;
+			if (literal != null)
+				return literal.Value;
+			var property = operand as ResourceFilterPropertyOperand;
+			if (property == null || !property.HasValue)
+				return null;
+			var value = property.GetType().GetProperty("Value");
+			return value == null ? null : value.GetValue(property, null);
+		}
 	}
 
 	/// <summary>

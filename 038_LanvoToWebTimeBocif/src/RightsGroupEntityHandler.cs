@@ -233,7 +233,7 @@ namespace LanvoTo.WebTime.Bocif
 			// Without the global read right the caller gets an empty result instead of an error.
 			if (!Authorization.TryAssertGlobalRight(RightsAttribute.Role_Read))
 			{
-				return EntityHandler<Role, RightsGroup, NameIdResourceFilter>.EmptyQuery;
+				return EmptyQuery;
 			}
 
 			var query = new RightsGroupEntityQuery
@@ -258,42 +258,42 @@ namespace LanvoTo.WebTime.Bocif
 					case "RegistrationReason_Read":
 						if (!Authorization.TryAssertEmployeeRight(employeeId, RightsAttribute.RegistrationReason_Read))
 						{
-							return EntityHandler<Role, RightsGroup, NameIdResourceFilter>.EmptyQuery;
+							return EmptyQuery;
 						}
 
 						break;
 					case "Contract_Read":
 						if (!Authorization.TryAssertEmployeeRight(employeeId, RightsAttribute.Contract_Read))
 						{
-							return EntityHandler<Role, RightsGroup, NameIdResourceFilter>.EmptyQuery;
+							return EmptyQuery;
 						}
 
 						break;
 					case "Deviation_Read":
 						if (!Authorization.TryAssertEmployeeRight(employeeId, RightsAttribute.Deviation_Read))
 						{
-							return EntityHandler<Role, RightsGroup, NameIdResourceFilter>.EmptyQuery;
+							return EmptyQuery;
 						}
 
 						break;
 					case "DeviationEntry_Create":
 						if (!Authorization.TryAssertEmployeeRight(employeeId, RightsAttribute.DeviationEntry_Create))
 						{
-							return EntityHandler<Role, RightsGroup, NameIdResourceFilter>.EmptyQuery;
+							return EmptyQuery;
 						}
 
 						break;
 					case "DeviationExit_Create":
 						if (!Authorization.TryAssertEmployeeRight(employeeId, RightsAttribute.DeviationExit_Create))
 						{
-							return EntityHandler<Role, RightsGroup, NameIdResourceFilter>.EmptyQuery;
+							return EmptyQuery;
 						}
 
 						break;
 					case "DeviationFullDayAbsence_Create":
 						if (!Authorization.TryAssertEmployeeRight(employeeId, RightsAttribute.DeviationFullDayAbsence_Create))
 						{
-							return EntityHandler<Role, RightsGroup, NameIdResourceFilter>.EmptyQuery;
+							return EmptyQuery;
 						}
 
 						break;

@@ -85,4 +85,20 @@ namespace LanvoTo.WebTime.Bocif
 		public static readonly RightsAttribute UpdateRegularIndividualSchedule = RightsAttribute.Resource_UpdateAttendenceSchedule;
 		public static readonly RightsAttribute UpdateSupplementalIndividualSchedule = RightsAttribute.Resource_UpdateSupplementalSchedule;
 	}
+
+	/// <summary>The import-system rights of the import schedule handler.</summary>
+	public static class RightsValues
+	{
+		public static readonly RightsAttribute Read = RightsAttribute.ImportSystem_Read;
+		public static readonly RightsAttribute Write = RightsAttribute.ImportSystem_Update;
+	}
+
+	/// <summary>The global rights of the named-period and external-reference handlers.</summary>
+	public static class GlobalRights
+	{
+		public static readonly RightsAttribute CreateNamedPeriod = RightsAttribute.NamedPeriod_Create;
+		public static readonly RightsAttribute ReadNamedPeriod = RightsAttribute.NamedPeriod_Read;
+		public static readonly RightsAttribute WriteNamedPeriod = RightsAttribute.NamedPeriod_Update;
+		public static readonly RightsAttribute AllExternalReferences = RightsAttribute.ExternalIdentifier_Read;
+	}
 }

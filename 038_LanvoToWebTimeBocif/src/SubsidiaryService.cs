@@ -63,7 +63,7 @@ namespace LanvoTo.WebTime.Bocif
 
                     if (subsidiaryIds == null)
                     {
-                        EntityHandler<Company, Subsidiary, NameIdResourceFilter>.EntityQuery query =
+                        EntityHandler<LanvoTo.Entities.Company, Subsidiary, NameIdResourceFilter>.EntityQuery query =
                             QueryContext.ViewFilter.TryGetQuery(Resource.Subsidiary);
 
                         subsidiaries = new List<Subsidiary>(query.GetResources());

@@ -38,7 +38,7 @@ namespace LanvoTo.WebTime.Bocif
 
                 query.TerminalOuQuery = QueryContext.Entities.Load(Terminal.Op.Oid_OUId, Terminal.Op.SerialNo == ResourceContext.TerminalSerialNo.Value, v => (int)v[0]);
 
-                query.AccountBalanceQuery = QueryContext.ViewFilter.TryGetQuery<AccountBalanceEntity, LanvoTo.Contracts.AccountBalance, ResourceFilter>(Resource.AccountBalance);
+                query.AccountBalanceQuery = QueryContext.ViewFilter.TryGetQuery<AccountBalanceEntity, AccountBalance, ResourceFilter>(Resource.AccountBalance);
             }
             else if (this.Filter.HasParameters && this.Filter.Parameters.ContainsKey("getany"))
             {
@@ -49,7 +49,7 @@ namespace LanvoTo.WebTime.Bocif
                 terminalId = Convert.ToInt32(this.Filter.Parameters["getany"]);
                 query.TerminalOuQuery = QueryContext.Entities.Load<int>(Terminal.Op.Oid_OUId, null, null, terminalId, null, v => (int)v[0]);
 
-                query.AccountBalanceQuery = QueryContext.ViewFilter.TryGetQuery<AccountBalanceEntity, LanvoTo.Contracts.AccountBalance, ResourceFilter>(Resource.AccountBalance);
+                query.AccountBalanceQuery = QueryContext.ViewFilter.TryGetQuery<AccountBalanceEntity, AccountBalance, ResourceFilter>(Resource.AccountBalance);
             }
             else
             {
@@ -71,7 +71,7 @@ namespace LanvoTo.WebTime.Bocif
 
             public IEnumerable<int> TerminalOuQuery { get; set; }
 
-            public EntityHandler<AccountBalanceEntity, LanvoTo.Contracts.AccountBalance, ResourceFilter>.EntityQuery AccountBalanceQuery { get; set; }
+            public EntityHandler<AccountBalanceEntity, AccountBalance, ResourceFilter>.EntityQuery AccountBalanceQuery { get; set; }
 
             public DateTime Time { get; set; }
 
