@@ -17,7 +17,7 @@ namespace LanvoTo.WebTime.Bocif
 
         private System.Type employmentType;
         private System.Type workdayIntervalType;
-        private Type settingsType;
+        private System.Type settingsType;
         private SortedList<DateTime, object> expiryList;
         private Thread worker;
         private bool isRunning;

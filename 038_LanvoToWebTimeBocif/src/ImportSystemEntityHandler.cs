@@ -40,7 +40,7 @@ namespace LanvoTo.WebTime.Bocif
 
     protected override LanvoTo.Entities.ImportSystem CreateEntity(LanvoTo.WebTime.Bocif.ImportSystem importSystem)
     {
-      this.Authorization.AssertGlobalRight(RightsAttribute.ImportManageConfig);
+      Authorization.AssertGlobalRight(RightsAttribute.ImportManageConfig);
 
       var entity = QueryContext.Entities.ImportSystem.New();
 
@@ -107,7 +107,7 @@ namespace LanvoTo.WebTime.Bocif
 
       if (entity.IsDirty())
       {
-        this.Authorization.AssertGlobalRight(RightsAttribute.ImportManageConfigSave);
+        Authorization.AssertGlobalRight(RightsAttribute.ImportManageConfigSave);
       }
 
       Resource.ImportScheduleInterval.UpdateCollection(importSystem.ScheduleIntervals);
@@ -121,7 +121,7 @@ namespace LanvoTo.WebTime.Bocif
 
     protected override void DeleteEntity(LanvoTo.WebTime.Bocif.ImportSystem resourceToDelete, LanvoTo.Entities.ImportSystem entityToDelete)
     {
-      this.Authorization.AssertGlobalRight(RightsAttribute.ImportManageConfigDelete);
+      Authorization.AssertGlobalRight(RightsAttribute.ImportManageConfigDelete);
       this.Filter.Id.Set(entityToDelete.Id.Value);
       Resource.ImportScheduleInterval.DeleteCollection();
       entityToDelete.Delete();
@@ -147,7 +147,7 @@ namespace LanvoTo.WebTime.Bocif
 
     public override EntityHandler<LanvoTo.Entities.ImportSystem, LanvoTo.WebTime.Bocif.ImportSystem, NameIdResourceFilter>.EntityQuery GetQuery()
     {
-      if (!this.Authorization.TryAssertGlobalRight(RightsAttribute.ImportManageConfigRead))
+      if (!Authorization.TryAssertGlobalRight(RightsAttribute.ImportManageConfigRead))
       {
         return this.EmptyQuery;
       }

@@ -223,8 +223,8 @@ namespace LanvoTo.WebTime.Bocif
         {
             // Resource names are resolved before taking the lock, so name lookups never hold up
             // other sessions.
-            Type resourceType = null;
-            Type subResourceType = null;
+            System.Type resourceType = null;
+            System.Type subResourceType = null;
 
             int id;
 

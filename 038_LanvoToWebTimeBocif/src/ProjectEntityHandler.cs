@@ -12,7 +12,6 @@ namespace LanvoTo.WebTime.Bocif
   using LanvoTo.Bocif.Server;
   using LanvoTo.Entities;
   using LanvoTo.Transformations;
-  using Activity = LanvoTo.WebTime.Bocif.Activity;
 
   /// <summary>
   /// The entity crud handler for <see cref="LanvoTo.Entities.Project"/>.

@@ -1261,6 +1261,16 @@ namespace LanvoTo.WebTime.Bocif
 			return !object.ReferenceEquals(expression, null) && expression.Evaluate();
 		}
 
+		public static bool operator true(ResourceFilterExpression expression)
+		{
+			return expression.Evaluate();
+		}
+
+		public static bool operator false(ResourceFilterExpression expression)
+		{
+			return !expression.Evaluate();
+		}
+
 		internal virtual bool Evaluate()
 		{
 			var binary = this as ResourceFilterBinaryBooleanExpression;

@@ -17,6 +17,8 @@ using LanvoTo.Rule.Absence.Sick;
 using LanvoTo.Rule.Helpers;
 using LanvoTo.Rule.OnCall;
 
+using WorkpassStatus = LanvoTo.Entities.WorkpassStatus;
+
 namespace LanvoTo.WebTime.Bocif
 {
     public partial class WorkpassCalculator

@@ -196,6 +196,11 @@ namespace LanvoTo.Entities {
         UpdatingStoppedAndJournalNotAllowed = 27,
         Violations = 28,
         Warning = 29,
+        // Names the server business layer (038) uses.
+        Cancelled = 30,
+        Deleted = 31,
+        ReadyForGathering = 32,
+        InvalidAttestation = 33,
     }
 
     #endregion

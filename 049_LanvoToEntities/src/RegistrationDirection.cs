@@ -24,6 +24,8 @@ namespace LanvoTo.Entities {
         /// </summary>
         Exit = 4,
         // Names the server business layer (038) uses.
+        In = Entry,
+        Out = Exit,
         Association = 5,
         AssumedIn = 6,
         AssumedOut = 7,
@@ -33,5 +35,8 @@ namespace LanvoTo.Entities {
         ManualOut = 11,
         Normal = 12,
         Unspecified = 13,
+        // Names the server business layer (038) uses.
+        ClockMarkSummerTimeSwitch = 14,
+        ClockMarkWinterTimeSwitch = 15,
     }
 }

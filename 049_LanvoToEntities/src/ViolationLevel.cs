@@ -27,6 +27,10 @@ namespace LanvoTo.Entities {
         Fox_3 = 6,
         IndividualViolation = 7,
         NoViolation = 8,
+        // Names the server business layer (038) uses.
+        Error = 9,
+        Forbidden = 10,
+        Warning = 11,
     }
 
     #endregion
