@@ -329,9 +329,9 @@ namespace PRITANEX.Shared.Orm
 		}
 
 		public IEnumerable<TResult> Load<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> ordering = null, int? take = null,
-			EntityValues<O> withValues = null, TypeFactory<TResult> factory = null)
+			EntityValues<O> withValues = null, TypeFactory<TResult> factory = null, int? first = null)
 		{
-			return Load(values, null, predicate, ordering, take, withValues, factory, true);
+			return Load(values, null, predicate, ordering, take ?? first, withValues, factory, true);
 		}
 
 		public IEnumerable<TResult> Load<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> sort, TypeFactory<TResult> typeFactory)

@@ -105,3 +105,17 @@ namespace PRITANEX.Shared.Orm
 		}
 	}
 }
+
+namespace PRITANEX.Shared.Orm
+{
+	/// <summary>
+	/// Names a condition over the operands of O where the compiler cannot infer the delegate type.
+	/// </summary>
+	public static class Operand<O>
+	{
+		public static Predicate<O> Predicate(Predicate<O> predicate)
+		{
+			return predicate;
+		}
+	}
+}

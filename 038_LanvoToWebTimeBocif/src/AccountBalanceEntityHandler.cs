@@ -14,7 +14,7 @@ namespace LanvoTo.WebTime.Bocif {
 
 			// A membership counts when the transaction time falls in its range. From is inclusive,
 			// To is exclusive, and a null bound is open.
-			Func<AccountLedger.Operands, ResourceMembership.Operands> getResourceMembership =
+			Func<AccountLedger.Operands, LanvoTo.Entities.ResourceMembership.Operands> getResourceMembership =
 				o => o.ResourceMembershipOrNull.ResourceMembershipOrNullByOid_ResourceMembershipId.WithFilter(r =>
 					(r.From.IsNull() | r.From <= o.TransactionTime) &
 					(r.To.IsNull() | r.To > o.TransactionTime));

@@ -60,7 +60,7 @@ namespace LanvoTo.WebTime.Bocif
 
         RestrictedIdentity IAuthenticationProvider.GetRestrictedIdentity(string name, string type)
         {
-            PRITANEX.Shared.Orm.Predicate<EmployeeHistory.Operands> predicate;
+            PRITANEX.Shared.Orm.Predicate<LanvoTo.Entities.EmployeeHistory.Operands> predicate;
 
             // Any type other than these two throws.
             switch (type)

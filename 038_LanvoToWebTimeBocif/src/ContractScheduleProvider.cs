@@ -311,7 +311,7 @@ namespace LanvoTo.WebTime.Bocif
 		public static List<RegularSchedulePeriod> GetRegularSchedules(int employmentId, TimeEntry period)
 		{
 			// Only the primary resource memberships of the employment are considered.
-			Func<EmploymentOID.Operands, ResourceMembership.Operands> resource = o => o.ResourceMembershipOIDByOid_EmploymentId.ResourceMembershipByOid_ResourceMembershipId
+			Func<EmploymentOID.Operands, LanvoTo.Entities.ResourceMembership.Operands> resource = o => o.ResourceMembershipOIDByOid_EmploymentId.ResourceMembershipByOid_ResourceMembershipId
 				.WithFilter(f => f.IsPrimary == true);
 
 			return QueryContext.Entities.EmploymentOID.Load(

@@ -159,14 +159,14 @@ namespace LanvoTo.WebTime.Bocif
            else
                query.Query = QueryContext.Entities.PersonnelLedger.Load(o => (ResourceContext.PersonnelLedgerId != null ? o.Id == ResourceContext.PersonnelLedgerId.Value : null) && o.StartTime < periodEnd && (o.EndTime == null || o.EndTime > periodStart));
 
-            query.PersonnelLedgerRegistrationQuery = QueryContext.ViewFilter.TryGetQuery<PersonnelLedgerRegistration, LanvoTo.WebTime.Bocif.PersonnelLedgerRegistration, ResourceFilter>(Resource.PersonnelLedgerRegistration);
+            query.PersonnelLedgerRegistrationQuery = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.PersonnelLedgerRegistration, LanvoTo.WebTime.Bocif.PersonnelLedgerRegistration, ResourceFilter>(Resource.PersonnelLedgerRegistration);
             return query;
         }
 
         class PersonnelLedgerQuery : EntityQuery
         {
             public IEnumerable<LanvoTo.Entities.PersonnelLedger> Query { get; set; }
-            public EntityHandler<PersonnelLedgerRegistration, LanvoTo.WebTime.Bocif.PersonnelLedgerRegistration, ResourceFilter>.EntityQuery PersonnelLedgerRegistrationQuery { get; set; }
+            public EntityHandler<LanvoTo.Entities.PersonnelLedgerRegistration, LanvoTo.WebTime.Bocif.PersonnelLedgerRegistration, ResourceFilter>.EntityQuery PersonnelLedgerRegistrationQuery { get; set; }
 
             protected override IEnumerable<KeyValuePair<LanvoTo.Entities.PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger>> GetResultsInternal()
             {

@@ -798,7 +798,7 @@ namespace LanvoTo.WebTime.Bocif
 			// and returns the id held there. The id is null when the query carries no such filter
 			// value. The filter type given here must match the filter kind the resource is
 			// filtered with.
-			get { return QueryContext.ViewFilter.GetFilter<Account, LanvoTo.WebTime.Bocif.Account, NameIdResourceFilter>(Resource.Account).Id; }
+			get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.Account, LanvoTo.WebTime.Bocif.Account, NameIdResourceFilter>(Resource.Account).Id; }
 		}
 
 		/// <summary>
@@ -806,7 +806,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		public static int? AccountDomainId
 		{
-			get { return QueryContext.ViewFilter.GetFilter<AccountDomain, LanvoTo.WebTime.Bocif.AccountDomain, NameIdResourceFilter>(Resource.AccountDomain).Id; }
+			get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.AccountDomain, LanvoTo.WebTime.Bocif.AccountDomain, NameIdResourceFilter>(Resource.AccountDomain).Id; }
 		}
 
 		/// <summary>
@@ -814,7 +814,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		public static int? AccountGroupId
 		{
-			get { return QueryContext.ViewFilter.GetFilter<AccountGroup, LanvoTo.WebTime.Bocif.AccountGroup, IdentifierResourceFilter>(Resource.AccountGroup).Id; }
+			get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.AccountGroup, LanvoTo.WebTime.Bocif.AccountGroup, IdentifierResourceFilter>(Resource.AccountGroup).Id; }
 		}
 
 		/// <summary>
@@ -846,7 +846,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		public static int? CostCentreId
 		{
-			get { return QueryContext.ViewFilter.GetFilter<CostCentre, LanvoTo.WebTime.Bocif.CostCentre, NameIdResourceFilter>(Resource.CostCentre).Id; }
+			get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.CostCentre, LanvoTo.WebTime.Bocif.CostCentre, NameIdResourceFilter>(Resource.CostCentre).Id; }
 		}
 
 		/// <summary>
@@ -863,7 +863,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		public static int? EmployeeGroupId
 		{
-			get { return QueryContext.ViewFilter.GetFilter<EmployeeGroup, LanvoTo.WebTime.Bocif.EmployeeGroup, IdentifierResourceFilter>(Resource.EmployeeGroup).Id; }
+			get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.EmployeeGroup, LanvoTo.WebTime.Bocif.EmployeeGroup, IdentifierResourceFilter>(Resource.EmployeeGroup).Id; }
 		}
 
 		/// <summary>
@@ -898,7 +898,7 @@ namespace LanvoTo.WebTime.Bocif
 		{
             // An unset IncludeDescendants counts as false, so a full tree is returned only when it
             // is set to true explicitly.
-            get { return QueryContext.ViewFilter.GetFilter<OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit).IncludeDescendants ?? false; }
+            get { return (bool?)QueryContext.ViewFilter.GetFilter<OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit).IncludeDescendants ?? false; }
 		}
 
 		/// <summary>
@@ -906,7 +906,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		public static int? PayrollSystemId
 		{
-			get { return QueryContext.ViewFilter.GetFilter<PayrollSystem, LanvoTo.WebTime.Bocif.PayrollSystem, NameIdResourceFilter>(Resource.PayrollSystem).Id; }
+			get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.PayrollSystem, LanvoTo.WebTime.Bocif.PayrollSystem, NameIdResourceFilter>(Resource.PayrollSystem).Id; }
 		}
 
 		/// <summary>
@@ -938,7 +938,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		public static int? SubsidiaryId
 		{
-			get { return QueryContext.ViewFilter.GetFilter<Company, LanvoTo.WebTime.Bocif.Subsidiary, NameIdResourceFilter>(Resource.Subsidiary).Id; }
+			get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.Company, LanvoTo.WebTime.Bocif.Subsidiary, NameIdResourceFilter>(Resource.Subsidiary).Id; }
 		}
 
 		/// <summary>
@@ -972,7 +972,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		public static int? ProjectId
 		{
-			get { return QueryContext.ViewFilter.GetFilter<Project, LanvoTo.WebTime.Bocif.Project, IdentifierResourceFilter>(Resource.Project).Id; }
+			get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.Project, LanvoTo.WebTime.Bocif.Project, IdentifierResourceFilter>(Resource.Project).Id; }
 		}
 
 		/// <summary>
@@ -980,7 +980,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		public static int? ActivityId
 		{
-			get { return QueryContext.ViewFilter.GetFilter<Activity, LanvoTo.WebTime.Bocif.Activity, IdentifierResourceFilter>(Resource.Activity).Id; }
+			get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.Activity, LanvoTo.WebTime.Bocif.Activity, IdentifierResourceFilter>(Resource.Activity).Id; }
 		}
 
 		/// <summary>
@@ -988,7 +988,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		public static int? PayrollTransactionId
 		{
-			get { return QueryContext.ViewFilter.GetFilter<PayrollTransaction, LanvoTo.WebTime.Bocif.PayrollTransaction, IdentifierResourceFilter>(Resource.PayrollTransaction).Id; }
+			get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.PayrollTransaction, LanvoTo.WebTime.Bocif.PayrollTransaction, IdentifierResourceFilter>(Resource.PayrollTransaction).Id; }
 		}
 
 		/// <summary>
@@ -996,7 +996,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		public static int? MessageId
 		{
-			get { return QueryContext.ViewFilter.GetFilter<Message, LanvoTo.WebTime.Bocif.Message, IdentifierResourceFilter>(Resource.Message).Id; }
+			get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.Message, LanvoTo.WebTime.Bocif.Message, IdentifierResourceFilter>(Resource.Message).Id; }
 		}
 
 		/// <summary>
@@ -1020,7 +1020,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		public static int? PersonnelLedgerId
 		{
-			get { return QueryContext.ViewFilter.GetFilter<PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger, NameIdResourceFilter>(Resource.PersonnelLedger).Id; }
+			get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger, NameIdResourceFilter>(Resource.PersonnelLedger).Id; }
 		}
 
 		/// <summary>
@@ -1028,7 +1028,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		public static int? FileExportId
 		{
-			get { return QueryContext.ViewFilter.GetFilter<FileExport, LanvoTo.WebTime.Bocif.FileExport, IdentifierResourceFilter>(Resource.FileExport).Id; }
+			get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.FileExport, LanvoTo.WebTime.Bocif.FileExport, IdentifierResourceFilter>(Resource.FileExport).Id; }
 		}
 
 		/// <summary>
@@ -1036,7 +1036,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		public static int? EventLogId
 		{
-			get { return QueryContext.ViewFilter.GetFilter<EventLog, LanvoTo.WebTime.Bocif.EventLog, IdentifierResourceFilter>(Resource.EventLog).Id; }
+			get { return QueryContext.ViewFilter.GetFilter<LanvoTo.Entities.EventLog, LanvoTo.WebTime.Bocif.EventLog, IdentifierResourceFilter>(Resource.EventLog).Id; }
 		}
 
 		/// <summary>

@@ -22,7 +22,7 @@ namespace LanvoTo.WebTime.Bocif
 			);
 
 			var getResourceFromWorkpass = 
-				new Func<Workpass.Operands, ResourceMembership.Operands>(
+				new Func<Workpass.Operands, LanvoTo.Entities.ResourceMembership.Operands>(
 					v => v.
 						ResourceMembershipOrNull.
 						ResourceMembershipOrNullByOid_ResourceMembershipId.

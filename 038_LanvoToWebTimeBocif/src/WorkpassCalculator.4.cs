@@ -173,7 +173,7 @@ namespace LanvoTo.WebTime.Bocif
                             QueryContext.Entities.Registration.Load(o => o.ResourceMembershipId == _resourceMembershipId &
                                              o.Time >= startTime & o.Time < comingSickWorkPass.AccountDate.Value & o.Type == RegistrationType.WholeDayAbsence &
                                              ((o.AccountDate >= startTime & o.AccountDate < comingSickWorkPass.AccountDate.Value.Date) ),
-                                             new Sort<Registration.Operands>(s => s.Time.Ascending()), 1, null, null).ToList();
+                                             new Sort<LanvoTo.Entities.Registration.Operands>(s => s.Time.Ascending()), 1, null, null).ToList();
 
                             foreach (var registration in regisrtations)
                             {
@@ -318,7 +318,7 @@ namespace LanvoTo.WebTime.Bocif
             // between end and that point.
             var nextEventStart = fullPeriodEnd;
             var nextRegistration = QueryContext.Entities.Registration.Load(o => o.ResourceMembershipId == _resourceMembershipId & o.Time > end,
-                new Sort<Registration.Operands>(s => s.Time.Ascending()), 1, null, null).FirstOrNull();
+                new Sort<LanvoTo.Entities.Registration.Operands>(s => s.Time.Ascending()), 1, null, null).FirstOrNull();
             if (nextRegistration != null && nextRegistration.Time < nextEventStart)
             {
                 nextEventStart = nextRegistration.Time;

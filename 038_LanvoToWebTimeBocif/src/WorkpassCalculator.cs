@@ -128,7 +128,7 @@ namespace LanvoTo.WebTime.Bocif
             // Only the current history row (To is null) is matched; First is expected to fail when
             // no employee has that number.
             int employeeId = EnumerableExtensions.First(QueryContext.Entities.EmployeeHistory.Load(
-                new PRITANEX.Shared.Orm.Predicate<EmployeeHistory.Operands>(o =>
+                new PRITANEX.Shared.Orm.Predicate<LanvoTo.Entities.EmployeeHistory.Operands>(o =>
                     o.EmpNo == employmentNr & o.To == null))).Oid_EmpId;
 
             EnsurePeriodForEmployee(employeeId, period);
