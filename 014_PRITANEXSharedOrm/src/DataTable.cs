@@ -41,10 +41,11 @@ namespace PRITANEX.Shared.Orm
 			return default(TResult);
 		}
 
-		public IEnumerable<TResult> Load<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> sort,
-            int? count, EntityValues<O> groups, TypeFactory<TResult> typeFactory, string commandText = null)
+		public IEnumerable<TResult> Load<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> ordering = null,
+            int? take = null, EntityValues<O> withValues = null, TypeFactory<TResult> factory = null, string commandText = null, int? first = null)
 		{
-			return Load(values, null, predicate, sort, count, groups, typeFactory, true); 
+			// Callers name the row count take or first.
+			return Load(values, null, predicate, ordering, take ?? first, withValues, factory, true); 
 		}
 
 		public IEnumerable<TResult> Load<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> sort,
@@ -303,11 +304,6 @@ namespace PRITANEX.Shared.Orm
 			return Load(predicate, tableLock, sort, null, null, null);
 		}
 
-		public IEnumerable<T> Load(Predicate<O> predicate, Sort<O> sort, int? count)
-		{
-			return Load(predicate, null, sort, count, null, null);
-		}
-
 		public IEnumerable<T> Load(Predicate<O> predicate, TableLock? tableLock, Sort<O> sort, int? count, Include<O> include)
 		{
 			return Load(predicate, tableLock, sort, count, include, null);
@@ -318,21 +314,6 @@ namespace PRITANEX.Shared.Orm
 			return Load(predicate, null, null, null, include, exclude);
 		}
 
-		public IEnumerable<T> Load(Sort<O> sort, Include<O> include)
-		{
-			return Load(null, null, sort, null, include, null);
-		}
-
-		public IEnumerable<T> Load(Include<O> includes, Sort<O> sort)
-		{
-			return Load(null, null, sort, null, includes, null);
-		}
-
-		public IEnumerable<TResult> Load<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> ordering = null, int? take = null,
-			EntityValues<O> withValues = null, TypeFactory<TResult> factory = null, int? first = null)
-		{
-			return Load(values, null, predicate, ordering, take ?? first, withValues, factory, true);
-		}
 
 		public IEnumerable<TResult> Load<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> sort, TypeFactory<TResult> typeFactory)
 		{

@@ -36,7 +36,7 @@ namespace LanvoTo.WebTime.Bocif
                 o => o.Oid_EmploymentId == _employmentId
                     & o.From < from
                     & o.DefaultIntervalSubTypeId == standardTypes.GetId(ScheduleStandardIntervalType.FreeDay),
-                new Sort<PlannedIntervals.Operands>(o => o.From.Descending()), 1).FirstOrNull();
+                new Sort<PlannedIntervals.Operands>(o => o.From.Descending()), 1, null).FirstOrNull();
 
             if (mostRecentPeriod == null) return null;
 

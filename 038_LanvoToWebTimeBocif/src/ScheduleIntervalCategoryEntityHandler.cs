@@ -129,7 +129,7 @@ namespace LanvoTo.WebTime.Bocif
                 return EmptyQuery;
             var query = new ScheduleIntervalCategoryEntityQuery
             {
-                Query = QueryContext.Entities.IntervalType.Load(sort: s => s.Name.Ascending() | s.IntervalSubTypeByIntervalType.Name.Ascending(), include: i => i.IntervalSubTypeOrNullByIntervalType),
+                Query = QueryContext.Entities.IntervalType.Load(null, sort: s => s.Name.Ascending() | s.IntervalSubTypeByIntervalType.Name.Ascending(), include: i => i.IntervalSubTypeOrNullByIntervalType),
             };
             return query;
         }

@@ -154,7 +154,7 @@ namespace LanvoTo.WebTime.Bocif {
             if(categoryFilter != null && categoryFilter.Id != null)
                 query.Query = QueryContext.Entities.IntervalSubType.Load(o => o.IntervalTypeId == categoryFilter.Id.Value, includes);
             else
-                query.Query = QueryContext.Entities.IntervalSubType.Load(includes: new Include<IntervalSubType.Operands>(i => i.IntervalTypeOrNull), sort: s => s.IntervalTypeOrNull.Name.Ascending() | s.Name.Ascending());
+                query.Query = QueryContext.Entities.IntervalSubType.Load(null, include: new Include<IntervalSubType.Operands>(i => i.IntervalTypeOrNull), sort: s => s.IntervalTypeOrNull.Name.Ascending() | s.Name.Ascending());
             return query;
         }
 
