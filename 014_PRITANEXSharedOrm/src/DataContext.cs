@@ -101,11 +101,11 @@ namespace PRITANEX.Shared.Orm
 
 		public IEnumerable<T> Load<T>(
 			ValueOperandCollection values,
-			Operator predicate,
-			SortOperatorCollection sortOperators,
-			int? count,
-			ValueOperandCollection groups,
-			TypeFactory<T> typeFactory,
+			Operator predicate = null,
+			SortOperatorCollection sortOperators = null,
+			int? count = null,
+			ValueOperandCollection group = null,
+			TypeFactory<T> factory = null,
 			string commandText = null)
 		{
 			SelectStatement select = new SelectStatement(
@@ -113,13 +113,13 @@ namespace PRITANEX.Shared.Orm
 				predicate,
 				sortOperators,
 				count,
-				groups);
+				group);
 
 			// Runs eagerly on the Load call, while ExecuteLoad is deferred, so the backend is
 			// prepared before any row is read.
 			database.BatchPrepareRows(select, commandText);
 
-			return ExecuteLoad(select, typeFactory, commandText);
+			return ExecuteLoad(select, factory, commandText);
 		}
 
 		private IEnumerable<T> ExecuteLoad<T>(

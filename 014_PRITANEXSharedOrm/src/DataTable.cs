@@ -309,7 +309,12 @@ namespace PRITANEX.Shared.Orm
 			return Load(predicate, tableLock, sort, count, include, null);
 		}
 
-		public IEnumerable<T> Load(Predicate<O> predicate, Include<O> include, Exclude<O> exclude)
+		public IEnumerable<T> Load(Predicate<O> predicate, Sort<O> sort, int count)
+		{
+			return Load(predicate, null, sort, count, null, null);
+		}
+
+		public IEnumerable<T> Load(Predicate<O> predicate = null, Include<O> include = null, Exclude<O> exclude = null)
 		{
 			return Load(predicate, null, null, null, include, exclude);
 		}
