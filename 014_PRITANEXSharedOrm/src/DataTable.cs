@@ -42,10 +42,11 @@ namespace PRITANEX.Shared.Orm
 		}
 
 		public IEnumerable<TResult> Load<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> ordering = null,
-            int? take = null, EntityValues<O> withValues = null, TypeFactory<TResult> factory = null, string commandText = null, int? first = null)
+            int? take = null, EntityValues<O> withValues = null, TypeFactory<TResult> factory = null, string commandText = null, int? first = null,
+            TypeFactory<TResult> m = null)
 		{
-			// Callers name the row count take or first.
-			return Load(values, null, predicate, ordering, take ?? first, withValues, factory, true); 
+			// Callers name the row count take or first, and the factory factory or m.
+			return Load(values, null, predicate, ordering, take ?? first, withValues, factory ?? m, true); 
 		}
 
 		public IEnumerable<TResult> Load<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> sort,

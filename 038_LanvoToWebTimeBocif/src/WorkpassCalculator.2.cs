@@ -79,7 +79,7 @@ namespace LanvoTo.WebTime.Bocif
 				}
 			}));
 		}
-		public static void InvalidatePeriodForEmployment(int employmentId, ViewPeriod period, InvalidWorkpassPolicy policy)
+		public static void InvalidatePeriodForEmployment(int employmentId, ViewPeriod period, InvalidWorkpassPolicy policy = InvalidWorkpassPolicy.Throw)
 		{
 			WorkpassCalculator.EnqueueEmploymentRecalculation(employmentId, period, true, true);
 		}
