@@ -78,7 +78,7 @@ namespace LanvoTo.WebTime.Bocif
             }
 
             myEntity.Save();
-            Resource.EventLog.LogEvent(string.Format("Aktivitet {0} skapad.", myEntity.Name), Logger.Enums.EventType.INFORMATION);
+            Resource.EventLog.LogEvent(string.Format("Aktivitet {0} skapad.", myEntity.Name), EventType.Information);
             return myEntity;
         }
 
@@ -158,7 +158,7 @@ namespace LanvoTo.WebTime.Bocif
                if (bSaved)
                {
                   Notify.ResourceUpdated(this, (int)entity.Id);
-                  Resource.EventLog.LogEvent(string.Format("Aktivitet {0} updaterad.", entity.Name), Logger.Enums.EventType.UPDATED);
+                  Resource.EventLog.LogEvent(string.Format("Aktivitet {0} updaterad.", entity.Name), EventType.Updated);
 
                }
                else // Om updateAccount ej kördes är isRenamed false och då kan bSaved vara false utan att det är fel
@@ -204,7 +204,7 @@ namespace LanvoTo.WebTime.Bocif
             }
 
             entityToDelete.Delete();
-            Resource.EventLog.LogEvent(string.Format("Aktivitet {0} raderad.", entityToDelete.Name), Logger.Enums.EventType.DELETED);
+            Resource.EventLog.LogEvent(string.Format("Aktivitet {0} raderad.", entityToDelete.Name), EventType.Deleted);
         }
 
         public override EntityHandler<LanvoTo.Entities.ActivityItem, ActivityItem, IdentifierResourceFilter>.EntityQuery GetQuery()

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
 using System.Collections;

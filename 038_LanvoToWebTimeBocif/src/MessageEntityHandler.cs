@@ -285,13 +285,13 @@ namespace LanvoTo.WebTime.Bocif
             
             // Om vi kör med web.config istället för TsMaster.config.xml
             // Hämta TSMaster  config filen som systemadministratören angav i TLE Tillvalsverktyget  
-            TsMasterConfig tsMasterConfig;
+            TsMasterConfig.ConfigurationState tsMasterConfig;
             if (TsMasterConfig.ConfigurationState.DefaultFilename != null)
             {
-                using (System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(WebTimeConfig.TsMasterConfig.ConfigurationState.DefaultFilename))
+                using (System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(TsMasterConfig.ConfigurationState.DefaultFilename))
                 {
                     reader.XmlResolver = null;
-                    tsMasterConfig = WebTimeConfig.TsMasterConfig.ConfigurationState.Load(reader);
+                    tsMasterConfig = TsMasterConfig.ConfigurationState.Load(reader);
                     mailSettings = tsMasterConfig.MailSettings;
                 }
             }

@@ -18,17 +18,17 @@ namespace LanvoTo.WebTime.Bocif
             protected override IEnumerable<KeyValuePair<object, MyMessagesStatus>> GetResultsInternal()
             {
                 var messages = Query.ToList();
-                Func<MessageCategory, bool> has = c => messages.Any(m => m.Category == c);
-                Func<MessageCategory, int> unread = c => messages.Count(m => m.Category == c && m.Status == MessageStatus.UnRead);
+                Func<LanvoTo.Entities.MessageCategory, bool> has = c => messages.Any(m => m.Category == c);
+                Func<LanvoTo.Entities.MessageCategory, int> unread = c => messages.Count(m => m.Category == c && m.Status == LanvoTo.Entities.MessageStatus.UnRead);
 
                 var status = new MyMessagesStatus
                     {
-                        HasPersonalMessages = has(MessageCategory.Personal),
-                        HasInquiryMessages = has(MessageCategory.Inquiry),
-                        HasInfoMessages = has(MessageCategory.Info),
-                        NumberOfUnReadPersonalMessages = unread(MessageCategory.Personal),
-                        NumberOfUnReadInquiryMessages = unread(MessageCategory.Inquiry),
-                        NumberOfUnReadInfoMessages = unread(MessageCategory.Info),
+                        HasPersonalMessages = has(LanvoTo.Entities.MessageCategory.Personal),
+                        HasInquiryMessages = has(LanvoTo.Entities.MessageCategory.Inquiry),
+                        HasInfoMessages = has(LanvoTo.Entities.MessageCategory.Info),
+                        NumberOfUnReadPersonalMessages = unread(LanvoTo.Entities.MessageCategory.Personal),
+                        NumberOfUnReadInquiryMessages = unread(LanvoTo.Entities.MessageCategory.Inquiry),
+                        NumberOfUnReadInfoMessages = unread(LanvoTo.Entities.MessageCategory.Info),
                     };
                 status.HasUnReadPersonalMessages = status.NumberOfUnReadPersonalMessages > 0;
                 status.HasUnReadInquiryMessages = status.NumberOfUnReadInquiryMessages > 0;

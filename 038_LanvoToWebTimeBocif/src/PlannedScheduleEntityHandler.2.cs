@@ -38,7 +38,7 @@ namespace LanvoTo.WebTime.Bocif
 			// unset.
 			if (!string.IsNullOrEmpty(filter) && !Id.TryParse(filter))
 			{
-				throw new ArgumentException(PRITANEX.Localization.Localization.GetText(Texts.InvalidIdentifierFormat));
+				throw new ArgumentException(Localization.GetText(Texts.InvalidIdentifierFormat));
 			}
 		}
 	}

@@ -177,7 +177,7 @@ namespace LanvoTo.WebTime.Bocif
 
             if (resource.Source == null || resource.Source.Type == RegistrationSourceType.Manual)
             {
-                Resource.EventLog.LogEvent(string.Format("Manuell Registrering {0} skapad.", registration.Time.ToString("yyyy-MM-dd HH:mm")), LanvoTo.Entities.EventType.Create, registration.EmpId.ToString());
+                Resource.EventLog.LogEvent(string.Format("Manuell Registrering {0} skapad.", registration.Time.ToString("yyyy-MM-dd HH:mm")), LanvoTo.WebTime.Bocif.EventType.Create, registration.EmpId.ToString());
             }
 
 			Notify.SubResourceUpdated(Resource.Employee, registration.EmpId, this, new ViewPeriod (registration.Time, registration.Time));

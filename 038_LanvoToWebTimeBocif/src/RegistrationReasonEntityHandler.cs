@@ -183,7 +183,7 @@ namespace LanvoTo.WebTime.Bocif
             // The entity is saved before logging and notifying because those steps need entity.Id.
             entity.Save();
 
-            Bocif.Resource.EventLog.LogEvent(String.Format("Orsakskod {0} skapad.", resource.Text), LogData.EventType.KeyCreated);
+            Bocif.Resource.EventLog.LogEvent(String.Format("Orsakskod {0} skapad.", resource.Text), EventType.Created);
             Notify.ResourceCreated(this, entity.Id.Value);
 
             // The owning group is also notified, so views of that group's contents pick up the new
@@ -259,7 +259,7 @@ namespace LanvoTo.WebTime.Bocif
             // Logging and notification happen only when Save reports a write.
             if (entity.Save())
             {
-                Bocif.Resource.EventLog.LogEvent(String.Format("Orsakskod {0} ändrad.", resource.Text), LogData.EventType.KeyChanged);
+                Bocif.Resource.EventLog.LogEvent(String.Format("Orsakskod {0} ändrad.", resource.Text), EventType.Change);
                 Notify.ResourceUpdated(this, entity.Id.Value);
                 Notify.SubResourceUpdated(Bocif.Resource.RegistrationReasonGroup, entity.ReasonGroupId, this);
             }
@@ -272,7 +272,7 @@ namespace LanvoTo.WebTime.Bocif
 
             entityToDelete.Delete();
 
-            Bocif.Resource.EventLog.LogEvent(String.Format("Orsakskod {0} raderad.", resourceToDelete.Text), LogData.EventType.KeyDeleted);
+            Bocif.Resource.EventLog.LogEvent(String.Format("Orsakskod {0} raderad.", resourceToDelete.Text), EventType.Deleted);
             Notify.ResourceUpdated(this, id);
             // Notifies the group that just lost the reason.
             Notify.SubResourceUpdated(Bocif.Resource.RegistrationReasonGroup, entityToDelete.ReasonGroupId, this);

@@ -42,7 +42,7 @@ namespace LanvoTo.WebTime.Bocif
 
           var result = new ResourceMembership
           {
-            Id = membership.ToIdentifierArray(m => m.ResourceMembershipExternalIdByOid_ResourceMembershipId.Select(k => k.ExternalId), k => k.ExternalSystem.Name, true),
+            Id = membership.Id.ToIdentifierArray(),
             Employment = employments.GetValueOrNull(membership.Oid_EmploymentId) ?? new Employment { Id = membership.Oid_EmploymentId.ToIdentifierArray() },
             OrganizationalUnit = h == null ? null : (units.GetValueOrNull(h.Oid_OUId) ?? new OrganizationalUnit { Id = h.Oid_OUId.ToIdentifierArray() }),
             CreatedSpecified = true,

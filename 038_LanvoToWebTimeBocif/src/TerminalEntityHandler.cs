@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PRITANEX.Collections;
 
 // Add using for every class that you use, for instance using Hr.Classes.Entity;
 using PRITANEX.Shared;
