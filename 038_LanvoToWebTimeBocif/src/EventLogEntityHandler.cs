@@ -82,7 +82,7 @@ namespace LanvoTo.WebTime.Bocif
             Notify.ResourceDeleted<LanvoTo.Entities.EventLog, LanvoTo.WebTime.Bocif.EventLog, IdentifierResourceFilter>(this, id);
         }
 
-        public void LogEvent(string eventText,EventType type)
+        public void LogEvent(string eventText,EventType type = EventType.Information)
         {
             this.LogEvent(eventText, type, null);
         }
@@ -100,7 +100,7 @@ namespace LanvoTo.WebTime.Bocif
         /// <summary>
         /// The shorter overloads forward to this one, passing null for the ids they lack.
         /// </summary>
-        public void LogEvent(string eventText, EventType type, string employeeId, string emplymentId, string resourcemembershipId)
+        public void LogEvent(string eventText, EventType type, string employeeId = null, string emplymentId = null, string resourceId = null)
         {
             var log = QueryContext.Entities.EventLog.New();
             // Local server time is stored, and the listing and period deletes compare against this
@@ -114,7 +114,7 @@ namespace LanvoTo.WebTime.Bocif
             // Convert.ToInt32 throws before Save.
             log.UserEmployeeId = string.IsNullOrEmpty(employeeId) ? (int?)null : Convert.ToInt32(employeeId);
             log.UserEmploymentId = string.IsNullOrEmpty(emplymentId) ? (int?)null : Convert.ToInt32(emplymentId);
-            log.UserResourceId = string.IsNullOrEmpty(resourcemembershipId) ? (int?)null : Convert.ToInt32(resourcemembershipId);
+            log.UserResourceId = string.IsNullOrEmpty(resourceId) ? (int?)null : Convert.ToInt32(resourceId);
             log.Save();
         }
 
