@@ -45,29 +45,29 @@ namespace LanvoTo.WebTime.Bocif
             if (string.IsNullOrEmpty(resource.Description))
                 throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.PersonnelLedger>("Name");
 
-            LanvoTo.Entities.PersonnelLedger.Name = resource.Name;
-            LanvoTo.Entities.PersonnelLedger.Details = resource.Description;
+            PersonnelLedger.Name = resource.Name;
+            PersonnelLedger.Details = resource.Description;
 
             if (resource.StartSpecified)
-                LanvoTo.Entities.PersonnelLedger.StartTime = resource.Start;
+                PersonnelLedger.StartTime = resource.Start;
 
             if (resource.EndSpecified)
-                LanvoTo.Entities.PersonnelLedger.EndTime = resource.End;
+                PersonnelLedger.EndTime = resource.End;
 
             // Name and Details are unique across ledgers. A clash on either one rejects creation
             // before anything is saved.
-            if (QueryContext.Entities.PersonnelLedger.Load(o => o.Name == LanvoTo.Entities.PersonnelLedger.Name || o.Details == LanvoTo.Entities.PersonnelLedger.Details).Any())
+            if (QueryContext.Entities.PersonnelLedger.Load(o => o.Name == PersonnelLedger.Name || o.Details == PersonnelLedger.Details).Any())
                 throw new InvalidValueException("Det finns redan en personal liggare med samma namn eller arbetsplatsid.");
             if (resource.Company != null)
-                LanvoTo.Entities.PersonnelLedger.CompanyId = resource.Company.Id.ToInternalId().Value;
+                PersonnelLedger.CompanyId = resource.Company.Id.ToInternalId().Value;
 
-            LanvoTo.Entities.PersonnelLedger.Save();
+            PersonnelLedger.Save();
             Resource.EventLog.LogEvent(string.Format("Ny personalliggare {0} skapad.", resource.Name), EventType.Information);
             // The filter is pointed at the new id so the created ledger can be loaded and returned
             // afterwards.
-            Filter.Id.Set(LanvoTo.Entities.PersonnelLedger.Id);
+            Filter.Id.Set(PersonnelLedger.Id);
             Notify.ResourceCreated(this, Filter.Id.Value);
-            return LanvoTo.Entities.PersonnelLedger;
+            return PersonnelLedger;
         }
 
         protected override void UpdateEntity(LanvoTo.WebTime.Bocif.PersonnelLedger resource, LanvoTo.Entities.PersonnelLedger entity)

@@ -193,7 +193,7 @@ namespace LanvoTo.WebTime.Bocif
       {
         activity = new LanvoTo.WebTime.Bocif.Activity
         {
-          Type = LanvoTo.ActivityType.Default,
+          Type = LanvoTo.WebTime.Bocif.ActivityType.Default,
           TypeSpecified = true,
           Project = resource
         };
@@ -341,10 +341,10 @@ namespace LanvoTo.WebTime.Bocif
           {
             resource.RootActivity = new Activity
             {
-              Type = LanvoTo.ActivityType.Default,
+              Type = LanvoTo.WebTime.Bocif.ActivityType.Default,
               TypeSpecified = true,
               SubActivities = resource.Activities,
-              ActivityItem = new LanvoTo.ActivityItem(),
+              ActivityItem = new LanvoTo.WebTime.Bocif.ActivityItem(),
               Project = resource
             };
           }

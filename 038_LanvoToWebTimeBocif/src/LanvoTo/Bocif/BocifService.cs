@@ -26,7 +26,7 @@ namespace LanvoTo.Bocif
             // providerName must be an assembly-qualified Database type name with a parameterless
             // constructor. In web service mode this single context is shared by every service
             // instance.
-            webServiceDataContext = new LanvoToDataContext((Database)Activator.CreateInstance(Type.GetType(providerName)), connectionString);
+            webServiceDataContext = new LanvoToDataContext((Database)Activator.CreateInstance(System.Type.GetType(providerName)), connectionString);
         }
         private static bool isDatabaseVersionVerified = false;
        
