@@ -7,6 +7,9 @@ namespace LanvoTo.Entities
     /// </summary>
     public enum AdministrationDuty
     {
-        Attest = 2
+        Attest = 2,
+        // Names the server business layer (038) uses.
+        AccessControl = 3,
+        Attestor = 4,
     }
 }

@@ -135,6 +135,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Final")] Final = 5,
         [System.Xml.Serialization.XmlEnumAttribute("GroupLevel")] GroupLevel = 6,
         [System.Xml.Serialization.XmlEnumAttribute("LeafLevel")] LeafLevel = 7,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Default")] Default = 8,
     }
 
     /// <remarks/>
