@@ -196,7 +196,7 @@ namespace PRITANEX.Shared.Orm
             return LoadInternal(predicate, null, sort, null, null, null);
         }
 
-        public IEnumerable<T> LoadForUpdate(Predicate<O> predicate)
+        public IEnumerable<T> LoadForUpdate(Predicate<O> predicate = null)
         {
 			return LoadInternal(predicate, TableLock.Update, null, null, null, null);
         }

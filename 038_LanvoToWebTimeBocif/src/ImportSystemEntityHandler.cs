@@ -59,7 +59,7 @@ namespace LanvoTo.WebTime.Bocif
       entity.Uri = QueryContext.ImportCache.GetUriFromName(importSystem.Type);
       if (string.IsNullOrEmpty(entity.Uri))
       {
-        throw new InvalidValueException(this.Localization.GetText(Texts.UnknownImportSystem));
+        throw new InvalidValueException(Localization.GetText(Texts.UnknownImportSystem));
       }
 
       entity.Config = importSystem.Options;

@@ -188,7 +188,7 @@ namespace LanvoTo.WebTime.Bocif
                         result = new WeeklySchedule();
                         break;
                     default:
-                        throw new ArgumentException(Localization.GetText(Localization.Texts.UnknownScheduleModelType));
+                        throw new ArgumentException(Localization.GetText(Texts.UnknownScheduleModelType));
                 }
                 // The common fields are set only after the switch, so every concrete type gets
                 // them the same way.

@@ -55,7 +55,7 @@ namespace LanvoTo.WebTime.Bocif
             // does.
             if (string.IsNullOrEmpty(SearchText.Value))
             {
-                throw new ArgumentException(Localization.GetText(Localization.Texts.InvalidSearchTextFilter));
+                throw new ArgumentException(Localization.GetText(Texts.InvalidSearchTextFilter));
             }
 
             // Result starts null and each word is combined with AND, so every word must match; for

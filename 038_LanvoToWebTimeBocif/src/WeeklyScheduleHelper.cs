@@ -67,7 +67,7 @@ namespace LanvoTo.WebTime.Bocif
 
 			var scheduleEntry = QueryContext.Entities.ScheduleEntry.New();
 			scheduleEntry.ParentScheduleId = parentScheduleId;
-			scheduleEntry.DefaultIntervalSubTypeId = EnumCache.Get<LanvoTo.Entities.ScheduleStandardIntervalTypeEnumHandler>(true).GetId(LanvoTo.Entities.ScheduleStandardIntervalType.WeeklySchedule);
+			scheduleEntry.DefaultIntervalSubTypeId = EnumCache.Get<ScheduleStandardIntervalTypeEnumHandler>(true).GetId(ScheduleStandardIntervalType.WeeklySchedule);
 			scheduleEntry.Schedule = transformedSchedule;
 			scheduleEntry.Save();
 		}

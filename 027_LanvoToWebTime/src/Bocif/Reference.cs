@@ -196,6 +196,10 @@ namespace LanvoTo.WebTime.Bocif {
         Unknown = 2,
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("Work")] Work = 3,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("AttestViolation")] AttestViolation = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("SelfAttestViolation")] SelfAttestViolation = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Violation")] Violation = 6,
     }
 
     /// <remarks/>

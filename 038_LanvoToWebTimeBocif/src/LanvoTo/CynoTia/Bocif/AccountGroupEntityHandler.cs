@@ -294,7 +294,7 @@ namespace LanvoTo.WebTime.Bocif
 			}
             else
             {
-                returnQuery.Query = QueryContext.Entities.AccountGroup.Load(orderBy: s => s.Name.Ascending (), include: i => i.AccountDomainOrNull);
+                returnQuery.Query = QueryContext.Entities.AccountGroup.Load(null, sort: s => s.Name.Ascending (), include: i => i.AccountDomainOrNull);
             }
 
             returnQuery.AccountGroupSubGroup = QueryContext.ViewFilter.TryGetQuery<object, AccountGroup, ResourceFilter>( Resource.SubAccountGroup );
