@@ -8,7 +8,7 @@ namespace LanvoTo.WebTime.Bocif
     /// Static hub that routes change notifications to subscribers registered for before or after
     /// commit.
     /// </summary>
-    public class Notify
+    public static class Notify
     {
         private static Log log = LogHandler.CreateLogger("notify");
 
@@ -26,63 +26,63 @@ namespace LanvoTo.WebTime.Bocif
             return Resource.GetByType(resource.GetType()).HandlerType;
         }
 
-        public static void ResourceCreated<E, R, F>(EntityHandler<E, R, F> resource, int id)
+        public static void ResourceCreated<E, R, F>(this EntityHandler<E, R, F> resource, int id)
             where R : class
             where F : ResourceFilter, new()
         {
             ResourceChangedInternal(ResourceOperation.Create, GetResourceType(resource), id, null, null, null, null);
         }
 
-        public static void ResourceCreated<E, R, F>(EntityHandler<E, R, F> resource, int id, ViewPeriod period)
+        public static void ResourceCreated<E, R, F>(this EntityHandler<E, R, F> resource, int id, ViewPeriod period)
             where R : class
             where F : ResourceFilter, new()
         {
             ResourceChangedInternal(ResourceOperation.Create, GetResourceType(resource), id, null, period, null, null);
         }
 
-        public static void ResourceCreated<E, R, F>(EntityHandler<E, R, F> resource, int id, ViewPeriod period, string message)
+        public static void ResourceCreated<E, R, F>(this EntityHandler<E, R, F> resource, int id, ViewPeriod period, string message)
             where R : class
             where F : ResourceFilter, new()
         {
             ResourceChangedInternal(ResourceOperation.Create, GetResourceType(resource), id, null, period, null, message);
         }
 
-        public static void ResourceUpdated<E, R, F>(EntityHandler<E, R, F> resource, int id)
+        public static void ResourceUpdated<E, R, F>(this EntityHandler<E, R, F> resource, int id)
             where R : class
             where F : ResourceFilter, new()
         {
             ResourceChangedInternal(ResourceOperation.Update, GetResourceType(resource), id, null, null, null, null);
         }
 
-        public static void ResourceUpdated<E, R, F>(EntityHandler<E, R, F> resource, int id, ViewPeriod period)
+        public static void ResourceUpdated<E, R, F>(this EntityHandler<E, R, F> resource, int id, ViewPeriod period)
             where R : class
             where F : ResourceFilter, new()
         {
             ResourceChangedInternal(ResourceOperation.Update, GetResourceType(resource), id, null, period, null, null);
         }
 
-        public static void ResourceUpdated<E, R, F>(EntityHandler<E, R, F> resource, int id, ViewPeriod period, string message)
+        public static void ResourceUpdated<E, R, F>(this EntityHandler<E, R, F> resource, int id, ViewPeriod period, string message)
             where R : class
             where F : ResourceFilter, new()
         {
             ResourceChangedInternal(ResourceOperation.Update, GetResourceType(resource), id, null, period, null, message);
         }
 
-        public static void ResourceDeleted<E, R, F>(EntityHandler<E, R, F> resource, int id)
+        public static void ResourceDeleted<E, R, F>(this EntityHandler<E, R, F> resource, int id)
             where R : class
             where F : ResourceFilter, new()
         {
             ResourceChangedInternal(ResourceOperation.Delete, GetResourceType(resource), id, null, null, null, null);
         }
 
-        public static void ResourceDeleted<E, R, F>(EntityHandler<E, R, F> resource, int id, ViewPeriod period)
+        public static void ResourceDeleted<E, R, F>(this EntityHandler<E, R, F> resource, int id, ViewPeriod period)
             where R : class
             where F : ResourceFilter, new()
         {
             ResourceChangedInternal(ResourceOperation.Delete, GetResourceType(resource), id, null, period, null, null);
         }
 
-        public static void ResourceDeleted<E, R, F>(EntityHandler<E, R, F> resource, int id, ViewPeriod period, string message)
+        public static void ResourceDeleted<E, R, F>(this EntityHandler<E, R, F> resource, int id, ViewPeriod period, string message)
             where R : class
             where F : ResourceFilter, new()
         {
@@ -103,7 +103,7 @@ namespace LanvoTo.WebTime.Bocif
             ResourceChangedInternal(ResourceOperation.Error, GetResourceType(resource), id, null, period, error, null);
         }
 
-        public static void SubResourceUpdated<E, R, F, Es, Rs, Fs>(EntityHandler<E, R, F> mainResource, int mainResourceId, EntityHandler<Es, Rs, Fs> subResource)
+        public static void SubResourceUpdated<E, R, F, Es, Rs, Fs>(this EntityHandler<E, R, F> mainResource, int mainResourceId, EntityHandler<Es, Rs, Fs> subResource)
             where R : class
             where F : ResourceFilter, new()
             where Rs : class
@@ -112,7 +112,7 @@ namespace LanvoTo.WebTime.Bocif
             ResourceChangedInternal(ResourceOperation.Update, GetResourceType(mainResource), mainResourceId, GetResourceType(subResource), null, null, null);
         }
 
-        public static void SubResourceUpdated<E, R, F, Es, Rs, Fs>(EntityHandler<E, R, F> mainResource, int mainResourceId, EntityHandler<Es, Rs, Fs> subResource, ViewPeriod period)
+        public static void SubResourceUpdated<E, R, F, Es, Rs, Fs>(this EntityHandler<E, R, F> mainResource, int mainResourceId, EntityHandler<Es, Rs, Fs> subResource, ViewPeriod period)
             where R : class
             where F : ResourceFilter, new()
             where Rs : class

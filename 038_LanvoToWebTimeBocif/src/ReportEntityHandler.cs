@@ -99,7 +99,7 @@ namespace LanvoTo.WebTime.Bocif
                         report.Name = string.Format("webTime_Report_{0:yyyyMMdd_HHmmss}.pdf", DateTime.Now);
                         // Report data is built before the layout document is loaded, so a data
                         // query runs even if the layout XML later fails to parse.
-                        report.Data = ReportHelper.GenerateReport(Generator.GetReportData(), Generator.GetLayoutDocument());
+                        report.Data = LanvoTo.Component.Reports.ReportHelper.GenerateReport(Generator.GetReportData(), Generator.GetLayoutDocument());
                         yield return QueryResult(null, report);
                     }
                 }
