@@ -15,7 +15,7 @@ namespace LanvoTo.WebTime.Bocif
         /// </summary>
         private int? WorkdayIntervalId
         {
-            get { return base.QueryContext.ViewFilter.GetFilter<Workpass,WorkdayInterval,IdentifierResourceFilter>(Resource.WorkdayInterval).Id; }
+            get { return QueryContext.ViewFilter.GetFilter<Workpass,WorkdayInterval,IdentifierResourceFilter>(Resource.WorkdayInterval).Id; }
         }
 
         protected override ResultingIntervals CreateEntity(ScheduleInterval scheduleInterval)
@@ -54,7 +54,7 @@ namespace LanvoTo.WebTime.Bocif
             {
                 throw ValueMissingException.ForResource<ScheduleInterval>("WorkdayInterval");
             }
-            QueryContext.Entities.ResultingIntervals.Delete(Where.WorkPassId == WorkdayIntervalId.Value);
+            QueryContext.Entities.ResultingIntervals.Delete(o => o.WorkPassId == WorkdayIntervalId.Value);
         }
 
         public class ResultingIndervalEntityQuery : EntityHandler<ResultingIntervals, ScheduleInterval, ResourceFilter>.EntityQuery
@@ -91,11 +91,11 @@ namespace LanvoTo.WebTime.Bocif
                     return EmptyQuery;
                 }
                 query.Query = QueryContext.Entities.ResultingIntervals.Load(
-                    Where.WorkPass.ResourceMembershipId == ResourceContext.ResourceMembershipId &
-                    Where.WorkPass.AccountDate != null &
-                    Where.WorkPass.AccountDate.InDateTimeRange(QueryContext.ViewPeriod.NullableStart, QueryContext.ViewPeriod.NullableEnd),
-                    OrderBy.From.Ascending(),
-                    Include.IntervalSubTypeOrNull & Include.IntervalSubTypeOrNull.IntervalTypeOrNull
+                    o => o.WorkPass.ResourceMembershipId == ResourceContext.ResourceMembershipId &
+                    o.WorkPass.AccountDate != null &
+                    o.WorkPass.AccountDate.InDateTimeRange(QueryContext.ViewPeriod.NullableStart, QueryContext.ViewPeriod.NullableEnd),
+                    s => s.From.Ascending(),
+                    i => i.IntervalSubTypeOrNull & i.IntervalSubTypeOrNull.IntervalTypeOrNull
                 );
             }
             else if (ResourceContext.EmploymentId != null)
@@ -105,21 +105,21 @@ namespace LanvoTo.WebTime.Bocif
                     return EmptyQuery;
                 }
                 query.Query = QueryContext.Entities.ResultingIntervals.Load(
-                    Where.WorkPass.ResourceMembershipId != null &
-                    Where.WorkPass.ResourceMembershipOrNull.Oid_EmploymentId == ResourceContext.EmploymentId &
-                    Where.WorkPass.AccountDate != null &
-                    Where.WorkPass.AccountDate.InDateTimeRange(QueryContext.ViewPeriod.NullableStart, QueryContext.ViewPeriod.NullableEnd),
-                    OrderBy.From.Ascending(),
-                    Include.IntervalSubTypeOrNull & Include.IntervalSubTypeOrNull.IntervalTypeOrNull
+                    o => o.WorkPass.ResourceMembershipId != null &
+                    o.WorkPass.ResourceMembershipOrNull.Oid_EmploymentId == ResourceContext.EmploymentId &
+                    o.WorkPass.AccountDate != null &
+                    o.WorkPass.AccountDate.InDateTimeRange(QueryContext.ViewPeriod.NullableStart, QueryContext.ViewPeriod.NullableEnd),
+                    s => s.From.Ascending(),
+                    i => i.IntervalSubTypeOrNull & i.IntervalSubTypeOrNull.IntervalTypeOrNull
                 );
             }
             else
             {
                 query.Query = QueryContext.Entities.ResultingIntervals.Load(
-                    Where.WorkPass.AccountDate != null &
-                    Where.WorkPass.AccountDate.InDateTimeRange(QueryContext.ViewPeriod.NullableStart, QueryContext.ViewPeriod.NullableEnd),
-                    OrderBy.From.Ascending(),
-                    Include.IntervalSubTypeOrNull & Include.IntervalSubTypeOrNull.IntervalTypeOrNull
+                    o => o.WorkPass.AccountDate != null &
+                    o.WorkPass.AccountDate.InDateTimeRange(QueryContext.ViewPeriod.NullableStart, QueryContext.ViewPeriod.NullableEnd),
+                    s => s.From.Ascending(),
+                    i => i.IntervalSubTypeOrNull & i.IntervalSubTypeOrNull.IntervalTypeOrNull
                 );
             }
             return query;

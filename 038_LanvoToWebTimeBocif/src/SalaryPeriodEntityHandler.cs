@@ -14,8 +14,8 @@ namespace LanvoTo.WebTime.Bocif
         {
             Loader = new EntityLoader
             {
-                LoadById = id => QueryContext.Entities.SalaryPeriods.Load(Where.Id == id).FirstOrNull(),
-                LoadByOther = resource => String.IsNullOrEmpty(resource.Name) ? null : QueryContext.Entities.SalaryPeriods.Load(Where.Name == resource.Name).FirstOrNull()
+                LoadById = id => QueryContext.Entities.SalaryPeriods.Load(o => o.Id == id).FirstOrNull(),
+                LoadByOther = resource => String.IsNullOrEmpty(resource.Name) ? null : QueryContext.Entities.SalaryPeriods.Load(o => o.Name == resource.Name).FirstOrNull()
             };
             GetIdentifiers = resource => resource.Id;
         }
@@ -129,7 +129,7 @@ namespace LanvoTo.WebTime.Bocif
 
             if (Filter.Id != null)
             {
-                query.Query = QueryContext.Entities.SalaryPeriods.Load(Where.Id == Filter.Id.Value);
+                query.Query = QueryContext.Entities.SalaryPeriods.Load(o => o.Id == Filter.Id.Value);
             }
             else
             {
