@@ -1,4 +1,5 @@
 using System;
+using LanvoTo.Transformations;
 using System.Collections.Generic;
 using System.Linq;
 using LanvoTo.Bocif;
