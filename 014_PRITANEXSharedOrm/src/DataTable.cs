@@ -300,6 +300,11 @@ namespace PRITANEX.Shared.Orm
 
 		// The forms the business layer (038) calls: positional lock and sort, named include/exclude, and value
 		// loads with named ordering/take/withValues/factory; each passes on to the full load.
+		public IEnumerable<T> Load(Predicate<O> predicate, TableLock tableLock)
+		{
+			return LoadWithLock(predicate, tableLock);
+		}
+
 		public IEnumerable<T> Load(Predicate<O> predicate, TableLock? tableLock, Sort<O> sort)
 		{
 			return Load(predicate, tableLock, sort, null, null, null);

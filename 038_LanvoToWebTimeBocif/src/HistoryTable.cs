@@ -703,7 +703,7 @@ namespace LanvoTo.WebTime.Bocif
 
         private IEnumerable<KeyValuePair<PropertyOperand, object>> GetValues(H historicEntity)
         {
-            return properties.Select(p => new KeyValuePair<PropertyOperand, object>(p, historicEntity.GetValue(p.PropertyIndex)));
+            return properties.Select(p => new KeyValuePair<PropertyOperand, object>(p, historicEntity.GetValue<object>(p.PropertyIndex)));
         }
 
         private H GetHistoricEntity(IEnumerable<KeyValuePair<PropertyOperand, object>> values, O oid)

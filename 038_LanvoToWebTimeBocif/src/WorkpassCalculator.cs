@@ -76,7 +76,7 @@ namespace LanvoTo.WebTime.Bocif
             }
         }
 
-        public static void EnsurePeriod(ViewPeriod period, bool isEagerCalc)
+        public static void EnsurePeriod(ViewPeriod period, bool isEagerCalc = false)
         {
             IEnumerable<PlanningExpiry> expiries = QueryContext.Entities.EmploymentOID.LoadDirect(
                 PlanningExpiryValues(),
