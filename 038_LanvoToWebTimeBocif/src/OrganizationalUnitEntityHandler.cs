@@ -124,7 +124,7 @@ namespace LanvoTo.WebTime.Bocif
 
             // The unit must be known to the authorization cache before the subsidiary, cost centre
             // and subordinate resources are created. Those calls may check rights on this unit.
-            QueryContext.Authorization.CreateOrUpdateOrganizationalUnit(entity.Id.Value, KeyValuePair.New(parentId, ViewPeriod.Always));
+            QueryContext.Authorization.CreateOrUpdateOrganizationalUnit(entity.Id.Value, new[] { KeyValuePair.New(parentId, ViewPeriod.Always) });
 
             Filter.InternalId.Set(entity.Id);
 
