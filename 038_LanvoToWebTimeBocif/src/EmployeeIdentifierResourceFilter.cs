@@ -79,7 +79,7 @@ namespace LanvoTo.WebTime.Bocif
             else if (Identifier.HasValue)
                 if (string.IsNullOrEmpty(Identifier.Value.Source))
                     return o.Id == Identifier.Value.ToInternalId().Value;
-                else return o.EmployeeExternalIdOrNullByOid_EmpId.ExternalIdentifierIn(Identifier.Value);
+                else return o.EmployeeExternalIdOrNullByOid_EmpId.ExternalIdentifierIn(new[] { Identifier.Value });
 
             else if (EmployeeNumber.HasValue)
                 return o.EmployeeHistoryOrNullByOid_EmpId.EmpNo == EmployeeNumber.Value;

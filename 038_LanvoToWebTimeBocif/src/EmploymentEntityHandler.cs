@@ -606,7 +606,7 @@ namespace LanvoTo.WebTime.Bocif
                     
                     var result = new Employment()
                     {
-                        Id = employment.ToIdentifierArray(e => e.EmploymentExternalIdByOid_EmploymentId.Select(k => k.ExternalId), k => k.ExternalSystem.Name, Authorization.TryAssertGlobalRight(Rights.ViewEmploymentExternalSystems)),
+                        Id = employment.ToIdentifierArray(e => e.EmploymentExternalIdByOid_EmploymentId, k => k.ExternalId, k => k.ExternalSystem.Name, Authorization.TryAssertGlobalRight(Rights.ViewEmploymentExternalSystems)),
                         Employee = employees != null ? employees[employment.EmpId] : null
                     };
 

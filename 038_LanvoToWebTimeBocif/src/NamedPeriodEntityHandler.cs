@@ -378,7 +378,7 @@ namespace LanvoTo.WebTime.Bocif
 
                     var period = new NamedPeriod
                     {
-                        Id = row.ToIdentifierArray(e => e.NamedDateSetExternalIdByNamedDateSet, k => k.ExternalId, s => s.ExternalSystem.Name, needsId: Authorization.TryAssertGlobalRight((GlobalRights.AllExternalReferences))),
+                        Id = row.ToIdentifierArray(e => e.NamedDateSetExternalIdByNamedDateSet, k => k.ExternalId, s => s.ExternalSystem.Name, includeExternal: Authorization.TryAssertGlobalRight((GlobalRights.AllExternalReferences))),
                         Name = row.Name,
                         Category = row.Category.ToResource(),
                         CategorySpecified = true,
