@@ -77,7 +77,7 @@ namespace LanvoTo.WebTime.Bocif
                     role = QueryContext.Entities.EmpGroup2OURoleAssignment.New();
                     role.Oid_EmpGroupId = empGrpId.Value;
                     role.Oid_OUId = ouid;
-                    role.RoleId = rightsid;
+                    role.RoleId = rightsid.Value;
                     role.Save();
 
 
@@ -130,7 +130,7 @@ namespace LanvoTo.WebTime.Bocif
                     role = QueryContext.Entities.Employee2OURoleAssignment.New();
                     role.Oid_EmpId = empId.Value;
                     role.Oid_OUId = ouid;
-                    role.RoleId = rightsid;
+                    role.RoleId = rightsid.Value;
                     role.Save();
 
                     Resource.EventLog.LogEvent(string.Format("Anställd har fått ny roll {0}.", role.Role.Name), EventType.Information, role.Oid_EmpId.ToString());

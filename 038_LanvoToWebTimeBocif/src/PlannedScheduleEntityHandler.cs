@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Bocif.Server;

@@ -33,7 +33,7 @@ namespace LanvoTo.WebTime.Bocif
 
 			if (expression is ResourceFilterBinaryOperandExpression) {
 				ResourceFilterBinaryOperandExpression binary = expression as ResourceFilterBinaryOperandExpression;
-				if (binary.Operator == BinaryOperator.Equal) {
+				if (binary.Operator == ResourceFilterBinaryComparisonOperator.Equals) {
 					if (binary.Left is ResourceFilterPropertyOperand && binary.Right is ResourceFilterLiteralOperand) {
 						FindAndAssign (binary.Left as ResourceFilterPropertyOperand, binary.Right as ResourceFilterLiteralOperand);
 						return;

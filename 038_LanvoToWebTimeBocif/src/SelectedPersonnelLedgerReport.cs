@@ -2,6 +2,7 @@ namespace LanvoTo.WebTime.Bocif
 {
 	using System;
 	using System.Linq;
+	using PRITANEX.Collections;
 	using System.Text;
 	using System.Xml.XPath;
 	using LanvoTo.Component.Reports;

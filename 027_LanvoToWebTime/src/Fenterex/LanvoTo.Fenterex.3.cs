@@ -152,6 +152,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Standard")] Standard = 40,
         [System.Xml.Serialization.XmlIgnoreAttribute()] UNKNOWN = Unknown,
         [System.Xml.Serialization.XmlEnumAttribute("WorkingTime")] WorkingTime = 41,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("WeeklySchedule")] WeeklySchedule = 42,
     }
     
     /// <remarks/>
