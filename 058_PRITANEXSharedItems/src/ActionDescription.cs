@@ -18,11 +18,13 @@ namespace PRITANEX.Shared.Items
             Unknown,
             
             New,     
+            Secondary = New, First = New, Create = New,
             NewEmpty = New,
             Save, 
             SaveAndClose = Save,
             Secondary = New, First = New, Create = New,
             Upper = Save, Commit = Save, Primary = Save, Second = Save, KeepClosed = Save, RuleConfigurationSaveGroup = Save,
+            SaveAndClose = Save,
             Reload,
             Open = Reload,
             Add,
@@ -35,6 +37,18 @@ namespace PRITANEX.Shared.Items
             PrintPreview,
 
             ShowHide,
+            // Names the rule editors 084-090 use, by their action labels ("Spara", "Ny", "Ta bort").
+            Regular = Save,
+            save = Save,
+            Ok = Save,
+            LocalDataManage = Save,
+            PrimaryMaster = Save,
+            Action_Group_Save = Save,
+            Store = Save,
+            action = Save,
+            CreateNew = New,
+            Reset = New,
+            CreateNewDelete = Delete,
             // "Ny regel från...": a new item copied from a chosen one
             SpecialShowDialog = NewCopy,
             // "Spara" under other names
@@ -49,6 +63,17 @@ namespace PRITANEX.Shared.Items
             // "Ta bort" under other names
             UpdateDatabaseDeferred = Delete,
             TOPLEVELACTION = Delete,
+            // Names the rule editors 097-109 use, by their action labels ("Spara", "Ny ...", "Ta bort").
+            ActionsPersist = Save, Component = Save, Verify = Save, Edit = Save, Normal = Save,
+            SaveAndHistory = Save, SaveCancel = Save,
+            Actions = New, Build = New,
+            ActionsDestructive = Delete, Destroy = Delete,
+            // The rule editors 095-115 ("Spara")
+            create_update = Save, UserUpdate = Save, UpdateOrInsert = Save, SaveGroup = Save, Super = Save, ActionEdit = Save,
+            // The rule editors 095-115 ("Ny ...", "Nytt ...")
+            AddChild = New, UserNew = New, NewGroup = New, ActionNew = New,
+            // The rule editors 095-115 ("Ta bort")
+            UserDelete = Delete, DeleteGroup = Delete, ActionDelete = Delete,
         }
 
 

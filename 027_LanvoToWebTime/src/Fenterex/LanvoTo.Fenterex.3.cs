@@ -11,17 +11,9 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Unknown")]
         Unknown,
         
-        /// <remarks>Another name of Unknown, used by the rules' editors and the imports.</remarks>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        Undefined = Unknown,
-        
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Attendence")]
         Attendence,
-        
-        /// <remarks>Another name of Attendence (planned work), used by the on-call rule (104).</remarks>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        Work = Attendence,
         
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Offsite")]
@@ -114,10 +106,6 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("AccountingPeriodBorder")]
         AccountingPeriodBorder,
-        
-        /// <remarks>Another name of AccountingPeriodBorder, used by the border rule (092).</remarks>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        Beraknad_arbetstid = AccountingPeriodBorder,
         
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("ResultingAccountIntervals")]
