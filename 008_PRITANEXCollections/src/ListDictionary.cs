@@ -31,6 +31,18 @@ namespace PRITANEX.Collections
         /// <summary>
         /// The key's list, or null for a missing key.
         /// </summary>
+        /// <summary>
+        /// Puts the keys in the order of the comparison; enumeration then follows that order.
+        /// </summary>
+        public void Sort(Comparison<KeyValuePair<K, List<V>>> comparison)
+        {
+            var entries = new List<KeyValuePair<K, List<V>>>(this);
+            entries.Sort(comparison);
+            Clear();
+            foreach (var entry in entries)
+                Add(entry.Key, entry.Value);
+        }
+
         public List<V> TryGetValue2(K key)
         {
             List<V> list;

@@ -88,11 +88,11 @@ namespace LanvoTo.WebTime.Bocif
                 {
                     LocalizedText b = new LocalizedText();
 
-                    b.Name = a.Key;
+                    b.Domain = a.Key;
                     // The indexer is looked up with the domain id, and the languages query is
                     // grouped by domain and language, so one domain can have several language rows
                     // here.
-                    b.Value = nameValue[b.Name];
+                    b.AvailableLanguages = string.Join(",", nameValue[b.Domain]);
                     b.Text =
                         (from t in a.Value
                          select new Text()
@@ -101,7 +101,7 @@ namespace LanvoTo.WebTime.Bocif
                              Value = t.TextValue
                          }).ToArray();
 
-                    yield return new KeyValuePair<string, LocalizedText>(b.Name, b);
+                    yield return new KeyValuePair<string, LocalizedText>(b.Domain, b);
                 }
             }
         }
@@ -234,7 +234,7 @@ namespace LanvoTo.WebTime.Bocif
                                      }).ToList().ToArray()
                          }).ToArray();
 
-                    TextDomain text = new TextDomain { Name = v.Key, LanguageText = textLanguage };
+                    TextDomain text = new TextDomain { Name = v.Key, Language = textLanguage };
                     yield return new KeyValuePair<string, TextDomain>(text.Name, text);
                 }
             }
