@@ -132,7 +132,7 @@ namespace LanvoTo.WebTime.Bocif
             // This query is deferred. Index and each GetTotalOfType call run it again, so the
             // merge must finish before it. Only transactions whose account type is in
             // standardTypes are kept.
-            var transactions = MergeTransactions((IEnumerable<ResourceMembership>)data).SelectMany(r => r.Workdays.SelectMany(wd => wd.WorkdayIntervals.SelectMany(wi => wi.AccountTransactions))).OfType<TimeAccountTransaction>().Where(t => standardTypes.Any(st => t.Account.StandardType == st));
+            var transactions = MergeTransactions((IEnumerable<ResourceMembership>)data).SelectMany(rm => rm.Workdays.SelectMany(wd => wd.WorkdayIntervals.SelectMany(wi => wi.AccountTransactions))).OfType<TimeAccountTransaction>().Where(t => standardTypes.Any(st => t.Account.StandardType == st));
             var accounts = transactions.Index(t => t.Account, ReportHelper.TimeAccountEqualityComparer);
 
             XmlReportData r = report;

@@ -172,7 +172,7 @@ namespace LanvoTo.WebTime.Bocif
         /// Orders time accounts by Domain, then Group, then Name, ignoring case; a null string
         /// sorts before any other value.
         /// </summary>
-        public static int CompareTimeAccount( TimeAccount a, TimeAccount b)
+        public static int CompareTimeAccount(this TimeAccount a, TimeAccount b)
         {
             int compareResult = 0;
             
