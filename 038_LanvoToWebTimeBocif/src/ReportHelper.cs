@@ -160,7 +160,7 @@ namespace LanvoTo.WebTime.Bocif
     	/// transactions are skipped. An empty input gives TimeSpan.Zero, e.g. two matching bookings
     	/// of 1h30 and 0h45 give 2h15.
     	/// </summary>
-    	public static TimeSpan GetStandardSum(IEnumerable<WorkdayInterval> wdis, StandardAccountType type)
+    	public static TimeSpan GetStandardSum(this IEnumerable<WorkdayInterval> wdis, StandardAccountType type)
         {
             return wdis.SelectMany( wi => wi.AccountTransactions.OfType<TimeAccountTransaction>() )
 					   .Where( t => t.Account.StandardType == type )

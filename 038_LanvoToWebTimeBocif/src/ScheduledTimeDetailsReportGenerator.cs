@@ -162,7 +162,7 @@ namespace LanvoTo.WebTime.Bocif
 					// Throws if a workday has an empty Schedule, because First() needs at least
 					// one element.
 					var scheduleStart = workday.Schedule.First().Start;
-					var scheduleTypes = ScheduleStandardIntervalType.Work;
+					var scheduleTypes = ScheduleStandardIntervalType.Attendence;
 
 					// Only Work intervals are collected, despite the absence names. The first sets
 					// the start and the type, each later one moves the end, and every one adds its
@@ -170,7 +170,7 @@ namespace LanvoTo.WebTime.Bocif
 					// give the span 08:00-17:00 with a length of 8.
 					foreach (var interval in workday.Schedule)
 					{
-						if (interval.StandardType == ScheduleStandardIntervalType.Work)
+						if (interval.StandardType == ScheduleStandardIntervalType.Attendence)
 						{
 							if (innerAbsenceIntervalDetected == true)
 							{
