@@ -326,6 +326,11 @@ namespace PRITANEX.Shared.Orm
 		}
 
 
+		public IEnumerable<TResult> Load<TResult>(EntityValues<O> values, Predicate<O> predicate, TypeFactory<TResult> typeFactory)
+		{
+			return Load(values, null, predicate, null, null, null, typeFactory, true);
+		}
+
 		public IEnumerable<TResult> Load<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> sort, TypeFactory<TResult> typeFactory)
 		{
 			return Load(values, null, predicate, sort, null, null, typeFactory, true);
