@@ -643,7 +643,7 @@ namespace LanvoTo.WebTime.Bocif
 				if (IncludeDetails)
 				{
 					intervalTypes = IntervalTypeQuery.GetResults()
-						.Select(kvp => kvp.Value).OrderBy(i => i.Id.Value).ToDictionary(i => i.Id.Value);
+						.Select(kvp => kvp.Value).OrderBy(i => i.Id.ToInternalId().Value).ToDictionary(i => i.Id.ToInternalId().Value);
 				}
 
 
