@@ -19,7 +19,17 @@ namespace LanvoTo.Items.Rubberband
       ///  Name of the method to call in the specified interface type.
       /// </summary>
       public string MethodName { get; set; }
+
+      /// <summary>
+      /// How the service is reached; the editors name Online.
+      /// </summary>
+      public OperationMode Mode { get; set; }
    }
+
+   /// <summary>
+   /// How a service description's call is made.
+   /// </summary>
+   public enum OperationMode { Online }
 
    /// <summary>
    /// Describes the Get web service, used for making a GetResources call.

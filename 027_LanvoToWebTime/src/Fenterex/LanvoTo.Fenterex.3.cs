@@ -212,6 +212,10 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("OnCall")]
         OnCall,
+        
+        /// <remarks>039: accounts the calculation fills ("Beräkning").</remarks>
+        [System.Xml.Serialization.XmlEnumAttribute("Calculated")]
+        Calculated,
     }
     
     /// <remarks/>
@@ -254,6 +258,10 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Days")]
         Days,
+        
+        /// <remarks>039: a new time account starts with no resolution chosen.</remarks>
+        [System.Xml.Serialization.XmlEnumAttribute("None")]
+        None,
     }
     
     /// <remarks/>

@@ -68,7 +68,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                raw.Text                 = "<Ange text som visas på terminalen>";
                // Both is the default, so a new code can be used both manually and on the terminal
                // until the user narrows it.
-               raw.Usage                = RegistrationUsage.Both;
+               raw.Usage                = RegistrationUsage.TerminalAndManual;
                raw.UsageSpecified       = true;
 
                // The same instance that was passed in is returned, filled in place, rather than a

@@ -4,7 +4,7 @@ using PRITANEX.Shared.Items;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.Items;
 using LanvoTo.Items.Rubberband;
-using M3.Remoting;
+using PRITANEX.Shared.Remoting;
 using LanvoTo.Transformations;
 using LanvoTo.Component.Organization.Items.Services;
 
@@ -50,9 +50,9 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
         ToolTipTextId = "Text_Editor_ScheduleGroupIntervals_Caption_ToolTip",
         DescriptionName = new StringValueDescription { Key = "NameX" },
         ItemName = (object r) => new TSString((r as ScheduleIntervalCategory).Name),
-        RightsAttributes = new RightsAttribute[] { RightsAttribute.GetScheduleIntervalCategory,
-                                                   RightsAttribute.GetScheduleIntervalCategories,
-                                                   RightsAttribute.AddScheduleIntervalCategory },
+        RightsAttributes = new RightsAttribute[] { RightsAttribute.ScheduleIntervalType_Read,
+                                                   RightsAttribute.ScheduleIntervalType_Read,
+                                                   RightsAttribute.ScheduleIntervalType_Create },
         GetIdentity = (i) =>
                 {
                   // Groups are identified by Name, not by Id, so two groups with the same name

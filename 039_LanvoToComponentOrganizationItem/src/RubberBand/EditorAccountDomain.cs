@@ -70,7 +70,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand {
                 Caption = "Kontodomäner",
                 ToolTip = "ToolTip",
                 DescriptionName = new StringValueDescription { Key = "Name" },
-                RightsAttributes = new RightsAttribute[] { RightsAttribute.None, RightsAttribute.Read, RightsAttribute.Administer }            
+                RightsAttributes = new RightsAttribute[] { RightsAttribute.View, RightsAttribute.Read, RightsAttribute.Edit }            
             };
 
             #region ItemDescription

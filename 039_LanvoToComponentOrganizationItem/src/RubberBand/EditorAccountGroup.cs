@@ -70,7 +70,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 							if (o is TimeAccount)
 							{
 								TimeAccount timeAccount = o as TimeAccount;
-								if (timeAccount.Resolution == TimeAccountResolution.Second)
+								if (timeAccount.Resolution == TimeAccountResolution.Seconds)
 									tmp.Add(o);
 							}
 					return tmp;
@@ -88,7 +88,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 							if (o is TimeAccount)
 							{
 								TimeAccount timeAccount = o as TimeAccount;
-								if (timeAccount.Resolution == TimeAccountResolution.Day)
+								if (timeAccount.Resolution == TimeAccountResolution.Days)
 									tmp.Add(o);
 							}
 					return tmp;
@@ -114,7 +114,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 			
 			// The first entry is a literal 0 converted to RightsAttribute, so the array holds
 			// three rights values.
-			simpleClientEditorDescription.RightsAttributes = new RightsAttribute[] { 0, RightsAttribute.Browse, RightsAttribute.Modify };
+			simpleClientEditorDescription.RightsAttributes = new RightsAttribute[] { 0, RightsAttribute.Read, RightsAttribute.Edit };
 			
 			simpleClientEditorDescription.ItemName = null;
 			simpleClientEditorDescription.GetIdentity = selectIdentity;

@@ -3,7 +3,6 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
     using LanvoTo.Items.Rubberband;
     using System;
     using System.Collections.Generic;
-    using M3.Extensions;
     using PRITANEX.Shared.Items;
     using WebTime.Bocif;
     using Transformations;
@@ -106,7 +105,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                     if ((item as TimeAccount) is TimeAccount)
                     {
                         var account = item as TimeAccount;
-                        if (account.Resolution == TimeAccountResolution.SECOND)
+                        if (account.Resolution == TimeAccountResolution.Seconds)
                         {
                             timeAccounts.Add(item);
                         }
@@ -178,9 +177,9 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 
                 RightsAttributes = new[] 
                     { 
-                        RightsAttribute.READ, 
-                        RightsAttribute.CREATE, 
-                        RightsAttribute.DELETE, 
+                        RightsAttribute.Read, 
+                        RightsAttribute.Create, 
+                        RightsAttribute.Account_Delete, 
                     },
 
                 ItemName = null,

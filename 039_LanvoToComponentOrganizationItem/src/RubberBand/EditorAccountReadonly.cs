@@ -3,24 +3,12 @@ using System.Collections.Generic;
 using PRITANEX.Collections;
 using PRITANEX.License;
 using PRITANEX.Logger;
-using M3.Remoting;
+using PRITANEX.Shared.Remoting;
 using PRITANEX.Shared.Items;
 using LanvoTo.Component;
-using LanvoTo.Component.Operation;
-using LanvoTo.Contracts.Constants.ProjectPurpose;
-using LanvoTo.IComponent;
 using LanvoTo.Items;
-using LanvoTo.Items.Com;
-using LanvoTo.Items.Operation;
-using LanvoTo.Items.Operation.Requests;
-using LanvoTo.Items.Operation.Responses;
-using LanvoTo.Items.Organization;
-using LanvoTo.Items.Organization.References;
 using LanvoTo.Items.Rubberband;
-using LanvoTo.Localization.Strings;
 using LanvoTo.Transformations;
-using LanvoTo.Working;
-using LanvoTo.WorkingResult;
 using LanvoTo.WebTime.Bocif;
 
 namespace LanvoTo.Component.Organization.Items.RubberBand

@@ -5,18 +5,11 @@ using System.Linq.Expressions;
 using System.Web;
 using System.Xml.Schema;
 using PRITANEX.Collections;
-using PRITANEX.Localization.Items;
 using PRITANEX.Logger;
 using PRITANEX.License;
-using M3.Remoting;
+using PRITANEX.Shared.Remoting;
 using PRITANEX.Shared.Items;
-using PRITANEX.Shared.MessageHub.Items;
-using LanvoTo.Base;
 using LanvoTo.Component;                 
-using LanvoTo.Component.DomainResource;    
-using LanvoTo.Component.ExtendedItems;
-using LanvoTo.Component.Scripting;
-using LanvoTo.IComponent;
 using LanvoTo.Items;                   
 using LanvoTo.Items.Rubberband;        
 using LanvoTo.Transformations;     
@@ -100,7 +93,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                 Caption = ActivityEditorCaption,
                 ToolTip = ActivityEditorToolTip,
                 DescriptionName = new StringValueDescription()  { Key = "Name" },
-                RightsAttributes = new RightsAttribute[] {RightsAttribute.AdministrateUsers},
+                RightsAttributes = new RightsAttribute[] {RightsAttribute.Activity_Update},
 
                 ItemName = ActivityItemNameMethod,
                 GetIdentity = ActivityGetIdentityMethod,

@@ -5,18 +5,11 @@ using System.Linq.Expressions;
 using System.Web;
 using System.Xml.Schema;
 using PRITANEX.Collections;
-using PRITANEX.Localization.Items;
 using PRITANEX.Logger;
 using PRITANEX.License;
-using M3.Remoting;
+using PRITANEX.Shared.Remoting;
 using PRITANEX.Shared.Items;
-using PRITANEX.Shared.MessageHub.Items;
-using LanvoTo.Base;
 using LanvoTo.Component;                 
-using LanvoTo.Component.DomainResource;    
-using LanvoTo.Component.ExtendedItems;
-using LanvoTo.Component.Scripting;
-using LanvoTo.IComponent;
 using LanvoTo.Items;                   
 using LanvoTo.Items.Rubberband;        
 using LanvoTo.Transformations;     
@@ -74,7 +67,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                 Caption = ActivityAccountAssignmentEditorCaption,
                 ToolTip = ActivityAccountAssignmentEditorToolTip,
                 DescriptionName = new StringValueDescription()  { Key = "Name" },
-                RightsAttributes = new RightsAttribute[] {RightsAttribute.Write},
+                RightsAttributes = new RightsAttribute[] {RightsAttribute.Activity_Update},
 
                 ItemName = ActivityAccountAssignmentItemNameMethod,
                 GetIdentity = ActivityAccountAssignmentGetIdentityMethod,

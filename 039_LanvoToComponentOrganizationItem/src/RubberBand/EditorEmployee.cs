@@ -37,7 +37,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
             if (ou.Id == null)
                 return new object[] { 
                     OrganizationIdentifier.Default,
-                    new Identifier[] {new Identifier("null")},
+                    new Identifier[] {new Identifier(null, "null")},
                     MyViewPeriod.Test,
                     "ResourceMembership/Employment/Employee"
                 };

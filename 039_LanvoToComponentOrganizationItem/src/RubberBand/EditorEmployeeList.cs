@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using M3.Remoting;
+using PRITANEX.Shared.Remoting;
 using LanvoTo.WebTime.Bocif;
 using PRITANEX.Shared.Items;
 using LanvoTo.Items.Rubberband;

@@ -184,7 +184,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 
                 Menu = menu,
 
-                RightsAttributes = new RightsAttribute[] { RightsAttribute.Execute, RightsAttribute.View, RightsAttribute.AccessData }
+                RightsAttributes = new RightsAttribute[] { RightsAttribute.NamedPeriod_Update, RightsAttribute.View, RightsAttribute.NamedPeriod_Read }
                 ,
                 ComponentUri = componentUri
                 ,

@@ -163,7 +163,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 				CaptionTextId = "Text_Editor_OrganizationalUnitLight_Caption",
 				ToolTipTextId = "Text_Editor_OrganizationalUnitLight_Caption_ToolTip",
 				DescriptionName = new StringValueDescription() { Key = "Name" },
-				RightsAttributes = new LanvoTo.WebTime.Bocif.RightsAttribute[] { LanvoTo.WebTime.Bocif.RightsAttribute.OrganizationalUnitReadAll, RightsAttribute.OrganizationalUnitReadAllDescendant },
+				RightsAttributes = new LanvoTo.WebTime.Bocif.RightsAttribute[] { LanvoTo.WebTime.Bocif.RightsAttribute.OrganizationalUnit_Read, RightsAttribute.OrganizationalUnit_Read },
 				ItemName = _xmlName,
 				GetIdentity = _Identity,
 				ServiceGets = new ServiceDescriptionGet[]

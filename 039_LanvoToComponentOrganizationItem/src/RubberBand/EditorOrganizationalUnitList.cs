@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.WebTime.Bocif;
-using M3.Remoting;
+using PRITANEX.Shared.Remoting;
 using PRITANEX.Shared.Items;
 using LanvoTo.Component.Organization.Items.Services;
 using LanvoTo.Transformations;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using LanvoTo.Items.Rubberband;
-using M3.Remoting;
+using PRITANEX.Shared.Remoting;
 using PRITANEX.Shared.Items;
 using LanvoTo.WebTime.Bocif;
 
@@ -35,7 +35,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand {
 				Caption = "Projektregister",
 				ToolTip = "ToolTip",
 				DescriptionName = new StringValueDescription { Key = "Name" },
-				RightsAttributes = new[] { RightsAttribute.PA153 },
+				RightsAttributes = new[] { RightsAttribute.Project_Read },
 				ItemName = itemName,
 				GetIdentity = identity,
 				ServiceGets = new[] {

@@ -41,9 +41,9 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
             // each conditional below, so it gets the schedule-substitution menu and URI.
             SimpleClientEditor simpleEditor = new SimpleClientEditor()
             {
-                Menu = groupFunction == RegistrationReasonGroupFunction.Registration ? "Redovisning/Registreringskoder/Registrering" : groupFunction == RegistrationReasonGroupFunction.FullDayAbsence ? "Redovisning/Registreringskoder/Dagfrånvaro" : "Redovisning/Registreringskoder/Schemabyte",
-                ComponentUri = groupFunction == RegistrationReasonGroupFunction.Registration ? componentUriRegistration: groupFunction == RegistrationReasonGroupFunction.FullDayAbsence ? componentUriSchedulePlanning : componentUriScheduleSubstitution,
-                MenuTextId = groupFunction == RegistrationReasonGroupFunction.Registration ? "Text_Editor_RegistrationReasonGroup_Menu_Registration" : groupFunction == RegistrationReasonGroupFunction.FullDayAbsence ? "Text_Editor_RegistrationReasonGroup_Menu_FullDayAbsence" : "Text_Editor_RegistrationReasonGroup_Menu_SchedulePlanning",
+                Menu = groupFunction == RegistrationReasonGroupFunction.Registration ? "Redovisning/Registreringskoder/Registrering" : groupFunction == RegistrationReasonGroupFunction.SchedulePlanning ? "Redovisning/Registreringskoder/Dagfrånvaro" : "Redovisning/Registreringskoder/Schemabyte",
+                ComponentUri = groupFunction == RegistrationReasonGroupFunction.Registration ? componentUriRegistration: groupFunction == RegistrationReasonGroupFunction.SchedulePlanning ? componentUriSchedulePlanning : componentUriScheduleSubstitution,
+                MenuTextId = groupFunction == RegistrationReasonGroupFunction.Registration ? "Text_Editor_RegistrationReasonGroup_Menu_Registration" : groupFunction == RegistrationReasonGroupFunction.SchedulePlanning ? "Text_Editor_RegistrationReasonGroup_Menu_FullDayAbsence" : "Text_Editor_RegistrationReasonGroup_Menu_SchedulePlanning",
                 Caption = "Registreringskoder",
                 ToolTip = "ToolTip",
                 CaptionTextId = "Text_Editor_RegistrationReasonGroup_Caption",
@@ -52,9 +52,9 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 
                 RightsAttributes = new LanvoTo.WebTime.Bocif.RightsAttribute[] 
                     {            
-                        LanvoTo.WebTime.Bocif.RightsAttribute.MaintainRegistrationReasonGroup, 
-                        LanvoTo.WebTime.Bocif.RightsAttribute.ModifyRegistrationReasonGroup,
-                        LanvoTo.WebTime.Bocif.RightsAttribute.ReadRegistrationReasonGroup
+                        LanvoTo.WebTime.Bocif.RightsAttribute.RegistrationReason_Create, 
+                        LanvoTo.WebTime.Bocif.RightsAttribute.RegistrationReason_Update,
+                        LanvoTo.WebTime.Bocif.RightsAttribute.RegistrationReason_Read
                     },
 
                 ItemName = null,
@@ -271,7 +271,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                                 { 
                                     // This must pick the same URI as ComponentUri above, so that a
                                     // group created here opens in the same function's editor.
-                                    Uri = groupFunction == RegistrationReasonGroupFunction.Registration ? componentUriRegistration : groupFunction == RegistrationReasonGroupFunction.FullDayAbsence ? componentUriSchedulePlanning : componentUriScheduleSubstitution, 
+                                    Uri = groupFunction == RegistrationReasonGroupFunction.Registration ? componentUriRegistration : groupFunction == RegistrationReasonGroupFunction.SchedulePlanning ? componentUriSchedulePlanning : componentUriScheduleSubstitution, 
                                     ListRelations = new List<Relation>() 
                                 } 
                             } 

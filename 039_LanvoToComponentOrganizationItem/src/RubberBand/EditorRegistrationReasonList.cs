@@ -23,7 +23,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 
             // This filter must stay the same as the one in IteratorPredicate. If the two differ,
             // the list would show codes that lookup by id cannot find, or the other way round.
-            foreach (WebTime.Bocif.RegistrationReasonGroup grp in list.Where(g => g.Function == WebTime.Bocif.RegistrationReasonGroupFunction.Reasons))
+            foreach (WebTime.Bocif.RegistrationReasonGroup grp in list.Where(g => g.Function == WebTime.Bocif.RegistrationReasonGroupFunction.Registration))
             {
                 // Each group's Reason array is enumerated as it stands. The shown code has no
                 // check for a group without reasons.
@@ -50,7 +50,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
             // shape must match what GetReasonGroups returns in the service descriptions below.
             WebTime.Bocif.RegistrationReasonGroup[] list = (WebTime.Bocif.RegistrationReasonGroup[])result;
 
-            foreach (WebTime.Bocif.RegistrationReasonGroup rrg in list.Where(g => g.Function == WebTime.Bocif.RegistrationReasonGroupFunction.Reasons))
+            foreach (WebTime.Bocif.RegistrationReasonGroup rrg in list.Where(g => g.Function == WebTime.Bocif.RegistrationReasonGroupFunction.Registration))
             {
                 foreach (var item in rrg.Reason)
                 {
@@ -221,7 +221,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                             // Usage starts at Both and DatePrompt at None. Both values must exist
                             // in their enums, because the editor's choice lists are built from
                             // those same enum types.
-                            rri.Usage = WebTime.Bocif.RegistrationUsage.Both;
+                            rri.Usage = WebTime.Bocif.RegistrationUsage.TerminalAndManual;
                             rri.UsageSpecified = true;
                             return rri;
                         },

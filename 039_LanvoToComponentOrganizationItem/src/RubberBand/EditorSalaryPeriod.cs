@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using PRITANEX.Shared.Items;
-using PRITANEX.Shared.Items.Collection;
 
 using LanvoTo.Items.Rubberband;
 using LanvoTo.Transformations;
@@ -125,7 +124,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 				ToolTipTextId = "Text_Editor_SalaryPeriod_Caption_ToolTip",
 				DescriptionName = new StringValueDescription { Key = "NameX" },
 				ItemName = toItemName,
-				RightsAttributes = new Bo.RightsAttribute [ ] { Bo.RightsAttribute.IsPayrollAdministrator, Bo.RightsAttribute.IsPayrollManager, Bo.RightsAttribute.IsSystemAdministrator },
+				RightsAttributes = new Bo.RightsAttribute [ ] { Bo.RightsAttribute.SalaryPeriod_Update, Bo.RightsAttribute.SalaryPeriod_Read, Bo.RightsAttribute.SalaryPeriod_Create },
 				GetIdentity = getIdentity,
 				ServiceGets = new ServiceDescriptionGet []
 				{ 

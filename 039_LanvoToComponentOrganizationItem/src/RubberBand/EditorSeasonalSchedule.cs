@@ -87,7 +87,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                 {
                     Key = "Name",
                 },
-                RightsAttributes = new[] { RightsAttribute.ScheduleManagerStatistician, RightsAttribute.ScheduleManagerSupervisor, RightsAttribute.ScheduleManager },
+                RightsAttributes = new[] { RightsAttribute.PlannedSchedule_Read, RightsAttribute.PlannedSchedule_Update, RightsAttribute.PlannedSchedule_Create },
                 ItemName = null,
                 ItemIsHidden = r => new PRITANEX.Shared.Items.TSBool(((SeasonalSchedule)r).IsHidden),
                 GetIdentity = i => i.ValueList["Id"],

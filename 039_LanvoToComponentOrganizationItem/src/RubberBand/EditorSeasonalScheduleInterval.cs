@@ -98,7 +98,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                                     new SimpleClientEditorFieldDescription
                                     {
                                         ResourceTypeName = typeof(SeasonalScheduleInterval).FullName,
-                                        FieldName = AnnotationDescription.Path<SeasonalScheduleInterval>(item => item.Item.Id),
+                                        FieldName = AnnotationDescription.Path<SeasonalScheduleInterval>(item => ((ScheduleIntervalType)item.Item).Id),
                                         TSValueTypeName = typeof(TSRef).ToString(),
                                         ValueDescription = new ReferenceValueDescription
                                         {
@@ -108,7 +108,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                                                 new[]
                                                 {
                                                     new Relation(
-                                                        AnnotationDescription.Path<SeasonalScheduleInterval>(item => item.Item.Id),
+                                                        AnnotationDescription.Path<SeasonalScheduleInterval>(item => ((ScheduleIntervalType)item.Item).Id),
                                                         AnnotationDescription.Path<ScheduleIntervalType>(item => item.Id))
                                                 }),
                                             ToolTip = "Intervall",

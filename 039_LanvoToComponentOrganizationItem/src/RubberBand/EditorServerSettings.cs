@@ -127,7 +127,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                     Key = "Name"
                 },
                 ItemName = ToItemName,
-                RightsAttributes = new RightsAttribute[] { RightsAttribute.Administrator | RightsAttribute.EmployeeBoss | RightsAttribute.WebTimeAdministrator | RightsAttribute.Alreno },
+                RightsAttributes = new RightsAttribute[] { RightsAttribute.Setting_Update | RightsAttribute.Setting_Read | RightsAttribute.Setting_Update | RightsAttribute.Setting_Read },
                 ServiceGets = new ServiceDescriptionGet[]
                                 {
                                     new ServiceDescriptionGet()

@@ -35,9 +35,9 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                      ItemName = (r) => new TSString(((Subsidiary)r).Name),
                      RightsAttributes = new[]
                                         {
-                                           RightsAttribute.ColleagueShow,
-                                           RightsAttribute.ColleagueChange,
-                                           RightsAttribute.ColleagueAdmin
+                                           RightsAttribute.Subsidiary_Read,
+                                           RightsAttribute.Subsidiary_Update,
+                                           RightsAttribute.Subsidiary_Create
                                         },
                      GetIdentity = (i) => i.ValueList["Id"],
 

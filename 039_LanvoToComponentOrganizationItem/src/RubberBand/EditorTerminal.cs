@@ -182,9 +182,9 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
             ToolTipTextId = "Text_Editor_Terminal_Caption_ToolTip",
             DescriptionName = new StringValueDescription { Key = "Name" },
             RightsAttributes = new LanvoTo.WebTime.Bocif.RightsAttribute[] {
-                LanvoTo.WebTime.Bocif.RightsAttribute.SelectTimeRTerminal,
-                LanvoTo.WebTime.Bocif.RightsAttribute.UpdateTimeRTerminal,
-                LanvoTo.WebTime.Bocif.RightsAttribute.CreateTimeRTerminal
+                LanvoTo.WebTime.Bocif.RightsAttribute.Terminal_Read,
+                LanvoTo.WebTime.Bocif.RightsAttribute.Terminal_Update,
+                LanvoTo.WebTime.Bocif.RightsAttribute.Terminal_Create
             },
             ItemName = EditorTerminal.toItemName,
             GetIdentity = EditorTerminal.getIdentity,

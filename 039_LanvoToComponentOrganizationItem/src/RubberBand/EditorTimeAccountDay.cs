@@ -3,24 +3,12 @@ using System.Collections.Generic;
 using PRITANEX.Collections;
 using PRITANEX.License;
 using PRITANEX.Logger;
-using M3.Remoting;
+using PRITANEX.Shared.Remoting;
 using PRITANEX.Shared.Items;
 using LanvoTo.Component;
-using LanvoTo.Component.Operation;
-using LanvoTo.Contracts.Constants.ProjectPurpose;
-using LanvoTo.IComponent;
 using LanvoTo.Items;
-using LanvoTo.Items.Com;
-using LanvoTo.Items.Operation;
-using LanvoTo.Items.Operation.Requests;
-using LanvoTo.Items.Operation.Responses;
-using LanvoTo.Items.Organization;
-using LanvoTo.Items.Organization.References;
 using LanvoTo.Items.Rubberband;
-using LanvoTo.Localization.Strings;
 using LanvoTo.Transformations;
-using LanvoTo.Working;
-using LanvoTo.WorkingResult;
 using LanvoTo.WebTime.Bocif;
 
 namespace LanvoTo.Component.Organization.Items.RubberBand
@@ -49,7 +37,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                 ToolTipTextId = "Text_Editor_TimeAccountDay_Caption_ToolTip",
                 DescriptionName = new ValueDescription { Key = "Name", Label = "Not Used", Nullable = false, ToolTip = "Tool Tip"},
                 ItemName = r => new TSString(((Account)r).Group + " - " + ((Account)r).Name),
-                NewDefaultValues = o => {var tid = o as TimeAccount; tid.Name = "<Ange kontots namn>"; tid.Group = "!!!Syns inte sätts!!!"; tid.Resolution = TimeAccountResolution.Day; tid.ResolutionSpecified = true; return tid; },
+                NewDefaultValues = o => {var tid = o as TimeAccount; tid.Name = "<Ange kontots namn>"; tid.Group = "!!!Syns inte sätts!!!"; tid.Resolution = TimeAccountResolution.Days; tid.ResolutionSpecified = true; return tid; },
                 ResourceTypeName = "LanvoTo.WebTime.Bocif.TimeAccount",
                 FieldGroupList = new List<SimpleClientEditorFieldGroup>
                     {

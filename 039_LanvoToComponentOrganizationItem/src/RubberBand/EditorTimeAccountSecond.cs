@@ -172,12 +172,12 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                     account.ResolutionSpecified = true;
                     account.IsPrivileged = false;
                     account.IsPrivilegedSpecified = true;
-                    account.StandardType = StandardAccountType.None;
+                    account.StandardType = StandardAccountType.Unknown;
                     account.StandardTypeSpecified = true;
-                    // Only DefaultValueLockedByAttest.False gives false; every other value of the
+                    // Only DefaultValueLockedByAttest.NotLockedByAttest gives false; every other value of the
                     // setting gives true. This differs from the field's own Default of false
                     // below, so a new account takes the domain setting, not the field default.
-                    account.LockedByAttest = defaultValueLockedByAttest == DefaultValueLockedByAttest.False ? false : true;
+                    account.LockedByAttest = defaultValueLockedByAttest == DefaultValueLockedByAttest.NotLockedByAttest ? false : true;
                     account.LockedByAttestSpecified = true;
                     return account;
                 },

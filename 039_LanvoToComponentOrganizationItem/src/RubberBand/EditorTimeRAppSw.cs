@@ -103,7 +103,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 
                 RightsAttributes = new WebTime.Bocif.RightsAttribute[]
                 {
-                    WebTime.Bocif.RightsAttribute.UserTerminalSoftware
+                    WebTime.Bocif.RightsAttribute.Terminal_UpdateSoftware
                 },
 
                 // Service Get

@@ -115,7 +115,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 
 			// Only users who hold SET_TIME_RTERMINAL_PARAMETERS get this editor. This one right
 			// covers reading as well as saving.
-			simpleEditor.RightsAttributes = new RightsAttribute[] { RightsAttribute.SET_TIME_RTERMINAL_PARAMETERS };
+			simpleEditor.RightsAttributes = new RightsAttribute[] { RightsAttribute.Terminal_UpdateBaseParameters };
 			simpleEditor.GetIdentity = _getIdentity;
 
 			// There is a single get. Its result goes through Iterator, which turns it into the one

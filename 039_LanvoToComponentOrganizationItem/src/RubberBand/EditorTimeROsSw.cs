@@ -1,19 +1,12 @@
 using System;
 using System.Collections.Generic;
-using M3.Library.Persistence;
-using M3.Library.Persistence.StaticPersistence;
 using PRITANEX.Shared.Items;
-using PRITANEX.Shared.RubberBand;
-using LanvoTo.Component.Organization.Items.Profile;
 using LanvoTo.Component.Organization.Items.Services;
 using LanvoTo.Items;
 using LanvoTo.Items.Rubberband;
-using LanvoTo.Operation;
 using LanvoTo.WebTime.Bocif;
-using PRITANEX.Shared.ViewSite;
 using PRITANEX.Localization;
 using PRITANEX.License;
-using LanvoTo.Items.Database.Tables;
 
 namespace LanvoTo.Component.Organization.Items.RubberBand
 {
@@ -47,7 +40,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
             // resource type.
             item.ItemName = (r => new TSString(((TimeRSoftware)r).Name));
 
-            item.RightsAttributes = new RightsAttribute[] {RightsAttribute.TimeRTerminalOsBasic};
+            item.RightsAttributes = new RightsAttribute[] {RightsAttribute.Terminal_UpdateSoftware};
 
             item.ServiceGets = new[]
                                {

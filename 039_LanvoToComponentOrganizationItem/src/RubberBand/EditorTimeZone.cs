@@ -1,17 +1,11 @@
 using System;
 using System.Collections.Generic;
-using M3.Library.Persistence.StaticPersistence;
 using PRITANEX.Shared.Items;
-using PRITANEX.Shared.RubberBand;
-using LanvoTo.Component.Organization.Items.Profile;
 using LanvoTo.Component.Organization.Items.Services;
 using LanvoTo.Items;
 using LanvoTo.Items.Rubberband;
-using LanvoTo.Operation;
 using LanvoTo.WebTime.Bocif;
 using PRITANEX.Localization;
-using LanvoTo.Items.Rubberband.Templates;
-using LanvoTo.Items.Database.Tables;
 
 namespace LanvoTo.Component.Organization.Items.RubberBand
 {
@@ -61,7 +55,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 
             item.ItemName = (r => new TSString(((TimeRTimeZone) r).Name));
 
-            item.RightsAttributes = new RightsAttribute[] { RightsAttribute.TimeRTerminalTimeZoneBasic };
+            item.RightsAttributes = new RightsAttribute[] { RightsAttribute.Terminal_UpdateTimeZone };
 
             // The identity is the "Name" value, which is why the Name field is marked IsIdentity,
             // and why renames go through UpdateTimeZoneByName with the old name.

@@ -125,10 +125,10 @@ namespace LanvoTo.Component.Organization.Items.RubberBand {
                     // Each value is paired with its Specified flag set to true, so the value
                     // counts as given and is not left out as unset.
                     c.IsPrivilegedSpecified = true;
-                    c.StandardType = StandardAccountType.Normal;
+                    c.StandardType = StandardAccountType.Unknown;
                     c.StandardTypeSpecified = true;
                     // True only for LockedbyAttest; any other value of the option gives false.
-                    c.LockedByAttest = defaultValueLockedByAttest == DefaultValueLockedByAttest.LockedbyAttest ? true : false;
+                    c.LockedByAttest = defaultValueLockedByAttest == DefaultValueLockedByAttest.LockedByAttest ? true : false;
                     c.LockedByAttestSpecified = true;
                     return c;
                 },

@@ -1,5 +1,5 @@
 using System.Web;
-using M3.Remoting;
+using PRITANEX.Shared.Remoting;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.Transformations;
 using PRITANEX.Shared.Items;

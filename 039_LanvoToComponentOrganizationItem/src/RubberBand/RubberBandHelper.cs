@@ -8,6 +8,7 @@ using System.IO.Compression;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.Contracts;
+using Availability = LanvoTo.Contracts.Availability;
 
 namespace LanvoTo.Component.Organization.Items.RubberBand
 {
@@ -197,12 +198,12 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
             SimpleClientEditor regReasonSchedPlan = EditorRegistrationReason.Create(RegistrationReasonGroupFunction.SchedulePlanning);
             editors.Add(regReasonSchedPlan);
 
-            SimpleClientEditor regReasonSchedSwap = EditorRegistrationReason.Create(RegistrationReasonGroupFunction.ScheduleSwap);
+            SimpleClientEditor regReasonSchedSwap = EditorRegistrationReason.Create(RegistrationReasonGroupFunction.ScheduleSubstitution);
             editors.Add(regReasonSchedSwap);
 
             editors.Add(EditorRegistrationReasonGroup.Create(regReasonRegG, RegistrationReasonGroupFunction.Registration));
             editors.Add(EditorRegistrationReasonGroup.Create(regReasonSchedPlan, RegistrationReasonGroupFunction.SchedulePlanning));
-            editors.Add(EditorRegistrationReasonGroup.Create(regReasonSchedSwap, RegistrationReasonGroupFunction.ScheduleSwap));
+            editors.Add(EditorRegistrationReasonGroup.Create(regReasonSchedSwap, RegistrationReasonGroupFunction.ScheduleSubstitution));
 
             editors.Add(EditorRegistrationReasonGroupList.Create());
 
@@ -269,7 +270,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                 true,
                 "Redovisning/Datumregler/Arbetsdagar",
                 "LanvoTo.zalnebex.se/RubberBand/NamedPeriod/Filter-Workdays",
-                delegate(NamedPeriod f) { return f.Category == NamedPeriodCategory.Workday; },
+                delegate(NamedPeriod f) { return f.Category == NamedPeriodCategory.Workdays; },
                 5));
 
             editors.Add(new EditorNamedPeriod().Create(
@@ -337,25 +338,25 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                 { NamedPeriodCategory.SpecialDays, "Övriga dagar" },
 
                 { NamedPeriodCategory.Unknown, "Okänd" },
-                { NamedPeriodCategory.Workday, "Arbetsdagar" }
+                { NamedPeriodCategory.Workdays, "Arbetsdagar" }
             });
 
 
             //RegistrationReason.RegistrationDatePrompt
             LocalizedEnum.RegisterType(new Dictionary<RegistrationDatePrompt, string>
             {
-                { RegistrationDatePrompt.EndDate, "Fråndatum" },
+                { RegistrationDatePrompt.From, "Fråndatum" },
                 { RegistrationDatePrompt.None, "Ingen" },
-                { RegistrationDatePrompt.StartAndEndDate, "Till- och Fråndatum" }
+                { RegistrationDatePrompt.Range, "Till- och Fråndatum" }
             });
 
 
             //RegistrationReason.RegistrationUsage
             LocalizedEnum.RegisterType(new Dictionary<RegistrationUsage, string>
             {
-                { RegistrationUsage.TimeCorrection, "Tidkorrigering" },
+                { RegistrationUsage.Manual, "Tidkorrigering" },
                 { RegistrationUsage.Terminal, "Terminal" },
-                { RegistrationUsage.TimeCorrectionTerminal, "Terminal och Tidkorrigering" }
+                { RegistrationUsage.TerminalAndManual, "Terminal och Tidkorrigering" }
             });
             
 
@@ -364,7 +365,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
             {
                 { RegistrationReasonGroupFunction.Registration, "Registrering" },
                 { RegistrationReasonGroupFunction.SchedulePlanning, "Schemaplanering" },
-                { RegistrationReasonGroupFunction.ScheduleSwap, "Schemabyte" }
+                { RegistrationReasonGroupFunction.ScheduleSubstitution, "Schemabyte" }
             });
 
 
@@ -372,28 +373,28 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
             LocalizedEnum.RegisterType(new Dictionary<StandardAccountType, string>
             {
                 { StandardAccountType.Absence, "Frånvaro" },
-                { StandardAccountType.AbsenceWhilePresent, "Närvarande frånvaro" },
-                { StandardAccountType.AccordingToSchedule, "Närvaro enligt plan" },
-                { StandardAccountType.Flex, "Flex" },
-                { StandardAccountType.Inconvenient, "Obekväm" },
+                { StandardAccountType.Offsite, "Närvarande frånvaro" },
+                { StandardAccountType.Attendence, "Närvaro enligt plan" },
+                { StandardAccountType.Flextime, "Flex" },
+                { StandardAccountType.NightAndHoliday, "Obekväm" },
                 { StandardAccountType.Overtime, "Övertid" },
-                { StandardAccountType.Plan, "Planerad närvaro" },
+                { StandardAccountType.PlannedAttendence, "Planerad närvaro" },
                 { StandardAccountType.Supplement, "Tillägg" },
                 { StandardAccountType.TimeBank, "Tidbank" },
-                { StandardAccountType.TimeRegistration, "Utfall" },
+                { StandardAccountType.TotalAttendence, "Utfall" },
                 { StandardAccountType.Unknown, "Övrigt" },
 
                 { StandardAccountType.Calculated, "Beräkning" },
-                { StandardAccountType.Project_Obsolete, "Används inte -- Projekt --" },
-                { StandardAccountType.Standby, "Beredskap" },
+                { StandardAccountType.Project, "Används inte -- Projekt --" },
+                { StandardAccountType.OnCall, "Beredskap" },
             });
 
 
             //TimeAccount.Resolution
             LocalizedEnum.RegisterType(new Dictionary<TimeAccountResolution, string>
             {
-                { TimeAccountResolution.Day, "Dagar" },
-                { TimeAccountResolution.Second, "Sekunder" },
+                { TimeAccountResolution.Days, "Dagar" },
+                { TimeAccountResolution.Seconds, "Sekunder" },
             });
 
 
@@ -401,32 +402,32 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
             LocalizedEnum.RegisterType(new Dictionary<ScheduleStandardIntervalType, string>
             {
                 { ScheduleStandardIntervalType.Absence, "Frånvaro" },
-                { ScheduleStandardIntervalType.NotPermittedAbsence, "Otillåten frånvaro" },
-                { ScheduleStandardIntervalType.AccountingPoint, "Avstämningspunkt" },
-                { ScheduleStandardIntervalType.ACCUMULATEDPARAMETERA, "Summa 1" },
-                { ScheduleStandardIntervalType.ACCUMULATEDPARAMETERB, "Summa 2" },
-                { ScheduleStandardIntervalType.AccordingToSchedule, "Närvaro enligt plan" },
+                { ScheduleStandardIntervalType.IllegalAbsence, "Otillåten frånvaro" },
+                { ScheduleStandardIntervalType.AccountingPeriodBorder, "Avstämningspunkt" },
+                { ScheduleStandardIntervalType.Aggregate1, "Summa 1" },
+                { ScheduleStandardIntervalType.Aggregate2, "Summa 2" },
+                { ScheduleStandardIntervalType.Attendence, "Närvaro enligt plan" },
                 { ScheduleStandardIntervalType.Break, "Rast/Paus" },
-                { ScheduleStandardIntervalType.FlexPlus, "Plusflex" },
-                { ScheduleStandardIntervalType.FlexMinus, "Minusflex" },
-                { ScheduleStandardIntervalType.Holiday, "Tjänstledigt" },
-                { ScheduleStandardIntervalType.Inconvenient, "Obekväm" },
-                { ScheduleStandardIntervalType.OfficialTravel, "Tjänsteresa" },
+                { ScheduleStandardIntervalType.FlextimeDeposit, "Plusflex" },
+                { ScheduleStandardIntervalType.FlextimeWithdrawal, "Minusflex" },
+                { ScheduleStandardIntervalType.LeaveOfAbsence, "Tjänstledigt" },
+                { ScheduleStandardIntervalType.NightAndHoliday, "Obekväm" },
+                { ScheduleStandardIntervalType.Offsite, "Tjänsteresa" },
                 { ScheduleStandardIntervalType.Overtime, "Övertid" },
                 { ScheduleStandardIntervalType.ParentalLeave, "Föräldraledig" },
-                { ScheduleStandardIntervalType.Recreation, "Mertid" },
-                { ScheduleStandardIntervalType.Personal, "Personlig tid" },
-                { ScheduleStandardIntervalType.Plan, "Planerad närvaro" },
-                { ScheduleStandardIntervalType.Sick, "Sjuk" },
-                { ScheduleStandardIntervalType.Shifting, "Förskjuten arbetstid" },
-                { ScheduleStandardIntervalType.WorkingTimePARAMETERA, "Arbetstidsmått 1" },
-                { ScheduleStandardIntervalType.WorkingTimePARAMETERB, "Arbetstidsmått 2" },
+                { ScheduleStandardIntervalType.ParttimeOvertime, "Mertid" },
+                { ScheduleStandardIntervalType.PersonalTime, "Personlig tid" },
+                { ScheduleStandardIntervalType.PlannedAttendence, "Planerad närvaro" },
+                { ScheduleStandardIntervalType.SickLeave, "Sjuk" },
+                { ScheduleStandardIntervalType.StaggeredWorkingHours, "Förskjuten arbetstid" },
+                { ScheduleStandardIntervalType.StandardWorkingTime1, "Arbetstidsmått 1" },
+                { ScheduleStandardIntervalType.StandardWorkingTime2, "Arbetstidsmått 2" },
                 { ScheduleStandardIntervalType.Supplement, "Tillägg" },
-                { ScheduleStandardIntervalType.TimeRegistration, "Utfall" },
+                { ScheduleStandardIntervalType.TotalAttendence, "Utfall" },
                 { ScheduleStandardIntervalType.Unknown, "Övrigt" },
                 { ScheduleStandardIntervalType.Vacation, "Semester" },
-                { ScheduleStandardIntervalType.AccountInterval, "Kontointervall" },
-                { ScheduleStandardIntervalType.Standby, "Beredskap" },
+                { ScheduleStandardIntervalType.ResultingAccountIntervals, "Kontointervall" },
+                { ScheduleStandardIntervalType.OnCall, "Beredskap" },
             });
 
 
@@ -444,74 +445,74 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
             LocalizedEnum.RegisterType(new Dictionary<ProximityReaderModels, String>
             {
                 { ProximityReaderModels.None, "Ingen" },
-                { ProximityReaderModels.Casi_Cotag, "Cotag" },
-                { ProximityReaderModels.Em_Micro_EM4102, "EM4102" },
-                { ProximityReaderModels.Ousec_MiFare, "MiFare" },
-                { ProximityReaderModels.PcProx_Idesco, "Idesco" },
-                { ProximityReaderModels.ProxPro_Indala, "Indala" },
-                { ProximityReaderModels.PcCex_IdescoEM4102, "IdescoEM4102" },
-                { ProximityReaderModels.Ousec_MiFare7byte, "MiFare7byte" }
+                { ProximityReaderModels.Cotag, "Cotag" },
+                { ProximityReaderModels.EM4102, "EM4102" },
+                { ProximityReaderModels.MiFare, "MiFare" },
+                { ProximityReaderModels.Idesco, "Idesco" },
+                { ProximityReaderModels.Indala, "Indala" },
+                { ProximityReaderModels.IdescoEM4102, "IdescoEM4102" },
+                { ProximityReaderModels.MiFare7byte, "MiFare7byte" }
             });
 
 
             //PayrollAccountCode.UnitType
             LocalizedEnum.RegisterType(new Dictionary<PayrollAccountCodeUnit, String>
             {
-                { PayrollAccountCodeUnit.Day, "Arbetsdagar" },
-                { PayrollAccountCodeUnit.DayHourMinute, "Dagar/Timmar" },
-                { PayrollAccountCodeUnit.DayHourMinuteTenths, "Dagar/Timmar/Decimaltimmar" },
-                { PayrollAccountCodeUnit.DayHourMinuteTimeCode, "Dagar/Timmar/Minuter" },
+                { PayrollAccountCodeUnit.Days, "Arbetsdagar" },
+                { PayrollAccountCodeUnit.DaysHours, "Dagar/Timmar" },
+                { PayrollAccountCodeUnit.DaysHoursHundreds, "Dagar/Timmar/Decimaltimmar" },
+                { PayrollAccountCodeUnit.DaysHoursMinutes, "Dagar/Timmar/Minuter" },
                 { PayrollAccountCodeUnit.Default, "Standard" },
-                { PayrollAccountCodeUnit.Hour, "Timmar" },
-                { PayrollAccountCodeUnit.HourMinuteTenths, "Timmar/Decimaltimmar" },
-                { PayrollAccountCodeUnit.HourMinute, "Timmar/Minuter" },
-                { PayrollAccountCodeUnit.Minute, "Minuter" },
+                { PayrollAccountCodeUnit.Hours, "Timmar" },
+                { PayrollAccountCodeUnit.HoursHundreds, "Timmar/Decimaltimmar" },
+                { PayrollAccountCodeUnit.HoursMinutes, "Timmar/Minuter" },
+                { PayrollAccountCodeUnit.Minutes, "Minuter" },
                 { PayrollAccountCodeUnit.Percent, "Procent" },
-                { PayrollAccountCodeUnit.CalendarDay, "Kalenderdagar" },
-                { PayrollAccountCodeUnit.Count, "Antal" },
+                { PayrollAccountCodeUnit.CalendarDays, "Kalenderdagar" },
+                { PayrollAccountCodeUnit.Number, "Antal" },
             });
 
             //PayrollAccountCode.RoundOffRule
             LocalizedEnum.RegisterType(new Dictionary<PayrollAccountCodeRoundOffRule, String>
             {
-                { PayrollAccountCodeRoundOffRule.RoundUp, "Tak" },
+                { PayrollAccountCodeRoundOffRule.Ceiling, "Tak" },
                 { PayrollAccountCodeRoundOffRule.Default, "Standard" },
-                { PayrollAccountCodeRoundOffRule.RoundDown, "Golv" },
-                { PayrollAccountCodeRoundOffRule.RoundNormal, "Avrunda" },
+                { PayrollAccountCodeRoundOffRule.Floor, "Golv" },
+                { PayrollAccountCodeRoundOffRule.Round, "Avrunda" },
                 { PayrollAccountCodeRoundOffRule.Truncate, "Trunkera" }
             });
 
             //PayrollAccountCode.Grouping
             LocalizedEnum.RegisterType(new Dictionary<PayrollAccountCodeGrouping, String>
             {
-                { PayrollAccountCodeGrouping.PerSingleDay, "Per Dag" },
-                { PayrollAccountCodeGrouping.PerPeriod, "Per Period" },
-                { PayrollAccountCodeGrouping.Continuously, "Kontinuerlig" },
+                { PayrollAccountCodeGrouping.ByDay, "Per Dag" },
+                { PayrollAccountCodeGrouping.ByPeriod, "Per Period" },
+                { PayrollAccountCodeGrouping.Continuous, "Kontinuerlig" },
                 { PayrollAccountCodeGrouping.Default, "Standard" },
-                { PayrollAccountCodeGrouping.PerWholeDays, "Kontinuerlig hela dagar" }
+                { PayrollAccountCodeGrouping.ContinuousFullDays, "Kontinuerlig hela dagar" }
             });
 
             //PayrollAccountCode.Period
             LocalizedEnum.RegisterType(new Dictionary<PayrollAccountCodePeriod, String>
             {
-                { PayrollAccountCodePeriod.AccountingPeriod, "Period saldo" },
-                { PayrollAccountCodePeriod.Balance, "Saldo" }
+                { PayrollAccountCodePeriod.PeriodBalance, "Period saldo" },
+                { PayrollAccountCodePeriod.CumulativeBalance, "Saldo" }
             });
 
             //PayrollAccountCode.CostCentreCodeMode
             LocalizedEnum.RegisterType(new Dictionary<PayrollAccountCodeCostCentreCodeMode, String>
             {
-                { PayrollAccountCodeCostCentreCodeMode.DisableCostCentreCode , "Kostnadsställekod skrivs ej ut"},
-                { PayrollAccountCodeCostCentreCodeMode.EnableOnDeviation , "Kostnadsställekod skrivs ut för avvikande kostnadsställe"},
-                { PayrollAccountCodeCostCentreCodeMode.EnableOnNonPrimaryCostCentre , "Kostnadsställekod skrivs ut"},
-                { PayrollAccountCodeCostCentreCodeMode.EnableOnPayrollTransactionOnly , "Lönefilstransaktionen kommer endast med för avvikande kostnadsställe"},
+                { PayrollAccountCodeCostCentreCodeMode.NotUsed , "Kostnadsställekod skrivs ej ut"},
+                { PayrollAccountCodeCostCentreCodeMode.IfCostCentreCodeNotHome , "Kostnadsställekod skrivs ut för avvikande kostnadsställe"},
+                { PayrollAccountCodeCostCentreCodeMode.Always , "Kostnadsställekod skrivs ut"},
+                { PayrollAccountCodeCostCentreCodeMode.AccountCodeOnlyIfCostCentreCodeNotHome , "Lönefilstransaktionen kommer endast med för avvikande kostnadsställe"},
             });
 
             //ActivityRelationship.RelationType          
             LocalizedEnum.RegisterType(new Dictionary<ActivityRelationshipType, String>
             {
-                { ActivityRelationshipType.EndToEnd, "Slut till slut" },
-                { ActivityRelationshipType.EndToStart, "Slut till start" },
+                { ActivityRelationshipType.FinishToFinish, "Slut till slut" },
+                { ActivityRelationshipType.FinishToStart, "Slut till start" },
                 { ActivityRelationshipType.StartToStart, "Start till start" }
             });
 

@@ -1,0 +1,2 @@
+// Logger names this assembly creates (checked in Debug builds).
+[assembly: PRITANEX.Logger.Register("bocif.items")]
