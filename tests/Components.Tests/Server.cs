@@ -25,7 +25,10 @@ namespace Components.Tests
         readonly StringBuilder m_output = new StringBuilder();
         public readonly int Port;
 
-        public Server(int port, Predicate<string> keep, params string[] extra)
+        public Server(int port, Predicate<string> keep, params string[] extra) : this(port, null, keep, extra) { }
+
+        // httpPrefix (when not null) replaces the shipped HTTP prefix.
+        public Server(int port, string httpPrefix, Predicate<string> keep, params string[] extra)
         {
             Port = port;
             XmlSerializer serializer = new XmlSerializer(typeof(Hosts));
@@ -34,6 +37,7 @@ namespace Components.Tests
                 hosts = (Hosts)serializer.Deserialize(s);
             hosts.m_tcpPort = port;
             hosts.m_tcpPortSpecified = true;
+            if (httpPrefix != null) hosts.m_httpPort = httpPrefix;
             List<XMLComponent> components = hosts.m_hostComponents[0].m_component;
             components.RemoveAll(c => !keep(c.m_fileName));
             foreach (string e in extra)
