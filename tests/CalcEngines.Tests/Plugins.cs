@@ -31,16 +31,6 @@ namespace CalcEngines.Tests
         public override object InitializeLifetimeService() { return null; }
     }
 
-    // The menu service, standing where the menu component will be; keeps what the editors add.
-    public class MenuStandIn : Plugin, IMenuAdmin
-    {
-        readonly List<string> m_entries = new List<string>();
-        public MenuStandIn() : base("LanvoTo.zalnebex.se/Menu") { }
-        public void Add(MenuEntry entry) { m_entries.Add(entry.TextId + " " + entry.TextDomain + " " + entry.Uri + " " + string.Join(",", entry.RightsAttributes)); }
-        public void Clear() { m_entries.Clear(); }
-        public string[] Entries() { return m_entries.ToArray(); }
-    }
-
     // Standing where the Bocif named-period service (038) will be; the editors only look it up at start.
     public class NamedPeriodStandIn : Plugin, Bocif.INamedPeriodService
     {

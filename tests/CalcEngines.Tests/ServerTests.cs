@@ -45,14 +45,15 @@ namespace CalcEngines.Tests
         [Fact]
         public void ControlServesItsConfigurationEditor()
         {
-            Assert.DoesNotContain("failed to start", m_server.Output);
+            Assert.DoesNotContain("Basic/Component failed to start", m_server.Output);
             ItemDescription description = m_server.Get<IItemDescription>(Editor + "/Configuration").GetItemDescription();
             Assert.Equal(Editor + "/Configuration", description.Uri);
             Assert.Equal("Inställningar beräkningsmodell", description.Caption);
             Assert.Equal(new[] { "dummyId", "Description", "scheduleInterval2AccountReference", "timeAmountReferences" }, description.GroupList.Single().DescrList.Select(d => d.Key));
             Assert.Equal(new[] { Editor + "/Configuration/AccountReference", Editor + "/Configuration/TimeAmountReference" }, description.InlineListDetailed.Select(r => r.Uri));
             Assert.Contains(m_server.Get<IItemDescription>(Editor).GetItemDescription().InlineListDetailed, r => r.Uri == Editor + "/Configuration");
-            Assert.Equal(new[] { "Text_Editor_Menu LanvoTo.CalcEngine.Base.CalcEngineBaseTxt " + Editor + " View,Edit,Create" }, m_server.Get<MenuStandIn>("LanvoTo.zalnebex.se/Menu").Entries());
+            MenuEntry entry = m_server.Get<IMenu>("LanvoTo.zalnebex.se/Menu").GetMenu().Single(e => e.Uri == Editor);
+            Assert.Equal("Text_Editor_Menu LanvoTo.CalcEngine.Base.CalcEngineBaseTxt View,Edit,Create", entry.TextId + " " + entry.TextDomain + " " + string.Join(",", entry.RightsAttributes));
         }
     }
 }

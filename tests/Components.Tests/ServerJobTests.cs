@@ -36,8 +36,9 @@ namespace Components.Tests
                 Assert.IsAssignableFrom<ICalcEngineManager>(cm.getComponents(CalcEngineManager.URI).Single());
                 Assert.IsAssignableFrom<IPayrollManager>(cm.getComponents(Payroll).Single());
                 Assert.Contains("Component LanvoTo.zalnebex.se/PayrollManager failed to go: Local component LanvoTo.zalnebex.se/Bocif/IPayrollService not found.", server.Output);
-                // The Basic calc engine's editors look up the menu and the Bocif named-period service, not yet shipped.
-                Assert.Equal(new[] { "LanvoTo.zalnebex.se/CalcEngines/Basic/Component" }, System.Text.RegularExpressions.Regex.Matches(server.Output, @"Component (\S+) failed to start").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value));
+                // The registers (039) ask the licence runtime, left out here; the Basic calc engine's editors look up
+                // the Bocif named-period service, not yet shipped.
+                Assert.Equal(new[] { "LanvoTo.zalnebex.se/RubberBand/SimpleClientComponent", "LanvoTo.zalnebex.se/CalcEngines/Basic/Component" }, System.Text.RegularExpressions.Regex.Matches(server.Output, @"Component (\S+) failed to start").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value));
             }
         }
 
