@@ -68,10 +68,10 @@ namespace Config.Tests
             string file = Ui.ShippedCopy("job3.xml");
             MainForm form = Ui.Open(file);
             ListBox components = form.Page<ListBox>("localhost", "componentsListBox");
-            // The server folder holds the shipped components.
+            // The server folder holds the shipped components (one entry for each component class: 039 has three).
             Hosts shipped = Read(Path.Combine(Ui.Dir, "WebTimeServer.xml"));
             Assert.Equal(shipped.m_hostComponents[0].m_component.Select(c => Path.GetFileNameWithoutExtension(c.m_fileName)).OrderBy(n => n).ToArray(),
-                components.Items.Cast<HostComponent>().Select(c => c.ComponentName).OrderBy(n => n).ToArray());
+                components.Items.Cast<HostComponent>().Select(c => c.ComponentName).Distinct().OrderBy(n => n).ToArray());
             components.SelectedItem = components.Items.Cast<HostComponent>().Single(c => c.ComponentName == "LanvoTo.Component.Licensing");
             form.Page<CheckBox>("localhost", "enabledCheckBox").Checked = true;
             form.Page<TextBox>("localhost", "parametersTextBox").Text = "a;b";

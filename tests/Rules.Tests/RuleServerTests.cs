@@ -99,7 +99,8 @@ namespace Rules.Tests
         {
             string shipped = System.IO.File.ReadAllText(System.IO.Path.Combine(Server.Dir, "WebTimeServer.xml"));
             Assert.All(RuleServer.Files, f => Assert.Contains("<m_fileName>" + f + "</m_fileName>", shipped));
-            Assert.DoesNotContain("failed to start", m_server.Output);
+            // Only the registers (039) fail: they ask the licence runtime, left out here.
+            Assert.Equal(new[] { "LanvoTo.zalnebex.se/RubberBand/SimpleClientComponent" }, System.Text.RegularExpressions.Regex.Matches(m_server.Output, @"Component (\S+) failed to start").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value));
             IContractManager contracts = m_server.Get<IContractManager>(ContractManager.URI);
             Assert.Equal(Sorted(Absence), Sorted(contracts.GetRuleTypes().Select(t => t.Uri).Where(Absence.Contains)));
             Assert.Contains("regel för sjukfrånvaro", contracts.GetRuleTypes().Select(t => t.Name));
