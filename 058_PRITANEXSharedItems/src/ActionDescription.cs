@@ -62,15 +62,15 @@ namespace PRITANEX.Shared.Items
             UpdateDatabaseDeferred = Delete,
             TOPLEVELACTION = Delete,
             // 039's register editors: "Spara"
-            Always = Save, After = Save, Edit = Save, Store = Save, SAVE = Save, Action = Save, NonDestructive = Save,
+            Always = Save, After = Save, Edit = Save, SAVE = Save, Action = Save, NonDestructive = Save,
             EXECUTE = Save, Execute = Save, Final = Save, Update = Save, ActionGroup_ValidateCommit = Save,
             // 039: "Ny ..."
-            EmptyModel = New, Before = New, Change = New, CONSTRUCT = New, Create = New, Construction = New,
+            EmptyModel = New, Before = New, Change = New, CONSTRUCT = New, Construction = New,
             Constructor = New, NEW = New, ActionGroup_Begin = New,
             // 039: "Nytt ... från.."
             CreateCopy = NewCopy,
             // 039: "Ta bort"
-            DELETE = Delete, Destructive = Delete, Remove = Delete, ActionGroup_Delete = Delete,
+            DELETE = Delete, Remove = Delete, ActionGroup_Delete = Delete,
             // 039: "Ångra" / "Ladda om"
             EditedAndValid = Reload, OK = Reload, UpdateSave = Reload, DataHandling = Reload, RELOAD = Reload,
             UndoRedo = Reload, Clear = Reload, Refresh = Reload, Undo = Reload, ActionGroup_RestoreServer = Reload,
