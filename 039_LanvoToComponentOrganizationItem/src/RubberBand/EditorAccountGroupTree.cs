@@ -92,7 +92,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
         };
 
         /// <summary>
-        /// Keeps only TimeAccount entries with SECOND resolution. Time accounts with any other
+        /// Keeps only TimeAccount entries with Seconds resolution. Time accounts with any other
         /// resolution are left out of this list.
         /// </summary>
         private static GetChildValues getTimeAccounts = (r) =>

@@ -37,7 +37,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
         /// </summary>
         public static SimpleClientEditor Create(SimpleClientEditor eidtorRegistrationReason, RegistrationReasonGroupFunction groupFunction)
         {
-            // Any function other than Registration or FullDayAbsence takes the third branch of
+            // Any function other than Registration or SchedulePlanning (full-day absence) takes the third branch of
             // each conditional below, so it gets the schedule-substitution menu and URI.
             SimpleClientEditor simpleEditor = new SimpleClientEditor()
             {

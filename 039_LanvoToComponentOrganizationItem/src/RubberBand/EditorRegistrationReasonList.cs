@@ -10,7 +10,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
     public class EditorRegistrationReasonList
     {
         /// <summary>
-        /// Flattens every reason group whose Function is Reasons into one sequence of reason codes.
+        /// Flattens every reason group whose Function is Registration into one sequence of reason codes.
         /// Groups with any other Function are skipped entirely. Within each group, reasons come out
         /// in array order, group by group. Execution is deferred through yield, so the cast and the
         /// filtering run only when the sequence is enumerated, not when Iterator is called.
@@ -34,7 +34,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 
         /// <summary>
         /// Finds the reason codes whose identifier matches the one in resourcePredicate. Like
-        /// Iterator, it searches only groups whose Function is Reasons. Codes in other groups are
+        /// Iterator, it searches only groups whose Function is Registration. Codes in other groups are
         /// never returned, even if their identifier matches. Any number of matches is yielded, zero
         /// included. Nothing here stops duplicates across groups, so one identifier can yield more
         /// than one item. Callers that expect a single item must handle the empty and the repeated
@@ -177,7 +177,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                                                     // This is the same call as in the lookup
                                                     // description. Here the whole result is handed to
                                                     // Iterator, which lists every code from groups with
-                                                    // Function Reasons.
+                                                    // Function Registration.
                                                     return
                                                         new object[]
                                                                   {

@@ -127,7 +127,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand {
                     c.IsPrivilegedSpecified = true;
                     c.StandardType = StandardAccountType.Unknown;
                     c.StandardTypeSpecified = true;
-                    // True only for LockedbyAttest; any other value of the option gives false.
+                    // True only for LockedByAttest; any other value of the option gives false.
                     c.LockedByAttest = defaultValueLockedByAttest == DefaultValueLockedByAttest.LockedByAttest ? true : false;
                     c.LockedByAttestSpecified = true;
                     return c;
