@@ -79,6 +79,11 @@ namespace PRITANEX.Shared.Items
             ToggleHidden = ShowHide,
             // 039: one group for a "Ny" and an "Ångra" action
             Other,
+            // Names the rule editors 097-109 use, by their action labels ("Spara", "Ny ...", "Ta bort").
+            ActionsPersist = Save, Component = Save, Verify = Save, Edit = Save, Normal = Save,
+            SaveAndHistory = Save, SaveCancel = Save,
+            Actions = New, Build = New,
+            ActionsDestructive = Delete, Destroy = Delete,
             // The rule editors 095-115 ("Spara")
             create_update = Save, UserUpdate = Save, UpdateOrInsert = Save, SaveGroup = Save, Super = Save, ActionEdit = Save,
             // The rule editors 095-115 ("Ny ...", "Nytt ...")
