@@ -62,7 +62,7 @@ namespace PRITANEX.Shared.Items
             UpdateDatabaseDeferred = Delete,
             TOPLEVELACTION = Delete,
             // 039's register editors: "Spara"
-            Always = Save, After = Save, Edit = Save, SAVE = Save, Action = Save, NonDestructive = Save,
+            Always = Save, After = Save, SAVE = Save, Action = Save, NonDestructive = Save,
             EXECUTE = Save, Execute = Save, Final = Save, Update = Save, ActionGroup_ValidateCommit = Save,
             // 039: "Ny ..."
             EmptyModel = New, Before = New, Change = New, CONSTRUCT = New, Construction = New,

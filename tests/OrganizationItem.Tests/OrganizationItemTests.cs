@@ -14,11 +14,13 @@ using Zalnebex.LanvoTo.Component;
 namespace OrganizationItem.Tests
 {
     // The shipped components except licensing and the workpass generator (both need what is not here), with
-    // this assembly's stand-ins for the licence runtime and the Bocif services; the items served at <prefix>items/.
+    // this assembly's stand-ins for the licence runtime and the Bocif services (038's assembly left out when it
+    // ships, so the stand-ins answer); the items served at <prefix>items/.
     public class OrgServer : IDisposable
     {
         public const string Prefix = "http://localhost:10243/webtime/rest/";
-        public readonly Server Server = new Server(10240, Prefix, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll", "OrganizationItem.Tests.dll;");
+        public static bool Keep(string f) { return f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && f != "LanvoTo.Component.Organization.dll"; }
+        public readonly Server Server = new Server(10240, Prefix, Keep, "OrganizationItem.Tests.dll;");
         public OrgServer() { Server.WaitFor("PayrollManager failed to go"); }
         public void Dispose() { Server.Dispose(); }
     }
@@ -139,7 +141,7 @@ namespace OrganizationItem.Tests
         public void LicensedProjectSettingsShow()
         {
             const string prefix = "http://localhost:10245/webtime/rest/";
-            using (Server licensed = new Server(10244, prefix, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll", "OrganizationItem.Tests.dll;Delsystem: Projektsystemet"))
+            using (Server licensed = new Server(10244, prefix, OrgServer.Keep, "OrganizationItem.Tests.dll;Delsystem: Projektsystemet"))
             {
                 Assert.True(licensed.WaitFor("PayrollManager failed to go"), licensed.Output);
                 List<string> groups = Read<ItemDescription>(Call(prefix, BaseParameters + "?i=iitemdescription&m=getitemdescription")).GroupList.Select(g => g.GroupName).ToList();
