@@ -270,6 +270,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("WorkAccount599")] WorkAccount599 = 46,
         [System.Xml.Serialization.XmlEnumAttribute("WorkTime")] WorkTime = 47,
         [System.Xml.Serialization.XmlEnumAttribute("Workday")] Workday = 48,
+        
+        /// <remarks>039: accounts the calculation fills ("Beräkning").</remarks>
+        [System.Xml.Serialization.XmlEnumAttribute("Calculated")]
+        Calculated,
     }
     
     /// <remarks/>
@@ -319,6 +323,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Interval")] Interval = 5,
         [System.Xml.Serialization.XmlEnumAttribute("Minute")] Minute = 6,
         [System.Xml.Serialization.XmlEnumAttribute("Minutes")] Minutes = 7,
+        
+        /// <remarks>039: a new time account starts with no resolution chosen.</remarks>
+        [System.Xml.Serialization.XmlEnumAttribute("None")]
+        None,
     }
     
     /// <remarks/>
