@@ -3,12 +3,8 @@ using System.Collections.Generic;
 
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Orm.Extension;
-using LanvoTo.Server;
-using M3.Orm;
 
 using LanvoTo.Entities;
-using LanvoTo.Rule;
 using LanvoTo.Rule.Absence.Sick;
 using LanvoTo.Contracts;
 
@@ -40,7 +36,7 @@ namespace LanvoTo.WebTime.Bocif
                 o => o.Oid_EmploymentId == _employmentId
                     & o.From < from
                     & o.DefaultIntervalSubTypeId == standardTypes.GetId(ScheduleStandardIntervalType.FreeDay),
-                new Sort<PlannedIntervals.Operands>(o => o.From.Descending()), 1).FirstOrNull();
+                new Sort<PlannedIntervals.Operands>(o => o.From.Descending()), 1, null).FirstOrNull();
 
             if (mostRecentPeriod == null) return null;
 

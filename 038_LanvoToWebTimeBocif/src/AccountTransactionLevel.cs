@@ -1,14 +1,11 @@
-using M3;
 using PRITANEX.Logger;
 using LanvoTo.Bocif;
 using LanvoTo.Bocif.Server;
 using LanvoTo.Entities;
-using LanvoTo.IComponent;
 using LanvoTo.Import;
 using LanvoTo.Payroll;
 using LanvoTo.Rule.Absence;
 using LanvoTo.Rule.Absence.Sick;
-using LanvoTo.Rule.Base;
 using LanvoTo.Rule.OnCall;
 
 namespace LanvoTo.WebTime.Bocif

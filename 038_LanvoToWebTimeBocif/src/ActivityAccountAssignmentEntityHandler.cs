@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LanvoTo.IComponent;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Collections;
 using PRITANEX.Logger;
@@ -77,7 +76,7 @@ namespace LanvoTo.WebTime.Bocif
             // gets a row.
             Authorization.AssertGlobalRight(RightsAttribute.AssignActivityToAccount);
 
-            var assignment = this.QueryContext.Entities.ActivityAccountAssignment.New();
+            var assignment = QueryContext.Entities.ActivityAccountAssignment.New();
 
             // Validate parameters and read ids from resource
             int? accountId = CoalesceAccountId(resource);

@@ -3,12 +3,9 @@ using System.Collections.Generic;
 using PRITANEX.Collections;
 using PRITANEX.Localization;
 using PRITANEX.Shared.Orm;
-using LanvoTo.Component.Absence;
 using LanvoTo.Transformations;
 using LanvoTo.WebTime.Bocif;
-using LanvoTo.Helpers;
 using Entities = LanvoTo.Entities;
-using LanvoTo.Reporting;
 
 namespace LanvoTo.WebTime.Bocif
 {
@@ -39,7 +36,7 @@ namespace LanvoTo.WebTime.Bocif
 			}
 			else
 			{
-				query.Query = QueryContext.Entities.TimePlanFavorite.Load(searchPredicate: null, include: timePlanInfo);
+				query.Query = QueryContext.Entities.TimePlanFavorite.Load(predicate: null, include: timePlanInfo);
 			}
 
 			// Either lookup query may be null when the view does not request that resource, so

@@ -1,17 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanvoTo.BoFramework.Server.Administration;
 using LanvoTo.Entities;
 using PRITANEX.Collections;
 using PRITANEX.Logger;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Localization;
-using LanvoTo.Collections;
-using M3.Remoting;
-using LanvoTo.Contracts.ErrorHandling;
 using LanvoTo.Transformations;
-using LanvoTo.Utils;
 
 using Operator = PRITANEX.Shared.Orm.Operator;
 
@@ -25,12 +20,12 @@ namespace LanvoTo.WebTime.Bocif
         /// so WorkpassInfo.Attestant stays null.
         /// </summary>
         static bool UseAdministrationMembership = false;
-        static Include<AttestLedger.Operands> include = (i => i.Oid_EmpIdAttestant);
+        static Include<LanvoTo.Entities.AttestLedger.Operands> include = (i => i.Oid_EmpIdAttestant);
         /// <summary>
         /// The attestant employee is pulled in by the include, and its Password and Details columns
         /// are left out of every ledger query below.
         /// </summary>
-        static Exclude<AttestLedger.Operands> exclude = (e => e.Oid_EmpIdAttestant.Password | e.Oid_EmpIdAttestant.Details);
+        static Exclude<LanvoTo.Entities.AttestLedger.Operands> exclude = (e => e.Oid_EmpIdAttestant.Password | e.Oid_EmpIdAttestant.Details);
         /// <summary>
         /// Picks the membership sub-record that is valid on the workpass's account date. A null
         /// From or To means open-ended, and To is exclusive. For example, a record running From 1
@@ -477,7 +472,7 @@ namespace LanvoTo.WebTime.Bocif
 
         public class WorkdayIntervalAdministrationEntityQuery : EntityQuery
         {
-            public IEnumerable<AttestLedger> Query { get; set; }
+            public IEnumerable<LanvoTo.Entities.AttestLedger> Query { get; set; }
             public IEnumerable<WorkpassInfo> WorkpassQuery { get; set; }
             public IEnumerable<OUHistory> OrganizationalUnitQuery { get; set; }
 

@@ -6,26 +6,18 @@ using LanvoTo;
 using LanvoTo.Bocif;
 using PRITANEX.Collections;
 using PRITANEX.Logger;
-using M3.Orm;
-using M3.Remoting;
 using PRITANEX.Shared.DateSet;
-using PRITANEX.Shared.Debug;
-using PRITANEX.Shared.Note;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Component;
-using LanvoTo.Component._Deprecated;
-using LanvoTo.Component.Config;
-using LanvoTo.Component.Planning;
 using LanvoTo.Contracts;
 using LanvoTo.Entities;
 using LanvoTo.Payroll;
-using LanvoTo.Rule;
 using LanvoTo.Rule.Absence;
 using LanvoTo.Rule.Absence.Sick;
 using LanvoTo.Rule.Helpers;
 using LanvoTo.Rule.OnCall;
-using LanvoTo.Rule.Base;
-using LanvoTo.Component.AbsenceConsumption;
+
+using WorkpassStatus = LanvoTo.Entities.WorkpassStatus;
 
 namespace LanvoTo.WebTime.Bocif
 {
@@ -84,7 +76,7 @@ namespace LanvoTo.WebTime.Bocif
             }
         }
 
-        public static void EnsurePeriod(ViewPeriod period, bool isEagerCalc)
+        public static void EnsurePeriod(ViewPeriod period, bool isEagerCalc = false)
         {
             IEnumerable<PlanningExpiry> expiries = QueryContext.Entities.EmploymentOID.LoadDirect(
                 PlanningExpiryValues(),
@@ -136,7 +128,7 @@ namespace LanvoTo.WebTime.Bocif
             // Only the current history row (To is null) is matched; First is expected to fail when
             // no employee has that number.
             int employeeId = EnumerableExtensions.First(QueryContext.Entities.EmployeeHistory.Load(
-                new PRITANEX.Shared.Orm.Predicate<EmployeeHistory.Operands>(o =>
+                new PRITANEX.Shared.Orm.Predicate<LanvoTo.Entities.EmployeeHistory.Operands>(o =>
                     o.EmpNo == employmentNr & o.To == null))).Oid_EmpId;
 
             EnsurePeriodForEmployee(employeeId, period);

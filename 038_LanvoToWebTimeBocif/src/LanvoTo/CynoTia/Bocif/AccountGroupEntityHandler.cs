@@ -6,7 +6,7 @@ using PRITANEX.Collections;
 using LanvoTo.Transformations;
 using LanvoTo.Entities;
 
-namespace LanvoTo.CynoTia.Bocif
+namespace LanvoTo.WebTime.Bocif
 {
     public class AccountGroupEntityHandler : ManagedEntityHandler<
         LanvoTo.Entities.AccountGroup,
@@ -294,7 +294,7 @@ namespace LanvoTo.CynoTia.Bocif
 			}
             else
             {
-                returnQuery.Query = QueryContext.Entities.AccountGroup.Load(orderBy: s => s.Name.Ascending (), include: i => i.AccountDomainOrNull);
+                returnQuery.Query = QueryContext.Entities.AccountGroup.Load(null, sort: s => s.Name.Ascending (), include: i => i.AccountDomainOrNull);
             }
 
             returnQuery.AccountGroupSubGroup = QueryContext.ViewFilter.TryGetQuery<object, AccountGroup, ResourceFilter>( Resource.SubAccountGroup );
