@@ -12,7 +12,7 @@ using Server = Components.Tests.Server;
 namespace Payroll.Tests
 {
     // Stand-ins for what the payroll parts look up in the running server and is not yet shipped: the Bocif
-    // services (038), the menu and the enum texts the organization items (039) register.
+    // services (038). The menu and the enum texts come from the organization items (039), shipped.
     public abstract class StandIn : MarshalByRefObject, IComponentControl
     {
         readonly string m_uri;
@@ -49,11 +49,7 @@ namespace Payroll.Tests
             if (Array.IndexOf(parameters, "plugins") < 0) return;
             foreach (string s in new[] { "IResourceMembershipService", "IAccountGroupService", "IPayrollTransactionService", "INamedPeriodService" })
                 master.registerComponent(this, Environment.MachineName, "LanvoTo.zalnebex.se/Bocif/" + s);
-            // the enum texts the account-code editors list
-            foreach (Type t in new[] { typeof(PayrollAccountCodeUnit), typeof(PayrollAccountCodeRoundOffRule), typeof(PayrollAccountCodeGrouping), typeof(PayrollAccountCodePeriod), typeof(PayrollAccountCodeCostCentreCodeMode) })
-                typeof(ServicesStandIn).GetMethod("Register").MakeGenericMethod(t).Invoke(null, null);
         }
-        public static void Register<T>() { LocalizedEnum.RegisterType(Enum.GetValues(typeof(T)).Cast<T>().Distinct().ToDictionary(v => v, v => Enum.GetName(typeof(T), v))); }
         public void CreateResourceMembership(OrganizationIdentifier oid, ResourceMembership r, ViewPeriod period) { throw new NotSupportedException(); }
         public ResourceMembership[] GetResourceMemberships(OrganizationIdentifier oid, Identifier[] ids, ViewPeriod period) { return new ResourceMembership[0]; }
         public ResourceMembership[] GetResourceMembershipsWithInclude(OrganizationIdentifier oid, Identifier[] ids, ViewPeriod period, string include) { return new ResourceMembership[0]; }
@@ -75,14 +71,6 @@ namespace Payroll.Tests
         public void CreateNamedPeriods(OrganizationIdentifier oid, NamedPeriod[] namedPeriods, ViewPeriod period) { throw new NotSupportedException(); }
         public void UpdateNamedPeriod(OrganizationIdentifier oid, NamedPeriod namedPeriod, ViewPeriod period) { throw new NotSupportedException(); }
         public void DeleteNamedPeriod(OrganizationIdentifier oid, Identifier identifier, ViewPeriod period) { throw new NotSupportedException(); }
-    }
-
-    // The menu: the entries the editors add, printed so the test reads them from the server's output.
-    public class MenuStandIn : StandIn, IMenuAdmin
-    {
-        public MenuStandIn() : base("LanvoTo.zalnebex.se/Menu") { }
-        public void Add(MenuEntry entry) { Console.WriteLine("Menu entry {0} -> {1}", entry.Name ?? entry.TextId, entry.Uri); }
-        public void Clear() { }
     }
 
     // The shipped components without licensing and workpass; the payroll parts the shipped WebTimeServer.xml
@@ -122,7 +110,7 @@ namespace Payroll.Tests
             string uri = "LanvoTo.zalnebex.se/Payroll/" + part + "/Editor";
             ItemDescription description = m_server.Get<IItemDescription>(uri).GetItemDescription();
             Assert.Contains("Name", description.GroupList.SelectMany(g => g.DescrList).Select(d => d.Key));
-            Assert.Contains("-> " + uri, m_server.Output);
+            Assert.Contains(m_server.Get<IMenu>("LanvoTo.zalnebex.se/Menu").GetMenu(), e => e.Uri == uri && e.TextId == "Text_Editor_Helper_Menu_" + (part == "AGDA" ? "Agda" : part));
         }
     }
 }
