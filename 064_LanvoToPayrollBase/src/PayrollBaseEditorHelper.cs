@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using LanvoTo.Component.Organization.Items.Services;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.Payroll.Base;
 using LanvoTo.Transformations;
@@ -59,7 +60,7 @@ namespace LanvoTo.Payroll.Base
 					Parameters = resourcePredicate => new object[]{
 						OrganizationIdentifier.Default,
 						null,
-						ViewPeriod.Always
+						LanvoTo.Component.Organization.Items.Services.MyViewPeriod.Test
 					},
 					MethodName="GetPayrollSystems",
 					GetIterator=Iterator
@@ -75,7 +76,7 @@ namespace LanvoTo.Payroll.Base
 					return new object[]{
 						OrganizationIdentifier.Default,
 						ps,
-						ViewPeriod.Always
+						LanvoTo.Component.Organization.Items.Services.MyViewPeriod.Test
 					};
 				},
 				GetIdentity = r => {
@@ -101,7 +102,7 @@ namespace LanvoTo.Payroll.Base
 				Parameters = (item, resource) => new object[]{
 					OrganizationIdentifier.Default,
 					resource as LanvoTo.WebTime.Bocif.PayrollSystem,
-					ViewPeriod.Always
+					LanvoTo.Component.Organization.Items.Services.MyViewPeriod.Test
 				}
 			};
 
@@ -128,7 +129,7 @@ namespace LanvoTo.Payroll.Base
 					return new object[]{
 					OrganizationIdentifier.Default,
 					(LanvoTo.WebTime.Bocif.PayrollSystem)resource,
-					ViewPeriod.Always
+					LanvoTo.Component.Organization.Items.Services.MyViewPeriod.Test
 				};}
 			};
 
