@@ -8,6 +8,8 @@ namespace PRITANEX.Shared.Items
         IntervalStart = 0,
         IntervalEnd = 1,
         NotAnInterval = 2,
+        // Single dates and months in the payroll selections (072-081).
+        DateTime = NotAnInterval, FullDateAndTime = NotAnInterval, OnlyDate = NotAnInterval, DateOnly = NotAnInterval, DATE = NotAnInterval, YearMonth = NotAnInterval,
         // A single date and time (payroll selection, 064).
         DateAndTime = NotAnInterval
     }

@@ -269,6 +269,12 @@ namespace LanvoTo.Payroll.Base
     {
         BeforeAccountCodes,
             AfterAccountCodes,
+        // Names the payroll exports (072-081) use: schedule records first, last, or not at all.
+        DetailedOnEveryRecord = BeforeAccountCodes, First = BeforeAccountCodes, SchemaAtStart = BeforeAccountCodes,
+        Beginning = BeforeAccountCodes, Default = BeforeAccountCodes,
+        OHP = 2, OncePeriod = 2, // the value Never takes
+        // (the last line = AfterAccountCodes, so Never keeps its value 2)
+        AfterAll = AfterAccountCodes, Post = AfterAccountCodes, proportional = AfterAccountCodes,
         Never
     }
 }

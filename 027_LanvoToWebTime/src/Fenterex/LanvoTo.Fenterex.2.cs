@@ -213,6 +213,12 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("DateTime")] DateTime = 100,
         [System.Xml.Serialization.XmlEnumAttribute("DateInterval_Interval_and_Day")] DateInterval_Interval_and_Day = 101,
         [System.Xml.Serialization.XmlEnumAttribute("EachTransaction")] EachTransaction = 102,
+        // Names the payroll exports (072-081) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PerPayPeriod = ByPeriod,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PerPeriod = ByPeriod,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PerDay = ByDay,
+        [System.Xml.Serialization.XmlEnumAttribute("PerMonth")] PerMonth = 200,
+        [System.Xml.Serialization.XmlEnumAttribute("OnCall")] OnCall = 201,
     }
 
     /// <remarks/>
@@ -277,6 +283,11 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlIgnoreAttribute()] DayCount = Number,
         [System.Xml.Serialization.XmlEnumAttribute("TimeInterval")] TimeInterval = 100,
         [System.Xml.Serialization.XmlEnumAttribute("Hour")] Hour = 101,
+        // Names the payroll exports (072-081) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Percentage = Percent,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] percent = Percent,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Day = Days,
+        [System.Xml.Serialization.XmlEnumAttribute("Memo")] Memo = 200,
     }
 
     /// <remarks/>
@@ -336,6 +347,11 @@ namespace LanvoTo.WebTime.Bocif {
         AccountCodeOnlyIfCostCentreCodeNotHome,
         // Names the payroll exports (064, 062-071) use.
         [System.Xml.Serialization.XmlIgnoreAttribute()] NotHome = IfCostCentreCodeNotHome,
+        // Names the payroll exports (072-081) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] EmptyCostCentreCode = NotUsed,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AlwaysMissingCostCentre = Always,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] HomeCostCentreWithMissingCostCentre = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DefaultCostCentre = AccountCodeOnlyIfCostCentreCodeNotHome,
     }
 
     /// <remarks/>
