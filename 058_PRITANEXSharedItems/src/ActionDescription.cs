@@ -64,8 +64,11 @@ namespace PRITANEX.Shared.Items
             // Names the payroll editors (064, 062-071) use.
             Edit = Save, CopyMove = NewCopy, Custom1 = Custom,
             // Names the payroll editors 072-081 use: "Körning" runs the custom action, "Spara" saves.
-            BuiltIn_EditPayroll = Custom, ApplyLogic = Custom, Analyze = Custom, Report = Custom, Tool = Custom, CustomAction = Custom,
+            BuiltIn_EditPayroll = Custom, ApplyLogic = Custom, Analyze = Custom, Report = Custom, Tool = Custom,
             BuiltIn_EditSave = Save, Update = Save, Teal = Save, AllMember = Save, ADG_CONTENT = Save,
+            // The payroll editors 063, 066, 067 ("Spara", "Körning").
+            OkCancel = Save, SAVE = Save, Database = Save, Command = Save,
+            CUSTOM = Custom, CustomAction = Custom,
         }
 
 

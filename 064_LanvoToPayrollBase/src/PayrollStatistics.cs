@@ -271,10 +271,22 @@ namespace LanvoTo.Payroll.Base
             AfterAccountCodes,
         // Names the payroll exports (072-081) use: schedule records first, last, or not at all.
         DetailedOnEveryRecord = BeforeAccountCodes, First = BeforeAccountCodes, SchemaAtStart = BeforeAccountCodes,
-        Beginning = BeforeAccountCodes, Default = BeforeAccountCodes,
-        OHP = 2, OncePeriod = 2, // the value Never takes
+        Beginning = BeforeAccountCodes,
+        OHP = 2, OncePeriod = 2, Post = 2, // the value Never takes: these three write no schedule
         // (the last line = AfterAccountCodes, so Never keeps its value 2)
-        AfterAll = AfterAccountCodes, Post = AfterAccountCodes, proportional = AfterAccountCodes,
-        Never
+        AfterAll = AfterAccountCodes, proportional = AfterAccountCodes,
+        Never,
+        // The payroll exports' names: those that write a schedule into the run's files place it before the pay types;
+        // the others write none.
+        PayrollFile = BeforeAccountCodes,
+        IntoFlexTimeFile = BeforeAccountCodes,
+        InSameDirectory = BeforeAccountCodes,
+        PayrollSchemaInFile = BeforeAccountCodes,
+        Within = BeforeAccountCodes,
+        EveryDay = 10,
+        // SvLon (080) writes its schedule records under Default; Heroma (067) has none, so nothing more is written for it.
+        Default = BeforeAccountCodes,
+        Consolid = 12,
+        Account_For = 13,
     }
 }

@@ -354,6 +354,14 @@ namespace LanvoTo.Payroll.NorskHogia
                 };
             }
         }
+
+        /// <summary>
+        /// The transaction types the service writes (the editor's tool tip lists them).
+        /// </summary>
+        public static string ValidTypesString
+        {
+            get { return Default.TransactionType; }
+        }
     }
 
     // -------------------------------------------------------------------------
@@ -436,18 +444,18 @@ namespace LanvoTo.Payroll.NorskHogia
                                                                             SimpleClientEditor simpleClientUserSelectionEditor,
                                                                             SimpleClientEditor configEditor)
         {
-            NorskHogiaPayrollEditor simpleClientEditorAdmin;
+            SimpleClientEditor simpleClientEditorAdmin;
 
             // The editor is registered under the editor URI with "/parameters" added and is given
             // both the selection editor and the configuration editor.
-            simpleClientEditorAdmin = (NorskHogiaPayrollEditor)NorskHogiaPayrollEditor.Creator(UriEditor + "/parameters",
+            simpleClientEditorAdmin = NorskHogiaPayrollEditor.Creator(UriEditor + "/parameters",
                                                                                                simpleClientUserSelectionEditor,
                                                                                                configEditor);
             // Makes the editor look up its texts in this assembly's resource set by default.
             simpleClientEditorAdmin.DefaultTextDomain = NorskHogiaPayrollTxt.ResourceManager.BaseName;
 
             AddLocalizedClientInterface(
-            clientInterfaceBaseConfiguration = new SimpleClientInterface(master, master.RegisterResource<ISimpleClientEditor>(simpleClientEditorAdmin))
+            clientInterfaceBaseConfiguration = new SimpleClientInterface(master, simpleClientEditorAdmin)
                                                    );
             clientInterfaceBaseConfiguration.setup(master, cm, logLevel, logMask);
 

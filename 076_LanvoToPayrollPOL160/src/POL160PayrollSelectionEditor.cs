@@ -81,7 +81,7 @@ namespace LanvoTo.Payroll.POL160
                             // shown or edited.
                             ResourceTypeName = "LanvoTo.Payroll.POL160.POL160PayrollSelection",
                             FieldName = "dummyId",
-                            TSValueTypeName = "M3.Shared.Items.TSInt32",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                             ValueDescription = new Int32ValueDescription()
                             {
                                 Hidden = true,
@@ -92,7 +92,7 @@ namespace LanvoTo.Payroll.POL160
                         {
                             ResourceTypeName = "LanvoTo.Payroll.POL160.POL160PayrollSelection",
                             FieldName = "Name",
-                            TSValueTypeName = "M3.Shared.Items.TSString",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                             ValueDescription = new StringValueDescription()
                             {
                                 IsIdentity = false,
@@ -109,7 +109,7 @@ namespace LanvoTo.Payroll.POL160
                         {
                             ResourceTypeName = "LanvoTo.Payroll.POL160.POL160PayrollSelection",
                             FieldName = "Description",
-                            TSValueTypeName = "M3.Shared.Items.TSString",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                             ValueDescription = new StringValueDescription()
                             {
                                 Label = "Valfri beskrivande text.",
@@ -125,7 +125,7 @@ namespace LanvoTo.Payroll.POL160
                         {
                             ResourceTypeName = "LanvoTo.Payroll.POL160.POL160PayrollSelection",
                             FieldName = "IntervalStart",
-                            TSValueTypeName = "M3.Shared.Items.TSDate",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSDate",
                             ValueDescription = new DateValueDescription()
                             {
                                 ToolTip = "Löneperiodens startdatum.",
@@ -140,7 +140,7 @@ namespace LanvoTo.Payroll.POL160
                         {
                             ResourceTypeName = "LanvoTo.Payroll.POL160.POL160PayrollSelection",
                             FieldName = "IntervalEnd",
-                            TSValueTypeName = "M3.Shared.Items.TSDate",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSDate",
                             ValueDescription = new DateValueDescription()
                             {
                                 ToolTip = "Löneperiodens slutdatum.",
@@ -157,7 +157,7 @@ namespace LanvoTo.Payroll.POL160
                         {
                             ResourceTypeName = "LanvoTo.Payroll.POL160.POL160PayrollSelection",
                             FieldName = "period",
-                            TSValueTypeName = "M3.Shared.Items.TSString",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                             ValueDescription = new StringValueDescription()
                             {
                                 Label = "Löneperiod",
@@ -173,7 +173,7 @@ namespace LanvoTo.Payroll.POL160
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.POL160.POL160PayrollSelection",
                                 FieldName = "company",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription()
                                 {
                                     Hidden = false,
@@ -189,7 +189,7 @@ namespace LanvoTo.Payroll.POL160
                         {
                             ResourceTypeName = "LanvoTo.Payroll.POL160.POL160PayrollSelection",
                             FieldName = "OrganizationalUnit.Id",
-                            TSValueTypeName = "M3.Shared.Items.TSRef",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                             ValueDescription = new ReferenceValueDescription()
                             {
                                 Hidden = true,
@@ -204,7 +204,7 @@ namespace LanvoTo.Payroll.POL160
                         {
                             ResourceTypeName = "LanvoTo.Payroll.POL160.POL160PayrollSelection",
                             FieldName = "OnlyAttestedData",
-                            TSValueTypeName = "M3.Shared.Items.TSBool",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                             ValueDescription = new BoolValueDescription()
                             {
                                 Label = "Endast attesterat data",
@@ -216,7 +216,7 @@ namespace LanvoTo.Payroll.POL160
                         {
                             ResourceTypeName = "LanvoTo.Payroll.POL160.POL160PayrollSelection",
                             FieldName = "IfPayrollFlagSet",
-                            TSValueTypeName = "M3.Shared.Items.TSBool",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                             ValueDescription = new BoolValueDescription()
                             {
                                 Label = "Inkludera redan körda poster.",
@@ -228,7 +228,7 @@ namespace LanvoTo.Payroll.POL160
                         {
                             ResourceTypeName = "LanvoTo.Payroll.POL160.POL160PayrollSelection",
                             FieldName = "SetPayrollFlag",
-                            TSValueTypeName = "M3.Shared.Items.TSBool",
+                            TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                             ValueDescription = new BoolValueDescription()
                             {
                                 Label = "Sätt flaggan som anger att lön är körd.",
@@ -240,7 +240,7 @@ namespace LanvoTo.Payroll.POL160
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.POL160.POL160PayrollSelection",
                                 FieldName = "OrganizationalUnits",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "OrganizationalUnits",
                                 GetChildValues = delegate(object o){
                                       List<object> list = new List<object>();

@@ -140,7 +140,7 @@ namespace LanvoTo.Payroll.VISMA
                                 // one is never shown to the user.
                                 ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollSelection",
                                 FieldName = "dummyId",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription
                                 {
                                     Hidden = true,
@@ -151,7 +151,7 @@ namespace LanvoTo.Payroll.VISMA
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollSelection",
                                 FieldName = "Name",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription
                                 {
                                     IsIdentity = false,
@@ -171,7 +171,7 @@ namespace LanvoTo.Payroll.VISMA
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollSelection",
                                 FieldName = "Description",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription
                                 {
                                     Label = "Fri text; kan användas för att ange när den här parameteruppsättningen skall användas.",
@@ -189,7 +189,7 @@ namespace LanvoTo.Payroll.VISMA
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollSelection",
                                 FieldName = "IntervalStart",
-                                TSValueTypeName = "M3.Shared.Items.TSDate",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSDate",
                                 ValueDescription = new DateValueDescription
                                 {
                                     ToolTip = "Parameter IntervallStart anger periodens startdatum.",
@@ -206,7 +206,7 @@ namespace LanvoTo.Payroll.VISMA
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollSelection",
                                 FieldName = "IntervalEnd",
-                                TSValueTypeName = "M3.Shared.Items.TSDate",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSDate",
                                 ValueDescription = new DateValueDescription
                                 {
                                     ToolTip = "Parameter Intervallslut anger periodens slutdatum.",
@@ -225,7 +225,7 @@ namespace LanvoTo.Payroll.VISMA
                               {
                                   ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollSelection",
                                   FieldName = "orgnr",
-                                  TSValueTypeName = "M3.Shared.Items.TSString",
+                                  TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                   ValueDescription = new StringValueDescription
                                   {
                                       Label = "Organisationsnr",
@@ -243,7 +243,7 @@ namespace LanvoTo.Payroll.VISMA
                              {
                                  ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollSelection",
                                  FieldName = "foretag",
-                                 TSValueTypeName = "M3.Shared.Items.TSString",
+                                 TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                  ValueDescription = new StringValueDescription
                                  {
                                      Label = "Företag",
@@ -263,7 +263,7 @@ namespace LanvoTo.Payroll.VISMA
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollSelection",
                                 FieldName = "OrganizationalUnit.Id",
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription
                                 {
                                     Label = "Enhet",
@@ -279,7 +279,7 @@ namespace LanvoTo.Payroll.VISMA
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollSelection",
                                 FieldName = "OnlyAttestedData",
-                                TSValueTypeName = "M3.Shared.Items.TSBool",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                 ValueDescription = new BoolValueDescription
                                 {
                                     Label = "Endast attesterat data",
@@ -293,7 +293,7 @@ namespace LanvoTo.Payroll.VISMA
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollSelection",
                                 FieldName = "IfPayrollFlagSet",
-                                TSValueTypeName = "M3.Shared.Items.TSBool",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                 ValueDescription = new BoolValueDescription
                                 {
                                     Label = "Inkludera redan körda poster.",
@@ -307,7 +307,7 @@ namespace LanvoTo.Payroll.VISMA
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollSelection",
                                 FieldName = "SetPayrollFlag",
-                                TSValueTypeName = "M3.Shared.Items.TSBool",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                 ValueDescription = new BoolValueDescription
                                 {
                                     Label = "Sätt flaggan som anger att lön är körd.",
@@ -321,7 +321,7 @@ namespace LanvoTo.Payroll.VISMA
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollSelection",
                                 FieldName = "OrganizationalUnits",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "OrganizationalUnits",
                                 GetChildValues = (data) =>
                                     {

@@ -286,8 +286,11 @@ namespace LanvoTo.WebTime.Bocif {
         // Names the payroll exports (072-081) use.
         [System.Xml.Serialization.XmlIgnoreAttribute()] Percentage = Percent,
         [System.Xml.Serialization.XmlIgnoreAttribute()] percent = Percent,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Day = Days,
+        [System.Xml.Serialization.XmlEnumAttribute("Day")] Day = 12,
         [System.Xml.Serialization.XmlEnumAttribute("Memo")] Memo = 200,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DecimalNotation = HoursHundreds,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] HoursAndMinutes = HoursMinutes,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Dimension = Days,
     }
 
     /// <remarks/>
@@ -352,6 +355,22 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlIgnoreAttribute()] AlwaysMissingCostCentre = Always,
         [System.Xml.Serialization.XmlIgnoreAttribute()] HomeCostCentreWithMissingCostCentre = IfCostCentreCodeNotHome,
         [System.Xml.Serialization.XmlIgnoreAttribute()] DefaultCostCentre = AccountCodeOnlyIfCostCentreCodeNotHome,
+        // Names the payroll exports 065 and 071 use (071 numbers them 0-3 as here).
+        [System.Xml.Serialization.XmlIgnoreAttribute()] None = NotUsed,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] OneInDay = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Split = Always,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] OneInPeriod = AccountCodeOnlyIfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] NotHomeCostCentre = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] NotHomeCostCentreOrDefault = AccountCodeOnlyIfCostCentreCodeNotHome,
+        // The same four modes as 066 and 068 name them.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DontUse = NotUsed,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] UseOnlyOverriding = Always,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DontUseForOwn = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PeriodSplitOnCC = AccountCodeOnlyIfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] ContractorCostCentre = NotUsed,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AbsenceCostCentre = Always,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AbsenceCostCentreNoSubstitute = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AbsenceCostCentreSubstitute = AccountCodeOnlyIfCostCentreCodeNotHome,
     }
 
     /// <remarks/>
