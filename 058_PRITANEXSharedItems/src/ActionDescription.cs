@@ -69,6 +69,17 @@ namespace PRITANEX.Shared.Items
             // The payroll editors 063, 066, 067 ("Spara", "Körning").
             OkCancel = Save, SAVE = Save, Database = Save, Command = Save,
             CUSTOM = Custom, CustomAction = Custom,
+            // Names the rule editors 097-109 use, by their action labels ("Spara", "Ny ...", "Ta bort").
+            ActionsPersist = Save, Component = Save, Verify = Save, Edit = Save, Normal = Save,
+            SaveAndHistory = Save, SaveCancel = Save,
+            Actions = New, Build = New,
+            ActionsDestructive = Delete, Destroy = Delete,
+            // The rule editors 095-115 ("Spara")
+            create_update = Save, UserUpdate = Save, UpdateOrInsert = Save, SaveGroup = Save, Super = Save, ActionEdit = Save,
+            // The rule editors 095-115 ("Ny ...", "Nytt ...")
+            AddChild = New, UserNew = New, NewGroup = New, ActionNew = New,
+            // The rule editors 095-115 ("Ta bort")
+            UserDelete = Delete, DeleteGroup = Delete, ActionDelete = Delete,
         }
 
 
