@@ -62,7 +62,7 @@ namespace PRITANEX.Shared.Items
             UpdateDatabaseDeferred = Delete,
             TOPLEVELACTION = Delete,
             // Names the payroll editors (064, 062-071) use.
-            Edit = Save, CopyMove = NewCopy, Custom1 = Custom,
+            CopyMove = NewCopy, Custom1 = Custom,
             // Names the payroll editors 072-081 use: "Körning" runs the custom action, "Spara" saves.
             BuiltIn_EditPayroll = Custom, ApplyLogic = Custom, Analyze = Custom, Report = Custom, Tool = Custom,
             BuiltIn_EditSave = Save, Update = Save, Teal = Save, AllMember = Save, ADG_CONTENT = Save,

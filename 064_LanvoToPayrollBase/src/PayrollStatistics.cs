@@ -269,13 +269,13 @@ namespace LanvoTo.Payroll.Base
     {
         BeforeAccountCodes,
             AfterAccountCodes,
-        // Names the payroll exports (072-081) use: schedule records first, last, or not at all.
-        DetailedOnEveryRecord = BeforeAccountCodes, First = BeforeAccountCodes, SchemaAtStart = BeforeAccountCodes,
-        Beginning = BeforeAccountCodes,
-        OHP = 2, OncePeriod = 2, Post = 2, // the value Never takes: these three write no schedule
-        // (the last line = AfterAccountCodes, so Never keeps its value 2)
-        AfterAll = AfterAccountCodes, proportional = AfterAccountCodes,
         Never,
+        // Names the payroll exports (072-081) use: those that write a schedule into the payroll file place it
+        // before the pay types (PI-HR+ writes its "B" schedule line before its "A" pay lines); Norsk Hogia, POL160
+        // and SPCS write none, Personec L writes its schedule in a file of its own (MakeSchemaFiles).
+        DetailedOnEveryRecord = BeforeAccountCodes, First = BeforeAccountCodes, SchemaAtStart = BeforeAccountCodes,
+        Beginning = BeforeAccountCodes, proportional = BeforeAccountCodes,
+        OHP = Never, OncePeriod = Never, Post = Never, AfterAll = Never,
         // The payroll exports' names: those that write a schedule into the run's files place it before the pay types;
         // the others write none.
         PayrollFile = BeforeAccountCodes,
