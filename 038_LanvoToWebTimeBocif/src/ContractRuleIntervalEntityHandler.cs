@@ -1,19 +1,14 @@
 using PRITANEX.Collections;
 using PRITANEX.Localization;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Orm.Spi;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using LanvoTo;
 using LanvoTo.Entities;
 using LanvoTo.Rule.Absence;
-using LanvoTo.Rule.Absence.Sick.Account;
 using LanvoTo.Rule.Helpers;
-using LanvoTo.Rule.OnCall.Account;
-using LanvoTo.Rule.WorkTimeReduction.Entitlement;
 using LanvoTo.Transformations;
-using PRITANEX.Shared.Orm.Interceptors;
 
 namespace LanvoTo.WebTime.Bocif 
 {
@@ -27,7 +22,7 @@ namespace LanvoTo.WebTime.Bocif
 		{
 			get 
 			{
-			  return this.QueryContext.ViewFilter.GetFilter<RalnerelInstance, ContractRule, IdentifierResourceFilter>(Resource.ContractRule).Id;
+			  return QueryContext.ViewFilter.GetFilter<RalnerelInstance, ContractRule, IdentifierResourceFilter>(Resource.ContractRule).Id;
 			}
 		}
 		#endregion
@@ -37,7 +32,7 @@ namespace LanvoTo.WebTime.Bocif
 		{
 			get 
 			{
-			  return this.QueryContext.ViewFilter.GetFilter<Entities.Contract, Contract, NameIdResourceFilter>(Resource.Contract).Id;
+			  return QueryContext.ViewFilter.GetFilter<Entities.Contract, Contract, NameIdResourceFilter>(Resource.Contract).Id;
 			}
 		}
 		#endregion
@@ -62,7 +57,7 @@ namespace LanvoTo.WebTime.Bocif
 
 						if (r.ScheduleInterval.Id.ToInternalId().HasValue && registrationId.HasValue)
 						{
-							return this.QueryContext.Entities.RalnerelIntervalRule.Load(
+							return QueryContext.Entities.RalnerelIntervalRule.Load(
 							                                  o => 
 							                                       (o.RalnerelInstanceId == this.RuleId.Value
 							                                        & o.ReasonId == registrationId
@@ -75,7 +70,7 @@ namespace LanvoTo.WebTime.Bocif
 						// instead; a null Code or Text is compared as it stands.
 						if (r.ScheduleInterval.Id.ToInternalId().HasValue && r.RegistrationReason != null)
 						{
-							return this.QueryContext.Entities.RalnerelIntervalRule.Load(
+							return QueryContext.Entities.RalnerelIntervalRule.Load(
 							                                  o => 
 							                                       (o.RalnerelInstanceId == this.RuleId.Value
 							                                        & o.Reason.Code == r.RegistrationReason.Code 
@@ -89,7 +84,7 @@ namespace LanvoTo.WebTime.Bocif
 						    && !string.IsNullOrEmpty(r.ScheduleInterval.Category)
 						    && r.RegistrationReason != null)
 						{
-							return this.QueryContext.Entities.RalnerelIntervalRule.Load(
+							return QueryContext.Entities.RalnerelIntervalRule.Load(
 							                                  o => 
 							                                       (o.RalnerelInstanceId == this.RuleId.Value
 							                                        & o.IntervalSubType.Name == r.ScheduleInterval.Name
@@ -106,7 +101,7 @@ namespace LanvoTo.WebTime.Bocif
 						    && !string.IsNullOrEmpty(r.ScheduleInterval.Category)
 						    && r.RegistrationReason == null)
 						{
-							return this.QueryContext.Entities.RalnerelIntervalRule.Load(
+							return QueryContext.Entities.RalnerelIntervalRule.Load(
 							                                  o => 
 							                                       (o.RalnerelInstanceId == this.RuleId.Value
 							                                        & o.IntervalSubType.Name == r.ScheduleInterval.Name

@@ -8,7 +8,6 @@ using LanvoTo.Contracts;
 using LanvoTo.Entities;
 
 using Include = PRITANEX.Shared.Orm.Include<LanvoTo.Entities.Schedule.Operands>;
-using LanvoTo.Component.WorkRules;
 
 namespace LanvoTo.WebTime.Bocif
 {
@@ -273,7 +272,7 @@ namespace LanvoTo.WebTime.Bocif
 			return intervals;
 		}
 
-		private static void RecurseSchedule(List<ScheduledInterval> intervals, Schedule topSchedule, DateSet baseDateSet, TimeCollection period)
+		private static void RecurseSchedule(List<ScheduledInterval> intervals, LanvoTo.Entities.Schedule topSchedule, DateSet baseDateSet, TimeCollection period)
 		{
 			// This prunes a whole subtree when its combined validity has no time inside the
 			// period.
@@ -300,7 +299,7 @@ namespace LanvoTo.WebTime.Bocif
 				RegisterNamedSetDependencies(topSchedule.Id.Value, dateSet.GetDateSetNamed());
 			}
 
-			foreach (Schedule schedule in topSchedule.ScheduleByParent)
+			foreach (LanvoTo.Entities.Schedule schedule in topSchedule.ScheduleByParent)
 			{
 				var dateSet = schedule.Valid;
 				if (baseDateSet != null)
@@ -312,7 +311,7 @@ namespace LanvoTo.WebTime.Bocif
 		public static List<RegularSchedulePeriod> GetRegularSchedules(int employmentId, TimeEntry period)
 		{
 			// Only the primary resource memberships of the employment are considered.
-			Func<EmploymentOID.Operands, ResourceMembership.Operands> resource = o => o.ResourceMembershipOIDByOid_EmploymentId.ResourceMembershipByOid_ResourceMembershipId
+			Func<EmploymentOID.Operands, LanvoTo.Entities.ResourceMembership.Operands> resource = o => o.ResourceMembershipOIDByOid_EmploymentId.ResourceMembershipByOid_ResourceMembershipId
 				.WithFilter(f => f.IsPrimary == true);
 
 			return QueryContext.Entities.EmploymentOID.Load(

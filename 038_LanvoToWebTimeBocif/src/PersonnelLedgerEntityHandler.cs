@@ -8,7 +8,7 @@ using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif
 {
-    public class PersonnelLedgerEntityHandler : ManagedEntityHandler<PersonnelLedger, Resources.PersonnelLedger, NameIdResourceFilter>
+    public class PersonnelLedgerEntityHandler : ManagedEntityHandler<LanvoTo.Entities.PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger, NameIdResourceFilter>
     {
         public PersonnelLedgerEntityHandler()
         {
@@ -19,7 +19,7 @@ namespace LanvoTo.WebTime.Bocif
             GetIdentifiers = (resource) => resource.Id;
         }
 
-        protected override IEnumerable<string> GetCacheKeys(Resources.PersonnelLedger resource)
+        protected override IEnumerable<string> GetCacheKeys(LanvoTo.WebTime.Bocif.PersonnelLedger resource)
         {
             // A resource without identifiers or name produces no cache key for that part.
             if (resource.Id != null)
@@ -32,18 +32,18 @@ namespace LanvoTo.WebTime.Bocif
                 yield return CacheKey("Name", resource.Name);
         }
 
-        protected override PersonnelLedger CreateEntity(Resources.PersonnelLedger resource)
+        protected override LanvoTo.Entities.PersonnelLedger CreateEntity(LanvoTo.WebTime.Bocif.PersonnelLedger resource)
         {
             Authorization.AssertGlobalRight(RightsAttribute.OnCallCreatePersonnelLedger);
-            PersonnelLedger PersonnelLedger = QueryContext.Entities.PersonnelLedger.New();
+            LanvoTo.Entities.PersonnelLedger PersonnelLedger = QueryContext.Entities.PersonnelLedger.New();
 
             // Name and Description are both required on create. In an update, Description may be
             // left out but not sent empty.
             if (string.IsNullOrEmpty(resource.Name))
-                throw ValueMissingException.ForResource<Resources.PersonnelLedger>("ArbetsplatsId");
+                throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.PersonnelLedger>("ArbetsplatsId");
 
             if (string.IsNullOrEmpty(resource.Description))
-                throw ValueMissingException.ForResource<Resources.PersonnelLedger>("Name");
+                throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.PersonnelLedger>("Name");
 
             PersonnelLedger.Name = resource.Name;
             PersonnelLedger.Details = resource.Description;
@@ -70,7 +70,7 @@ namespace LanvoTo.WebTime.Bocif
             return PersonnelLedger;
         }
 
-        protected override void UpdateEntity(Resources.PersonnelLedger resource, PersonnelLedger entity)
+        protected override void UpdateEntity(LanvoTo.WebTime.Bocif.PersonnelLedger resource, LanvoTo.Entities.PersonnelLedger entity)
         {
             var firstRegistration = QueryContext.Entities.PersonnelLedgerRegistration.Load(o => o.PersonnelLedgerId == entity.Id, s => s.Time.Ascending()).FirstOrNull();
             // The last registration is fetched only when a first one exists. With no registrations
@@ -86,7 +86,7 @@ namespace LanvoTo.WebTime.Bocif
             if (resource.Description != null && entity.Details != resource.Description)
             {
                 if (string.IsNullOrEmpty(resource.Description))
-                    throw ValueMissingException.ForResource<Resources.PersonnelLedger>("Name");
+                    throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.PersonnelLedger>("Name");
                 entity.Details = resource.Description;
                 checkForDuplicates = true;
             }
@@ -128,7 +128,7 @@ namespace LanvoTo.WebTime.Bocif
             Notify.ResourceUpdated(this, Filter.Id.Value);
         }
 
-        protected override void DeleteEntity(Resources.PersonnelLedger resourceToDelete, PersonnelLedger entityToDelete)
+        protected override void DeleteEntity(LanvoTo.WebTime.Bocif.PersonnelLedger resourceToDelete, LanvoTo.Entities.PersonnelLedger entityToDelete)
         {
             // Deletion is refused while any registration references the ledger. This is checked
             // before the remove right.
@@ -143,7 +143,7 @@ namespace LanvoTo.WebTime.Bocif
             Notify.ResourceDeleted(this, Filter.Id.Value);
         }
 
-        public override EntityHandler<PersonnelLedger, Resources.PersonnelLedger, NameIdResourceFilter>.EntityQuery GetQuery()
+        public override EntityHandler<LanvoTo.Entities.PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger, NameIdResourceFilter>.EntityQuery GetQuery()
         {
             // Callers without the view right get an empty result instead of an exception, so
             // listings quietly show nothing.
@@ -159,23 +159,23 @@ namespace LanvoTo.WebTime.Bocif
            else
                query.Query = QueryContext.Entities.PersonnelLedger.Load(o => (ResourceContext.PersonnelLedgerId != null ? o.Id == ResourceContext.PersonnelLedgerId.Value : null) && o.StartTime < periodEnd && (o.EndTime == null || o.EndTime > periodStart));
 
-            query.PersonnelLedgerRegistrationQuery = QueryContext.ViewFilter.TryGetQuery<PersonnelLedgerRegistration, Resources.PersonnelLedgerRegistration, ResourceFilter>(Resource.PersonnelLedgerRegistration);
+            query.PersonnelLedgerRegistrationQuery = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.PersonnelLedgerRegistration, LanvoTo.WebTime.Bocif.PersonnelLedgerRegistration, ResourceFilter>(Resource.PersonnelLedgerRegistration);
             return query;
         }
 
         class PersonnelLedgerQuery : EntityQuery
         {
-            public IEnumerable<PersonnelLedger> Query { get; set; }
-            public EntityHandler<PersonnelLedgerRegistration, Resources.PersonnelLedgerRegistration, ResourceFilter>.EntityQuery PersonnelLedgerRegistrationQuery { get; set; }
+            public IEnumerable<LanvoTo.Entities.PersonnelLedger> Query { get; set; }
+            public EntityHandler<LanvoTo.Entities.PersonnelLedgerRegistration, LanvoTo.WebTime.Bocif.PersonnelLedgerRegistration, ResourceFilter>.EntityQuery PersonnelLedgerRegistrationQuery { get; set; }
 
-            protected override IEnumerable<KeyValuePair<PersonnelLedger, Resources.PersonnelLedger>> GetResultsInternal()
+            protected override IEnumerable<KeyValuePair<LanvoTo.Entities.PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger>> GetResultsInternal()
             {
                 // Registrations are grouped by ledger id once, so each ledger below takes its own
                 // group without a query per ledger.
                 var registrations = PersonnelLedgerRegistrationQuery.GetIndexedResultsOrNull(r => r.PersonnelLedgerId);
                 foreach (var personnelLedger in Query)
                 {
-                    var resource = new Resources.PersonnelLedger()
+                    var resource = new LanvoTo.WebTime.Bocif.PersonnelLedger()
                         {
                             Id = IdentifierTransformations.ToIdentifierArray(personnelLedger.Id),
                             Name = personnelLedger.Name,
@@ -185,14 +185,14 @@ namespace LanvoTo.WebTime.Bocif
                             End = personnelLedger.EndTime.HasValue ? personnelLedger.EndTime.Value : DateTime.MaxValue,
                             EndSpecified = true,
                             PersonnelLedgerRegistrations = registrations.GetArrayOrEmpty(personnelLedger.Id.Value),
-                            Company = new Resources.Company()
+                            Company = new LanvoTo.WebTime.Bocif.Company()
                                 {
                                     Id = IdentifierTransformations.ToIdentifierArray(personnelLedger.CompanyId),
                                     Name = (personnelLedger.Company != null ? personnelLedger.Company.Name : null),
                                     OrgNo = (personnelLedger.Company != null ? personnelLedger.Company.OrganisationNr : null)
                                 }
                         };
-                    yield return new KeyValuePair<PersonnelLedger, Resources.PersonnelLedger>(personnelLedger, resource);
+                    yield return new KeyValuePair<LanvoTo.Entities.PersonnelLedger, LanvoTo.WebTime.Bocif.PersonnelLedger>(personnelLedger, resource);
                 }
             }
         }

@@ -2,21 +2,17 @@
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PRITANEX.Collections;
-using M3.Principal;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Bocif.Server;
 using LanvoTo.Component;
 using LanvoTo.Component.Organization;
 using LanvoTo.Entities;
-using LanvoTo.Exceptions;
-using LanvoTo.IComponent;
 using LanvoTo.Import;
 using LanvoTo.Rule.Helpers;
 using LanvoTo.Transformations;
-using Employment = LanvoTo.Bocif.Employment;
-using ItemFilter = M3.Bocif.Server.TableHandler.Filter;
-using OnCall = LanvoTo.Bocif.OnCall;
+using Employment = LanvoTo.WebTime.Bocif.Employment;
 
 #endregion
 
@@ -26,7 +22,7 @@ namespace LanvoTo.WebTime.Bocif
 	///   	Handler for schedule templates.
 	/// </summary>
 	public class PlannedScheduleEntityHandler
-		: EntityHandler<Schedule, PlannedSchedule, PlannedScheduleResourceFilter>
+		: EntityHandler<LanvoTo.Entities.Schedule, PlannedSchedule, PlannedScheduleResourceFilter>
 	{
 		#region Static Fields
 
@@ -93,7 +89,7 @@ namespace LanvoTo.WebTime.Bocif
 			bool createNew = false;
 
 			// Try to load an existing schedule entity (only if we sent an id or if we are trying to create a new hourly schedule).
-			Schedule entity = null;
+			LanvoTo.Entities.Schedule entity = null;
 			int? sEntityId = schedule.Id.ToInternalId();
 			ScheduleModelHelper helper = PlannedScheduleEntityHandler.GetHelper(schedule);
 			
@@ -146,7 +142,7 @@ namespace LanvoTo.WebTime.Bocif
 				// If it is a global schedule, assert that we have right to modify that.
 				if (isShared)
 				{
-					Authorization.AssertGlobalRight(Entities.Right.CreateSharedSchedule);
+					Authorization.AssertGlobalRight(Right.CreateSharedSchedule);
 				}
 				if (isShared && string.IsNullOrEmpty(schedule.Name))
 					throw ValueMissingException.ForResource<PlannedSchedule>("Name");
@@ -204,7 +200,7 @@ namespace LanvoTo.WebTime.Bocif
 				if (entity.IsShared)
 				{
 					// Assert the update-right for global schedules.
-					Authorization.AssertGlobalRight(Entities.Right.UpdateGlobalSchedule);
+					Authorization.AssertGlobalRight(Right.UpdateGlobalSchedule);
 				}
 				else if (!createNew && Filter.IndividualScheduleType != null)
 				{
@@ -212,14 +208,14 @@ namespace LanvoTo.WebTime.Bocif
 					{
 						if (Filter.IndividualScheduleType.Value == IndividualScheduleType.Absence)
 							Authorization.AssertEmploymentRight(ResourceContext.EmploymentId.Value,
-							Entities.Right.UpdateEmploymentAbsenceSchedule);
+							Right.UpdateEmploymentAbsenceSchedule);
 					}
 					else if (ResourceContext.ResourceMembershipId != null)
 					{
 						if (Filter.IndividualScheduleType.Value == IndividualScheduleType.Regular)
-							Authorization.AssertResourceMembershipRight(ResourceContext.ResourceMembershipId.Value, Entities.Right.UpdateRegularIndividualSchedule);
+							Authorization.AssertResourceMembershipRight(ResourceContext.ResourceMembershipId.Value, Right.UpdateRegularIndividualSchedule);
 						else if (Filter.IndividualScheduleType.Value == IndividualScheduleType.Supplemental)
-							Authorization.AssertResourceMembershipRight(ResourceContext.ResourceMembershipId.Value, Entities.Right.UpdateSupplementalIndividualSchedule);
+							Authorization.AssertResourceMembershipRight(ResourceContext.ResourceMembershipId.Value, Right.UpdateSupplementalIndividualSchedule);
 					}
 				}
 				if (entity.ScheduleModel == ScheduleModel.Individual)
@@ -239,17 +235,17 @@ namespace LanvoTo.WebTime.Bocif
 				{
 					if (entity.IsShared)
 					{
-						Notify.ResourceUpdated<Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(this,
+						Notify.ResourceUpdated<LanvoTo.Entities.Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(this,
 									entity.Id.Value, period);
 					}
 					else if (ResourceContext.EmploymentId != null)
 					{
-						Notify.SubResourceUpdated<EmploymentOID, Employment, IdentifierResourceFilter, Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(Resource.Employment,
+						Notify.SubResourceUpdated<EmploymentOID, Employment, IdentifierResourceFilter, LanvoTo.Entities.Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(Resource.Employment,
 						ResourceContext.EmploymentId.Value, this, period);
 					}
 					else if (ResourceContext.ResourceMembershipId != null)
 					{
-						Notify.SubResourceUpdated<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter, Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(Resource.ResourceMembership,
+						Notify.SubResourceUpdated<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter, LanvoTo.Entities.Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(Resource.ResourceMembership,
 						ResourceContext.ResourceMembershipId.Value, this, period);
 					}
 				}
@@ -283,7 +279,7 @@ namespace LanvoTo.WebTime.Bocif
 			}
 
 			// Load the schedule object to be deleted.
-			Schedule schedule = null;
+			LanvoTo.Entities.Schedule schedule = null;
             int? entityId = resourceToDelete.Id.ToInternalId();
 			if (entityId != null)
 				schedule = QueryContext.Entities.Schedule.LoadById(entityId.Value, true);
@@ -333,7 +329,7 @@ namespace LanvoTo.WebTime.Bocif
 			// Get query of entities to delete depending on the current scope where only employee and employments are allowed to use the method.
 			// This query will use the value on the employment/employee parameter, not the value from the filter itself.
 
-			IEnumerable<Schedule> entitiesToDelete;
+			IEnumerable<LanvoTo.Entities.Schedule> entitiesToDelete;
 
 			if (QueryContext.ViewFilter.PreviousIs(Resource.Employment))
 			{
@@ -363,19 +359,19 @@ namespace LanvoTo.WebTime.Bocif
 				throw new NotSupportedException();
 			}
 
-			foreach(Schedule sched in entitiesToDelete)
+			foreach(LanvoTo.Entities.Schedule sched in entitiesToDelete)
 			{
 				DeleteSchedule(sched);
 			}
 		}
 
-		private void DeleteSchedule(Schedule scheduleEntity)
+		private void DeleteSchedule(LanvoTo.Entities.Schedule scheduleEntity)
 		{
 			// Operation only allowed if resource is a shared schedule and we have the right to modify global schedules.
 			// or if it is a individual schedule.
 			if(scheduleEntity.IsShared)
 			{
-				Authorization.AssertGlobalRight(Entities.Right.DeleteGlobalSchedule);
+				Authorization.AssertGlobalRight(Right.DeleteGlobalSchedule);
 			}
 			
 			int scheduleId = scheduleEntity.Id.Value;
@@ -394,15 +390,15 @@ namespace LanvoTo.WebTime.Bocif
 		public override EntityQuery GetQuery()
 		{
 			bool includeDetails = QueryContext.ViewFilter.TryGetQuery(Resource.PlannedScheduleDetails) != null;
-			Include<Schedule.Operands> include = null;
+			Include<LanvoTo.Entities.Schedule.Operands> include = null;
 			
 			if (includeDetails)
 			{
-				include = new Include<Schedule.Operands>(i => i.ScheduleEntryOrNullByParentSchedule);
+				include = new Include<LanvoTo.Entities.Schedule.Operands>(i => i.ScheduleEntryOrNullByParentSchedule);
 			}
 			else
 			{
-				include = new Include<Schedule.Operands>(i => i.ScheduleExternalIdOrNullBySchedule & i.ScheduleExternalIdOrNullBySchedule.ExternalSystemOrNull);
+				include = new Include<LanvoTo.Entities.Schedule.Operands>(i => i.ScheduleExternalIdOrNullBySchedule & i.ScheduleExternalIdOrNullBySchedule.ExternalSystemOrNull);
 			}
 
 			PlannedScheduleQuery query = new PlannedScheduleQuery();
@@ -542,7 +538,7 @@ namespace LanvoTo.WebTime.Bocif
 				else if (ResourceContext.OrganizationalUnitId != null)
 				{
 					if (!Authorization.TryAssertOrganizationalUnitRight(
-							ResourceContext.OrganizationalUnitId.Value, Entities.Right.GetOrganizationUnitSchedules))
+							ResourceContext.OrganizationalUnitId.Value, Right.GetOrganizationUnitSchedules))
 					{
 						return EmptyQuery;
 					}
@@ -573,16 +569,16 @@ namespace LanvoTo.WebTime.Bocif
 				}
 				else if (ResourceContext.PlannedScheduleId != null)
 				{
-					if (!Authorization.TryAssertGlobalRight(Entities.Right.GetGlobalSchedules))
+					if (!Authorization.TryAssertGlobalRight(Right.GetGlobalSchedules))
 					{
 						return EmptyQuery;
 					}
 
-					query.RegularQuery = new Schedule[1] { QueryContext.Entities.Schedule.LoadById(ResourceContext.PlannedScheduleId.Value, true, include) };
+					query.RegularQuery = new LanvoTo.Entities.Schedule[1] { QueryContext.Entities.Schedule.LoadById(ResourceContext.PlannedScheduleId.Value, true, include) };
 				}
 				else
 				{
-					if (!Authorization.TryAssertGlobalRight(Entities.Right.GetGlobalSchedules))
+					if (!Authorization.TryAssertGlobalRight(Right.GetGlobalSchedules))
 					{
 						return EmptyQuery;
 					}
@@ -616,19 +612,19 @@ namespace LanvoTo.WebTime.Bocif
 				set;
 			}
 
-			public IEnumerable<Schedule> RegularQuery
+			public IEnumerable<LanvoTo.Entities.Schedule> RegularQuery
 			{
 				get;
 				set;
 			}
 
-            public IEnumerable<Schedule> SupplementalQuery
+            public IEnumerable<LanvoTo.Entities.Schedule> SupplementalQuery
             {
                 get;
                 set;
             }
 
-			public IEnumerable<Schedule> AbsenceQuery
+			public IEnumerable<LanvoTo.Entities.Schedule> AbsenceQuery
 			{
 				get;
 				set;
@@ -647,45 +643,45 @@ namespace LanvoTo.WebTime.Bocif
 				if (IncludeDetails)
 				{
 					intervalTypes = IntervalTypeQuery.GetResults()
-						.Select(kvp => kvp.Value).OrderBy(i => i.Id.Value).ToDictionary(i => i.Id.Value);
+						.Select(kvp => kvp.Value).OrderBy(i => i.Id.ToInternalId().Value).ToDictionary(i => i.Id.ToInternalId().Value);
 				}
 
 
 				if (RegularQuery != null)
 				{
-					foreach (Schedule modelSchedule in Sort(RegularQuery))
+					foreach (LanvoTo.Entities.Schedule modelSchedule in Sort(RegularQuery))
 					{
 						ScheduleIntervalType[] types = GetIntervalTypes(intervalTypes, ResourceMembershipId, EmploymentId, LanvoTo.Contracts.IntervalGroup.Regular);
 
-						yield return new KeyValuePair<Schedule, PlannedSchedule>(modelSchedule,
+						yield return new KeyValuePair<LanvoTo.Entities.Schedule, PlannedSchedule>(modelSchedule,
 							GetSchedule(modelSchedule, intervalTypes, types));
 					}
 				}
 
                 if (SupplementalQuery != null)
                 {
-                    foreach (Schedule modelSchedule in Sort(SupplementalQuery))
+                    foreach (LanvoTo.Entities.Schedule modelSchedule in Sort(SupplementalQuery))
                     {
                         ScheduleIntervalType[] types = GetIntervalTypes(intervalTypes, ResourceMembershipId, EmploymentId, LanvoTo.Contracts.IntervalGroup.Supplemental);
 
-                        yield return new KeyValuePair<Schedule, PlannedSchedule>(modelSchedule,
+                        yield return new KeyValuePair<LanvoTo.Entities.Schedule, PlannedSchedule>(modelSchedule,
                             GetSchedule(modelSchedule, intervalTypes, types));
                     }
                 }
 
 				if (AbsenceQuery != null)
 				{
-					foreach (Schedule modelSchedule in Sort(AbsenceQuery))
+					foreach (LanvoTo.Entities.Schedule modelSchedule in Sort(AbsenceQuery))
 					{
 						ScheduleIntervalType[] types = GetIntervalTypes(intervalTypes, ResourceMembershipId, EmploymentId, LanvoTo.Contracts.IntervalGroup.Absence);
 
-						yield return new KeyValuePair<Schedule, PlannedSchedule>(modelSchedule,
+						yield return new KeyValuePair<LanvoTo.Entities.Schedule, PlannedSchedule>(modelSchedule,
 							GetSchedule(modelSchedule, intervalTypes, types));
 					}
 				}
 			}
 
-			private static IEnumerable<Schedule> Sort(IEnumerable<Schedule> schedules)
+			private static IEnumerable<LanvoTo.Entities.Schedule> Sort(IEnumerable<LanvoTo.Entities.Schedule> schedules)
 			{
 				return schedules.OrderBy(
 					(a, b) => StringComparer.CurrentCultureIgnoreCase.Compare(a.Name, b.Name)
@@ -744,7 +740,7 @@ namespace LanvoTo.WebTime.Bocif
 				return new ScheduleIntervalType[0];
 			}
 
-			private PlannedSchedule GetSchedule(Schedule schedule, Dictionary<int, ScheduleIntervalType> typeIndex, ScheduleIntervalType[] types)
+			private PlannedSchedule GetSchedule(LanvoTo.Entities.Schedule schedule, Dictionary<int, ScheduleIntervalType> typeIndex, ScheduleIntervalType[] types)
 			{
 				PlannedSchedule result = IncludeDetails ?
 					PlannedScheduleEntityHandler.GetHelper(schedule.ScheduleModel).Get(schedule, typeIndex)
@@ -754,7 +750,7 @@ namespace LanvoTo.WebTime.Bocif
 						s => s.ScheduleExternalIdBySchedule,
 						e => e.ExternalId,
 						k => k.ExternalSystem.Name,
-						Authorization.TryAssertGlobalRight(Entities.Right.GetExternalIdentifiers)
+						Authorization.TryAssertGlobalRight(Right.GetExternalIdentifiers)
 					);
 
 				result.IsSharedSpecified = true;

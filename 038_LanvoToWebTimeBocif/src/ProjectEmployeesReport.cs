@@ -1,14 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using PRITANEX.Collections;
 using PRITANEX.License;
 using LanvoTo.Component.Reports;
 using LanvoTo.Entities;
-using LanvoTo.Entities.Client;
 using LanvoTo.Transformations;
-using LanvoTo.WebTime.Component;
 
 namespace LanvoTo.WebTime.Bocif
 {

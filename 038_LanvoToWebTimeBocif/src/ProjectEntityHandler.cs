@@ -8,18 +8,15 @@ namespace LanvoTo.WebTime.Bocif
   using PRITANEX.Logger;
   using PRITANEX.Shared;
   using PRITANEX.Shared.Orm;
-  using PRITANEX.Shared.Orm.Search;
   using LanvoTo.Bocif;
   using LanvoTo.Bocif.Server;
   using LanvoTo.Entities;
   using LanvoTo.Transformations;
-  using Activity = LanvoTo.Activity;
-  using OrganizationalUnit = LanvoTo.OrganizationalUnit;
 
   /// <summary>
   /// The entity crud handler for <see cref="LanvoTo.Entities.Project"/>.
   /// </summary>
-  public class ProjectEntityHandler : ManagedEntityHandler<Project, LanvoTo.Project, IdentifierResourceFilter>
+  public class ProjectEntityHandler : ManagedEntityHandler<LanvoTo.Entities.Project, LanvoTo.WebTime.Bocif.Project, IdentifierResourceFilter>
   {
     /// <summary>
     /// Log for project events, named "resource.project".
@@ -82,7 +79,7 @@ namespace LanvoTo.WebTime.Bocif
     }
 
     /// <inheritdoc/>
-    protected override IEnumerable<string> GetCacheKeys(LanvoTo.Project resource)
+    protected override IEnumerable<string> GetCacheKeys(LanvoTo.WebTime.Bocif.Project resource)
     {
       if (resource.Id != null)
       {
@@ -99,7 +96,7 @@ namespace LanvoTo.WebTime.Bocif
     }
 
     /// <inheritdoc/>
-    protected override Project CreateEntity(LanvoTo.Project resource)
+    protected override LanvoTo.Entities.Project CreateEntity(LanvoTo.WebTime.Bocif.Project resource)
     {
       // A null terminal code is stored as an empty string. An empty code is never checked for
       // uniqueness, so many projects can share it.
@@ -121,7 +118,7 @@ namespace LanvoTo.WebTime.Bocif
       }
       else
       {
-        throw ValueMissingException.ForResource<LanvoTo.Project>("OrganizationalUnit");
+        throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.Project>("OrganizationalUnit");
       }
 
       // The add right is checked against the target unit before anything is saved, so a refused
@@ -136,7 +133,7 @@ namespace LanvoTo.WebTime.Bocif
       }
       else if (String.IsNullOrEmpty(resource.Name))
       {
-        throw ValueMissingException.ForResource<LanvoTo.Project>("Name");
+        throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.Project>("Name");
       }
       else
       {
@@ -183,7 +180,7 @@ namespace LanvoTo.WebTime.Bocif
 
       // Every created project gets a root activity. An explicit RootActivity wins, then the first
       // listed activity, and otherwise a default activity that is linked back to this resource.
-      LanvoTo.Activity activity = new Activity();
+      LanvoTo.WebTime.Bocif.Activity activity = new Activity();
       if (resource.RootActivity != null)
       {
         activity = resource.RootActivity;
@@ -194,9 +191,9 @@ namespace LanvoTo.WebTime.Bocif
       }
       else
       {
-        activity = new LanvoTo.Activity
+        activity = new LanvoTo.WebTime.Bocif.Activity
         {
-          Type = LanvoTo.ActivityType.Default,
+          Type = LanvoTo.WebTime.Bocif.ActivityType.Default,
           TypeSpecified = true,
           Project = resource
         };
@@ -241,7 +238,7 @@ namespace LanvoTo.WebTime.Bocif
     }
 
     /// <inheritdoc />
-    protected override void UpdateEntity(LanvoTo.Project resource, Project entity)
+    protected override void UpdateEntity(LanvoTo.WebTime.Bocif.Project resource, LanvoTo.Entities.Project entity)
     {
       Authorization.AssertOrganizationalUnitRight(entity.OUOId, RightsAttribute.ProjectChange);
 
@@ -344,10 +341,10 @@ namespace LanvoTo.WebTime.Bocif
           {
             resource.RootActivity = new Activity
             {
-              Type = LanvoTo.ActivityType.Default,
+              Type = LanvoTo.WebTime.Bocif.ActivityType.Default,
               TypeSpecified = true,
               SubActivities = resource.Activities,
-              ActivityItem = new LanvoTo.ActivityItem(),
+              ActivityItem = new LanvoTo.WebTime.Bocif.ActivityItem(),
               Project = resource
             };
           }
@@ -392,7 +389,7 @@ namespace LanvoTo.WebTime.Bocif
     }
 
     /// <inheritdoc />
-    protected override void DeleteEntity(LanvoTo.Project resourceToDelete, Project entityToDelete)
+    protected override void DeleteEntity(LanvoTo.WebTime.Bocif.Project resourceToDelete, LanvoTo.Entities.Project entityToDelete)
     {
       // Deleting requires both the remove right and the advanced-tools delete right on the
       // project's unit.
@@ -422,21 +419,21 @@ namespace LanvoTo.WebTime.Bocif
       var hideCancelled = this.Filter.Parameters != null && this.Filter.Parameters.ContainsKey("hidecancelled") && this.Filter.Parameters["hidecancelled"] == "true";
       var hideCompleted = this.Filter.Parameters != null && this.Filter.Parameters.ContainsKey("hidecompleted") && this.Filter.Parameters["hidecompleted"] == "true";
       var includeParentOuProjects = this.Filter.Parameters != null && this.Filter.Parameters.ContainsKey("includeparentouprojects") && this.Filter.Parameters["includeparentouprojects"] == "true";
-      var useMultipleProjectIds = this.QueryContext.Parameters != null && this.QueryContext.Parameters.ContainsKey("multipleprojectids") && !string.IsNullOrEmpty(this.QueryContext.Parameters["multipleprojectids"]);
-      var useProjectIdInternal = this.QueryContext.Parameters != null && this.QueryContext.Parameters.ContainsKey("projectIdInternal") && this.QueryContext.Parameters["projectIdInternal"] != null;
+      var useMultipleProjectIds = QueryContext.Parameters != null && QueryContext.Parameters.ContainsKey("multipleprojectids") && !string.IsNullOrEmpty(QueryContext.Parameters["multipleprojectids"]);
+      var useProjectIdInternal = QueryContext.Parameters != null && QueryContext.Parameters.ContainsKey("projectIdInternal") && QueryContext.Parameters["projectIdInternal"] != null;
 
       // A full tree query or includeparentouprojects loads projects from every unit, filtered only
       // by the hide flags. Read rights are applied later, per row, in GetResultsInternal.
       if (ResourceContext.IsFullOrganizationalUnitTreeQuery || includeParentOuProjects)
       {
-        Predicate<Project.Operands> predicateAll = null;
-        Predicate<Project.Operands> predicate = null;
+        Predicate<LanvoTo.Entities.Project.Operands> predicateAll = null;
+        Predicate<LanvoTo.Entities.Project.Operands> predicate = null;
 
-        Func<Project.Operands, Operator> hideAutopredicate = o => null;
-        Func<Project.Operands, Operator> hideHiddenpredicate = o => null;
-        Func<Project.Operands, Operator> hideInactivepredicate = o => null;
-        Func<Project.Operands, Operator> hideCancelledpredicate = o => null;
-        Func<Project.Operands, Operator> hideCompletedpredicate = o => null;
+        Func<LanvoTo.Entities.Project.Operands, Operator> hideAutopredicate = o => null;
+        Func<LanvoTo.Entities.Project.Operands, Operator> hideHiddenpredicate = o => null;
+        Func<LanvoTo.Entities.Project.Operands, Operator> hideInactivepredicate = o => null;
+        Func<LanvoTo.Entities.Project.Operands, Operator> hideCancelledpredicate = o => null;
+        Func<LanvoTo.Entities.Project.Operands, Operator> hideCompletedpredicate = o => null;
 
         if (hideAutoGenerated)
         {
@@ -490,7 +487,7 @@ namespace LanvoTo.WebTime.Bocif
         var ids = new List<int>();
         // Ids are read as a comma-separated list such as "3,17,42". Any part that is not an
         // integer makes Convert.ToInt32 throw.
-        foreach (var item in this.QueryContext.Parameters["multipleprojectids"].Split(','))
+        foreach (var item in QueryContext.Parameters["multipleprojectids"].Split(','))
         {
           ids.Add(Convert.ToInt32(item));
         }
@@ -504,15 +501,15 @@ namespace LanvoTo.WebTime.Bocif
       }
       else if (useProjectIdInternal)
       {
-        var projectId = Convert.ToInt32(this.QueryContext.Parameters["projectIdInternal"]);
+        var projectId = Convert.ToInt32(QueryContext.Parameters["projectIdInternal"]);
         query.Query = QueryContext.Entities.Project.Load(o => o.Id == projectId);
       }
       else if (this.Filter.Parameters != null && this.Filter.Parameters.ContainsKey("search") && this.Filter.Parameters["search"] != null)
       {
-        Predicate<Project.Operands> predicatesearchall = null;
-        Predicate<Project.Operands> predicatesearchAuto = null;
-        Predicate<Project.Operands> predicatesearchhidden = null;
-        Predicate<Project.Operands> predicatesearch = null;
+        Predicate<LanvoTo.Entities.Project.Operands> predicatesearchall = null;
+        Predicate<LanvoTo.Entities.Project.Operands> predicatesearchAuto = null;
+        Predicate<LanvoTo.Entities.Project.Operands> predicatesearchhidden = null;
+        Predicate<LanvoTo.Entities.Project.Operands> predicatesearch = null;
 
         // Search results are capped at 1000 rows unless maxresult is given. A value that is not
         // numeric is turned into an ArgumentException.
@@ -540,7 +537,7 @@ namespace LanvoTo.WebTime.Bocif
         // The exact-match flag is set before the search text is assigned.
         searchFilter.AssignFromString(this.Filter.Parameters["search"]);
 
-        Predicate<Project.Operands> predicateSearch = null;
+        Predicate<LanvoTo.Entities.Project.Operands> predicateSearch = null;
         // "hideHidden != false" is the same as hideHidden, so this branch runs when both flags are
         // set.
         if (hideAutoGenerated && hideHidden != false)
@@ -591,12 +588,12 @@ namespace LanvoTo.WebTime.Bocif
           return EmptyQuery;
         }
 
-        Predicate<Project.Operands> predicateOu = null;
+        Predicate<LanvoTo.Entities.Project.Operands> predicateOu = null;
 
-        Predicate<Project.Operands> predicateouAll = null;
-        Predicate<Project.Operands> predicateouAuto = null;
-        Predicate<Project.Operands> predicateouHidden = null;
-        Predicate<Project.Operands> predicateou = null;
+        Predicate<LanvoTo.Entities.Project.Operands> predicateouAll = null;
+        Predicate<LanvoTo.Entities.Project.Operands> predicateouAuto = null;
+        Predicate<LanvoTo.Entities.Project.Operands> predicateouHidden = null;
+        Predicate<LanvoTo.Entities.Project.Operands> predicateou = null;
 
         if (hideAutoGenerated && hideHidden != false)
         {
@@ -657,28 +654,28 @@ namespace LanvoTo.WebTime.Bocif
         }
       }
 
-      query.OuQuery = this.QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.OUOID, LanvoTo.OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit);
-      query.ActivityQuery = this.QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Activity, Activity, IdentifierResourceFilter>(Resource.Activity);
+      query.OuQuery = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.OUOID, LanvoTo.WebTime.Bocif.OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit);
+      query.ActivityQuery = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Activity, Activity, IdentifierResourceFilter>(Resource.Activity);
       return query;
     }
 
     /// <inheritdoc />
-    public class ProjectEntityQuery : EntityHandler<Project, LanvoTo.Project, IdentifierResourceFilter>.EntityQuery
+    public class ProjectEntityQuery : EntityHandler<LanvoTo.Entities.Project, LanvoTo.WebTime.Bocif.Project, IdentifierResourceFilter>.EntityQuery
     {
       /// <inheritdoc />
-      public IEnumerable<Project> Query { get; set; }
+      public IEnumerable<LanvoTo.Entities.Project> Query { get; set; }
 
       /// <inheritdoc />
       public EntityHandler<LanvoTo.Entities.OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>.EntityQuery OuQuery { get; set; }
 
       /// <inheritdoc />
-      public EntityHandler<LanvoTo.Entities.Activity, LanvoTo.Activity, IdentifierResourceFilter>.EntityQuery ActivityQuery { get; set; }
+      public EntityHandler<LanvoTo.Entities.Activity, LanvoTo.WebTime.Bocif.Activity, IdentifierResourceFilter>.EntityQuery ActivityQuery { get; set; }
 
       /// <inheritdoc />
-      public EntityHandler<LanvoTo.Entities.ActivityRelationship, LanvoTo.ActivityRelationship, ResourceFilter>.EntityQuery RelationshipQuery { get; set; }
+      public EntityHandler<LanvoTo.Entities.ActivityRelationship, LanvoTo.WebTime.Bocif.ActivityRelationship, ResourceFilter>.EntityQuery RelationshipQuery { get; set; }
 
       /// <inheritdoc />
-      protected override IEnumerable<KeyValuePair<Project, LanvoTo.Project>> GetResultsInternal()
+      protected override IEnumerable<KeyValuePair<LanvoTo.Entities.Project, LanvoTo.WebTime.Bocif.Project>> GetResultsInternal()
       {
         // Activities are keyed by project id. If any project had two activities in this query,
         // ToDictionary would throw.
@@ -688,7 +685,7 @@ namespace LanvoTo.WebTime.Bocif
         var roots = this.Query.Where(p => Authorization.TryAssertOrganizationalUnitRight(p.OUOId, RightsAttribute.ProjectRead)).OrderBy(p => p.Name, StringComparer.CurrentCulture);
         foreach (var pair in roots.WithResources(p =>
           {
-            var resource = new LanvoTo.Project
+            var resource = new LanvoTo.WebTime.Bocif.Project
             {
               Id = p.GetIdentifiers(),
               Name = p.Name,

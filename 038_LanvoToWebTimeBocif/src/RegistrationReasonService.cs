@@ -4,12 +4,10 @@ using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Remoting.Bocif;
 using LanvoTo.Bocif;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
-using M3.Resource;
-using Resource = M3.Resource.ResourceEntities;
+using Resource = LanvoTo.WebTime.Bocif.Resource;
 
 #endregion //Using Directives
 
@@ -17,7 +15,7 @@ namespace LanvoTo.WebTime.Bocif
 {
 	public class RegistrationReasonService : BocifService, IRegistrationReasonService
 	{
-		public static readonly string ServiceUri = "LanvoTo.service.example/Bocif/IRegistrationReasonService";
+		public static readonly string ServiceUri = "LanvoTo.zalnebex.se/Bocif/IRegistrationReasonService";
 
 		public RegistrationReasonService()
 			: base(ServiceUri)
@@ -121,5 +119,49 @@ namespace LanvoTo.WebTime.Bocif
 		}
 
 		#endregion Delete
+
+		public void UpdateReasonGroup(OrganizationIdentifier oid, RegistrationReasonGroup group, ViewPeriod period)
+		{
+			using (QueryContext.Create(this, oid, period, typeof(IRegistrationReasonService).Name + ".UpdateReasonGroup"))
+			using (QueryContext.Entities.Database.BeginTransaction())
+			{
+				Resource.RegistrationReasonGroup.Update(group);
+				QueryContext.Commit();
+				QueryContext.Entities.Database.Commit();
+			}
+		}
+
+		public void UpdateReasonGroups(OrganizationIdentifier oid, RegistrationReasonGroup[] groups, ViewPeriod period)
+		{
+			using (QueryContext.Create(this, oid, period, typeof(IRegistrationReasonService).Name + ".UpdateReasonGroups"))
+			using (QueryContext.Entities.Database.BeginTransaction())
+			{
+				Resource.RegistrationReasonGroup.UpdateCollection(groups);
+				QueryContext.Commit();
+				QueryContext.Entities.Database.Commit();
+			}
+		}
+
+		public void DeleteReasonGroupById(OrganizationIdentifier oid, Identifier id, ViewPeriod period)
+		{
+			using (QueryContext.Create(this, oid, period, typeof(IRegistrationReasonService).Name + ".DeleteReasonGroupById"))
+			using (QueryContext.Entities.Database.BeginTransaction())
+			{
+				ServiceResourceCalls.DeleteByIdentifier(Resource.RegistrationReasonGroup, id);
+				QueryContext.Commit();
+				QueryContext.Entities.Database.Commit();
+			}
+		}
+
+		public void DeleteReasonGroupByName(OrganizationIdentifier oid, string name, RegistrationReasonGroup group, ViewPeriod period)
+		{
+			using (QueryContext.Create(this, oid, period, typeof(IRegistrationReasonService).Name + ".DeleteReasonGroupByName"))
+			using (QueryContext.Entities.Database.BeginTransaction())
+			{
+				Resource.RegistrationReasonGroup.Delete(new RegistrationReasonGroup { Name = name });
+				QueryContext.Commit();
+				QueryContext.Entities.Database.Commit();
+			}
+		}
 	}
 }

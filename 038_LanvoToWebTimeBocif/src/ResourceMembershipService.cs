@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using PRITANEX.Localization;
-using PRITANEX.Shared.Orm.Interfaces;
 using LanvoTo.Bocif;
 using LanvoTo.Contracts;
 using LanvoTo.Entities;
@@ -11,7 +10,7 @@ namespace LanvoTo.WebTime.Bocif
 {
     public class ResourceMembershipService : BocifService, IResourceMembershipService
     {
-        public static readonly string ServiceUri = "LanvoTo.example/Bocif/IResourceMembershipService";
+        public static readonly string ServiceUri = "LanvoTo.zalnebex.se/Bocif/IResourceMembershipService";
 
         public ResourceMembershipService()
             : base(ResourceMembershipService.ServiceUri)
@@ -91,5 +90,15 @@ namespace LanvoTo.WebTime.Bocif
 
         #endregion
 
+        public void DeleteResourceMembership(OrganizationIdentifier oid, Identifier resourceMembershipId, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(IResourceMembershipService).Name + ".DeleteResourceMembership"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                ServiceResourceCalls.DeleteByIdentifier(Resource.ResourceMembership, resourceMembershipId);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
     }
 }

@@ -6,7 +6,6 @@ using PRITANEX.Logger;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
 using LanvoTo.Import;
-using LanvoTo.Rule;
 using LanvoTo.Transformations;
 
 
@@ -130,7 +129,7 @@ namespace LanvoTo.WebTime.Bocif
                 return EmptyQuery;
             var query = new ScheduleIntervalCategoryEntityQuery
             {
-                Query = QueryContext.Entities.IntervalType.Load(sort: s => s.Name.Ascending() | s.IntervalSubTypeByIntervalType.Name.Ascending(), include: i => i.IntervalSubTypeOrNullByIntervalType),
+                Query = QueryContext.Entities.IntervalType.Load(null, sort: s => s.Name.Ascending() | s.IntervalSubTypeByIntervalType.Name.Ascending(), include: i => i.IntervalSubTypeOrNullByIntervalType),
             };
             return query;
         }

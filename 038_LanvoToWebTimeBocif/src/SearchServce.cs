@@ -8,9 +8,9 @@ using LanvoTo.Import;
 
 namespace LanvoTo.WebTime.Bocif
 {
-    public class SearchServce : BocifService, ISearchService
+    public class SearchServce : LanvoTo.Bocif.BocifService, ISearchService
     {
-        public static readonly string ServiceUri = "services.example/Bocif/ISearchServce";
+        public static readonly string ServiceUri = "LanvoTo.zalnebex.se/Bocif/ISearchService";
 
         public SearchServce() : base(ServiceUri)
         {

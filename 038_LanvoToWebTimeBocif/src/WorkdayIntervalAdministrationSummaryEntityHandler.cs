@@ -22,7 +22,7 @@ namespace LanvoTo.WebTime.Bocif
 			);
 
 			var getResourceFromWorkpass = 
-				new Func<Workpass.Operands, ResourceMembership.Operands>(
+				new Func<Workpass.Operands, LanvoTo.Entities.ResourceMembership.Operands>(
 					v => v.
 						ResourceMembershipOrNull.
 						ResourceMembershipOrNullByOid_ResourceMembershipId.
@@ -122,7 +122,7 @@ namespace LanvoTo.WebTime.Bocif
 
 		public class WorkdayIntervalAdministrationSummaryEntityQuery : EntityHandler<WorkdayIntervalAdministrationSummaryEntity, WorkdayIntervalAdministrationSummary, ResourceFilter>.EntityQuery
 		{
-			public IEnumerable<AttestLedger> Query { get; set; }
+			public IEnumerable<LanvoTo.Entities.AttestLedger> Query { get; set; }
 			public IEnumerable<WorkpassInfo> WorkpassQuery { get; set; }
 			public IEnumerable<OUHistory> OrganizationalUnitQuery { get; set; }
 

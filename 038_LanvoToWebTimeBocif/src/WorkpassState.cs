@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
-using M3.Orm;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Contracts;
 using LanvoTo.Entities;
@@ -15,10 +14,10 @@ namespace LanvoTo.WebTime.Bocif
     /// </summary>
     public class WorkpassState
     {
-        private readonly ListDictionary<long, Registration> registrationIndex;
-        private readonly ListDictionary<long, AccountTransaction> manualTransactionIndex;
+        private readonly ListDictionary<long, LanvoTo.Contracts.Registration> registrationIndex;
+        private readonly ListDictionary<long, LanvoTo.Contracts.AccountTransaction> manualTransactionIndex;
         private readonly ListDictionary<int, ResultingInterval> resultingIntervalIndex;
-        private readonly ListDictionary<int, AccountTransaction> accountTransactionIndex;
+        private readonly ListDictionary<int, LanvoTo.Contracts.AccountTransaction> accountTransactionIndex;
 
         private readonly IEnumerable<Workpass> workpasses;
 
@@ -26,16 +25,16 @@ namespace LanvoTo.WebTime.Bocif
 
         public WorkpassState(
             int employmentId,
-            List<Registration> registrations,
-            List<AccountTransaction> manualTransactions, 
+            List<LanvoTo.Contracts.Registration> registrations,
+            List<LanvoTo.Contracts.AccountTransaction> manualTransactions, 
             ViewPeriod period,
             ViewPeriod periodDays, 
             bool isReduceLookAhead, 
             bool onCallWorkpasses)
         {
-            Predicate<Workpass.Operands> workpassFilter;
-            Predicate<ResultingIntervals.Operands> resultingIntervalFilter;
-            Predicate<AccountLedger.Operands> accountTransactionFilter;
+            PRITANEX.Shared.Orm.Predicate<Workpass.Operands> workpassFilter;
+            PRITANEX.Shared.Orm.Predicate<ResultingIntervals.Operands> resultingIntervalFilter;
+            PRITANEX.Shared.Orm.Predicate<AccountLedger.Operands> accountTransactionFilter;
 
             // Registrations without a shift are keyed under long.MaxValue, which no shift Id
             // matches, so they never appear in any result. A null list leaves the index null.
@@ -100,7 +99,7 @@ namespace LanvoTo.WebTime.Bocif
                     typeFactory: d =>
                     {
                         int workpassId = (int) d[0];
-                        AccountTransaction accountTransaction = new AccountTransaction
+                        LanvoTo.Contracts.AccountTransaction accountTransaction = new LanvoTo.Contracts.AccountTransaction
                         {
                             AccountId = (int) d[1]
                             , Time = (DateTime) d[2]
@@ -113,7 +112,7 @@ namespace LanvoTo.WebTime.Bocif
                             , ActivityId = (int?) d[5]
                         };
 
-                        return new KeyValuePair<int, AccountTransaction>(workpassId, accountTransaction);
+                        return new KeyValuePair<int, LanvoTo.Contracts.AccountTransaction>(workpassId, accountTransaction);
 
                     })
                 .Index(a => a.Key, a => a.Value);
@@ -169,11 +168,11 @@ namespace LanvoTo.WebTime.Bocif
         /// Same unit rule as the projection in the constructor, but it reads the shift's navigation
         /// property and sets no ActivityId.
         /// </summary>
-        private List<AccountTransaction> GetAccountTransactions(Workpass workpass)
+        private List<LanvoTo.Contracts.AccountTransaction> GetAccountTransactions(Workpass workpass)
         {
             return workpass
                 .AccountLedgerByWorkPass
-                .Select(l => new AccountTransaction
+                .Select(l => new LanvoTo.Contracts.AccountTransaction
                 {
                     AccountId = l.AccountId.Value
                     , Time = l.TransactionTime

@@ -1,15 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using PRITANEX.Collections;
 using PRITANEX.License;
 using PRITANEX.Localization;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
-using M3.Orm;
 using LanvoTo.Component.Reports;
 
-namespace LanvoTo.WebTime.Fenterex
+namespace LanvoTo.WebTime.Bocif
 {
     public class ResourceTimeRegisterReportGenerator : HeaderedReportGenerator
     {
