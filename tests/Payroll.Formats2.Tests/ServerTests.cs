@@ -8,8 +8,8 @@ using Server = Components.Tests.Server;
 
 namespace Payroll.Formats2.Tests
 {
-    // The shipped components without licensing and workpass, with the stand-ins of Payroll.Tests and the payroll
-    // parts 072-081 the shipped WebTimeServer.xml lists (not yet enabled there).
+    // The shipped components (with the menu of 039) without licensing and workpass, with the Bocif stand-ins of
+    // Payroll.Tests and the payroll parts 072-081 the shipped WebTimeServer.xml lists (not yet enabled there).
     public class PayrollServer2 : IDisposable
     {
         public static readonly string[] Parts = { "NorskHogia", "PAXML", "PersonecL", "PI_HR_PLUS", "POL160", "POL_Logica", "SoftOne", "SPCS", "SvLon", "VISMA" };
@@ -46,7 +46,7 @@ namespace Payroll.Formats2.Tests
             string uri = "LanvoTo.zalnebex.se/Payroll/" + part + "/Editor";
             ItemDescription description = m_server.Get<IItemDescription>(uri).GetItemDescription();
             Assert.Contains("Name", description.GroupList.SelectMany(g => g.DescrList).Select(d => d.Key));
-            Assert.Contains("-> " + uri, m_server.Output);
+            Assert.Contains(m_server.Get<IMenu>("LanvoTo.zalnebex.se/Menu").GetMenu(), e => e.Uri == uri && e.TextId == "Text_Editor_Helper_Menu_" + part);
         }
     }
 }
