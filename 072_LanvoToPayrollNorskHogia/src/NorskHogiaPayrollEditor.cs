@@ -120,7 +120,7 @@ namespace LanvoTo.Payroll.NorskHogia
                                     // one of the option values that the upgrade above sets.
                                     ResourceTypeName = "LanvoTo.Payroll.NorskHogia.NorskHogiaPayrollOptions",
                                     FieldName = "dummyId",
-                                    TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                     ValueDescription = new Int32ValueDescription() { Hidden = true, IsIdentity = true }
                             },
 
@@ -128,7 +128,7 @@ namespace LanvoTo.Payroll.NorskHogia
                                 {
                                 ResourceTypeName = "LanvoTo.Payroll.NorskHogia.NorskHogiaPayrollOptions",
                                 FieldName = "InstanceName",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription()
                                     {
                                     IsIdentity = false,
@@ -147,7 +147,7 @@ namespace LanvoTo.Payroll.NorskHogia
                                 {
                                 ResourceTypeName = "LanvoTo.Payroll.NorskHogia.NorskHogiaPayrollOptions",
                                 FieldName = "TransactionType.TransactionType",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription()
                                     {
                                     IsIdentity = true,
@@ -168,7 +168,7 @@ namespace LanvoTo.Payroll.NorskHogia
                                 ResourceTypeName = "LanvoTo.Payroll.NorskHogia.NorskHogiaPayrollOptions",
 
                                 FieldName = "UserSelection",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "UserSelection",
                                 GetChildValues = (dynator) =>
                                     {
@@ -196,7 +196,7 @@ namespace LanvoTo.Payroll.NorskHogia
                                 ResourceTypeName = "LanvoTo.Payroll.NorskHogia.NorskHogiaPayrollOptions",
 
                                 FieldName = "Config",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "Config",
                                 GetChildValues = (dynator) =>
                                     {

@@ -137,7 +137,7 @@ namespace LanvoTo.Payroll.PI_HR_PLUS
                                 // same as that value.
                                 ResourceTypeName = "LanvoTo.Payroll.PI_HR_PLUS.PI_HR_PLUSPayrollSelection",
                                 FieldName = "dummyId",
-                                TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                 ValueDescription = new Int32ValueDescription()
                                 {
                                     Hidden = true,
@@ -148,7 +148,7 @@ namespace LanvoTo.Payroll.PI_HR_PLUS
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.PI_HR_PLUS.PI_HR_PLUSPayrollSelection",
                                 FieldName = "Name",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription()
                                 {
                                     IsIdentity = false,
@@ -165,7 +165,7 @@ namespace LanvoTo.Payroll.PI_HR_PLUS
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.PI_HR_PLUS.PI_HR_PLUSPayrollSelection",
                                 FieldName = "Description",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription()
                                 {
                                     Label = "Valfri beskrivande text.",
@@ -181,7 +181,7 @@ namespace LanvoTo.Payroll.PI_HR_PLUS
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.PI_HR_PLUS.PI_HR_PLUSPayrollSelection",
                                 FieldName = "IntervalStart",
-                                TSValueTypeName = "M3.Shared.Items.TSDate", 
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSDate", 
                                 ValueDescription = new DateValueDescription()
                                 {
                                     ToolTip = "Parameter IntervallStart anger periodens startdatum.",
@@ -196,7 +196,7 @@ namespace LanvoTo.Payroll.PI_HR_PLUS
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.PI_HR_PLUS.PI_HR_PLUSPayrollSelection",
                                 FieldName = "IntervalEnd",
-                                TSValueTypeName = "M3.Shared.Items.TSDate", 
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSDate", 
                                 ValueDescription = new DateValueDescription()
                                 {
                                     ToolTip = "Parameter Intervallslut anger periodens slutdatum.",
@@ -214,7 +214,7 @@ namespace LanvoTo.Payroll.PI_HR_PLUS
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.PI_HR_PLUS.PI_HR_PLUSPayrollSelection",
                                 FieldName = "company",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription()
                                 {
                                     Label = "Företag HR+",
@@ -230,7 +230,7 @@ namespace LanvoTo.Payroll.PI_HR_PLUS
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.PI_HR_PLUS.PI_HR_PLUSPayrollSelection",
                                 FieldName = "unit",
-                                TSValueTypeName = "M3.Shared.Items.TSString",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription()
                                 {
                                     Label = "Enhet HR+",
@@ -247,7 +247,7 @@ namespace LanvoTo.Payroll.PI_HR_PLUS
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.PI_HR_PLUS.PI_HR_PLUSPayrollSelection",
                                 FieldName = "OrganizationalUnit.Id",
-                                TSValueTypeName = "M3.Shared.Items.TSRef",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                 ValueDescription = new ReferenceValueDescription()
                                 {
                                     Hidden = true,
@@ -255,7 +255,7 @@ namespace LanvoTo.Payroll.PI_HR_PLUS
                                     Nullable = true,
                                     Predicate = new PredicateCollection(new Relation("OrganizationalUnit.Id", "Id")),
                                     ToolTip = "Välj vilken enhet som lön skall köras för.",
-                                    Uri = "LanvoTo.example/RubberBand/OrganisationalUnitList"
+                                    Uri = "LanvoTo.zalnebex.se/RubberBand/OrganisationalUnitList"
                                 }
                             },
 
@@ -263,7 +263,7 @@ namespace LanvoTo.Payroll.PI_HR_PLUS
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.PI_HR_PLUS.PI_HR_PLUSPayrollSelection",
                                 FieldName = "OnlyAttestedData",
-                                TSValueTypeName = "M3.Shared.Items.TSBool",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                 ValueDescription = new BoolValueDescription()
                                 {
                                     Label = "Endast attesterat data",
@@ -276,7 +276,7 @@ namespace LanvoTo.Payroll.PI_HR_PLUS
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.PI_HR_PLUS.PI_HR_PLUSPayrollSelection",
                                 FieldName = "IfPayrollFlagSet",
-                                TSValueTypeName = "M3.Shared.Items.TSBool",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                 ValueDescription = new BoolValueDescription()
                                 {
                                     Label = "Inkludera redan körda poster.",
@@ -289,7 +289,7 @@ namespace LanvoTo.Payroll.PI_HR_PLUS
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.PI_HR_PLUS.PI_HR_PLUSPayrollSelection",
                                 FieldName = "SetPayrollFlag",
-                                TSValueTypeName = "M3.Shared.Items.TSBool",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                 ValueDescription = new BoolValueDescription()
                                 {
                                     Label = "Sätt flaggan som anger att lön är körd.",
@@ -301,7 +301,7 @@ namespace LanvoTo.Payroll.PI_HR_PLUS
                             {
                                 ResourceTypeName = "LanvoTo.Payroll.PI_HR_PLUS.PI_HR_PLUSPayrollSelection",
                                 FieldName = "OrganizationalUnits",
-                                TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                 KeyValueList = "OrganizationalUnits",
                                 GetChildValues = childValues,
                                 ChildEditor = organizationalUnitListEditor,

@@ -86,7 +86,7 @@ namespace LanvoTo.Payroll.POL160
 												// Hidden identity field; it is carried through
 												// PayrollAction into the base options.
 												ResourceTypeName = typeof(POL160PayrollOptions).ToString(),
-												FieldName = "dummyId", TSValueTypeName = "M3.Shared.Items.TSInt32",
+												FieldName = "dummyId", TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
 												ValueDescription = new PRITANEX.Shared.Items.Int32ValueDescription{
 													Hidden = true,
 													IsIdentity = true}},
@@ -94,7 +94,7 @@ namespace LanvoTo.Payroll.POL160
 											{
 												ResourceTypeName = typeof(POL160PayrollOptions).ToString(),
 												FieldName = "InstanceName",
-												TSValueTypeName = "M3.Shared.Items.TSString",
+												TSValueTypeName = "PRITANEX.Shared.Items.TSString",
 												ValueDescription = new PRITANEX.Shared.Items.StringValueDescription{
 													IsIdentity = false,
 													ToolTip = "toolTip",
@@ -108,7 +108,7 @@ namespace LanvoTo.Payroll.POL160
 											{
 												ResourceTypeName = typeof(POL160PayrollOptions).ToString(),
 												FieldName = "UserSelection",
-												TSValueTypeName = "M3.Shared.Items.TSItemList",
+												TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
 												KeyValueList = "UserSelection",
 												GetChildValues = new GetChildValues(r =>
 												{
@@ -130,7 +130,7 @@ namespace LanvoTo.Payroll.POL160
 											{
 												ResourceTypeName = typeof(POL160PayrollOptions).ToString(),
 												FieldName = "Config",
-												TSValueTypeName = "M3.Shared.Items.TSItemList",
+												TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
 												KeyValueList = "Config",
 												GetChildValues = new GetChildValues(r =>
 												{

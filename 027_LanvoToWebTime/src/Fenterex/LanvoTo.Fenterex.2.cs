@@ -247,6 +247,12 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("DateTime")] DateTime = 100,
         [System.Xml.Serialization.XmlEnumAttribute("DateInterval_Interval_and_Day")] DateInterval_Interval_and_Day = 101,
         [System.Xml.Serialization.XmlEnumAttribute("EachTransaction")] EachTransaction = 102,
+        // Names the payroll exports (072-081) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PerPayPeriod = ByPeriod,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PerPeriod = ByPeriod,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PerDay = ByDay,
+        [System.Xml.Serialization.XmlEnumAttribute("PerMonth")] PerMonth = 200,
+        [System.Xml.Serialization.XmlEnumAttribute("OnCall")] OnCall = 201,
     }
 
     /// <remarks/>
@@ -321,6 +327,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlIgnoreAttribute()] DayHourMinute = DaysHoursMinutes,
         [System.Xml.Serialization.XmlIgnoreAttribute()] DayCount = Number,
         [System.Xml.Serialization.XmlEnumAttribute("TimeInterval")] TimeInterval = 100,
+        // Names the payroll exports (072-081) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Percentage = Percent,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] percent = Percent,
+        [System.Xml.Serialization.XmlEnumAttribute("Memo")] Memo = 200,
         [System.Xml.Serialization.XmlIgnoreAttribute()] DecimalNotation = HoursHundreds,
         [System.Xml.Serialization.XmlIgnoreAttribute()] HoursAndMinutes = HoursMinutes,
         [System.Xml.Serialization.XmlIgnoreAttribute()] Dimension = Days,
@@ -393,6 +403,11 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("PayrollAccountCode")] PayrollAccountCode = 7,
         // Names the payroll exports (064, 062-071) use.
         [System.Xml.Serialization.XmlIgnoreAttribute()] NotHome = IfCostCentreCodeNotHome,
+        // Names the payroll exports (072-081) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] EmptyCostCentreCode = NotUsed,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AlwaysMissingCostCentre = Always,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] HomeCostCentreWithMissingCostCentre = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DefaultCostCentre = AccountCodeOnlyIfCostCentreCodeNotHome,
         // Names the payroll exports 065 and 071 use (071 numbers them 0-3 as here).
         [System.Xml.Serialization.XmlIgnoreAttribute()] None = NotUsed,
         [System.Xml.Serialization.XmlIgnoreAttribute()] OneInDay = IfCostCentreCodeNotHome,
