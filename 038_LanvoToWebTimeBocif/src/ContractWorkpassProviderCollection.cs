@@ -94,7 +94,7 @@ namespace LanvoTo.WebTime.Bocif
             return provider;
         }
 
-        public IContractWorkpassProvider CreateContractWorkpassProvider(ActivityProgress activityProgressTimeAmount)
+        public IContractWorkpassProvider CreateContractWorkpassProvider(LanvoTo.Contracts.ActivityProgress activityProgressTimeAmount)
         {
             var provider = new ContractWorkpassProvider(activityProgressTimeAmount, intervals, addedIntervals, dateSetProvider, accountBalanceProvider, resourceMembershipId);
 

@@ -9,6 +9,7 @@ using PRITANEX.Shared.DateSet;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Logger;
 using PRITANEX.Collections;
+using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif
 {
@@ -81,7 +82,7 @@ namespace LanvoTo.WebTime.Bocif
                     .Select(n => n.Name).ToList();
 
                 var periodsFromDb = DataContext.NamedDateSet.LoadDirect(v => (v.Name | v.Id),
-                    o => o.Name.In(names)).ToList();
+                    o => o.Name.In(names), null, null, null, d => new KeyValuePair<string, int>((string)d[0], (int)d[1])).ToList();
 
                 // IndexDistinct keys by name, so each name maps to a single id.
                 var periodsDict = periodsFromDb.IndexDistinct(k => k.Key);
@@ -125,8 +126,8 @@ namespace LanvoTo.WebTime.Bocif
         {
             IntitializeExpiryList();
 
-            Notify.Subscribe(Resource.Employment, OnNotify);
-            Notify.Subscribe(Resource.Setting, OnNotify);
+            Notify.Subscribe(false, Resource.Employment, null, OnNotify, null);
+            Notify.Subscribe(false, Resource.Setting, null, OnNotify, null);
 
             UpdateRunStatusFromSettings();
 
@@ -171,7 +172,7 @@ namespace LanvoTo.WebTime.Bocif
         {
             lock (expiryList) {
                 var expiryTimes = DataContext.PlannedIntervalPeriod.LoadDirect(
-                    v => v.ExpiresAt, null, null, null, v => v.ExpiresAt).ToList();
+                    v => v.ExpiresAt, null, null, null, v => v.ExpiresAt, d => (DateTime?)d[0]).ToList();
 
                 foreach (var t in expiryTimes) {
                     AddExpiry(t);
@@ -197,7 +198,7 @@ namespace LanvoTo.WebTime.Bocif
         {
             var expiryTime = DataContext.PlannedIntervalPeriod.LoadDirect(
                 v => v.ExpiresAt,
-                o => o.ExpiresAt > DateTime.Now, s => s.ExpiresAt.Ascending(), 1).FirstOrNull();
+                o => o.ExpiresAt > DateTime.Now, s => s.ExpiresAt.Ascending(), 1, null, d => (DateTime?)d[0]).FirstOrNull();
 
             AddExpiry(expiryTime);
         }
@@ -206,7 +207,7 @@ namespace LanvoTo.WebTime.Bocif
         {
             var expiryTime = DataContext.PlannedIntervalPeriod.LoadDirect(
                 v => v.ExpiresAt,
-                o => o.Oid_EmploymentId == employmentId, null, 1).FirstOrNull();
+                o => o.Oid_EmploymentId == employmentId, null, 1, null, d => (DateTime?)d[0]).FirstOrNull();
 
             AddExpiry(expiryTime);
         }

@@ -62,7 +62,7 @@ namespace LanvoTo.WebTime.Bocif
         {
             // Takes the single entry with the earliest ExpireAt under an update lock. Returns
             // false only when the queue is empty, and true even when the calculation fails.
-            var employment = QueryContext.Entities.CalcQueue.Load(null, TableLock.UpdLock, s => s.ExpireAt.Ascending(), 1).FirstOrNull();
+            var employment = QueryContext.Entities.CalcQueue.Load(null, TableLock.UpdLock, s => s.ExpireAt.Ascending(), 1, null).FirstOrNull();
             if (employment == null)
                 return false;
             try
@@ -320,7 +320,7 @@ namespace LanvoTo.WebTime.Bocif
 			catch (RejectedRegistrationException)
 			{
 				log.Info("Registration rejected.");
-				throw new LanvoTo.Contracts.InvalidValueException(LanvoTo.Contracts.Localization.GetText(LanvoTo.Contracts.Texts.MissingRegistrationReason));
+				throw new InvalidValueException(Localization.GetText(Texts.MissingRegistrationReason));
 			}
 			catch (DeadlockException)
 			{
@@ -357,7 +357,7 @@ namespace LanvoTo.WebTime.Bocif
 		private bool IsExpiredOrOutsidePeriod()
 		{
 			var found = QueryContext.Entities.EmploymentOID.LoadDirect(v => v.Id,
-				o => o.Id == _employmentId & o.PlannedIntervalPeriodOrNullByOid_EmploymentId.IsInvalidDuring(_invalidPeriod)).ToList();
+				o => o.Id == _employmentId & o.PlannedIntervalPeriodOrNullByOid_EmploymentId.IsInvalidDuring(_invalidPeriod), null, null, null, d => (int)d[0]).ToList();
 
 			return found.Any(); // empty -> plan ok
 		}
@@ -407,7 +407,7 @@ namespace LanvoTo.WebTime.Bocif
 				invalidEnd = period.NullableEnd.Value;
 			}
 
-			_resourceMembershipId = QueryContext.Entities.ResourceMembershipOID.LoadSingleOrDefault(v => v.Id, o => o.Oid_EmploymentId == _employmentId & o.ResourceMembershipOrNullByOid_ResourceMembershipId.IsPrimary == true);
+			_resourceMembershipId = QueryContext.Entities.ResourceMembershipOID.LoadSingleOrDefault<int>(v => v.Id, o => o.Oid_EmploymentId == _employmentId & o.ResourceMembershipOrNullByOid_ResourceMembershipId.IsPrimary == true, null);
 
 			// Adjust period to include at least 7 days or whole sick period before or after
 			invalidStart = FindPrevPeriodSickAbsenseEvent(period.NullableStart.Value, invalidStart);
@@ -431,7 +431,7 @@ namespace LanvoTo.WebTime.Bocif
 			estimatedRecalculatedViewPeriod.End = SnapToWorkpassEnd(period.NullableEnd.Value, estimatedRecalculatedViewPeriod.End, false);
 
 			DateTime expiresAt = DateTime.MaxValue;
-			AttendanceStatus status = null;
+			LanvoTo.Contracts.AttendanceStatus status = null;
 			DateTime? latestSaveAccumulator = null;
 
 			List<EmploymentContract> contracts;
@@ -531,7 +531,7 @@ namespace LanvoTo.WebTime.Bocif
 								Policy = this._policy
 							};
 
-						WorkpassPeriodCalculator calc = new WorkpassPeriodCalculator(contract.Contract, scope, dateSetProvider, _stats, Licence);
+						WorkpassPeriodCalculator calc = new WorkpassPeriodCalculator(contract.Contract, scope, dateSetProvider, _stats, Licence, contract.From);
 						calc.Calculate();
 
 						// Calculate passes for OnCall if it's a valid day

@@ -130,8 +130,8 @@ namespace LanvoTo.WebTime.Bocif
 
                  var comingSickWorkPass =
                     QueryContext.Entities.Workpass.Load(o => (o.ResourceMembershipId == _resourceMembershipId
-                                                             & ((o.AccountDate >= start & o.AccountDate <= end) / (o.RangeStart >= start & o.RangeStart <= end) )
-                                                        & ~o.RangeEnd & o.Type == WorkpassType.Normal & o.Status != WorkpassStatus.Cancelled
+                                                             & ((o.AccountDate >= start & o.AccountDate <= end) | (o.AccountDate >= start & o.AccountDate <= end) )
+                                                        & o.RangeEnd.IsNotNull() & o.Type == WorkpassType.Normal & o.Status != WorkpassStatus.Cancelled
                                                         ))
                         .OrderBy((a, b) => a.AccountDate.Value.CompareTo(b.AccountDate.Value)).FirstOrNull();
                 if (comingSickWorkPass != null)
@@ -147,8 +147,8 @@ namespace LanvoTo.WebTime.Bocif
 
                     var month =
                         QueryContext.Entities.Workpass.Load(o => (o.ResourceMembershipId == _resourceMembershipId
-                                                             & ((o.AccountDate >= startTime & o.AccountDate <= comingSickWorkPass.AccountDate.Value.Date) / (o.RangeStart >= start & o.RangeStart <= end))
-                                                        & ~o.RangeEnd & o.Type == WorkpassType.Normal & o.Status != WorkpassStatus.Cancelled
+                                                             & ((o.AccountDate >= startTime & o.AccountDate <= comingSickWorkPass.AccountDate.Value.Date) | (o.AccountDate >= start & o.AccountDate <= end))
+                                                        & o.RangeEnd.IsNotNull() & o.Type == WorkpassType.Normal & o.Status != WorkpassStatus.Cancelled
                                                         ))
                         .OrderBy((a, b) => b.AccountDate.Value.CompareTo(a.AccountDate.Value)).FirstOrNull();
                     // With no workpass inside the window, a sick whole-day registration or a
@@ -170,9 +170,9 @@ namespace LanvoTo.WebTime.Bocif
                             }
                             
                             var regisrtations =
-                            QueryContext.Entities.Registration.Load(o => o.ResourceMembershipId == _resourceMembershipId &
-                                             o.Time >= startTime & o.Time < comingSickWorkPass.AccountDate.Value & o.Type == RegistrationType.WholeDayAbsence &
-                                             ((o.AccountDate >= startTime & o.AccountDate < comingSickWorkPass.AccountDate.Value.Date) ),
+                            QueryContext.Entities.Registration.Load(o => o.EmpId == _employeeId &
+                                             o.Time >= startTime & o.Time < comingSickWorkPass.AccountDate.Value & o.Direction == RegistrationDirection.WholeDayAbsence &
+                                             ((o.Time >= startTime & o.Time < comingSickWorkPass.AccountDate.Value.Date) ),
                                              new Sort<LanvoTo.Entities.Registration.Operands>(s => s.Time.Ascending()), 1, null, null).ToList();
 
                             foreach (var registration in regisrtations)
@@ -317,7 +317,7 @@ namespace LanvoTo.WebTime.Bocif
             // the next registration after end, and the start of a planned absence lying strictly
             // between end and that point.
             var nextEventStart = fullPeriodEnd;
-            var nextRegistration = QueryContext.Entities.Registration.Load(o => o.ResourceMembershipId == _resourceMembershipId & o.Time > end,
+            var nextRegistration = QueryContext.Entities.Registration.Load(o => o.EmpId == _employeeId & o.Time > end,
                 new Sort<LanvoTo.Entities.Registration.Operands>(s => s.Time.Ascending()), 1, null, null).FirstOrNull();
             if (nextRegistration != null && nextRegistration.Time < nextEventStart)
             {

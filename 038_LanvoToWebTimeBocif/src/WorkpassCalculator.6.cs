@@ -41,22 +41,22 @@ namespace LanvoTo.WebTime.Bocif
       var lastWorkpass = QueryContext.Entities.Workpass.Load(o => o.ResourceMembershipId == this._resourceMembershipId
                                                               && o.Type == WorkpassType.Attendance
                                                               && o.RangeEnd != null
-                                                              && o.AccountDate < periodEnd).OrderBy(s => s.RangeEnd.Descending()).FirstOrNull();
+                                                              && o.AccountDate < periodEnd, s => s.RangeEnd.Descending()).FirstOrNull();
       if (lastWorkpass == null)
         return periodEnd;
 
       // Only clockings in [periodEnd, periodEnd + span) count, and daylight-saving switch marks
       // are ignored so a clock change alone never stretches the period.
-      var regEnd = QueryContext.Entities.Registration.Load(v => v.Time,
+      var regEnd = QueryContext.Entities.Registration.LoadDirect(v => v.Time,
                                                            o => o.Time >= periodEnd &&
                                                                 o.EmpId == this._employeeId &&
                                                                 (o.WorkPassId == lastWorkpass.Id || o.WorkPassId == null || o.WorkPassOrNull.AccountDate == o.WorkPassOrNull.RangeEnd) &&
                                                                 o.Time < periodEnd + span &&
-                                                                (o.Direction != RegistrationDirection.ClockMarkWinterTimeSwitch && o.Direction != RegistrationDirection.ClockMarkSummerTimeSwitch)).OrderBy(s => s.Time.Descending()).Take(1).FirstOrNull();
+                                                                (o.Direction != RegistrationDirection.ClockMarkWinterTimeSwitch && o.Direction != RegistrationDirection.ClockMarkSummerTimeSwitch), s => s.Time.Descending(), 1, null, d => (DateTime?)d[0]).FirstOrNull();
 
-      var transEnd = QueryContext.Entities.AccountTransaction.Load(v => v.TransactionTime,
+      var transEnd = QueryContext.Entities.AccountTransaction.LoadDirect(v => v.TransactionTime,
                                                                    o => o.TransactionTime >= periodEnd &&
-                                                                        o.WorkPassId == lastWorkpass.Id).OrderBy(s => s.TransactionTime.Descending()).Take(1).FirstOrNull();
+                                                                        o.WorkPassId == lastWorkpass.Id, s => s.TransactionTime.Descending(), 1, null, d => (DateTime?)d[0]).FirstOrNull();
 
       // Booking end wins first with a 2 s margin; a clocking replaces it only if it lies at or
       // after that new end, e.g. booking 18:00:00 gives 18:00:02, clocking 18:00:05 then gives
@@ -77,7 +77,7 @@ namespace LanvoTo.WebTime.Bocif
     private DateTime MoveToIntersectingEnd(DateTime date)
     {
       var intersecting = QueryContext.Entities.Workpass.Load(t => t.ResourceMembershipId == this._resourceMembershipId &&
-        (t.Type == WorkpassType.Absence || t.Type == WorkpassType.Attendance) && t.RangeEnd > date && t.AccountDate != null && t.AccountDate < date && t.Status != WorkpassStatus.Deleted).OrderBy(s => s.RangeEnd.Descending()).FirstOrNull();
+        (t.Type == WorkpassType.Absence || t.Type == WorkpassType.Attendance) && t.RangeEnd > date && t.AccountDate != null && t.AccountDate < date && t.Status != WorkpassStatus.Deleted, s => s.RangeEnd.Descending()).FirstOrNull();
 
       if (intersecting != null)
         return intersecting.RangeEnd.Value.AddSeconds(1);

@@ -10,6 +10,7 @@ namespace LanvoTo.WebTime.Bocif
     using entities = LanvoTo.Entities;
     using System.Collections.Generic;
     using System.Diagnostics;
+    using System.Linq;
 
     /// <summary>
     /// Calculates workpasses for a period.
@@ -257,7 +258,7 @@ namespace LanvoTo.WebTime.Bocif
                 providers = this.MergeWorkpasses(providers);
             }
 
-            var currentState = new WorkpassState(_employmentId, registrations, manualTransactions, _period, _period, _isRemoveLookaHeadActive);
+            var currentState = new WorkpassState(_employmentId, registrations, manualTransactions, _period, _period, _isRemoveLookaHeadActive, false);
 
             _stats.Record("LS");
 
@@ -1110,9 +1111,9 @@ namespace LanvoTo.WebTime.Bocif
                       s => s.Time.Descending(), 1).FirstOrNull();
                   var attendanceStatus = new LanvoTo.Contracts.AttendanceStatus()
                   {
-                      Availability = (Availability)pi.CurrentAttendanceStatus,
+                      Availability = (LanvoTo.Contracts.Availability)pi.CurrentAttendanceStatus,
                       IntervalSubtypeId = pi.CurrentAttendanceIntervalId,
-                      ExpectedAvailability = (Availability)pi.ExpectedAttendanceStatus,
+                      ExpectedAvailability = (LanvoTo.Contracts.Availability)pi.ExpectedAttendanceStatus,
                       ExpectedChange = pi.ExpectedAttendanceChange,
                       ExpectedIntervalSubTypeId = pi.ExpectedAttendanceIntervalId,
                       LastRegistrationDate = lastWorkPass != null ? lastWorkPass.Time : new DateTime(2000, 01, 01)
@@ -1250,9 +1251,9 @@ namespace LanvoTo.WebTime.Bocif
                 var days = endDay - startDay;
                 var day = startDay.Date;
                 _invalidDays = new List<DateTime>();
-                var currentWorkpassTransactions = providersToSave.Where(w => w != null && w.ResultingTransactions != null).Select(r => new KeyValuePair<DateTime, List<LanvoTo.Contracts.AccountTransaction>>(r.WorkpassTime.Date, r.ResultingTransactions.Where(t => !t.IsProject).ToList())).Index(k => k.Key, k => k.Value);
+                var currentWorkpassTransactions = providersToSave.Where(w => w != null && w.ResultingTransactions != null).Select(r => new KeyValuePair<DateTime, List<LanvoTo.Contracts.AccountTransaction>>(r.WorkpassTime.Date, r.ResultingTransactions.Where(t => t.ActivityId == null).ToList())).Index(k => k.Key, k => k.Value);
 
-                var previousWorkpassTransactions = currentState.WorkpassResults.Where(w => w != null && w.ResultingTransactions != null).Select(r => new KeyValuePair<DateTime, List<LanvoTo.Contracts.AccountTransaction>>(r.Workpass.AccountDate.Date, r.ResultingTransactions.Where(t => !t.IsProject).ToList())).Index(k => k.Key, k => k.Value);
+                var previousWorkpassTransactions = currentState.WorkpassResults.Where(w => w != null && w.ResultingTransactions != null).Select(r => new KeyValuePair<DateTime, List<LanvoTo.Contracts.AccountTransaction>>(r.Workpass.AccountDate.Date, r.ResultingTransactions.Where(t => t.ActivityId == null).ToList())).Index(k => k.Key, k => k.Value);
                 for (int i = 0; i <= days.Days; i++)
                 {
                     if (this._attestedDays[day])

@@ -93,10 +93,10 @@ namespace LanvoTo.WebTime.Bocif
             accountTransactionIndex = QueryContext.Entities.AccountLedger.Load(
                     v => v.WorkPassId | v.AccountId | v.TransactionTime | v.Amount | v.Account.Unit | v.ActivityId,
                     accountTransactionFilter,
-                    sort: null,
+                    ordering: null,
                     take: null,
-                    loadOptimization: null,
-                    typeFactory: d =>
+                    withValues: null,
+                    factory: d =>
                     {
                         int workpassId = (int) d[0];
                         LanvoTo.Contracts.AccountTransaction accountTransaction = new LanvoTo.Contracts.AccountTransaction

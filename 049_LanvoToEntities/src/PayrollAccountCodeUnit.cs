@@ -201,6 +201,8 @@ namespace LanvoTo.Entities {
         Deleted = 31,
         ReadyForGathering = 32,
         InvalidAttestation = 33,
+        OK = Ok,
+        NotCompleted = Future,
     }
 
     #endregion

@@ -38,5 +38,6 @@ namespace LanvoTo.Entities {
         // Names the server business layer (038) uses.
         ClockMarkSummerTimeSwitch = 14,
         ClockMarkWinterTimeSwitch = 15,
+        WholeDayAbsence = 16,
     }
 }
