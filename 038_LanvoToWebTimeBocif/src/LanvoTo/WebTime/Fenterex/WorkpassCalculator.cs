@@ -4,6 +4,7 @@ using PRITANEX.Shared.DateSet;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Web;
 using LanvoTo.Component;
@@ -43,7 +44,7 @@ namespace LanvoTo.WebTime.Bocif
             {
                 return;
             }
-            List<ScheduleIntervalType> intervals = contract.Contract.GetIntervalsForGroup(IntervalGroup.Absence).Distinct().ToList();
+            List<LanvoTo.Contracts.ScheduleIntervalType> intervals = contract.Contract.GetIntervalsForGroup(IntervalGroup.Absence).Distinct().ToList();
             if (!intervals.Any())
             {
                 return;
@@ -202,7 +203,7 @@ namespace LanvoTo.WebTime.Bocif
 
 
             Sort<PlannedIntervals.Operands> plannedSort = new Sort<PlannedIntervals.Operands>(o => o.From.Descending());
-            PRITANEX.Shared.Orm.Predicate<PlannedIntervals.Operands> plannedFilter = new PRITANEX.Shared.Orm.Predicate<PlannedIntervals.Operands>(PlannedSickIntervalFilter);
+            PRITANEX.Shared.Orm.Predicate<PlannedIntervals.Operands> plannedFilter = new PRITANEX.Shared.Orm.Predicate<PlannedIntervals.Operands>(o => o.ResourceMembershipId == resourceMembershipId & o.IntervalSubTypeId.In(intervalTypes));
             PlannedIntervals lastPlannedInterval = QueryContext.Entities.PlannedIntervals.Load(plannedFilter,
                 plannedSort, 1).FirstOrNull();
             if (lastPlannedInterval == null)
@@ -214,7 +215,8 @@ namespace LanvoTo.WebTime.Bocif
             var waitingTimeIntervalType = absenceSickRule.GetIntervalSubType(AbsenceSickInterval.AbsenceSick100pctKarensdayInsteadyPay);
 
             ViewPeriod fullPeriod = GetFullCalculationPeriod(_invalidPeriod, out DateTime? locked, out bool internalLock);
-            List<Workpass> allSickWorkpasses = QueryContext.Entities.Workpass.Load(SickWorkpassFilter).OrderBy(delegate(Workpass a, Workpass b)
+            List<Workpass> allSickWorkpasses = QueryContext.Entities.Workpass.Load(o => o.ResourceMembershipId == resourceMembershipId & o.AccountDate.IsNotNull() & o.Status != WorkpassStatus.Deleted)
+                .Where(w => w.ResultingIntervalsByWorkPass.Any(r => intervalTypes.Contains(r.IntervalSubTypeId))).OrderBy(delegate(Workpass a, Workpass b)
                     {
                         return a.AccountDate.Value.CompareTo(b.AccountDate.Value);
                     }).ToList();
@@ -234,9 +236,9 @@ namespace LanvoTo.WebTime.Bocif
             List<Workpass> newWorkpasses = QueryContext.Entities.Workpass.Load(
                     q => q.ResourceMembershipId == resourceMembershipId &&
                     q.RangeEnd >= calcStart.AddDays(-qualifyingDays - 1) &&
-                    q.RangeStart <= calcStart &&
-                    q.ResultingIntervalsByWorkPass.Any(o => intervalTypes.Contains(o.IntervalSubTypeId) == false && o.IntervalSubTypeId != standardTypes[ScheduleStandardIntervalType.Standard].IntervalSubTypeId) &&
-                    q.Status != WorkpassStatus.Deleted).ToList();
+                    q.AccountDate <= calcStart &&
+                    q.Status != WorkpassStatus.Deleted).Where(q => 
+                    q.ResultingIntervalsByWorkPass.Any(o => intervalTypes.Contains(o.IntervalSubTypeId) == false && o.IntervalSubTypeId != standardTypes.GetId(ScheduleStandardIntervalType.Standard))).ToList();
 
             if (newWorkpasses.Any())
             {
@@ -250,9 +252,9 @@ namespace LanvoTo.WebTime.Bocif
                         .Load(
                             p => p.ResourceMembershipId == resourceMembershipId &&
                             p.RangeEnd < calcStart &&
-                            p.RangeStart >= (calcStart.AddDays(-qualifyingDays)) &&
-                            p.ResultingIntervalsByWorkPass.Any(o => intervalTypes.Contains(o.IntervalSubTypeId) == false && o.IntervalSubTypeId != standardTypes[ScheduleStandardIntervalType.Standard].IntervalSubTypeId) &&
-                            p.Status != WorkpassStatus.Deleted).OrderBy(delegate(Workpass a, Workpass b)
+                            p.AccountDate >= (calcStart.AddDays(-qualifyingDays)) &&
+                            p.Status != WorkpassStatus.Deleted).Where(p => 
+                            p.ResultingIntervalsByWorkPass.Any(o => intervalTypes.Contains(o.IntervalSubTypeId) == false && o.IntervalSubTypeId != standardTypes.GetId(ScheduleStandardIntervalType.Standard))).OrderBy(delegate(Workpass a, Workpass b)
                             {
                                 return b.AccountDate.Value.CompareTo(a.AccountDate.Value);
                             }).ToList();
@@ -288,7 +290,7 @@ namespace LanvoTo.WebTime.Bocif
 
 
                                 // der skal findes et interval, som ikke er default intervaller. Default intervaller skal kun findes, hvis den dag er en fridag.
-                                looping = currentWorkpass.ResultingIntervalsByWorkPass.Any(o => intervalTypes.Contains(o.IntervalSubTypeId) == false && o.IntervalSubTypeId != standardTypes[ScheduleStandardIntervalType.Standard].IntervalSubTypeId);
+                                looping = currentWorkpass.ResultingIntervalsByWorkPass.Any(o => intervalTypes.Contains(o.IntervalSubTypeId) == false && o.IntervalSubTypeId != standardTypes.GetId(ScheduleStandardIntervalType.Standard));
 
                                 // Sick-type time is summed only for days before calcStart. The
                                 // total is later subtracted from the daily waiting time.
@@ -408,9 +410,9 @@ namespace LanvoTo.WebTime.Bocif
                             //hvis man ikke er kommet ud af disse, skal der flere lukkes ind for at se om der kommer en arbedsdag mellem.
                             tempWorkpasses = QueryContext.Entities.Workpass.Load(o => o.ResourceMembershipId == resourceMembershipId &&
                             o.RangeEnd >= calcStart.AddDays(-qualifyingDays - 1) &&
-                            o.RangeStart < calcStart.AddDays(-qualifyingDays) &&
-                            o.ResultingIntervalsByWorkPass.Any(f => intervalTypes.Contains(f.IntervalSubTypeId) == false && f.IntervalSubTypeId != standardTypes[ScheduleStandardIntervalType.Standard].IntervalSubTypeId) &&
-                            o.Status != WorkpassStatus.Deleted).OrderBy(delegate (Workpass a, Workpass b)
+                            o.AccountDate < calcStart.AddDays(-qualifyingDays) &&
+                            o.Status != WorkpassStatus.Deleted).Where(o => 
+                            o.ResultingIntervalsByWorkPass.Any(f => intervalTypes.Contains(f.IntervalSubTypeId) == false && f.IntervalSubTypeId != standardTypes.GetId(ScheduleStandardIntervalType.Standard))).OrderBy(delegate (Workpass a, Workpass b)
                             {
                                 return a.AccountDate.Value.CompareTo(b.AccountDate.Value);
                             }).ToList();
@@ -436,7 +438,7 @@ namespace LanvoTo.WebTime.Bocif
             bool hasWaitingTime = false;
             DateTime calcStartDay = calcStart.AddDays(-newAbsenceStatus.SickDay);
 
-            var empl = QueryContext.Entities.Employment.Load(EmploymentFilter).FirstOrNull();
+            var empl = QueryContext.Entities.Employment.Load(o => o.Oid_EmploymentId == _employmentId & (o.From.IsNull() | o.From <= calcStart) & (o.To.IsNull() | o.To > calcStart)).FirstOrNull();
             if (empl != null)
             {
                 // WeeklyWorkingHours is divided by 5 and read as seconds, giving one workday.
@@ -553,16 +555,15 @@ namespace LanvoTo.WebTime.Bocif
 
             if (i == -2)
             {
-                if (contracts.FirstEntry().ValidFrom > calculationPeriod.Start)
+                if (contracts.First().From > calculationPeriod.Start)
                 {
-                    tempDate = contracts.FirstEntry().ValidFrom;
+                    tempDate = contracts.First().From;
                     // The filler ends the day before the first contract, so the two do not
                     // overlap.
                     yield return new EmploymentContract
                     {
-                        ValidFrom = calculationPeriod.Start,
-                        ValidToMax = tempDate.AddDays(-1),
-                        ValidToMin = tempDate.AddDays(-1),
+                        From = calculationPeriod.Start,
+                        To = tempDate.AddDays(-1),
                     };
                 }
 
@@ -581,14 +582,13 @@ namespace LanvoTo.WebTime.Bocif
 
             if (i == contracts.Count() - 1)
             {
-                if (contracts.LastEntry().ValidToMax < calculationPeriod.StartDate.AddDays(-1))
+                if (contracts.Last().To < calculationPeriod.Start.AddDays(-1))
                 {
-                    tempDate = contracts.LastEntry().ValidToMax.AddDays(1);
+                    tempDate = contracts.Last().To.AddDays(1);
                     yield return new EmploymentContract
                     {
-                        ValidFrom = tempDate,
-                        ValidToMax = calculationPeriod.StartDate.AddDays(-1),
-                        ValidToMin = calculationPeriod.StartDate.AddDays(-1),
+                        From = tempDate,
+                        To = calculationPeriod.Start.AddDays(-1),
                     };
                 }
 
