@@ -538,7 +538,7 @@ namespace LanvoTo.WebTime.Bocif
         /// contract when it starts after the calculation period start. Another goes after the last
         /// contract when it ends more than a day before the period's StartDate. Fillers have no
         /// Contract, which the absence methods above handle by returning early. An empty input
-        /// yields nothing. This is a lazy iterator. Count, ElementAt, FirstEntry and LastEntry
+        /// yields nothing. This is a lazy iterator. Count, ElementAt, First and Last
         /// enumerate the source again, so the source should give the same sequence on every pass.
         /// </summary>
         private IEnumerable<EmploymentContract> AddNullContracts(IEnumerable<EmploymentContract> contracts, ViewPeriod calculationPeriod)
