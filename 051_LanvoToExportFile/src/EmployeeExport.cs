@@ -53,7 +53,7 @@ namespace LanvoTo.Export.File
         {
             Content = new StringBuilder();
             // Rejects any export whose type is unset or is not EmployeeExport.
-            if (!fileExport.TypeSpecified || (fileExport.TypeSpecified && (fileExport.Type != ExportType.EmployeeExport)))
+            if (!fileExport.TypeSpecified || (fileExport.TypeSpecified && (fileExport.Type != ExportType.Employee)))
                 throw new NotSupportedException("ExportType " + fileExport.Type + " not supported.");
             Name = fileExport.Name;
             Details = fileExport.Details;

@@ -92,7 +92,7 @@ namespace LanvoTo.Export.File
         public VismaProjektExport(FileExport fileExport)
         {
             // Only a stored export of type Visma is accepted; an unset type is rejected.
-            if (!fileExport.TypeSpecified || fileExport.TypeSpecified && fileExport.Type != ExportType.Visma)
+            if (!fileExport.TypeSpecified || fileExport.TypeSpecified && fileExport.Type != ExportType.VismaProjekt)
                 throw new NotSupportedException("ExportType " + fileExport.Type + " not supported.");
 
             Name = fileExport.Name;
