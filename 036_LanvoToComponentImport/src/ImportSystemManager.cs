@@ -38,7 +38,7 @@ namespace LanvoTo.Component.Import {
         }
 
         public override void secondStart () {
-            foreach (var system in this.ImportService.GetAll(OrganizationIdentifier.Default, ViewPeriod.Now)) {
+            foreach (var system in this.ImportService.GetAll(OrganizationIdentifier.Default, ViewPeriod.Now, null)) {
                 // A system whose active flag is not specified is treated as inactive.
                 if (system.IsActiveSpecified && system.IsActive) {
                     StartSystem(system);

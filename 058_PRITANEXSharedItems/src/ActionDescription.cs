@@ -61,6 +61,8 @@ namespace PRITANEX.Shared.Items
             // "Ta bort" under other names
             UpdateDatabaseDeferred = Delete,
             TOPLEVELACTION = Delete,
+            // 036's import-system editor: "Ny ...", "Ny ... från..." and the plug-ins' custom actions
+            Construct = New, Construct_Custom_1 = NewCopy, Action_FolderContextCustom = Custom,
         }
 
 

@@ -793,5 +793,8 @@ namespace LanvoTo.WebTime.Bocif
         Create,
         View,
         Edit,
+        // 036's import-system editor
+        Update,
+        Delete,
     }
 }

@@ -1,0 +1,2 @@
+// Loggers this part creates (ImportSystemManager).
+[assembly: PRITANEX.Logger.Register("import")]
