@@ -417,7 +417,7 @@ namespace LanvoTo.Import.TextFile
 				}
 
 				res.AddRange(breaks);
-				var attendanceShifts = empShifts.Where(o => o.StandardType == ScheduleStandardIntervalType.ActiveDay).ToList();
+				var attendanceShifts = empShifts.Where(o => o.StandardType == ScheduleStandardIntervalType.Attendence).ToList();
 				foreach (var attendanceShift in attendanceShifts) {
 					// Only breaks strictly inside the shift count. A break that touches the
 					// shift's start or end leaves the shift whole.
@@ -770,10 +770,10 @@ namespace LanvoTo.Import.TextFile
         {
             switch (t)
             {
-                case ScheduleStandardIntervalType.AbsenceAdministrative:
-                case ScheduleStandardIntervalType.AbsenceRecreational:
-                case ScheduleStandardIntervalType.AbsenceWorkRelated:
-                case ScheduleStandardIntervalType.AbsenceUnspecified:
+                case ScheduleStandardIntervalType.LeaveOfAbsence:
+                case ScheduleStandardIntervalType.Vacation:
+                case ScheduleStandardIntervalType.SickLeave:
+                case ScheduleStandardIntervalType.Absence:
                     return true;
 
                 default:
@@ -996,9 +996,9 @@ namespace LanvoTo.Import.TextFile
             {
 				// A whole-day shift starts at the day and ends one day after the given end.
 				if (isWholeDay)
-					return new ImportWorkShift { EmpNo = empNo, Start = day, End = end.AddDays(1), Length = length, Day = day, IsWholeDay = true, ScheduleInterval = scheduleInterval, StandardType = ScheduleStandardIntervalType.ActiveDay };
+					return new ImportWorkShift { EmpNo = empNo, Start = day, End = end.AddDays(1), Length = length, Day = day, IsWholeDay = true, ScheduleInterval = scheduleInterval, StandardType = ScheduleStandardIntervalType.Attendence };
 				else
-					return new ImportWorkShift { EmpNo = empNo, Start = start, End = end, Length = length, Day = day, IsWholeDay = false, ScheduleInterval = scheduleInterval, StandardType = ScheduleStandardIntervalType.ActiveDay };
+					return new ImportWorkShift { EmpNo = empNo, Start = start, End = end, Length = length, Day = day, IsWholeDay = false, ScheduleInterval = scheduleInterval, StandardType = ScheduleStandardIntervalType.Attendence };
             }
 
 			public static ImportWorkShift CreateBreak(string empNo, DateTime start, DateTime end, TimeSpan? length, DateTime day)

@@ -63,6 +63,8 @@ namespace PRITANEX.Shared.Items
             TOPLEVELACTION = Delete,
             // 036's import-system editor: "Ny ...", "Ny ... från..." and the plug-ins' custom actions
             Construct = New, Construct_Custom_1 = NewCopy, Action_FolderContextCustom = Custom,
+            // 056's configuration editor: "Spara"
+            LongText = Save,
         }
 
 

@@ -1,0 +1,2 @@
+// Loggers this part creates (TextFileImportFactory, TextFileImportTask).
+[assembly: PRITANEX.Logger.Register("import.textfile")]
