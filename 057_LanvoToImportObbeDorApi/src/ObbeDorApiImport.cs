@@ -1,5 +1,6 @@
 using System;
 using LanvoTo.Component.Import;
+using LanvoTo.Import.TextFile;
 using LanvoTo.Transformations;
 using LanvoTo.WebTime.Bocif;
 using System.Xml;

@@ -1,10 +1,10 @@
 using System;
 using System.Collections.Generic;
-using M3;
-using M3.Linq;
+using PRITANEX.Collections;
 using Zalnebex.LanvoTo.Component;
 using Zalnebex.LanvoTo.ComponentBase;
 using LanvoTo.Component.Import;
+using LanvoTo.Import.TextFile;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.Transformations;
 using LanvoTo.WebTime.Bocif;

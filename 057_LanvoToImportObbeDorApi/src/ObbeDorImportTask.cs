@@ -16,6 +16,10 @@ using PersonService = LanvoTo.Import.ObbeDorApi.ObbeDor.PersonService.PersonServ
 using LanvoTo.Import.ObbeDorApi.ObbeDor.ActivityService;
 using LanvoTo.Import.ObbeDorApi.ObbeDor.PersonService;
 using LanvoTo.Import.ObbeDorApi.ObbeDor.WorkShiftService;
+using LanvoTo.Import.TextFile;
+using Activity = LanvoTo.Import.ObbeDorApi.ObbeDor.WorkShiftService.Activity;
+using Person = LanvoTo.Import.ObbeDorApi.ObbeDor.PersonService.Person;
+using Employment = LanvoTo.WebTime.Bocif.Employment;
 
 #endregion
 
@@ -477,7 +481,7 @@ namespace LanvoTo.Import.ObbeDorApi {
         {
             var newIntervalItems = new List<HourlyScheduleInterval>();
 
-            var serviceIntervals = intervals.Where(o => o.Item is ScheduleStandardIntervalType && ((ScheduleStandardIntervalType)o.Item) == ScheduleStandardIntervalType.UnpaidAttendance)
+            var serviceIntervals = intervals.Where(o => o.Item is ScheduleStandardIntervalType && ((ScheduleStandardIntervalType)o.Item) == ScheduleStandardIntervalType.Break)
                 .ToList();
             // ToList never returns null, so only the Any test matters.
             if (serviceIntervals == null || !serviceIntervals.Any())
@@ -489,8 +493,8 @@ namespace LanvoTo.Import.ObbeDorApi {
 
             newIntervalItems.AddRange(serviceIntervals);
 
-            var attendanceIntervals = intervals.Where(o => (o.Item is ScheduleIntervalType && ((ScheduleIntervalType)o.Item).Type == ScheduleStandardIntervalType.Attendance)
-                || (o.Item is ScheduleStandardIntervalType && ((ScheduleStandardIntervalType)o.Item) == ScheduleStandardIntervalType.Attendance)).ToList();
+            var attendanceIntervals = intervals.Where(o => (o.Item is ScheduleIntervalType && ((ScheduleIntervalType)o.Item).Type == ScheduleStandardIntervalType.Attendence)
+                || (o.Item is ScheduleStandardIntervalType && ((ScheduleStandardIntervalType)o.Item) == ScheduleStandardIntervalType.Attendence)).ToList();
 
             // Find work time adjustments that overlap the attendance intervals.
             foreach (var attendanceInterval in attendanceIntervals)
@@ -524,7 +528,7 @@ namespace LanvoTo.Import.ObbeDorApi {
 
             // The result keeps only breaks, attendance and Sick-typed intervals; any other
             // interval type is dropped here.
-            newIntervalItems.AddRange(intervals.Where(o => o.Item is ScheduleIntervalType && ((ScheduleIntervalType)o.Item).Type == ScheduleStandardIntervalType.Sick));
+            newIntervalItems.AddRange(intervals.Where(o => o.Item is ScheduleIntervalType && ((ScheduleIntervalType)o.Item).Type == ScheduleStandardIntervalType.SickLeave));
 
             return newIntervalItems;
         }
@@ -567,13 +571,11 @@ namespace LanvoTo.Import.ObbeDorApi {
         
         private static bool IsAbsenceType(ScheduleStandardIntervalType t) {
             switch (t) {
+                // Sick, sickness and child sick are 027's SickLeave; paternity and maternity its ParentalLeave.
                 case ScheduleStandardIntervalType.Vacation:
-                case ScheduleStandardIntervalType.Sick:
-                case ScheduleStandardIntervalType.Sickness:
-                case ScheduleStandardIntervalType.ChildSick:
-                case ScheduleStandardIntervalType.Paternity:
-                case ScheduleStandardIntervalType.Maternity:
-                case ScheduleStandardIntervalType.Leave:
+                case ScheduleStandardIntervalType.SickLeave:
+                case ScheduleStandardIntervalType.ParentalLeave:
+                case ScheduleStandardIntervalType.LeaveOfAbsence:
                     return true;
                 default:
                     return false;
@@ -796,7 +798,7 @@ namespace LanvoTo.Import.ObbeDorApi {
                         Day = s.Day,
                         Start = s.Start,
                         End = s.End,
-                        StandardType = ScheduleStandardIntervalType.Attendance,
+                        StandardType = ScheduleStandardIntervalType.Attendence,
                         WholeDayAbsenceShift = s
                     };
                 }
@@ -818,7 +820,7 @@ namespace LanvoTo.Import.ObbeDorApi {
                         Start = s.IsWholeDay ? s.Day.Add(TimeSpan.FromHours(8)) : s.Start,
                         End = s.IsWholeDay ? s.Day.Add(TimeSpan.FromHours(8 + s.Length.Value.TotalHours)) : s.End,
                         Length = s.IsWholeDay ? (TimeSpan?)null : s.Length,
-                        StandardType = ScheduleStandardIntervalType.Attendance,
+                        StandardType = ScheduleStandardIntervalType.Attendence,
                         WholeDayAbsenceShift = s
                     };
                 }
@@ -951,7 +953,7 @@ namespace LanvoTo.Import.ObbeDorApi {
                     End = end,
                     Length = length,
                     Day = day,
-                    StandardType = ScheduleStandardIntervalType.UnpaidAttendance
+                    StandardType = ScheduleStandardIntervalType.Break
                 };
             }
 

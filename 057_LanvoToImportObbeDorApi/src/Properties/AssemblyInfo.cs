@@ -1,0 +1,2 @@
+// Loggers this part creates (ObbeDorApiImportFactory, ObbeDorImportTask).
+[assembly: PRITANEX.Logger.Register("import.obbedor")]
