@@ -120,50 +120,50 @@ namespace LanvoTo.CasaWin.Import
             rightsGroupCollection.Add(rightsGroup);
 
             if ( this.AttestGranted )
-                rightsGroup.AddGranted(RightsAttribute.PayrollAttestFinish);
+                rightsGroup.AddGranted(RightsAttribute.Attest_Attest);
 
             if ( this.ApproveGranted )
             {
-                rightsGroup.AddGranted(RightsAttribute.ApproveConfirm);
-                rightsGroup.AddGranted(RightsAttribute.ApproveRecall);
+                rightsGroup.AddGranted(RightsAttribute.Attest_Approve);
+                rightsGroup.AddGranted(RightsAttribute.Attest_WithdrawApproval);
             }
 
             if ( this.ViewEmployee )
             {
-                rightsGroup.AddGranted(RightsAttribute.EmployeeView);
-                rightsGroup.AddGranted(RightsAttribute.EmployeeViewHistory);
-                rightsGroup.AddGranted(RightsAttribute.EmployeeViewHistoryHidden);
-                rightsGroup.AddGranted(RightsAttribute.EmployeeViewPersonalInformation);
+                rightsGroup.AddGranted(RightsAttribute.Employee_Read);
+                rightsGroup.AddGranted(RightsAttribute.Employee_ReadHistory);
+                rightsGroup.AddGranted(RightsAttribute.Employee_ReadHistory);
+                rightsGroup.AddGranted(RightsAttribute.Employee_ReadDetails);
             }
 
             if ( this.EditEmployee )
             {
-                rightsGroup.AddGranted(RightsAttribute.EmployeeChangeName);
+                rightsGroup.AddGranted(RightsAttribute.Employee_UpdateName);
             }
 
             if ( this.CreateEmployee )
             {
-                rightsGroup.AddGranted(RightsAttribute.EmployeeCreate);
+                rightsGroup.AddGranted(RightsAttribute.Employee_Create);
             }
             
             if ( this.ChangeEmpNo )
             {
-                rightsGroup.AddGranted(RightsAttribute.EmployeeChangeEmployeeNumber);
+                rightsGroup.AddGranted(RightsAttribute.Employee_UpdateEmployeeNumber);
             }
 
             if ( this.ChangeName )
             {
-                rightsGroup.AddGranted(RightsAttribute.EmployeeChangeName);
+                rightsGroup.AddGranted(RightsAttribute.Employee_UpdateName);
             }
 
             if ( this.ChangeIdentification )
             {
-                rightsGroup.AddGranted(RightsAttribute.EmployeeChangeIdentification);
+                rightsGroup.AddGranted(RightsAttribute.Employee_UpdateIdentification);
             }
 
             if ( this.ChangePassword )
             {
-                rightsGroup.AddGranted(RightsAttribute.EmployeeChangePassword);
+                rightsGroup.AddGranted(RightsAttribute.Employee_UpdateLogin);
             }
         }
     }

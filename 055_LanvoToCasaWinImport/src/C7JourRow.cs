@@ -105,16 +105,16 @@ namespace LanvoTo.CasaWin.Import
             get
             {
                 if ( this.C7TERM.Equals("AUT") )
-                    return LanvoTo.WebTime.Bocif.RegistrationSourceType.DefaultValue;
+                    return LanvoTo.WebTime.Bocif.RegistrationSourceType.Automatic;
 
                 if ( this.C7TERM.Equals("MAN") )
-                    return LanvoTo.WebTime.Bocif.RegistrationSourceType.ManualAdjustment;
+                    return LanvoTo.WebTime.Bocif.RegistrationSourceType.Manual;
 
                 if ( this.C7TERM.Equals("REG") )
                     return LanvoTo.WebTime.Bocif.RegistrationSourceType.Terminal;
                 
                 if ( this.C7TERM.Equals("web") )
-                    return LanvoTo.WebTime.Bocif.RegistrationSourceType.Internal;
+                    return LanvoTo.WebTime.Bocif.RegistrationSourceType.Web;
 
                 throw new System.Exception("Unknown registration source."); 
             }

@@ -49,7 +49,7 @@ namespace LanvoTo.CasaWin.Import
                     Description = konto.C7NAMN, 
                     Text = konto.C7KONTO,
                     Group = reasonGroup,
-                    RegistrationUsage = RegistrationUsage.ACCEPTED
+                    RegistrationUsage = RegistrationUsage.TerminalAndManual
                 };
                 reasonGroup.Add(rreason); 
             }

@@ -56,8 +56,8 @@ namespace LanvoTo.CasaWin.Import
 
         public C7RegistrationReason()
         {
-            // New reasons default to CreateBoth usage unless it is set afterwards.
-            RegistrationUsage = RegistrationUsage.CreateBoth;
+            // New reasons default to TerminalAndManual usage unless it is set afterwards.
+            RegistrationUsage = RegistrationUsage.TerminalAndManual;
         }
 
         /// <summary>
@@ -96,11 +96,11 @@ namespace LanvoTo.CasaWin.Import
             {
                 if (FromDate && ToDate)
                 {
-                    return RegistrationDatePrompt.FromAndToDate;
+                    return RegistrationDatePrompt.Range;
                 }
                 else if (FromDate)
                 {
-                    return RegistrationDatePrompt.FromDate;
+                    return RegistrationDatePrompt.From;
                 }
                 else if (ToDate)
                 {

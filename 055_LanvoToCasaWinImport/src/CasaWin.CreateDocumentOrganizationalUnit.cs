@@ -16,12 +16,10 @@ namespace LanvoTo.CasaWin.Import {
   using ContractCollection = WebTime.Bocif.ContractCollection;
   using RightsGroup = WebTime.Bocif.RightsGroup;
   using DelegatedRights = WebTime.Bocif.DelegatedRights;
-  using Facade = WebTime.Bocif.Facade;
   using Permission = WebTime.Bocif.Permission;
   using AdministrationMembership = WebTime.Bocif.AdministrationMembership;
   using AdministrationDuty = WebTime.Bocif.AdministrationDuty;
   using ResourceMembership = WebTime.Bocif.ResourceMembership;
-  using Resource = WebTime.Bocif.Resource;
   using Subsidiary = WebTime.Bocif.Subsidiary;
   using Organization = WebTime.Bocif.Organization;
   using Schedule = WebTime.Bocif.Schedule;
@@ -51,19 +49,11 @@ namespace LanvoTo.CasaWin.Import {
   using CalendarPeriod = WebTime.Bocif.CalendarPeriod;
   using AccountGroup = WebTime.Bocif.AccountGroup;
 
-  using OrganizationalUnitIndexedHistoryEvent = WebTime.Bocif.OrganizationalUnitIndexedHistoryEvent;
-  using OrganizationalUnitMembershipPeriod = WebTime.Bocif.OrganizationalUnitMembershipPeriod;
-  using OrganizationalUnitMembershipPeriodHistory = WebTime.Bocif.OrganizationalUnitMembershipPeriodHistory;
-  using ResourceHistoryItem = WebTime.Bocif.ResourceHistoryItem;
-  using HistoricEventAction = WebTime.Bocif.HistoricEventAction;
 
   using HistoricMoveEvent = WebTime.Bocif.HistoricMoveEvent;
-  using HistoricArchiveEvent = WebTime.Bocif.HistoricArchiveEvent;
 
   using EmploymentHistoryType = WebTime.Bocif.EmploymentHistoryType;
-  using HistoricUpdateEvent = WebTime.Bocif.HistoricUpdateEvent;
 
-  using Authority = WebTime.Bocif.Authority;
 
   public class CreateDocumentOrganizationalUnit {
 
@@ -411,23 +401,23 @@ namespace LanvoTo.CasaWin.Import {
       string cat = C7Plantid.CategoryAbsence;
 
       scheduleIntervalList.Add(
-        new ScheduleIntervalType(null, C7Plantid.intervalTypeVacation, cat, ScheduleStandardIntervalType.Undefined, false));
+        new ScheduleIntervalType(null, C7Plantid.intervalTypeVacation, cat, ScheduleStandardIntervalType.Unknown, false));
 
       foreach (string code in plantid.AbsenceCodeList.Values) {
         // Empty codes in the code lists are skipped, so blank entries never become interval types.
         if (code.Length > 0) {
-          scheduleIntervalList.Add(new ScheduleIntervalType(null, code, cat, ScheduleStandardIntervalType.Undefined, false));
+          scheduleIntervalList.Add(new ScheduleIntervalType(null, code, cat, ScheduleStandardIntervalType.Unknown, false));
         }
       }
 
       cat = C7Plantid.CategoryPresence;
 
       scheduleIntervalList.Add(
-        new ScheduleIntervalType(null, C7Plantid.intervalTypePlannedPresence, cat, ScheduleStandardIntervalType.Undefined, false));
+        new ScheduleIntervalType(null, C7Plantid.intervalTypePlannedPresence, cat, ScheduleStandardIntervalType.Unknown, false));
 
       foreach (string code in plantid.PresenceCodeList.Values) {
         if (code.Length > 0) {
-          scheduleIntervalList.Add(new ScheduleIntervalType(null, code, cat, ScheduleStandardIntervalType.Undefined, false));
+          scheduleIntervalList.Add(new ScheduleIntervalType(null, code, cat, ScheduleStandardIntervalType.Unknown, false));
         }
       }
 
@@ -445,12 +435,12 @@ namespace LanvoTo.CasaWin.Import {
           Name = "Månadslön",
           Period = new CalendarPeriod {
             Start = new CalendarEvent {
-              Index = 1, IndexOrder = CalendarEventIndexOrder.Ascending,
+              Index = 1, IndexOrder = CalendarEventIndexOrder.FromStart,
               Interval = new CalendarEventInterval { Item = new object(), ItemElementName = default(CalendarEventType) },
               Unit = new CalendarEventUnit { Item = new object() }
             },
             End = new CalendarEvent {
-              Index = 1, IndexOrder = CalendarEventIndexOrder.Descending,
+              Index = 1, IndexOrder = CalendarEventIndexOrder.FromEnd,
               Interval = new CalendarEventInterval { Item = new object(), ItemElementName = default(CalendarEventType) },
               Unit = new CalendarEventUnit { Item = new object() }
             }
@@ -625,7 +615,7 @@ namespace LanvoTo.CasaWin.Import {
                   employeex = emp.CreateEmployee();
                   // Level 2 makes the person the unit's principal administrator (IsDeputy false).
                   // Start and end are left unspecified, so the membership has no time bounds.
-                  administrationMembership = new AdministrationMembership { Duty = AdministrationDuty.Administrator, DutySpecified = true, StartSpecified = false, EndSpecified = false, IsDeputy = false, IsDeputySpecified = true, Employee = employeex, OrganizationalUnit = null };
+                  administrationMembership = new AdministrationMembership { Duty = AdministrationDuty.Attestant, DutySpecified = true, StartSpecified = false, EndSpecified = false, IsDeputy = false, IsDeputySpecified = true, Employee = employeex, OrganizationalUnit = null };
                   administrationMemberships2.Add(administrationMembership);
                   // only if not root, since root has access to all of the hierarchy
                   if (!rootRight)
@@ -648,7 +638,7 @@ namespace LanvoTo.CasaWin.Import {
                   employeex = emp.CreateEmployee();
                   // Level 3 is recorded as a deputy administrator. It goes into the same list as
                   // level 2, so principals and deputies keep their row order.
-                  administrationMembership = new AdministrationMembership { Duty = AdministrationDuty.Administrator, DutySpecified = true, StartSpecified = false, EndSpecified = false, IsDeputy = true, IsDeputySpecified = true, Employee = employeex, OrganizationalUnit = null };
+                  administrationMembership = new AdministrationMembership { Duty = AdministrationDuty.Attestant, DutySpecified = true, StartSpecified = false, EndSpecified = false, IsDeputy = true, IsDeputySpecified = true, Employee = employeex, OrganizationalUnit = null };
                   administrationMemberships2.Add(administrationMembership);
 
                   // only if not root, since root has access to all of the hierarchy

@@ -111,7 +111,7 @@ namespace LanvoTo.CasaWin.Import
                     isNoView = true;
                 }
                 serializer.Serialize(stream, ds);
-                l.Add(new WebTime.Bocif.NamedPeriod(null, p, WebTime.Bocif.NamedPeriodCategory.NotDefined,
+                l.Add(new WebTime.Bocif.NamedPeriod(null, p, WebTime.Bocif.NamedPeriodCategory.Unknown,
                     true, isNoView, true,
                     new WebTime.Bocif.PeriodSet(null, null, null,
                     System.Text.Encoding.UTF8.GetString(

@@ -1,6 +1,5 @@
 using Zalnebex.LanvoTo.Component;
 using LanvoTo.WebTime.Bocif;
-using LanvoTo.WebTime.Bocif.Support;
 
 namespace LanvoTo.CasaWin.Import
 {

@@ -3,7 +3,6 @@ using System.IO;
 using System.IO.Compression;
 using Zalnebex.LanvoTo.Component;
 using LanvoTo.WebTime.Bocif;
-using LanvoTo.WebTime.Bocif.Support;
 
 namespace LanvoTo.CasaWin.Import
 {

@@ -246,7 +246,7 @@ namespace LanvoTo.CasaWin.Import
                             absenceCode = intervalTypeVacation;
                         }
 
-                        WebTime.Bocif.ScheduleIntervalType scheduleIntervalType = new WebTime.Bocif.ScheduleIntervalType(null, absenceCode, CategoryAbsence, WebTime.Bocif.ScheduleStandardIntervalType.None, false);
+                        WebTime.Bocif.ScheduleIntervalType scheduleIntervalType = new WebTime.Bocif.ScheduleIntervalType(null, absenceCode, CategoryAbsence, WebTime.Bocif.ScheduleStandardIntervalType.Unknown, false);
 
                         WebTime.Bocif.HourlyScheduleInterval hourlyScheduleInterval = new WebTime.Bocif.HourlyScheduleInterval(
                                     interval.StartTime,
@@ -319,7 +319,7 @@ namespace LanvoTo.CasaWin.Import
                             absenceCode = intervalTypePlannedPresence;
                         }
 
-                        WebTime.Bocif.ScheduleIntervalType scheduleIntervalType = new WebTime.Bocif.ScheduleIntervalType(null, absenceCode, CategoryPresence, WebTime.Bocif.ScheduleStandardIntervalType.None, false);
+                        WebTime.Bocif.ScheduleIntervalType scheduleIntervalType = new WebTime.Bocif.ScheduleIntervalType(null, absenceCode, CategoryPresence, WebTime.Bocif.ScheduleStandardIntervalType.Unknown, false);
 
                         WebTime.Bocif.HourlyScheduleInterval hourlyScheduleInterval = new WebTime.Bocif.HourlyScheduleInterval(
                                     interval.StartTime,

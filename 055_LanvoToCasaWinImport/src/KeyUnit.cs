@@ -1,5 +1,5 @@
 using System;
-using LanvoTo.IComponent;
+using Zalnebex.LanvoTo.Component;
 
 namespace LanvoTo.CasaWin.Import
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanvoTo.IComponent;
+using Zalnebex.LanvoTo.Component;
 
 namespace LanvoTo.CasaWin.Import
 {
@@ -48,7 +48,7 @@ namespace LanvoTo.CasaWin.Import
                     History = new WebTime.Bocif.OrganizationalUnitHistory
                     {
                         Items = new WebTime.Bocif.HistoricEvent[] { (new WebTime.Bocif.HistoricCreateEvent() { Time = DateTime.MinValue }) },
-                        ItemsElementName = new[] { WebTime.Bocif.OrganizationalUnitHistoryType.OrganizationalUnitHistoryEvent },
+                        ItemsElementName = new[] { WebTime.Bocif.OrganizationalUnitHistoryType.Create },
                     },
                 };
 
@@ -140,7 +140,7 @@ namespace LanvoTo.CasaWin.Import
                     History = new WebTime.Bocif.OrganizationalUnitHistory
                     {
                         Items = new WebTime.Bocif.HistoricEvent[] { (new WebTime.Bocif.HistoricCreateEvent() { Time = DateTime.MinValue }) },
-                        ItemsElementName = new[] { WebTime.Bocif.OrganizationalUnitHistoryType.OrganizationalUnitHistoryEvent },
+                        ItemsElementName = new[] { WebTime.Bocif.OrganizationalUnitHistoryType.Create },
                     },
                 }
             };
@@ -166,7 +166,7 @@ namespace LanvoTo.CasaWin.Import
                     History = new WebTime.Bocif.OrganizationalUnitHistory
                     {
                         Items = new WebTime.Bocif.HistoricEvent[] { (new WebTime.Bocif.HistoricCreateEvent() { Time = DateTime.MinValue }) },
-                        ItemsElementName = new[] { WebTime.Bocif.OrganizationalUnitHistoryType.OrganizationalUnitHistoryEvent },
+                        ItemsElementName = new[] { WebTime.Bocif.OrganizationalUnitHistoryType.Create },
                     },
 
                 }
@@ -191,7 +191,7 @@ namespace LanvoTo.CasaWin.Import
                     History = new WebTime.Bocif.OrganizationalUnitHistory
                     {
                         Items = new WebTime.Bocif.HistoricEvent[] { (new WebTime.Bocif.HistoricCreateEvent() { Time = DateTime.MinValue }) },
-                        ItemsElementName = new[] { WebTime.Bocif.OrganizationalUnitHistoryType.OrganizationalUnitHistoryEvent },
+                        ItemsElementName = new[] { WebTime.Bocif.OrganizationalUnitHistoryType.Create },
                     },
                 }
             };
@@ -217,7 +217,7 @@ namespace LanvoTo.CasaWin.Import
                     History = new WebTime.Bocif.OrganizationalUnitHistory
                     {
                         Items = new WebTime.Bocif.HistoricEvent[] { (new WebTime.Bocif.HistoricCreateEvent() { Time = DateTime.MinValue }) },
-                        ItemsElementName = new[] { WebTime.Bocif.OrganizationalUnitHistoryType.OrganizationalUnitHistoryEvent },
+                        ItemsElementName = new[] { WebTime.Bocif.OrganizationalUnitHistoryType.Create },
                     },
                 }
             };

@@ -55,15 +55,15 @@ namespace LanvoTo.CasaWin.Import {
             CreateRightsGroup crg;
 
             crg = new CreateRightsGroup(Role_Registrate);
-            crg.AddGranted(RightsAttribute.ACCESS_REGISTRATION);
+            crg.AddGranted(RightsAttribute.RegisterTime);
             this.groups.Add(crg.Name,crg);
 
             crg = new CreateRightsGroup(Role_Employee);
-            crg.AddGranted(RightsAttribute.ACCESS_BALANCE);
-            crg.AddGranted(RightsAttribute.ACCESS_ABSENCE);
-            crg.AddGranted(RightsAttribute.ACCESS_REGISTRATION_DELETE);
-            crg.AddGranted(RightsAttribute.ACCESS_EDITMULTIPLEPAGE);
-            crg.AddGranted(RightsAttribute.ACCESS_APPROVE_FLEXTIME);
+            crg.AddGranted(RightsAttribute.AccountBalance_Read);
+            crg.AddGranted(RightsAttribute.AccessAbsence);
+            crg.AddGranted(RightsAttribute.Registration_Delete);
+            crg.AddGranted(RightsAttribute.Registration_Update);
+            crg.AddGranted(RightsAttribute.Attest_SelfAttest);
             this.groups.Add(crg.Name, crg);
          
         }

@@ -1,4 +1,4 @@
-using LanvoTo.IComponent;
+using Zalnebex.LanvoTo.Component;
 
 namespace LanvoTo.CasaWin.Import
 {
