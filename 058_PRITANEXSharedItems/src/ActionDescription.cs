@@ -65,6 +65,17 @@ namespace PRITANEX.Shared.Items
             Construct = New, Construct_Custom_1 = NewCopy, Action_FolderContextCustom = Custom,
             // 056's configuration editor: "Spara"
             LongText = Save,
+            // Names the rule editors 097-109 use, by their action labels ("Spara", "Ny ...", "Ta bort").
+            ActionsPersist = Save, Component = Save, Verify = Save, Edit = Save, Normal = Save,
+            SaveAndHistory = Save, SaveCancel = Save,
+            Actions = New, Build = New,
+            ActionsDestructive = Delete, Destroy = Delete,
+            // The rule editors 095-115 ("Spara")
+            create_update = Save, UserUpdate = Save, UpdateOrInsert = Save, SaveGroup = Save, Super = Save, ActionEdit = Save,
+            // The rule editors 095-115 ("Ny ...", "Nytt ...")
+            AddChild = New, UserNew = New, NewGroup = New, ActionNew = New,
+            // The rule editors 095-115 ("Ta bort")
+            UserDelete = Delete, DeleteGroup = Delete, ActionDelete = Delete,
         }
 
 
