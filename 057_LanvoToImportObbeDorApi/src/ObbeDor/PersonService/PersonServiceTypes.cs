@@ -99,5 +99,7 @@ namespace LanvoTo.Import.ObbeDorApi.ObbeDor.PersonService {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.obbedor.se/")]
     public enum UpdateTypeFlag {
+        // No caller reads this field; XmlSerializer needs one member to map the type, and the stand-in sends none.
+        None,
     }
 }

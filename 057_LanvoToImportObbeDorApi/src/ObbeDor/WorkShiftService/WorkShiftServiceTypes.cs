@@ -53,10 +53,14 @@ namespace LanvoTo.Import.ObbeDorApi.ObbeDor.WorkShiftService {
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.obbedor.se/")]
     public enum EActionBalanceType {
+        // No caller reads this field; XmlSerializer needs one member to map the type, and the stand-in sends none.
+        None,
     }
 
     [System.SerializableAttribute()]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://www.obbedor.se/")]
     public enum EShiftType {
+        // No caller reads this field; XmlSerializer needs one member to map the type, and the stand-in sends none.
+        None,
     }
 }
