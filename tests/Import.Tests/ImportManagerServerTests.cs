@@ -23,7 +23,8 @@ namespace Import.Tests
 			Assert.Contains("<m_fileName>LanvoTo.Component.Import.dll</m_fileName>", shipped);
 			Assert.Contains("<m_fileName>LanvoTo.Import.TextFile.dll</m_fileName>", shipped);
 
-			using (var server = new Server(10231, f => f == "LanvoTo.Component.Import.dll" || f == "LanvoTo.Import.TextFile.dll", "Import.Tests.dll;imports;" + dir))
+			// Listed but not enabled until 038 ships: started here as the shipped entries are, beside the stand-ins.
+			using (var server = new Server(10231, f => false, "LanvoTo.Component.Import.dll;", "LanvoTo.Import.TextFile.dll;", "Import.Tests.dll;imports;" + dir))
 			{
 				Assert.True(server.WaitFor("Import system instance Textfil of type TextFile Import started"), server.Output);
 
