@@ -286,7 +286,7 @@ namespace LanvoTo.CasaWin.Import {
 
                       historicEmpEvents.Add(createFirstEmploymentEvent);
 
-                      employmentHistory = new EmploymentHistory(historicEmpEvents.ToArray(), null);
+                      employmentHistory = new EmploymentHistory(historicEmpEvents.ToArray(), new[] { EmploymentHistoryType.Create });
                     }
 
                     // Create the schedule for the employment - only AbsenceSchedule is included here.
