@@ -1,8 +1,8 @@
 using System.Collections.Generic;
+using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
 using System.Collections;
-using LanvoTo.Entities.Validation;
 using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif
@@ -35,7 +35,7 @@ namespace LanvoTo.WebTime.Bocif
 
 		protected override LanvoTo.Entities.CostCentre CreateEntity(CostCentre resource)
 		{
-			Authorization.AssertGlobalRight(RightsAttribute.Rights.SkapaKostnadsställe);
+			Authorization.AssertGlobalRight(Rights.SkapaKostnadsställe);
 			LanvoTo.Entities.CostCentre entity = QueryContext.Entities.CostCentre.New();
 			// The entity is created before the name check, so a missing name throws after New has
 			// been called.
@@ -70,7 +70,7 @@ namespace LanvoTo.WebTime.Bocif
 			// effective change succeeds without it.
 			if (entity.IsDirty())
 			{
-				Authorization.AssertGlobalRight(RightsAttribute.Rights.AndraKostnadsställe);
+				Authorization.AssertGlobalRight(Rights.AndraKostnadsställe);
 			}
 
 			entity.Save();
@@ -80,7 +80,7 @@ namespace LanvoTo.WebTime.Bocif
 
 		protected override void DeleteEntity(CostCentre resourceToDelete, LanvoTo.Entities.CostCentre entityToDelete)
 		{
-			Authorization.AssertGlobalRight(RightsAttribute.Rights.RaderaKostnadsställe);
+			Authorization.AssertGlobalRight(Rights.RaderaKostnadsställe);
 
 			// The id is captured before Delete so the deletion notice can still carry it.
 			Filter.Id.Set(entityToDelete.Id);
@@ -93,7 +93,7 @@ namespace LanvoTo.WebTime.Bocif
 
 		public override EntityQuery GetQuery()
 		{
-			if (!Authorization.TryAssertGlobalRight(RightsAttribute.Rights.SeKostnadsställen)) return EmptyQuery;
+			if (!Authorization.TryAssertGlobalRight(Rights.SeKostnadsställen)) return EmptyQuery;
 			return new CostCentreQuery() { Query = QueryContext.Entities.CostCentre.Load() };
 		}
 

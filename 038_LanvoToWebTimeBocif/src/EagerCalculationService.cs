@@ -15,9 +15,9 @@ namespace LanvoTo.WebTime.Bocif
     public class EagerCalculationService : BocifService
     {
 
-        private Type employmentType;
-        private Type workdayIntervalType;
-        private Type settingsType;
+        private System.Type employmentType;
+        private System.Type workdayIntervalType;
+        private System.Type settingsType;
         private SortedList<DateTime, object> expiryList;
         private Thread worker;
         private bool isRunning;

@@ -1,13 +1,11 @@
 using System;
 using LanvoTo.Bocif;
-using LanvoTo.Calendar;
 using PRITANEX.Collections;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.Transformations;
 using PRITANEX.License;
 using PRITANEX.Logger;
 using PRITANEX.Shared.Orm;
-using LanvoTo.Rule;
 using LanvoTo.Entities;
 
 namespace LanvoTo.WebTime.Bocif
@@ -25,7 +23,7 @@ namespace LanvoTo.WebTime.Bocif
         /// <summary>
         /// Defines the URI where the service can be found
         /// </summary>
-        public static readonly string ServiceUri = "LanvoTo.example/Bocif/IOrganizationService";
+        public static readonly string ServiceUri = "LanvoTo.zalnebex.se/Bocif/IOrganizationService";
 
         protected override void OnStart()
         {

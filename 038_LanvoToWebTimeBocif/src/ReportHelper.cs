@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using M3;
 using PRITANEX.Collections;
 using LanvoTo;
 using LanvoTo.Transformations;
@@ -161,7 +160,7 @@ namespace LanvoTo.WebTime.Bocif
     	/// transactions are skipped. An empty input gives TimeSpan.Zero, e.g. two matching bookings
     	/// of 1h30 and 0h45 give 2h15.
     	/// </summary>
-    	public static TimeSpan GetStandardSum(IEnumerable<WorkdayInterval> wdis, StandardAccountType type)
+    	public static TimeSpan GetStandardSum(this IEnumerable<WorkdayInterval> wdis, StandardAccountType type)
         {
             return wdis.SelectMany( wi => wi.AccountTransactions.OfType<TimeAccountTransaction>() )
 					   .Where( t => t.Account.StandardType == type )
@@ -173,7 +172,7 @@ namespace LanvoTo.WebTime.Bocif
         /// Orders time accounts by Domain, then Group, then Name, ignoring case; a null string
         /// sorts before any other value.
         /// </summary>
-        public static int CompareTimeAccount( TimeAccount a, TimeAccount b)
+        public static int CompareTimeAccount(this TimeAccount a, TimeAccount b)
         {
             int compareResult = 0;
             

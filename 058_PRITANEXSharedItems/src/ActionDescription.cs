@@ -65,6 +65,24 @@ namespace PRITANEX.Shared.Items
             Construct = New, Construct_Custom_1 = NewCopy, Action_FolderContextCustom = Custom,
             // 056's configuration editor: "Spara"
             LongText = Save,
+            // 039's register editors: "Spara"
+            Always = Save, After = Save, SAVE = Save, Action = Save, NonDestructive = Save,
+            EXECUTE = Save, Execute = Save, Final = Save, Update = Save, ActionGroup_ValidateCommit = Save,
+            // 039: "Ny ..."
+            EmptyModel = New, Before = New, Change = New, CONSTRUCT = New, Construction = New,
+            Constructor = New, NEW = New, ActionGroup_Begin = New,
+            // 039: "Nytt ... från.."
+            CreateCopy = NewCopy,
+            // 039: "Ta bort"
+            DELETE = Delete, Remove = Delete, ActionGroup_Delete = Delete,
+            // 039: "Ångra" / "Ladda om"
+            EditedAndValid = Reload, OK = Reload, UpdateSave = Reload, DataHandling = Reload, RELOAD = Reload,
+            UndoRedo = Reload, Clear = Reload, Refresh = Reload, Undo = Reload, ActionGroup_RestoreServer = Reload,
+            Special = Reload,
+            // 039: "Göm/Visa"
+            ToggleHidden = ShowHide,
+            // 039: one group for a "Ny" and an "Ångra" action
+            Other,
             // Names the rule editors 097-109 use, by their action labels ("Spara", "Ny ...", "Ta bort").
             ActionsPersist = Save, Component = Save, Verify = Save, Edit = Save, Normal = Save,
             SaveAndHistory = Save, SaveCancel = Save,
