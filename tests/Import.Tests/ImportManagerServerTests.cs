@@ -38,6 +38,14 @@ namespace Import.Tests
 				manager.ConfigurationUpdated(changed, ImportSystemUpdateType.Update);
 				Assert.True(server.WaitFor("Restarting import system Textfil due to configuration change"), server.Output);
 				Assert.Contains("Import system Textfil stopped", server.Output);
+
+				// Deactivated: stopped and not started again.
+				changed.IsActive = false;
+				manager.ConfigurationUpdated(changed, ImportSystemUpdateType.Update);
+				Assert.True(server.WaitFor("stopped"), server.Output);
+				System.Threading.Thread.Sleep(500);
+				Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(server.Output, "Import system Textfil stopped").Count);
+				Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(server.Output, "Import system instance Textfil of type TextFile Import started").Count);
 				Assert.False(server.Output.Contains("failed to start"), server.Output);
 			}
 		}

@@ -102,5 +102,13 @@ namespace Import.Tests
 			Assert.Equal(new[] { "09:00-17:00 8" }, Attendance(Assert.Single(employees.Updated)));
 			Assert.Equal(new DateTime(2026, 3, 5, 12, 0, 0), delta.NewSyncTime);
 		}
+			[Fact]
+		public void DeltaWithoutChangesKeepsTheSyncTime()
+		{
+			var delta = Task(new DateTime(2026, 3, 4), SyncType.Incremental);
+			delta.Execute();
+			Assert.Empty(employees.Updated);
+			Assert.Equal(new DateTime(2026, 3, 4), delta.NewSyncTime);
+		}
 	}
 }

@@ -76,5 +76,21 @@ namespace Import.Tests
 			var adjust = (TimeAccountTransaction)Assert.Single(Assert.Single(memberships.Updated).Workdays[0].ManualTransactions);
 			Assert.Equal(TimeSpan.FromMinutes(-210), XmlConvert.ToTimeSpan(adjust.Amount));
 		}
+			[Fact]
+		public void MalformedTransactionRowStopsTheWholeFile()
+		{
+			// "1:30" is not HH:MM; the row throws and nothing of the file is imported, though it is archived.
+			Run("0,webTime", "1,20260302,20260302", "2,20260302,100,0800,1700,08:00,1", "4,20260302,100,Flex,1:30");
+			Assert.Empty(employees.Updated);
+			Assert.Empty(memberships.Updated);
+			Assert.Single(Directory.GetFiles(Path.Combine(dir, "archive")));
+		}
+
+		[Fact]
+		public void FileWithoutPeriodRowImportsNothing()
+		{
+			Run("2,20260302,100,0800,1700,08:00,1");
+			Assert.Empty(employees.Updated);
+		}
 	}
 }
