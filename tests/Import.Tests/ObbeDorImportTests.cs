@@ -102,7 +102,8 @@ namespace Import.Tests
 			Assert.Equal(new[] { "09:00-17:00 8" }, Attendance(Assert.Single(employees.Updated)));
 			Assert.Equal(new DateTime(2026, 3, 5, 12, 0, 0), delta.NewSyncTime);
 		}
-			[Fact]
+
+		[Fact]
 		public void DeltaWithoutChangesKeepsTheSyncTime()
 		{
 			var delta = Task(new DateTime(2026, 3, 4), SyncType.Incremental);

@@ -76,7 +76,8 @@ namespace Import.Tests
 			var adjust = (TimeAccountTransaction)Assert.Single(Assert.Single(memberships.Updated).Workdays[0].ManualTransactions);
 			Assert.Equal(TimeSpan.FromMinutes(-210), XmlConvert.ToTimeSpan(adjust.Amount));
 		}
-			[Fact]
+
+		[Fact]
 		public void MalformedTransactionRowStopsTheWholeFile()
 		{
 			// "1:30" is not HH:MM; the row throws and nothing of the file is imported, though it is archived.
