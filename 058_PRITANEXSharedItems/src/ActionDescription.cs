@@ -69,6 +69,10 @@ namespace PRITANEX.Shared.Items
             // The payroll editors 063, 066, 067 ("Spara", "Körning").
             OkCancel = Save, Database = Save, Command = Save,
             CUSTOM = Custom, CustomAction = Custom,
+            // 036's import-system editor: "Ny ...", "Ny ... från..." and the plug-ins' custom actions
+            Construct = New, Construct_Custom_1 = NewCopy, Action_FolderContextCustom = Custom,
+            // 056's configuration editor: "Spara"
+            LongText = Save,
             // 039's register editors: "Spara"
             Always = Save, After = Save, SAVE = Save, Action = Save, NonDestructive = Save,
             EXECUTE = Save, Execute = Save, Final = Save, Update = Save, ActionGroup_ValidateCommit = Save,
