@@ -8,7 +8,6 @@ using System.Windows.Data;
 using LanvoTo.WebTime.Bocif;
 using System.Windows.Media;
 using System.Windows.Markup;
-using M3;
 using System.Text.RegularExpressions;
 using System.Threading;
 

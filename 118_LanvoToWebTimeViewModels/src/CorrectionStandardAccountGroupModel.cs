@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using M3.Presentation.ViewModel;
-using LanvoTo.WebTime.ViewModels.Helpers;
 using LanvoTo.WebTime.Bocif;
 
 namespace LanvoTo.WebTime.ViewModels {

@@ -4,7 +4,7 @@ using System.Linq;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.Bocif.Client;
 using LanvoTo.WebTime.DataModels;
-using M3.Remoting;
+using PRITANEX.Shared.Remoting;
 using M3.Presentation;
 
 namespace LanvoTo.WebTime.ViewModels

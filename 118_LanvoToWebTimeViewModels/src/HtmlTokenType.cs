@@ -1,7 +1,6 @@
 namespace LanvoTo.WebTime.ViewModels
 {
 	using M3.Presentation;
-	using M3.Presentation.Gdi;
 
 	/// <summary>
 	/// This enumeration describes a token produced by the HTML lexer.

@@ -2,7 +2,7 @@ using System.Linq;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.Bocif.Client;
 using LanvoTo.WebTime.DataModels;
-using M3.Remoting;
+using PRITANEX.Shared.Remoting;
 
 namespace LanvoTo.WebTime.ViewModels
 {

@@ -26,7 +26,7 @@ using System.Windows.Interactivity;
 using System.Windows.Media.Animation;
 using System.Deployment.Application;
 using LanvoTo.WebTime.DataModels;
-using M3.Remoting;
+using PRITANEX.Shared.Remoting;
 
 namespace LanvoTo.WebTime.ViewModels
 {

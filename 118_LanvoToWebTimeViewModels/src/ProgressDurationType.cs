@@ -21,6 +21,11 @@ namespace LanvoTo.WebTime.ViewModels
         /// <summary>
         /// Duration represented by the end time.
         /// </summary>
-        Time
+        Time,
+        /// <summary>
+        /// No type chosen: the search filter lets every activity through.
+        /// </summary>
+        NotSet,
+        Any = NotSet
     }
 }

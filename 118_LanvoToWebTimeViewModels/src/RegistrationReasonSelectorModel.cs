@@ -8,7 +8,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading;
 using System.Windows.Data;
-using M3.Predefined.Functions;
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;

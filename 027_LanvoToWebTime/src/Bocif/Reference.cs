@@ -19,6 +19,13 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Units")]
         Units = 2,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Generic")] Generic = 3,
+        [System.Xml.Serialization.XmlEnumAttribute("Time")] Time = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Unit")] Unit = 5,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("PRG")] PRG = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("VAC")] VAC = 7,
     }
 
     /// <remarks/>
@@ -126,6 +133,11 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Spacing")]
         Spacing = 3,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Container")] Container = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Final")] Final = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("GroupLevel")] GroupLevel = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("LeafLevel")] LeafLevel = 7,
     }
 
     /// <remarks/>
@@ -137,6 +149,9 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Attestant")]
         Attestant,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("AccessControl")] AccessControl = 1,
+        [System.Xml.Serialization.XmlEnumAttribute("Unspecified")] Unspecified = 2,
     }
 
     /// <remarks/>
@@ -156,6 +171,11 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Information")]
         Information = 2,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Forbidden")] Forbidden = 3,
+        [System.Xml.Serialization.XmlEnumAttribute("High")] High = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Low")] Low = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Medium")] Medium = 6,
     }
 
     /// <remarks/>
@@ -175,6 +195,8 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Unknown")]
         Unknown = 2,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Work")] Work = 3,
     }
 
     /// <remarks/>
@@ -221,6 +243,11 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Year")]
         Year = 3,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Days = Day,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Weeks = Week,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Months = Month,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Years = Year,
     }
 
     /// <remarks/>
@@ -236,6 +263,9 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("FromEnd")]
         FromEnd = 1,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] ASC = FromStart,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DESC = FromEnd,
     }
 
     /// <remarks/>
@@ -259,6 +289,14 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Year")]
         Year = 3,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("CurrentMonth")] CurrentMonth = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("CurrentYear")] CurrentYear = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("DayOfYear")] DayOfYear = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("MONTHLY")] MONTHLY = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("NAMED")] NAMED = 8,
+        [System.Xml.Serialization.XmlEnumAttribute("NUMBERED")] NUMBERED = 9,
+        [System.Xml.Serialization.XmlEnumAttribute("TERM")] TERM = 10,
     }
 
     /// <remarks/>
@@ -282,6 +320,11 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("IdentificationChange")]
         IdentificationChange = 3,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Created")] Created = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Deleted")] Deleted = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("EmpNoChanged")] EmpNoChanged = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("IdentificationChanged")] IdentificationChanged = 7,
     }
 
     /// <remarks/>
@@ -309,6 +352,13 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Name")]
         Name = 4,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("BCHR")] BCHR = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Current")] Current = 6,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("UserAlias")] UserAlias = 7,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] CurrentUser = CurrentEmployee,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PersonnelNumber = EmployeeNumber,
     }
 
     /// <remarks/>
@@ -344,6 +394,10 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("WeeklyWorkingHours")]
         WeeklyWorkingHours = 6,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Add")] Add = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("AutoReturnToCostCentre")] AutoReturnToCostCentre = 8,
+        [System.Xml.Serialization.XmlEnumAttribute("Contract")] Contract = 9,
     }
 
     /// <remarks/>
@@ -367,6 +421,43 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Delete")]
         Delete = 3,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Added")] Added = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Alert")] Alert = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Change")] Change = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("ChangeUI")] ChangeUI = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("Created")] Created = 8,
+        [System.Xml.Serialization.XmlEnumAttribute("CreatedResource")] CreatedResource = 9,
+        [System.Xml.Serialization.XmlEnumAttribute("Debug")] Debug = 10,
+        [System.Xml.Serialization.XmlEnumAttribute("DeleteResource")] DeleteResource = 11,
+        [System.Xml.Serialization.XmlEnumAttribute("DeleteUI")] DeleteUI = 12,
+        [System.Xml.Serialization.XmlEnumAttribute("Deleted")] Deleted = 13,
+        [System.Xml.Serialization.XmlEnumAttribute("DeletedResource")] DeletedResource = 14,
+        [System.Xml.Serialization.XmlEnumAttribute("Deletion")] Deletion = 15,
+        [System.Xml.Serialization.XmlEnumAttribute("Edition")] Edition = 16,
+        [System.Xml.Serialization.XmlEnumAttribute("Error")] Error = 17,
+        [System.Xml.Serialization.XmlEnumAttribute("Info")] Info = 18,
+        [System.Xml.Serialization.XmlEnumAttribute("Information")] Information = 19,
+        [System.Xml.Serialization.XmlEnumAttribute("InformationUI")] InformationUI = 20,
+        [System.Xml.Serialization.XmlEnumAttribute("Message")] Message = 21,
+        [System.Xml.Serialization.XmlEnumAttribute("Modification")] Modification = 22,
+        [System.Xml.Serialization.XmlEnumAttribute("Modified")] Modified = 23,
+        [System.Xml.Serialization.XmlEnumAttribute("ModifiedResource")] ModifiedResource = 24,
+        [System.Xml.Serialization.XmlEnumAttribute("Modify")] Modify = 25,
+        [System.Xml.Serialization.XmlEnumAttribute("Normal")] Normal = 26,
+        [System.Xml.Serialization.XmlEnumAttribute("OUSavePermissions")] OUSavePermissions = 27,
+        [System.Xml.Serialization.XmlEnumAttribute("ProjectAdd")] ProjectAdd = 28,
+        [System.Xml.Serialization.XmlEnumAttribute("ProjectChange")] ProjectChange = 29,
+        [System.Xml.Serialization.XmlEnumAttribute("ProjectRemove")] ProjectRemove = 30,
+        [System.Xml.Serialization.XmlEnumAttribute("Remove")] Remove = 31,
+        [System.Xml.Serialization.XmlEnumAttribute("Removing")] Removing = 32,
+        [System.Xml.Serialization.XmlEnumAttribute("ResourceCreated")] ResourceCreated = 33,
+        [System.Xml.Serialization.XmlEnumAttribute("ResourceDeleted")] ResourceDeleted = 34,
+        [System.Xml.Serialization.XmlEnumAttribute("ResourceModified")] ResourceModified = 35,
+        [System.Xml.Serialization.XmlEnumAttribute("SecurityAudit")] SecurityAudit = 36,
+        [System.Xml.Serialization.XmlEnumAttribute("Success")] Success = 37,
+        [System.Xml.Serialization.XmlEnumAttribute("Updated")] Updated = 38,
+        [System.Xml.Serialization.XmlEnumAttribute("Warning")] Warning = 39,
     }
 
     /// <remarks/>
@@ -390,6 +481,11 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("VismaProjekt")]
         VismaProjekt = 3,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("ADInformation")] ADInformation = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("AttendanceEmployee")] AttendanceEmployee = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("AttendanceResult")] AttendanceResult = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("None")] None = 7,
     }
 
     /// <remarks/>

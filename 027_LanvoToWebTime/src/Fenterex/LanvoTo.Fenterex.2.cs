@@ -57,6 +57,13 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("UnRead")]
         UnRead,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Failure")] Failure = 2,
+        [System.Xml.Serialization.XmlEnumAttribute("Success")] Success = 3,
+        
+        /// <remarks>Another name of UnRead, used by the message view models.</remarks>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        New = UnRead,
     }
 
     /// <remarks/>
@@ -80,6 +87,18 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Info")]
         Info,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("AbsenceRequest")] AbsenceRequest = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("AbsenceState")] AbsenceState = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("DailyWorkCategory")] DailyWorkCategory = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("SystemMessage")] SystemMessage = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("TypeWork")] TypeWork = 8,
+        
+        /// <remarks>Other names of Personal and Inquiry, used by the message view models.</remarks>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        PersonalMessage = Personal,
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        Request = Inquiry,
     }
 
     /// <remarks/>
@@ -115,6 +134,15 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Schedule")]
         Schedule,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Activity")] Activity = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("Company")] Company = 8,
+        [System.Xml.Serialization.XmlEnumAttribute("Membership")] Membership = 9,
+        [System.Xml.Serialization.XmlEnumAttribute("None")] None = 10,
+        [System.Xml.Serialization.XmlEnumAttribute("Public")] Public = 11,
+        [System.Xml.Serialization.XmlEnumAttribute("ResourceMembership")] ResourceMembership = 12,
+        [System.Xml.Serialization.XmlEnumAttribute("Standard")] Standard = 13,
+        [System.Xml.Serialization.XmlEnumAttribute("Unit")] Unit = 14,
     }
 
     /// <remarks/>
@@ -162,6 +190,13 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("SubsidiaryChange")]
         SubsidiaryChange,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("CompanyId")] CompanyId = 10,
+        [System.Xml.Serialization.XmlEnumAttribute("CostCentreId")] CostCentreId = 11,
+        [System.Xml.Serialization.XmlEnumAttribute("IsAttestUnit")] IsAttestUnit = 12,
+        [System.Xml.Serialization.XmlEnumAttribute("IsPayroll")] IsPayroll = 13,
+        [System.Xml.Serialization.XmlEnumAttribute("IsSelfAttest")] IsSelfAttest = 14,
+        [System.Xml.Serialization.XmlEnumAttribute("Name")] Name = 15,
     }
 
     /// <remarks/>
@@ -177,6 +212,9 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("CumulativeBalance")]
         CumulativeBalance,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("All")] All = 2,
+        [System.Xml.Serialization.XmlEnumAttribute("Week")] Week = 3,
     }
 
     /// <remarks/>
@@ -204,6 +242,12 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("ContinuousFullDays")]
         ContinuousFullDays,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Control")] Control = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Null")] Null = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("Project")] Project = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("ProjectByIntervalLength")] ProjectByIntervalLength = 8,
+        [System.Xml.Serialization.XmlEnumAttribute("WageType")] WageType = 9,
     }
 
     /// <remarks/>
@@ -259,6 +303,18 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Number")]
         Number,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Day")] Day = 12,
+        [System.Xml.Serialization.XmlEnumAttribute("Fraction")] Fraction = 13,
+        [System.Xml.Serialization.XmlEnumAttribute("Hour")] Hour = 14,
+        [System.Xml.Serialization.XmlEnumAttribute("Minute")] Minute = 15,
+        [System.Xml.Serialization.XmlEnumAttribute("Moment")] Moment = 16,
+        [System.Xml.Serialization.XmlEnumAttribute("Money")] Money = 17,
+        [System.Xml.Serialization.XmlEnumAttribute("Quantity")] Quantity = 18,
+        [System.Xml.Serialization.XmlEnumAttribute("Text")] Text = 19,
+        [System.Xml.Serialization.XmlEnumAttribute("Time")] Time = 20,
+        [System.Xml.Serialization.XmlEnumAttribute("Unknown")] Unknown = 21,
+        [System.Xml.Serialization.XmlEnumAttribute("Week")] Week = 22,
     }
 
     /// <remarks/>
@@ -286,6 +342,11 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Round")]
         Round,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("NoRound")] NoRound = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("NoThresholdDown")] NoThresholdDown = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("NoThresholdUp")] NoThresholdUp = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("Up")] Up = 8,
     }
 
     /// <remarks/>
@@ -309,6 +370,11 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("AccountCodeOnlyIfCostCentreCodeNotHome")]
         AccountCodeOnlyIfCostCentreCodeNotHome,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("AccountData")] AccountData = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Default")] Default = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Ignore")] Ignore = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("PayrollAccountCode")] PayrollAccountCode = 7,
     }
 
     /// <remarks/>
@@ -351,6 +417,11 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Cancelled")]
         Cancelled,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Current")] Current = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Finished")] Finished = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Planned")] Planned = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("Reservation")] Reservation = 7,
     }
 
     /// <remarks/>
@@ -370,6 +441,12 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("TerminalAndManual")]
         TerminalAndManual,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("In")] In = 3,
+        [System.Xml.Serialization.XmlEnumAttribute("Out")] Out = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Both")] Both = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("WorkTime")] WorkTime = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("AttendanceTime")] AttendanceTime = 7,
     }
 
     /// <remarks/>
@@ -389,6 +466,13 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("ScheduleSubstitution")]
         ScheduleSubstitution,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("None")] None = 3,
+        [System.Xml.Serialization.XmlEnumAttribute("SystemSick")] SystemSick = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("SystemWorkTimeReduction")] SystemWorkTimeReduction = 5,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Normal = Registration,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Reason = Registration,
     }
 
     /// <remarks/>
@@ -408,6 +492,12 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Range")]
         Range,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("No")] No = 3,
+        [System.Xml.Serialization.XmlEnumAttribute("Optional")] Optional = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Yes")] Yes = 5,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] FromTo = Range,
     }
 
     /// <remarks/>
@@ -443,6 +533,29 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("TouchTerminal")]
         TouchTerminal,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Fjernregistrering")] Fjernregistrering = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("Import")] Import = 8,
+        [System.Xml.Serialization.XmlEnumAttribute("Interface")] Interface = 9,
+        [System.Xml.Serialization.XmlEnumAttribute("Mail")] Mail = 10,
+        [System.Xml.Serialization.XmlEnumAttribute("PopUp")] PopUp = 11,
+        [System.Xml.Serialization.XmlEnumAttribute("Portal")] Portal = 12,
+        [System.Xml.Serialization.XmlEnumAttribute("Wap")] Wap = 13,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("None")] None = 14,
+        [System.Xml.Serialization.XmlEnumAttribute("Event")] Event = 15,
+        [System.Xml.Serialization.XmlEnumAttribute("Location")] Location = 16,
+        [System.Xml.Serialization.XmlEnumAttribute("Order")] Order = 17,
+        [System.Xml.Serialization.XmlEnumAttribute("Period")] Period = 18,
+        [System.Xml.Serialization.XmlEnumAttribute("Present")] Present = 19,
+        [System.Xml.Serialization.XmlEnumAttribute("Query")] Query = 20,
+        [System.Xml.Serialization.XmlEnumAttribute("RegularInfo")] RegularInfo = 21,
+        [System.Xml.Serialization.XmlEnumAttribute("StaticTransaction")] StaticTransaction = 22,
+        [System.Xml.Serialization.XmlEnumAttribute("Transaction")] Transaction = 23,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Auto = Automatic,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Touch = TouchTerminal,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] TerminalClient = Terminal,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] ManualClient = Manual,
     }
 
     /// <remarks/>
@@ -470,6 +583,27 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Exit")]
         Exit,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Association")] Association = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Breakdown")] Breakdown = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("Breakup")] Breakup = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("CheckIn")] CheckIn = 8,
+        [System.Xml.Serialization.XmlEnumAttribute("CheckOut")] CheckOut = 9,
+        [System.Xml.Serialization.XmlEnumAttribute("IN")] IN = 10,
+        [System.Xml.Serialization.XmlEnumAttribute("IN_CORRECTION")] IN_CORRECTION = 11,
+        [System.Xml.Serialization.XmlEnumAttribute("Leave")] Leave = 12,
+        [System.Xml.Serialization.XmlEnumAttribute("Normal")] Normal = 13,
+        [System.Xml.Serialization.XmlEnumAttribute("Present")] Present = 14,
+        [System.Xml.Serialization.XmlEnumAttribute("Unspecified")] Unspecified = 15,
+        [System.Xml.Serialization.XmlEnumAttribute("WholeDayAbsence")] WholeDayAbsence = 16,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("TimeStart")] TimeStart = 17,
+        [System.Xml.Serialization.XmlEnumAttribute("WorkTimeDeduction")] WorkTimeDeduction = 18,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Clock_in = Entry,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Clock_out = Exit,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Assumed_Clock_in = AssumedEntry,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Assumed_Clock_out = AssumedExit,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] In = Entry,
     }
 
     /// <remarks/>
@@ -517,6 +651,13 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Move")]
         Move,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("AttestedDelegated")] AttestedDelegated = 10,
+        [System.Xml.Serialization.XmlEnumAttribute("DelegatedRights")] DelegatedRights = 11,
+        [System.Xml.Serialization.XmlEnumAttribute("IsPrimary")] IsPrimary = 12,
+        [System.Xml.Serialization.XmlEnumAttribute("PayrollDelegated")] PayrollDelegated = 13,
+        [System.Xml.Serialization.XmlEnumAttribute("Schedule")] Schedule = 14,
+        [System.Xml.Serialization.XmlEnumAttribute("SupplementalSchedule")] SupplementalSchedule = 15,
     }
 
 }

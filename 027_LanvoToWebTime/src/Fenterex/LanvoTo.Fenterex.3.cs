@@ -19,6 +19,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Attendence")]
         Attendence,
         
+        /// <remarks>Another name of Attendence (planned work), used by the on-call rule (104).</remarks>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        Work = Attendence,
+        
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Offsite")]
         Offsite,
@@ -111,6 +115,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("AccountingPeriodBorder")]
         AccountingPeriodBorder,
         
+        /// <remarks>Another name of AccountingPeriodBorder, used by the border rule (092).</remarks>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        Beraknad_arbetstid = AccountingPeriodBorder,
+        
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("ResultingAccountIntervals")]
         ResultingAccountIntervals,
@@ -130,6 +138,27 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("SickInitialPeriod")]
         SickInitialPeriod,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("AdditionalTime")] AdditionalTime = 30,
+        [System.Xml.Serialization.XmlEnumAttribute("AfterWorkpassAccounting")] AfterWorkpassAccounting = 31,
+        [System.Xml.Serialization.XmlEnumAttribute("AllMeeting")] AllMeeting = 32,
+        [System.Xml.Serialization.XmlEnumAttribute("DefaultEmployment")] DefaultEmployment = 33,
+        [System.Xml.Serialization.XmlEnumAttribute("FreeDay")] FreeDay = 34,
+        [System.Xml.Serialization.XmlEnumAttribute("ON_CALL")] ON_CALL = 35,
+        [System.Xml.Serialization.XmlEnumAttribute("OnCallSchedule")] OnCallSchedule = 36,
+        [System.Xml.Serialization.XmlEnumAttribute("PRESENCETIME")] PRESENCETIME = 37,
+        [System.Xml.Serialization.XmlEnumAttribute("STANDARDPRESENCE")] STANDARDPRESENCE = 38,
+        [System.Xml.Serialization.XmlEnumAttribute("STAY")] STAY = 39,
+        [System.Xml.Serialization.XmlEnumAttribute("Standard")] Standard = 40,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] UNKNOWN = Unknown,
+        [System.Xml.Serialization.XmlEnumAttribute("WorkingTime")] WorkingTime = 41,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("NormalMorning")] NormalMorning = 42,
+        [System.Xml.Serialization.XmlEnumAttribute("NormalNight")] NormalNight = 43,
+        [System.Xml.Serialization.XmlEnumAttribute("OB40")] OB40 = 44,
+        [System.Xml.Serialization.XmlEnumAttribute("OntOvertime")] OntOvertime = 45,
+        [System.Xml.Serialization.XmlEnumAttribute("PostedSchedule")] PostedSchedule = 46,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Absent = Absence,
     }
     
     /// <remarks/>
@@ -149,6 +178,10 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Involuntary")]
         Involuntary,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Holiday")] Holiday = 3,
+        [System.Xml.Serialization.XmlEnumAttribute("Scheduled")] Scheduled = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Sick")] Sick = 5,
     }
     
     /// <remarks/>
@@ -216,6 +249,65 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("OnCall")]
         OnCall,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("AbsenceTime")] AbsenceTime = 15,
+        [System.Xml.Serialization.XmlEnumAttribute("Activity")] Activity = 16,
+        [System.Xml.Serialization.XmlEnumAttribute("ActivityOrProject")] ActivityOrProject = 17,
+        [System.Xml.Serialization.XmlEnumAttribute("AttendDays")] AttendDays = 18,
+        [System.Xml.Serialization.XmlEnumAttribute("Attendance")] Attendance = 19,
+        [System.Xml.Serialization.XmlEnumAttribute("BalanceForwardFlexitime")] BalanceForwardFlexitime = 20,
+        [System.Xml.Serialization.XmlEnumAttribute("BalanceForwardPresence")] BalanceForwardPresence = 21,
+        [System.Xml.Serialization.XmlEnumAttribute("EmploymentTimeType")] EmploymentTimeType = 22,
+        [System.Xml.Serialization.XmlEnumAttribute("Extra")] Extra = 23,
+        [System.Xml.Serialization.XmlEnumAttribute("ExtraDuty")] ExtraDuty = 24,
+        [System.Xml.Serialization.XmlEnumAttribute("ExtraWork")] ExtraWork = 25,
+        [System.Xml.Serialization.XmlEnumAttribute("Flex")] Flex = 26,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] FlexTime = Flextime,
+        [System.Xml.Serialization.XmlEnumAttribute("FlexTimeAccount")] FlexTimeAccount = 27,
+        [System.Xml.Serialization.XmlEnumAttribute("FlexitimeAccount")] FlexitimeAccount = 28,
+        [System.Xml.Serialization.XmlEnumAttribute("Minus")] Minus = 29,
+        [System.Xml.Serialization.XmlEnumAttribute("NONE")] NONE = 30,
+        [System.Xml.Serialization.XmlEnumAttribute("None")] None = 31,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] OffSite = Offsite,
+        [System.Xml.Serialization.XmlEnumAttribute("OffsiteTime")] OffsiteTime = 32,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] OverTime = Overtime,
+        [System.Xml.Serialization.XmlEnumAttribute("Plan")] Plan = 33,
+        [System.Xml.Serialization.XmlEnumAttribute("Planned")] Planned = 34,
+        [System.Xml.Serialization.XmlEnumAttribute("PlannedTime")] PlannedTime = 35,
+        [System.Xml.Serialization.XmlEnumAttribute("Plus")] Plus = 36,
+        [System.Xml.Serialization.XmlEnumAttribute("PresenceBalance")] PresenceBalance = 37,
+        [System.Xml.Serialization.XmlEnumAttribute("ScheduleTime")] ScheduleTime = 38,
+        [System.Xml.Serialization.XmlEnumAttribute("Supplements")] Supplements = 39,
+        [System.Xml.Serialization.XmlEnumAttribute("Time")] Time = 40,
+        [System.Xml.Serialization.XmlEnumAttribute("TimeBankTimeAccount")] TimeBankTimeAccount = 41,
+        [System.Xml.Serialization.XmlEnumAttribute("Training")] Training = 42,
+        [System.Xml.Serialization.XmlEnumAttribute("UnSickBalance")] UnSickBalance = 43,
+        [System.Xml.Serialization.XmlEnumAttribute("Undefined")] Undefined = 44,
+        [System.Xml.Serialization.XmlEnumAttribute("WeekOvertime")] WeekOvertime = 45,
+        [System.Xml.Serialization.XmlEnumAttribute("WorkAccount599")] WorkAccount599 = 46,
+        [System.Xml.Serialization.XmlEnumAttribute("WorkTime")] WorkTime = 47,
+        [System.Xml.Serialization.XmlEnumAttribute("Workday")] Workday = 48,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("AccumulatedMonthlyBalance")] AccumulatedMonthlyBalance = 49,
+        [System.Xml.Serialization.XmlEnumAttribute("Balance")] Balance = 50,
+        [System.Xml.Serialization.XmlEnumAttribute("BalanceCarry")] BalanceCarry = 51,
+        [System.Xml.Serialization.XmlEnumAttribute("Balancesaldo")] Balancesaldo = 52,
+        [System.Xml.Serialization.XmlEnumAttribute("Compensation")] Compensation = 53,
+        [System.Xml.Serialization.XmlEnumAttribute("Consistent")] Consistent = 54,
+        [System.Xml.Serialization.XmlEnumAttribute("Contractual")] Contractual = 55,
+        [System.Xml.Serialization.XmlEnumAttribute("DayNotPaid")] DayNotPaid = 56,
+        [System.Xml.Serialization.XmlEnumAttribute("DayPaid")] DayPaid = 57,
+        [System.Xml.Serialization.XmlEnumAttribute("Free")] Free = 58,
+        [System.Xml.Serialization.XmlEnumAttribute("OverIndebtedness")] OverIndebtedness = 59,
+        [System.Xml.Serialization.XmlEnumAttribute("ProjectInMatrix")] ProjectInMatrix = 60,
+        [System.Xml.Serialization.XmlEnumAttribute("ProjectUnit")] ProjectUnit = 61,
+        [System.Xml.Serialization.XmlEnumAttribute("RealTime")] RealTime = 62,
+        [System.Xml.Serialization.XmlEnumAttribute("Saldo")] Saldo = 63,
+        [System.Xml.Serialization.XmlEnumAttribute("ThreeMonthAverage")] ThreeMonthAverage = 64,
+        [System.Xml.Serialization.XmlEnumAttribute("ToTimeAccount")] ToTimeAccount = 65,
+        [System.Xml.Serialization.XmlEnumAttribute("TotalCalculated")] TotalCalculated = 66,
+        [System.Xml.Serialization.XmlEnumAttribute("Utilization")] Utilization = 67,
+        [System.Xml.Serialization.XmlEnumAttribute("Vacation")] Vacation = 68,
     }
     
     /// <remarks/>
@@ -258,6 +350,13 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Days")]
         Days,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Day")] Day = 2,
+        [System.Xml.Serialization.XmlEnumAttribute("Hour")] Hour = 3,
+        [System.Xml.Serialization.XmlEnumAttribute("Hours")] Hours = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Interval")] Interval = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Minute")] Minute = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("Minutes")] Minutes = 7,
     }
     
     /// <remarks/>
@@ -297,6 +396,20 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("AttestNotNeeded")]
         AttestNotNeeded,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Absence")] Absence = 8,
+        [System.Xml.Serialization.XmlEnumAttribute("Absent")] Absent = 9,
+        [System.Xml.Serialization.XmlEnumAttribute("Existing")] Existing = 10,
+        [System.Xml.Serialization.XmlEnumAttribute("Locked")] Locked = 11,
+        [System.Xml.Serialization.XmlEnumAttribute("Updated")] Updated = 12,
+        [System.Xml.Serialization.XmlEnumAttribute("UpdatedWithJournalNotAllowed")] UpdatedWithJournalNotAllowed = 13,
+        [System.Xml.Serialization.XmlEnumAttribute("UpdatingRequired")] UpdatingRequired = 14,
+        [System.Xml.Serialization.XmlEnumAttribute("UpdatingRequiredAndJournalNotAllowed")] UpdatingRequiredAndJournalNotAllowed = 15,
+        [System.Xml.Serialization.XmlEnumAttribute("UpdatingStopped")] UpdatingStopped = 16,
+        [System.Xml.Serialization.XmlEnumAttribute("UpdatingStoppedAndJournalNotAllowed")] UpdatingStoppedAndJournalNotAllowed = 17,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Alert = Violation,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Invalid = NotProcessable,
     }
     
     /// <remarks/>
@@ -316,6 +429,14 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("High")]
         High,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("CommonViolation")] CommonViolation = 3,
+        [System.Xml.Serialization.XmlEnumAttribute("IndividualViolation")] IndividualViolation = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("NoViolation")] NoViolation = 5,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Regular = Low,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Warning = Medium,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Error = High,
     }
     
     /// <remarks/>
@@ -335,5 +456,10 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("DoctorsNoteRequired")]
         DoctorsNoteRequired,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("DoctorsNoteViolation")] DoctorsNoteViolation = 3,
+        [System.Xml.Serialization.XmlEnumAttribute("OvertimeError")] OvertimeError = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("RestTimeError")] RestTimeError = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Violation")] Violation = 6,
     }
 }

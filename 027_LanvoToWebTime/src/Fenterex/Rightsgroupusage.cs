@@ -26,5 +26,10 @@ namespace LanvoTo.WebTime.Bocif
         /// </summary>
         [global::System.Xml.Serialization.XmlEnumAttribute("Restriction")]
         Restriction,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("ComponentRule")] ComponentRule = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("Default")] Default = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("WebConnectRule")] WebConnectRule = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("WebMergeRule")] WebMergeRule = 7,
     }
 }

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Data;
 
-namespace LanvoTo.CynoTia.ViewModels
+namespace LanvoTo.WebTime.ViewModels
 {
     /// <summary>
     /// Returns true for a negative TimeSpan. Any other value, including null, leaves the binding

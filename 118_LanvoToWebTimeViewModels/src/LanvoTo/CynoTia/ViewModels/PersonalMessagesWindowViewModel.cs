@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using M3.Presentation.ViewModel;
-using LanvoTo.CynoTia.Bocif;
+using LanvoTo.WebTime.Bocif;
 using System.Collections.ObjectModel;
-using LanvoTo.CynoTia.DataModels;
+using LanvoTo.WebTime.DataModels;
 using System.Windows.Input;
 using M3.Presentation;
 
-namespace LanvoTo.CynoTia.ViewModels
+namespace LanvoTo.WebTime.ViewModels
 {
     /// <summary>
     /// View model for the personal messages window. Messages are grouped into one conversation per
@@ -163,7 +163,7 @@ namespace LanvoTo.CynoTia.ViewModels
         /// Delete notifications only prune the open conversation in place, without a reload. Any
         /// other notification type reloads every message from the server.
         /// </summary>
-        void Notifications_ResourceChanged(object sender, CynoTia.Bocif.Client.ResourceChangedEventArgs e)
+        void Notifications_ResourceChanged(object sender, WebTime.Bocif.Client.ResourceChangedEventArgs e)
         {
             if (e.Type == "Delete")
             {

@@ -6,7 +6,7 @@ using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Windows.Data;
 
-namespace LanvoTo.CynoTia.ViewModels
+namespace LanvoTo.WebTime.ViewModels
 {
     public partial class RssReader : UserControl
     {

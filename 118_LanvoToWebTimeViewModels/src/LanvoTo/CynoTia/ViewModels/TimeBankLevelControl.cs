@@ -1,10 +1,10 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using LanvoTo.CynoTia.DataModels; 
+using LanvoTo.WebTime.DataModels; 
 using System.ComponentModel;
 
-namespace LanvoTo.CynoTia.ViewModels
+namespace LanvoTo.WebTime.ViewModels
 {
     public class TimeBankLevelControl : Control
     {

@@ -174,7 +174,7 @@ namespace LanvoTo.WebTime.DataModels
 
 		public override ISearchService GetSearchService()
 		{
-			return GetObject<ISearchService>("LanvoTo.zalnebex.se/Bocif/IReportService");
+			return GetObject<ISearchService>("LanvoTo.zalnebex.se/Bocif/ISearchService");
 		}
 
 		public override INamedPeriodService GetNamedPeriodService()

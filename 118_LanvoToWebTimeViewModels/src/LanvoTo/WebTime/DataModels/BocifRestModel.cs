@@ -209,6 +209,11 @@ namespace LanvoTo.WebTime.DataModels
             return new EmploymentClient(httpClient);
         }
 
+        public override IWorkdayIntervalAdministrationService GetWorkdayIntervalAdministrationService()
+        {
+            return new WorkdayIntervalAdministrationClient(httpClient);
+        }
+
         public override IAlertService GetAlertService()
         {
             return new AlertClient(httpClient);

@@ -1,0 +1,180 @@
+using System;
+using System.ComponentModel;
+using System.Threading;
+using System.Windows.Input;
+using System.Windows.Threading;
+
+namespace M3.Presentation.ViewModel
+{
+    /// <summary>
+    /// Base of the clients' view models: property change notification, a parent model, and
+    /// background work whose results come back on the dispatcher. A model that inherits its
+    /// parent's worker shares the parent's busy state and error.
+    /// </summary>
+    public class ViewModel : INotifyPropertyChanged
+    {
+        private static Dispatcher dispatcher;
+        private readonly Worker worker;
+
+        public ViewModel()
+            : this(null)
+        {
+        }
+
+        public ViewModel(ViewModel parent)
+            : this(parent, false)
+        {
+        }
+
+        public ViewModel(ViewModel parent, bool inheritWorker)
+        {
+            ParentModel = parent;
+            worker = inheritWorker && parent != null ? parent.worker : new Worker(this);
+            ClearExceptionCommand = new DelegateCommand(() => worker.SetException(null));
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// The dispatcher results of background work are sent to; without one they run on the worker thread.
+        /// </summary>
+        public static void SetDispatcher(Dispatcher value)
+        {
+            dispatcher = value;
+        }
+
+        public ViewModel ParentModel { get; private set; }
+
+        public bool IsBusy
+        {
+            get { return worker.Count > 0; }
+        }
+
+        /// <summary>
+        /// The last failure of background work that had no handler of its own.
+        /// </summary>
+        public Exception Exception
+        {
+            get { return worker.Exception; }
+        }
+
+        public bool HasException
+        {
+            get { return worker.Exception != null; }
+        }
+
+        public ICommand ClearExceptionCommand { get; private set; }
+
+        protected void RaisePropertyChangedEvent(params string[] propertyNames)
+        {
+            var handler = PropertyChanged;
+            if (handler == null)
+                return;
+            foreach (var name in propertyNames)
+                handler(this, new PropertyChangedEventArgs(name));
+        }
+
+        protected void DoAsyncWork(Action work)
+        {
+            DoAsyncWork(work, null);
+        }
+
+        protected void DoAsyncWork(Action work, Action completed)
+        {
+            DoAsyncWork<object>(() => { work(); return null; }, completed == null ? (Action<object>)null : o => completed(), null, null);
+        }
+
+        protected void DoAsyncWork<T>(Func<T> work, Action<T> completed)
+        {
+            DoAsyncWork(work, completed, null, null);
+        }
+
+        /// <summary>
+        /// Runs work on the thread pool, then completed with its result (or failed with its
+        /// exception, or else the exception is kept on the model), then finished, on the dispatcher.
+        /// </summary>
+        protected void DoAsyncWork<T>(Func<T> work, Action<T> completed, Action finished, Action<Exception> failed)
+        {
+            worker.Begin();
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                T result = default(T);
+                Exception error = null;
+                try
+                {
+                    result = work();
+                }
+                catch (Exception e)
+                {
+                    error = e;
+                }
+                Invoke(() =>
+                {
+                    try
+                    {
+                        if (error == null)
+                        {
+                            if (completed != null)
+                                completed(result);
+                        }
+                        else if (failed != null)
+                            failed(error);
+                        else
+                            worker.SetException(error);
+                        if (finished != null)
+                            finished();
+                    }
+                    finally
+                    {
+                        worker.End();
+                    }
+                });
+            });
+        }
+
+        private static void Invoke(Action action)
+        {
+            var d = dispatcher;
+            if (d != null)
+                d.BeginInvoke(action);
+            else
+                action();
+        }
+
+        private sealed class Worker
+        {
+            private readonly ViewModel owner;
+            private int count;
+
+            public Worker(ViewModel owner)
+            {
+                this.owner = owner;
+            }
+
+            public int Count
+            {
+                get { return count; }
+            }
+
+            public Exception Exception { get; private set; }
+
+            public void Begin()
+            {
+                Interlocked.Increment(ref count);
+                owner.RaisePropertyChangedEvent("IsBusy");
+            }
+
+            public void End()
+            {
+                Interlocked.Decrement(ref count);
+                owner.RaisePropertyChangedEvent("IsBusy");
+            }
+
+            public void SetException(Exception value)
+            {
+                Exception = value;
+                owner.RaisePropertyChangedEvent("Exception", "HasException");
+            }
+        }
+    }
+}
