@@ -2,6 +2,7 @@ using System;
 using System.Deployment.Application;
 using System.IO;
 using System.Reflection;
+using System.Runtime.InteropServices.ComTypes;
 
 using LanvoTo.WebTime.ViewModels;
 

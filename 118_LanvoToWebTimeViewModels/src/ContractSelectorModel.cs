@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using LanvoTo.WebTime.DataModels;
 using LanvoTo.WebTime.Bocif.Client;
 using System.Linq;
+using PRITANEX.Collections;
 using LanvoTo.WebTime.Bocif;
 using System.Windows.Data;
 using System;

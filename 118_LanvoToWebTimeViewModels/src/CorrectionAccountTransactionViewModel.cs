@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PRITANEX.Collections;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
 using M3.Presentation.ViewModel;

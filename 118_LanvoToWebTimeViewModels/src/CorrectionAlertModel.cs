@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using LanvoTo.WebTime.Bocif;
 using System.Linq;
+using PRITANEX.Collections;
 
 namespace LanvoTo.WebTime.ViewModels
 {

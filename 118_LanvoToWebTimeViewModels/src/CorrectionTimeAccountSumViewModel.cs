@@ -26,7 +26,7 @@ namespace LanvoTo.WebTime.ViewModels
                 // from the last one in list order.
                 lastTransaction = timeTransactions.OrderByDescending( t => t.TransactionTime ).First();
 
-                amount = timeTransactions.Sum( t => t.Amount );
+                amount = timeTransactions.Select( t => t.Amount ).Sum();
             }
         }
 

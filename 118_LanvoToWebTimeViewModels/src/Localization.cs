@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
+using PRITANEX.Collections;
 using System.Windows;
 using System.IO;
 using LanvoTo.WebTime.Bocif;

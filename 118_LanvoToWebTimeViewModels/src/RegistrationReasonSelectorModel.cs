@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using PRITANEX.Collections;
 using System.Threading;
 using System.Windows.Data;
 using M3.Presentation.ViewModel;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using PRITANEX.Collections;
 using System.Windows.Data;
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.Bocif;

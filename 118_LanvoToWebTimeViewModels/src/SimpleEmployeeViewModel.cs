@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PRITANEX.Collections;
 
 using System.Windows.Input;
 using LanvoTo.WebTime.Bocif;

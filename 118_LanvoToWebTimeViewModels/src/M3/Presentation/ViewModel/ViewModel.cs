@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq.Expressions;
 using System.Threading;
 using System.Windows.Input;
 using System.Windows.Threading;
@@ -72,6 +73,17 @@ namespace M3.Presentation.ViewModel
                 return;
             foreach (var name in propertyNames)
                 handler(this, new PropertyChangedEventArgs(name));
+        }
+
+        /// <summary>
+        /// Raises the change of the property the expression reads, e.g. () => this.Name.
+        /// </summary>
+        protected void RaisePropertyChangedEvent<T>(Expression<Func<T>> property)
+        {
+            var body = property.Body;
+            if (body is UnaryExpression)
+                body = ((UnaryExpression)body).Operand;
+            RaisePropertyChangedEvent(((MemberExpression)body).Member.Name);
         }
 
         protected void DoAsyncWork(Action work)
