@@ -26,4 +26,11 @@ namespace LanvoTo.WebTime.ViewModels.Project
     }
 
     public delegate void ScrollDeltaEventHandler(object sender, ScrollDeltaEventArgs e);
+
+    /// <summary>
+    /// The arguments of a ScrollDeltaEventHandler.
+    /// </summary>
+    public class ScrollDeltaEventArgs : EventArgs
+    {
+    }
 }

@@ -25,7 +25,7 @@ namespace LanvoTo.WebTime.ViewModels.Project
         Percent = 2
     }
 
-    public enum ActivitySliceType { Scheduled, Unscheduled }
+    public enum ActivitySliceType { Scheduled, Unscheduled, Resource }
     /// <summary>
     /// Whether an end value is treated as excluded from or included in the range.
     /// </summary>

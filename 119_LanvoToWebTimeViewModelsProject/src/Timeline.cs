@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Data;
-using PRITANEX.Collections.ObjectModel;
 using System.Windows.Controls;
 
 namespace LanvoTo.WebTime.ViewModels.Project

@@ -49,6 +49,11 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Units")]
         Units = 3,
+        // Names the project view models (119) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] HourLimit = Hours,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PercentLimit = Percent,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] UnitLimit = Units,
+        [System.Xml.Serialization.XmlEnumAttribute("MarkedComplete")] MarkedComplete = 4,
     }
 
     /// <remarks/>
@@ -87,6 +92,8 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Automatic")]
         Automatic = 2,
+        // Names the project view models (119) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] ManualStart = Manual,
     }
 
     /// <remarks/>
@@ -138,6 +145,11 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Final")] Final = 5,
         [System.Xml.Serialization.XmlEnumAttribute("GroupLevel")] GroupLevel = 6,
         [System.Xml.Serialization.XmlEnumAttribute("LeafLevel")] LeafLevel = 7,
+        // Names the project view models (119) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Parent = Grouping,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Summary = Grouping,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Normal = Activity,
+        [System.Xml.Serialization.XmlEnumAttribute("Ghost")] Ghost = 8,
     }
 
     /// <remarks/>
