@@ -336,9 +336,8 @@ namespace LanvoTo.WebTime.ViewModels
             // so the end lands on the next midnight.
             if(Start == End)
                 End = End.Add(TimeSpan.FromDays(1));
-            // Date keeps the full start value, time of day included, and ToTimePeriod adds Start
-            // to it again.
-            Date = period.Start;
+            // Date keeps only the day, since ToTimePeriod adds Start to it.
+            Date = period.Start.Date;
             PeriodType = PeriodType.DateTimePeriod;
         }
 
