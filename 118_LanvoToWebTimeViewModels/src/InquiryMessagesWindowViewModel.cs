@@ -167,7 +167,7 @@ namespace LanvoTo.WebTime.ViewModels
 
                                        Start = NewInquiryMessageViewModel.StartDate.Add(NewInquiryMessageViewModel.StartTime),
                                        End = NewInquiryMessageViewModel.EndDate.Add(NewInquiryMessageViewModel.EndTime),
-                                       StandardType = ScheduleStandardIntervalType.Absent,
+                                       StandardType = ScheduleStandardIntervalType.Absence,
                                        Type = new ScheduleIntervalType() { Id = NewInquiryMessageViewModel.AbsenceType.Id },
                                        IsInvoluntarySubstitution = false,
                                        IsInvoluntarySubstitutionSpecified = true,

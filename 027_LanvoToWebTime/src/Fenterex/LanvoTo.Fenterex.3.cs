@@ -15,10 +15,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Attendence")]
         Attendence,
         
-        /// <remarks>Another name of Attendence (planned work), used by the on-call rule (104).</remarks>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        Work = Attendence,
-        
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Offsite")]
         Offsite,
@@ -111,10 +107,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("AccountingPeriodBorder")]
         AccountingPeriodBorder,
         
-        /// <remarks>Another name of AccountingPeriodBorder, used by the border rule (092).</remarks>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        Beraknad_arbetstid = AccountingPeriodBorder,
-        
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("ResultingAccountIntervals")]
         ResultingAccountIntervals,
@@ -154,7 +146,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("OB40")] OB40 = 44,
         [System.Xml.Serialization.XmlEnumAttribute("OntOvertime")] OntOvertime = 45,
         [System.Xml.Serialization.XmlEnumAttribute("PostedSchedule")] PostedSchedule = 46,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Absent = Absence,
     }
     
     /// <remarks/>
