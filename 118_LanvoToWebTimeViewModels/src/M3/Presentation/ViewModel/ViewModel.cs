@@ -37,7 +37,7 @@ namespace M3.Presentation.ViewModel
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// The dispatcher results of background work are sent to; without one they run on the worker thread.
+        /// The dispatcher results of background work are sent to.
         /// </summary>
         public static void SetDispatcher(Dispatcher value)
         {
@@ -107,6 +107,7 @@ namespace M3.Presentation.ViewModel
         /// </summary>
         protected void DoAsyncWork<T>(Func<T> work, Action<T> completed, Action finished, Action<Exception> failed)
         {
+            var context = SynchronizationContext.Current;
             worker.Begin();
             ThreadPool.QueueUserWorkItem(state =>
             {
@@ -120,7 +121,7 @@ namespace M3.Presentation.ViewModel
                 {
                     error = e;
                 }
-                Invoke(() =>
+                Invoke(context, () =>
                 {
                     try
                     {
@@ -144,11 +145,17 @@ namespace M3.Presentation.ViewModel
             });
         }
 
-        private static void Invoke(Action action)
+        /// <summary>
+        /// On the dispatcher set by SetDispatcher, else in the context the work was started from
+        /// (the UI thread's), else on the worker thread.
+        /// </summary>
+        private static void Invoke(SynchronizationContext context, Action action)
         {
             var d = dispatcher;
             if (d != null)
                 d.BeginInvoke(action);
+            else if (context != null)
+                context.Post(state => action(), null);
             else
                 action();
         }
