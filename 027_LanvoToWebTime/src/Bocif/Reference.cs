@@ -24,8 +24,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Time")] Time = 4,
         [System.Xml.Serialization.XmlEnumAttribute("Unit")] Unit = 5,
         // Names the client view models (118) use.
-        [System.Xml.Serialization.XmlEnumAttribute("PRG")] PRG = 6,
-        [System.Xml.Serialization.XmlEnumAttribute("VAC")] VAC = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("PRG")] PRG = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("VAC")] VAC = 101,
     }
 
     /// <remarks/>
@@ -53,7 +53,7 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlIgnoreAttribute()] HourLimit = Hours,
         [System.Xml.Serialization.XmlIgnoreAttribute()] PercentLimit = Percent,
         [System.Xml.Serialization.XmlIgnoreAttribute()] UnitLimit = Units,
-        [System.Xml.Serialization.XmlEnumAttribute("MarkedComplete")] MarkedComplete = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("MarkedComplete")] MarkedComplete = 100,
     }
 
     /// <remarks/>
@@ -149,7 +149,7 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlIgnoreAttribute()] Parent = Grouping,
         [System.Xml.Serialization.XmlIgnoreAttribute()] Summary = Grouping,
         [System.Xml.Serialization.XmlIgnoreAttribute()] Normal = Activity,
-        [System.Xml.Serialization.XmlEnumAttribute("Ghost")] Ghost = 8,
+        [System.Xml.Serialization.XmlEnumAttribute("Ghost")] Ghost = 100,
     }
 
     /// <remarks/>
@@ -302,13 +302,13 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Year")]
         Year = 3,
         // Names the client view models (118) use.
-        [System.Xml.Serialization.XmlEnumAttribute("CurrentMonth")] CurrentMonth = 4,
-        [System.Xml.Serialization.XmlEnumAttribute("CurrentYear")] CurrentYear = 5,
-        [System.Xml.Serialization.XmlEnumAttribute("DayOfYear")] DayOfYear = 6,
-        [System.Xml.Serialization.XmlEnumAttribute("MONTHLY")] MONTHLY = 7,
-        [System.Xml.Serialization.XmlEnumAttribute("NAMED")] NAMED = 8,
-        [System.Xml.Serialization.XmlEnumAttribute("NUMBERED")] NUMBERED = 9,
-        [System.Xml.Serialization.XmlEnumAttribute("TERM")] TERM = 10,
+        [System.Xml.Serialization.XmlEnumAttribute("CurrentMonth")] CurrentMonth = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("CurrentYear")] CurrentYear = 101,
+        [System.Xml.Serialization.XmlEnumAttribute("DayOfYear")] DayOfYear = 102,
+        [System.Xml.Serialization.XmlEnumAttribute("MONTHLY")] MONTHLY = 103,
+        [System.Xml.Serialization.XmlEnumAttribute("NAMED")] NAMED = 104,
+        [System.Xml.Serialization.XmlEnumAttribute("NUMBERED")] NUMBERED = 105,
+        [System.Xml.Serialization.XmlEnumAttribute("TERM")] TERM = 106,
     }
 
     /// <remarks/>
@@ -368,7 +368,7 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("BCHR")] BCHR = 5,
         [System.Xml.Serialization.XmlEnumAttribute("Current")] Current = 6,
         // Names the client view models (118) use.
-        [System.Xml.Serialization.XmlEnumAttribute("UserAlias")] UserAlias = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("UserAlias")] UserAlias = 100,
         [System.Xml.Serialization.XmlIgnoreAttribute()] CurrentUser = CurrentEmployee,
         [System.Xml.Serialization.XmlIgnoreAttribute()] PersonnelNumber = EmployeeNumber,
     }
