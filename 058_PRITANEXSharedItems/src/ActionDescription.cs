@@ -61,6 +61,11 @@ namespace PRITANEX.Shared.Items
             // "Ta bort" under other names
             UpdateDatabaseDeferred = Delete,
             TOPLEVELACTION = Delete,
+            // Names the rule editors 097-109 use, by their action labels ("Spara", "Ny ...", "Ta bort").
+            ActionsPersist = Save, Component = Save, Verify = Save, Edit = Save, Normal = Save,
+            SaveAndHistory = Save, SaveCancel = Save,
+            Actions = New, Build = New,
+            ActionsDestructive = Delete, Destroy = Delete,
             // The rule editors 095-115 ("Spara")
             create_update = Save, UserUpdate = Save, UpdateOrInsert = Save, SaveGroup = Save, Super = Save, ActionEdit = Save,
             // The rule editors 095-115 ("Ny ...", "Nytt ...")
