@@ -4,7 +4,6 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using LanvoTo.Bocif;
-using LanvoTo.Common;
 using LanvoTo.Entities;
 using PRITANEX.Collections;
 using PRITANEX.Localization;
@@ -20,7 +19,7 @@ namespace LanvoTo.WebTime.Bocif
         {
             // Prepare
 
-            Func<AccountPeriod.Operands, Operator> predicate = o => null;
+            Func<LanvoTo.Entities.AccountPeriod.Operands, Operator> predicate = o => null;
 
             // Get accounts that have account posts valid during the view period. These accounts are displayed with a
             // zero balance if their balance is zero.
@@ -82,14 +81,14 @@ namespace LanvoTo.WebTime.Bocif
         /// before the date, plus that period's latest ledger entry at or before the date. A null
         /// date means no upper bound.
         /// </summary>
-        private static IEnumerable<AccountBalanceRow> GetBalanceAt(Func<AccountPeriod.Operands, Operator> predicate, DateTime? date)
+        private static IEnumerable<AccountBalanceRow> GetBalanceAt(Func<LanvoTo.Entities.AccountPeriod.Operands, Operator> predicate, DateTime? date)
         {
-            AccountPeriod.Operands ap = AccountPeriod.Op;
+            LanvoTo.Entities.AccountPeriod.Operands ap = LanvoTo.Entities.AccountPeriod.Op;
 
             // If an account period is valid both before and after a given transaction time then we should not include 
             // the time period
 
-            AccountPeriod.Operands before = new AccountPeriod.Operands((PropertyOperand)null, ap, true).WithFilter(f => f.AccountId == ap.AccountId &
+            LanvoTo.Entities.AccountPeriod.Operands before = new LanvoTo.Entities.AccountPeriod.Operands((PropertyOperand)null, ap, true).WithFilter(f => f.AccountId == ap.AccountId &
                 f.ResourceMembershipId == ap.ResourceMembershipId & ap.From < f.From);
 
             // The last ledger entry shall be within the transaction time of the view filter
@@ -120,7 +119,7 @@ namespace LanvoTo.WebTime.Bocif
         {
             public IEnumerable<AccountBalanceRow> BalanceQuery { get; set; }
             public IEnumerable<AccountBalanceRow> BalanceForwardQuery { get; set; }
-            public EntityHandler<Account, Account, NameIdResourceFilter>.EntityQuery AccountQuery { get; set; }
+            public EntityHandler<LanvoTo.Entities.Account, Account, NameIdResourceFilter>.EntityQuery AccountQuery { get; set; }
 
             protected override IEnumerable<KeyValuePair<AccountBalanceEntity, AccountBalance>> GetResultsInternal()
             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using PRITANEX.Collections;
-using M3.Orm;
 using PRITANEX.Shared.Converters;
 using PRITANEX.Shared.DateSet;
 using PRITANEX.Shared.Orm;
@@ -11,17 +10,16 @@ using PRITANEX.Logger;
 
 using LanvoTo.Contracts;
 using LanvoTo.Entities;
-using LanvoTo.Component.Config;
 using LanvoTo.Payroll;
-using LanvoTo.Rule.MealFlat;
 using LanvoTo.Rule.Helpers;
-using LanvoTo.Rule.Overtime;
 using LanvoTo.Rule.OnCall;
 using LanvoTo.Rule.Absence;
 using LanvoTo.Rule.Absence.Sick;
 using LanvoTo.Rule.WorkTimeReduction;
-using LanvoTo.Rule.SelfDeclarationSickLeave;
 using LanvoTo.Component.Reports;
+
+using WorkpassStatus = LanvoTo.Entities.WorkpassStatus;
+using RegistrationDirection = LanvoTo.Entities.RegistrationDirection;
 
 namespace LanvoTo.WebTime.Bocif
 {
@@ -100,7 +98,7 @@ namespace LanvoTo.WebTime.Bocif
       if (serializedPeriod != null)
         expiredAt = serializedPeriod.ExpiresAt;
 
-      var employmentPeriodStart = QueryContext.Entities.LoadSingleOrDefault<DateTime?>(Employment.Op.From.Min(), Employment.Op.Oid_EmploymentId == _employmentId, d => (DateTime?)new NullableDateTimeConverter().ConvertFromEntity(d[0]));
+      var employmentPeriodStart = QueryContext.Entities.LoadSingleOrDefault<DateTime?>(LanvoTo.Entities.Employment.Op.From.Min(), LanvoTo.Entities.Employment.Op.Oid_EmploymentId == _employmentId, d => (DateTime?)new NullableDateTimeConverter().ConvertFromEntity(d[0]));
 
       if (serializedPeriod == null && period == null)
         return null;

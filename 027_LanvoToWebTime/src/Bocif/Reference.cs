@@ -150,6 +150,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlIgnoreAttribute()] Summary = Grouping,
         [System.Xml.Serialization.XmlIgnoreAttribute()] Normal = Activity,
         [System.Xml.Serialization.XmlEnumAttribute("Ghost")] Ghost = 100,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Default")] Default = 8,
     }
 
     /// <remarks/>
@@ -209,6 +211,10 @@ namespace LanvoTo.WebTime.Bocif {
         Unknown = 2,
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("Work")] Work = 3,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("AttestViolation")] AttestViolation = 4,
+        [System.Xml.Serialization.XmlEnumAttribute("SelfAttestViolation")] SelfAttestViolation = 5,
+        [System.Xml.Serialization.XmlEnumAttribute("Violation")] Violation = 6,
     }
 
     /// <remarks/>

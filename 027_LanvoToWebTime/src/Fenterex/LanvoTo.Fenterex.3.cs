@@ -146,6 +146,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("OB40")] OB40 = 102,
         [System.Xml.Serialization.XmlEnumAttribute("OntOvertime")] OntOvertime = 103,
         [System.Xml.Serialization.XmlEnumAttribute("PostedSchedule")] PostedSchedule = 104,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("WeeklySchedule")] WeeklySchedule = 42,
     }
     
     /// <remarks/>
@@ -295,6 +297,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("TotalCalculated")] TotalCalculated = 117,
         [System.Xml.Serialization.XmlEnumAttribute("Utilization")] Utilization = 118,
         [System.Xml.Serialization.XmlEnumAttribute("Vacation")] Vacation = 119,
+        
+        /// <remarks>039: accounts the calculation fills ("Beräkning").</remarks>
+        [System.Xml.Serialization.XmlEnumAttribute("Calculated")]
+        Calculated,
     }
     
     /// <remarks/>
@@ -344,6 +350,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Interval")] Interval = 5,
         [System.Xml.Serialization.XmlEnumAttribute("Minute")] Minute = 6,
         [System.Xml.Serialization.XmlEnumAttribute("Minutes")] Minutes = 7,
+        
+        /// <remarks>039: a new time account starts with no resolution chosen.</remarks>
+        [System.Xml.Serialization.XmlEnumAttribute("None")]
+        None,
     }
     
     /// <remarks/>

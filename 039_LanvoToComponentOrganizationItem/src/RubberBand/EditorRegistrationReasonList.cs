@@ -10,7 +10,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
     public class EditorRegistrationReasonList
     {
         /// <summary>
-        /// Flattens every reason group whose Function is Reasons into one sequence of reason codes.
+        /// Flattens every reason group whose Function is Registration into one sequence of reason codes.
         /// Groups with any other Function are skipped entirely. Within each group, reasons come out
         /// in array order, group by group. Execution is deferred through yield, so the cast and the
         /// filtering run only when the sequence is enumerated, not when Iterator is called.
@@ -23,7 +23,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 
             // This filter must stay the same as the one in IteratorPredicate. If the two differ,
             // the list would show codes that lookup by id cannot find, or the other way round.
-            foreach (WebTime.Bocif.RegistrationReasonGroup grp in list.Where(g => g.Function == WebTime.Bocif.RegistrationReasonGroupFunction.Reasons))
+            foreach (WebTime.Bocif.RegistrationReasonGroup grp in list.Where(g => g.Function == WebTime.Bocif.RegistrationReasonGroupFunction.Registration))
             {
                 // Each group's Reason array is enumerated as it stands. The shown code has no
                 // check for a group without reasons.
@@ -34,7 +34,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 
         /// <summary>
         /// Finds the reason codes whose identifier matches the one in resourcePredicate. Like
-        /// Iterator, it searches only groups whose Function is Reasons. Codes in other groups are
+        /// Iterator, it searches only groups whose Function is Registration. Codes in other groups are
         /// never returned, even if their identifier matches. Any number of matches is yielded, zero
         /// included. Nothing here stops duplicates across groups, so one identifier can yield more
         /// than one item. Callers that expect a single item must handle the empty and the repeated
@@ -50,7 +50,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
             // shape must match what GetReasonGroups returns in the service descriptions below.
             WebTime.Bocif.RegistrationReasonGroup[] list = (WebTime.Bocif.RegistrationReasonGroup[])result;
 
-            foreach (WebTime.Bocif.RegistrationReasonGroup rrg in list.Where(g => g.Function == WebTime.Bocif.RegistrationReasonGroupFunction.Reasons))
+            foreach (WebTime.Bocif.RegistrationReasonGroup rrg in list.Where(g => g.Function == WebTime.Bocif.RegistrationReasonGroupFunction.Registration))
             {
                 foreach (var item in rrg.Reason)
                 {
@@ -177,7 +177,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                                                     // This is the same call as in the lookup
                                                     // description. Here the whole result is handed to
                                                     // Iterator, which lists every code from groups with
-                                                    // Function Reasons.
+                                                    // Function Registration.
                                                     return
                                                         new object[]
                                                                   {
@@ -221,7 +221,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                             // Usage starts at Both and DatePrompt at None. Both values must exist
                             // in their enums, because the editor's choice lists are built from
                             // those same enum types.
-                            rri.Usage = WebTime.Bocif.RegistrationUsage.Both;
+                            rri.Usage = WebTime.Bocif.RegistrationUsage.TerminalAndManual;
                             rri.UsageSpecified = true;
                             return rri;
                         },
