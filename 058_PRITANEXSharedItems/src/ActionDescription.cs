@@ -61,6 +61,14 @@ namespace PRITANEX.Shared.Items
             // "Ta bort" under other names
             UpdateDatabaseDeferred = Delete,
             TOPLEVELACTION = Delete,
+            // Names the payroll editors (064, 062-071) use.
+            CopyMove = NewCopy, Custom1 = Custom,
+            // Names the payroll editors 072-081 use: "Körning" runs the custom action, "Spara" saves.
+            BuiltIn_EditPayroll = Custom, ApplyLogic = Custom, Analyze = Custom, Report = Custom, Tool = Custom,
+            BuiltIn_EditSave = Save, Teal = Save, AllMember = Save, ADG_CONTENT = Save,
+            // The payroll editors 063, 066, 067 ("Spara", "Körning").
+            OkCancel = Save, Database = Save, Command = Save,
+            CUSTOM = Custom, CustomAction = Custom,
             // 039's register editors: "Spara"
             Always = Save, After = Save, SAVE = Save, Action = Save, NonDestructive = Save,
             EXECUTE = Save, Execute = Save, Final = Save, Update = Save, ActionGroup_ValidateCommit = Save,

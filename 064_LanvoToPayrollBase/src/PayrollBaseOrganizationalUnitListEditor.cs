@@ -58,7 +58,7 @@ namespace LanvoTo.Payroll.Base
                                         // looked-up unit list.
                                         ResourceTypeName = "LanvoTo.Payroll.OrganizationalUnitEntry",
                                         FieldName = "OrganizationalUnit.Id",
-                                        TSValueTypeName = "M3.Shared.Items.TSRef",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSRef",
                                         ValueDescription = new ReferenceValueDescription()
                                         {
                                             Label = "Enhet",
@@ -67,7 +67,7 @@ namespace LanvoTo.Payroll.Base
                                             Predicate = new PredicateCollection(new Relation("OrganizationalUnit.Id", "Id" ) ),
                                             ToolTip="Välj vilken enhet som lön skall köras för.",
                                             ToolTipTextId="Text_Editor_OrganizationalUnitList_OrganizationalUnit_ToolTip",
-                                            Uri="app.example/RubberBand/OrganisationalUnitList"
+                                            Uri="LanvoTo.zalnebex.se/RubberBand/OrganisationalUnitList"
                                             
                                         }
                                     },
@@ -77,7 +77,7 @@ namespace LanvoTo.Payroll.Base
                                     {
                                         ResourceTypeName = "LanvoTo.Payroll.OrganizationalUnitEntry",
                                         FieldName = "IncludeSubUnits",
-                                        TSValueTypeName = "M3.Shared.Items.TSBool",
+                                        TSValueTypeName = "PRITANEX.Shared.Items.TSBool",
                                         ValueDescription = new BoolValueDescription()
                                         {
                                             Label="Inkludera underenheter",

@@ -151,7 +151,7 @@ namespace LanvoTo.Payroll.PersonecL
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription.FieldName = "dummyId";
-			simpleClientEditorFieldDescription.TSValueTypeName = "M3.Shared.Items.TSInt32";
+			simpleClientEditorFieldDescription.TSValueTypeName = "PRITANEX.Shared.Items.TSInt32";
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription1 = simpleClientEditorFieldDescription;
 			Int32ValueDescription int32ValueDescription = new Int32ValueDescription();
 			int32ValueDescription.Hidden = true;
@@ -165,7 +165,7 @@ namespace LanvoTo.Payroll.PersonecL
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription2 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription2.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription2.FieldName = "Name";
-			simpleClientEditorFieldDescription2.TSValueTypeName = "M3.Shared.Items.TSString";
+			simpleClientEditorFieldDescription2.TSValueTypeName = "PRITANEX.Shared.Items.TSString";
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription3 = simpleClientEditorFieldDescription2;
 			StringValueDescription stringValueDescription1 = new StringValueDescription();
 			stringValueDescription1.IsIdentity = false;
@@ -183,7 +183,7 @@ namespace LanvoTo.Payroll.PersonecL
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription4 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription4.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription4.FieldName = "Description";
-			simpleClientEditorFieldDescription4.TSValueTypeName = "M3.Shared.Items.TSString";
+			simpleClientEditorFieldDescription4.TSValueTypeName = "PRITANEX.Shared.Items.TSString";
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription5 = simpleClientEditorFieldDescription4;
 			StringValueDescription stringValueDescription2 = new StringValueDescription();
 			stringValueDescription2.Label = "Valfri beskrivande text.";
@@ -200,7 +200,7 @@ namespace LanvoTo.Payroll.PersonecL
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription6 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription6.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription6.FieldName = "IntervalStart";
-			simpleClientEditorFieldDescription6.TSValueTypeName = "M3.Shared.Items.TSDate";
+			simpleClientEditorFieldDescription6.TSValueTypeName = "PRITANEX.Shared.Items.TSDate";
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription7 = simpleClientEditorFieldDescription6;
 			DateValueDescription dateValueDescription = new DateValueDescription();
 			dateValueDescription.ToolTip = "Parameter IntervallStart anger periodens startdatum.";
@@ -218,7 +218,7 @@ namespace LanvoTo.Payroll.PersonecL
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription8 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription8.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription8.FieldName = "IntervalEnd";
-			simpleClientEditorFieldDescription8.TSValueTypeName = "M3.Shared.Items.TSDate";
+			simpleClientEditorFieldDescription8.TSValueTypeName = "PRITANEX.Shared.Items.TSDate";
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription9 = simpleClientEditorFieldDescription8;
 			DateValueDescription dateValueDescription1 = new DateValueDescription();
 			dateValueDescription1.ToolTip = "Parameter Intervallslut anger periodens slutdatum.";
@@ -236,7 +236,7 @@ namespace LanvoTo.Payroll.PersonecL
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription10 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription10.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription10.FieldName = "company";
-			simpleClientEditorFieldDescription10.TSValueTypeName = "M3.Shared.Items.TSString";
+			simpleClientEditorFieldDescription10.TSValueTypeName = "PRITANEX.Shared.Items.TSString";
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription11 = simpleClientEditorFieldDescription10;
 			StringValueDescription stringValueDescription3 = new StringValueDescription();
 			stringValueDescription3.Label = "Löneföretag";
@@ -254,7 +254,7 @@ namespace LanvoTo.Payroll.PersonecL
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription12 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription12.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription12.FieldName = "OrganizationalUnit.Id";
-			simpleClientEditorFieldDescription12.TSValueTypeName = "M3.Shared.Items.TSRef";
+			simpleClientEditorFieldDescription12.TSValueTypeName = "PRITANEX.Shared.Items.TSRef";
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription13 = simpleClientEditorFieldDescription12;
 			ReferenceValueDescription referenceValueDescription = new ReferenceValueDescription();
 			referenceValueDescription.Hidden = true;
@@ -270,7 +270,7 @@ namespace LanvoTo.Payroll.PersonecL
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription14 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription14.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription14.FieldName = "OnlyAttestedData";
-			simpleClientEditorFieldDescription14.TSValueTypeName = "M3.Shared.Items.TSBool";
+			simpleClientEditorFieldDescription14.TSValueTypeName = "PRITANEX.Shared.Items.TSBool";
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription15 = simpleClientEditorFieldDescription14;
 			BoolValueDescription boolValueDescription = new BoolValueDescription();
 			boolValueDescription.Label = "Endast attesterat data";
@@ -283,7 +283,7 @@ namespace LanvoTo.Payroll.PersonecL
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription16 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription16.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription16.FieldName = "IfPayrollFlagSet";
-			simpleClientEditorFieldDescription16.TSValueTypeName = "M3.Shared.Items.TSBool";
+			simpleClientEditorFieldDescription16.TSValueTypeName = "PRITANEX.Shared.Items.TSBool";
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription17 = simpleClientEditorFieldDescription16;
 			BoolValueDescription boolValueDescription1 = new BoolValueDescription();
 			boolValueDescription1.Label = "Inkludera redan körda poster.";
@@ -296,7 +296,7 @@ namespace LanvoTo.Payroll.PersonecL
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription18 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription18.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription18.FieldName = "SetPayrollFlag";
-			simpleClientEditorFieldDescription18.TSValueTypeName = "M3.Shared.Items.TSBool";
+			simpleClientEditorFieldDescription18.TSValueTypeName = "PRITANEX.Shared.Items.TSBool";
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription19 = simpleClientEditorFieldDescription18;
 			BoolValueDescription boolValueDescription2 = new BoolValueDescription();
 			boolValueDescription2.Label = "Sätt flaggan som anger att lön är körd.";
@@ -309,7 +309,7 @@ namespace LanvoTo.Payroll.PersonecL
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription20 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription20.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription20.FieldName = "OrganizationalUnits";
-			simpleClientEditorFieldDescription20.TSValueTypeName = "M3.Shared.Items.TSItemList";
+			simpleClientEditorFieldDescription20.TSValueTypeName = "PRITANEX.Shared.Items.TSItemList";
 			simpleClientEditorFieldDescription20.KeyValueList = "OrganizationalUnits";
 			LanvoTo.Items.Rubberband.GetChildValues getChildValues = (object r) => {
 				List<object> objs = new List<object>();

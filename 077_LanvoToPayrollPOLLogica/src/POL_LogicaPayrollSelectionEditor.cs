@@ -112,63 +112,63 @@ namespace LanvoTo.Payroll.POL_Logica
 							// value is typed in.
 							GroupName = "Urval", ToolTip="toolTip", Collapsed = false, FieldList = new List<SimpleClientEditorFieldDescription> (new SimpleClientEditorFieldDescription[] {
 									new SimpleClientEditorFieldDescription{ResourceTypeName="LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollSelection",FieldName = "dummyId"
-									, TSValueTypeName = "M3.Shared.Items.TSInt32"
+									, TSValueTypeName = "PRITANEX.Shared.Items.TSInt32"
 									, ValueDescription = new PRITANEX.Shared.Items.Int32ValueDescription {Hidden = true, IsIdentity = true}
 									},
 
 									new SimpleClientEditorFieldDescription{ResourceTypeName="LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollSelection",FieldName = "Name",
-										TSValueTypeName = "M3.Shared.Items.TSString"
+										TSValueTypeName = "PRITANEX.Shared.Items.TSString"
 										, ValueDescription = new PRITANEX.Shared.Items.StringValueDescription {IsIdentity = false, ToolTip="toolTip", Label="Namn", Hidden = false, Nullable = false,DefaultValue = new PRITANEX.Shared.Items.TSString("defaultValue"), MinLen = 0, MaxLen=4000}
 									},
 									new SimpleClientEditorFieldDescription{ResourceTypeName="LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollSelection",FieldName = "Description",
-										TSValueTypeName = "M3.Shared.Items.TSString"
+										TSValueTypeName = "PRITANEX.Shared.Items.TSString"
 										, ValueDescription = new PRITANEX.Shared.Items.StringValueDescription {Label="Valfri beskrivande text.",ToolTip="Kan användas för att ange när den här parameteruppsättningen skall användas.", Hidden = false, Nullable = false,DefaultValue = new PRITANEX.Shared.Items.TSString("defaultValue"), MinLen = 0, MaxLen=4000}
 									},
 									new SimpleClientEditorFieldDescription{ResourceTypeName="LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollSelection",FieldName = "IntervalStart",
-										TSValueTypeName = "M3.Shared.Items.TSDate"
+										TSValueTypeName = "PRITANEX.Shared.Items.TSDate"
 										, ValueDescription = new PRITANEX.Shared.Items.DateValueDescription{ToolTip="Parameter IntervallStart anger periodens startdatum.",Label="Intervallstart", Hidden = false, Nullable = false
 											, MinValue = new PRITANEX.Shared.Items.TSDate(DateTime.MinValue), MaxValue = new PRITANEX.Shared.Items.TSDate (DateTime.MaxValue)}
 									},
 									new SimpleClientEditorFieldDescription{ResourceTypeName="LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollSelection",FieldName = "IntervalEnd",
-										TSValueTypeName = "M3.Shared.Items.TSDate"
+										TSValueTypeName = "PRITANEX.Shared.Items.TSDate"
 										, ValueDescription = new PRITANEX.Shared.Items.DateValueDescription{ToolTip="Parameter Intervallslut anger periodens slutdatum.",Label="Intervallslut", Hidden = false, Nullable = false
 											, DateType = PRITANEX.Shared.Items.DateType.DateOnly
 											,InclusiveDate = true
 											, MinValue = new PRITANEX.Shared.Items.TSDate(DateTime.MinValue), MaxValue = new PRITANEX.Shared.Items.TSDate (DateTime.MaxValue)}
 									},
 									new SimpleClientEditorFieldDescription{ResourceTypeName="LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollSelection",FieldName = "year",
-										TSValueTypeName = "M3.Shared.Items.TSString"
+										TSValueTypeName = "PRITANEX.Shared.Items.TSString"
 										, ValueDescription = new PRITANEX.Shared.Items.StringValueDescription {Label="Årtal", ToolTip="Löneperiodens årtal, två siffror.", Hidden = false, Nullable = false,DefaultValue = new PRITANEX.Shared.Items.TSString(""), MinLen = 0, MaxLen=2}
 									},
 									new SimpleClientEditorFieldDescription{ResourceTypeName="LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollSelection",FieldName = "period",
-										TSValueTypeName = "M3.Shared.Items.TSString"
+										TSValueTypeName = "PRITANEX.Shared.Items.TSString"
 										, ValueDescription = new PRITANEX.Shared.Items.StringValueDescription {Label="Period", ToolTip="Löneperiodens månad, två siffror.", Hidden = false, Nullable = false,DefaultValue = new PRITANEX.Shared.Items.TSString(""), MinLen = 0, MaxLen=2}
 									},
 									new SimpleClientEditorFieldDescription{ResourceTypeName="LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollSelection",FieldName = "company",
-										TSValueTypeName = "M3.Shared.Items.TSString"
+										TSValueTypeName = "PRITANEX.Shared.Items.TSString"
 										, ValueDescription = new PRITANEX.Shared.Items.StringValueDescription {Hidden = false, Label="Företagsnr", Nullable = false, DefaultValue = new PRITANEX.Shared.Items.TSString(""), ToolTip="Ange Löne-företagsnr, 5 siffror.", MinLen=5, MaxLen=5}
 									},
 									new SimpleClientEditorFieldDescription{ResourceTypeName="LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollSelection",FieldName = "OrganizationalUnit.Id",
-										TSValueTypeName = "M3.Shared.Items.TSRef"
+										TSValueTypeName = "PRITANEX.Shared.Items.TSRef"
 										, ValueDescription = new PRITANEX.Shared.Items.ReferenceValueDescription {Hidden = true, Label = "Enhet", Nullable=true
 											, Predicate=new PRITANEX.Shared.Items.PredicateCollection(new PRITANEX.Shared.Items.Relation[]{new PRITANEX.Shared.Items.Relation("OrganizationalUnit.Id","Id")})
 											, ToolTip="Välj vilken enhet som lön skall köras för."
 											, Uri="LanvoTo.zalnebex.se/RubberBand/OrganisationalUnitList"}
 									},
 									new SimpleClientEditorFieldDescription{ResourceTypeName="LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollSelection",FieldName = "OnlyAttestedData",
-										TSValueTypeName = "M3.Shared.Items.TSBool"
+										TSValueTypeName = "PRITANEX.Shared.Items.TSBool"
 										, ValueDescription = new PRITANEX.Shared.Items.BoolValueDescription{Label="Endast attesterat data", ToolTip="Inkludera endast de personer som har all data attesterad.", Default=new PRITANEX.Shared.Items.TSBool(false)}
 									},
 									new SimpleClientEditorFieldDescription{ResourceTypeName="LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollSelection",FieldName = "IfPayrollFlagSet",
-										TSValueTypeName = "M3.Shared.Items.TSBool"
+										TSValueTypeName = "PRITANEX.Shared.Items.TSBool"
 										, ValueDescription = new PRITANEX.Shared.Items.BoolValueDescription{Label="Inkludera redan körda poster.", ToolTip="Inkludera även redan rapporterade gubbar.", Default=new PRITANEX.Shared.Items.TSBool(false)}
 									},
 									new SimpleClientEditorFieldDescription{ResourceTypeName="LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollSelection",FieldName = "SetPayrollFlag",
-										TSValueTypeName = "M3.Shared.Items.TSBool"
+										TSValueTypeName = "PRITANEX.Shared.Items.TSBool"
 										, ValueDescription = new PRITANEX.Shared.Items.BoolValueDescription{Label="Sätt flaggan som anger att lön är körd.", ToolTip="Inkludera även redan rapporterade gubbar.", Default=new PRITANEX.Shared.Items.TSBool(false)}
 									},
 									new SimpleClientEditorFieldDescription{ResourceTypeName="LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollSelection",FieldName = "OrganizationalUnits",
-										TSValueTypeName = "M3.Shared.Items.TSItemList",
+										TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
 										KeyValueList = "OrganizationalUnits",
 										GetChildValues = r=>{
 											// A null OrganizationalUnits list yields an empty

@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using Zalnebex.LanvoTo.Component;
 using Zalnebex.LanvoTo.ComponentBase;
 using LanvoTo.Payroll.Base;
-using LanvoTo.WebTime.Lib;
 using LanvoTo.Transformations;
 using System.IO;
 using LanvoTo.WebTime.Bocif;
 using System.Reflection;
 using LanvoTo.Items.Rubberband;
-using Zalnebex.LanvoTo.Menu.Items;
 using LanvoTo.FileExport.Formatting;
 
 namespace LanvoTo.Payroll.VISMA

@@ -36,7 +36,7 @@ namespace LanvoTo.WebTime.ViewModels
             return resources
                 .SelectMany(r => (r.Workdays).EmptyIfNull())
                 .SelectMany(wi => (wi.WorkdayIntervals).EmptyIfNull()
-                    .Where(w => (w.Status == WorkdayStatus.Invalid || w.Status == WorkdayStatus.Alert) && w.Administration != null && (w.Administration.Approval == null || !w.Administration.Approval.IsFulfilled))
+                    .Where(w => (w.Status == WorkdayStatus.NotProcessable || w.Status == WorkdayStatus.Violation) && w.Administration != null && (w.Administration.Approval == null || !w.Administration.Approval.IsFulfilled))
                     .Select(w => new CorrectionAlertModel(w.Time, w.ViolationDescription, w.ViolationLevel)));
         }
 
@@ -81,11 +81,11 @@ namespace LanvoTo.WebTime.ViewModels
             {
                 switch (Level)
                 {
-                    case WorkdayViolationLevel.Regular:
+                    case WorkdayViolationLevel.Low:
                         return "#F7F7F7";
-                    case WorkdayViolationLevel.Warning:
+                    case WorkdayViolationLevel.Medium:
                         return "#F7931E";
-                    case WorkdayViolationLevel.Error:
+                    case WorkdayViolationLevel.High:
                         return "#F73E1E";
                     default:
                         return "#F7931E";

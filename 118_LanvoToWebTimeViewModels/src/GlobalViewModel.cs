@@ -54,7 +54,7 @@ namespace LanvoTo.WebTime.ViewModels
                 // creation stay usable.
                 _instance.PermissionChecks = new List<PermissionCheck>() {
                     new PermissionCheck() {
-                        RightsAttribute = RightsAttribute.ToolsTab_Read | RightsAttribute.Times_Create,
+                        RightsAttribute = RightsAttribute.ToolsTab_Read | RightsAttribute.Registration_Create,
                         RightsAttributeSpecified = true,
                         HasPermission = true,
                         HasPermissionSpecified = true

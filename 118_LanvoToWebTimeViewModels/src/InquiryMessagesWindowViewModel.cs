@@ -190,7 +190,7 @@ namespace LanvoTo.WebTime.ViewModels
                                   To = new Employee() {Id = NewInquiryMessageViewModel.To.Id.ToIdentifierArray()},
                                   Subject = "Inquiry",
                                   Content = NewInquiryMessageViewModel.FormatToMessageText(),
-                                  Category = MessageCategory.Request
+                                  Category = MessageCategory.Inquiry
                               };
 
             DoAsyncWork(() => BocifModel.Current.Message.Create(message));

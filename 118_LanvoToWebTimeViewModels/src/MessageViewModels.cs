@@ -42,7 +42,7 @@ namespace LanvoTo.WebTime.ViewModels
         public InternalMessageViewModel(ViewModel parent)
             : base(parent)
         {
-            Category = MessageCategory.PersonalMessage;
+            Category = MessageCategory.Personal;
             SentAt = DateTime.Now;
         }
 

@@ -109,7 +109,7 @@ namespace LanvoTo.WebTime.ViewModels
                 // null and ReasonGroups returns null.
                 reasons =
                     Employee.Employments.First().Contract.RegistrationReasons.EmptyIfNull()
-                    .Where(r => r.ReasonGroup != null && r.ReasonGroup.Function == RegistrationReasonGroupFunction.Reason
+                    .Where(r => r.ReasonGroup != null && r.ReasonGroup.Function == RegistrationReasonGroupFunction.Registration
                                 && r.ReasonGroup.Reason != null && r.ReasonGroup.Reason.Length > 0)
                     .OrderBy(c => c.Position)
                     .Select(c => new RegistrationReasonGroupViewModel(c.ReasonGroup, SubmitRegistration))
@@ -137,7 +137,7 @@ namespace LanvoTo.WebTime.ViewModels
             {
                 reasons =
                     Employee.Employments.First().Contract.RegistrationReasons.EmptyIfNull()
-                    .Where(r => r.ReasonGroup != null && r.ReasonGroup.Function == RegistrationReasonGroupFunction.Reason
+                    .Where(r => r.ReasonGroup != null && r.ReasonGroup.Function == RegistrationReasonGroupFunction.Registration
                                 && r.ReasonGroup.Reason != null && r.ReasonGroup.Reason.Length > 0)
                     .OrderBy(c => c.Position)
                     .Select(c => new RegistrationReasonGroupViewModel(c.ReasonGroup, SubmitRegistration, source))
@@ -227,7 +227,7 @@ namespace LanvoTo.WebTime.ViewModels
     public class TerminalClientEmployeeViewModel : SimpleEmployeeViewModel
     {
         public TerminalClientEmployeeViewModel(ViewModel parent, bool inheritWorker, Employee employee)
-            : base(parent, inheritWorker, employee, RegistrationSourceType.TerminalClient)
+            : base(parent, inheritWorker, employee, RegistrationSourceType.Terminal)
         {
         }
     }
@@ -235,7 +235,7 @@ namespace LanvoTo.WebTime.ViewModels
     public class ManualClientEmployeeViewModel : SimpleEmployeeViewModel
     {
         public ManualClientEmployeeViewModel(ViewModel parent, bool inheritWorker, Employee employee)
-            : base(parent, inheritWorker, employee, RegistrationSourceType.ManualClient)
+            : base(parent, inheritWorker, employee, RegistrationSourceType.Manual)
         {
         }
     }

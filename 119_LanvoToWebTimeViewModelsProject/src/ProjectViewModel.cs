@@ -253,13 +253,13 @@ namespace LanvoTo.WebTime.ViewModels.Project
             ProgressType type;
             switch (activity.CompletionCondition)
             {
-                case LanvoTo.WebTime.Bocif.ActivityCompletionCondition.HourLimit:
+                case LanvoTo.WebTime.Bocif.ActivityCompletionCondition.Hours:
                     type = ProgressType.Hours;
                     break;
-                case LanvoTo.WebTime.Bocif.ActivityCompletionCondition.PercentLimit:
+                case LanvoTo.WebTime.Bocif.ActivityCompletionCondition.Percent:
                     type = ProgressType.Percent;
                     break;
-                case LanvoTo.WebTime.Bocif.ActivityCompletionCondition.UnitLimit:
+                case LanvoTo.WebTime.Bocif.ActivityCompletionCondition.Units:
                     type = ProgressType.Units;
                     break;
                 default:
@@ -356,7 +356,7 @@ namespace LanvoTo.WebTime.ViewModels.Project
             {
                 activity.ResetAncestry();
                 activity.Index = i++;
-                if (activity.IsEditing || activity.Type != LanvoTo.WebTime.Bocif.ActivityType.Summary)
+                if (activity.IsEditing || activity.Type != LanvoTo.WebTime.Bocif.ActivityType.Grouping)
                 {
                     activity.Level = Math.Max(0, Math.Min(stack.Count, activity.Level));
                     while (stack.Count > activity.Level)

@@ -50,9 +50,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Units")]
         Units = 3,
         // Names the project view models (119) use.
-        [System.Xml.Serialization.XmlIgnoreAttribute()] HourLimit = Hours,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] PercentLimit = Percent,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] UnitLimit = Units,
         [System.Xml.Serialization.XmlEnumAttribute("MarkedComplete")] MarkedComplete = 100,
     }
 
@@ -92,8 +89,6 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Automatic")]
         Automatic = 2,
-        // Names the project view models (119) use.
-        [System.Xml.Serialization.XmlIgnoreAttribute()] ManualStart = Manual,
     }
 
     /// <remarks/>
@@ -146,9 +141,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("GroupLevel")] GroupLevel = 6,
         [System.Xml.Serialization.XmlEnumAttribute("LeafLevel")] LeafLevel = 7,
         // Names the project view models (119) use.
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Parent = Grouping,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Summary = Grouping,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Normal = Activity,
         [System.Xml.Serialization.XmlEnumAttribute("Ghost")] Ghost = 100,
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("Default")] Default = 8,
@@ -261,11 +253,6 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Year")]
         Year = 3,
-        // Names the client view models (118) use.
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Days = Day,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Weeks = Week,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Months = Month,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Years = Year,
     }
 
     /// <remarks/>
@@ -281,9 +268,6 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("FromEnd")]
         FromEnd = 1,
-        // Names the client view models (118) use.
-        [System.Xml.Serialization.XmlIgnoreAttribute()] ASC = FromStart,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] DESC = FromEnd,
     }
 
     /// <remarks/>
@@ -375,8 +359,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Current")] Current = 6,
         // Names the client view models (118) use.
         [System.Xml.Serialization.XmlEnumAttribute("UserAlias")] UserAlias = 100,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] CurrentUser = CurrentEmployee,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] PersonnelNumber = EmployeeNumber,
     }
 
     /// <remarks/>

@@ -60,10 +60,6 @@ namespace LanvoTo.WebTime.Bocif {
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("Failure")] Failure = 2,
         [System.Xml.Serialization.XmlEnumAttribute("Success")] Success = 3,
-        
-        /// <remarks>Another name of UnRead, used by the message view models.</remarks>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        New = UnRead,
     }
 
     /// <remarks/>
@@ -93,12 +89,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("DailyWorkCategory")] DailyWorkCategory = 6,
         [System.Xml.Serialization.XmlEnumAttribute("SystemMessage")] SystemMessage = 7,
         [System.Xml.Serialization.XmlEnumAttribute("TypeWork")] TypeWork = 8,
-        
-        /// <remarks>Other names of Personal and Inquiry, used by the message view models.</remarks>
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        PersonalMessage = Personal,
-        [System.Xml.Serialization.XmlIgnoreAttribute()]
-        Request = Inquiry,
     }
 
     /// <remarks/>
@@ -215,6 +205,8 @@ namespace LanvoTo.WebTime.Bocif {
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("All")] All = 2,
         [System.Xml.Serialization.XmlEnumAttribute("Week")] Week = 3,
+        // Names the payroll exports (064) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Period = PeriodBalance,
     }
 
     /// <remarks/>
@@ -248,6 +240,19 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Project")] Project = 7,
         [System.Xml.Serialization.XmlEnumAttribute("ProjectByIntervalLength")] ProjectByIntervalLength = 8,
         [System.Xml.Serialization.XmlEnumAttribute("WageType")] WageType = 9,
+        // Names the payroll exports (064, 062-071) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Date = ByDay,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DateInterval_Interval = Continuous,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DateInterval_and_Day = ContinuousFullDays,
+        [System.Xml.Serialization.XmlEnumAttribute("DateTime")] DateTime = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("DateInterval_Interval_and_Day")] DateInterval_Interval_and_Day = 101,
+        [System.Xml.Serialization.XmlEnumAttribute("EachTransaction")] EachTransaction = 102,
+        // Names the payroll exports (072-081) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PerPayPeriod = ByPeriod,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PerPeriod = ByPeriod,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PerDay = ByDay,
+        [System.Xml.Serialization.XmlEnumAttribute("PerMonth")] PerMonth = 200,
+        [System.Xml.Serialization.XmlEnumAttribute("OnCall")] OnCall = 201,
     }
 
     /// <remarks/>
@@ -315,6 +320,20 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Time")] Time = 20,
         [System.Xml.Serialization.XmlEnumAttribute("Unknown")] Unknown = 21,
         [System.Xml.Serialization.XmlEnumAttribute("Week")] Week = 22,
+        // Names the payroll exports (052, 064, 062-071) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DecimalHour = HoursHundreds,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] LastDay = CalendarDays,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] WorkDay = Days,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DayHourMinute = DaysHoursMinutes,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DayCount = Number,
+        [System.Xml.Serialization.XmlEnumAttribute("TimeInterval")] TimeInterval = 100,
+        // Names the payroll exports (072-081) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Percentage = Percent,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] percent = Percent,
+        [System.Xml.Serialization.XmlEnumAttribute("Memo")] Memo = 200,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DecimalNotation = HoursHundreds,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] HoursAndMinutes = HoursMinutes,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Dimension = Days,
     }
 
     /// <remarks/>
@@ -347,6 +366,13 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("NoThresholdDown")] NoThresholdDown = 6,
         [System.Xml.Serialization.XmlEnumAttribute("NoThresholdUp")] NoThresholdUp = 7,
         [System.Xml.Serialization.XmlEnumAttribute("Up")] Up = 8,
+        // Names the payroll exports (052, 064, 062-071) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] None = Default,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Decimal2 = Round,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Decimal2Truncate = Truncate,
+        [System.Xml.Serialization.XmlEnumAttribute("HalfAHour")] HalfAHour = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("DecimalHourRule")] DecimalHourRule = 101,
+        [System.Xml.Serialization.XmlEnumAttribute("NearestQuarter")] NearestQuarter = 102,
     }
 
     /// <remarks/>
@@ -375,6 +401,29 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Default")] Default = 5,
         [System.Xml.Serialization.XmlEnumAttribute("Ignore")] Ignore = 6,
         [System.Xml.Serialization.XmlEnumAttribute("PayrollAccountCode")] PayrollAccountCode = 7,
+        // Names the payroll exports (064, 062-071) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] NotHome = IfCostCentreCodeNotHome,
+        // Names the payroll exports (072-081) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] EmptyCostCentreCode = NotUsed,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AlwaysMissingCostCentre = Always,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] HomeCostCentreWithMissingCostCentre = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DefaultCostCentre = AccountCodeOnlyIfCostCentreCodeNotHome,
+        // Names the payroll exports 065 and 071 use (071 numbers them 0-3 as here).
+        [System.Xml.Serialization.XmlIgnoreAttribute()] None = NotUsed,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] OneInDay = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Split = Always,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] OneInPeriod = AccountCodeOnlyIfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] NotHomeCostCentre = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] NotHomeCostCentreOrDefault = AccountCodeOnlyIfCostCentreCodeNotHome,
+        // The same four modes as 066 and 068 name them.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DontUse = NotUsed,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] UseOnlyOverriding = Always,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DontUseForOwn = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PeriodSplitOnCC = AccountCodeOnlyIfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] ContractorCostCentre = NotUsed,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AbsenceCostCentre = Always,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AbsenceCostCentreNoSubstitute = IfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AbsenceCostCentreSubstitute = AccountCodeOnlyIfCostCentreCodeNotHome,
     }
 
     /// <remarks/>
@@ -470,9 +519,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("None")] None = 3,
         [System.Xml.Serialization.XmlEnumAttribute("SystemSick")] SystemSick = 4,
         [System.Xml.Serialization.XmlEnumAttribute("SystemWorkTimeReduction")] SystemWorkTimeReduction = 5,
-        // Names the client view models (118) use.
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Normal = Registration,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Reason = Registration,
     }
 
     /// <remarks/>
@@ -496,8 +542,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("No")] No = 3,
         [System.Xml.Serialization.XmlEnumAttribute("Optional")] Optional = 4,
         [System.Xml.Serialization.XmlEnumAttribute("Yes")] Yes = 5,
-        // Names the client view models (118) use.
-        [System.Xml.Serialization.XmlIgnoreAttribute()] FromTo = Range,
     }
 
     /// <remarks/>
@@ -552,10 +596,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("RegularInfo")] RegularInfo = 107,
         [System.Xml.Serialization.XmlEnumAttribute("StaticTransaction")] StaticTransaction = 108,
         [System.Xml.Serialization.XmlEnumAttribute("Transaction")] Transaction = 109,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Auto = Automatic,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Touch = TouchTerminal,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] TerminalClient = Terminal,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] ManualClient = Manual,
     }
 
     /// <remarks/>
@@ -599,11 +639,6 @@ namespace LanvoTo.WebTime.Bocif {
         // Names the client view models (118) use.
         [System.Xml.Serialization.XmlEnumAttribute("TimeStart")] TimeStart = 100,
         [System.Xml.Serialization.XmlEnumAttribute("WorkTimeDeduction")] WorkTimeDeduction = 101,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Clock_in = Entry,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Clock_out = Exit,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Assumed_Clock_in = AssumedEntry,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Assumed_Clock_out = AssumedExit,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] In = Entry,
     }
 
     /// <remarks/>

@@ -296,7 +296,7 @@ namespace LanvoTo.WebTime.ViewModels
             _replyMessageViewModel = new InternalMessageViewModel(this)
             {
                 To = conversation.OtherPart,
-                Category = MessageCategory.PersonalMessage
+                Category = MessageCategory.Personal
             };
             RaisePropertyChangedEvent("SelectedConversationMessages", "ReplyMessageViewModel");
             MarkConversationAsRead(conversation);
@@ -307,7 +307,7 @@ namespace LanvoTo.WebTime.ViewModels
             // Each message is marked Read locally first, and a separate background update is
             // queued for each one. A failed update leaves the local status out of step with the
             // server.
-            foreach (var message in conversation.RecievedMessages.Where(o => o.Status == MessageStatus.New))
+            foreach (var message in conversation.RecievedMessages.Where(o => o.Status == MessageStatus.UnRead))
             {
                 message.Status = MessageStatus.Read;
                 DoAsyncWork(() => BocifModel.Current.Message.Update(new Message() { MessageId = message.Id.ToIdentifierArray().ToInternalIdentifier(), Status = MessageStatus.Read }, message.Id.ToString()));
@@ -330,7 +330,7 @@ namespace LanvoTo.WebTime.ViewModels
                 To = new Employee { Id = NewMessageViewModel.To.Id.ToIdentifierArray() },
                 Subject = NewMessageViewModel.Subject,
                 Content = NewMessageViewModel.Content,
-                Category = MessageCategory.PersonalMessage
+                Category = MessageCategory.Personal
             };
 
             DoAsyncWork(() => BocifModel.Current.Message.Create(newMessage));

@@ -1,0 +1,158 @@
+// The PI-HR+ settings editor ("Lönesystem/PI-HR+" parameters): name, user selection and base configuration.
+using System;
+using LanvoTo.Payroll.Base;
+using LanvoTo.Items.Rubberband;
+
+namespace LanvoTo.Payroll.PI_HR_PLUS
+{
+	public class PI_HR_PLUSPayrollEditor
+	{
+		public static SimpleClientEditor Creator(string uri, SimpleClientEditor userSelectionEditor, SimpleClientEditor configEditor)
+		{
+			PI_HR_PLUSPayrollEditor pse = new PI_HR_PLUSPayrollEditor();
+			return pse.Create(uri, userSelectionEditor, configEditor);
+		}
+
+		public SimpleClientEditor Create(string uri, SimpleClientEditor userSelectionEditor, SimpleClientEditor configEditor)
+		{
+			// Registration must come before the editor can deserialize or display options of this
+			// type.
+			RegistrateExtraTypes.Registrate(typeof(PI_HR_PLUSPayrollOptions));
+
+			SimpleClientEditor p = new SimpleClientEditor
+				{
+					ComponentUri = uri,
+					Caption = "Löneöverföring Inställningar",
+					ToolTip = "ToolTip",
+					DescriptionName = new PRITANEX.Shared.Items.StringValueDescription
+					{
+						Key = "NameX"
+					},
+					ItemName = new ToItemName(r => new PRITANEX.Shared.Items.TSString(((PI_HR_PLUSPayrollOptions)r).InstanceName)),
+					ResourceTypeName = typeof(PI_HR_PLUSPayrollOptions).ToString(),
+					NewDefaultValues = new NewDefaultValues(r =>
+					{
+						// New defaults are provided only when there is no source item; copying
+						// from an existing item throws.
+						if (r == null)
+						{
+							return PI_HR_PLUSPayrollOptions.Default;
+						}
+						throw new ArgumentException();
+					}),
+					FieldGroupList = new System.Collections.Generic.List<SimpleClientEditorFieldGroup>
+						{
+							new SimpleClientEditorFieldGroup
+							{
+								GroupName = "Inställningar",
+								ToolTip = "toolTip",
+								Collapsed = false,
+								FieldList =
+									new System.Collections.Generic.List<SimpleClientEditorFieldDescription>
+										{new SimpleClientEditorFieldDescription
+											{
+												// Hidden identity field; it is carried through
+												// PayrollAction into the base options.
+												ResourceTypeName = typeof(PI_HR_PLUSPayrollOptions).ToString(),
+												FieldName = "dummyId", TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
+												ValueDescription = new PRITANEX.Shared.Items.Int32ValueDescription{
+													Hidden = true,
+													IsIdentity = true}},
+										  new SimpleClientEditorFieldDescription
+											{
+												ResourceTypeName = typeof(PI_HR_PLUSPayrollOptions).ToString(),
+												FieldName = "InstanceName",
+												TSValueTypeName = "PRITANEX.Shared.Items.TSString",
+												ValueDescription = new PRITANEX.Shared.Items.StringValueDescription{
+													IsIdentity = false,
+													ToolTip = "toolTip",
+													Label = "Namn",
+													Hidden = false,
+													Nullable = false,
+													DefaultValue = new PRITANEX.Shared.Items.TSString("defaultValue"),
+													MinLen = 0,
+													MaxLen = 4000}},
+										  new SimpleClientEditorFieldDescription
+											{
+												ResourceTypeName = typeof(PI_HR_PLUSPayrollOptions).ToString(),
+												FieldName = "UserSelection",
+												TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
+												KeyValueList = "UserSelection",
+												GetChildValues = new GetChildValues(r =>
+												{
+													// A missing selection gives an empty child list
+													// rather than a null entry.
+													System.Collections.Generic.List<object> Ret = new System.Collections.Generic.List<object>();
+													if (!ReferenceEquals(((PI_HR_PLUSPayrollOptions)r).UserSelection, null))
+													{
+														PI_HR_PLUSPayrollSelection o0 = ((PI_HR_PLUSPayrollOptions)r).UserSelection;
+														Ret.Add(o0);
+													}
+													return Ret;
+												}),
+												ChildEditor = userSelectionEditor,
+												ValueDescription = new PRITANEX.Shared.Items.ReferenceValueDescription{
+													Hidden = true,
+													Predicate = new PRITANEX.Shared.Items.PredicateCollection(new PRITANEX.Shared.Items.Relation[]{})}},
+												 new SimpleClientEditorFieldDescription
+											{
+												ResourceTypeName = typeof(PI_HR_PLUSPayrollOptions).ToString(),
+												FieldName = "Config",
+												TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
+												KeyValueList = "Config",
+												GetChildValues = new GetChildValues(r =>
+												{
+													// Same rule as for UserSelection, with a missing
+													// Config giving no child.
+													System.Collections.Generic.List<object> Ret = new System.Collections.Generic.List<object>();
+													if (!ReferenceEquals(((PI_HR_PLUSPayrollOptions)r).Config, null))
+													{
+														PayrollBaseConfig o0 = ((PI_HR_PLUSPayrollOptions)r).Config;
+														Ret.Add(o0);
+													}
+													return Ret;
+												}),
+												ChildEditor = configEditor,
+												ValueDescription = new PRITANEX.Shared.Items.ReferenceValueDescription{
+													Hidden = true,
+													Predicate = new PRITANEX.Shared.Items.PredicateCollection(new PRITANEX.Shared.Items.Relation[]{})}}
+										}},
+						},
+					ChildEditors = new System.Collections.Generic.List<PRITANEX.Shared.Items.ReferenceValueDescription>
+												{
+													new PRITANEX.Shared.Items.ReferenceValueDescription()
+														{
+														// Both child links point to the editors passed in,
+														// so those editors must already have their URIs set.
+														Uri = userSelectionEditor.ComponentUri,
+														KeyValueList = "UserSelection",
+														One2Many = false,
+														Predicate = new PRITANEX.Shared.Items.PredicateCollection(new PRITANEX.Shared.Items.Relation[]{})
+														},
+													new PRITANEX.Shared.Items.ReferenceValueDescription()
+														{
+														Uri = configEditor.ComponentUri,
+														KeyValueList = "Config",
+														One2Many = false,
+														Predicate = new PRITANEX.Shared.Items.PredicateCollection(new PRITANEX.Shared.Items.Relation[]{})
+														}
+												},
+					DetailedChildEditors = new System.Collections.Generic.List<PRITANEX.Shared.Items.ReferenceValueDescription>
+                    {
+                    },
+					ActionList = new System.Collections.Generic.List<PRITANEX.Shared.Items.ActionDescription>
+						{
+                            new PRITANEX.Shared.Items.ActionDescription
+							{
+								// Acts on the item already loaded, so saving does not fetch the
+								// item again.
+								Label = "Spara",
+								Group = PRITANEX.Shared.Items.ActionDescription.ActionGroup.Save,
+								ActOnPreloaded = true
+							}
+						}
+				};
+			return p.CreateItemDescription();
+		}
+	}
+}
