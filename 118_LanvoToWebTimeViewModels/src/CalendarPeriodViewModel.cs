@@ -165,9 +165,9 @@ namespace LanvoTo.WebTime.ViewModels
         {
             switch (direction)
             {
-                case Bocif.CalendarEventIndexOrder.ASC:
+                case Bocif.CalendarEventIndexOrder.FromStart:
                     return CalendarPeriodStartAndEnd.First(o => o.Index == 0);
-                case Bocif.CalendarEventIndexOrder.DESC:
+                case Bocif.CalendarEventIndexOrder.FromEnd:
                     return CalendarPeriodStartAndEnd.First(o => o.Index == 1);
                 default:
                     throw new ArgumentOutOfRangeException("direction");
@@ -372,7 +372,7 @@ namespace LanvoTo.WebTime.ViewModels
                 },
                 Interval = ResolveCalendarEventInterval(FromCalendarPeriodMonthsAndYears),
                 IndexOrder = (FromCalendarPeriodStartAndEnd.Index == 0)
-                        ? Bocif.CalendarEventIndexOrder.ASC : Bocif.CalendarEventIndexOrder.DESC
+                        ? Bocif.CalendarEventIndexOrder.FromStart : Bocif.CalendarEventIndexOrder.FromEnd
             };
 
             Bocif.CalendarEvent end = null;
@@ -390,7 +390,7 @@ namespace LanvoTo.WebTime.ViewModels
                     },
                     Interval = ResolveCalendarEventInterval(ToCalendarPeriodMonthsAndYears),
                     IndexOrder = (ToCalendarPeriodStartAndEnd.Index == 0)
-                        ? Bocif.CalendarEventIndexOrder.ASC : Bocif.CalendarEventIndexOrder.DESC
+                        ? Bocif.CalendarEventIndexOrder.FromStart : Bocif.CalendarEventIndexOrder.FromEnd
                 };
 
             if (_isLenghtActive)

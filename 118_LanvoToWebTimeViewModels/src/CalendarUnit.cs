@@ -171,10 +171,10 @@ namespace LanvoTo.WebTime.ViewModels
 		{
 			return new[]
 				{
-					new CalendarUnit(Localization.GetString("Text-Days"), 0, CalendarDurationUnit.Days),
-					new CalendarUnit(Localization.GetString("Text-Weeks"), 1, CalendarDurationUnit.Weeks),
-					new CalendarUnit(Localization.GetString("Text-Months"), 2, CalendarDurationUnit.Months),
-					new CalendarUnit(Localization.GetString("Text-Years"), 3, CalendarDurationUnit.Years)
+					new CalendarUnit(Localization.GetString("Text-Days"), 0, CalendarDurationUnit.Day),
+					new CalendarUnit(Localization.GetString("Text-Weeks"), 1, CalendarDurationUnit.Week),
+					new CalendarUnit(Localization.GetString("Text-Months"), 2, CalendarDurationUnit.Month),
+					new CalendarUnit(Localization.GetString("Text-Years"), 3, CalendarDurationUnit.Year)
 				};
 		}
 

@@ -73,7 +73,7 @@ namespace LanvoTo.WebTime.ViewModels
         {
             get
             {
-                return registration.Type == RegistrationType.Assumed_Clock_in || registration.Type == RegistrationType.Assumed_Clock_out;
+                return registration.Type == RegistrationType.AssumedEntry || registration.Type == RegistrationType.AssumedExit;
             }
         }
 
@@ -163,10 +163,10 @@ namespace LanvoTo.WebTime.ViewModels
                 // Assumed types shows up as IN and OUT
                 switch (registration.Type)
                 {
-                    case RegistrationType.Assumed_Clock_in:
-                        return RegistrationType.Clock_in;
-                    case RegistrationType.Assumed_Clock_out:
-                        return RegistrationType.Clock_out;
+                    case RegistrationType.AssumedEntry:
+                        return RegistrationType.Entry;
+                    case RegistrationType.AssumedExit:
+                        return RegistrationType.Exit;
                     default:
                         return registration.Type;
                 }
@@ -186,17 +186,17 @@ namespace LanvoTo.WebTime.ViewModels
         /// </summary>
         private void OnToggleType()
         {
-            if (Type == RegistrationType.In)
+            if (Type == RegistrationType.Entry)
             {
-                Type = RegistrationType.Clock_in;
+                Type = RegistrationType.Entry;
             }
-            else if (Type == RegistrationType.Clock_in)
+            else if (Type == RegistrationType.Entry)
             {
-                Type = RegistrationType.Clock_out;
+                Type = RegistrationType.Exit;
             }
-            else if (Type == RegistrationType.Clock_out)
+            else if (Type == RegistrationType.Exit)
             {
-                Type = RegistrationType.In;
+                Type = RegistrationType.Entry;
             }
         }
 
@@ -258,7 +258,7 @@ namespace LanvoTo.WebTime.ViewModels
                     case RegistrationSourceType.Application:
                         return (registration.Source.Name ?? Localization.GetString("Text-RegistrationSourceApplication"));
 
-                    case RegistrationSourceType.Auto:
+                    case RegistrationSourceType.Automatic:
                         return (Localization.GetString("Text-RegistrationSourceAuto"));
 
                     case RegistrationSourceType.Manual:
@@ -270,7 +270,7 @@ namespace LanvoTo.WebTime.ViewModels
                     case RegistrationSourceType.Terminal:
                         return (registration.Source.Name ?? Localization.GetString("Text-RegistrationSourceTerminal"));
 
-                    case RegistrationSourceType.Touch:
+                    case RegistrationSourceType.TouchTerminal:
                         return (registration.Source.Name ?? Localization.GetString("Text-RegistrationSourceTouch"));
                     
                     case RegistrationSourceType.Device:
@@ -341,7 +341,7 @@ namespace LanvoTo.WebTime.ViewModels
                 IsDeletedSpecified = true,
 
                 Type = registration.Type,
-                TypeSpecified = registration.Type != RegistrationType.Assumed_Clock_in && registration.Type != RegistrationType.Assumed_Clock_out,
+                TypeSpecified = registration.Type != RegistrationType.AssumedEntry && registration.Type != RegistrationType.AssumedExit,
 
                 Reason = registration.Reason == null ? null : new RegistrationReason { Id = registration.Reason.Id.ToInternalInt().ToIdentifierArray() }
             };

@@ -4,7 +4,7 @@ using System.Linq;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.Bocif.Client;
 using LanvoTo.WebTime.DataModels;
-using M3.Remoting;
+using PRITANEX.Shared.Remoting;
 using M3.Presentation;
 
 namespace LanvoTo.WebTime.ViewModels
@@ -54,7 +54,7 @@ namespace LanvoTo.WebTime.ViewModels
                 // creation stay usable.
                 _instance.PermissionChecks = new List<PermissionCheck>() {
                     new PermissionCheck() {
-                        RightsAttribute = RightsAttribute.ToolsTab_Read | RightsAttribute.Times_Create,
+                        RightsAttribute = RightsAttribute.ToolsTab_Read | RightsAttribute.Registration_Create,
                         RightsAttributeSpecified = true,
                         HasPermission = true,
                         HasPermissionSpecified = true

@@ -167,7 +167,7 @@ namespace LanvoTo.WebTime.ViewModels
 
                                        Start = NewInquiryMessageViewModel.StartDate.Add(NewInquiryMessageViewModel.StartTime),
                                        End = NewInquiryMessageViewModel.EndDate.Add(NewInquiryMessageViewModel.EndTime),
-                                       StandardType = ScheduleStandardIntervalType.Absent,
+                                       StandardType = ScheduleStandardIntervalType.Absence,
                                        Type = new ScheduleIntervalType() { Id = NewInquiryMessageViewModel.AbsenceType.Id },
                                        IsInvoluntarySubstitution = false,
                                        IsInvoluntarySubstitutionSpecified = true,
@@ -190,7 +190,7 @@ namespace LanvoTo.WebTime.ViewModels
                                   To = new Employee() {Id = NewInquiryMessageViewModel.To.Id.ToIdentifierArray()},
                                   Subject = "Inquiry",
                                   Content = NewInquiryMessageViewModel.FormatToMessageText(),
-                                  Category = MessageCategory.Request
+                                  Category = MessageCategory.Inquiry
                               };
 
             DoAsyncWork(() => BocifModel.Current.Message.Create(message));

@@ -6,9 +6,9 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using PRITANEX.Collections;
 using System.Threading;
 using System.Windows.Data;
-using M3.Predefined.Functions;
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
@@ -98,12 +98,12 @@ namespace LanvoTo.WebTime.ViewModels
             EmployeeIdentifier identifier = employeeId.HasValue ?
                 new EmployeeIdentifier
                 {
-                    ItemElementName = EmployeeIdentifierType.PersonnelNumber,
+                    ItemElementName = EmployeeIdentifierType.EmployeeNumber,
                     Item = employeeId.ToIdentifier()
                 } :
                 new EmployeeIdentifier
                 {
-                    ItemElementName = EmployeeIdentifierType.CurrentUser,
+                    ItemElementName = EmployeeIdentifierType.CurrentEmployee,
                     Item = new object()
                 };
 
@@ -164,7 +164,7 @@ namespace LanvoTo.WebTime.ViewModels
                                         Group = g.ReasonGroup,
                                         Reason = r
                                     }))
-                                .Where(rg => rg.Group.Function == RegistrationReasonGroupFunction.Normal &&
+                                .Where(rg => rg.Group.Function == RegistrationReasonGroupFunction.Registration &&
                                     (rg.Reason.Usage == RegistrationUsage.Both || rg.Reason.Usage == RegistrationUsage.In))
                                 .Select(rg => new RegistrationReasonSelectorModelItem(this, rg.Group, rg.Reason)))
                             {
@@ -188,7 +188,7 @@ namespace LanvoTo.WebTime.ViewModels
                                         Group = g.ReasonGroup,
                                         Reason = r
                                     }))
-                                .Where(rg => rg.Group.Function == RegistrationReasonGroupFunction.Normal &&
+                                .Where(rg => rg.Group.Function == RegistrationReasonGroupFunction.Registration &&
                                     (rg.Reason.Usage == RegistrationUsage.Both || rg.Reason.Usage == RegistrationUsage.Out))
                                 .Select(rg => new RegistrationReasonSelectorModelItem(this, rg.Group, rg.Reason)))
                             {

@@ -71,7 +71,7 @@ namespace LanvoTo.WebTime.ViewModels
             {
                 return reason == null ? false :
                     reason.DatePrompt == RegistrationDatePrompt.From ||
-                    reason.DatePrompt == RegistrationDatePrompt.FromTo;
+                    reason.DatePrompt == RegistrationDatePrompt.Range;
             }
         }
 
@@ -80,7 +80,7 @@ namespace LanvoTo.WebTime.ViewModels
             get
             {
                 return reason == null ? false :
-                    reason.DatePrompt == RegistrationDatePrompt.FromTo;
+                    reason.DatePrompt == RegistrationDatePrompt.Range;
             }
         }
 

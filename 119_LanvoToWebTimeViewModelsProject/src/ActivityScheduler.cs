@@ -33,19 +33,19 @@ namespace LanvoTo.WebTime.ViewModels.Project
 			// slicing and get their span from their descendants afterwards.
 			activities = ReorderActivities(activities);
 
-			foreach (var activity in activities.Where(a => a.Type != ActivityType.Parent))
+			foreach (var activity in activities.Where(a => a.Type != ActivityType.Grouping))
 			{
 				activity.Slices = GetActivitySlices(activity);
 				activity.Start = activity.Slices.Min(s => s.Start);
 				activity.End = activity.Slices.Max(s => s.End);
 			}
 
-			foreach (var group in activities.Where(a => a.Type == ActivityType.Parent))
+			foreach (var group in activities.Where(a => a.Type == ActivityType.Grouping))
 			{
 				// Parents are spanned after all leaves are sliced. Min and Max throw if a parent
 				// has no non-parent descendants.
-				group.Start = group.Descendants.Where(d => d.Type != ActivityType.Parent).Min(d => d.Start);
-				group.End = group.Descendants.Where(d => d.Type != ActivityType.Parent).Max(d => d.End);
+				group.Start = group.Descendants.Where(d => d.Type != ActivityType.Grouping).Min(d => d.Start);
+				group.End = group.Descendants.Where(d => d.Type != ActivityType.Grouping).Max(d => d.End);
 			}
 
 			// Pairs with the BeginAddSlices calls made in the ResourceScheduler constructor.
@@ -174,10 +174,10 @@ namespace LanvoTo.WebTime.ViewModels.Project
 			if (!activity.IsEditing && string.IsNullOrEmpty(activity.Name))
 				return ActivityType.Ghost;
 			if (activity.HasChildren)
-				return ActivityType.Parent;
+				return ActivityType.Grouping;
 			if (activity.Length == TimeSpan.Zero && activity.Scheduling != ActivitySchedulingModel.None)
 				return ActivityType.Milestone;
-			return ActivityType.Normal;
+			return ActivityType.Activity;
 		}
 
 		class RelationshipLookup

@@ -421,7 +421,7 @@ namespace LanvoTo.WebTime.ViewModels.Project
                     // On a switch from automatic to manual start, the computed dates are copied
                     // into the manual fields, so the activity keeps its current position until it
                     // is edited.
-                    if (value == ActivitySchedulingModel.ManualStart && this.scheduling == ActivitySchedulingModel.Automatic) {
+                    if (value == ActivitySchedulingModel.Manual && this.scheduling == ActivitySchedulingModel.Automatic) {
                         // The backing fields are written directly so that only one rescheduling
                         // call is made, below.
                         this.manualStart = this.Start;

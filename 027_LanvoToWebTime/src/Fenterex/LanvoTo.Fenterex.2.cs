@@ -490,6 +490,12 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("TerminalAndManual")]
         TerminalAndManual,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("In")] In = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("Out")] Out = 101,
+        [System.Xml.Serialization.XmlEnumAttribute("Both")] Both = 102,
+        [System.Xml.Serialization.XmlEnumAttribute("WorkTime")] WorkTime = 103,
+        [System.Xml.Serialization.XmlEnumAttribute("AttendanceTime")] AttendanceTime = 104,
     }
 
     /// <remarks/>
@@ -579,6 +585,17 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("PopUp")] PopUp = 11,
         [System.Xml.Serialization.XmlEnumAttribute("Portal")] Portal = 12,
         [System.Xml.Serialization.XmlEnumAttribute("Wap")] Wap = 13,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("None")] None = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("Event")] Event = 101,
+        [System.Xml.Serialization.XmlEnumAttribute("Location")] Location = 102,
+        [System.Xml.Serialization.XmlEnumAttribute("Order")] Order = 103,
+        [System.Xml.Serialization.XmlEnumAttribute("Period")] Period = 104,
+        [System.Xml.Serialization.XmlEnumAttribute("Present")] Present = 105,
+        [System.Xml.Serialization.XmlEnumAttribute("Query")] Query = 106,
+        [System.Xml.Serialization.XmlEnumAttribute("RegularInfo")] RegularInfo = 107,
+        [System.Xml.Serialization.XmlEnumAttribute("StaticTransaction")] StaticTransaction = 108,
+        [System.Xml.Serialization.XmlEnumAttribute("Transaction")] Transaction = 109,
     }
 
     /// <remarks/>
@@ -619,6 +636,9 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Present")] Present = 14,
         [System.Xml.Serialization.XmlEnumAttribute("Unspecified")] Unspecified = 15,
         [System.Xml.Serialization.XmlEnumAttribute("WholeDayAbsence")] WholeDayAbsence = 16,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("TimeStart")] TimeStart = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("WorkTimeDeduction")] WorkTimeDeduction = 101,
     }
 
     /// <remarks/>

@@ -140,6 +140,12 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Standard")] Standard = 40,
         [System.Xml.Serialization.XmlIgnoreAttribute()] UNKNOWN = Unknown,
         [System.Xml.Serialization.XmlEnumAttribute("WorkingTime")] WorkingTime = 41,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("NormalMorning")] NormalMorning = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("NormalNight")] NormalNight = 101,
+        [System.Xml.Serialization.XmlEnumAttribute("OB40")] OB40 = 102,
+        [System.Xml.Serialization.XmlEnumAttribute("OntOvertime")] OntOvertime = 103,
+        [System.Xml.Serialization.XmlEnumAttribute("PostedSchedule")] PostedSchedule = 104,
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("WeeklySchedule")] WeeklySchedule = 42,
     }
@@ -346,6 +352,25 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("WorkAccount599")] WorkAccount599 = 46,
         [System.Xml.Serialization.XmlEnumAttribute("WorkTime")] WorkTime = 47,
         [System.Xml.Serialization.XmlEnumAttribute("Workday")] Workday = 48,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("AccumulatedMonthlyBalance")] AccumulatedMonthlyBalance = 5000,
+        [System.Xml.Serialization.XmlEnumAttribute("BalanceCarry")] BalanceCarry = 5001,
+        [System.Xml.Serialization.XmlEnumAttribute("Balancesaldo")] Balancesaldo = 5002,
+        [System.Xml.Serialization.XmlEnumAttribute("Consistent")] Consistent = 5003,
+        [System.Xml.Serialization.XmlEnumAttribute("Contractual")] Contractual = 5004,
+        [System.Xml.Serialization.XmlEnumAttribute("DayNotPaid")] DayNotPaid = 5005,
+        [System.Xml.Serialization.XmlEnumAttribute("DayPaid")] DayPaid = 5006,
+        [System.Xml.Serialization.XmlEnumAttribute("Free")] Free = 5007,
+        [System.Xml.Serialization.XmlEnumAttribute("OverIndebtedness")] OverIndebtedness = 5008,
+        [System.Xml.Serialization.XmlEnumAttribute("ProjectInMatrix")] ProjectInMatrix = 5009,
+        [System.Xml.Serialization.XmlEnumAttribute("ProjectUnit")] ProjectUnit = 5010,
+        [System.Xml.Serialization.XmlEnumAttribute("RealTime")] RealTime = 5011,
+        [System.Xml.Serialization.XmlEnumAttribute("Saldo")] Saldo = 5012,
+        [System.Xml.Serialization.XmlEnumAttribute("ThreeMonthAverage")] ThreeMonthAverage = 5013,
+        [System.Xml.Serialization.XmlEnumAttribute("ToTimeAccount")] ToTimeAccount = 5014,
+        [System.Xml.Serialization.XmlEnumAttribute("TotalCalculated")] TotalCalculated = 5015,
+        [System.Xml.Serialization.XmlEnumAttribute("Utilization")] Utilization = 5016,
+        [System.Xml.Serialization.XmlEnumAttribute("Vacation")] Vacation = 5017,
         
         /// <remarks>039: accounts the calculation fills ("Beräkning").</remarks>
         [System.Xml.Serialization.XmlEnumAttribute("Calculated")]

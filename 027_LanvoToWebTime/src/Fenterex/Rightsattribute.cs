@@ -1014,6 +1014,7 @@ namespace LanvoTo.WebTime.Bocif
         [System.Xml.Serialization.XmlEnumAttribute("WriteLogin")] WriteLogin = 440,
         [System.Xml.Serialization.XmlEnumAttribute("WriteName")] WriteName = 441,
         [System.Xml.Serialization.XmlEnumAttribute("WriteSignature")] WriteSignature = 442,
+        // Names the client view models (118) use.
         // Rights the payroll system editors (064) name (stored by name: no aliases).
         [global::System.Xml.Serialization.XmlEnumAttribute("USER_PAYROLL_CONFIGURATION")] USER_PAYROLL_CONFIGURATION = 1002,
         [global::System.Xml.Serialization.XmlEnumAttribute("CONFIG_SYSTEM_MANAGEMENT")] CONFIG_SYSTEM_MANAGEMENT = 1000,

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using M3.Presentation.ViewModel;
-using LanvoTo.CynoTia.Bocif;
+using LanvoTo.WebTime.Bocif;
 using System.Collections.ObjectModel;
-using LanvoTo.CynoTia.DataModels;
+using LanvoTo.WebTime.DataModels;
 using System.Windows.Input;
 using M3.Presentation;
 
-namespace LanvoTo.CynoTia.ViewModels
+namespace LanvoTo.WebTime.ViewModels
 {
     /// <summary>
     /// View model for the personal messages window. Messages are grouped into one conversation per
@@ -163,7 +163,7 @@ namespace LanvoTo.CynoTia.ViewModels
         /// Delete notifications only prune the open conversation in place, without a reload. Any
         /// other notification type reloads every message from the server.
         /// </summary>
-        void Notifications_ResourceChanged(object sender, CynoTia.Bocif.Client.ResourceChangedEventArgs e)
+        void Notifications_ResourceChanged(object sender, WebTime.Bocif.Client.ResourceChangedEventArgs e)
         {
             if (e.Type == "Delete")
             {
@@ -296,7 +296,7 @@ namespace LanvoTo.CynoTia.ViewModels
             _replyMessageViewModel = new InternalMessageViewModel(this)
             {
                 To = conversation.OtherPart,
-                Category = MessageCategory.PersonalMessage
+                Category = MessageCategory.Personal
             };
             RaisePropertyChangedEvent("SelectedConversationMessages", "ReplyMessageViewModel");
             MarkConversationAsRead(conversation);
@@ -307,7 +307,7 @@ namespace LanvoTo.CynoTia.ViewModels
             // Each message is marked Read locally first, and a separate background update is
             // queued for each one. A failed update leaves the local status out of step with the
             // server.
-            foreach (var message in conversation.RecievedMessages.Where(o => o.Status == MessageStatus.New))
+            foreach (var message in conversation.RecievedMessages.Where(o => o.Status == MessageStatus.UnRead))
             {
                 message.Status = MessageStatus.Read;
                 DoAsyncWork(() => BocifModel.Current.Message.Update(new Message() { MessageId = message.Id.ToIdentifierArray().ToInternalIdentifier(), Status = MessageStatus.Read }, message.Id.ToString()));
@@ -330,7 +330,7 @@ namespace LanvoTo.CynoTia.ViewModels
                 To = new Employee { Id = NewMessageViewModel.To.Id.ToIdentifierArray() },
                 Subject = NewMessageViewModel.Subject,
                 Content = NewMessageViewModel.Content,
-                Category = MessageCategory.PersonalMessage
+                Category = MessageCategory.Personal
             };
 
             DoAsyncWork(() => BocifModel.Current.Message.Create(newMessage));
