@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 
-using LanvoTo.DateSet;
-using PRITANEX.Shared.Localization;
 
 namespace DateSetEditorTest
 {

@@ -15,6 +15,11 @@ namespace PRITANEX.Shared.Items
         Absolute = 8,
         Period = 16,
         Interval = 32,
-        All = Named | TimeOfDay | Weekday | Absolute | Period | Interval
+        All = Named | TimeOfDay | Weekday | Absolute | Period | Interval,
+        NamedDateSet = Named,
+        WeekDay = Weekday,
+        Date = Absolute,
+        IntervalSet = Interval,
+        all = All
     }
 }

@@ -17,7 +17,6 @@ namespace Config.Tests
     public static class Ui
     {
         public static readonly string Dir = Path.GetDirectoryName(typeof(Ui).Assembly.Location);
-        static Process s_xvfb;
 
         static Ui()
         {
@@ -26,14 +25,7 @@ namespace Config.Tests
             // component search domain copies: it must probe this folder, as the program's own does.
             AppDomainSetup setup = (AppDomainSetup)typeof(AppDomain).GetProperty("SetupInformationNoCopy", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(AppDomain.CurrentDomain, null);
             setup.ApplicationBase = Dir;
-            if (!String.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
-                return;
-            int display = 90 + new Random().Next(9);
-            // The shell ends the Xvfb when this process ends and its input closes.
-            s_xvfb = Process.Start(new ProcessStartInfo("sh", "-c \"Xvfb :" + display + " -nolisten tcp 2>/dev/null & read x; kill $!\"") { UseShellExecute = false, RedirectStandardInput = true });
-            for (int i = 0; i < 100 && !File.Exists("/tmp/.X11-unix/X" + display); i++)
-                Thread.Sleep(100);
-            Environment.SetEnvironmentVariable("DISPLAY", ":" + display);
+            Display.Ensure();
         }
 
         // The shipped configuration without the licensing component (there is no licence here).
