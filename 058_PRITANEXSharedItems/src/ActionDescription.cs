@@ -67,6 +67,10 @@ namespace PRITANEX.Shared.Items
             AddChild = New, UserNew = New, NewGroup = New, ActionNew = New,
             // The rule editors 095-115 ("Ta bort")
             UserDelete = Delete, DeleteGroup = Delete, ActionDelete = Delete,
+            // The item client 059: its toolbar's "new from", preview and show/hide groups
+            NewFrom = NewCopy, Preview = PrintPreview, Show = ShowHide,
+            // New in 059: copy, and the multi-editor's move and close (values of their own, apart from the aliases above)
+            Copy = 101, Move = 102, Close = 103,
         }
 
 
@@ -78,6 +82,8 @@ namespace PRITANEX.Shared.Items
             One2One,
             All,
             Selected
+            // every selected row (059)
+            , Many
         }
 
 

@@ -106,7 +106,7 @@ namespace ZenvoVo
 			}
 			// Results are filled in on the calling thread. Callbacks are handed to the scope so
 			// they run where the scope dispatches them.
-			scope.InvokeCallback(delegate { InvokeResult(); });
+			scope.InvokeCallback((Action)delegate { InvokeResult(); });
 		}
 
 		private void InvokeResult()
@@ -184,7 +184,7 @@ namespace ZenvoVo
 			{
 				results = itemSource.GetItems(predicates);
 			}
-			scope.InvokeCallback(delegate
+			scope.InvokeCallback((Action)delegate
 				{
 					try
 					{

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using PRITANEX.Shared.Run;
 using PRITANEX.Shared.Items;
 
 namespace ZenvoVo

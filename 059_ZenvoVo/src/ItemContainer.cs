@@ -98,6 +98,14 @@ namespace ZenvoVo
             }
         }
 
+        /// <summary>
+        /// Counts the inline child records; the tree and flat containers send the request, a plain
+        /// container has none to count and never calls back.
+        /// </summary>
+        public virtual void BeginGetInlineItemCount(IInvocationScope scope, InvocationResultCallback callback, object state)
+        {
+        }
+
         public TSValue GetValue(string key)
         {
             return item.ValueList[key];

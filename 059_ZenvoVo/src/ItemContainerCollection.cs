@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using PRITANEX.Shared.Data;
 using PRITANEX.Shared.DateSet;
 using PRITANEX.Shared.Items;
 using System.Windows.Forms;

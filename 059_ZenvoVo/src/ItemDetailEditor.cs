@@ -404,15 +404,6 @@ namespace ZenvoVo
 		}
 	}
 
-	public interface IItemSelector
-	{
-		event EventHandler SelectedItemsChanged;
-		IEnumerable<ItemContainer> SelectedItems { get; }
-		IEnumerable<ItemContainer> AllItems { get; }
-		ItemContainer NewItemSource { get; }
-		IEnumerable<ActionContainer> GetActions(ActionDescription.ActionGroup group);
-	}
-
 	public class ItemEditor : UserControl, IItemSelector
 	{
 		protected ItemContainerCollection items;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using M3.Client;
-using M3.Serialization;
 using PRITANEX.Shared.Items;
 
 namespace ZenvoVo

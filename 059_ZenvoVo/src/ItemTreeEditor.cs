@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using PRITANEX.Shared.Items;
-using M3.Serialization;
 using System.Runtime.Remoting;
 using System.Security.Principal;
-using M3.Serialization.DataSet;
 
 namespace ZenvoVo
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using PRITANEX.Shared.Items;
-using M3.Serialization;
 using System.Runtime.Remoting;
 
 namespace ZenvoVo

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
 
-using M3.Client;
 using PRITANEX.Shared;
 using PRITANEX.Shared.Items;
-using PRITANEX.Shared.Reports;
 
 namespace ZenvoVo
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using Master = LanvoTo;
 
 using PRITANEX.Shared.Items;
-using M3.Remoting.Items;
 
 namespace ZenvoVo
 {
