@@ -81,7 +81,7 @@ namespace ZenvoVo
 			
 			try
 			{
-				menu = UserSession.Current.Invoke<List<MenuEntry>, IMenu>(LocalizedStrings.LabelConnecting, "LanvoTo.service.example/Menu", null, TimeSpan.FromMinutes(2),
+				menu = UserSession.Current.Invoke<List<MenuEntry>, IMenu>(LocalizedStrings.LabelConnecting, "LanvoTo.zalnebex.se/Menu", null, TimeSpan.FromMinutes(2),
 					menuItf => { return menuItf.GetMenu(); });
 			}
 			catch (OperationAbortedException)

@@ -20,7 +20,7 @@ namespace ZenvoVo
 
         public void SetBaseUri(Uri uri)
         {
-            resolverUri = new Uri(uri, "LanvoTo.vendor.example/ComponentUriResolver");
+            resolverUri = new Uri(uri, "LanvoTo.zalnebex.se/ComponentUriResolver");
         }
 
 		/// <summary>
