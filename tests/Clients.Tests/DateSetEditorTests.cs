@@ -27,7 +27,7 @@ namespace Clients.Tests
         }
 
         // Answers the next modal dialog: act on it, then press its OK button.
-        static void OnNextDialog(Action<Form> act)
+        internal static void OnNextDialog(Action<Form> act)
         {
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>

@@ -1,0 +1,167 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Remoting;
+using System.Windows.Forms;
+using System.Xml;
+using PRITANEX.Shared.DateSet;
+using PRITANEX.Shared.Items;
+using PRITANEX.Shared.Remoting;
+using PRITANEX.Shared.Remoting.Helpers;
+using Xunit;
+using ZenvoVo;
+
+namespace Clients.Tests
+{
+    // Stand-ins for the server's side (039's items and menu are not in the build yet): the component
+    // URI resolver, the menu and one register, published over the authenticated remoting channel.
+    public class ItemServerStandIn : IAuthenticationProvider
+    {
+        public const int Port = 10140;
+        public static readonly ItemServerStandIn Instance = new ItemServerStandIn();
+        public readonly Persons Persons = new Persons();
+
+        ItemServerStandIn()
+        {
+            AuthenticationHelper.RegisterServerChannel("items-stand-in", Port, this, false);
+            RemotingServices.Marshal(new Resolver(), "LanvoTo.zalnebex.se/ComponentUriResolver");
+            RemotingServices.Marshal(new Menu(), "LanvoTo.zalnebex.se/Menu");
+            RemotingServices.Marshal(Persons, "test/Persons");
+        }
+
+        public AuthenticationIdentity GetIdentity(string name) { return name == "anna" ? new AuthenticationIdentity("anna", "hemligt") : null; }
+        public RestrictedIdentity GetRestrictedIdentity(string name, string type) { return null; }
+        public string GetAuthenticationType(string name) { return "Password"; }
+        public bool IsInRole(string name, string role) { return true; }
+        public event IdentityUpdated IdentityUpdated { add { } remove { } }
+
+        class Resolver : MarshalByRefObject, LanvoTo.Bocif.IComponentUriResolver
+        {
+            public string GetUri(string componentPath) { return "tcp://localhost:" + Port + "/" + componentPath; }
+        }
+
+        class Menu : MarshalByRefObject, IMenu
+        {
+            public List<MenuEntry> GetMenu() { return new List<MenuEntry> { new MenuEntry("Register/Personer", "test/Persons", new string[0]) }; }
+        }
+    }
+
+    public class Persons : MarshalByRefObject, IItem, IItemDescription
+    {
+        public readonly List<Item> Updated = new List<Item>();
+        readonly List<Item> items = new List<Item> { Person(1, "Anna Andersson"), Person(2, "Bo Berg") };
+
+        static Item Person(int id, string name)
+        {
+            Item item = new Item(new TSString(name));
+            item.ValueList["Id"] = new TSIdent(id);
+            item.ValueList["Name"] = new TSString(name);
+            item.ValueList["Period"] = new TSDateSet(new DateSetNamed("Julafton"));
+            return item;
+        }
+
+        public ItemDescription GetItemDescription()
+        {
+            ValueGroupDescription group = new ValueGroupDescription();
+            group.DescrList.Add(new IdentValueDescription("Id", "", "Id", false, true));
+            group.DescrList.Add(new StringValueDescription("Name", "", "Namn", false, false, "", 40, 1));
+            group.DescrList.Add(new DateSetValueDescription("Period", "", "Period", true, false, "test/Persons", DateSetOperands.All));
+            ItemDescription description = new ItemDescription { Uri = "test/Persons", Caption = "Personer", ActionList = new List<ActionDescription>(), InlineList = new List<ReferenceValueDescription>(), InlineListDetailed = new List<ReferenceValueDescription>() };
+            description.DescriptionName = group.DescrList[1];
+            description.GroupList.Add(group);
+            description.ActionList.Add(new ActionDescription("", "Spara", "", ActionDescription.ActionGroup.Save, ActionDescription.ActionScope.Selected, new List<string>(), new List<ConstructionRelation>(), false));
+            return description;
+        }
+
+        public List<Item> GetItems() { return items; }
+        public int GetItemsCount() { return items.Count; }
+        public List<Item> GetItems(PredicateItem predicate) { return items; }
+        public List<List<Item>> GetItems(List<PredicateItem> predicateList) { return predicateList.ConvertAll(p => items); }
+        public int GetItemsCount(PredicateItem predicate) { return items.Count; }
+        public List<int> GetItemsCount(List<PredicateItem> predicateList) { return predicateList.ConvertAll(p => items.Count); }
+        public string DoStuff(string actionCmdKey, PredicateItem predicateItem) { throw new NotSupportedException(); }
+        public TSIdent Add(Item item) { throw new NotSupportedException(); }
+        public Item New() { throw new NotSupportedException(); }
+        public Item NewCopy(PredicateItem predicateItem) { throw new NotSupportedException(); }
+        public byte[] Print(PredicateItem predicateItem) { throw new NotSupportedException(); }
+        public void Update(Item item) { Updated.Add(item); }
+        public void Delete(Item item) { throw new NotSupportedException(); }
+        public override object InitializeLifetimeService() { return null; }
+    }
+
+    public class ItemClientTests
+    {
+        static ItemClientTests()
+        {
+            Config.Tests.Display.Ensure();
+        }
+
+        static IEnumerable<Control> All(Control parent)
+        {
+            foreach (Control child in parent.Controls)
+            {
+                yield return child;
+                foreach (Control c in All(child))
+                    yield return c;
+            }
+        }
+
+        [Fact]
+        public void Client_LogsOnBuildsTheMenuAndSavesAChangedRecord()
+        {
+            Persons persons = ItemServerStandIn.Instance.Persons;
+            string file = Path.Combine(Path.GetTempPath(), "connections-" + Guid.NewGuid().ToString("N") + ".xml");
+            ServerConnections connections = new ServerConnections();
+            connections.Connections.Add(new ServerConnection { Name = "Test", HostName = "tcp://localhost:" + ItemServerStandIn.Port, AuthenicationMode = AuthenticationMode.StandAlone });
+            using (XmlWriter writer = XmlWriter.Create(file))
+                connections.Serialize(writer);
+            UserSession.Current = new UserSession(file, new RemotingUriResolver());
+
+            using (Form form = new Form())
+            {
+                ItemMainMenu menu = new ItemMainMenu();
+                ItemTreeEditor tree = new ItemTreeEditor { Dock = DockStyle.Left };
+                ItemDetailEditor detail = new ItemDetailEditor { Dock = DockStyle.Fill };
+                form.Menu = menu;
+                form.Controls.Add(detail);
+                form.Controls.Add(tree);
+                menu.MenuItemClicked += (s, e) => tree.SetItemSource(ItemDescriptionHelper.GetItemDescription(e.Uri));
+                tree.SelectedItemChanged += (s, e) => detail.Item = e.Item;
+                form.Show();
+
+                // log on in the logon dialog; the menu comes from the server
+                DateSetEditorTests.OnNextDialog(dialog =>
+                {
+                    dialog.Controls.Find("userNameTextBox", true)[0].Text = "anna";
+                    dialog.Controls.Find("passwordTextBox", true)[0].Text = "hemligt";
+                });
+                Assert.True(menu.TryInitialize());
+                MenuItem register = menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Register").MenuItems.Cast<MenuItem>().Single();
+                Assert.Equal("Personer", register.Text);
+
+                // the register opens in the item editor, its first record in the detail editor
+                register.PerformClick();
+                Application.DoEvents();
+                Assert.Equal(2, tree.AllItems.Count());
+                detail.Item = tree.AllItems.First();
+                Application.DoEvents();
+                TextBox name = All(detail).OfType<TextBox>().Single(t => t.Text == "Anna Andersson");
+                name.Text = "Anna Ek";
+
+                // the DateSet field opens 048's editor, which shows the set
+                LinkLabel period = All(detail).OfType<LinkLabel>().Single();
+                DateSetEditorTest.DateSetEditor shown = null;
+                DateSetEditorTests.OnNextDialog(dialog => shown = (DateSetEditorTest.DateSetEditor)dialog);
+                period.GetType().GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(period, new object[] { EventArgs.Empty });
+                Assert.NotNull(shown);
+
+                // saved through the toolbar's save action
+                ToolStripItem save = All(detail).OfType<ToolStrip>().SelectMany(t => t.Items.Cast<ToolStripItem>()).First(i => i.ToolTipText == "Spara");
+                save.PerformClick();
+                Application.DoEvents();
+                Assert.Equal("Anna Ek", persons.Updated.Last().ValueList["Name"].ToString());
+            }
+        }
+    }
+}
