@@ -26,7 +26,7 @@ namespace Clients.Tests
                 new DateSetAnd(DateElement.CreateDHour(NumberArgument.CreateNumberArgument_Arg(h1)), DateElement.CreateHMin(NumberArgument.CreateNumberArgument_Arg(m1))));
         }
 
-        // Answers the next modal dialog: act on it, then press its OK button.
+        // Answers the next modal dialog: act on it, then press its OK button (unless the act closed it).
         internal static void OnNextDialog(Action<Form> act)
         {
             Timer timer = new Timer { Interval = 50 };
@@ -37,7 +37,8 @@ namespace Clients.Tests
                     return;
                 timer.Stop();
                 act(dialog);
-                ((Button)dialog.AcceptButton).PerformClick();
+                if (dialog.DialogResult == DialogResult.None)
+                    ((Button)dialog.AcceptButton).PerformClick();
             };
             timer.Start();
         }

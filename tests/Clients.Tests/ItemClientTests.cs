@@ -107,16 +107,35 @@ namespace Clients.Tests
             }
         }
 
-        [Fact]
-        public void Client_LogsOnBuildsTheMenuAndSavesAChangedRecord()
+        // One session for the tests (its client channel is registered once), logged off before each.
+        static readonly Lazy<IUserSession> session = new Lazy<IUserSession>(() =>
         {
-            Persons persons = ItemServerStandIn.Instance.Persons;
+            ItemServerStandIn server = ItemServerStandIn.Instance;
             string file = Path.Combine(Path.GetTempPath(), "connections-" + Guid.NewGuid().ToString("N") + ".xml");
             ServerConnections connections = new ServerConnections();
             connections.Connections.Add(new ServerConnection { Name = "Test", HostName = "tcp://localhost:" + ItemServerStandIn.Port, AuthenicationMode = AuthenticationMode.StandAlone });
             using (XmlWriter writer = XmlWriter.Create(file))
                 connections.Serialize(writer);
-            UserSession.Current = new UserSession(file, new RemotingUriResolver());
+            return new UserSession(file, new RemotingUriResolver());
+        });
+
+        static void LoggedOff()
+        {
+            UserSession.Current = session.Value;
+            UserSession.Current.Logoff();
+        }
+
+        static void LogOn(Form dialog, string password)
+        {
+            dialog.Controls.Find("userNameTextBox", true)[0].Text = "anna";
+            dialog.Controls.Find("passwordTextBox", true)[0].Text = password;
+        }
+
+        [Fact]
+        public void Client_LogsOnBuildsTheMenuAndSavesAChangedRecord()
+        {
+            Persons persons = ItemServerStandIn.Instance.Persons;
+            LoggedOff();
 
             using (Form form = new Form())
             {
@@ -131,11 +150,7 @@ namespace Clients.Tests
                 form.Show();
 
                 // log on in the logon dialog; the menu comes from the server
-                DateSetEditorTests.OnNextDialog(dialog =>
-                {
-                    dialog.Controls.Find("userNameTextBox", true)[0].Text = "anna";
-                    dialog.Controls.Find("passwordTextBox", true)[0].Text = "hemligt";
-                });
+                DateSetEditorTests.OnNextDialog(dialog => LogOn(dialog, "hemligt"));
                 Assert.True(menu.TryInitialize());
                 MenuItem register = menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Register").MenuItems.Cast<MenuItem>().Single();
                 Assert.Equal("Personer", register.Text);
@@ -162,6 +177,21 @@ namespace Clients.Tests
                 Application.DoEvents();
                 Assert.Equal("Anna Ek", persons.Updated.Last().ValueList["Name"].ToString());
             }
+        }
+    
+        [Fact]
+        public void Logon_CancelledAbortsAndTheNextCallAsksAgain()
+        {
+            LoggedOff();
+            ItemMainMenu menu = new ItemMainMenu();
+            // cancelled: the call is aborted and the menu is not built
+            DateSetEditorTests.OnNextDialog(dialog => dialog.DialogResult = DialogResult.Cancel);
+            Assert.False(menu.TryInitialize());
+            Assert.Single(menu.MenuItems);
+            // the session is back to not logged on: the next call asks again
+            DateSetEditorTests.OnNextDialog(dialog => LogOn(dialog, "hemligt"));
+            Assert.True(menu.TryInitialize());
+            Assert.Equal(2, menu.MenuItems.Count);
         }
     }
 }
