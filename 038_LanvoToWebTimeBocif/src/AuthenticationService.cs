@@ -7,7 +7,6 @@ using LanvoTo.Entities;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Collections;
 using PRITANEX.Shared;
-using Utility = PRITANEX.Shared.Utility;
 using PRITANEX.Logger;
 
 namespace LanvoTo.WebTime.Bocif
@@ -61,7 +60,7 @@ namespace LanvoTo.WebTime.Bocif
 
         RestrictedIdentity IAuthenticationProvider.GetRestrictedIdentity(string name, string type)
         {
-            PRITANEX.Shared.Orm.Predicate<EmployeeHistory.Operands> predicate;
+            PRITANEX.Shared.Orm.Predicate<LanvoTo.Entities.EmployeeHistory.Operands> predicate;
 
             // Any type other than these two throws.
             switch (type)

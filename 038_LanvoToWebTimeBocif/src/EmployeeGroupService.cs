@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
-using M3.Orm;
 using LanvoTo.Bocif;
-using LanvoTo.Context;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
 
@@ -93,6 +91,17 @@ namespace LanvoTo.WebTime.Bocif
             using (QueryContext.Entities.Database.BeginTransaction())
             {
                 Resource.EmployeeGroup.Update(employeeGroup);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
+            }
+        }
+
+        public void DeleteEmployeeGroup(OrganizationIdentifier oid, Identifier employeeGroupId, ViewPeriod period)
+        {
+            using (QueryContext.Create(this, oid, period, typeof(IEmployeeGroupService).Name + ".DeleteEmployeeGroup"))
+            using (QueryContext.Entities.Database.BeginTransaction())
+            {
+                ServiceResourceCalls.DeleteByIdentifier(Resource.EmployeeGroup, employeeGroupId);
                 QueryContext.Commit();
                 QueryContext.Entities.Database.Commit();
             }

@@ -5,13 +5,10 @@ using System.Data;
 using PRITANEX.Collections;
 using PRITANEX.Shared.Orm;
 using LanvoTo;
-using LanvoTo.Components.Organization;
 using LanvoTo.Entities;
-using LanvoTo.EntityHandlers;
 using LanvoTo.Transformations;
 using LanvoTo.WebTime;
 using LanvoTo.WebTime.Bocif;
-using LanvoTo.WebTime.Bocif.Payroll;
 
 namespace LanvoTo.WebTime.Bocif
 {
@@ -114,7 +111,7 @@ namespace LanvoTo.WebTime.Bocif
 					entity.ResourceMembershipId = QueryContext.Entities.ResourceMembership.Load<int?>(r => (ValueOperand)r.Oid_ResourceMembershipId, r =>
 						r.ValidAt(entity.Time)
 						&& r.Oid_ResourceMembership.Oid_Employment.EmpId == entity.EmpId
-						&& costCenterPredicate(r.Oid_OUOrNull.OUHistoryByOid_OUId.WithFilter<LanvoTo.Entities.OUHistory.Operands>(ou => ou.ValidAt(entity.Time)).CostCentreOrNull),
+						&& costCenterPredicate(r.Oid_OUOrNull.OUHistoryByOid_OUId.WithFilter(ou => ou.ValidAt(entity.Time)).CostCentreOrNull),
 						null, 1, null, d => (int?)d[0], null
 					 ).FirstOrNull();
 

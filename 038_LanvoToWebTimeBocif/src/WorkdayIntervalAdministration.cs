@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using LanvoTo.Entities;
 using System.Web;
-using LanvoTo.Code;
-using M3;
 using PRITANEX.Collections;
-using LanvoTo.SSAS;
 using PRITANEX.Localization;
 using PRITANEX.Shared.Orm;
 
@@ -29,7 +26,7 @@ namespace LanvoTo.WebTime.Bocif
 		public int CurrentEmployeeId { get; set; }
 
 		public List<AttestantInfo> Attestant { get; set; }
-		public List<AttestLedger> Attests { get; set; }
+		public List<LanvoTo.Entities.AttestLedger> Attests { get; set; }
 		public List<OUHistory> AttestPath { get; set; }
 
 		public bool NeedsRecalculation { get; set; }
@@ -209,7 +206,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// Removes the entry from the in-memory list before deleting it, so the recalculation check
 		/// sees the list without it.
 		/// </summary>
-		public void DeleteAttestLedgerEntry(AttestLedger attestEntry)
+		public void DeleteAttestLedgerEntry(LanvoTo.Entities.AttestLedger attestEntry)
 		{
 			Attests.Remove(attestEntry);
 			attestEntry.Delete();

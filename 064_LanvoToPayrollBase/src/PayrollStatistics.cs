@@ -269,6 +269,24 @@ namespace LanvoTo.Payroll.Base
     {
         BeforeAccountCodes,
             AfterAccountCodes,
-        Never
+        Never,
+        // Names the payroll exports (072-081) use: those that write a schedule into the payroll file place it
+        // before the pay types (PI-HR+ writes its "B" schedule line before its "A" pay lines); Norsk Hogia, POL160
+        // and SPCS write none, Personec L writes its schedule in a file of its own (MakeSchemaFiles).
+        DetailedOnEveryRecord = BeforeAccountCodes, First = BeforeAccountCodes, SchemaAtStart = BeforeAccountCodes,
+        Beginning = BeforeAccountCodes, proportional = BeforeAccountCodes,
+        OHP = Never, OncePeriod = Never, Post = Never, AfterAll = Never,
+        // The payroll exports' names: those that write a schedule into the run's files place it before the pay types;
+        // the others write none.
+        PayrollFile = BeforeAccountCodes,
+        IntoFlexTimeFile = BeforeAccountCodes,
+        InSameDirectory = BeforeAccountCodes,
+        PayrollSchemaInFile = BeforeAccountCodes,
+        Within = BeforeAccountCodes,
+        EveryDay = 10,
+        // SvLon (080) writes its schedule records under Default; Heroma (067) has none, so nothing more is written for it.
+        Default = BeforeAccountCodes,
+        Consolid = 12,
+        Account_For = 13,
     }
 }

@@ -612,7 +612,7 @@ namespace LanvoTo.Payroll.PersonecL
                                     // copied into the base options in PayrollAction.
                                     ResourceTypeName = typeof(PersonecLPayrollOptions).FullName,
                                     FieldName = "dummyId",
-                                    TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                     ValueDescription = new PRITANEX.Shared.Items.Int32ValueDescription
                                     {
                                         Hidden = true,
@@ -623,7 +623,7 @@ namespace LanvoTo.Payroll.PersonecL
                                 {
                                     ResourceTypeName = typeof(PersonecLPayrollOptions).FullName,
                                     FieldName = "InstanceName",
-                                    TSValueTypeName = "M3.Shared.Items.TSString",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                     ValueDescription = new PRITANEX.Shared.Items.StringValueDescription
                                     {
                                         IsIdentity = false,
@@ -641,7 +641,7 @@ namespace LanvoTo.Payroll.PersonecL
                                     ResourceTypeName = typeof(PersonecLPayrollOptions).FullName,
                                     FieldName = "UserSelection",
 
-                                    TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                     KeyValueList = "UserSelection",
 
                                     GetChildValues = delegate(object ao)
@@ -669,7 +669,7 @@ namespace LanvoTo.Payroll.PersonecL
                                     ResourceTypeName = typeof(PersonecLPayrollOptions).FullName,
                                     FieldName = "Config",
 
-                                    TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                     KeyValueList = "Config",
 
                                     GetChildValues = delegate(object ao)

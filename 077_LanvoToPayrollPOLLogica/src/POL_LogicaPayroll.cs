@@ -675,7 +675,7 @@ namespace LanvoTo.Payroll.POL_Logica
 						{
 							ResourceTypeName = "LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollOptions", 
 							FieldName = "dummyId", 
-							TSValueTypeName = "M3.Shared.Items.TSInt32", 
+							TSValueTypeName = "PRITANEX.Shared.Items.TSInt32", 
 							ValueDescription = new PRITANEX.Shared.Items.Int32ValueDescription
 							{ 
 								Hidden = true, 
@@ -686,7 +686,7 @@ namespace LanvoTo.Payroll.POL_Logica
 						{
 							ResourceTypeName = "LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollOptions", 
 							FieldName = "InstanceName", 
-							TSValueTypeName = "M3.Shared.Items.TSString", 
+							TSValueTypeName = "PRITANEX.Shared.Items.TSString", 
 							ValueDescription = new PRITANEX.Shared.Items.StringValueDescription
 							{ 
 								IsIdentity = false, 
@@ -703,7 +703,7 @@ namespace LanvoTo.Payroll.POL_Logica
     					{
     						ResourceTypeName = "LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollOptions", 
     						FieldName = "UserSelection", 
-    						TSValueTypeName = "M3.Shared.Items.TSItemList", 
+    						TSValueTypeName = "PRITANEX.Shared.Items.TSItemList", 
     						KeyValueList = "UserSelection", 
     						GetChildValues = r => 
     						{
@@ -728,7 +728,7 @@ namespace LanvoTo.Payroll.POL_Logica
     					{
     						ResourceTypeName = "LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollOptions", 
     						FieldName = "Config", 
-    						TSValueTypeName = "M3.Shared.Items.TSItemList", 
+    						TSValueTypeName = "PRITANEX.Shared.Items.TSItemList", 
     						KeyValueList = "Config", 
     						GetChildValues = r => 
     						{

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using LanvoTo.WebTime.Bocif;
-using LanvoTo.IComponent;
 using LanvoTo.FileExport.Formatting;
 using LanvoTo.Payroll.Base;
 using LanvoTo.Items.Rubberband;

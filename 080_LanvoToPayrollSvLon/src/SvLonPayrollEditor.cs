@@ -148,7 +148,7 @@ namespace LanvoTo.Payroll.SvLon
 											// described by this editor with this field as its key.
 											ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollOptions",
 											FieldName = "dummyId",
-											TSValueTypeName = "M3.Shared.Items.TSInt32",
+											TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
 											ValueDescription = new Int32ValueDescription { Hidden = true, IsIdentity = true }
 										},
 
@@ -156,7 +156,7 @@ namespace LanvoTo.Payroll.SvLon
 										{
 											ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollOptions",
 											FieldName = "InstanceName",
-											TSValueTypeName = "M3.Shared.Items.TSString",
+											TSValueTypeName = "PRITANEX.Shared.Items.TSString",
 											ValueDescription =
 												new StringValueDescription
 												{
@@ -175,7 +175,7 @@ namespace LanvoTo.Payroll.SvLon
 										{
 											ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollOptions",
 											FieldName = "UserSelection",
-											TSValueTypeName = "M3.Shared.Items.TSItemList",
+											TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
 											KeyValueList = "UserSelection",
 											GetChildValues = userSelectionChildValues,
 											ChildEditor = userSelectionEditor,
@@ -186,7 +186,7 @@ namespace LanvoTo.Payroll.SvLon
 										{
 											ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollOptions",
 											FieldName = "Config",
-											TSValueTypeName = "M3.Shared.Items.TSItemList",
+											TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
 											KeyValueList = "Config",
 											GetChildValues = configChildValues,
 											ChildEditor = configEditor,

@@ -155,7 +155,7 @@ namespace LanvoTo.Payroll.SvLon
 							// editor uses it as the identity of the selection.
 							ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollSelection"
 							, FieldName = "dummyId"
-							, TSValueTypeName = "M3.Shared.Items.TSInt32"
+							, TSValueTypeName = "PRITANEX.Shared.Items.TSInt32"
 							, ValueDescription = new PRITANEX.Shared.Items.Int32ValueDescription() 
 							{
 								Hidden = true
@@ -167,7 +167,7 @@ namespace LanvoTo.Payroll.SvLon
 						{
 							ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollSelection"
 							, FieldName = "Name"
-							, TSValueTypeName = "M3.Shared.Items.TSString"
+							, TSValueTypeName = "PRITANEX.Shared.Items.TSString"
 							, ValueDescription = new PRITANEX.Shared.Items.StringValueDescription() {
 								
 								IsIdentity = false
@@ -187,7 +187,7 @@ namespace LanvoTo.Payroll.SvLon
 						{
 							ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollSelection"
 							, FieldName = "Description"
-							, TSValueTypeName = "M3.Shared.Items.TSString"
+							, TSValueTypeName = "PRITANEX.Shared.Items.TSString"
 							, ValueDescription = new PRITANEX.Shared.Items.StringValueDescription() {
 								
 								Label = "Fri text; kan användas för att ange när den här parameteruppsättningen skall användas."
@@ -206,7 +206,7 @@ namespace LanvoTo.Payroll.SvLon
 						{
 							ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollSelection"
 							, FieldName = "IntervalStart"
-							, TSValueTypeName = "M3.Shared.Items.TSDate"
+							, TSValueTypeName = "PRITANEX.Shared.Items.TSDate"
 							, ValueDescription = new PRITANEX.Shared.Items.DateValueDescription() {
 								
 								ToolTip = "Parameter IntervalStart anger periodens startdatum."
@@ -224,7 +224,7 @@ namespace LanvoTo.Payroll.SvLon
 						{
 							ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollSelection"
 							, FieldName = "IntervalEnd"
-							, TSValueTypeName = "M3.Shared.Items.TSDate"
+							, TSValueTypeName = "PRITANEX.Shared.Items.TSDate"
 							, ValueDescription = new PRITANEX.Shared.Items.DateValueDescription() {
 								
 								ToolTip = "Parameter Intervalslut anger periodens slutdatum."
@@ -244,7 +244,7 @@ namespace LanvoTo.Payroll.SvLon
 						{
 							ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollSelection"
 							, FieldName = "year"
-							, TSValueTypeName = "M3.Shared.Items.TSString"
+							, TSValueTypeName = "PRITANEX.Shared.Items.TSString"
 							, ValueDescription = new PRITANEX.Shared.Items.StringValueDescription() {
 								
 								Label = "Årets slutsiffror"
@@ -263,7 +263,7 @@ namespace LanvoTo.Payroll.SvLon
 						{
 							ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollSelection"
 							, FieldName = "period"
-							, TSValueTypeName = "M3.Shared.Items.TSString"
+							, TSValueTypeName = "PRITANEX.Shared.Items.TSString"
 							, ValueDescription = new PRITANEX.Shared.Items.StringValueDescription() {
 								
 								Label = "Period"
@@ -282,7 +282,7 @@ namespace LanvoTo.Payroll.SvLon
 						{
 							ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollSelection"
 							, FieldName = "OrganizationalUnit.Id"
-							, TSValueTypeName = "M3.Shared.Items.TSRef"
+							, TSValueTypeName = "PRITANEX.Shared.Items.TSRef"
 							, ValueDescription = new PRITANEX.Shared.Items.ReferenceValueDescription() {
 								
 								Label = "Enhet"
@@ -299,7 +299,7 @@ namespace LanvoTo.Payroll.SvLon
 						{
 							ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollSelection"
 							, FieldName = "OnlyAttestedData"
-							, TSValueTypeName = "M3.Shared.Items.TSBool"
+							, TSValueTypeName = "PRITANEX.Shared.Items.TSBool"
 							, ValueDescription = new PRITANEX.Shared.Items.BoolValueDescription() {
 
 									Label = "Endast attesterat data"
@@ -314,7 +314,7 @@ namespace LanvoTo.Payroll.SvLon
 						{
 							ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollSelection"
 							, FieldName = "IfPayrollFlagSet"
-							, TSValueTypeName = "M3.Shared.Items.TSBool"
+							, TSValueTypeName = "PRITANEX.Shared.Items.TSBool"
 							, ValueDescription = new PRITANEX.Shared.Items.BoolValueDescription() {
 
 									Label = "Inkludera redan körda poster."
@@ -329,7 +329,7 @@ namespace LanvoTo.Payroll.SvLon
 						{
 							ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollSelection"
 							, FieldName = "SetPayrollFlag"
-							, TSValueTypeName = "M3.Shared.Items.TSBool"
+							, TSValueTypeName = "PRITANEX.Shared.Items.TSBool"
 							, ValueDescription = new PRITANEX.Shared.Items.BoolValueDescription() {
 
 									Label = "Sätt flaggan som anger att lön är körd."
@@ -344,7 +344,7 @@ namespace LanvoTo.Payroll.SvLon
 						{
 							ResourceTypeName = "LanvoTo.Payroll.SvLon.SvLonPayrollSelection"
 							, FieldName = "OrganizationalUnits"
-							, TSValueTypeName = "M3.Shared.Items.TSItemList"
+							, TSValueTypeName = "PRITANEX.Shared.Items.TSItemList"
 							, KeyValueList = "OrganizationalUnits"
 							, GetChildValues = new GetChildValues( o =>
 							{

@@ -110,7 +110,7 @@ namespace LanvoTo.Payroll.VISMA
                                     // Because the field is hidden, the user never edits the key.
                                     ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollOptions",
                                     FieldName = "dummyId",
-                                    TSValueTypeName = "M3.Shared.Items.TSInt32",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSInt32",
                                     ValueDescription = new Int32ValueDescription
                                     { 
                                         Hidden = true, IsIdentity = true
@@ -120,7 +120,7 @@ namespace LanvoTo.Payroll.VISMA
                                 {
                                     ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollOptions",
                                     FieldName = "InstanceName",
-                                    TSValueTypeName = "M3.Shared.Items.TSString",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                     ValueDescription = new PRITANEX.Shared.Items.StringValueDescription
                                     {
                                         IsIdentity = false,
@@ -138,7 +138,7 @@ namespace LanvoTo.Payroll.VISMA
                                 {
                                     ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollOptions",
                                     FieldName = "UserSelection",
-                                    TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                     KeyValueList = "UserSelection",
                                     GetChildValues = new GetChildValues(delegate(object selected)
                                     {
@@ -169,7 +169,7 @@ namespace LanvoTo.Payroll.VISMA
                                 {
                                     ResourceTypeName = "LanvoTo.Payroll.VISMA.VISMAPayrollOptions",
                                     FieldName = "Config",
-                                    TSValueTypeName = "M3.Shared.Items.TSItemList",
+                                    TSValueTypeName = "PRITANEX.Shared.Items.TSItemList",
                                     KeyValueList = "Config",
                                     GetChildValues = new GetChildValues(delegate(object selected)
                                     {
