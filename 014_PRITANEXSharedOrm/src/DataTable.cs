@@ -67,6 +67,12 @@ namespace PRITANEX.Shared.Orm
 			return Load(values, null, predicate, sort, count, groups, typeFactory, false); 
 		}
 
+		public IEnumerable<TResult> LoadDirect<TResult>(EntityValues<O> values, Predicate<O> predicate, Sort<O> sort = null,
+			int? take = null, TypeFactory<TResult> factory = null)
+		{
+			return Load(values, null, predicate, sort, take, null, factory, false);
+		}
+
 		private IEnumerable<TResult> Load<TResult>(EntityValues<O> values, TableLock? tableLock, Predicate<O> predicate, Sort<O> sort,
             int? count, EntityValues<O> groups, TypeFactory<TResult> typeFactory, bool allowBatch)
 		{

@@ -48,10 +48,10 @@ namespace LanvoTo.WebTime.Bocif {
 				QueryContext.ViewFilter.GetFilter<OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit).DescendantHint.Count() == 1)) {
 				WorkpassCalculator.EnsurePeriodForOrganizationalUnit(ResourceContext.OrganizationalUnitId.Value, QueryContext.ViewPeriod);
 
-				accountFilter = o => o.PartiallyValidDuring(getResourceMembership(o), QueryContext.ViewPeriod) & getResourceMembership(o).Oid_OUId == ResourceContext.OrganizationalUnitId.Value;
+				accountFilter = o => getResourceMembership(o).PartiallyValidDuring(QueryContext.ViewPeriod) & getResourceMembership(o).Oid_OUId == ResourceContext.OrganizationalUnitId.Value;
 				// This predicate leaves out time-bank and flex-time accounts, so they are counted
 				// only through the second totals query.
-				subTotalsExceptionPredicate = o => o.PartiallyValidDuring(getResourceMembership(o), QueryContext.ViewPeriod) & getResourceMembership(o).Oid_OUId == ResourceContext.OrganizationalUnitId.Value &
+				subTotalsExceptionPredicate = o => getResourceMembership(o).PartiallyValidDuring(QueryContext.ViewPeriod) & getResourceMembership(o).Oid_OUId == ResourceContext.OrganizationalUnitId.Value &
 					o.Account.DefaultAccountTypeId != timeBankId & o.Account.DefaultAccountTypeId != flexTimeId;
 				// Time-bank and flex-time accounts are taken without the unit and validity
 				// condition, so their totals are not narrowed to this unit's memberships.
@@ -63,8 +63,8 @@ namespace LanvoTo.WebTime.Bocif {
 
 				WorkpassCalculator.EnsurePeriodForOrganizationalUnitDescendants(QueryContext.ViewFilter.GetFilter<OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit).DescendantHint, QueryContext.ViewPeriod);
 
-				accountFilter = o => o.PartiallyValidDuring(getResourceMembership(o), QueryContext.ViewPeriod) & getResourceMembership(o).Oid_OUId.In(QueryContext.ViewFilter.GetFilter<OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit).DescendantHint);
-				subTotalsExceptionPredicate = o => o.PartiallyValidDuring(getResourceMembership(o), QueryContext.ViewPeriod) & getResourceMembership(o).Oid_OUId.In(QueryContext.ViewFilter.GetFilter<OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit).DescendantHint) &
+				accountFilter = o => getResourceMembership(o).PartiallyValidDuring(QueryContext.ViewPeriod) & getResourceMembership(o).Oid_OUId.In(QueryContext.ViewFilter.GetFilter<OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit).DescendantHint);
+				subTotalsExceptionPredicate = o => getResourceMembership(o).PartiallyValidDuring(QueryContext.ViewPeriod) & getResourceMembership(o).Oid_OUId.In(QueryContext.ViewFilter.GetFilter<OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit).DescendantHint) &
 					o.Account.DefaultAccountTypeId != timeBankId & o.Account.DefaultAccountTypeId != flexTimeId;
 				subTotalsPredicate = o => o.Account.DefaultAccountTypeId == timeBankId | o.Account.DefaultAccountTypeId == flexTimeId;
 			} else if (QueryContext.ViewFilter.GetFilter<EmployeeOID, Employee, EmployeeIdentifierResourceFilter>(Resource.Employee).HasValue) {
@@ -96,8 +96,8 @@ namespace LanvoTo.WebTime.Bocif {
 
 		private static IEnumerable<AccountInfoRow> GetAccountQuery() {
 
-			return QueryContext.Entities.Account.Load(v => v.AsEntityOperands().Id|v.Name|v.AccountGroup.Name|v.Unit|v.DefaultAccountTypeId|v.IsPrivileged,
-				null, null, null,d => new AccountInfoRow {
+			return QueryContext.Entities.Account.Load(v => ((EntityOperands)v).Id|v.Name|v.AccountGroup.Name|v.Unit|v.DefaultAccountTypeId|v.IsPrivileged,
+				null, null, null, typeFactory: d => new AccountInfoRow {
 					Id = (int)d[0],
 					Name = (string)d[1],
 					GroupName = (string)d[2],

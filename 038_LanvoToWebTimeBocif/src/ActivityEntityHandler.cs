@@ -86,7 +86,7 @@ namespace LanvoTo.WebTime.Bocif
                 throw ValueMissingException.ForResource<LanvoTo.WebTime.Bocif.Activity>("Project");
             }
 
-            var ouId = QueryContext.Entities.Project.LoadDirect(v => v.OUOId, o => o.Id == projectId, null, 1).FirstOrNull();
+            var ouId = QueryContext.Entities.Project.LoadDirect(v => v.OUOId, o => o.Id == projectId, null, 1, factory: d => (int?)d[0]).FirstOrNull();
             if (ouId.HasValue)
             {
                 Authorization.AssertOrganizationalUnitRight(ouId.Value, RightsAttribute.ManageActivity);
@@ -231,7 +231,7 @@ namespace LanvoTo.WebTime.Bocif
                 }
             }
 
-            ActivityType activityType = this.GetActivityType(resource);
+            Entities.ActivityType activityType = this.GetActivityType(resource);
             if (entity.ActivityType != activityType)
             {
                 entity.ActivityType = activityType;
@@ -313,11 +313,11 @@ namespace LanvoTo.WebTime.Bocif
             Notify.ResourceDeleted<Entities.Activity, LanvoTo.WebTime.Bocif.Activity, IdentifierResourceFilter>(this, this.Filter.Id.Value);
         }
 
-        private ActivityType GetActivityType(LanvoTo.WebTime.Bocif.Activity resource)
+        private Entities.ActivityType GetActivityType(LanvoTo.WebTime.Bocif.Activity resource)
         {
             if (!resource.TypeSpecified)
             {
-                return resource.SubActivities != null && resource.SubActivities.Any() ? ActivityType.GroupLevel : ActivityType.LeafLevel;
+                return resource.SubActivities != null && resource.SubActivities.Any() ? Entities.ActivityType.GroupLevel : Entities.ActivityType.LeafLevel;
             }
             return resource.Type.ToEntityType();
         }

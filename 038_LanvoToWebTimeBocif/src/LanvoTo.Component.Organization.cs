@@ -111,7 +111,7 @@ namespace LanvoTo.WebTime.Bocif
 					entity.ResourceMembershipId = QueryContext.Entities.ResourceMembership.Load<int?>(r => (ValueOperand)r.Oid_ResourceMembershipId, r =>
 						r.ValidAt(entity.Time)
 						&& r.Oid_ResourceMembership.Oid_Employment.EmpId == entity.EmpId
-						&& costCenterPredicate(r.Oid_OUOrNull.OUHistoryByOid_OUId.WithFilter<LanvoTo.Entities.OUHistory.Operands>(ou => ou.ValidAt(entity.Time)).CostCentreOrNull),
+						&& costCenterPredicate(r.Oid_OUOrNull.OUHistoryByOid_OUId.WithFilter(ou => ou.ValidAt(entity.Time)).CostCentreOrNull),
 						null, 1, null, d => (int?)d[0], null
 					 ).FirstOrNull();
 

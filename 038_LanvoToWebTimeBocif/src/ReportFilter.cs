@@ -70,7 +70,7 @@ namespace LanvoTo.WebTime.Bocif
 		{
 		}
 
-		public void AddParameters(string[] parameters)
+		public void AddParameters(params string[] parameters)
 		{
 			// With an empty array Parameters stays as it was, so it may remain null.
 			if(parameters.Count() > 0)

@@ -54,7 +54,7 @@ namespace LanvoTo.WebTime.Bocif
 				// Sorted ascending so days are yielded in calendar order within each membership.
 				dates.Sort(Comparer<DateTime>.Create((a, b) => a.CompareTo(b)));
 
-				foreach (var resourceMembershipId in ResourceContext.GetResourceMembershipIds(QueryContext))
+				foreach (var resourceMembershipId in new IEnumerable<int>[] { workdayIntervals?.Keys, scheduleIntervals?.Keys, manualTransactions?.Keys, notes?.Keys, activityProgress?.Keys }.Where(k => k != null).SelectMany(k => k).Distinct())
 				{
 					foreach (var date in dates)
 					{
@@ -89,8 +89,8 @@ namespace LanvoTo.WebTime.Bocif
 								// When an employee is requested, an interval crossing midnight is
 								// also listed on the day it ends. For example, 22:00 on the 3rd to
 								// 06:00 on the 4th appears under both dates.
-								if(Resource.Employee.Entity.HasValue)
-									scheduleIntervalsForDate = membershipScheduleIntervals.Where(w => w.Start.Date == date || (w.IsDayNightInterval && w.End.Date == date)).ToArray();
+								if(ResourceContext.EmployeeId.HasValue)
+									scheduleIntervalsForDate = membershipScheduleIntervals.Where(w => w.Start.Date == date || (w.Start.Date != w.End.Date && w.End.Date == date)).ToArray();
 								else
 									scheduleIntervalsForDate = membershipScheduleIntervals.Where(w => w.Start.Date == date).ToArray();
 								if (scheduleIntervalsForDate.Length == 0)
@@ -144,10 +144,10 @@ namespace LanvoTo.WebTime.Bocif
 						// The entity half is null because a Workday has no stored counterpart.
 						yield return new KeyValuePair<WorkdayEntity, Workday>(null, new Workday 
 						{
-							ResourceMembershipId = resourceMembershipId,
+							Resource = new ResourceMembership { Id = LanvoTo.Transformations.IdentifierTransformations.ToIdentifierArray(resourceMembershipId) },
 							Date = date,
 							WorkdayIntervals = workdayIntervalsForDate,
-							ScheduleIntervals = scheduleIntervalsForDate,
+							Schedule = scheduleIntervalsForDate,
 							ManualTransactions = manualTransactionsForDate,
 							Notes = notesForDate,
 							ActivityProgress = activityProgressForDate

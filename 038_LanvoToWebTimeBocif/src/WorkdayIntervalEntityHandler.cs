@@ -19,7 +19,7 @@ namespace LanvoTo.WebTime.Bocif
         /// From or To counts as open-ended, and To is exclusive.
         /// </summary>
         private static readonly Func<Entities.Workpass.Operands, Entities.ResourceMembership.Operands> getResourceMembership = wp =>
-            wp.ResourceMembershipOrNull.ResourceMembershipOrNullByOid_ResourceMembershipId.WithFilter<Entities.ResourceMembership.Operands>(r => 
+            wp.ResourceMembershipOrNull.ResourceMembershipOrNullByOid_ResourceMembershipId.WithFilter(r => 
                 (r.From.IsNull() | r.From <= wp.AccountDate) & 
                 (r.To.IsNull() | r.To > wp.AccountDate));
 
@@ -216,14 +216,14 @@ namespace LanvoTo.WebTime.Bocif
                     result.TimeSpecified = true;
                     // The list dictionaries are indexed directly here, while administration data
                     // is looked up with ContainsKey and falls back to null.
-                    result.Registrations = registrationByWorkpass[workpass.Id].ToList();
-                    result.ResultingIntervals = resultingIntervalsByWorkpass[workpass.Id].ToList();
-                    result.AccountTransactions = accountTransactionsByWorkpass[workpass.Id].ToList();
+                    result.Registrations = registrationByWorkpass[workpass.Id].ToArray();
+                    result.ResultingIntervals = resultingIntervalsByWorkpass[workpass.Id].ToArray();
+                    result.AccountTransactions = accountTransactionsByWorkpass[workpass.Id].ToArray();
                     result.Administration = administrationByWorkpass.ContainsKey(workpass.Id) ?
                         administrationByWorkpass[workpass.Id] :
                         null;
                     result.Status = workpass.Status.ToWorkdayStatus();
-                    result.StatusText = workpass.ErrorText;
+                    result.ViolationDescription = workpass.ErrorText;
                     result.ViolationType = workpass.ViolationType.ToResource();
                     result.ViolationLevel = workpass.ViolationLevel.ToResource();
                     // The key is a freshly built entity rather than the loaded one, so only the

@@ -282,6 +282,9 @@ namespace LanvoTo.WebTime.Bocif
         [System.Xml.Serialization.XmlIgnoreAttribute()]
         public bool IsManualTransactionSpecified;
 
+        [System.Xml.Serialization.XmlElementAttribute(ElementName = "Progress", Order = 9)]
+        public System.String Progress;
+
         public ActivityProgress()
         {
         }
