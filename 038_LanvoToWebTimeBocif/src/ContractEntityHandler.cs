@@ -360,7 +360,7 @@ namespace LanvoTo.WebTime.Bocif
        {
           public IEnumerable<Entities.Contract> Query { get; set; }
           public EntityHandler<Contract2ReasonGroup, ContractReasonGroup, ResourceFilter>.EntityQuery ReasonGroupQuery { get; set; }
-		  public EntityHandler<AccountGroup, Bocif.AccountGroup, IdentifierResourceFilter>.EntityQuery AccountGroupQuery { get; set; }
+		  public EntityHandler<Entities.AccountGroup, Bocif.AccountGroup, IdentifierResourceFilter>.EntityQuery AccountGroupQuery { get; set; }
 		  public EntityHandler<Contract2NamedDateSet, NamedPeriodReference, ResourceFilter>.EntityQuery NamedPeriodReferenceQuery { get; set; }
 		  public EntityHandler<Contract2IntervalSubType, ScheduleIntervalTypeReference, ResourceFilter>.EntityQuery ScheduleIntervalReferenceQuery { get; set; }
           public EntityHandler<Contract2Account, AccountReference, ResourceFilter>.EntityQuery AccountReferenceQuery { get; set; }
@@ -371,18 +371,18 @@ namespace LanvoTo.WebTime.Bocif
 			{
 				var contracts = Query.ToList();
 
-		      var contractReasonGroups = ReasonGroupQuery.GetResults(q => q.WhereIn(r => r.ContractId, contracts, c => c.Id)).ToListDictionary(kvp => kvp.Contract2ReasonGroup.ContractId, kvp => kvp.ResourceModel);
+		      var contractReasonGroups = ReasonGroupQuery.GetIndexedResultsOrNull<int, Contract2ReasonGroup, ContractReasonGroup, ResourceFilter>(r => r.ContractId);
 
 		      // Manual transaction groups are computed from the first contract only and shared by
 		      // every contract in the result; an empty contract list fails here.
-		      var accountGroups = GetManualTransactionGroups(contracts[0].Id.Value, AccountGroupQuery.GetResources());
+		      var accountGroups = GetManualTransactionGroups(contracts[0].Id.Value, AccountGroupQuery.GetResourceArrayOrNull());
 
-		      var namedPeriodReferences = NamedPeriodReferenceQuery.GetResults(q => q.WhereIn(r => r.ContractId, contracts, c => c.Id)).ToListDictionary(kvp => kvp.Contract2NamedDateSet.ContractId, kvp => kvp.ResourceModel);
-		      var scheduleIntervalReferences = ScheduleIntervalReferenceQuery.GetResults(q => q.WhereIn(r => r.ContractId, contracts, c => c.Id)).ToListDictionary(kvp => kvp.Contract2IntervalSubType.ContractId, kvp => kvp.ResourceModel);
+		      var namedPeriodReferences = NamedPeriodReferenceQuery.GetIndexedResultsOrNull<int, Contract2NamedDateSet, NamedPeriodReference, ResourceFilter>(r => r.ContractId);
+		      var scheduleIntervalReferences = ScheduleIntervalReferenceQuery.GetIndexedResultsOrNull<int, Contract2IntervalSubType, ScheduleIntervalTypeReference, ResourceFilter>(r => r.ContractId);
              
-              var accountReferences = AccountReferenceQuery.GetResults(q => q.WhereIn(r => r.ContractId, contracts, c => c.Id)).ToListDictionary(kvp => kvp.Contract2Account.ContractId, kvp => kvp.ResourceModel);
-             var registrationReasonReferences = RegistrationReasonReferenceQuery.GetResults(q => q.WhereIn(r => r.ContractId, contracts, c => c.Id)).ToListDictionary(kvp => kvp.Contract2RegistrationReason.ContractId, kvp => kvp.ResourceModel);
-           var rules = RuleQuery.GetResults(q => q.WhereIn(r => r.ContractId, contracts, c => c.Id)).ToListDictionary(kvp => kvp.RalnerelInstance.ContractId, kvp => kvp.ResourceModel);
+              var accountReferences = AccountReferenceQuery.GetIndexedResultsOrNull<int, Contract2Account, AccountReference, ResourceFilter>(r => r.ContractId);
+             var registrationReasonReferences = RegistrationReasonReferenceQuery.GetIndexedResultsOrNull<int, Contract2RegistrationReason, RegistrationReasonReference, ResourceFilter>(r => r.ContractId);
+           var rules = RuleQuery.GetIndexedResultsOrNull<int, RalnerelInstance, ContractRule, IdentifierResourceFilter>(r => r.ContractId);
            
 				foreach (var contractEntity in contracts)
 				{
@@ -396,25 +396,23 @@ namespace LanvoTo.WebTime.Bocif
 
                     var contractReferences = new ContractReferenceCollection
 				                             {
-				                                   NamedPeriodReferences = namedPeriodReferences[contractEntity.Id.Value],
-				                                   ScheduleIntervalTypeReferences = scheduleIntervalReferences[contractEntity.Id.Value],
-                                                   AccountReferences = accountReferences[contractEntity.Id.Value],
-                                                  RegistrationReasonReferences = registrationReasonReferences[contractEntity.Id.Value],
+				                                   NamedPeriodReferences = namedPeriodReferences.GetValueOrNull(contractEntity.Id.Value)?.ToArray(),
+				                                   ScheduleIntervalTypeReferences = scheduleIntervalReferences.GetValueOrNull(contractEntity.Id.Value)?.ToArray(),
+                                                   AccountReferences = accountReferences.GetValueOrNull(contractEntity.Id.Value)?.ToArray(),
+                                                  RegistrationReasonReferences = registrationReasonReferences.GetValueOrNull(contractEntity.Id.Value)?.ToArray(),
 				                                };
 
-                    // The options string is rebuilt from the type's configuration, so it can
-                    // differ from the stored text.
-                    var contractConfiguration = contractTypeIdentifier.Type.GetConfiguration(contractEntity.Config, contractReferences);
+                    // The options are the stored configuration text, as the other handlers give theirs.
 					yield return new KeyValuePair<Entities.Contract, WebTime.Bocif.Contract>(
 					   contractEntity, new WebTime.Bocif.Contract
                           {
 							  Name = contractEntity.Name, 
 							  Type = contractTypeIdentifier.Name, 
-							  Options = contractConfiguration.GetString(),
-							  RegistrationReasons = contractReasonGroups[contractEntity.Id.Value],
-						     ManualTransactionGroups = accountGroups,
+							  Options = contractEntity.Config,
+							  RegistrationReasons = contractReasonGroups.GetValueOrNull(contractEntity.Id.Value)?.ToArray(),
+						     ManualTransactionAccountGroups = accountGroups,
 						     References = contractReferences,
-						     Rules = rules[contractEntity.Id.Value]
+						     Rules = rules.GetValueOrNull(contractEntity.Id.Value)?.ToArray()
 					      });
 				}
 			}

@@ -801,6 +801,23 @@ namespace LanvoTo.WebTime.Bocif
 			}
 		}
 
+		/// <summary>
+		/// Drops the entities this handler cached for its create and update lookups, so later
+		/// lookups in the same query context read the database again.
+		/// </summary>
+		protected void InvalidateResourceCreateOperations()
+		{
+			QueryContext.EntityCache.GetCache<E>(this.GetType()).Clear();
+		}
+
+		/// <summary>
+		/// Milliseconds passed since a value read from Environment.TickCount.
+		/// </summary>
+		protected static int CalculateTicks(int start)
+		{
+			return unchecked(Environment.TickCount - start);
+		}
+
 		protected virtual void RemoveFromCache(R resource)
 		{
 			if (cache == null)
