@@ -43,6 +43,15 @@ namespace PRITANEX.Collections
                 Add(entry.Key, entry.Value);
         }
 
+        /// <summary>
+        /// True when the key holds at least one value.
+        /// </summary>
+        public bool HasItems(K key)
+        {
+            List<V> list;
+            return TryGetValue(key, out list) && list.Count > 0;
+        }
+
         public List<V> TryGetValue2(K key)
         {
             List<V> list;

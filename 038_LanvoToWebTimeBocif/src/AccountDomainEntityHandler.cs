@@ -96,7 +96,7 @@ namespace LanvoTo.WebTime.Bocif
             // filter.
             Resource.AccountGroup.Create(resource.RootAccountGroup);
 
-            Resource.EventLog.LogEvent(string.Format("Kontodomän {0} skapad.", entity.Name), Event.AdministrationCategory);
+            Resource.EventLog.LogEvent(string.Format("Kontodomän {0} skapad.", entity.Name), EventType.CreatedResource);
 
             return entity;
         }
@@ -108,7 +108,7 @@ namespace LanvoTo.WebTime.Bocif
             // Update the name.
             if (!string.IsNullOrEmpty(resource.Name) && resource.Name != entity.Name)
             {
-                Resource.EventLog.LogEvent(string.Format("Kontodomän {0} har bytt namn till {1}.", entity.Name, resource.Name), Event.ModifyCategory);
+                Resource.EventLog.LogEvent(string.Format("Kontodomän {0} har bytt namn till {1}.", entity.Name, resource.Name), EventType.ModifiedResource);
                 entity.Name = resource.Name;
             }
 
@@ -164,7 +164,7 @@ namespace LanvoTo.WebTime.Bocif
             Resource.AccountGroup.InternalDeleteCollection();
             entity.Delete();
 
-            Resource.EventLog.LogEvent(string.Format("Kontodomän {0} raderad.", entity.Name), Event.DeletionCategory);
+            Resource.EventLog.LogEvent(string.Format("Kontodomän {0} raderad.", entity.Name), EventType.DeletedResource);
 
             // The id comes from the filter, set before the delete, rather than from the deleted
             // entity.
@@ -221,19 +221,19 @@ namespace LanvoTo.WebTime.Bocif
             {
                 // A missing query yields no domains instead of failing.
                 var accountDomains = Query == null ? new List<LanvoTo.Entities.AccountDomain>() : Query.ToList();
-                // Groups are keyed by their domain id, with -1 for groups without a domain, so
+                // Groups are keyed by their domain's name, with "" for groups without a domain, so
                 // those never match a loaded domain.
-                var groupsPerAccountDomain = AccountGroupQuery == null ? new ListDictionary<int, Bocif.AccountGroup>() : AccountGroupQuery.GetResultsInternal().Select(f => f.Value).ToListDictionary(k => k.Domain.GetIdOrNegativeOne());
+                var groupsPerAccountDomain = AccountGroupQuery == null ? new ListDictionary<string, Bocif.AccountGroup>() : AccountGroupQuery.GetResults().Select(f => f.Value).ToListDictionary(k => k.Domain ?? "");
 
                 foreach (var accountDomain in accountDomains)
                 {
                     Bocif.AccountGroup[] rootGroup;
 
-                    if (groupsPerAccountDomain.HasItems(accountDomain.Id.Value))
+                    if (groupsPerAccountDomain.HasItems(accountDomain.Name))
                     {
                         // Among the groups keyed to this domain, only those named like the domain
                         // count as its root.
-                        rootGroup = groupsPerAccountDomain[accountDomain.Id.Value].Where(a => a.Name == accountDomain.Name).ToArray();
+                        rootGroup = groupsPerAccountDomain[accountDomain.Name].Where(a => a.Name == accountDomain.Name).ToArray();
                         if (rootGroup.Length == 0)
                         {
                             // No group carries the domain's name, so a root group is built in

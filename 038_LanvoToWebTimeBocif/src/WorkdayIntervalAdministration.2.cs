@@ -7,6 +7,7 @@ namespace LanvoTo.WebTime.Bocif
 	public class WorkdayIntervalAdministrationEntity
 	{
 		public int WorkpassId { get; set; }
+		public bool WorkpassId_Specified { get; set; }
 	}
 
 	/// <summary>

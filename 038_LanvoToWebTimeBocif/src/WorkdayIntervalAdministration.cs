@@ -116,7 +116,7 @@ namespace LanvoTo.WebTime.Bocif
 			return true;
 		}
 
-		public void AssertAttestNotFulfilled(OUHistory attestUnit)
+		public void AssertAttestNotFulfilled(OUHistory attestUnit = null)
 		{
 			if (!IsAttestNotFulfilled(attestUnit))
 				throw new ArgumentException(Localization.GetText(Texts.WorkdayIntervalAttestedBySuperiorUnit));
@@ -238,7 +238,7 @@ namespace LanvoTo.WebTime.Bocif
 		/// Saves the new entry first and adds it to Attests afterwards, so later checks on this
 		/// instance see it.
 		/// </summary>
-		public void CreateAttestLedgerEntry(AttestDuty attestDuty, int ouid, bool isDeputy)
+		public void CreateAttestLedgerEntry(AttestDuty attestDuty, int ouid, bool isDeputy = false)
 		{
 			var l = QueryContext.Entities.AttestLedger.New();
 			l.WorkPassId = WorkpassId;

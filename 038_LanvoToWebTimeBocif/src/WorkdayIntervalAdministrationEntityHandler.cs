@@ -324,7 +324,7 @@ namespace LanvoTo.WebTime.Bocif
 
                 var workpassAttestant = UseAdministrationMembership ? QueryContext.Entities.OUAdministrationMembership.Load(
                     v => v.Oid_EmpId | v.Oid_OUId | v.IsDeputy,
-                    o => o.Oid_Emp.Id == Authorization.CurrentEmployeeId & o.Type == AdministrationDuty.Attestor & ((IHistoryOperands)o).PartiallyValidDuring(time, time),
+                    o => o.Oid_Emp.Id == Authorization.CurrentEmployeeId & o.Type == LanvoTo.Entities.AdministrationDuty.Attestor & ((IHistoryOperands)o).PartiallyValidDuring(time, time),
                     m: new TypeFactory<AttestantInfo>(d => new AttestantInfo { EmployeeId = (int)d[0], OrganizationalUnitId = (int)d[1], IsDeputy = (bool)d[2] })) : null;
 
                 var workpassList = workpass.ToList();
@@ -480,7 +480,7 @@ namespace LanvoTo.WebTime.Bocif
             {
                 // Groups ledger entries by workpass, so each workpass looks up its own entries in
                 // one step.
-                var attestsDictionary = Query.Group(a => a.WorkPassId);
+                var attestsDictionary = Query.ToListDictionary(a => a.WorkPassId);
                 var ouHistory = HistoryTree.Create<int, OUHistory>(OrganizationalUnitQuery, OrganizationalUnitHistoryTreeValueProvider.Instance);
 
                 foreach(var workpassInfo in WorkpassQuery.ToList())
@@ -488,16 +488,13 @@ namespace LanvoTo.WebTime.Bocif
                     // The path is resolved per workpass date. This differs from LoadWorkpass,
                     // which uses a single path for all workpasses.
                     workpassInfo.AttestPath = ouHistory.GetParentsAndSelfAt(workpassInfo.OrganizationalUnitId, workpassInfo.AccountDate).ToList();
-                    workpassInfo.Attests = attestsDictionary.GetValues(workpassInfo.WorkpassId).ToList();
+                    workpassInfo.Attests = (attestsDictionary.TryGetValue2(workpassInfo.WorkpassId) ?? new List<LanvoTo.Entities.AttestLedger>()).ToList();
 
                     var resource = new WorkdayIntervalAdministration
                     {
-                        ResourceMembershipId = workpassInfo.ResourceMembershipId,
-                        ResourceMembershipId_Specified = true,
-                        ResourceMembershipPeriod = Authorization.GetResourceMembershipPeriod(workpassInfo.ResourceMembershipId),
+                        Resource = new ResourceMembership { Id = workpassInfo.ResourceMembershipId.ToIdentifierArray() },
                         WorkdayIntervalTime = workpassInfo.AccountDate,
                         WorkdayIntervalTimeSpecified = true,
-                        WorkdayIntervalStatus = workpassInfo.Status,
                         Payroll = GetPayroll(workpassInfo),
                         Attest = GetAttests(workpassInfo, ouHistory),
                         SelfAttest = GetSelfAttest(workpassInfo),

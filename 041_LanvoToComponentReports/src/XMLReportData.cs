@@ -190,6 +190,11 @@ namespace LanvoTo.Component.Reports
 				Header.AddColumn(header);
 		}
 
+		public XmlReportTable(string id, params string[] headers)
+			: this(id, (System.Collections.Generic.IEnumerable<string>)headers)
+		{
+		}
+
 		/// <summary>
 		/// Appends to any existing columns instead of replacing them. Every item must be a string,
 		/// or the loop throws InvalidCastException, and a null list throws as well.

@@ -9,6 +9,7 @@ namespace LanvoTo.Entities
     {
         None = 0,
         Hours = 1,
-        Units = 2
+        Units = 2,
+        Generic = 3
     }
 }

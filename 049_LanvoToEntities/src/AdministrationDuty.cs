@@ -10,6 +10,6 @@ namespace LanvoTo.Entities
         Attest = 2,
         // Names the server business layer (038) uses.
         AccessControl = 3,
-        Attestor = 4,
+        Attestor = Attest,
     }
 }

@@ -198,12 +198,14 @@ namespace LanvoTo.WebTime.Bocif
 			var xrd = new XmlReportData();
 
 			var comparison = this.Selection.SortComparison;
-			var pageHeader = new XmlPageHeader("PageHeader")
+			var pageHeader = new XmlPageHeader("PageHeader");
+			foreach (var header in new[]
 			{					
 				new XmlReportHeader { Id = "Company", Value = LicenseRuntimeCaller.LicensedCustomer.CustomerName },
 				new XmlReportHeader { Id = "Name", Value = GetReportTitle(obj)},
 				new XmlReportHeader { Id = "Period", Value = Localization.GetText(Texts.Report_PeriodPrefix) + " " + FormatPeriod(this.ReportPeriod)},
-			};
+			})
+				pageHeader.AddHeader(header);
 			xrd.AddPageHeader(pageHeader);
 
 			// GetResources returns an object, so the cast assumes it is a sequence of RowResource;

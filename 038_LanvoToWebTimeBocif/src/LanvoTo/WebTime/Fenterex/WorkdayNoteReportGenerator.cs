@@ -67,12 +67,14 @@ namespace LanvoTo.WebTime.Bocif
 			int count = 1;
 
 			var comparison = this.Selection.SortComparison;
-			var pageHeader = new XmlPageHeader("PageHeader")
+			var pageHeader = new XmlPageHeader("PageHeader");
+			foreach (var header in new[]
 			{					
 				new XmlReportHeader { Id = "Company", Value = LicenseRuntimeCaller.LicensedCustomer.CustomerName },
 				new XmlReportHeader { Id = "Name", Value = "Noteringar"},
 				new XmlReportHeader { Id = "Period", Value = Localization.GetText(Texts.Report_PeriodPrefix) + " " +FormatPeriod(this.ReportPeriod)},
-			};
+			})
+				pageHeader.AddHeader(header);
 			xrd.AddPageHeader(pageHeader);
 
 			foreach (var res1 in hasNotes.OrderBy(comparison))
