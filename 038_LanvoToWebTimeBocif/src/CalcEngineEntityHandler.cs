@@ -208,10 +208,10 @@ namespace LanvoTo.WebTime.Bocif
 
                     CalcEngineReferenceCollection references = new CalcEngineReferenceCollection
                                                                {
-                                                                   ScheduleIntervalTypeReferences = indexedReferences.GetList(calcEngineEntity.Id)
+                                                                   ScheduleIntervalTypeReferences = indexedReferences.TryGetValue2(calcEngineEntity.Id.Value)?.ToArray()
                                                                };
                     // An empty reference collection turns into null here.
-                    resource.References = references.GetValueOrNull();
+                    resource.References = references.ScheduleIntervalTypeReferences != null && references.ScheduleIntervalTypeReferences.Length > 0 ? references : null;
                     yield return QueryResult(calcEngineEntity, resource);
                 }
 

@@ -66,7 +66,7 @@ namespace LanvoTo.WebTime.Bocif
             if (QueryContext.ViewFilter.PreviousIs<EmployeeOID, Bocif.Employee, Bocif.EmployeeIdentifierResourceFilter>(Resource.Employee))
                 filter = QueryContext.ViewFilter.GetFilter<EmployeeOID, Bocif.Employee, Bocif.EmployeeIdentifierResourceFilter>(Resource.Employee);
             else if (Filter.HasValue)
-                filter = Filter.Value;
+                filter = Filter;
             else throw new NotSupportedException();
 
             x.Query = QueryContext.Entities.EmployeeImage.Load(o => filter.Apply(o.EmployeeOIDOrNullByImage), include);

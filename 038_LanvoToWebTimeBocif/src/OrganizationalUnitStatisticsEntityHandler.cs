@@ -35,7 +35,8 @@ namespace LanvoTo.WebTime.Bocif
                 var termCnt = TerminalCountQuery.ToDictionary(k => k.Ou, v => v.Count);
                 var subUnits = SubUnitCountQuery.ToDictionary(k => k.Ou, v => v.Count);
 
-                foreach (var o in QueryContext.Ous.All)
+                // The sub-unit counts are grouped over every unit row, so their keys are all units.
+                foreach (var o in subUnits.Keys)
                 {
                     // Units without memberships in the view period get a null list here, so the
                     // counts below treat them as zero instead of throwing.
@@ -50,7 +51,7 @@ namespace LanvoTo.WebTime.Bocif
 
 
                     var res = new OrganizationalUnitStatistics();
-                    res.PreferredResourceCount = primaryResources;
+                    res.PrimaryResourceCount = primaryResources;
                     res.ResourceCount = resCount;
                     // A unit missing from a count query keeps the default of zero.
                     egCnt.TryGetValue(o, out int egcount);

@@ -384,7 +384,7 @@ namespace LanvoTo.WebTime.Bocif
           Notify.ResourceUpdated(this, entity.Id.Value);
         }
 
-        Resource.Activity.UpdateCollection(resource.RootActivity);
+        Resource.Activity.UpdateCollection(new[] { resource.RootActivity });
       }
     }
 

@@ -6,6 +6,7 @@ using LanvoTo.Entities;
 using PRITANEX.Collections;
 using PRITANEX.License;
 using PRITANEX.Localization;
+using LanvoTo.Transformations;
 
 namespace LanvoTo.WebTime.Bocif
 {

@@ -218,7 +218,7 @@ namespace LanvoTo.WebTime.Bocif
         // An employment with no intervals yields an empty day list, so its table holds only the
         // sum row. Days are sorted by date, and the units within a day by CostCentreKey.
         var days = intervals.GetValueOrNull(employment.Key).EmptyIfNull().Index(t => t.Date).OrderBy((a, b) => a.Key.CompareTo(b.Key))
-          .Select(d => new ls<DateTime, List<KeyValuePair<CostCentreKey, List<CostCentreInterval>>>>(d.Key, d.Value.Index(t => t.CostCentreKey).OrderBy((a, b) => a.Key.CompareTo(b.Key)))
+          .Select(d => new { Date = d.Key, Units = d.Value.Index(t => t.CostCentreKey).OrderBy((a, b) => a.Key.CompareTo(b.Key)) }
           );
 
         var table = new XmlReportTable("Resources_" + pageNo + "", new[]
