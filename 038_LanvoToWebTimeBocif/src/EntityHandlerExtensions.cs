@@ -10,6 +10,14 @@ namespace LanvoTo.WebTime.Bocif
 	/// </summary>
 	public static class EntityHandlerExtensions
 	{
+		/// <summary>
+		/// Pairs each entity with the resource made from it.
+		/// </summary>
+		public static IEnumerable<KeyValuePair<E, R>> WithResources<E, R>(this IEnumerable<E> entities, Func<E, R> toResource)
+		{
+			return entities.Select(e => new KeyValuePair<E, R>(e, toResource(e)));
+		}
+
 		public static IEnumerable<R> GetResourcesOrNull<E, R, F>(this EntityHandler<E, R, F>.EntityQuery entityQuery)
 			where R : class
 			where F : ResourceFilter, new()

@@ -677,9 +677,9 @@ namespace LanvoTo.WebTime.Bocif
       /// <inheritdoc />
       protected override IEnumerable<KeyValuePair<LanvoTo.Entities.Project, LanvoTo.WebTime.Bocif.Project>> GetResultsInternal()
       {
-        // Activities are keyed by project id. If any project had two activities in this query,
-        // ToDictionary would throw.
-        var cache = this.ActivityQuery.ToDictionary(a => a.ProjectId);
+        // Activities are listed per project id, and units indexed by their id.
+        var cache = this.ActivityQuery.GetIndexedResults(a => a.ProjectId);
+        var ous = this.OuQuery != null ? this.OuQuery.GetIndexedDistinctResults(o => o.Id.Value) : null;
         // Rows are dropped when the user lacks read rights on the project's unit, and the rest are
         // sorted by name using the current culture.
         var roots = this.Query.Where(p => Authorization.TryAssertOrganizationalUnitRight(p.OUOId, RightsAttribute.ProjectRead)).OrderBy(p => p.Name, StringComparer.CurrentCulture);
@@ -705,10 +705,10 @@ namespace LanvoTo.WebTime.Bocif
             // filter. Activities are looked up by this project's id in the cache.
             if (this.OuQuery != null)
             {
-              resource.OrganizationalUnit = this.OuQuery[p.OUOId];
+              resource.OrganizationalUnit = ous.GetValueOrNull(p.OUOId);
               if (Authorization.TryAssertOrganizationalUnitRight(p.OUOId, RightsAttribute.ProjectRead))
               {
-                resource.Activities = cache[p.Id.Value].Select(a => this.ActivityQuery[a]).ToArray();
+                resource.Activities = cache.GetValueOrNull(p.Id.Value)?.ToArray();
               }
             }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Entities;
 using PRITANEX.Localization;
@@ -17,5 +18,6 @@ namespace LanvoTo.WebTime.Bocif
 	{
 		public int ResourceMembershipId { get; set; }
 		public int OrganizationalUnitId { get; set; }
+		public List<WorkdayIntervalAdministrationSummary> Summaries { get; } = new List<WorkdayIntervalAdministrationSummary>();
 	}
 }

@@ -138,13 +138,12 @@ namespace LanvoTo.WebTime.Bocif
 				// history for which IsCurrentOrientation holds; First throws if none of the
 				// histories loaded for the view period does.
 				var ousFilter = ResourceContext.OrganizationalUnitId ?? OrganizationalUnitQuery.First(o => IsCurrentOrientation(o)).Oid_OUId;
-				var orgUnits = OrganizationalUnitQuery.ToHistoryTree(o => o.Oid_OUId, (n, i) => i as OUHistory).SetFilter(ousFilter);
 
 				foreach (var group in workpasses) {
 					var resourceMembershipWorkpasses = group.Value;
 					var resourceMembershipId = group.Key.ResourceMembershipId;
 
-					var workpassItem = new WorkdayIntervalAdministrationSummaryEntity(ousFilter);
+					var workpassItem = new WorkdayIntervalAdministrationSummaryEntity { ResourceMembershipId = resourceMembershipId, OrganizationalUnitId = ousFilter };
 
 					foreach (var localWorkpass in resourceMembershipWorkpasses) {
 						var accountDate = localWorkpass.AccountDate;
@@ -152,23 +151,32 @@ namespace LanvoTo.WebTime.Bocif
 						// The payroll right is checked per work pass on its own account date; a
 						// pass that fails is skipped without a summary, and the group is still
 						// yielded even when every pass fails.
-						if (!Authorization.TryFullAssert<ResourceMembership>(resourceMembershipId, Resource.Payroll, (HistoryProperty<PayrollWorkdayConstraint>)null, accountDate))
+						if (!Authorization.TryAssertResourceMembershipRightAt(resourceMembershipId, RightsAttribute.Payroll_Read, accountDate))
 							continue;
 
-						var item = new WorkdayIntervalAdministrationSummary(orgUnits);
+						var item = new WorkdayIntervalAdministrationSummary();
 						// Each summary is built from the whole group, not from localWorkpass
 						// alone, so a group of N passes that all pass the check holds N items with
 						// the same counts.
-						item.ApprovalSummary = GetApprovalSummary(resourceMembershipWorkpasses);
-						item.SelfAttestSummary = GetSelfAttestSummary(resourceMembershipWorkpasses);
-						item.AttestSummaries = GetAttestSummary(resourceMembershipWorkpasses);
-						item.PayrollSummary = GetPayrollSummary(resourceMembershipWorkpasses);
+						item.Approval = GetApprovalSummary(resourceMembershipWorkpasses);
+						item.SelfAttest = GetSelfAttestSummary(resourceMembershipWorkpasses);
+						item.Attest = GetAttestSummary(resourceMembershipWorkpasses);
+						item.Payroll = GetPayrollSummary(resourceMembershipWorkpasses);
 	
 						workpassItem.Summaries.Add(item);
 					}
 
 					yield return new KeyValuePair<WorkdayIntervalAdministrationSummaryEntity, WorkdayIntervalAdministrationSummary>(workpassItem, null);
 				}
+			}
+
+			/// <summary>
+			/// True for the history row that places the unit in the tree now.
+			/// </summary>
+			private static bool IsCurrentOrientation(OUHistory o)
+			{
+				var now = DateTime.Now;
+				return (o.From == null || o.From <= now) && (o.To == null || o.To > now);
 			}
 
 			private WorkdayIntervalApprovalSummary GetApprovalSummary(IEnumerable<WorkpassInfo> workpasses)
@@ -178,7 +186,7 @@ namespace LanvoTo.WebTime.Bocif
 				var approval =
 					(from w in workpasses
 					 where w.Status == WorkpassStatus.Approved &&
-						Authorization.TryAssertResourceMembershipRightAt(w.ResourceMembershipId, Resource.Approval, w.AccountDate)
+						Authorization.TryAssertResourceMembershipRightAt(w.ResourceMembershipId, RightsAttribute.Attest_ReadApproval, w.AccountDate)
 					 select w).
 					ToList();
 
@@ -199,7 +207,7 @@ namespace LanvoTo.WebTime.Bocif
 					(from w in workpasses
 					 where w.Status != WorkpassStatus.Error &&
 						w.AttestPath.FirstOrNull() != null && w.AttestPath.FirstOrNull().IsSelfAttest &&
-						Authorization.TryAssertResourceMembershipRightAt(w.ResourceMembershipId, Resource.SelfAttest, w.AccountDate)
+						Authorization.TryAssertResourceMembershipRightAt(w.ResourceMembershipId, RightsAttribute.Attest_ReadSelfAttest, w.AccountDate)
 					 select w).
 					ToList();
 
@@ -230,7 +238,7 @@ namespace LanvoTo.WebTime.Bocif
 						(from w in workpasses
 						 where w.Status != WorkpassStatus.Error &&
 							w.AttestPath.Any(a => a.Oid_OUId == attestUnit.Oid_OUId) &&
-							Authorization.TryAssertResourceMembershipRightAt(w.ResourceMembershipId, Resource.Attest, w.AccountDate)
+							Authorization.TryAssertResourceMembershipRightAt(w.ResourceMembershipId, RightsAttribute.Attest_ReadAttest, w.AccountDate)
 						 select w).
 						ToList();
 
@@ -254,7 +262,7 @@ namespace LanvoTo.WebTime.Bocif
 				// filter is left unmaterialised, so it runs again for each of the four counts.
 				var payroll =
 					(from w in workpasses
-					 where Authorization.TryAssertResourceMembershipRightAt(w.ResourceMembershipId, Resource.Payroll, w.AccountDate)
+					 where Authorization.TryAssertResourceMembershipRightAt(w.ResourceMembershipId, RightsAttribute.Payroll_Read, w.AccountDate)
 					 select w);
 
 				return new WorkdayIntervalPayrollSummary() {

@@ -126,7 +126,8 @@ namespace LanvoTo.WebTime.Bocif
 			var employees = Selection.GetResourceMemberships("employment/employee", true);
 
 			var ouHistory = QueryContext.Entities.OUHistory.Load(
-					o => new { Id = o.Oid_OUId, Parent = o.Oid_parentId, o.From, o.To }).ToList();
+					o => o.Oid_OUId | o.Oid_parentId | o.From | o.To, null, null, null, null,
+					d => new { Id = (int)d[0], Parent = (int?)d[1], From = (DateTime?)d[2], To = (DateTime?)d[3] }).ToList();
 			
 			foreach(var employee in employees)
 			{
@@ -135,8 +136,9 @@ namespace LanvoTo.WebTime.Bocif
 				if(employee.Employment.Employee.Login.LoginName != null)
 				{
 					var attributeValueColumns = QueryContext.Entities.Employee2OURoleAssignment.Load(
-						o => o.Oid_Emp.LoginName == employee.Employment.Employee.Login.LoginName,
-						o => new { Ou = o.Oid_OUId, Attribute = o.Role.RoleGrantedAttributeByRoleId.AttributeId, Denied = o.Role.RoleGrantedAttributeByRoleId.Denied });
+						o => o.Oid_OUId | o.Role.RoleGrantedAttributeByRoleId.AttributeId | o.Role.RoleGrantedAttributeByRoleId.Denied,
+						o => o.Oid_Emp.LoginName == employee.Employment.Employee.Login.LoginName, null, null,
+						d => new { Ou = (int?)d[0], Attribute = (int)d[1], Denied = (bool)d[2] });
 
 					var attributeIndex = attributeValueColumns.Index(a =>
 						a.Ou.HasValue ? (long)a.Ou.Value : long.MaxValue);
@@ -175,8 +177,8 @@ namespace LanvoTo.WebTime.Bocif
 							o, new TemporalRightsSet(globalRights), units, null,
 							DateTime.MinValue, DateTime.MaxValue);
 						
-						if(!read) read = effective.EffectiveRights[BuiltinAttribute.Read];
-						if(!update) update = effective.EffectiveRights[BuiltinAttribute.Update];
+						if(!read) read = effective.EffectiveRights[RightsAttribute.Read];
+						if(!update) update = effective.EffectiveRights[RightsAttribute.Update];
 					}
 
 					// Employees with neither right are left out of the report.
