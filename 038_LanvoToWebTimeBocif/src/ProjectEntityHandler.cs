@@ -687,7 +687,7 @@ namespace LanvoTo.WebTime.Bocif
           {
             var resource = new LanvoTo.WebTime.Bocif.Project
             {
-              Id = p.GetIdentifiers(),
+              Id = p.Id.ToIdentifierArray(),
               Name = p.Name,
               TerminalCode = p.TerminalCode == null ? string.Empty : p.TerminalCode.ToString(),
               Status = p.Status.ToResourceType(),
