@@ -23,6 +23,9 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Generic")] Generic = 3,
         [System.Xml.Serialization.XmlEnumAttribute("Time")] Time = 4,
         [System.Xml.Serialization.XmlEnumAttribute("Unit")] Unit = 5,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("PRG")] PRG = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("VAC")] VAC = 101,
     }
 
     /// <remarks/>
@@ -46,6 +49,11 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Units")]
         Units = 3,
+        // Names the project view models (119) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] HourLimit = Hours,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PercentLimit = Percent,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] UnitLimit = Units,
+        [System.Xml.Serialization.XmlEnumAttribute("MarkedComplete")] MarkedComplete = 100,
     }
 
     /// <remarks/>
@@ -84,6 +92,8 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Automatic")]
         Automatic = 2,
+        // Names the project view models (119) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] ManualStart = Manual,
     }
 
     /// <remarks/>
@@ -135,6 +145,11 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Final")] Final = 5,
         [System.Xml.Serialization.XmlEnumAttribute("GroupLevel")] GroupLevel = 6,
         [System.Xml.Serialization.XmlEnumAttribute("LeafLevel")] LeafLevel = 7,
+        // Names the project view models (119) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Parent = Grouping,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Summary = Grouping,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Normal = Activity,
+        [System.Xml.Serialization.XmlEnumAttribute("Ghost")] Ghost = 100,
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("Default")] Default = 8,
     }
@@ -246,6 +261,11 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Year")]
         Year = 3,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Days = Day,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Weeks = Week,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Months = Month,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Years = Year,
     }
 
     /// <remarks/>
@@ -261,6 +281,9 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("FromEnd")]
         FromEnd = 1,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] ASC = FromStart,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] DESC = FromEnd,
     }
 
     /// <remarks/>
@@ -284,6 +307,14 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Year")]
         Year = 3,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("CurrentMonth")] CurrentMonth = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("CurrentYear")] CurrentYear = 101,
+        [System.Xml.Serialization.XmlEnumAttribute("DayOfYear")] DayOfYear = 102,
+        [System.Xml.Serialization.XmlEnumAttribute("MONTHLY")] MONTHLY = 103,
+        [System.Xml.Serialization.XmlEnumAttribute("NAMED")] NAMED = 104,
+        [System.Xml.Serialization.XmlEnumAttribute("NUMBERED")] NUMBERED = 105,
+        [System.Xml.Serialization.XmlEnumAttribute("TERM")] TERM = 106,
     }
 
     /// <remarks/>
@@ -342,6 +373,10 @@ namespace LanvoTo.WebTime.Bocif {
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("BCHR")] BCHR = 5,
         [System.Xml.Serialization.XmlEnumAttribute("Current")] Current = 6,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("UserAlias")] UserAlias = 100,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] CurrentUser = CurrentEmployee,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PersonnelNumber = EmployeeNumber,
     }
 
     /// <remarks/>

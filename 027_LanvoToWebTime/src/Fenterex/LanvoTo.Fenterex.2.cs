@@ -60,6 +60,10 @@ namespace LanvoTo.WebTime.Bocif {
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("Failure")] Failure = 2,
         [System.Xml.Serialization.XmlEnumAttribute("Success")] Success = 3,
+        
+        /// <remarks>Another name of UnRead, used by the message view models.</remarks>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        New = UnRead,
     }
 
     /// <remarks/>
@@ -89,6 +93,12 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("DailyWorkCategory")] DailyWorkCategory = 6,
         [System.Xml.Serialization.XmlEnumAttribute("SystemMessage")] SystemMessage = 7,
         [System.Xml.Serialization.XmlEnumAttribute("TypeWork")] TypeWork = 8,
+        
+        /// <remarks>Other names of Personal and Inquiry, used by the message view models.</remarks>
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        PersonalMessage = Personal,
+        [System.Xml.Serialization.XmlIgnoreAttribute()]
+        Request = Inquiry,
     }
 
     /// <remarks/>
@@ -490,6 +500,12 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("TerminalAndManual")]
         TerminalAndManual,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("In")] In = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("Out")] Out = 101,
+        [System.Xml.Serialization.XmlEnumAttribute("Both")] Both = 102,
+        [System.Xml.Serialization.XmlEnumAttribute("WorkTime")] WorkTime = 103,
+        [System.Xml.Serialization.XmlEnumAttribute("AttendanceTime")] AttendanceTime = 104,
     }
 
     /// <remarks/>
@@ -513,6 +529,9 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("None")] None = 3,
         [System.Xml.Serialization.XmlEnumAttribute("SystemSick")] SystemSick = 4,
         [System.Xml.Serialization.XmlEnumAttribute("SystemWorkTimeReduction")] SystemWorkTimeReduction = 5,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Normal = Registration,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Reason = Registration,
     }
 
     /// <remarks/>
@@ -536,6 +555,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("No")] No = 3,
         [System.Xml.Serialization.XmlEnumAttribute("Optional")] Optional = 4,
         [System.Xml.Serialization.XmlEnumAttribute("Yes")] Yes = 5,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] FromTo = Range,
     }
 
     /// <remarks/>
@@ -579,6 +600,21 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("PopUp")] PopUp = 11,
         [System.Xml.Serialization.XmlEnumAttribute("Portal")] Portal = 12,
         [System.Xml.Serialization.XmlEnumAttribute("Wap")] Wap = 13,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("None")] None = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("Event")] Event = 101,
+        [System.Xml.Serialization.XmlEnumAttribute("Location")] Location = 102,
+        [System.Xml.Serialization.XmlEnumAttribute("Order")] Order = 103,
+        [System.Xml.Serialization.XmlEnumAttribute("Period")] Period = 104,
+        [System.Xml.Serialization.XmlEnumAttribute("Present")] Present = 105,
+        [System.Xml.Serialization.XmlEnumAttribute("Query")] Query = 106,
+        [System.Xml.Serialization.XmlEnumAttribute("RegularInfo")] RegularInfo = 107,
+        [System.Xml.Serialization.XmlEnumAttribute("StaticTransaction")] StaticTransaction = 108,
+        [System.Xml.Serialization.XmlEnumAttribute("Transaction")] Transaction = 109,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Auto = Automatic,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Touch = TouchTerminal,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] TerminalClient = Terminal,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] ManualClient = Manual,
     }
 
     /// <remarks/>
@@ -619,6 +655,14 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Present")] Present = 14,
         [System.Xml.Serialization.XmlEnumAttribute("Unspecified")] Unspecified = 15,
         [System.Xml.Serialization.XmlEnumAttribute("WholeDayAbsence")] WholeDayAbsence = 16,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("TimeStart")] TimeStart = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("WorkTimeDeduction")] WorkTimeDeduction = 101,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Clock_in = Entry,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Clock_out = Exit,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Assumed_Clock_in = AssumedEntry,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Assumed_Clock_out = AssumedExit,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] In = Entry,
     }
 
     /// <remarks/>

@@ -140,6 +140,12 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Standard")] Standard = 40,
         [System.Xml.Serialization.XmlIgnoreAttribute()] UNKNOWN = Unknown,
         [System.Xml.Serialization.XmlEnumAttribute("WorkingTime")] WorkingTime = 41,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("NormalMorning")] NormalMorning = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("NormalNight")] NormalNight = 101,
+        [System.Xml.Serialization.XmlEnumAttribute("OB40")] OB40 = 102,
+        [System.Xml.Serialization.XmlEnumAttribute("OntOvertime")] OntOvertime = 103,
+        [System.Xml.Serialization.XmlEnumAttribute("PostedSchedule")] PostedSchedule = 104,
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("WeeklySchedule")] WeeklySchedule = 42,
     }
@@ -346,6 +352,27 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("WorkAccount599")] WorkAccount599 = 46,
         [System.Xml.Serialization.XmlEnumAttribute("WorkTime")] WorkTime = 47,
         [System.Xml.Serialization.XmlEnumAttribute("Workday")] Workday = 48,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlEnumAttribute("AccumulatedMonthlyBalance")] AccumulatedMonthlyBalance = 100,
+        [System.Xml.Serialization.XmlEnumAttribute("Balance")] Balance = 101,
+        [System.Xml.Serialization.XmlEnumAttribute("BalanceCarry")] BalanceCarry = 102,
+        [System.Xml.Serialization.XmlEnumAttribute("Balancesaldo")] Balancesaldo = 103,
+        [System.Xml.Serialization.XmlEnumAttribute("Compensation")] Compensation = 104,
+        [System.Xml.Serialization.XmlEnumAttribute("Consistent")] Consistent = 105,
+        [System.Xml.Serialization.XmlEnumAttribute("Contractual")] Contractual = 106,
+        [System.Xml.Serialization.XmlEnumAttribute("DayNotPaid")] DayNotPaid = 107,
+        [System.Xml.Serialization.XmlEnumAttribute("DayPaid")] DayPaid = 108,
+        [System.Xml.Serialization.XmlEnumAttribute("Free")] Free = 109,
+        [System.Xml.Serialization.XmlEnumAttribute("OverIndebtedness")] OverIndebtedness = 110,
+        [System.Xml.Serialization.XmlEnumAttribute("ProjectInMatrix")] ProjectInMatrix = 111,
+        [System.Xml.Serialization.XmlEnumAttribute("ProjectUnit")] ProjectUnit = 112,
+        [System.Xml.Serialization.XmlEnumAttribute("RealTime")] RealTime = 113,
+        [System.Xml.Serialization.XmlEnumAttribute("Saldo")] Saldo = 114,
+        [System.Xml.Serialization.XmlEnumAttribute("ThreeMonthAverage")] ThreeMonthAverage = 115,
+        [System.Xml.Serialization.XmlEnumAttribute("ToTimeAccount")] ToTimeAccount = 116,
+        [System.Xml.Serialization.XmlEnumAttribute("TotalCalculated")] TotalCalculated = 117,
+        [System.Xml.Serialization.XmlEnumAttribute("Utilization")] Utilization = 118,
+        [System.Xml.Serialization.XmlEnumAttribute("Vacation")] Vacation = 119,
         
         /// <remarks>039: accounts the calculation fills ("Beräkning").</remarks>
         [System.Xml.Serialization.XmlEnumAttribute("Calculated")]
@@ -453,6 +480,9 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("UpdatingRequiredAndJournalNotAllowed")] UpdatingRequiredAndJournalNotAllowed = 15,
         [System.Xml.Serialization.XmlEnumAttribute("UpdatingStopped")] UpdatingStopped = 16,
         [System.Xml.Serialization.XmlEnumAttribute("UpdatingStoppedAndJournalNotAllowed")] UpdatingStoppedAndJournalNotAllowed = 17,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Alert = Violation,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Invalid = NotProcessable,
     }
     
     /// <remarks/>
@@ -476,6 +506,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("CommonViolation")] CommonViolation = 3,
         [System.Xml.Serialization.XmlEnumAttribute("IndividualViolation")] IndividualViolation = 4,
         [System.Xml.Serialization.XmlEnumAttribute("NoViolation")] NoViolation = 5,
+        // Names the client view models (118) use.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Regular = Low,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Warning = Medium,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Error = High,
     }
     
     /// <remarks/>
