@@ -663,6 +663,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlIgnoreAttribute()] Assumed_Clock_in = AssumedEntry,
         [System.Xml.Serialization.XmlIgnoreAttribute()] Assumed_Clock_out = AssumedExit,
         [System.Xml.Serialization.XmlIgnoreAttribute()] In = Entry,
+        // Name the journal replay tool (026) uses.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Undefined = Unknown,
     }
 
     /// <remarks/>

@@ -354,10 +354,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Workday")] Workday = 48,
         // Names the client view models (118) use.
         [System.Xml.Serialization.XmlEnumAttribute("AccumulatedMonthlyBalance")] AccumulatedMonthlyBalance = 100,
-        [System.Xml.Serialization.XmlEnumAttribute("Balance")] Balance = 101,
         [System.Xml.Serialization.XmlEnumAttribute("BalanceCarry")] BalanceCarry = 102,
         [System.Xml.Serialization.XmlEnumAttribute("Balancesaldo")] Balancesaldo = 103,
-        [System.Xml.Serialization.XmlEnumAttribute("Compensation")] Compensation = 104,
         [System.Xml.Serialization.XmlEnumAttribute("Consistent")] Consistent = 105,
         [System.Xml.Serialization.XmlEnumAttribute("Contractual")] Contractual = 106,
         [System.Xml.Serialization.XmlEnumAttribute("DayNotPaid")] DayNotPaid = 107,
