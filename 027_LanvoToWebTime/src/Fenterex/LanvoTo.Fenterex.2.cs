@@ -639,6 +639,8 @@ namespace LanvoTo.WebTime.Bocif {
         // Names the client view models (118) use.
         [System.Xml.Serialization.XmlEnumAttribute("TimeStart")] TimeStart = 100,
         [System.Xml.Serialization.XmlEnumAttribute("WorkTimeDeduction")] WorkTimeDeduction = 101,
+        // Name the journal replay tool (026) uses.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Undefined = Unknown,
     }
 
     /// <remarks/>
