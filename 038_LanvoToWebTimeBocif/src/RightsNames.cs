@@ -93,6 +93,13 @@ namespace LanvoTo.WebTime.Bocif
 		public static readonly RightsAttribute Write = RightsAttribute.ImportSystem_Update;
 	}
 
+	/// <summary>The personal-data rights the others' rights report checks: employee details.</summary>
+	public static class BuiltinAttribute
+	{
+		public static readonly RightsAttribute Read = RightsAttribute.Employee_ReadDetails;
+		public static readonly RightsAttribute Update = RightsAttribute.Employee_UpdateDetails;
+	}
+
 	/// <summary>The global rights of the named-period and external-reference handlers.</summary>
 	public static class GlobalRights
 	{

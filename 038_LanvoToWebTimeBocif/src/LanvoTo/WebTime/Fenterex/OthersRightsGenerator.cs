@@ -126,7 +126,8 @@ namespace LanvoTo.WebTime.Bocif
 			var employees = Selection.GetResourceMemberships("employment/employee", true);
 
 			var ouHistory = QueryContext.Entities.OUHistory.Load(
-					o => new { Id = o.Oid_OUId, Parent = o.Oid_parentId, o.From, o.To }).ToList();
+					o => o.Oid_OUId | o.Oid_parentId | o.From | o.To, null, null, null, null,
+					d => new { Id = (int)d[0], Parent = (int?)d[1], From = (DateTime?)d[2], To = (DateTime?)d[3] }).ToList();
 			
 			foreach(var employee in employees)
 			{
@@ -135,8 +136,9 @@ namespace LanvoTo.WebTime.Bocif
 				if(employee.Employment.Employee.Login.LoginName != null)
 				{
 					var attributeValueColumns = QueryContext.Entities.Employee2OURoleAssignment.Load(
-						o => o.Oid_Emp.LoginName == employee.Employment.Employee.Login.LoginName,
-						o => new { Ou = o.Oid_OUId, Attribute = o.Role.RoleGrantedAttributeByRoleId.AttributeId, Denied = o.Role.RoleGrantedAttributeByRoleId.Denied });
+						o => o.Oid_OUId | o.Role.RoleGrantedAttributeByRoleId.AttributeId | o.Role.RoleGrantedAttributeByRoleId.Denied,
+						o => o.Oid_Emp.LoginName == employee.Employment.Employee.Login.LoginName, null, null, null,
+						d => new { Ou = (int?)d[0], Attribute = (int)d[1], Denied = (bool)d[2] });
 
 					var attributeIndex = attributeValueColumns.Index(a =>
 						a.Ou.HasValue ? (long)a.Ou.Value : long.MaxValue);
@@ -198,12 +200,10 @@ namespace LanvoTo.WebTime.Bocif
 			var xrd = new XmlReportData();
 
 			var comparison = this.Selection.SortComparison;
-			var pageHeader = new XmlPageHeader("PageHeader")
-			{					
-				new XmlReportHeader { Id = "Company", Value = LicenseRuntimeCaller.LicensedCustomer.CustomerName },
-				new XmlReportHeader { Id = "Name", Value = GetReportTitle(obj)},
-				new XmlReportHeader { Id = "Period", Value = Localization.GetText(Texts.Report_PeriodPrefix) + " " + FormatPeriod(this.ReportPeriod)},
-			};
+			var pageHeader = new XmlPageHeader("PageHeader");
+			pageHeader.AddHeader(new XmlReportHeader { Id = "Company", Value = LicenseRuntimeCaller.LicensedCustomer.CustomerName });
+			pageHeader.AddHeader(new XmlReportHeader { Id = "Name", Value = GetReportTitle(obj)});
+			pageHeader.AddHeader(new XmlReportHeader { Id = "Period", Value = Localization.GetText(Texts.Report_PeriodPrefix) + " " + FormatPeriod(this.ReportPeriod)});
 			xrd.AddPageHeader(pageHeader);
 
 			// GetResources returns an object, so the cast assumes it is a sequence of RowResource;
