@@ -1019,7 +1019,5 @@ namespace LanvoTo.WebTime.Bocif
         [global::System.Xml.Serialization.XmlEnumAttribute("USER_PAYROLL_CONFIGURATION")] USER_PAYROLL_CONFIGURATION = 1002,
         [global::System.Xml.Serialization.XmlEnumAttribute("CONFIG_SYSTEM_MANAGEMENT")] CONFIG_SYSTEM_MANAGEMENT = 1000,
         [global::System.Xml.Serialization.XmlEnumAttribute("SYSTEM_MANAGEMENT")] SYSTEM_MANAGEMENT = 1001,
-        // Names the client view models (118) use.
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Times_Create = Registration_Create,
     }
 }
