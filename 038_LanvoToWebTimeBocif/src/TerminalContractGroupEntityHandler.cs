@@ -82,26 +82,25 @@ namespace LanvoTo.WebTime.Bocif
                 // Root OUs have no parent, so they get long.MaxValue as their parent key. The
                 // employee grouping below uses the same value for role assignments that have no
                 // OU.
-                Tree<long, int> ouHierarchy = new Tree<long, int>(
-                    this.OuHierarcyQuery,
+                Tree<long, int> ouHierarchy = this.OuHierarcyQuery.AsTree<long, int, KeyValuePair<int, int?>>(
                     k => k.Key,
                     p => p.Value == null ? long.MaxValue : p.Value.Value,
                     v => v.Key,
-                    requireLocal: false);
+                    long.MaxValue);
 
                 // Let's figure out the applicable contract groups
-                List<int> groups = this.TerminalOuQuery.Select(o => ouHierarchy.IndexOf(o)).Where(o => o >= 0).ToList();
+                List<int> groups = this.TerminalOuQuery.Where(o => ouHierarchy.ContainsKey(o)).ToList();
 
                 // Now, load all account balances for employees that could be applicable
-                ListDictionary<int, LanvoTo.Contracts.AccountBalance> accountBalanceDictionary = new ListDictionary<int, LanvoTo.Contracts.AccountBalance>();
+                ListDictionary<int, AccountBalance> accountBalanceDictionary = new ListDictionary<int, AccountBalance>();
                 if (this.AccountBalanceQuery != null)
                 {
-                    foreach (LanvoTo.Contracts.AccountBalance ab in this.AccountBalanceQuery)
+                    foreach (KeyValuePair<AccountBalanceEntity, AccountBalance> ab in this.AccountBalanceQuery.GetResults())
                     {
                         // One membership can have several balances, so this is a list per key. The
                         // key is the resource membership id, which is matched below against each
                         // employment's resource OIDs.
-                        accountBalanceDictionary.Add(ab.ResourceMembershipId, ab);
+                        accountBalanceDictionary.Add(ab.Key.ResourceMembershipId, ab.Value);
                     }
                 }
 
@@ -110,16 +109,16 @@ namespace LanvoTo.WebTime.Bocif
                 EntityHandler<LanvoTo.Entities.Contract, Contract, NameIdResourceFilter>.EntityQuery cq = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Contract, Contract, NameIdResourceFilter>(Resource.Contract);
                 if (cq != null)
                 {
-                    foreach (Contract c in cq)
+                    foreach (Contract c in cq.GetResources())
                     {
                         // Add throws if two contracts share the same first id component.
-                        contractInfo.Add(c.Id[0], c);
+                        contractInfo.Add(c.Id[0].ToInternalId().Value, c);
                     }
                 }
 
                 // For each OU, load the group members
                 // Inherited members are resolved by visiting the hierarchy in pre-order
-                Dictionary<long, List<TerminalEmployeeRecord>> ouEmployeeIndex = (from em in this.LoadGroupMembers(ouHierarchy.Uniques, AttributeId.WebTimeTerm).Concat(this.LoadIndividualMembers(ouHierarchy.Uniques, AttributeId.WebTimeTerm))
+                Dictionary<long, List<TerminalEmployeeRecord>> ouEmployeeIndex = (from em in this.LoadGroupMembers(ouHierarchy.Values, QueryContext.AttributeCache.GetIdFromAttribute(RightsAttribute.Terminal_Register)).Concat(this.LoadIndividualMembers(ouHierarchy.Values, QueryContext.AttributeCache.GetIdFromAttribute(RightsAttribute.Terminal_Register)))
                                                                                   group em by new { OU = em.Ouid == null ? long.MaxValue : em.Ouid.Value } into g
                                                                                   select g)
                                                                                   .ToDictionary(k => k.Key.OU, v => v.ToList());
@@ -131,7 +130,7 @@ namespace LanvoTo.WebTime.Bocif
                 // Within one OU, grants are applied before denials. If the same employee is both
                 // granted and denied on one OU, the denial wins no matter what order the records
                 // come in.
-                ouHierarchy.VisitPreOrder((ou) =>
+                foreach (long ou in new[] { long.MaxValue }.Concat(ouHierarchy.GetDescendants(long.MaxValue, false).Select(v => (long)v)))
                 {
                     List<TerminalEmployeeRecord> employees;
                     if (ouEmployeeIndex.TryGetValue(ou, out employees))
@@ -157,15 +156,15 @@ namespace LanvoTo.WebTime.Bocif
                             }
                         }
                     }
-                });
+                }
 
                 // Prepare the resource memberships per employment
                 LanvoTo.Entities.ResourceMembership.Operands rm = LanvoTo.Entities.ResourceMembership.Op;
                 // Memberships are sorted by ResourceOID before grouping, so each employment's list
                 // is in ascending ResourceOID order. The lookups below rely on that order.
-                var resourceDict = QueryContext.Entities.Load(rm.Oid_EmploymentId | rm.From | rm.To | rm.Oid_ResourceOID, null, data => new ResourceMembershipRecord(data))
+                var resourceDict = QueryContext.Entities.Load(rm.Oid_ResourceMembership.Oid_EmploymentId | rm.From | rm.To | rm.Oid_ResourceMembershipId, null, data => new ResourceMembershipRecord(data))
                     .OrderBy(v => v.ResourceOID)
-                    .GroupToDictionary(v => v.EmploymentId.Value);
+                    .ToListDictionary(v => v.EmploymentId.Value);
 
                 // Employees with no employment, no identification, or no resource membership are
                 // never returned.
@@ -230,7 +229,7 @@ namespace LanvoTo.WebTime.Bocif
                     yield return new KeyValuePair<object, TerminalContractGroup>(e.Contract, new TerminalContractGroup()
                     {
                         IdCounter = groups.IndexOf(e.Ouid.Value),
-                        ResourceMembership = rmResult,
+                        Resources = new[] { rmResult },
                         Contract = (Contract)(contractInfo.ContainsKey(e.Contract) ? contractInfo[e.Contract] : null),
                     });
                 }

@@ -14,6 +14,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlArrayItemAttribute("Resource", IsNullable=false)]
         public ResourceMembership[] Resources;
 
+        /// <summary>Position of the group's OU among the terminal's OUs.</summary>
+        [System.Xml.Serialization.XmlElementAttribute(Order=2)]
+        public int IdCounter;
+
         public TerminalContractGroup() {
         }
         
