@@ -204,7 +204,7 @@ namespace LanvoTo.WebTime.Bocif
                         {
                             Entities.PersonnelLedgerRegistration p = LastPersonnelLedgerRegistration;
 
-                            Bocif.PersonnelLedgerRegistration lastOne = new Bocif.PersonnelLedgerRegistration(p);
+                            Bocif.PersonnelLedgerRegistration lastOne = ToResource(p);
 
                             List<Registration> reginowGen;
                             if (lm.TryGetValue(kv.Key, out reginowGen))
@@ -231,7 +231,7 @@ namespace LanvoTo.WebTime.Bocif
                                 DateTime start = p.Time;
                                 DateTime end = i > 0 ? regsEnd[i - 1].Time : p.Time;
 
-                                Bocif.PersonnelLedgerRegistration current = new Bocif.PersonnelLedgerRegistration(p);
+                                Bocif.PersonnelLedgerRegistration current = ToResource(p);
 
                                 int? idx = p.PersonnelLedgerId;
 
@@ -249,6 +249,13 @@ namespace LanvoTo.WebTime.Bocif
                         }
                     }
                 }
+            }
+
+            private static Bocif.PersonnelLedgerRegistration ToResource(Entities.PersonnelLedgerRegistration p)
+            {
+                EmployeeCompany ec = GetEmployee(p.EmpId);
+                return new Bocif.PersonnelLedgerRegistration(p.Time, true, p.Endtime ?? default(DateTime), p.Endtime.HasValue,
+                    ec?.employee, p.PersonnelLedgerId.ToIdentifier(), new Registration[0], ec?.company);
             }
 
             private class EmployeeCompany
