@@ -162,7 +162,7 @@ namespace LanvoTo.WebTime.Bocif
                 LanvoTo.Entities.ResourceMembership.Operands rm = LanvoTo.Entities.ResourceMembership.Op;
                 // Memberships are sorted by ResourceOID before grouping, so each employment's list
                 // is in ascending ResourceOID order. The lookups below rely on that order.
-                var resourceDict = QueryContext.Entities.Load(rm.Oid_ResourceMembership.Oid_EmploymentId | rm.From | rm.To | rm.Oid_ResourceMembershipId, null, data => new ResourceMembershipRecord(data))
+                var resourceDict = QueryContext.Entities.Load(rm.Id | rm.Oid_OUId | rm.Oid_ResourceMembershipId | rm.Oid_ResourceMembership.Oid_EmploymentId, null, data => new ResourceMembershipRecord(data))
                     .OrderBy(v => v.ResourceOID)
                     .ToListDictionary(v => v.EmploymentId.Value);
 
