@@ -5,10 +5,7 @@ using System.Web;
 using PRITANEX.Collections;
 using PRITANEX.Shared;
 using PRITANEX.Shared.Orm;
-using LanvoTo.Component.Absence;
-using LanvoTo.Component.Worktime;
 using LanvoTo.Entities;
-using LanvoTo.IComponent;
 using TS = LanvoTo.Transformations.IdentifierTransformations;
 using PRITANEX.Localization;
 using System.Xml;
@@ -254,7 +251,7 @@ namespace LanvoTo.WebTime.Bocif
         public override EntityQuery GetQuery()
         {
             var accountQuery = new AccountTransactionEntityQuery();
-            Predicate<AccountLedger.Operands> predicate = null;
+            PRITANEX.Shared.Orm.Predicate<AccountLedger.Operands> predicate = null;
             var transactionValues = new EntityValues<AccountLedger.Operands>(g => g.AccountId | g.ResourceMembershipId);
             if (ResourceContext.ResourceMembershipId != null)
             {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using PRITANEX.Collections;
-using PRITANEX.Localization.Trace;
-using PRITANEX.Shared.Expressions;
 using PRITANEX.Shared.Orm;
 using LanvoTo.Component.Organization;
 using LanvoTo.Entities;
@@ -11,9 +9,7 @@ using System.Net.Mail;
 using System.Net;
 using System.Collections;
 using PRITANEX.License;
-using PRITANEX.License.SystemConfiguration;
-using WebTimeConfig;
-using M3.TypeHelpers;
+using PRITANEX.Shared.Crypto;
 
 namespace LanvoTo.WebTime.Bocif
 {
@@ -289,13 +285,13 @@ namespace LanvoTo.WebTime.Bocif
             
             // Om vi kör med web.config istället för TsMaster.config.xml
             // Hämta TSMaster  config filen som systemadministratören angav i TLE Tillvalsverktyget  
-            TsMasterConfig tsMasterConfig;
+            TsMasterConfig.ConfigurationState tsMasterConfig;
             if (TsMasterConfig.ConfigurationState.DefaultFilename != null)
             {
-                using (System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(WebTimeConfig.TsMasterConfig.ConfigurationState.DefaultFilename))
+                using (System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(TsMasterConfig.ConfigurationState.DefaultFilename))
                 {
                     reader.XmlResolver = null;
-                    tsMasterConfig = WebTimeConfig.TsMasterConfig.ConfigurationState.Load(reader);
+                    tsMasterConfig = TsMasterConfig.ConfigurationState.Load(reader);
                     mailSettings = tsMasterConfig.MailSettings;
                 }
             }

@@ -1,24 +1,14 @@
-using M3;
 using PRITANEX.Collections;
-using PRITANEX.Collections.Specialized;
-using M3.Framework;
 using PRITANEX.License;
 using PRITANEX.Localization;
 using PRITANEX.Logger;
-using M3.Orm.Base;
-using M3.Remoting;
-using NTech.Sqo;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using LanvoTo.Component.Reports;
-using LanvoTo.Component.Transfers;
-using LanvoTo.Contracts.Transfers;
 using LanvoTo.Entities;
-using LanvoTo.Localization;
 using LanvoTo.Transformations;
-using TSBTE = LanvoTo.Bocif.LanvoToBocifObjectModelLanvoTo;
 
 
 namespace LanvoTo.WebTime.Bocif
@@ -43,10 +33,10 @@ namespace LanvoTo.WebTime.Bocif
         {
             // The settings filter is registered and committed before it is read. First() throws if
             // no setting is returned.
-            QueryContext.ViewFilter.Current.AddNext<Settings, Settings, IdentifierResourceFilter>(Resource.Setting)
+            QueryContext.ViewFilter.Current.AddNext<LanvoTo.Entities.Settings, Settings, IdentifierResourceFilter>(Resource.Setting)
                                 .AddFromString("serversetting");
 
-            var settingQuery = QueryContext.ViewFilter.TryGetQuery<Settings, Settings, IdentifierResourceFilter>(Resource.Setting);
+            var settingQuery = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Settings, Settings, IdentifierResourceFilter>(Resource.Setting);
             QueryContext.Commit();
             _settings = settingQuery.GetResourcesOrNull().First();
 

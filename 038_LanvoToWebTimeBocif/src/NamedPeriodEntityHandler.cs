@@ -4,7 +4,6 @@ using System.Linq;
 using LanvoTo.Entities;
 using NamedDateSet = LanvoTo.Entities.NamedDateSet;
 using NamedDateSetExternalId = LanvoTo.Entities.NamedDateSetExternalId;
-using LanvoTo.Payroll.DateSetCalculate;
 using LanvoTo.Transformations;
 using LanvoTo.Bocif.Server;
 using PRITANEX.Collections;
@@ -379,7 +378,7 @@ namespace LanvoTo.WebTime.Bocif
 
                     var period = new NamedPeriod
                     {
-                        Id = row.ToIdentifierArray(e => e.NamedDateSetExternalIdByNamedDateSet, k => k.ExternalId, s => s.ExternalSystem.Name, needsId: Authorization.TryAssertGlobalRight((GlobalRights.AllExternalReferences))),
+                        Id = row.ToIdentifierArray(e => e.NamedDateSetExternalIdByNamedDateSet, k => k.ExternalId, s => s.ExternalSystem.Name, includeExternal: Authorization.TryAssertGlobalRight((GlobalRights.AllExternalReferences))),
                         Name = row.Name,
                         Category = row.Category.ToResource(),
                         CategorySpecified = true,

@@ -5,11 +5,11 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Diagnostics;
+using LanvoTo.Transformations;
 using PRITANEX.Shared;
 using PRITANEX.Shared.Orm;
 using PRITANEX.Collections;
 using PRITANEX.Logger;
-using LanvoTo.ComponentFramework;
 using LanvoTo.Entities;
 using LanvoTo.Bocif.Server;
 
@@ -124,7 +124,7 @@ namespace LanvoTo.WebTime.Bocif
 
             // The unit must be known to the authorization cache before the subsidiary, cost centre
             // and subordinate resources are created. Those calls may check rights on this unit.
-            QueryContext.Authorization.CreateOrUpdateOrganizationalUnit(entity.Id.Value, KeyValuePair.New(parentId, ViewPeriod.Always));
+            QueryContext.Authorization.CreateOrUpdateOrganizationalUnit(entity.Id.Value, new[] { KeyValuePair.New(parentId, ViewPeriod.Always) });
 
             Filter.InternalId.Set(entity.Id);
 
@@ -488,14 +488,14 @@ namespace LanvoTo.WebTime.Bocif
                 SetDescendingUnitFilter();
             }
 
-            query.SubsidiaryQuery = QueryContext.ViewFilter.TryGetQuery<Company, Subsidiary, NameIdResourceFilter>(Resource.Subsidiary);
+            query.SubsidiaryQuery = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Company, Subsidiary, NameIdResourceFilter>(Resource.Subsidiary);
             query.CostCentreQuery = QueryContext.ViewFilter.TryGetQuery<global::LanvoTo.Entities.CostCentre, CostCentre, NameIdResourceFilter>(Resource.CostCentre);
             query.ResourceQuery = QueryContext.ViewFilter.TryGetQuery<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>(Resource.ResourceMembership);
             query.AdministrationMembershipQuery = QueryContext.ViewFilter.TryGetQuery<OUAdministrationMembership, AdministrationMembership, ResourceFilter>(Resource.AdministrationMembership);
             query.AdministrationSummaryQuery = QueryContext.ViewFilter.TryGetQuery<WorkdayIntervalAdministrationSummaryEntity, WorkdayIntervalAdministrationSummary, ResourceFilter>(Resource.WorkdayIntervalAdministrationSummary);
             query.EmployeeGroupQuery = QueryContext.ViewFilter.TryGetQuery<global::LanvoTo.Entities.EmployeeGroup, EmployeeGroup, IdentifierResourceFilter>(Resource.EmployeeGroup);
             query.PermissionQuery = QueryContext.ViewFilter.TryGetQuery<IOuRoleAssignment, Permission, IdentifierResourceFilter>(Resource.Permission);
-            query.ProjectQuery = QueryContext.ViewFilter.TryGetQuery<global::LanvoTo.Entities.Project, global::LanvoTo.WebTime.Project, IdentifierResourceFilter>(Resource.Project);
+            query.ProjectQuery = QueryContext.ViewFilter.TryGetQuery<global::LanvoTo.Entities.Project, global::LanvoTo.WebTime.Bocif.Project, IdentifierResourceFilter>(Resource.Project);
             query.TerminalQuery = QueryContext.ViewFilter.TryGetQuery<Terminal, TimeRTerminal, TerminalResourceFilter>(Resource.Terminal);
             query.StatisticsQuery = QueryContext.ViewFilter.TryGetQuery<OrganizationalUnitKey, OrganizationalUnitStatistics, ResourceFilter>(Resource.OrganizationalUnitStatistics);
 
@@ -754,7 +754,7 @@ namespace LanvoTo.WebTime.Bocif
             { get; set; }
             public bool IsFullTreeQuery
             { get; set; }
-            public EntityHandler<Company, Subsidiary, NameIdResourceFilter>.EntityQuery SubsidiaryQuery
+            public EntityHandler<LanvoTo.Entities.Company, Subsidiary, NameIdResourceFilter>.EntityQuery SubsidiaryQuery
             { get; set; }
             public EntityHandler<global::LanvoTo.Entities.CostCentre, CostCentre, NameIdResourceFilter>.EntityQuery CostCentreQuery
             { get; set; }
@@ -768,7 +768,7 @@ namespace LanvoTo.WebTime.Bocif
             { get; set; }
             public EntityHandler<IOuRoleAssignment, Permission, IdentifierResourceFilter>.EntityQuery PermissionQuery
             { get; set; }
-            public EntityHandler<global::LanvoTo.Entities.Project, global::LanvoTo.WebTime.Project, IdentifierResourceFilter>.EntityQuery ProjectQuery
+            public EntityHandler<global::LanvoTo.Entities.Project, global::LanvoTo.WebTime.Bocif.Project, IdentifierResourceFilter>.EntityQuery ProjectQuery
             { get; set; }
             public EntityHandler<Terminal, TimeRTerminal, TerminalResourceFilter>.EntityQuery TerminalQuery
             { get; set; }
@@ -844,11 +844,11 @@ namespace LanvoTo.WebTime.Bocif
                 var administrationSummary = AdministrationSummaryQuery.GetIndexedResultsOrNull(i => i.OrganizationalUnitId);
                 var employeeGroups = EmployeeGroupQuery == null ? null : EmployeeGroupQuery.GetIndexedResults(k => k.Oid_OUId);
                 var permissions = PermissionQuery == null ? null : PermissionQuery.GetIndexedResults(k => k.Oid_OUId == null ? rootIndex : k.Oid_OUId.Value);
-                List<global::LanvoTo.WebTime.Project> projects = null;
+                List<global::LanvoTo.WebTime.Bocif.Project> projects = null;
                 var projects_ = ProjectQuery.GetResourcesOrNull();
                 if (projects_ != null)
                 {
-                    projects = new List<global::LanvoTo.WebTime.Project>();
+                    projects = new List<global::LanvoTo.WebTime.Bocif.Project>();
                     foreach (var p in projects_)
                     {
                         // Only projects whose unit lies on the path from the requested unit up to

@@ -1,7 +1,5 @@
 using System;
-using M3.Bocif.Server;
 using LanvoTo.Entities;
-using LanvoTo.WebTime.Models;
 
 namespace LanvoTo.WebTime.Bocif
 {
@@ -40,7 +38,7 @@ namespace LanvoTo.WebTime.Bocif
 			// unset.
 			if (!string.IsNullOrEmpty(filter) && !Id.TryParse(filter))
 			{
-				throw new ArgumentException(PRITANEX.Localization.Localization.GetText(Texts.InvalidIdentifierFormat));
+				throw new ArgumentException(Localization.GetText(Texts.InvalidIdentifierFormat));
 			}
 		}
 	}

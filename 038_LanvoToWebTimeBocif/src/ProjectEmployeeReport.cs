@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LanvoTo.Component.Entity;
 using LanvoTo.Component.Reports;
-using M3.Bocif.Server;
 using PRITANEX.Collections;
 using System.Xml;
 using LanvoTo.Entities;
@@ -51,10 +49,10 @@ namespace LanvoTo.WebTime.Bocif
         public ProjectEmployeeReport(string parameter)
             : base(parameter)
         {
-            this.QueryContext.ViewFilter.Current.AddNext<Settings, Settings, IdentifierResourceFilter>(Resource.Setting).AddFromString("serversetting");
+            QueryContext.ViewFilter.Current.AddNext<LanvoTo.Entities.Settings, Settings, IdentifierResourceFilter>(Resource.Setting).AddFromString("serversetting");
 
-            var query = QueryContext.ViewFilter.TryGetQuery<Settings, Settings, IdentifierResourceFilter>(Resource.Setting);
-            this.QueryContext.Commit();
+            var query = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Settings, Settings, IdentifierResourceFilter>(Resource.Setting);
+            QueryContext.Commit();
             // This takes the first settings resource and expects the query to return at least one.
             this._settings = query.GetResourcesOrNull().First();
             this._useProjectUnit = _settings.ServerSettings.UseProjectUnitRegistration;

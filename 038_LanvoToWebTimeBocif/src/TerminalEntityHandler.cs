@@ -1,27 +1,19 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using PRITANEX.Collections;
 
 // Add using for every class that you use, for instance using Hr.Classes.Entity;
 using PRITANEX.Shared;
-using PRITANEX.Shared.Data;
 using PRITANEX.Shared.DateSet;
-using PRITANEX.Shared.Logging;
 using PRITANEX.Shared.Orm;
-using PRITANEX.Shared.Orm.CodeGeneration.Patterns;
 using System.IO;
-using RegAdm;
 using System.Xml.Serialization;
 using LanvoTo;
-using LanvoTo.Collections;
 using PRITANEX.License;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
-using B = LanvoTo.Entities.Base;
-using TS = PRITANEX.Shared.Orm.TypeSet;
 using DS = PRITANEX.Shared.DateSet;
-using DR = PRITANEX.Shared.Orm.DataRange;
-using C = LanvoTo.Collections;
 
 
 namespace LanvoTo.WebTime.Bocif
@@ -267,12 +259,12 @@ namespace LanvoTo.WebTime.Bocif
             else if (ResourceContext.OrganizationalUnitId.HasValue)
                 q.Query = QueryContext.Entities.Terminal.Load(o => o.Oid_OUId == ResourceContext.OrganizationalUnitId.Value, include);
             else
-                q.Query = QueryContext.Entities.Terminal.Load((Predicate<Terminal.Operands>) null, include);
+                q.Query = QueryContext.Entities.Terminal.Load((PRITANEX.Shared.Orm.Predicate<Terminal.Operands>) null, include);
             // A null query cannot be listed, so it fails early.
             if (q.Query == null)
                 throw new NotSupportedException();
-            q.AppQuery = QueryContext.ViewFilter.TryGetQuery<TerminalAppVer, TimeRSoftware, NameResourceFilter>(this.Resource.TerminalAppSoftware);
-            q.OsQuery = QueryContext.ViewFilter.TryGetQuery<TerminalOSVer, TimeRSoftware, NameResourceFilter>(this.Resource.TerminalOsSoftware);
+            q.AppQuery = QueryContext.ViewFilter.TryGetQuery<TerminalAppVer, TimeRSoftware, NameResourceFilter>(Resource.TerminalAppSoftware);
+            q.OsQuery = QueryContext.ViewFilter.TryGetQuery<TerminalOSVer, TimeRSoftware, NameResourceFilter>(Resource.TerminalOsSoftware);
             q.ContractGroups = QueryContext.ViewFilter.TryGetQuery<Object, TerminalContractGroup, ResourceFilter>(Resource.TerminalContractGroup);
             return q;
 		}
