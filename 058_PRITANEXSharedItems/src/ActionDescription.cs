@@ -21,8 +21,6 @@ namespace PRITANEX.Shared.Items
             Secondary = New, First = New, Create = New,
             NewEmpty = New,
             Save, 
-            SaveAndClose = Save,
-            Secondary = New, First = New, Create = New,
             Upper = Save, Commit = Save, Primary = Save, Second = Save, KeepClosed = Save, RuleConfigurationSaveGroup = Save,
             SaveAndClose = Save,
             Reload,
