@@ -8,6 +8,10 @@ using System.IO;
 
 using LanvoTo.Contracts;
 using LanvoTo.WebTime.Bocif;
+using Registration = LanvoTo.Contracts.Registration;
+using CostCentreRegistration = LanvoTo.Contracts.CostCentreRegistration;
+using AccountTransaction = LanvoTo.Contracts.AccountTransaction;
+using ScheduleIntervalType = LanvoTo.Contracts.ScheduleIntervalType;
 using PRITANEX.Localization;
 
 using LanvoTo.Component.Organization.Items;
