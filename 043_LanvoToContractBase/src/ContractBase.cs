@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using PRITANEX.Logger;
 using System.Collections;
 using PRITANEX.Collections;
@@ -233,6 +234,14 @@ namespace LanvoTo.Contract.Base
             // dictionary, so Initialize must have run first or the result is empty.
             var rules = this.GetRule(group).OrderBy((a, b) => a.GetOrder().CompareTo(b.GetOrder())).ToList();
             return rules.ToArray();
+        }
+
+        /// <summary>
+        /// The rules this contract holds: each rule's Uri with the interval group it applies to.
+        /// </summary>
+        public RuleGroup[] GetCompatibleRules()
+        {
+            return this.rules.Select(r => new RuleGroup() { IntervalGroup = r.GetIntervalGroup(), Uri = r.GetId() }).ToArray();
         }
 
         public IRule[] GetRule(IntervalGroup group) 

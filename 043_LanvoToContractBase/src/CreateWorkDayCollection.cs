@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using PRITANEX.Collections;
 using LanvoTo.Contracts;
 using LanvoTo.WebTime.Bocif;
+using AccountTransaction = LanvoTo.Contracts.AccountTransaction;
 
 namespace LanvoTo.Contract.Base
 {

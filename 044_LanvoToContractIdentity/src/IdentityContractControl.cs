@@ -4,7 +4,7 @@ using Zalnebex.LanvoTo.Component;
 using LanvoTo.Contracts;
 using LanvoTo.Items.Rubberband;
 using Zalnebex.LanvoTo.ComponentBase;
-using Zalnebex.LanvoTo.Component.LogObject;
+using static Zalnebex.LanvoTo.Component.LogObject;
 using LanvoTo.Contract.Base;
 
 namespace LanvoTo.Contract.Identity

@@ -4,6 +4,10 @@ using LanvoTo.Contract.Base;
 using PRITANEX.Localization;
 using LanvoTo.Contracts;
 using LanvoTo.WebTime.Bocif;
+using ScheduleIntervalType = LanvoTo.Contracts.ScheduleIntervalType;
+using AttendanceStatus = LanvoTo.Contracts.AttendanceStatus;
+using AccountPeriod = LanvoTo.Contracts.AccountPeriod;
+using ActivityProgress = LanvoTo.Contracts.ActivityProgress;
 using Zalnebex.LanvoTo.Component;
 using PRITANEX.Shared.DateSet;
 

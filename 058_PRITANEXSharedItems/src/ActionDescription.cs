@@ -77,6 +77,10 @@ namespace PRITANEX.Shared.Items
             Special = Reload,
             // 039: "Göm/Visa"
             ToggleHidden = ShowHide,
+            // 043: "Nytt avtal från..."
+            User = NewCopy,
+            // 044: "Spara", "Ny term"
+            ActionCloseForm = Save, ActionNewItem = New,
             // 039: one group for a "Ny" and an "Ångra" action
             Other,
             // Names the rule editors 097-109 use, by their action labels ("Spara", "Ny ...", "Ta bort").

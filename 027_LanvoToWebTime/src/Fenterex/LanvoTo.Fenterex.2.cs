@@ -454,6 +454,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("None")] None = 3,
         [System.Xml.Serialization.XmlEnumAttribute("SystemSick")] SystemSick = 4,
         [System.Xml.Serialization.XmlEnumAttribute("SystemWorkTimeReduction")] SystemWorkTimeReduction = 5,
+        // The contract base (043): "Arbete", the group offered when registering.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Arbete = Registration,
     }
 
     /// <remarks/>

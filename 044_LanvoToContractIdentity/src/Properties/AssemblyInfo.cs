@@ -1,0 +1,2 @@
+// The loggers this part creates.
+[assembly: PRITANEX.Logger.Register("IdentityContract")]
