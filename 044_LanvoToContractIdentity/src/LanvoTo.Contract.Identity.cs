@@ -885,7 +885,7 @@ namespace LanvoTo.Contract.Identity
                 }
             }
 
-            var workReductionHelperRule = base.GetRule(IntervalGroup.WorkTimeReduction).FirstOrNull();
+            var workReductionHelperRule = base.GetRule(IntervalGroup.Tid).FirstOrNull();
             if (workReductionHelperRule != null)
             {
                 List<ResultingInterval> roundOffResultingIntervals = workReductionHelperRule.TransferAccountToResultingInterval(resultingTransactions);
@@ -1022,7 +1022,7 @@ namespace LanvoTo.Contract.Identity
                 ruleSick.Evaluate(sickStatus, workpass, workDay, workpass.AccountTime, resultingTransactions, resourceMembershipId, workDayPeriod);
             }
 
-            var roundOffEvaluateRule = base.GetRule(IntervalGroup.WorkTimeReduction).FirstOrNull();
+            var roundOffEvaluateRule = base.GetRule(IntervalGroup.Tid).FirstOrNull();
             if (roundOffEvaluateRule != null)
             {
                 List<ResultingInterval> roundOffResultingIntervals = roundOffEvaluateRule.TransferAccountToResultingInterval(resultingTransactions);
@@ -1192,7 +1192,7 @@ namespace LanvoTo.Contract.Identity
                 }
             }
 
-            var roundOffEvaluateRule = base.GetRule(IntervalGroup.WorkTimeReduction).FirstOrNull();
+            var roundOffEvaluateRule = base.GetRule(IntervalGroup.Tid).FirstOrNull();
             if (roundOffEvaluateRule != null)
             {
                 List<ResultingInterval> roundOffResultingIntervals = roundOffEvaluateRule.TransferAccountToResultingInterval(resultingTransactions);
@@ -1222,7 +1222,7 @@ namespace LanvoTo.Contract.Identity
             List<Registration> resultingRegistrations,
             List<ResultingInterval> resultingIntervals)
         {
-            var absenceRule = base.GetRule(IntervalGroup.Absence).FirstOrNull();
+            var absenceRule = base.GetRule(IntervalGroup.Flex).FirstOrNull();
             var attendanceRule = base.GetRule(IntervalGroup.Attendance).FirstOrNull();
 
             PRITANEX.Shared.DateSet.TimeCollection absencePeriod, attendanceToPlan, plannedAttendance;
@@ -1299,7 +1299,7 @@ namespace LanvoTo.Contract.Identity
             List<Registration> resultingRegistrations,
             List<ResultingInterval> resultingIntervals)
         {
-            var absenceRule = base.GetRule(IntervalGroup.Absence).FirstOrNull();
+            var absenceRule = base.GetRule(IntervalGroup.Flex).FirstOrNull();
             var attendanceRule = base.GetRule(IntervalGroup.MissingInterval).FirstOrNull();
             var absenceHelperRule = base.GetRule(IntervalGroup.EmploymentSchedule).FirstOrNull();
 
