@@ -358,7 +358,7 @@ namespace LanvoTo.Rule.Overtime
         public override List<ResultingInterval> Evaluate(List<ResultingInterval> resultingIntervals, List<Registration> registrations, List<EffectiveScheduleInterval> effectiveScheduleIntervals, TimeCollection period)
         {
             var extraAttendance = GetExtraAttendance(resultingIntervals, period);
-            resultingIntervals.AddRange(EvaluateExtraAttendance(ref extraAttendance, registrations, effectiveScheduleIntervals, period));
+            resultingIntervals.AddRange(EvaluateExtraAttendance(ref extraAttendance, resultingIntervals, registrations, effectiveScheduleIntervals, period));
             return resultingIntervals;
         }
 

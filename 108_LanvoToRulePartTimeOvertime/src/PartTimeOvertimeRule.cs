@@ -71,10 +71,9 @@ namespace LanvoTo.Rule.PartTimeOvertime
         {
             TimeCollection extraAttendance = GetExtraAttendance(resultingIntervals, period);
 
-            // This call matches the five-parameter overload by position, so the registrations are
-            // passed as the interval list and the schedule intervals as the registrations.
+            // The intervals so far are the absence and attendance intervals the overtime is cut from.
             resultingIntervals.AddRange(
-                EvaluateExtraAttendance(ref extraAttendance, registrations, effectiveScheduleIntervals, period));
+                EvaluateExtraAttendance(ref extraAttendance, resultingIntervals, registrations, effectiveScheduleIntervals, period));
 
             return resultingIntervals;
         }

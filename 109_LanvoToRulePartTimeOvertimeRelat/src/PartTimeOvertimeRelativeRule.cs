@@ -132,7 +132,7 @@ namespace LanvoTo.Rule.PartTimeOvertime.Relative
         public override List<ResultingInterval> Evaluate(List<ResultingInterval> resultingIntervals, List<Registration> registrations, List<EffectiveScheduleInterval> effectiveScheduleIntervals, TimeCollection period)
         {
             TimeCollection extraAttendance = this.GetExtraAttendance(resultingIntervals, period);
-            List<ResultingInterval> extraPayout = this.EvaluateExtraAttendance(ref extraAttendance, registrations, effectiveScheduleIntervals, period);
+            List<ResultingInterval> extraPayout = this.EvaluateExtraAttendance(ref extraAttendance, resultingIntervals, registrations, effectiveScheduleIntervals, period);
             resultingIntervals.AddRange(extraPayout);
             return resultingIntervals;
         }
