@@ -148,6 +148,8 @@ namespace LanvoTo.WebTime.Bocif {
         // Names the base contract (044) uses: the empty-workday marker and manually entered intervals.
         [System.Xml.Serialization.XmlEnumAttribute("EmptyWorkDay")] EmptyWorkDay = 44,
         [System.Xml.Serialization.XmlEnumAttribute("Manual")] Manual = 45,
+        // Names the server business layer (038) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("WeeklySchedule")] WeeklySchedule = 42,
     }
     
     /// <remarks/>
