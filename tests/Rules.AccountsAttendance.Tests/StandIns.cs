@@ -67,6 +67,5 @@ namespace Rules.AccountsAttendance.Tests
 
     public class StandardContract : ContractStandIn { public StandardContract() : base("Standard") { } }
     public class IdentityContract : ContractStandIn { public IdentityContract() : base("Identity") { } }
-    public class WorkTimeReductionContract : ContractStandIn { public WorkTimeReductionContract() : base("WorkTimeReduction") { } }
     public class HourlyContract : ContractStandIn { public HourlyContract() : base("Hourly") { } }
 }

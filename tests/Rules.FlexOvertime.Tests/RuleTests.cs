@@ -77,6 +77,20 @@ namespace Rules.FlexOvertime.Tests
             Assert.Throws<InvalidOperationException>(() => unset.EvaluateExtraAttendance(ref extra, new List<ResultingInterval>(), registrations, windows, Day));
         }
 
+        // 108: Evaluate books the attendance beyond the plan that lies inside the part-time windows.
+        [Fact]
+        public void PartTimeOvertimeEvaluateBooksAttendanceBeyondThePlan()
+        {
+            IRule rule = Create(5, new PartTimeOvertimeRuleConfiguration { Header = new PartTimeOvertimeRuleConfigurationHeader {
+                IntervalSubTypeIdAttendance = 1, IntervalSubTypeIdPlannedAttendance = 2, IntervalSubTypeIdPartTimeOvertime = 3 } },
+                new RuleIntervalConfig { IntervalSubTypeId = 103, ReasonId = 7 });
+            var resulting = new List<ResultingInterval> { new ResultingInterval { IntervalSubTypeId = 101, Start = T(8), End = T(18) },
+                new ResultingInterval { IntervalSubTypeId = 102, Start = T(8), End = T(16) } };
+            var registrations = new List<Registration> { new Registration { Time = T(8), ReasonId = 7 } };
+            List<ResultingInterval> result = rule.Evaluate(resulting, registrations, new List<EffectiveScheduleInterval> { Planned(103, 16, 17) }, Day);
+            Assert.Equal(new[] { "16:00-17:00 103 7" }, S(result.Skip(2)));
+        }
+
         // 109: extra attendance in the part-time windows is paid up to full time (the full-time intervals count first); with
         // emitOvertimeIntervalsIfReasonMatched nothing is paid without a registration carrying one of the rule's reasons.
         [Fact]

@@ -35,7 +35,6 @@ namespace Rules.Tests
     }
     public class StandardStandIn : ContractStandIn { public StandardStandIn() : base("Standard") { } }
     public class IdentityStandIn : ContractStandIn { public IdentityStandIn() : base("Identity") { } }
-    public class WorkTimeReductionStandIn : ContractStandIn { public WorkTimeReductionStandIn() : base("WorkTimeReduction") { } }
     public class HourlyStandIn : ContractStandIn { public HourlyStandIn() : base("Hourly") { } }
     public class PieceWorkStandIn : ContractStandIn { public PieceWorkStandIn() : base("PieceWork") { } }
 
