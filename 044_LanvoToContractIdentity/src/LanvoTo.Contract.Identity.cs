@@ -44,7 +44,7 @@ namespace LanvoTo.Contract.Identity
 				_configuration = IdentityContractConfiguration.Default;
 			}
 
-            _accountDomains = LanvoTo.WebTime.Bocif.AccountDomainEntityHandler.CurrentAccountDomainsWithConceptLevel();
+            _accountDomains = LanvoTo.WebTime.Bocif.CurrentAccountDomainsWithConceptLevelHelper.CurrentAccountDomainsWithConceptLevel();
         }
 
         public int[] GetProjectAccounts()
