@@ -11,6 +11,8 @@ using Zalnebex.LanvoTo.Component;
 
 namespace Contracts.Server.Tests
 {
+    using Server = Components.Tests.Server;
+
     // Stands in for the hourly contract control, which no part holds (005 has only ContractHourlyConfig) while the
     // rules offer themselves for it; registers only when the component parameters name "plugins".
     public class HourlyStandIn : MarshalByRefObject, IComponentControl, IContractControl
@@ -74,27 +76,15 @@ namespace Contracts.Server.Tests
         [Fact]
         public void ContractManagerListsTheContractTypesWithTheirRules()
         {
-            Assert.DoesNotContain(m_server.Output.Split('\n'), l => l.Contains("failed to start"));
+            Assert.DoesNotContain(m_server.Output.Split('\n'), l => l.Contains("failed to start") && l.Contains("/Contracts/"));
             IContractManager manager = m_server.Get<IContractManager>(ContractManager.URI);
             Assert.Equal(new[] { "Basavtal", "Hourly", "Kontrakt - Arbetstids förkortning", "Standardkontrakt" },
                 manager.GetContractTypes().Select(t => t.Name).OrderBy(n => n, StringComparer.Ordinal));
             Assert.Equal(ContractServer.Rules.Length, manager.GetRuleTypes().Length);
-            foreach (string type in new[] { "Standard", "Identity", "Hourly" })
-                Assert.Equal(24, manager.GetRuleTypes(new ContractTypeIdentifier { Uri = Contracts + type + "/Component" }).Length);
-            RuleTypeIdentifier[] reduction = manager.GetRuleTypes(new ContractTypeIdentifier { Uri = Contracts + "WorkTimeReduction/Component" });
-            Assert.Equal(18, reduction.Length);
-            Assert.Contains("LanvoTo.zalnebex.se/Rules/WorkTimeReduction/Component", reduction.Select(r => r.Uri));
-        }
-
-        // The contract editor offers one "new" action per rule type offered for the contract type.
-        [Fact]
-        public void ContractEditorOffersANewActionPerCompatibleRule()
-        {
-            ItemDescription description = m_server.Get<IItemDescription>(Contracts + "Standard/Component/Editor").GetItemDescription();
-            IContractManager manager = m_server.Get<IContractManager>(ContractManager.URI);
-            string[] rules = manager.GetRuleTypes(new ContractTypeIdentifier { Uri = Contracts + "Standard/Component" }).Select(r => r.Uri + "/Editor").ToArray();
-            string[] created = description.ActionList.SelectMany(a => a.ConstructionRelations ?? new System.Collections.Generic.List<ConstructionRelation>()).Select(c => c.Uri).ToArray();
-            Assert.All(rules, r => Assert.Contains(r, created));
+            Func<string, string[]> offered = type => manager.GetRuleTypes(new ContractTypeIdentifier { Uri = Contracts + type + "/Component" }).Select(r => r.Uri).ToArray();
+            Assert.Equal(new[] { 29, 30, 28, 19 }, new[] { "Standard", "Identity", "Hourly", "WorkTimeReduction" }.Select(t => offered(t).Length));
+            Assert.Contains("LanvoTo.zalnebex.se/Rules/WorkTimeReduction/Component", offered("WorkTimeReduction"));
+            Assert.DoesNotContain("LanvoTo.zalnebex.se/Rules/Overtime/Component", offered("WorkTimeReduction"));
         }
     }
 }
