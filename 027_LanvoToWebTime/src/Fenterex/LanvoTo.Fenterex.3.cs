@@ -141,13 +141,13 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlIgnoreAttribute()] UNKNOWN = Unknown,
         [System.Xml.Serialization.XmlEnumAttribute("WorkingTime")] WorkingTime = 41,
         // Names the contract base (043) uses.
-        [System.Xml.Serialization.XmlEnumAttribute("Work")] Work = 42,
-        [System.Xml.Serialization.XmlEnumAttribute("MealBreak")] MealBreak = 43,
+        [System.Xml.Serialization.XmlEnumAttribute("Work")] Work = 60,
+        [System.Xml.Serialization.XmlEnumAttribute("MealBreak")] MealBreak = 61,
         [System.Xml.Serialization.XmlIgnoreAttribute()] OnDuty = OnCall,
         [System.Xml.Serialization.XmlIgnoreAttribute()] AccountBorderInterval = AccountingPeriodBorder,
         // Names the base contract (044) uses: the empty-workday marker and manually entered intervals.
-        [System.Xml.Serialization.XmlEnumAttribute("EmptyWorkDay")] EmptyWorkDay = 44,
-        [System.Xml.Serialization.XmlEnumAttribute("Manual")] Manual = 45,
+        [System.Xml.Serialization.XmlEnumAttribute("EmptyWorkDay")] EmptyWorkDay = 62,
+        [System.Xml.Serialization.XmlEnumAttribute("Manual")] Manual = 63,
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("WeeklySchedule")] WeeklySchedule = 42,
     }
