@@ -146,6 +146,14 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("OB40")] OB40 = 102,
         [System.Xml.Serialization.XmlEnumAttribute("OntOvertime")] OntOvertime = 103,
         [System.Xml.Serialization.XmlEnumAttribute("PostedSchedule")] PostedSchedule = 104,
+        // Names the contract base (043) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Work")] Work = 60,
+        [System.Xml.Serialization.XmlEnumAttribute("MealBreak")] MealBreak = 61,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] OnDuty = OnCall,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AccountBorderInterval = AccountingPeriodBorder,
+        // Names the base contract (044) uses: the empty-workday marker and manually entered intervals.
+        [System.Xml.Serialization.XmlEnumAttribute("EmptyWorkDay")] EmptyWorkDay = 62,
+        [System.Xml.Serialization.XmlEnumAttribute("Manual")] Manual = 63,
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("WeeklySchedule")] WeeklySchedule = 42,
     }
