@@ -10,6 +10,7 @@ using LanvoTo.Rule.Base;
 using LanvoTo.Transformations;
 using LanvoTo.WebTime.Bocif;
 using Zalnebex.LanvoTo.Component;
+using ReportHelper = LanvoTo.Component.Reports.ReportHelper;
 
 namespace LanvoTo.Contract.Base
 {

@@ -96,7 +96,7 @@ namespace PRITANEX.Shared.Items
             // 039: one group for a "Ny" and an "Ångra" action
             Other,
             // Names the rule editors 097-109 use, by their action labels ("Spara", "Ny ...", "Ta bort").
-            ActionsPersist = Save, Component = Save, Verify = Save, Normal = Save,
+            ActionsPersist = Save, Component = Save, Verify = Save, Edit = Save, Normal = Save,
             SaveAndHistory = Save, SaveCancel = Save,
             Actions = New, Build = New,
             ActionsDestructive = Delete, Destroy = Delete,

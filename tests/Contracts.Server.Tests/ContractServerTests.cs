@@ -59,7 +59,7 @@ namespace Contracts.Server.Tests
     public class ContractServer : IDisposable
     {
         public static readonly string[] Rules = Regex.Matches(System.IO.File.ReadAllText(System.IO.Path.Combine(Server.Dir, "WebTimeServer.xml")),
-            "<m_enabled>false</m_enabled><m_fileName>(LanvoTo\\.Rule\\.[^<]*)</m_fileName>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+            "<m_enabled>false</m_enabled><m_fileName>(LanvoTo\\.(?:Rule|Contract)\\.[^<]*)</m_fileName>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
         public readonly Server Server = new Server(10260, f => f != "LanvoTo.Component.Licensing.dll" && Array.IndexOf(Rules, f) < 0,
             new[] { "Contracts.Server.Tests.dll;plugins" }.Concat(Rules.Select(f => f + ";")).ToArray());
         public ContractServer() { Server.WaitFor("failed to go"); }
@@ -80,7 +80,7 @@ namespace Contracts.Server.Tests
             IContractManager manager = m_server.Get<IContractManager>(ContractManager.URI);
             Assert.Equal(new[] { "Basavtal", "Hourly", "Kontrakt - Arbetstids förkortning", "Standardkontrakt" },
                 manager.GetContractTypes().Select(t => t.Name).OrderBy(n => n, StringComparer.Ordinal));
-            Assert.Equal(ContractServer.Rules.Length, manager.GetRuleTypes().Length);
+            Assert.Equal(ContractServer.Rules.Count(f => f.StartsWith("LanvoTo.Rule.")), manager.GetRuleTypes().Length);
             Func<string, string[]> offered = type => manager.GetRuleTypes(new ContractTypeIdentifier { Uri = Contracts + type + "/Component" }).Select(r => r.Uri).ToArray();
             Assert.Equal(new[] { 29, 30, 28, 19 }, new[] { "Standard", "Identity", "Hourly", "WorkTimeReduction" }.Select(t => offered(t).Length));
             Assert.Contains("LanvoTo.zalnebex.se/Rules/WorkTimeReduction/Component", offered("WorkTimeReduction"));
