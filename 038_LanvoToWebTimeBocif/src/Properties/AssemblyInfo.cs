@@ -8,6 +8,7 @@ using System.Reflection;
 [assembly: PRITANEX.Logger.Register("auth.cache")]
 [assembly: PRITANEX.Logger.Register("bocif.cm")]
 [assembly: PRITANEX.Logger.Register("bocif.rest")]
+[assembly: PRITANEX.Logger.Register("bocif.service")]
 [assembly: PRITANEX.Logger.Register("calc")]
 [assembly: PRITANEX.Logger.Register("calc.eager")]
 [assembly: PRITANEX.Logger.Register("calc.schedule")]
@@ -21,3 +22,4 @@ using System.Reflection;
 [assembly: PRITANEX.Logger.Register("resource.project")]
 [assembly: PRITANEX.Logger.Register("resource.text")]
 [assembly: PRITANEX.Logger.Register("text")]
+[assembly: PRITANEX.Logger.Register("timing")]
