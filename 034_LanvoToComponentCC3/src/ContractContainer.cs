@@ -5,6 +5,8 @@ using LanvoTo.Transformations;
 using LanvoTo.Entities;
 using LanvoTo.Component.CC3.FrameTypes;
 using PRITANEX.Logger;
+using Contract = LanvoTo.WebTime.Bocif.Contract;
+using RegistrationReason = LanvoTo.WebTime.Bocif.RegistrationReason;
 
 namespace LanvoTo.Component.CC3
 {

@@ -8,6 +8,9 @@ namespace LanvoTo.Component.CC3
     using LanvoTo.Entities;
     using LanvoTo.Transformations;
     using LanvoTo.WebTime.Bocif;
+    using Employment = LanvoTo.WebTime.Bocif.Employment;
+    using ResourceMembership = LanvoTo.WebTime.Bocif.ResourceMembership;
+    using Activity = LanvoTo.WebTime.Bocif.Activity;
 
     /// <summary>
     /// Holds one EmployeeEntry per employee id for transfer to time-clock terminals. Callers run

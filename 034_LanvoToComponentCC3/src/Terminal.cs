@@ -7,7 +7,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using System.Xml.Schema;
 using PRITANEX.Logger;
-using WebTime = LanvoTo.WebTime.Bocif;
 using LanvoTo.Component.CC3.FrameTypes;
 using LanvoTo.Bocif;
 using LanvoTo.WebTime.Bocif;
@@ -17,6 +16,7 @@ using System.Timers;
 using System.Data;
 
 namespace LanvoTo.Component.CC3 {
+	using WebTime = LanvoTo.WebTime.Bocif;
 	public class Terminal : IDisposable {
 
 		static private WebTime.TimeRBaseParameters baseParametersCache = null;
@@ -466,7 +466,7 @@ namespace LanvoTo.Component.CC3 {
 			var utcTime = DateTime.UtcNow;
 
 			if (utcTime.AddMinutes(2) < time) {
-				Converter.SendNack(new NackReason { ReasonCode = (uint)ErrorCode.REGISTRATION_FAILURE_IN_THE_FUTURE }.Buffer(), mess.Header, responseStream);
+				Converter.SendNack(new NackReason { ReasonCode = (byte)ErrorCode.REGISTRATION_FAILURE_IN_THE_FUTURE }.Buffer(), mess.Header, responseStream);
 				return;
 			}
 
@@ -490,10 +490,10 @@ namespace LanvoTo.Component.CC3 {
 				LoggRegistration(empReg.empId, wholeMinutes);
 			} catch (SqlException sqlE) {
 				logger.Warn("Error in HandleEmpReg (sending Nack). {0}", sqlE.Message);
-				Converter.SendNack(new NackReason { ReasonCode = (uint)ErrorCode.DATABASE_ERROR }.Buffer(), mess.Header, responseStream);
+				Converter.SendNack(new NackReason { ReasonCode = (byte)ErrorCode.DATABASE_ERROR }.Buffer(), mess.Header, responseStream);
 			} catch (Exception e) {
 				logger.Error("Error in HandleEmpReg (sending Nack)", e);
-				Converter.SendNack(new NackReason { ReasonCode = (uint)ErrorCode.REGISTRATION_FAILURE }.Buffer(), mess.Header, responseStream);
+				Converter.SendNack(new NackReason { ReasonCode = (byte)ErrorCode.REGISTRATION_FAILURE }.Buffer(), mess.Header, responseStream);
 			}
 		}
 
@@ -526,10 +526,10 @@ namespace LanvoTo.Component.CC3 {
 				Converter.SendEmptyAck(mess.Header, responseStream);
 			} catch (SqlException sqlE) {
 				logger.Warn("Error in HandleCostCentreRegistrationReq (sending Nack). {0}", sqlE.Message);
-				Converter.SendNack(new NackReason { ReasonCode = (uint)ErrorCode.DATABASE_ERROR }.Buffer(), mess.Header, responseStream);
+				Converter.SendNack(new NackReason { ReasonCode = (byte)ErrorCode.DATABASE_ERROR }.Buffer(), mess.Header, responseStream);
 		  } catch (Exception e) {
 				logger.Error("Error in HandleCostCentreRegistrationReq (sending Nack)", e);
-				Converter.SendNack(new NackReason { ReasonCode = (uint)ErrorCode.REGISTRATION_FAILURE }.Buffer(), mess.Header, responseStream);
+				Converter.SendNack(new NackReason { ReasonCode = (byte)ErrorCode.REGISTRATION_FAILURE }.Buffer(), mess.Header, responseStream);
 		  }
 		}
 
@@ -599,7 +599,7 @@ namespace LanvoTo.Component.CC3 {
 					Converter.SendEmptyAck(mess.Header, responseStream);
 				} else {
 					logger.Warn("Error in HandleWorksysRegReq  (sending Nack). {0}", sqlE.Message);
-					Converter.SendNack(new NackReason { ReasonCode = (uint)ErrorCode.DATABASE_ERROR }.Buffer(), mess.Header, responseStream);
+					Converter.SendNack(new NackReason { ReasonCode = (byte)ErrorCode.DATABASE_ERROR }.Buffer(), mess.Header, responseStream);
 				}
 			} catch (Exception e) {
 				if (e is System.NotSupportedException) {
@@ -607,7 +607,7 @@ namespace LanvoTo.Component.CC3 {
 				} else {
 					logger.Error("Error in HandleWorksysRegReq (sending Nack)", e);
 				}
-				Converter.SendNack(new NackReason { ReasonCode = (uint)ErrorCode.REGISTRATION_FAILURE }.Buffer(), mess.Header, responseStream);
+				Converter.SendNack(new NackReason { ReasonCode = (byte)ErrorCode.REGISTRATION_FAILURE }.Buffer(), mess.Header, responseStream);
 			}
 		}
 		public void HandleAllowEmpRegReq(Message mess) {
@@ -635,7 +635,7 @@ namespace LanvoTo.Component.CC3 {
 
 				if (employee == null) {
 					logger.Error("Exception: Error in HandleAllowEmpRegReq (sending Nack): could not find emp with id " + empReg.empId);
-					Converter.SendNack(new NackReason { ReasonCode = (uint)ErrorCode.REGISTRATION_FAILURE }.Buffer(), mess.Header, responseStream);
+					Converter.SendNack(new NackReason { ReasonCode = (byte)ErrorCode.REGISTRATION_FAILURE }.Buffer(), mess.Header, responseStream);
 					return;
 				}
 
@@ -648,7 +648,7 @@ namespace LanvoTo.Component.CC3 {
 
 				if (schedules == null || !schedules.Any()) {
 					logger.Error("Exception: Error in HandleAllowEmpRegReq (sending Nack): no schedule found on empId " + empReg.empId);
-					Converter.SendNack(new NackReason { ReasonCode = (uint)ErrorCode.REGISTRATION_FAILURE }.Buffer(), mess.Header, responseStream);
+					Converter.SendNack(new NackReason { ReasonCode = (byte)ErrorCode.REGISTRATION_FAILURE }.Buffer(), mess.Header, responseStream);
 					return;
 				}
 
@@ -682,7 +682,7 @@ namespace LanvoTo.Component.CC3 {
 				}
 			} catch (Exception e) {
 				logger.Error("Exception: Error in HandleAllowEmpRegReq (sending Nack)", e);
-				Converter.SendNack(new NackReason { ReasonCode = (uint)ErrorCode.REGISTRATION_FAILURE }.Buffer(), mess.Header, responseStream);
+				Converter.SendNack(new NackReason { ReasonCode = (byte)ErrorCode.REGISTRATION_FAILURE }.Buffer(), mess.Header, responseStream);
 			}
 		}
 

@@ -3,23 +3,6 @@ namespace LanvoTo.Component.CC3
     using System;
     using System.Collections.Generic;
     using System.Linq;
-    using PRITANEX.Shared.Api.Timer;
-    using PRITANEX.Shared.Api.Udp;
-    using PRITANEX.Shared.Api.UriHandler;
-    using PRITANEX.Shared.Api.Xml;
-    using PRITANEX.Shared.Api.LocalReferences;
-    using PRITANEX.Shared.Api.Onboard;
-    using PRITANEX.Shared.Api.TimeService;
-    using PRITANEX.Shared.Api.Session;
-    using PRITANEX.Shared.Api.Session.Types;
-    using PRITANEX.Shared.Api.Service;
-    using PRITANEX.Shared.Api.Logger;
-    using PRITANEX.Shared.Api.Person;
-    using PRITANEX.Shared.Api.ZipStorer;
-    using PRITANEX.Shared.Api.Serializer;
-    using PRITANEX.Shared.Api.Device;
-    using PRITANEX.Shared.Api.FileStorage;
-    using PRITANEX.Shared.Api.ErrorHandling;
     using LanvoTo.WebTime.Bocif;
     using LanvoTo.Items.Rubberband;
 
@@ -65,9 +48,9 @@ namespace LanvoTo.Component.CC3
                 ItemName = r => new PRITANEX.Shared.Items.TSString("S/N: " + ((TimeRTerminal)r).SerialNumber.ToString() + " - " + ((TimeRTerminal)r).Description),
                 RightsAttributes = new WebTime.Bocif.RightsAttribute[]
 				{
-					WebTime.Bocif.RightsAttribute.CreateTimeRTerminal,
-					WebTime.Bocif.RightsAttribute.DeleteTimeRTerminal,
-					WebTime.Bocif.RightsAttribute.UpdateTimeRTerminal,
+					WebTime.Bocif.RightsAttribute.Terminal_Create,
+					WebTime.Bocif.RightsAttribute.Terminal_Delete,
+					WebTime.Bocif.RightsAttribute.Terminal_Update,
 				},
                 GetIdentity = (i) => i.ValueList["Id"],
                 LocalGetItems = GetItems,

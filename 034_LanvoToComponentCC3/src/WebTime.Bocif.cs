@@ -4,23 +4,6 @@ namespace LanvoTo.Component.CC3
     using System.Collections.Generic;
     using System.Linq;
     using System.Xml;
-    using PRITANEX.Shared.Api.Timer;
-    using PRITANEX.Shared.Api.Device;
-    using PRITANEX.Shared.Api.ErrorHandling;
-    using PRITANEX.Shared.Api.FileStorage;
-    using PRITANEX.Shared.Api.LocalReferences;
-    using PRITANEX.Shared.Api.Logger;
-    using PRITANEX.Shared.Api.Onboard;
-    using PRITANEX.Shared.Api.Person;
-    using PRITANEX.Shared.Api.Serializer;
-    using PRITANEX.Shared.Api.Service;
-    using PRITANEX.Shared.Api.Session;
-    using PRITANEX.Shared.Api.Session.Types;
-    using PRITANEX.Shared.Api.TimeService;
-    using PRITANEX.Shared.Api.Udp;
-    using PRITANEX.Shared.Api.UriHandler;
-    using PRITANEX.Shared.Api.Xml;
-    using PRITANEX.Shared.Api.ZipStorer;
 
     /// <summary>
     /// <br>Time bank request.</br>

@@ -110,6 +110,8 @@ namespace PRITANEX.Shared.Items
             NewFrom = NewCopy, Preview = PrintPreview, Show = ShowHide,
             // New in 059: copy, and the multi-editor's move and close (values of their own, apart from the aliases above)
             Copy = 101, Move = 102, Close = 103,
+            // The TimeR terminal status view (034): "Starta om"
+            ServiceCustomAction = Custom,
         }
 
 

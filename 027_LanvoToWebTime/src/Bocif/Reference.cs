@@ -359,6 +359,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Current")] Current = 6,
         // Names the client view models (118) use.
         [System.Xml.Serialization.XmlEnumAttribute("UserAlias")] UserAlias = 100,
+        // Names the TimeR terminal service (034) uses (an employee by internal id).
+        [System.Xml.Serialization.XmlIgnoreAttribute()] InternalIdentifier = Id,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Code = Id,
+        [System.Xml.Serialization.XmlEnumAttribute("SocialSecurityNumber")] SocialSecurityNumber = 7,
     }
 
     /// <remarks/>

@@ -496,6 +496,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Both")] Both = 102,
         [System.Xml.Serialization.XmlEnumAttribute("WorkTime")] WorkTime = 103,
         [System.Xml.Serialization.XmlEnumAttribute("AttendanceTime")] AttendanceTime = 104,
+        // The TimeR terminal service (034): reasons offered on the terminal.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Mobile = Terminal,
     }
 
     /// <remarks/>
@@ -521,6 +523,12 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("SystemWorkTimeReduction")] SystemWorkTimeReduction = 5,
         // The contract base (043): "Arbete", the group offered when registering.
         [System.Xml.Serialization.XmlIgnoreAttribute()] Arbete = Registration,
+        // Names the TimeR terminal service (034) uses.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] RegularRegistration = Registration,
+        [System.Xml.Serialization.XmlEnumAttribute("Start")] Start = 6,
+        [System.Xml.Serialization.XmlEnumAttribute("Stop")] Stop = 7,
+        [System.Xml.Serialization.XmlEnumAttribute("Project")] Project = 8,
+        [System.Xml.Serialization.XmlEnumAttribute("EmploymentUpdate")] EmploymentUpdate = 9,
     }
 
     /// <remarks/>
@@ -544,6 +552,9 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("No")] No = 3,
         [System.Xml.Serialization.XmlEnumAttribute("Optional")] Optional = 4,
         [System.Xml.Serialization.XmlEnumAttribute("Yes")] Yes = 5,
+        // Names the TimeR terminal service (034) uses.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] FromTo = Range,
+        [System.Xml.Serialization.XmlEnumAttribute("Date")] Date = 6,
     }
 
     /// <remarks/>
@@ -598,6 +609,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("RegularInfo")] RegularInfo = 107,
         [System.Xml.Serialization.XmlEnumAttribute("StaticTransaction")] StaticTransaction = 108,
         [System.Xml.Serialization.XmlEnumAttribute("Transaction")] Transaction = 109,
+        // The TimeR terminal service (034).
+        [System.Xml.Serialization.XmlIgnoreAttribute()] TimeTerminal = Terminal,
     }
 
     /// <remarks/>

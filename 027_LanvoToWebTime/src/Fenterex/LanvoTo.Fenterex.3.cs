@@ -156,6 +156,9 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Manual")] Manual = 63,
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("WeeklySchedule")] WeeklySchedule = 42,
+        // Names the TimeR terminal service (034) uses.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Present = Attendence,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Lunch = Break,
     }
     
     /// <remarks/>
@@ -179,6 +182,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Holiday")] Holiday = 3,
         [System.Xml.Serialization.XmlEnumAttribute("Scheduled")] Scheduled = 4,
         [System.Xml.Serialization.XmlEnumAttribute("Sick")] Sick = 5,
+        // The TimeR terminal service (034): a schedule change entered at the terminal.
+        [System.Xml.Serialization.XmlEnumAttribute("Displacement")] Displacement = 6,
     }
     
     /// <remarks/>

@@ -1,0 +1,18 @@
+// The strongly typed resource class for CC3TimeRTxtTable4.resx (text table 4 the terminals ask for, keys TimeR_TextId_<number>).
+namespace LanvoTo.Component.CC3 {
+    public class CC3TimeRTxtTable4 {
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        internal CC3TimeRTxtTable4() {
+        }
+
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("LanvoTo.Component.CC3.CC3TimeRTxtTable4", typeof(CC3TimeRTxtTable4).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+    }
+}
