@@ -370,11 +370,13 @@ namespace LanvoTo.WebTime.Bocif
           protected override IEnumerable<KeyValuePair<Entities.Contract, WebTime.Bocif.Contract>> GetResultsInternal()
 			{
 				var contracts = Query.ToList();
+				if (contracts.Count == 0)
+					yield break;
 
 		      var contractReasonGroups = ReasonGroupQuery.GetIndexedResultsOrNull<int, Contract2ReasonGroup, ContractReasonGroup, ResourceFilter>(r => r.ContractId);
 
 		      // Manual transaction groups are computed from the first contract only and shared by
-		      // every contract in the result; an empty contract list fails here.
+		      // every contract in the result.
 		      var accountGroups = GetManualTransactionGroups(contracts[0].Id.Value, AccountGroupQuery.GetResourceArrayOrNull());
 
 		      var namedPeriodReferences = NamedPeriodReferenceQuery.GetIndexedResultsOrNull<int, Contract2NamedDateSet, NamedPeriodReference, ResourceFilter>(r => r.ContractId);

@@ -55,7 +55,7 @@ namespace LanvoTo.WebTime.Bocif
 			// Matches by reference, so the expression must hold the very operand instances this
 			// filter returns, not copies.
 			ResourceFilterPropertyOperand op = Properties.Where(p => ReferenceEquals(p, property)).FirstOrNull();
-			if (op != null) {
+			if (!object.ReferenceEquals(op, null)) {
 				op.TryAssign (literal.GetObjectValue());
 			}
 		}

@@ -1,0 +1,107 @@
+using System;
+using System.Data.SqlClient;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+using System.Xml.Serialization;
+using Database.Tests;
+using LanvoTo.WebTime.Bocif;
+using master;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace CC3.Tests
+{
+	/// <summary>
+	/// The server host from the shipped configuration (the licence component left out) with the Bocif server (038) and
+	/// the TimeR terminal service (034) enabled, on the database stand-in holding one organizational unit and the
+	/// terminal with serial number 4711 (terminal port 10352).
+	/// </summary>
+	public sealed class TerminalServer : IDisposable
+	{
+		public const int TerminalPort = 10352;
+		public const ushort Serial = 4711;
+		public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
+		public readonly StandIn StandIn;
+		readonly Process process;
+		readonly StringBuilder output = new StringBuilder();
+
+		public TerminalServer()
+		{
+			StandIn = new StandIn();
+			Seed();
+			var serializer = new XmlSerializer(typeof(Hosts));
+			Hosts hosts;
+			using (FileStream s = File.OpenRead(Path.Combine(Dir, "WebTimeServer.xml")))
+				hosts = (Hosts)serializer.Deserialize(s);
+			hosts.m_databaseConnectionString = StandIn.ConnectionString();
+			hosts.m_tcpPort = 10350;
+			hosts.m_tcpPortSpecified = true;
+			hosts.m_httpPort = "http://localhost:10351/webtime/rest/";
+			hosts.m_hostComponents[0].m_component.RemoveAll(x => x.m_fileName == "LanvoTo.Component.Licensing.dll");
+			hosts.m_hostComponents[0].m_component.Find(x => x.m_fileName == "LanvoTo.Component.Organization.dll").m_enabled = true;
+			XMLComponent cc3 = hosts.m_hostComponents[0].m_component.Find(x => x.m_fileName == "LanvoTo.Component.CC3.dll");
+			cc3.m_enabled = true;
+			cc3.m_parameters = "TCP-Port=" + TerminalPort + ";SubDirectory=TimeR;PollIntervalInSeconds=2";
+			string file = Path.Combine(Dir, "cc3-" + hosts.m_tcpPort + ".xml");
+			using (FileStream s = File.Create(file))
+				serializer.Serialize(s, hosts);
+			process = new Process { StartInfo = new ProcessStartInfo("mono", "WebTimeServer.exe -d " + file) { WorkingDirectory = Dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
+			process.StartInfo.EnvironmentVariables["FTP_PORT"] = "10353";
+			DataReceivedEventHandler collect = (s, e) => { lock (output) output.AppendLine(e.Data); };
+			process.OutputDataReceived += collect;
+			process.ErrorDataReceived += collect;
+			process.Start();
+			process.BeginOutputReadLine();
+			process.BeginErrorReadLine();
+			if (!WaitFor("CC3 listen on tcp-port"))
+				throw new InvalidOperationException(Output);
+		}
+
+		public string Output { get { lock (output) return output.ToString(); } }
+
+		public bool WaitFor(string text)
+		{
+			for (int i = 0; i < 600 && !Output.Contains(text) && !process.HasExited; i++)
+				Thread.Sleep(100);
+			return Output.Contains(text);
+		}
+
+		/// <summary>
+		/// Runs one statement on the stand-in with its values as parameters.
+		/// </summary>
+		public void Execute(string sql, params object[] values)
+		{
+			using (var connection = new SqlConnection(StandIn.ConnectionString()))
+			{
+				connection.Open();
+				using (var command = new SqlCommand(sql, connection))
+				{
+					for (int i = 0; i < values.Length; i++)
+						command.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
+					command.ExecuteNonQuery();
+				}
+			}
+		}
+
+		void Seed()
+		{
+			Execute("INSERT INTO TSCompany (rowVersion, name) VALUES (1, @p0)", "Företaget");
+			Execute("INSERT INTO TSOUOID (rowVersion) VALUES (1)");
+			Execute("INSERT INTO TSOUHistory (rowVersion, fk_oid_OUId, fk_oid_parent, [from], [to], name, fk_company, IsAttest, IsSelfAttest, IsPayroll, displayType) VALUES (1, 1, NULL, NULL, NULL, @p0, 1, 0, 0, 0, 0)", "Verkstaden");
+			Execute("INSERT INTO TSTimeZone (rowVersion, name, timeZone) VALUES (1, @p0, @p1)", "Stockholm", "W. Europe Standard Time");
+			Execute("INSERT INTO TSTerminalType (rowVersion, terminalType) VALUES (1, @p0)", "TimeR");
+			var xml = new StringWriter();
+			new XmlSerializer(typeof(TimeRBaseParameters)).Serialize(xml, TimeRBaseParameters.defaultBaseParameters);
+			Execute("INSERT INTO TSTerminal (rowVersion, terminalNo, fk_terminalTypeId, serialNo, description, fk_timeZoneId, baseParameters, fk_oid_OUId) VALUES (1, 1, 1, @p0, @p1, 1, @p2, 1)", (int)Serial, "Entrén", xml.ToString());
+		}
+
+		public void Dispose()
+		{
+			if (!process.HasExited) process.Kill();
+			process.Dispose();
+			StandIn.Dispose();
+		}
+	}
+}
