@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Threading;
 using LanvoTo.Component.CC3;
 using LanvoTo.Component.CC3.FrameTypes;
 using TimeRTerminal;
@@ -18,6 +20,28 @@ namespace CC3.Tests
 			this.server = server;
 		}
 
+		/// <summary>
+		/// A logged-in stand-in for the registered terminal (a connection the previous test closed may still hold the serial for a moment).
+		/// </summary>
+		TerminalClient LoggedIn()
+		{
+			for (int i = 0; ; i++)
+			{
+				var terminal = new TerminalClient("localhost", TerminalServer.TerminalPort);
+				try
+				{
+					Reply reply = terminal.Login(TerminalServer.Serial, 96000);
+					Assert.True(reply.IsAck, reply + server.Output);
+					return terminal;
+				}
+				catch (IOException) when (i < 20)
+				{
+					terminal.Dispose();
+					Thread.Sleep(500);
+				}
+			}
+		}
+
 		[Fact]
 		public void Registered_terminal_logs_in_and_gets_the_versions_an_unknown_one_the_NAK()
 		{
@@ -28,12 +52,56 @@ namespace CC3.Tests
 				ConnectAck ack = (ConnectAck)reply.Payload;
 				Assert.Equal(0x177B4u, ack.primOsId);
 				Assert.Equal(0x177BEu, ack.primApId);
+				Assert.Equal(20000u, ack.intervalTimerHeartBeat);
 			}
 			using (var terminal = new TerminalClient("localhost", TerminalServer.TerminalPort))
 			{
 				Reply reply = terminal.Login(999, 96000);
 				Assert.True(reply.IsNak, reply.ToString());
 				Assert.Equal((byte)ErrorCode.NOT_VALID_TERMINAL, reply.Raw[0]);
+			}
+		}
+
+		[Fact]
+		public void Heartbeat_is_answered_and_the_server_sends_its_time()
+		{
+			using (TerminalClient terminal = LoggedIn())
+			{
+				// The time event comes once a minute; the heartbeat keeps the terminal connected meanwhile.
+				Reply time = null;
+				for (int i = 0; i < 8 && time == null; i++)
+				{
+					Assert.True(terminal.HeartBeat().IsAck);
+					time = terminal.Events.Find(e => e.MsgType == (byte)MsgSystem_e.MSG_SYSTEM_TIME);
+					if (time == null) Thread.Sleep(10000);
+				}
+				Assert.NotNull(time);
+				uint now = (uint)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+				Assert.InRange(((TimeEvent)time.Payload).currentTime, now - 15, now + 1);
+			}
+		}
+
+		[Fact]
+		public void Parameters_texts_cultures_and_lunch_menu_are_sent()
+		{
+			using (TerminalClient terminal = LoggedIn())
+			{
+				var parameters = (ParametersBaseAck_10)terminal.Request(msgApplication_e.MSG_TERMINAL_BASEPARAMETERS_10, null).Payload;
+				Assert.Equal(5, parameters.empNrLen);
+				Assert.Equal(4, parameters.cardNrLen);
+
+				var workSys = (ParameterWorkSys)terminal.Request(msgApplication_e.MSG_TERMINAL_WORKSYSPARAMETERS_1, null).Payload;
+				Assert.Equal(0, workSys._workSysNrLevels);
+
+				var texts = (TextListAck)terminal.TextList(1053, 16, 2, 3).Payload;
+				Assert.Equal(1, texts.nrOfTexts);
+				Assert.Equal("Registrering OK.", Converter.BytesToString(texts.list[0].varLengthText.text));
+
+				var cultures = (CultureList)terminal.Request(msgApplication_e.MSG_TERMINAL_CULTURE_LIST, null).Payload;
+				Assert.Equal(new ushort[] { 1053, 2057, 1030, 1044, 2068 }, cultures.list.ConvertAll(c => c.culture).ToArray());
+
+				var menu = (MenuList)terminal.Request(msgApplication_e.MSG_TERMINAL_LUNCHMENUENTRYLIST, new LunchMenuReq()).Payload;
+				Assert.Equal("Meny saknas", Converter.BytesToString(menu.list[0].text));
 			}
 		}
 	}

@@ -31,7 +31,7 @@ namespace TimeRTerminal
 					Console.WriteLine(login);
 					if (login.IsNak)
 						return 1;
-					var timer = new Timer(_ => { try { terminal.Send(MsgPort_e.MSG_PORT_SYSTEM, (byte)MsgSystem_e.MSG_SYSTEM_HEARTBEAT, null); } catch (Exception) { } }, null, heartbeat * 1000, heartbeat * 1000);
+					var timer = new Timer(_ => { try { terminal.Send(MsgPort_e.MSG_PORT_SYSTEM, (byte)MsgSystem_e.MSG_SYSTEM_HEARTBEAT, (Payload)null); } catch (Exception) { } }, null, heartbeat * 1000, heartbeat * 1000);
 					try
 					{
 						while (true)

@@ -33,7 +33,11 @@ namespace TimeRTerminal
 		/// </summary>
 		public ushort Send(MsgPort_e port, byte msgType, Payload payload)
 		{
-			byte[] body = payload == null ? new byte[0] : payload.Buffer();
+			return Send(port, msgType, payload == null ? new byte[0] : payload.Buffer());
+		}
+
+		public ushort Send(MsgPort_e port, byte msgType, byte[] body)
+		{
 			FrameHeader header = new FrameHeader
 			{
 				frameLen = (ushort)(body.Length + 9),
@@ -97,7 +101,7 @@ namespace TimeRTerminal
 
 		public Reply HeartBeat()
 		{
-			Send(MsgPort_e.MSG_PORT_SYSTEM, (byte)MsgSystem_e.MSG_SYSTEM_HEARTBEAT, null);
+			Send(MsgPort_e.MSG_PORT_SYSTEM, (byte)MsgSystem_e.MSG_SYSTEM_HEARTBEAT, (Payload)null);
 			return ReceiveReply();
 		}
 
@@ -107,6 +111,22 @@ namespace TimeRTerminal
 		public Reply Request(msgApplication_e msgType, Payload payload)
 		{
 			Send(MsgPort_e.MSG_PORT_TERMINAL, (byte)msgType, payload);
+			return ReceiveReply();
+		}
+
+		/// <summary>
+		/// The text list request (MSG_TERMINAL_TEXTLISTBEGIN): its entries (TextEntryReq) are no Payload, so the
+		/// frame is written here field by field in network order.
+		/// </summary>
+		public Reply TextList(ushort cultureId, ushort progId, ushort tableId, params uint[] txtNrs)
+		{
+			var mem = new MemoryStream();
+			var w = new BinaryWriter(mem);
+			foreach (ushort v in new[] { cultureId, progId, tableId, (ushort)txtNrs.Length })
+				w.Write(IPAddress.HostToNetworkOrder((short)v));
+			foreach (uint nr in txtNrs)
+				w.Write(IPAddress.HostToNetworkOrder((int)nr));
+			Send(MsgPort_e.MSG_PORT_TERMINAL, (byte)msgApplication_e.MSG_TERMINAL_TEXTLISTBEGIN, mem.ToArray());
 			return ReceiveReply();
 		}
 
