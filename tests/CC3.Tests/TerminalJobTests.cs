@@ -104,5 +104,39 @@ namespace CC3.Tests
 				Assert.Equal("Meny saknas", Converter.BytesToString(menu.list[0].text));
 			}
 		}
+	
+		[Fact]
+		public void Software_in_the_terminal_folder_is_uploaded_to_the_terminals_FTP_server()
+		{
+			string software = Path.Combine(TerminalServer.Dir, "TimeR");
+			Directory.CreateDirectory(software);
+			File.WriteAllText(Path.Combine(software, "tr96030.bin"), "TimeR application 1.0.0.3");
+			string ftpRoot = Path.Combine(Path.GetTempPath(), "cc3-ftp-" + Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(ftpRoot);
+			using (var ftp = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/python3",
+				"-m pyftpdlib -i 127.0.0.1 -p " + TerminalServer.FtpPort + " -w -r 10354-10356 -d " + ftpRoot) { UseShellExecute = false, RedirectStandardError = true }))
+			using (TerminalClient terminal = LoggedIn())
+			{
+				try
+				{
+					Thread.Sleep(1000);
+					var request = new DownloadReq();
+					byte[] name = Converter.StringToBytes("tr96030.bin");
+					Buffer.BlockCopy(name, 0, request.fileName, 0, name.Length);
+					terminal.Send(MsgPort_e.MSG_PORT_SYSTEM, (byte)MsgSystem_e.MSG_SYSTEM_DOWNLOAD, request);
+					Assert.True(terminal.ReceiveReply().IsAck);
+					Reply ready = terminal.Receive();
+					while (ready.MsgType != (byte)MsgSystem_e.MSG_SYSTEM_DOWNLOADREADY)
+						ready = terminal.Receive();
+					Assert.Equal(0, ready.Raw[0]);
+					Assert.Equal("TimeR application 1.0.0.3", File.ReadAllText(Path.Combine(ftpRoot, "tr96030.bin")));
+				}
+				finally
+				{
+					if (!ftp.HasExited) ftp.Kill();
+					Directory.Delete(ftpRoot, true);
+				}
+			}
+		}
 	}
 }

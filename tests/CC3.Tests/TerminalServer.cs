@@ -22,6 +22,7 @@ namespace CC3.Tests
 	{
 		public const int TerminalPort = 10352;
 		public const ushort Serial = 4711;
+		public const int FtpPort = 10353;
 		public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
 		public readonly StandIn StandIn;
 		readonly Process process;
@@ -48,7 +49,8 @@ namespace CC3.Tests
 			using (FileStream s = File.Create(file))
 				serializer.Serialize(s, hosts);
 			process = new Process { StartInfo = new ProcessStartInfo("mono", "WebTimeServer.exe -d " + file) { WorkingDirectory = Dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
-			process.StartInfo.EnvironmentVariables["FTP_PORT"] = "10353";
+			process.StartInfo.EnvironmentVariables["FTP_PORT"] = FtpPort.ToString();
+			process.StartInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
 			DataReceivedEventHandler collect = (s, e) => { lock (output) output.AppendLine(e.Data); };
 			process.OutputDataReceived += collect;
 			process.ErrorDataReceived += collect;
