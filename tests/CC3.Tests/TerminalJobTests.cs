@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using LanvoTo.Component.CC3;
 using LanvoTo.Component.CC3.FrameTypes;
@@ -136,6 +137,26 @@ namespace CC3.Tests
 					if (!ftp.HasExited) ftp.Kill();
 					Directory.Delete(ftpRoot, true);
 				}
+			}
+		}
+	
+		[Fact]
+		public void Admin_view_lists_the_connected_terminal_and_restarts_it()
+		{
+			using (TerminalClient terminal = LoggedIn())
+			{
+				var view = server.Get<PRITANEX.Shared.Items.IItem>("LanvoTo.zalnebex.se/RubberBand/TerminalStatus");
+				PRITANEX.Shared.Items.Item item = view.GetItems().Single();
+				Assert.Equal((int)TerminalServer.Serial, ((PRITANEX.Shared.Items.TSInt32)item.ValueList["SerialNumber"]).CurrentVal);
+
+				var predicate = new PRITANEX.Shared.Items.PredicateItem();
+				foreach (string key in new[] { "Id", "SerialNumber", "TerminalNumber", "Description" })
+					predicate.Add(key, item.ValueList[key]);
+				Assert.Equal("Omstarts kommando skickat till anslutna terminaler.", view.DoStuff("Starta om", predicate));
+				Reply restart = terminal.Receive();
+				Assert.Equal((byte)MsgSystem_e.MSG_SYSTEM_RESTART, restart.MsgType);
+				Assert.Equal((byte)Flags_e.FLAG_EVENT, restart.Flags);
+				Assert.Empty(view.GetItems());
 			}
 		}
 	}

@@ -8,6 +8,8 @@ using System.Xml.Serialization;
 using Database.Tests;
 using LanvoTo.WebTime.Bocif;
 using master;
+using PRITANEX.Shared.Remoting;
+using PRITANEX.Shared.Remoting.Helpers;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -18,8 +20,10 @@ namespace CC3.Tests
 	/// the TimeR terminal service (034) enabled, on the database stand-in holding one organizational unit and the
 	/// terminal with serial number 4711 (terminal port 10352).
 	/// </summary>
-	public sealed class TerminalServer : IDisposable
+	public sealed class TerminalServer : IDisposable, IIdentityProvider
 	{
+		static readonly byte[] Key = AuthenticationIdentity.GenerateRandomHash();
+		static bool channel;
 		public const int TerminalPort = 10352;
 		public const ushort Serial = 4711;
 		public const int FtpPort = 10353;
@@ -48,7 +52,7 @@ namespace CC3.Tests
 			string file = Path.Combine(Dir, "cc3-" + hosts.m_tcpPort + ".xml");
 			using (FileStream s = File.Create(file))
 				serializer.Serialize(s, hosts);
-			process = new Process { StartInfo = new ProcessStartInfo("mono", "WebTimeServer.exe -d " + file) { WorkingDirectory = Dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
+			process = new Process { StartInfo = new ProcessStartInfo("mono", "WebTimeServer.exe -k" + Convert.ToBase64String(Key) + " " + file) { WorkingDirectory = Dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
 			process.StartInfo.EnvironmentVariables["FTP_PORT"] = FtpPort.ToString();
 			process.StartInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
 			DataReceivedEventHandler collect = (s, e) => { lock (output) output.AppendLine(e.Data); };
@@ -60,6 +64,22 @@ namespace CC3.Tests
 			if (!WaitFor("CC3 listen on tcp-port"))
 				throw new InvalidOperationException(Output);
 		}
+
+		/// <summary>
+		/// A remoting proxy for a published object; the test process signs in as tssystem with the master's key.
+		/// </summary>
+		public T Get<T>(string uri)
+		{
+			if (!channel)
+			{
+				AuthenticationHelper.RegisterClientChannel("cc3", this, false);
+				channel = true;
+			}
+			return (T)Activator.GetObject(typeof(T), "tcp://localhost:10350/" + uri);
+		}
+
+		public AuthenticationIdentity GetIdentity() { return new AuthenticationIdentity("tssystem", Key, 0); }
+		public event EventHandler IdentityChanged { add { } remove { } }
 
 		public string Output { get { lock (output) return output.ToString(); } }
 
