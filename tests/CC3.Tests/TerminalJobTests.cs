@@ -159,5 +159,31 @@ namespace CC3.Tests
 				Assert.Empty(view.GetItems());
 			}
 		}
+	
+		[Fact]
+		public void Requests_that_cannot_be_served_get_their_NAK()
+		{
+			using (TerminalClient terminal = LoggedIn())
+			{
+				var download = new DownloadReq();
+				Buffer.BlockCopy(Converter.StringToBytes("saknas.bin"), 0, download.fileName, 0, 10);
+				terminal.Send(MsgPort_e.MSG_PORT_SYSTEM, (byte)MsgSystem_e.MSG_SYSTEM_DOWNLOAD, download);
+				Reply missing = terminal.ReceiveReply();
+				Assert.True(missing.IsNak);
+				Assert.Equal((byte)ErrorCode.SOFTWARE_NOT_AVAILABLE, missing.Raw[0]);
+
+				uint inAnHour = (uint)(DateTime.UtcNow.AddHours(1) - new DateTime(1970, 1, 1)).TotalSeconds;
+				Reply future = terminal.Request(msgApplication_e.MSG_TERMINAL_EMPREG, new EmpRegReq { empId = 1, time = inAnHour });
+				Assert.True(future.IsNak);
+				Assert.Equal((byte)ErrorCode.REGISTRATION_FAILURE_IN_THE_FUTURE, future.Raw[0]);
+
+				Reply function = terminal.Request(msgApplication_e.MSG_TERMINAL_TERMFUNCREG, new TermFuncReg { empId = 1, c7Grp = 9, c7Pos = 1 });
+				Assert.True(function.IsNak);
+				Assert.Equal((byte)ErrorCode.TERMFUNCREG_FAILURE, function.Raw[0]);
+
+				var texts = (TextListAck)terminal.TextList(1053, 16, 9, 1).Payload;
+				Assert.Equal(0, texts.nrOfTexts);
+			}
+		}
 	}
 }
