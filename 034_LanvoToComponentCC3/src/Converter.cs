@@ -262,7 +262,7 @@ namespace LanvoTo.Component.CC3
 		private static byte[] ParseListInObject(IList list, Type entryType)
 		{
 			BinaryWriter writer = new BinaryWriter(new MemoryStream());
-			FieldInfo[] fieldInfos = entryType.GetFields();
+			FieldInfo[] fieldInfos = FieldOrderReflection.GetFieldInfos(entryType);
 
 			for (int i = 0; i < list.Count; i++)
 			{
@@ -351,7 +351,7 @@ namespace LanvoTo.Component.CC3
 
 		private static void ParseListInFrame(IList list, Type entryType, Frame frame)
 		{
-			FieldInfo[] fieldInfos = entryType.GetFields();
+			FieldInfo[] fieldInfos = FieldOrderReflection.GetFieldInfos(entryType);
 			
 			// A list takes everything left in the frame, so it can only be the last field.
 			while (frame.Reader.BaseStream.Position < frame.Reader.BaseStream.Length)

@@ -408,6 +408,7 @@ namespace LanvoTo.WebTime.Bocif
 					yield return new KeyValuePair<Entities.Contract, WebTime.Bocif.Contract>(
 					   contractEntity, new WebTime.Bocif.Contract
                           {
+							  Id = IdentifierTransformations.ToIdentifierArray(contractEntity.Id.Value),
 							  Name = contractEntity.Name, 
 							  Type = contractTypeIdentifier.Name, 
 							  Options = contractEntity.Config,

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using LanvoTo.Component.CC3;
 using LanvoTo.Component.CC3.FrameTypes;
@@ -108,6 +109,24 @@ namespace CC3.Tests
 			Assert.Equal(77, nak.Header.txNo);
 			Assert.Equal((byte)msgApplication_e.MSG_TERMINAL_EMPREG, nak.Header.msgType);
 			Assert.Equal((byte)Nack_e.NAK_InternalErrorException, sent[9]);
+		}
+	
+		[Fact]
+		public void List_entries_are_laid_out_by_their_field_order()
+		{
+			var entry = new EmpEntryAck_evt { empId = 5, seqNo = 6 };
+			entry.name[0] = (byte)'A';
+			var list = new EmpEntryListAck { nrOf = 1 };
+			list.list.Add(entry);
+			byte[] bytes = list.Buffer();
+			// nrOf, then empId (1), seqNo (2) and the name (3), though the name is declared after fields 6 to 11
+			Assert.Equal(new byte[] { 0, 1, 0, 0, 0, 5, 0, 0, 0, 6, (byte)'A' }, bytes.Take(11).ToArray());
+
+			var frame = new Frame((ushort)IPAddress.HostToNetworkOrder((short)(bytes.Length + 2)), bytes);
+			frame.Reader.ReadUInt16();
+			var back = (EmpEntryListAck)Converter.ParseFrame(typeof(EmpEntryListAck), frame);
+			Assert.Equal(6u, back.list[0].seqNo);
+			Assert.Equal("A", Converter.BytesToString(back.list[0].name));
 		}
 	}
 }

@@ -114,9 +114,9 @@ namespace CC3.Tests
 			File.WriteAllText(Path.Combine(software, "tr96030.bin"), "TimeR application 1.0.0.3");
 			string ftpRoot = Path.Combine(Path.GetTempPath(), "cc3-ftp-" + Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(ftpRoot);
+			using (TerminalClient terminal = LoggedIn())
 			using (var ftp = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/python3",
 				"-m pyftpdlib -i 127.0.0.1 -p " + TerminalServer.FtpPort + " -w -r 10354-10356 -d " + ftpRoot) { UseShellExecute = false, RedirectStandardError = true }))
-			using (TerminalClient terminal = LoggedIn())
 			{
 				try
 				{

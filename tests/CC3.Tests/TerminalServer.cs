@@ -122,6 +122,7 @@ namespace CC3.Tests
 		public void Dispose()
 		{
 			if (!process.HasExited) process.Kill();
+			File.WriteAllText(Path.Combine(Dir, "cc3-server.log"), Output);
 			process.Dispose();
 			StandIn.Dispose();
 		}
