@@ -25,7 +25,7 @@ namespace LanvoTo.WebTime.ViewModels {
         }
         
         // Liefert die Balances als CorrectionAccountSumViewModel
-        public static CorrectionAccountSumViewModel Create(ViewModel parent, CorrectionStandardAccountGroupModel account, IEnumerable<CorrectionAccountBalanceViewModel> balances, IAccountTransactionSource transactionSource) {
+        public static CorrectionAccountSumViewModel Create(ViewModel parent, CorrectionStandardAccountGroupModel account, IEnumerable<CorrectionAccountBalanceViewModel> balances, IAccountTransactionSource transactionSource = null) {
             if (account.IsTimeAccount) {
                 return new CorrectionAccountTimeBalanceSumViewModel(parent, account, null, balances.OfType<CorrectionTimeAccountBalanceViewModel>().ToList(), transactionSource);
             }

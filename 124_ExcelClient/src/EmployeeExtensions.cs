@@ -37,6 +37,19 @@ namespace ExcelClient
             return ResourceMembershipOrNull(e).OrganizationalUnit.Id.FirstOrDefault(i => string.IsNullOrEmpty(i.Source)).Value;
         }
 
+        /// <summary>
+        /// The membership's unit as a path of unit names separated by backslashes, the unit's own name last.
+        /// </summary>
+        public static string GetUnitPath(this ResourceMembership m)
+        {
+            return string.Join("\\", (m.OrganizationalUnit.Path ?? new string[0]).Concat(new[] { m.OrganizationalUnit.Name }));
+        }
+
+        public static bool IsNotNull(this object obj)
+        {
+            return obj != null;
+        }
+
         public static string ToInternalId(this Identifier[] ids)
         {
             if (ids == null) return null;

@@ -28,6 +28,20 @@ namespace ExcelClient
             this.columns = new List<IExcelColumn<T>>();
         }
 
+        public ExcelTable(string name) : this(name, null) { }
+
+        /// <summary>
+        /// Shows the table as a list bound to its rows, its header in the given zero-based sheet row.
+        /// </summary>
+        public void WriteToSheet(Microsoft.Office.Interop.Excel.Worksheet sheet, int row)
+        {
+            list = Globals.Factory.GetVstoObject(sheet).Controls.AddListObject(sheet.GetCell(0, row), name);
+            list.SetDataBinding(dataTable);
+            for (var r = 0; r < dataTable.Rows.Count; r++)
+                for (var c = 0; c < columns.Count; c++)
+                    ((Range)list.Range[r + 2, c + 1]).NumberFormat = columns[c].NumberFormat;
+        }
+
         public void AddColumn(IExcelColumn<T> column)
         {
             columns.Add(column);

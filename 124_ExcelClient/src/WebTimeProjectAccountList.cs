@@ -432,7 +432,7 @@ namespace ExcelClient
                 opt.Add("sortOnOuIds", s);
             }
 
-            return BocifModel.Current.Project.GetAll(_period, exp, site: null, options: opt);
+            return BocifModel.Current.Project.GetAll(_period, exp, parameters: null, queryContextParameters: opt);
         }
 
         public void Save()

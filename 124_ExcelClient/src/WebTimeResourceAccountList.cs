@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Excel = Microsoft.Office.Interop.Excel;
 using ExcelClient;
-using LanvoTo.WebTime.Bocif.Services;
 using LanvoTo.WebTime.Bocif;
 using Microsoft.Office.Interop.Excel;
 using LanvoTo.WebTime.ViewModels;
@@ -151,12 +150,12 @@ namespace ExcelClient
 			CorrectionAccountModel.FromResourceBalances(
 				resources,
 				null,
-				showZeroBalance: true,
+				isTotal: true,
 				filter: CorrectionStandardAccountGroupModel.ShowsTotalBalance)).ToList();
 
 			// Unspecified groups are dropped here, which also keeps them out of every row's
 			// Balances.
-			standardAccounts = CorrectionStandardAccountGroupModel.Group(null, allAccounts, showZeroBalance: true).Where(s => s.Type != StandardAccountType.UnspecifiedType).ToList();
+			standardAccounts = CorrectionStandardAccountGroupModel.Group(null, allAccounts, isSummary: true).Where(s => s.Type != StandardAccountType.UnspecifiedType).ToList();
 
 			var resultRows = new List<AccountRow>();
 
@@ -266,9 +265,9 @@ namespace ExcelClient
 			
 			IEnumerable<OrganizationalUnit> rootUnits;
 			if (!String.IsNullOrEmpty(organizationalUnit))
-				rootUnits = new[] { BocifModel.Current.OrganizationalUnits.Get(organizationalUnit, includes: includes, period: period) };
+				rootUnits = new[] { BocifModel.Current.OrganizationalUnits.Get(organizationalUnit, include: includes, viewPeriod: period) };
 			else
-				rootUnits = BocifModel.Current.OrganizationalUnits.GetAll(period: period, includes: includes);
+				rootUnits = BocifModel.Current.OrganizationalUnits.GetAll(viewPeriod: period, include: includes);
 
 			Func<OrganizationalUnit, IEnumerable<OrganizationalUnit>> getSubUnits = null;
 			

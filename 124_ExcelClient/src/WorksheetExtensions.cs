@@ -13,11 +13,11 @@ namespace ExcelClient
             ((Range)sheet.Cells[row + 1, column + 1]).Value2 = value;
         }
 
-        public static void SetValue(this Worksheet sheet, int column, int row, object value, string numberFormat)
+        public static void SetValue(this Worksheet sheet, int column, int row, object value, string format)
         {
             var cell = (Range)sheet.Cells[row + 1, column + 1];
             cell.Value2 = value;
-            cell.NumberFormat = numberFormat;
+            cell.NumberFormat = format;
         }
 
         public static object GetValue(this Worksheet sheet, int column, int row)

@@ -379,6 +379,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("TotalCalculated")] TotalCalculated = 5015,
         [System.Xml.Serialization.XmlEnumAttribute("Utilization")] Utilization = 5016,
         [System.Xml.Serialization.XmlEnumAttribute("Vacation")] Vacation = 5017,
+        [System.Xml.Serialization.XmlEnumAttribute("Meeting")] Meeting = 5100,
+        [System.Xml.Serialization.XmlEnumAttribute("Summary")] Summary = 5101,
+        [System.Xml.Serialization.XmlEnumAttribute("Hidden")] Hidden = 5102,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] UnspecifiedType = Unknown,
         
         /// <remarks>039: accounts the calculation fills ("Beräkning").</remarks>
         [System.Xml.Serialization.XmlEnumAttribute("Calculated")]
