@@ -509,16 +509,16 @@ namespace AdvancedWebClient.Controllers
                     case ScheduleStandardIntervalType.Restitution:
                         html += "title='" + mhi.Interval.Type.Name + "' class='myHours_absence'";
                         break;
-                    case ScheduleStandardIntervalType.VacationTaken:
+                    case ScheduleStandardIntervalType.Vacation:
                         html += "title='" + mhi.Interval.Type.Name + "' class='myHours_vacation'";
                         break;
-                    case ScheduleStandardIntervalType.PlannedAttendance:
+                    case ScheduleStandardIntervalType.PlannedAttendence:
                         html += "title='" + mhi.Interval.Type.Name + "' class='myHours_plannedAttendance'";
                         break;
-                    case ScheduleStandardIntervalType.Attendance:
+                    case ScheduleStandardIntervalType.Attendence:
                     case ScheduleStandardIntervalType.AttendanceExploration:
                     case ScheduleStandardIntervalType.VacationEarned:
-                    case ScheduleStandardIntervalType.SickLeaveEmployee:
+                    case ScheduleStandardIntervalType.SickLeave:
                     case ScheduleStandardIntervalType.SickLeaveChild:
                     case ScheduleStandardIntervalType.Dismissal:
                     case ScheduleStandardIntervalType.Meeting:

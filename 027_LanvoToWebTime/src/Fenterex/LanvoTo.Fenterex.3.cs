@@ -156,6 +156,24 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Manual")] Manual = 63,
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("WeeklySchedule")] WeeklySchedule = 42,
+        // Names the employee web app (001) draws.
+        [System.Xml.Serialization.XmlEnumAttribute("MaternityOrPaternityLeave")] MaternityOrPaternityLeave = 200,
+        [System.Xml.Serialization.XmlEnumAttribute("Restitution")] Restitution = 201,
+        [System.Xml.Serialization.XmlEnumAttribute("AttendanceExploration")] AttendanceExploration = 202,
+        [System.Xml.Serialization.XmlEnumAttribute("VacationEarned")] VacationEarned = 203,
+        [System.Xml.Serialization.XmlEnumAttribute("SickLeaveChild")] SickLeaveChild = 204,
+        [System.Xml.Serialization.XmlEnumAttribute("Dismissal")] Dismissal = 205,
+        [System.Xml.Serialization.XmlEnumAttribute("Meeting")] Meeting = 206,
+        [System.Xml.Serialization.XmlEnumAttribute("Transport")] Transport = 207,
+        [System.Xml.Serialization.XmlEnumAttribute("SameTimeLocation")] SameTimeLocation = 208,
+        [System.Xml.Serialization.XmlEnumAttribute("BreakIrregular")] BreakIrregular = 209,
+        [System.Xml.Serialization.XmlEnumAttribute("CallWork")] CallWork = 210,
+        [System.Xml.Serialization.XmlEnumAttribute("Duty")] Duty = 211,
+        [System.Xml.Serialization.XmlEnumAttribute("IrregularIntervalBonus")] IrregularIntervalBonus = 212,
+        [System.Xml.Serialization.XmlEnumAttribute("GovernmentalServiceAttendance")] GovernmentalServiceAttendance = 213,
+        [System.Xml.Serialization.XmlEnumAttribute("GovernmentalServicePaidAbsence")] GovernmentalServicePaidAbsence = 214,
+        [System.Xml.Serialization.XmlEnumAttribute("RestitutionIllness")] RestitutionIllness = 215,
+        [System.Xml.Serialization.XmlEnumAttribute("Layoff")] Layoff = 216,
     }
     
     /// <remarks/>
@@ -382,6 +400,7 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Meeting")] Meeting = 5100,
         [System.Xml.Serialization.XmlEnumAttribute("Summary")] Summary = 5101,
         [System.Xml.Serialization.XmlEnumAttribute("Hidden")] Hidden = 5102,
+        [System.Xml.Serialization.XmlEnumAttribute("CreditAvailable")] CreditAvailable = 5103,
         [System.Xml.Serialization.XmlIgnoreAttribute()] UnspecifiedType = Unknown,
         
         /// <remarks>039: accounts the calculation fills ("Beräkning").</remarks>

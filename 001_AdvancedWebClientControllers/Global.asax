@@ -1,0 +1,1 @@
+<%@ Application Inherits="AdvancedWebClient.MvcApplication" Language="C#" %>

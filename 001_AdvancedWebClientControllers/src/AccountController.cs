@@ -1,0 +1,40 @@
+using System;
+using System.Configuration;
+using System.Linq;
+using System.Web.Mvc;
+using LanvoTo.WebTime.Bocif;
+using LanvoTo.WebTime.Bocif.Client;
+using LanvoTo.WebTime.DataModels;
+
+namespace AdvancedWebClient.Controllers
+{
+    /// <summary>
+    /// Signs an employee in to the Bocif server named by the BocifUri setting and keeps the employee's id in the session.
+    /// </summary>
+    public class AccountController : Controller
+    {
+        [HttpPost]
+        public ActionResult LogOn(string username, string password)
+        {
+            try
+            {
+                BocifModel.Create(new BocifModelSettings { Uri = new Uri(ConfigurationManager.AppSettings["BocifUri"]), IdentificationType = IdentificationType.Login, Username = username, Password = password });
+                Employee employee = BocifModel.Current.Employees.Get("!");
+                Session["employeeId"] = employee.Id.ToInternalIdentifier().Value;
+                return new HttpStatusCodeResult(200);
+            }
+            catch (Exception e)
+            {
+                Session.Remove("employeeId");
+                return new HttpStatusCodeResult(401, e.Message);
+            }
+        }
+
+        [HttpPost]
+        public ActionResult LogOff()
+        {
+            Session.Abandon();
+            return new HttpStatusCodeResult(200);
+        }
+    }
+}
