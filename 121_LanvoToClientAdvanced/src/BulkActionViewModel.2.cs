@@ -5,11 +5,9 @@ namespace LanvoTo.Client.Advanced
     using System.Linq;
     using System.Windows;
     using PRITANEX.Localization;
-    using M3.Models.Shared;
     using M3.Presentation.ViewModel;
     using LanvoTo.WebTime.Bocif;
     using LanvoTo.WebTime.DataModels;
-    using LanvoTo.WebTime.DataModels.Localization;
     using MessageBox= System.Windows.MessageBox;
 
     /// <summary>

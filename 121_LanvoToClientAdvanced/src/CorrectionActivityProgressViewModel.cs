@@ -3,20 +3,14 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using PRITANEX.Help;
-using PRITANEX.Help.Xml;
 using System.Xml;
 using LanvoTo.WebTime;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
-using LanvoTo.WebTime.DataModels.Events;
-using LanvoTo.WebTime.Exporting;
 using LanvoTo.WebTime.ViewModels;
-using Microsoft.Office.Interop.Excel;
 using PRITANEX.Collections;
-using PRITANEX.Help.Extensions;
 using System.Windows;
 using M3.Presentation.ViewModel;
-using PRITANEX.Help.Events;
 
 namespace LanvoTo.Client.Advanced
 {

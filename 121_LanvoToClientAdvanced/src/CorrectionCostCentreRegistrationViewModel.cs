@@ -6,7 +6,6 @@ using LanvoTo.WebTime.DataModels;
 using LanvoTo.WebTime.ViewModels;
 using LanvoTo.WebTime.Bocif;
 
-using L = PRITANEX.Localization.Resources;
 using P = M3.Presentation.ViewModel;
 using System.Windows.Input;
 

@@ -3,7 +3,6 @@ using PRITANEX.Localization;
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime;
 using LanvoTo.WebTime.ViewModels;
-using M3.Presentation.Wpf;
 
 namespace LanvoTo.Client.Advanced
 {

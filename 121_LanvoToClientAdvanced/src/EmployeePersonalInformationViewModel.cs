@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using System.IO;
 using System.Windows.Forms;
-using LanvoTo.WebTime.ViewModels.Wizards.AddEmployment;
 using System.Windows.Media.Effects;
 
 namespace LanvoTo.Client.Advanced

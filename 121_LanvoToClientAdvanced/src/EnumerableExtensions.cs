@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LanvoTo.WebTime.Models;
-using LanvoTo.ViewModels.Project;
-using M3.Presentation.Localization;
+using LanvoTo.WebTime.ViewModels.Project;
 using LanvoTo.WebTime.ViewModels;
 using LanvoTo.WebTime.Bocif;
 using System.Collections;

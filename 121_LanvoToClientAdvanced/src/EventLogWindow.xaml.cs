@@ -7,7 +7,6 @@ namespace LanvoTo.Client.Advanced
     using System.Windows.Input;
     using M3.Presentation.Chrome;
     using M3.Presentation.ViewModel;
-    using LanvoTo.Items.Editor;
     using LanvoTo.WebTime.Bocif;
     using LanvoTo.WebTime.DataModels;
 

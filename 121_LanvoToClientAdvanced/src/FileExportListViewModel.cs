@@ -4,11 +4,9 @@ namespace LanvoTo.Client.Advanced
     using System.Collections.Generic;
     using System.Linq;
     using PRITANEX.Localization;
-    using M3.Models.Shared;
     using M3.Presentation.ViewModel;
     using LanvoTo.WebTime.Bocif;
     using LanvoTo.WebTime.DataModels;
-    using LanvoTo.WebTime.DataModels.Localization;
 
     /// <summary>
     /// Lists the configured file exports by id and name, and opens, creates or deletes them.

@@ -2,12 +2,10 @@ namespace LanvoTo.Client.Advanced
 {
     using System;
     using PRITANEX.Localization;
-    using M3.Models.Shared;
     using M3.Presentation.ViewModel;
     using LanvoTo.Export.File;
     using LanvoTo.WebTime.Bocif;
     using LanvoTo.WebTime.DataModels;
-    using LanvoTo.WebTime.DataModels.Localization;
 
     /// <summary>
     /// Base view model for the editor of one file export; each export type has its own subclass.

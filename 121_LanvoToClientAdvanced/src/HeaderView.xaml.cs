@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 
-using LanvoTo.Client.Properties;
 
 using PRITANEX.Localization;
 using System.Windows;

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using LanvoTo.WebTime.Bocif;
-using LanvoTo.WebTime.Bocif.Employees;
 
 namespace LanvoTo.Client.Advanced
 {

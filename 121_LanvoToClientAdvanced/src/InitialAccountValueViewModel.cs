@@ -4,11 +4,9 @@ namespace LanvoTo.Client.Advanced
     using System.Collections.Generic;
     using System.Linq;
     using PRITANEX.Localization;
-    using M3.Models.Shared;
     using M3.Presentation.ViewModel;
     using LanvoTo.WebTime.Bocif;
     using LanvoTo.WebTime.DataModels;
-    using LanvoTo.WebTime.DataModels.Localization;
     using System.Xml;
 
     /// <summary>

@@ -5,7 +5,6 @@ using LanvoTo.WebTime.DataModels;
 using System;
 using System.Linq;
 using LanvoTo.WebTime.Bocif;
-using PRITANEX.Shared.DataAccess;
 
 namespace LanvoTo.Client.Advanced
 {

@@ -4,13 +4,11 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using M3.Presentation.Chrome;
 using M3.Presentation.ViewModel;
-using PRITANEX.Shared.DataAccess;
 
 using LanvoTo.Transformations;
 using LanvoTo.WebTime;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.ViewModels;
-using LanvoTo.WebTime.DataTransformations;
 
 namespace LanvoTo.Client.Advanced
 {

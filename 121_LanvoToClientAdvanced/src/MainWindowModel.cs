@@ -5,7 +5,7 @@ using M3.Presentation.ViewModel;
 using System.Collections.ObjectModel;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
-using LanvoTo.Bocif.Client;
+using LanvoTo.WebTime.Bocif.Client;
 using System.Windows.Input;
 using System.Windows;
 using System.Collections;

@@ -5,20 +5,14 @@ using System.Collections.Generic;
 using System.Linq;
 using M3.Presentation;
 using M3.Presentation.ViewModel;
-using M3.Presentation.ViewModel.EditableTable;
-using M3.Presentation.ViewModel.CalendarView;
 using PRITANEX.Collections;
 using PRITANEX.Localization;
 using System.Windows.Controls;
 using LanvoTo.WebTime.Bocif;
 using System.Xml;
-using LanvoTo.ViewModels.Extensions;
 using System.Windows;
-using LanvoTo.WebTime.Controls;
-using LanvoTo.ViewModels;
-using LanvoTo.ViewModels.Project.AccountGroups;
+using LanvoTo.WebTime.ViewModels;
 using LanvoTo.WebTime.DataModels;
-using LanvoTo.Presentation;
 
 #endregion
 

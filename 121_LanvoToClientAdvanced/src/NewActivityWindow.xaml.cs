@@ -1,17 +1,11 @@
 using M3;
-using M3.IO;
-using M3.Library;
 using PRITANEX.Localization;
 using M3.Presentation;
-using PRITANEX.Shared.Request;
-using M3.TimeBase;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using LanvoTo.ViewModels;
-using LanvoTo.Items.Editor;
+using LanvoTo.WebTime.ViewModels;
 using LanvoTo.Client.Advanced.Properties;
-using LanvoTo.Items;
 using System.Windows.Threading;
 using PRITANEX.Help;
 

@@ -2,12 +2,8 @@ using System.Windows;
 using System.Windows.Controls;
 using PRITANEX.Localization;
 using M3.Presentation;
-using LanvoTo.Client.Modules;
-using Item = LanvoTo.Items.Item;
 using PRITANEX.Shared.DateSet;
-using LanvoTo.Client.Modules.ViewModels;
-using M3.Windows;
-using LanvoTo.ViewModels;
+using LanvoTo.WebTime.ViewModels;
 
 namespace LanvoTo.Client.Advanced
 {

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
-using LanvoTo.WebTime.Export.File;
 using LanvoTo.WebTime.ViewModels;
 using LanvoTo.WebTime.Bocif.Client;
 using System.ComponentModel;

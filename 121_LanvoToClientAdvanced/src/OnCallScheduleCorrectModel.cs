@@ -2,7 +2,6 @@ namespace LanvoTo.Client.Advanced
 {
     using System.Windows;
     using LanvoTo.WebTime.Bocif;
-    using LanvoTo.WebTime.Client;
     using LanvoTo.WebTime.ViewModels;
 
     /// <summary>

@@ -1,14 +1,6 @@
 using System.Windows.Controls;
-using LanvoTo.Extensions;
 using LanvoTo.WebTime.Bocif;
-using LanvoTo.WebTime.Bocif.Employees;
-using LanvoTo.WebTime.Core;
-using LanvoTo.WebTime.Core.Schedule;
 using LanvoTo.WebTime.ViewModels;
-using LanvoTo.WebTime.ViewModels.Calendar;
-using LanvoTo.WebTime.ViewModels.Correction;
-using LanvoTo.WebTime.ViewModels.Exchaustive;
-using LanvoTo.WebTime.ViewModels.Helpers;
 using LanvoTo.WebTime.ViewModels.Project;
 
 namespace LanvoTo.Client.Advanced

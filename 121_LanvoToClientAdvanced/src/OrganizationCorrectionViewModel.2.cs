@@ -6,11 +6,8 @@ using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.ViewModels;
 using LanvoTo.WebTime.Bocif;
 using System.Windows;
-using LanvoTo.WebTime.Controls;
 using M3.Presentation;
-using M3.Presentation.Localization;
 using System.Windows.Threading;
-using LanvoTo.WebTime.Models;
 using LanvoTo.WebTime.DataModels;
 
 namespace LanvoTo.Client.Advanced

@@ -1,8 +1,8 @@
 using System.Windows;
 using System.Windows.Controls;
 using LanvoTo.Bocif;
-using LanvoTo.ViewModels;
-using LanvoTo.ViewModels.Project;
+using LanvoTo.WebTime.ViewModels;
+using LanvoTo.WebTime.ViewModels.Project;
 
 
 

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using M3.Presentation;
 using M3.Presentation.ViewModel;
-using M3.Presentation.Localization;
 using LanvoTo.WebTime.ViewModels;
-using LanvoTo.WebTime.Models;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
 

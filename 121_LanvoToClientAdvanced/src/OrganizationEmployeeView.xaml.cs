@@ -1,18 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using PRITANEX.Collections;
-using M3.Controls;
-using LanvoTo.Bocif.Aspnet.Control;
-using LanvoTo.Clipboard;
-using LanvoTo.Common;
-using LanvoTo.Filters;
-using LanvoTo.Items.Editor.Csv;
-using LanvoTo.Items.Editor.Excel;
-using LanvoTo.Items.Editor.Xps;
-using LanvoTo.Items.Editor.Xslt;
-using LanvoTo.Items.Screens;
-using LanvoTo.Items.Screens.Interfaces;
-using LanvoTo.Items.TimeSchedule;
 using LanvoTo.Transformations;
 
 namespace LanvoTo.Client.Advanced

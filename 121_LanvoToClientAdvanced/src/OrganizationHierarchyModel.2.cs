@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using LanvoTo.WebTime.ViewModels;
 using LanvoTo.WebTime.DataModels;
 using M3.Presentation.ViewModel;
-using M3.Presentation.Commands.Publishers;
-using M3.Presentation.Commands.Subscribers;
-using M3.Presentation.Commands;
 using LanvoTo.WebTime.Bocif;
 
 namespace LanvoTo.Client.Advanced

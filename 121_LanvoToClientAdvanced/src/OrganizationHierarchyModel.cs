@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Input;
-using LanvoTo.Items.Editor.Filters;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
 using LanvoTo.WebTime.ViewModels;

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using M3.Presentation;
 using PRITANEX.Localization;
-using LanvoTo.ViewModels.Project;
+using LanvoTo.WebTime.ViewModels.Project;
 
 namespace LanvoTo.Client.Advanced
 {

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using M3.Presentation.ViewModel;
 using PRITANEX.Localization;
-using LanvoTo.ViewModels.UserForm;
 
 namespace LanvoTo.Client.Advanced
 {

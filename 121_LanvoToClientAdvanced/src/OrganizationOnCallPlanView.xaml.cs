@@ -3,12 +3,9 @@ using System.Windows.Controls;
 
 using M3.Presentation;
 using PRITANEX.Localization;
-using LanvoTo.ViewModels;
+using LanvoTo.WebTime.ViewModels;
 using PRITANEX.Shared.DateSet;
-using M3.Windows;
-using PRITANEX.Shared.Controls;
 using M3.Presentation.ViewModel;
-using PRITANEX.Shared.Exceptions;
 
 namespace LanvoTo.Client.Advanced
 {

@@ -12,8 +12,6 @@ using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
 using LanvoTo.WebTime.ViewModels.Project;
 
-using LanvoTo.ViewModels;
-using LanvoTo.ViewModels.UserForm;
 using LanvoTo.WebTime.ViewModels;
 
 

@@ -10,8 +10,6 @@ namespace LanvoTo.Client.Advanced
     using System.Windows.Input;
     using M3.Presentation.ViewModel;
     using LanvoTo.WebTime.DataModels;
-    using LanvoTo.WebTime.DataModels.Query;
-    using LanvoTo.WebTime.Transformations;
     using LanvoTo.WebTime.ViewModels;
     using LanvoTo.WebTime.Bocif;
     using ModelExtensions = LanvoTo.WebTime.DataModels.ModelExtensions;

@@ -6,7 +6,6 @@ using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.Bocif.Client;
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.DataModels;
-using M3.Presentation.View;
 using System.Globalization;
 using System.Xml;
 using System.Windows.Input;

@@ -6,7 +6,6 @@ using System.Text;
 using System.Windows.Data;
 using System.Windows.Input;
 using PRITANEX.Localization;
-using M3.Presentation.Model;
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;

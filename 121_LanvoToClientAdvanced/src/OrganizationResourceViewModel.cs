@@ -8,7 +8,7 @@ using System.Windows.Data;
 
 using M3.Presentation.ViewModel;
 
-using LanvoTo.Bocif.Client;
+using LanvoTo.WebTime.Bocif.Client;
 
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.ViewModels;
@@ -18,7 +18,6 @@ using System.Windows;
 using System.Threading;
 using System.Collections;
 using System.Windows.Threading;
-using LanvoTo.WebTime.Client;
 using System.Timers;
 
 namespace LanvoTo.Client.Advanced

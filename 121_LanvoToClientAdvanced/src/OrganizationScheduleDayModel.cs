@@ -4,7 +4,6 @@ using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
 using System.Xml;
-using PRITANEX.Shared.DataAccess;
 
 namespace LanvoTo.Client.Advanced
 {

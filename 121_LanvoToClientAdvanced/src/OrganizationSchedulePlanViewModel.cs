@@ -11,7 +11,6 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.ViewModels;
-using LanvoTo.WebTime.StaffingStatistics;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
 

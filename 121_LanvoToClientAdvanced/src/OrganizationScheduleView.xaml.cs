@@ -1,10 +1,7 @@
-using PRITANEX.Presentation.Controls;
 using System.Windows.Controls;
 
 using System.Windows;
 
-using PRITANEX.Presentation.Selecting;
-using PRITANEX.Presentation.Dialogs;
 
 namespace LanvoTo.Client.Advanced
 {

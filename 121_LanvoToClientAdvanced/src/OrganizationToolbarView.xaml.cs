@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using PRITANEX.Localization;
 using System.Windows.Threading;
-using LanvoTo.ViewModels;
+using LanvoTo.WebTime.ViewModels;
 using PRITANEX.Help;
 using PRITANEX.Shared.DateSet;
 

@@ -4,14 +4,6 @@ using System.Windows.Controls;
 
 using System.Windows.Threading;
 
-using PRITANEX.Collections.Generic;
-using PRITANEX.Presentation.Controls;
-using PRITANEX.Presentation.Dialogs;
-using PRITANEX.Presentation.ItemsEditor;
-using PRITANEX.Presentation.Items;
-using PRITANEX.Presentation.Selecting;
-using PRITANEX.Presentation.Panels;
-using Web = PRITANEX.Presentation.Printing.Web;
 
 namespace LanvoTo.Client.Advanced
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Input;
 
 using P = M3.Presentation.ViewModel;
-using S = LanvoTo.Editor;
 
 namespace LanvoTo.Client.Advanced
 {

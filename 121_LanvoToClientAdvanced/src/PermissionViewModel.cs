@@ -1,7 +1,6 @@
 using M3.Presentation;
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.Bocif;
-using M3.Presentation.ministra.Controls;
 using LanvoTo.WebTime.ViewModels;
 using LanvoTo.WebTime.DataModels;
 

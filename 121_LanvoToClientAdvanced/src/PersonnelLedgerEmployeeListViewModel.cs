@@ -1,5 +1,4 @@
 using PRITANEX.Localization;
-using M3.Presentation.Model;
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;

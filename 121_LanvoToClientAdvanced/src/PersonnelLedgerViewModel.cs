@@ -1,7 +1,5 @@
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.ViewModels;
-using LanvoTo.WebTime.Models;
-using M3.Presentation.Localization;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
 

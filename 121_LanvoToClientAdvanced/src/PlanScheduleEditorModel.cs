@@ -3,7 +3,6 @@ namespace LanvoTo.Client.Advanced
     using System.Windows;
     using PRITANEX.Collections;
     using PRITANEX.Localization;
-    using LanvoTo.Client.Advanced.ViewModels.Models;
     using LanvoTo.WebTime.Bocif;
     using LanvoTo.WebTime.ViewModels;
 

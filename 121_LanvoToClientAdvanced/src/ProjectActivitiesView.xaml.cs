@@ -1,4 +1,4 @@
-using LanvoTo.Bocif.Client;
+using LanvoTo.WebTime.Bocif.Client;
 
 namespace LanvoTo.Client.Advanced
 {

@@ -6,7 +6,6 @@ using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.Bocif;
 using M3.Presentation;
 using ModelExtensions = LanvoTo.WebTime.DataModels.ModelExtensions;
-using LanvoTo.WebTime.Features.Activity.Structure.WbsEditor;
 
 namespace LanvoTo.Client.Advanced
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using LanvoTo.Editor;
-using L = PRITANEX.Localization.Resources;
 using M3.Presentation.ViewModel;
 using System.Collections.ObjectModel;
 

@@ -3,10 +3,8 @@ namespace LanvoTo.Client.Advanced
     using System.Windows;
     using System.Windows.Controls;
     using LanvoTo.Export.File;
-    using LanvoTo.TimeCards.WebClient.Components;
     using LanvoTo.Transformations;
-    using LanvoTo.ViewModels;
-    using LanvoTo.ViewModels.Views;
+    using LanvoTo.WebTime.ViewModels;
 
     /// <summary>
     /// Interaction logic for ProjectDetailView.xaml

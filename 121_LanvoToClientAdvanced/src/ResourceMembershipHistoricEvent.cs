@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.ViewModels;
-using LanvoTo.WebTime.Client.Views;
 
 namespace LanvoTo.Client.Advanced {
     /// <summary>

@@ -1,15 +1,11 @@
 using System;
 using System.Windows.Threading;
-using LanvoTo.Items;
-using LanvoTo.ViewModels;
 using System.Linq;
-using LanvoTo.ViewModels.Project;
+using LanvoTo.WebTime.ViewModels.Project;
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.DataModels;
-using LanvoTo.WebTime.Support;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.ViewModels;
-using LanvoTo.WebTime.Client.Views;
 using System.Windows;
 using M3.Presentation;
 using PRITANEX.Help;

@@ -4,12 +4,9 @@ using System.Linq;
 using System.Windows;
 using M3.Presentation;
 using M3.Presentation.ViewModel;
-using LanvoTo.ViewModels.Extensions;
 using PRITANEX.Collections;
 using System.Windows.Controls;
 using PRITANEX.Localization;
-using M3.Presentation.ViewModel.EditableTable;
-using M3.Presentation.ViewModel.CalendarView;
 
 namespace LanvoTo.Client.Advanced
 {

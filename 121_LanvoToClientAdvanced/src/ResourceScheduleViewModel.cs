@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using LanvoTo.WebTime.DataModels;
 using LanvoTo.WebTime.ViewModels;
-using LanvoTo.WebTime.Help;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.Bocif;
 using System.Windows;

@@ -4,7 +4,6 @@ namespace LanvoTo.Client.Advanced
     using System.Windows.Controls;
     using M3.Presentation.Chrome;
     using M3.Presentation.ViewModel;
-    using LanvoTo.Items.Editor;
     using LanvoTo.WebTime.Bocif;
     using LanvoTo.WebTime.DataModels;
 

@@ -4,7 +4,7 @@ namespace LanvoTo.Client.Advanced
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
     using System.Windows.Media;
-    using LanvoTo.ViewModels.Project;
+    using LanvoTo.WebTime.ViewModels.Project;
 
     /// <summary>
     /// Interaction logic for SchedulePlanningView.xaml

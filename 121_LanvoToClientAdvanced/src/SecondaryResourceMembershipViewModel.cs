@@ -1,8 +1,5 @@
-using LanvoTo.Items;
-using LanvoTo.ViewModels;
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.DataModels;
-using LanvoTo.WebTime.Support;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.ViewModels;
 using LanvoTo.Client.Advanced;

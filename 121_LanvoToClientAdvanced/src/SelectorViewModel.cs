@@ -1,8 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using M3.Presentation.ViewModel;
-using PRITANEX.Shared.IO;
-using PRITANEX.Shared.Xml;
 using System.IO;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
@@ -12,7 +10,6 @@ using LanvoTo.WebTime.ViewModels;
 using LanvoTo.WebTime;
 using LanvoTo.WebTime.DataModels;
 using System.Linq;
-using PRITANEX.Shared.DataAccess;
 
 
 namespace LanvoTo.Client.Advanced

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Printing;
 using System.Windows.Xps;
 using LanvoTo.Client;
-using LanvoTo.Client.ViewModels;
 using LanvoTo.WebTime.Bocif;
 using System.Collections.ObjectModel;
 using LanvoTo.WebTime.ViewModels;

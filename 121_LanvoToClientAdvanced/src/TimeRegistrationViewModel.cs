@@ -3,21 +3,16 @@
 using System;
 using M3.Presentation;
 using M3.Presentation.ViewModel;
-using M3.Presentation.ViewModel.EditableTable;
-using M3.Presentation.ViewModel.CalendarView;
 using PRITANEX.Collections;
 using PRITANEX.Localization;
 using System.Windows.Controls;
 using LanvoTo.WebTime.Bocif;
-using LanvoTo.ViewModels.Extensions;
 using System.Windows;
-using LanvoTo.WebTime.Controls;
-using LanvoTo.ViewModels;
+using LanvoTo.WebTime.ViewModels;
 using Identifier = LanvoTo.WebTime.Bocif.Identifier;
 using Registration = LanvoTo.WebTime.Bocif.Registration;
 using System.Runtime.CompilerServices;
 using LanvoTo.WebTime.DataModels;
-using LanvoTo.Presentation;
 
 #endregion
 

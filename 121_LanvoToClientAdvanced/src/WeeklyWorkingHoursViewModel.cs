@@ -2,10 +2,8 @@ namespace LanvoTo.Client.Advanced
 {
     using System;
     using PRITANEX.Localization;
-    using M3.Models.Shared;
     using LanvoTo.WebTime.Bocif;
     using LanvoTo.WebTime.DataModels;
-    using LanvoTo.WebTime.DataModels.Localization;
 
     /// <summary>
     /// Bulk action that sets weekly working hours on the employment of each selected employee, from

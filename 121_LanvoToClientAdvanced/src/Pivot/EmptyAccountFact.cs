@@ -1,4 +1,4 @@
-using LanvoTo.WebTime.Client.Advanced.PivotTable;
+using LanvoTo.Client.Advanced.Pivot;
 
 namespace LanvoTo.Client.Advanced.Pivot
 {

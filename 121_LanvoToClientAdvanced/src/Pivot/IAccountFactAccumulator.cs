@@ -2,7 +2,6 @@ namespace LanvoTo.Client.Advanced.Pivot
 {
     using System.Collections.Generic;
     using LanvoTo.WebTime.Bocif;
-    using PRITANEX.Collections.Collections;
 
     /// <summary>
     /// Dieses Interface repräsentiert einen Akkumulator für vorhandene Fakten.

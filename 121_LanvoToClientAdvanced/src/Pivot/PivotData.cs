@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using LanvoTo.WebTime.Bocif;
-using LanvoTo.WebTime.Client.Advanced.PivotTable;
+using LanvoTo.Client.Advanced.Pivot;
 
 namespace LanvoTo.Client.Advanced.Pivot
 {

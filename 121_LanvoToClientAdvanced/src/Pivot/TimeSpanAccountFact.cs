@@ -1,5 +1,5 @@
 using System;
-using LanvoTo.WebTime.Client.Advanced.PivotTable;
+using LanvoTo.Client.Advanced.Pivot;
 
 namespace LanvoTo.Client.Advanced.Pivot
 {

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using LanvoTo.WebTime.Client.Advanced.PivotTable;
+using LanvoTo.Client.Advanced.Pivot;
 
 namespace LanvoTo.Client.Advanced.Pivot
 {
