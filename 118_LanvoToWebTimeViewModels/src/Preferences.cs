@@ -101,6 +101,11 @@ namespace LanvoTo.WebTime.ViewModels
             return false;
         }
 
+        public static T GetValueOrDefault<T>(string key)
+        {
+            return GetValueOrDefault(key, default(T));
+        }
+
         public static T GetValueOrDefault<T>(string key, T defaultValue)
         {
             object val;

@@ -7,6 +7,8 @@ namespace LanvoTo.WebTime.ViewModels
     {
         Attendance,
         Absence,
-        Supplement
+        Supplement,
+        Intervals = Attendance,
+        Break = Supplement
     }
 }

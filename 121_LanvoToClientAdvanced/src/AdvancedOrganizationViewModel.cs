@@ -20,10 +20,10 @@ namespace LanvoTo.Client.Advanced
 		{
             // Refresh can only run once a unit has been selected.
             RefreshCommand = new DelegateCommand(OnRefresh, () => ouid.HasValue);
-            ViewState.RegisterOnChanged<SyvaRo.Time.Shared.Domain.SelectedOrganizationalUnit>(OnOrganizationalUnitChanged);
+            ViewState.RegisterOnChanged<SelectedOrganizationalUnit>(OnOrganizationalUnitChanged);
         }
 
-        private void OnOrganizationalUnitChanged(object sender, ViewStateChangedEventArgs<SyvaRo.Time.Shared.Domain.SelectedOrganizationalUnit> args)
+        private void OnOrganizationalUnitChanged(object sender, ViewStateChangedEventArgs<SelectedOrganizationalUnit> args)
         {
             // The selected unit's id is stored before refreshing, because OnRefresh and the
             // refresh command's can-execute check both read it.

@@ -140,13 +140,13 @@ namespace LanvoTo.Client.Advanced
 
                 switch((WorkdayViolationLevel)highestLevel)
                 {
-                    case WorkdayViolationLevel.None:
+                    case WorkdayViolationLevel.Low:
                         return "#F7F7F7";
 
-                    case WorkdayViolationLevel.Warning:
+                    case WorkdayViolationLevel.Medium:
                         return "#F7931E";
 
-                    case WorkdayViolationLevel.Error:
+                    case WorkdayViolationLevel.High:
                         return "#F73E1E";
                 }
 

@@ -49,15 +49,15 @@ namespace LanvoTo.Client.Advanced
         /// Builds the numbers to send back. Null or empty fields are skipped, so an empty list
         /// means no numbers. TypeSpecified must be true or Type would be treated as absent.
         /// </summary>
-        private IEnumerable<Bocif.TelephoneNumber> GetTelephoneNumbers()
+        private IEnumerable<LanvoTo.WebTime.Bocif.TelephoneNumber> GetTelephoneNumbers()
         {
             if (!string.IsNullOrEmpty(OfficeTelephone))
             {
-                yield return new Bocif.TelephoneNumber { Type = Bocif.TelephoneNumberType.WORK, TypeSpecified = true, Number = OfficeTelephone };
+                yield return new LanvoTo.WebTime.Bocif.TelephoneNumber { Type = LanvoTo.WebTime.Bocif.TelephoneNumberType.WORK, TypeSpecified = true, Number = OfficeTelephone };
             }
             if (!string.IsNullOrEmpty(MobileTelephone))
             {
-                yield return new Bocif.TelephoneNumber { Type = Bocif.TelephoneNumberType.CELL, TypeSpecified = true, Number = MobileTelephone };
+                yield return new LanvoTo.WebTime.Bocif.TelephoneNumber { Type = LanvoTo.WebTime.Bocif.TelephoneNumberType.CELL, TypeSpecified = true, Number = MobileTelephone };
             }
         }
 

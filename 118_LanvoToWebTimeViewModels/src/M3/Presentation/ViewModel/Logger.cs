@@ -10,9 +10,16 @@ namespace M3.Presentation.ViewModel
     /// </summary>
     public static class Logger
     {
+        /// <summary>
+        /// The text of the last timing scope begun, handed on with queued work.
+        /// </summary>
+        public static object LastTag { get; private set; }
+
         public static IDisposable WriteTime(string format, params object[] args)
         {
-            return new TimeScope(args == null || args.Length == 0 ? format : string.Format(CultureInfo.InvariantCulture, format, args));
+            var text = args == null || args.Length == 0 ? format : string.Format(CultureInfo.InvariantCulture, format, args);
+            LastTag = text;
+            return new TimeScope(text);
         }
 
         private sealed class TimeScope : IDisposable

@@ -44,11 +44,56 @@ namespace M3.Presentation.ViewModel
             dispatcher = value;
         }
 
-        public ViewModel ParentModel { get; private set; }
+        public ViewModel ParentModel { get; protected set; }
+
+        /// <summary>
+        /// The dispatcher of the thread the model was made on (the UI thread).
+        /// </summary>
+        public Dispatcher ModelDispatcher
+        {
+            get { return dispatcher ?? modelDispatcher; }
+        }
+
+        private readonly Dispatcher modelDispatcher = Dispatcher.CurrentDispatcher;
+
+        /// <summary>
+        /// Marks the model busy for work that runs outside DoAsyncWork; each call is ended by one
+        /// RemoveLatentLoadingActivity.
+        /// </summary>
+        public void AddLatentLoadingActivity()
+        {
+            worker.Begin();
+        }
+
+        public void RemoveLatentLoadingActivity()
+        {
+            if (worker.Count > 0)
+                worker.End();
+        }
+
+        /// <summary>
+        /// Shows the other model busy until this model's work in progress is done.
+        /// </summary>
+        protected void AddDiscardableLinkedLoadingView(ViewModel other)
+        {
+            if (other == null || other == this || !IsBusy)
+                return;
+            other.AddLatentLoadingActivity();
+            PropertyChangedEventHandler handler = null;
+            handler = (s, e) =>
+            {
+                if (e.PropertyName == "IsBusy" && !IsBusy)
+                {
+                    PropertyChanged -= handler;
+                    other.RemoveLatentLoadingActivity();
+                }
+            };
+            PropertyChanged += handler;
+        }
 
         public bool IsBusy
         {
-            get { return worker.Count > 0; }
+            get { return worker.Count > 0 || isBusy; }
         }
 
         /// <summary>
@@ -86,6 +131,17 @@ namespace M3.Presentation.ViewModel
             RaisePropertyChangedEvent(((MemberExpression)body).Member.Name);
         }
 
+        private bool isBusy;
+
+        /// <summary>
+        /// Marks the model busy (or no longer) besides its background work.
+        /// </summary>
+        protected void SetIsBusy(bool value)
+        {
+            isBusy = value;
+            RaisePropertyChangedEvent("IsBusy");
+        }
+
         protected void DoAsyncWork(Action work)
         {
             DoAsyncWork(work, null);
@@ -97,6 +153,19 @@ namespace M3.Presentation.ViewModel
         }
 
         protected void DoAsyncWork<T>(Func<T> work, Action<T> completed)
+        {
+            DoAsyncWork(work, completed, null, null);
+        }
+
+        protected void DoAsyncWork<T>(Func<T> work, Action<T> completed, Action finished)
+        {
+            DoAsyncWork(work, completed, finished, null);
+        }
+
+        /// <summary>
+        /// As DoAsyncWork: the work on the thread pool, its result back in the model's context.
+        /// </summary>
+        protected void DoAsyncWork2<T>(Func<T> work, Action<T> completed)
         {
             DoAsyncWork(work, completed, null, null);
         }

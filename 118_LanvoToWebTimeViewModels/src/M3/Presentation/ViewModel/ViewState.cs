@@ -9,6 +9,7 @@ namespace M3.Presentation.ViewModel
     public static class ViewState
     {
         private static readonly Dictionary<Type, Delegate> handlers = new Dictionary<Type, Delegate>();
+        private static readonly Dictionary<Type, Delegate> changing = new Dictionary<Type, Delegate>();
 
         public static void RegisterOnChanged<T>(EventHandler<ViewStateChangedEventArgs<T>> handler)
         {
@@ -30,6 +31,42 @@ namespace M3.Presentation.ViewModel
             }
         }
 
+        public static void RegisterOnChanging<T>(EventHandler<ViewStateChangingEventArgs<T>> handler)
+        {
+            lock (handlers)
+            {
+                Delegate existing;
+                changing.TryGetValue(typeof(T), out existing);
+                changing[typeof(T)] = Delegate.Combine(existing, handler);
+            }
+        }
+
+        public static void UnregisterOnChanging<T>(EventHandler<ViewStateChangingEventArgs<T>> handler)
+        {
+            lock (handlers)
+            {
+                Delegate existing;
+                if (changing.TryGetValue(typeof(T), out existing))
+                    changing[typeof(T)] = Delegate.Remove(existing, handler);
+            }
+        }
+
+        /// <summary>
+        /// Asks the listeners before a change; canceled is true when the change is cancelable
+        /// and a listener vetoed it.
+        /// </summary>
+        public static void RaiseOnChanging<T>(object sender, bool isCancelable, out bool canceled)
+        {
+            Delegate handler;
+            lock (handlers)
+                changing.TryGetValue(typeof(T), out handler);
+            var args = new ViewStateChangingEventArgs<T>(isCancelable);
+            var typed = handler as EventHandler<ViewStateChangingEventArgs<T>>;
+            if (typed != null)
+                typed(sender, args);
+            canceled = isCancelable && args.Cancel;
+        }
+
         public static void RaiseOnChanged<T>(object sender, T newValue)
         {
             Delegate handler;
@@ -39,6 +76,21 @@ namespace M3.Presentation.ViewModel
             if (typed != null)
                 typed(sender, new ViewStateChangedEventArgs<T>(newValue));
         }
+    }
+
+    public class ViewStateChangingEventArgs<T> : EventArgs
+    {
+        public ViewStateChangingEventArgs(bool isCancelable)
+        {
+            IsCancelable = isCancelable;
+        }
+
+        public bool IsCancelable { get; private set; }
+
+        /// <summary>
+        /// Set by a listener that vetoes the change (heeded when the change is cancelable).
+        /// </summary>
+        public bool Cancel { get; set; }
     }
 
     public class ViewStateChangedEventArgs<T> : EventArgs
