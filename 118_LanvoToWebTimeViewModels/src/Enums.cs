@@ -21,7 +21,11 @@ namespace LanvoTo.WebTime.ViewModels
 	public enum ConverterMode
 	{
 		EndExclusive,
-		EndInclusive
+		EndInclusive,
+		// Names the advanced client (121) uses: a start shows its date, an end date the last day.
+		Start = EndExclusive,
+		End = EndInclusive,
+		EndDate = EndInclusive
 	}
 
 	public enum Fulfillment

@@ -26,6 +26,10 @@ namespace LanvoTo.WebTime.ViewModels
         /// No type chosen: the search filter lets every activity through.
         /// </summary>
         NotSet,
-        Any = NotSet
+        Any = NotSet,
+        // Names the advanced client (121) uses.
+        HourOrMinute = Time,
+        Hour = Time,
+        Unit1 = Units
     }
 }

@@ -270,7 +270,7 @@ namespace LanvoTo.Client.Advanced
 			{
 				// Only memberships with the attest duty are listed; other administration duties
 				// are dropped. A null list gives an empty collection.
-				AddRange(members.Where(a => a.Duty == bocif.AdministrationDuty.attest).Select(m => new OrganizationalUnitAdministrationMemberViewModel(this, m)));
+				AddRange(members.Where(a => a.Duty == bocif.AdministrationDuty.Attestant).Select(m => new OrganizationalUnitAdministrationMemberViewModel(this, m)));
 			}
 		}
 
@@ -406,7 +406,7 @@ namespace LanvoTo.Client.Advanced
 						return Localization.GetString("Text-OrganizationalUnitNoLongerAttestUnit");
 					return Localization.GetString("Text-OrganizationalUnitBecameAttestUnit");
 				}
-				if (type == bocif.OrganizationalUnitHistoryType.IsSelfAttestUnit)
+				if (type == bocif.OrganizationalUnitHistoryType.IsSelfAttestUnitChange)
 				{
 					if (!bool.Parse(historicValueChangeEvent.NewValue))
 						return Localization.GetString("Text-OrganizationalUnitNoLongerSelfAttestUnit");

@@ -68,7 +68,7 @@ namespace LanvoTo.Client.Advanced
                     new ServerConnection
                     {
                         HostName = LanvoTo.WebTime.DataModels.BocifModel.Current.Settings.Uri.ToString(),
-                        AuthenicationMode = String.IsNullOrEmpty(LanvoTo.WebTime.DataModels.BocifModel.Current.Settings.Username) ? AuthenticationMode.NoCredentials : AuthenticationMode.Credentials
+                        AuthenicationMode = String.IsNullOrEmpty(LanvoTo.WebTime.DataModels.BocifModel.Current.Settings.Username) ? AuthenticationMode.Domain : AuthenticationMode.StandAlone
                     }
                 }
 			};

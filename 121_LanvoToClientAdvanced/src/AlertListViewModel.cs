@@ -70,11 +70,11 @@ namespace LanvoTo.Client.Advanced
 
 				switch ( alertLevel )
 				{
-					case AlertLevel.Light:
+					case AlertLevel.Low:
 						return "#F7F7F7";
 					case AlertLevel.Medium:
 						return "#F7931E";
-					case AlertLevel.Heavy:
+					case AlertLevel.High:
 						return "#F73E1E";
 					default:
 						return "#F7931E";

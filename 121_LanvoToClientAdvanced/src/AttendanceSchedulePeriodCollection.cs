@@ -43,17 +43,17 @@ namespace LanvoTo.Client.Advanced
                 {
                     switch (item.Key)
                     {
-                        case ResourceMembershipHistoryType.Start:
+                        case ResourceMembershipHistoryType.Create:
                             // A Start event also resets the running period start, so the first
                             // period begins at membership start.
                             start = resourceStart = item.Value.Time;
                             break;
 
-                        case ResourceMembershipHistoryType.End:
+                        case ResourceMembershipHistoryType.Delete:
                             resourceEnd = item.Value.Time;
                             break;
 
-                        case ResourceMembershipHistoryType.PlannedScheduleChanged:
+                        case ResourceMembershipHistoryType.AttendenceScheduleChange:
                             if (item.Value is HistoricPlannedScheduleChangeEvent)
                             {
                                 last = (HistoricPlannedScheduleChangeEvent)item.Value;

@@ -784,7 +784,7 @@ namespace LanvoTo.Client.Advanced
 							return ProgressDurationType.HourOrMinute;
 						case ActivityAccountType.Unit:
 							return ProgressDurationType.Unit1;
-						case ActivityAccountType.Default:
+						case ActivityAccountType.None:
 							return ProgressDurationType.Hour;
 						default:
 							return ProgressDurationType.Hour;
@@ -806,7 +806,7 @@ namespace LanvoTo.Client.Advanced
 				{
 					// Default accounts count as time accounts, matching DurationType, which maps
 					// Default to Hour.
-					if (SelectedActivity.BocifActivity.ActivityItem.AccountType == ActivityAccountType.Time || SelectedActivity.BocifActivity.ActivityItem.AccountType == ActivityAccountType.Default)
+					if (SelectedActivity.BocifActivity.ActivityItem.AccountType == ActivityAccountType.Time || SelectedActivity.BocifActivity.ActivityItem.AccountType == ActivityAccountType.None)
 					{
 						return true;
 					}

@@ -87,10 +87,10 @@ namespace LanvoTo.Client.Advanced
           // A registration without a membership gets a placeholder membership, so the view has
           // something to show; isDummy keeps it out of GetRegistration.
           var resourceMembership = new ResourceMembership();
-          resourceMembership.OrganizationalUnit = new Bocif.OrganizationalUnit
+          resourceMembership.OrganizationalUnit = new LanvoTo.WebTime.Bocif.OrganizationalUnit
           {
             Name = "",
-            CostCentre = new Bocif.CostCentre
+            CostCentre = new LanvoTo.WebTime.Bocif.CostCentre
             {
               Name = "Ogiltlig"
             }
@@ -361,7 +361,7 @@ namespace LanvoTo.Client.Advanced
         resourceMembership.OrganizationalUnit = new OrganizationalUnit
         {
           Name = "",
-          CostCentre = new Bocif.CostCentre
+          CostCentre = new LanvoTo.WebTime.Bocif.CostCentre
           {
             Name = "Ogiltlig"
           }

@@ -103,6 +103,26 @@ namespace LanvoTo.Client.Advanced
 
         public HourlyScheduleInterval Interval { get; private set; }
 
+        private bool isSelected;
+
+        public bool IsSelected
+        {
+            get { return isSelected; }
+            set
+            {
+                isSelected = value;
+                RaisePropertyChangedEvent("IsSelected");
+            }
+        }
+
+        /// <summary>
+        /// Makes this (a newly painted) interval the selected one.
+        /// </summary>
+        public void SelectDefault()
+        {
+            IsSelected = true;
+        }
+
         public ScheduleIntervalTypeSelectorModel IntervalTypes { get { return types; } }
 
         public ScheduleIntervalGroup Group { get { return types.Group; } }

@@ -249,8 +249,8 @@ namespace LanvoTo.Client.Advanced
     public static bool HasHistory( EmployeeHistory history )
     {
       if ( history != null && history.ItemsElementName != null )
-        return history.ItemsElementName.Any( e => e == EmployeeHistoryType.EmployeeNumber 
-            || e == EmployeeHistoryType.Identification );
+        return history.ItemsElementName.Any( e => e == EmployeeHistoryType.EmployeeNumberChange 
+            || e == EmployeeHistoryType.IdentificationChange );
       return false;
     }
 
@@ -266,8 +266,8 @@ namespace LanvoTo.Client.Advanced
         var enumerable = Enumerable.Range( 0, Math.Min( history.Items.Length, history.ItemsElementName.Length ) );
 
         this.history = enumerable
-          .Where( i => history.ItemsElementName[i] == EmployeeHistoryType.EmployeeNumber
-            || history.ItemsElementName[i] == EmployeeHistoryType.Identification )
+          .Where( i => history.ItemsElementName[i] == EmployeeHistoryType.EmployeeNumberChange
+            || history.ItemsElementName[i] == EmployeeHistoryType.IdentificationChange )
           .Select( i => new EmployeeHistoricEventViewModel( ( HistoricValueChangeEvent )history.Items[i], history.ItemsElementName[i] ) )
           .OrderByDescending( o => o.DateTime ).ToList();
       }
@@ -294,9 +294,9 @@ namespace LanvoTo.Client.Advanced
     {
       this.dateTime = change.Time;
       // Any type other than the two handled here leaves description null.
-      if ( type == EmployeeHistoryType.EmployeeNumber )
+      if ( type == EmployeeHistoryType.EmployeeNumberChange )
         this.description = string.Format( Localization.GetString( "Text-EmployeeNumberChangedFromTo" ), (object)change.OldValue, (object)change.NewValue );
-      else if ( type == EmployeeHistoryType.Identification )
+      else if ( type == EmployeeHistoryType.IdentificationChange )
       {
         // An identification set for the first time has no old value, so a "changed to" text is
         // used instead of "changed from ... to".

@@ -39,8 +39,8 @@ namespace LanvoTo.Client.Advanced
                 {
                     // The first WORK and the first CELL entries are taken; a missing type leaves
                     // that property null.
-                    OfficeTelephone = contactInfo.TelephoneNumber.Where(t => t.Type == TelephoneNumberType.WORK).Select(t => t.Number).FirstOrDefault();
-                    MobileTelephone = contactInfo.TelephoneNumber.Where(t => t.Type == TelephoneNumberType.CELL).Select(t => t.Number).FirstOrDefault();
+                    OfficeTelephone = contactInfo.TelephoneNumber.Where(t => t.Type == TelephoneNumberType.Office).Select(t => t.Number).FirstOrDefault();
+                    MobileTelephone = contactInfo.TelephoneNumber.Where(t => t.Type == TelephoneNumberType.Mobile).Select(t => t.Number).FirstOrDefault();
                 }
             }
         }
@@ -53,11 +53,11 @@ namespace LanvoTo.Client.Advanced
         {
             if (!string.IsNullOrEmpty(OfficeTelephone))
             {
-                yield return new LanvoTo.WebTime.Bocif.TelephoneNumber { Type = LanvoTo.WebTime.Bocif.TelephoneNumberType.WORK, TypeSpecified = true, Number = OfficeTelephone };
+                yield return new LanvoTo.WebTime.Bocif.TelephoneNumber { Type = LanvoTo.WebTime.Bocif.TelephoneNumberType.Office, TypeSpecified = true, Number = OfficeTelephone };
             }
             if (!string.IsNullOrEmpty(MobileTelephone))
             {
-                yield return new LanvoTo.WebTime.Bocif.TelephoneNumber { Type = LanvoTo.WebTime.Bocif.TelephoneNumberType.CELL, TypeSpecified = true, Number = MobileTelephone };
+                yield return new LanvoTo.WebTime.Bocif.TelephoneNumber { Type = LanvoTo.WebTime.Bocif.TelephoneNumberType.Mobile, TypeSpecified = true, Number = MobileTelephone };
             }
         }
 

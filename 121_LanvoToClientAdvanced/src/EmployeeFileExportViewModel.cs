@@ -21,7 +21,7 @@ namespace LanvoTo.Client.Advanced
             : base(parent)
         {
             FileExport = employeeExport;
-            ExportType = LanvoTo.WebTime.Bocif.ExportType.EMPLOYEES;
+            ExportType = LanvoTo.WebTime.Bocif.ExportType.Employee;
             RunExportCommand = new DelegateCommand(OnRunExport);
             employeeExport.ExportStatus += OnEmployeeExportStatus;
         }

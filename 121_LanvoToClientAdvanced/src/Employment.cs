@@ -254,7 +254,7 @@ namespace LanvoTo.Client.Advanced
           Enumerable.Any<EmploymentHistoryType>(
             Enumerable.Where<EmploymentHistoryType>(
               ( IEnumerable<EmploymentHistoryType> )history.ItemsElementName, 
-              ( Func<EmploymentHistoryType, bool> ) ( ( i => i == EmploymentHistoryType.WeeklyWorkingHours || i == default( EmploymentHistoryType ) || i == EmploymentHistoryType.EmploymentNumber || i == EmploymentHistoryType.ContractId ) )
+              ( Func<EmploymentHistoryType, bool> ) ( ( i => i == EmploymentHistoryType.WeeklyWorkingHours || i == default( EmploymentHistoryType ) || i == EmploymentHistoryType.EmploymentNumber || i == EmploymentHistoryType.Contract ) )
             )
           );
       return false;
@@ -270,7 +270,7 @@ namespace LanvoTo.Client.Advanced
         
         Func<int, bool> predicate = i => history.ItemsElementName[i] == default( EmploymentHistoryType )
             || history.ItemsElementName[i] == EmploymentHistoryType.EmploymentNumber
-            || history.ItemsElementName[i] == EmploymentHistoryType.ContractId 
+            || history.ItemsElementName[i] == EmploymentHistoryType.Contract 
             || history.ItemsElementName[i] == EmploymentHistoryType.WeeklyWorkingHours;
         IEnumerable<int> source2 = Enumerable.Where<int>( source1, predicate );
 

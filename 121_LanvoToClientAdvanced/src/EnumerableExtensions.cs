@@ -10,6 +10,25 @@ namespace LanvoTo.Client.Advanced
     public static class EnumerableExtensions
     {
         /// <summary>
+        /// The sequence, or an empty one for null.
+        /// </summary>
+        public static IEnumerable<T> EmptyIfNull<T>(this IEnumerable<T> source)
+        {
+            return source ?? new T[0];
+        }
+
+        /// <summary>
+        /// The sum of the durations the selector gives.
+        /// </summary>
+        public static TimeSpan Sum<T>(this IEnumerable<T> source, Func<T, TimeSpan> selector)
+        {
+            var sum = TimeSpan.Zero;
+            foreach (var item in source)
+                sum += selector(item);
+            return sum;
+        }
+
+        /// <summary>
         /// Unlike the library's Zip, this runs until both sequences are exhausted. The shorter side
         /// is padded with default values; for example, zipping [1,2,3] with ["a"] gives (1,"a"),
         /// (2,null), (3,null).

@@ -31,9 +31,9 @@ namespace LanvoTo.Client.Advanced
                     return new EmployeeFileExportViewModel(parent, new EmployeeExport(fileExport));
                 case ExportType.Scala:
                     return new ScalaFileExportViewModel(parent, new ScalaExport(fileExport));
-                case ExportType.Zalnebex:
+                case ExportType.LandeNia:
                     return new LandeNiaExportViewModel(parent, new LandeNiaExport(fileExport));
-                case ExportType.VismaProject:
+                case ExportType.VismaProjekt:
                     return new VismaProjektExportViewModel(parent, new VismaProjektExport(fileExport));
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -52,9 +52,9 @@ namespace LanvoTo.Client.Advanced
                     return new EmployeeFileExportViewModel(parent, new EmployeeExport("Ny export", DateTime.Now, DateTime.Now));
                 case ExportType.Scala:
                     return new ScalaFileExportViewModel(parent, new ScalaExport("Ny export", DateTime.Now, DateTime.Now));
-                case ExportType.Zalnebex:
+                case ExportType.LandeNia:
                     return new LandeNiaExportViewModel(parent, new LandeNiaExport("Ny export", DateTime.Now, DateTime.Now));
-                case ExportType.VismaProject:
+                case ExportType.VismaProjekt:
                     return new VismaProjektExportViewModel(parent, new VismaProjektExport("Ny export", DateTime.Now, DateTime.Now));
                 default:
                     throw new ArgumentOutOfRangeException();

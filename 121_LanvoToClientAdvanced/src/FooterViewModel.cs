@@ -54,7 +54,7 @@ namespace LanvoTo.Client.Advanced
                         {
                             new EmployeeIdentifier
                             {
-                                ItemElementName = Bocif.EmployeeIdentifierType.LogonName,
+                                ItemElementName = LanvoTo.WebTime.Bocif.EmployeeIdentifierType.UserAlias,
                                 Item = new Object()
                             }
                         },

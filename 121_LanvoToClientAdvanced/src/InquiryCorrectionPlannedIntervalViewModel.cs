@@ -56,7 +56,7 @@ namespace LanvoTo.Client.Advanced
                 // The recipient is identified only by the employee id.
                 var message = new InternalMessage(loggedIn, new Employee { Id = _employeeId.ToIdentifierArray() }, null);
                 message.Subject = "Nekad förfrågan";
-                message.Category = MessageCategory.EmploymentSchedule;
+                message.Category = MessageCategory.Inquiry;
 
                 StringBuilder content = new StringBuilder();
                 content.AppendLine("Hej, följande förfrågan har blivit nekad.");
@@ -89,7 +89,7 @@ namespace LanvoTo.Client.Advanced
                 var loggedIn = GlobalViewModel.Instance.LoggedInEmployee;
                 var message = new InternalMessage(loggedIn, new Employee { Id = _employeeId.ToIdentifierArray() }, null);
                 message.Subject = "Godkänd förfrågan";
-                message.Category = MessageCategory.EmploymentSchedule;
+                message.Category = MessageCategory.Inquiry;
 
                 StringBuilder content = new StringBuilder();
                 content.AppendLine("Hej, följande förfrågan har blivit godkänd.");

@@ -43,7 +43,7 @@ namespace LanvoTo.Client.Advanced
             ViewService.RegisterServiceFactory<IMenu>(() =>
             {
                 // Depends on the resolver factory; if that returned null this call throws.
-                return ViewService.GetService<IAddressResolver>()
+                return (IMenu)ViewService.GetService<IAddressResolver>()
                                 .GetObject(typeof(IMenu), "LanvoTo.zalnebex.se/Menu");
             });
         }

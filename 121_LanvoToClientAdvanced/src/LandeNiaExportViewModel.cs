@@ -22,7 +22,7 @@ namespace LanvoTo.Client.Advanced
             : base(parent)
         {
             FileExport = landeNiaExport;
-            ExportType = LanvoTo.WebTime.Bocif.ExportType.LANDENIA;
+            ExportType = LanvoTo.WebTime.Bocif.ExportType.LandeNia;
             RunExportCommand = new DelegateCommand(OnRunExport);
             // Subscribed for the lifetime of the export object; nothing here unsubscribes, so the
             // export keeps this view model reachable.

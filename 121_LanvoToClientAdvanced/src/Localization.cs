@@ -16,6 +16,9 @@ namespace LanvoTo.Client.Advanced {
     public static string GetString(string key) {
       return WebTimeLoc.GetString(key);
     }
+    public static bool UseDecimalHourDurationFormat {
+      get { return WebTimeLoc.UseDecimalHourDurationFormat; }
+    }
     public static void Initialize() {
       WebTimeLoc.Initialize();
       LocalizedTextCache.DefaultProvider = new ClientLocalizedTextProvider(WebTimeLoc.FallbackCulture);

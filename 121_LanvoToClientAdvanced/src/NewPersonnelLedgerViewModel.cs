@@ -170,7 +170,7 @@ namespace LanvoTo.Client.Advanced
 		/// </summary>
 		public void Show()
 		{
-			subsidiaries.Refresh();
+			subsidiaries.Refresh(false);
 
 			if (!_selectedSubsidiaryId.HasValue)
 				Subsidiary = null;

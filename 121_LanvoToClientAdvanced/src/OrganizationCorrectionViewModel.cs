@@ -1149,11 +1149,11 @@ namespace LanvoTo.Client.Advanced
         {
             switch (type)
             {
-                case ScheduleStandardIntervalType.Attendance:
+                case ScheduleStandardIntervalType.Attendence:
                 case ScheduleStandardIntervalType.Absence:
                 case ScheduleStandardIntervalType.PeriodicUnemployment:
                 case ScheduleStandardIntervalType.ScheduleGap:
-                case ScheduleStandardIntervalType.Sick:
+                case ScheduleStandardIntervalType.SickLeave:
                 case ScheduleStandardIntervalType.DoctorVisit:
                 case ScheduleStandardIntervalType.MilitaryService:
                 case ScheduleStandardIntervalType.Suspension:
@@ -1176,7 +1176,7 @@ namespace LanvoTo.Client.Advanced
         {
             switch (type)
             {
-                case ScheduleStandardIntervalType.None:
+                case ScheduleStandardIntervalType.Unknown:
                 case ScheduleStandardIntervalType.OutsideSalaryPeriod:
                 case ScheduleStandardIntervalType.Sunday:
                 case ScheduleStandardIntervalType.Work:
@@ -1855,13 +1855,13 @@ namespace LanvoTo.Client.Advanced
                     // lists.
                     models.PlannedIntervals = resources
                         .SelectMany(w => w.Schedule)
-                        .Where(o => o.StandardType != ScheduleStandardIntervalType.IgnorePlanning)
+                        .Where(o => o.StandardType != ScheduleStandardIntervalType.Inquiry)
                         .Select(i => new CorrectionPlannedIntervalModel(i))
                         .ToList();
 
                     models.InquiryIntervals = resources
                         .SelectMany(w => w.Schedule)
-                        .Where(o => o.StandardType == ScheduleStandardIntervalType.IgnorePlanning)
+                        .Where(o => o.StandardType == ScheduleStandardIntervalType.Inquiry)
                         .Select(i => new InquiryCorrectionPlannedIntervalViewModel(null, i, employeeId, employmentId))
                         .ToList();
 
@@ -2342,7 +2342,7 @@ namespace LanvoTo.Client.Advanced
                 new Registration
                 {
                     Employee = new Employee { Id = this._employeeId.ToIdentifierArray() },
-                    Source = new RegistrationSource { Type = RegistrationSourceType.Other },
+                    Source = new RegistrationSource { Type = RegistrationSourceType.Manual },
                     TimeSpecified = true,
                     Time = RoundDateTime(dateTime),
                     TypeSpecified = true,
@@ -2370,12 +2370,12 @@ namespace LanvoTo.Client.Advanced
                                 new
                                 {
                                     Distance = TimeSpan.FromTicks(Math.Abs((p.Start - dateTime).Ticks)),
-                                    Type = (RegistrationType?)RegistrationType.At
+                                    Type = (RegistrationType?)RegistrationType.Entry
                                 },
                                 new
                                 {
                                     Distance = TimeSpan.FromTicks(Math.Abs((p.End - dateTime).Ticks)),
-                                    Type = (RegistrationType?)RegistrationType.Break
+                                    Type = (RegistrationType?)RegistrationType.Exit
                                 }
                             }
                  where e.Distance.TotalHours < 4

@@ -346,11 +346,11 @@ namespace LanvoTo.Client.Advanced
 			}
 			else if (fulfilled == 0)
 			{
-				return Fulfillment.No;
+				return Fulfillment.Unfulfilled;
 			}
 			else if (fulfilled == all)
 			{
-				return Fulfillment.Yes;
+				return Fulfillment.Fulfilled;
 			}
 			else
 			{

@@ -40,7 +40,7 @@ namespace LanvoTo.Client.Advanced
             _personnelLedgers = new BulkObservableCollection<PersonnelLedgerListViewModel>();
             _personnelLedgerView = (ListCollectionView)CollectionViewSource.GetDefaultView(_personnelLedgers);
             _personnelLedgerView.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
-            _newPersonelLedger = new NewPersonnelLedgerViewModel(this);
+            _newPersonelLedger = new NewPersonnelLedgerViewModel(this, false);
             _newPersonelLedger.PersonnelLedgerCreated +=
             (s, a) => OnPersonnelLedgerCreated();
             _lastNotifiedPersonnelLedger = new SelectedPersonnelLedgerChangedMessage();

@@ -747,7 +747,7 @@ namespace LanvoTo.Client.Advanced
         {
             switch (type)
             {
-                case ScheduleStandardIntervalType.None:
+                case ScheduleStandardIntervalType.Unknown:
                 case ScheduleStandardIntervalType.HolidaySupplement:
                 case ScheduleStandardIntervalType.MinWorkSupplement:
                 case ScheduleStandardIntervalType.IsOvertimeWork:
@@ -1059,7 +1059,7 @@ namespace LanvoTo.Client.Advanced
                             // one ProjectTime account and owns the transactions of that path.
                             foreach (var treeGroup in transactionLevels.Select(t => t.Value).GroupBy(t => t.Name).ToList())
                             {
-                                var fakeAccount = new LanvoTo.WebTime.Bocif.TimeAccount { Name = treeGroup.First().Name, StandardType = StandardAccountType.ProjectTime };
+                                var fakeAccount = new LanvoTo.WebTime.Bocif.TimeAccount { Name = treeGroup.First().Name, StandardType = StandardAccountType.Project };
 
                                 _fakeAccounts.Add(new FakeAccountSummary { FakeAccount = fakeAccount, Transactions = treeGroup.Select(t => t.Transaction).ToList().Cast<TimeAccountTransaction>().ToList() });
                                 projectAccounts.Add(new CorrectionAccountModel(parent, fakeAccount, false));
@@ -1115,7 +1115,7 @@ namespace LanvoTo.Client.Advanced
                     // ordinary time transactions that feed the WorkedTime account groups.
                     map.TimeTransactions = CorrectionAccountTransactionViewModel.FromEmployment(employment, parent, false).ToList();
                     map.TimeAccounts = CorrectionAccountModel.FromTransactions(map.TimeTransactions, parent).ToList();
-                    map.StandardTimeAccounts = CorrectionStandardAccountGroupModel.Group(parent, map.TimeAccounts.Where(a => a.StandardType == StandardAccountType.WorkedTime), false).ToList();
+                    map.StandardTimeAccounts = CorrectionStandardAccountGroupModel.Group(parent, map.TimeAccounts.Where(a => a.StandardType == StandardAccountType.Attendence), false).ToList();
                 }
                 return map;
             }

@@ -1159,7 +1159,7 @@ namespace LanvoTo.Client.Advanced
 
                 administrationLevels = AdministrationLevels.FromWorkdayAdministrationSummary(this, resources.Where(r => r.WorkdayAdministrationSummary != null).Select(r => r.WorkdayAdministrationSummary));
 
-                Administration = new AdministrationViewModel(this, resources.Select(r => r.WorkdayAdministrationSummary), administrationLevels, true);
+                Administration = new AdministrationViewModel(this, resources.Select(r => r.WorkdayAdministrationSummary), administrationLevels, true, false, null, null);
             }
             else
             {

@@ -543,7 +543,7 @@ namespace LanvoTo.Client.Advanced
             {
                 this.Intervals.AddRange(from w in workdays
                                         from i in w.Schedule
-                                        where i.StandardType == ScheduleStandardIntervalType.Attendance ||
+                                        where i.StandardType == ScheduleStandardIntervalType.Attendence ||
                                               i.StandardType == ScheduleStandardIntervalType.ReportedAttendance
                                         select new OrganizationPlannedScheduleReadOnlyInterval(this, i)); // Clear this when refreshing
             }

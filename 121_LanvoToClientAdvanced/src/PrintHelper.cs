@@ -15,6 +15,21 @@ namespace LanvoTo.Client.Advanced {
     /// </summary>
     static PageMediaSize A4PaperSize = new PageMediaSize(816, 1248);
 
+    /// <summary>
+    /// The element drawn at 96 dpi times the scale, as PNG bytes.
+    /// </summary>
+    public static byte[] GetPngImage(System.Windows.UIElement element, double scale) {
+      var size = element.RenderSize;
+      var bitmap = new System.Windows.Media.Imaging.RenderTargetBitmap((int)Math.Ceiling(size.Width * scale), (int)Math.Ceiling(size.Height * scale), 96 * scale, 96 * scale, PixelFormats.Pbgra32);
+      bitmap.Render(element);
+      var encoder = new System.Windows.Media.Imaging.PngBitmapEncoder();
+      encoder.Frames.Add(System.Windows.Media.Imaging.BitmapFrame.Create(bitmap));
+      using (var stream = new MemoryStream()) {
+        encoder.Save(stream);
+        return stream.ToArray();
+      }
+    }
+
     public static void PrintPreview(Visual visual) {
       using (MemoryStream stream = new MemoryStream()) {
         // Create a container for the XPS document

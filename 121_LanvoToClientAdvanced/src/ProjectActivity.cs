@@ -189,7 +189,7 @@ namespace LanvoTo.Client.Advanced
         {
             Activity projectActivity = new Activity()
                 {
-                    Type = ActivityType.Project,
+                    Type = ActivityType.Grouping,
                     TypeSpecified = true,
                     Id = _currentProject.RootActivity.Id,
                     ActivityItem = new ActivityItem(),

@@ -277,7 +277,7 @@ namespace LanvoTo.Client.Advanced
             get
             {
                 // Constant, so every instance reports None whatever its name or manual flag.
-                return ScheduleStandardIntervalType.None;
+                return ScheduleStandardIntervalType.Unknown;
             }
         }
     }

@@ -18,7 +18,7 @@ namespace LanvoTo.Client.Advanced {
                 // Only reasons with General or Unspecified usage are kept, in position order.
                 // Children get this group's parent, so they share its context rather than nesting
                 // under the group.
-                this.reasons = group.Reason.Where(r => r.Usage == RegistrationUsage.General || r.Usage == RegistrationUsage.Unspecified).OrderBy(r => r.Position).Select(r => new RegistrationReasonViewModel(parent, r)).ToList();
+                this.reasons = group.Reason.Where(r => r.Usage == RegistrationUsage.TerminalAndManual || r.Usage == RegistrationUsage.Both).OrderBy(r => r.Position).Select(r => new RegistrationReasonViewModel(parent, r)).ToList();
             }
         }
 

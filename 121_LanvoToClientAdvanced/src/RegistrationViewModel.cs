@@ -59,7 +59,7 @@ namespace LanvoTo.Client.Advanced {
             if (employee != null && employee.Employments != null && employee.Employments.Any() && employee.Employments.First().Contract != null && employee.Employments.First().Contract.RegistrationReasons != null) {
                 // Sorted by position before filtering, so the group order follows the contract,
                 // and only groups whose function is InOut are kept.
-                this.groups = employee.Employments.First().Contract.RegistrationReasons.OrderBy(r => r.Position).Where(r => r.ReasonGroup != null && r.ReasonGroup.Function == RegistrationReasonGroupFunction.InOut).Select(r => new RegistrationReasonGroupViewModel(this, r.ReasonGroup)).ToList();
+                this.groups = employee.Employments.First().Contract.RegistrationReasons.OrderBy(r => r.Position).Where(r => r.ReasonGroup != null && r.ReasonGroup.Function == RegistrationReasonGroupFunction.Registration).Select(r => new RegistrationReasonGroupViewModel(this, r.ReasonGroup)).ToList();
                 // The name must match the Reasons property, or the view will not re-read the list.
                 RaisePropertyChangedEvent("Reasons");
             }
@@ -71,7 +71,7 @@ namespace LanvoTo.Client.Advanced {
             var registration = new Registration {
                 Employee = new Employee { Id = employeeId.ToIdentifierArray() },
                 Reason = source.RegistrationReason,
-                Source = new RegistrationSource { Type = RegistrationSourceType.Unspecified }
+                Source = new RegistrationSource { Type = RegistrationSourceType.None }
             };
 
             // Once the registration is created, the completion handler broadcasts a

@@ -1,4 +1,5 @@
 using System;
+using LanvoTo.WebTime.DataModels;
 using System.Linq;
 using System.Text;
 using LanvoTo.WebTime.Bocif;
@@ -28,7 +29,7 @@ namespace LanvoTo.Client.Advanced {
         public ResourceMembershipHistoricEvent(HistoricEvent historicEvent, ResourceMembershipHistoryType type, OrganizationalUnitSelectorModel ous, ScheduleSelectorModel schedules) {
             DateTime = historicEvent.Time;
 
-            if (type == ResourceMembershipHistoryType.PlannedScheduleChange) {
+            if (type == ResourceMembershipHistoryType.AttendenceScheduleChange) {
                 // The cast relies on the type tag matching the event's runtime class; a mismatch
                 // throws InvalidCastException.
                 var change = (HistoricPlannedScheduleChangeEvent)historicEvent;

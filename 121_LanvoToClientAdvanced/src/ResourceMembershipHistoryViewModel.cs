@@ -20,7 +20,7 @@ namespace LanvoTo.Client.Advanced {
             // and ItemsElementName are parallel arrays.
             if (history != null && history.Items != null) {
                 return history.ItemsElementName
-                    .Where(i => i == ResourceMembershipHistoryType.PlannedScheduleChange ||
+                    .Where(i => i == ResourceMembershipHistoryType.AttendenceScheduleChange ||
                                 i == ResourceMembershipHistoryType.Move)
                     .Any();
             } else {
@@ -44,7 +44,7 @@ namespace LanvoTo.Client.Advanced {
             // index as the entry in Items. Newest events come first.
             Events = Enumerable
                 .Range(0, history.Items.Length)
-                .Where(i => history.ItemsElementName[i] == ResourceMembershipHistoryType.PlannedScheduleChange ||
+                .Where(i => history.ItemsElementName[i] == ResourceMembershipHistoryType.AttendenceScheduleChange ||
                             history.ItemsElementName[i] == ResourceMembershipHistoryType.Move)
 
                 .Select(i => new ResourceMembershipHistoricEvent(history.Items[i], history.ItemsElementName[i], ous, schedules))

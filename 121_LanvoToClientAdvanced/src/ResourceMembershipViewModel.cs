@@ -33,7 +33,7 @@ namespace LanvoTo.Client.Advanced {
         public EmploymentHistoricEventViewModel(HistoricEvent change, EmploymentHistoryType type, ContractSelectorModel contracts) {
             DateTime = change.Time;
 
-            if (type == EmploymentHistoryType.CostCentreEnabled) {
+            if (type == EmploymentHistoryType.IsCostCentreEnabled) {
                 var costCentreChangeEvent = (HistoricValueChangeEvent)change;
 
                 // NewValue is compared case-insensitively with "true" and "false"; any other value
@@ -51,7 +51,7 @@ namespace LanvoTo.Client.Advanced {
                 } else if (costCentreChangeEvent.NewValue.ToLower() == "false") {
                     Description = Localization.GetString("Text-AutoReturnToCostCentreHomeDeactivated");
                 }
-            } else if (type == EmploymentHistoryType.WeeklyHoursChanged) {
+            } else if (type == EmploymentHistoryType.WeeklyWorkingHours) {
                 var weeklyHoursChangeEvent = (HistoricValueChangeEvent)change;
 
                 // OldValue and NewValue hold whole seconds as integer text; Int32.Parse throws on
@@ -60,7 +60,7 @@ namespace LanvoTo.Client.Advanced {
                 var oldValue = TimeAmountConverter.Format(TimeSpan.FromSeconds(Int32.Parse(weeklyHoursChangeEvent.OldValue)));
                 var newValue = TimeAmountConverter.Format(TimeSpan.FromSeconds(Int32.Parse(weeklyHoursChangeEvent.NewValue)));
                 Description = string.Format(Localization.GetString("Text-WeeklyHoursChangedFromTo"), oldValue, newValue);
-            } else if (type == EmploymentHistoryType.ContractChanged) {
+            } else if (type == EmploymentHistoryType.ContractChange) {
                 DateTime = change.Time;
                 // This fixed text is kept as the description unless both contracts are found in
                 // the supplied contracts.

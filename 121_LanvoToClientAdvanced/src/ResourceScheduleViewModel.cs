@@ -240,10 +240,10 @@ namespace LanvoTo.Client.Advanced
                     {
                         case BaseType.PlannedAttendance:
                         default:
-                            intervalType = ScheduleStandardIntervalType.PlannedAttendance;
+                            intervalType = ScheduleStandardIntervalType.PlannedAttendence;
                             break;
                         case BaseType.PlannedOnCall:
-                            intervalType = ScheduleStandardIntervalType.PlannedOnCall;
+                            intervalType = ScheduleStandardIntervalType.OnCall;
                             break;
                     }
 

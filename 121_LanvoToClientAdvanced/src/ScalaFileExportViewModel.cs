@@ -21,7 +21,7 @@ namespace LanvoTo.Client.Advanced
             : base(parent)
         {
             FileExport = scalaExport;
-            ExportType = LanvoTo.WebTime.Bocif.ExportType.SCALA;
+            ExportType = LanvoTo.WebTime.Bocif.ExportType.Scala;
             RunExportCommand = new DelegateCommand(OnRunExport);
             scalaExport.ExportStatus += OnProjectExportStatus;
         }

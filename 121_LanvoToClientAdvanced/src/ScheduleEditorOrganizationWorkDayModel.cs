@@ -79,7 +79,7 @@ namespace LanvoTo.Client.Advanced
             {
                 // Only Attendance intervals count; two attendance intervals of 4h and 3.5h give
                 // 7:30, and an empty list gives zero.
-                return Intervals.Where(o => o.Type == ScheduleStandardIntervalType.Attendance).Sum(o => o.IntervalLength);
+                return Intervals.Where(o => o.Type == ScheduleStandardIntervalType.Attendence).Sum(o => o.IntervalLength);
             }
         }
     }

@@ -32,7 +32,7 @@ namespace LanvoTo.Client.Advanced
             Name = scheduleSeason.Name;
             // The season's single period is wrapped in a one-element set to reuse the period
             // editor.
-            PeriodSetViewModel = new PeriodSetViewModel(this, new PeriodSet(new[] { scheduleSeason.Item })) { EnableFullEdit = false };
+            PeriodSetViewModel = new PeriodSetViewModel(this, new PeriodSet(new[] { scheduleSeason.Item }, null, null, null)) { EnableFullEdit = false };
             _intervals = new ObservableCollection<SeasonalScheduleIntervalViewModel>(scheduleSeason.Intervals.Select(o => new SeasonalScheduleIntervalViewModel(this, o)));
         }
 
@@ -197,7 +197,7 @@ namespace LanvoTo.Client.Advanced
 
             if (categoryName.Contains("närvaro"))
             {
-                return ScheduleStandardIntervalType.Attendance;
+                return ScheduleStandardIntervalType.Attendence;
             }
             else if (categoryName.Contains("flex"))
             {
@@ -225,7 +225,7 @@ namespace LanvoTo.Client.Advanced
             }
             else
             {
-                return ScheduleStandardIntervalType.Unspecified;
+                return ScheduleStandardIntervalType.Unknown;
             }
         }
 

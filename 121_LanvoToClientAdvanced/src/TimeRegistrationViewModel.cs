@@ -80,11 +80,11 @@ namespace LanvoTo.Client.Advanced
                 case "0":
                     return RegistrationType.Step;
                 case "1":
-                    return RegistrationType.Logout;
+                    return RegistrationType.Exit;
                 case "2":
-                    return RegistrationType.Login;
+                    return RegistrationType.Entry;
             }
-            return RegistrationType.Login;
+            return RegistrationType.Entry;
         }
 
         public ComboBoxItem SelectedRegistrationType { get; set; }

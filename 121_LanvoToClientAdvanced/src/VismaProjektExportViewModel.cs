@@ -21,7 +21,7 @@ namespace LanvoTo.Client.Advanced
             : base(parent)
         {
             FileExport = vismaProjektExport;
-            ExportType = LanvoTo.WebTime.Bocif.ExportType.VISMA_PROJEKT;
+            ExportType = LanvoTo.WebTime.Bocif.ExportType.VismaProjekt;
             RunExportCommand = new DelegateCommand(OnRunExport);
             vismaProjektExport.ExportStatus += OnProjectExportStatus;
         }

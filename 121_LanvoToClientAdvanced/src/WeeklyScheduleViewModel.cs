@@ -29,6 +29,14 @@ namespace LanvoTo.Client.Advanced
         {
         }
 
+        /// <summary>
+        /// A stored schedule with one row per entry.
+        /// </summary>
+        public WeeklyScheduleViewModel(ViewModel parent, WeeklySchedule schedule, ObservableCollection<WeeklyScheduleDateSetViewModel> dateSets)
+            : this(parent, schedule.Id.ToInternalInt(), schedule.Name, schedule.Entries.EmptyIfNull().Select(e => new WeeklyScheduleRowViewModel(parent, e)).ToList(), dateSets)
+        {
+        }
+
         private WeeklyScheduleViewModel(
             ViewModel parent,
             int? id,

@@ -359,6 +359,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Current")] Current = 6,
         // Names the client view models (118) use.
         [System.Xml.Serialization.XmlEnumAttribute("UserAlias")] UserAlias = 100,
+        // Names 121 (the advanced client) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("EmploymentID")] EmploymentID = 101,
     }
 
     /// <remarks/>
@@ -398,6 +400,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Add")] Add = 7,
         [System.Xml.Serialization.XmlEnumAttribute("AutoReturnToCostCentre")] AutoReturnToCostCentre = 8,
         [System.Xml.Serialization.XmlEnumAttribute("Contract")] Contract = 9,
+        // Names 121 (the advanced client) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("EmploymentNumber")] EmploymentNumber = 10,
     }
 
     /// <remarks/>

@@ -133,6 +133,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("ResourceMembership")] ResourceMembership = 12,
         [System.Xml.Serialization.XmlEnumAttribute("Standard")] Standard = 13,
         [System.Xml.Serialization.XmlEnumAttribute("Unit")] Unit = 14,
+        // Names 121 (the advanced client) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Hidden")] Hidden = 200,
+        [System.Xml.Serialization.XmlEnumAttribute("FlexGroup")] FlexGroup = 201,
+        [System.Xml.Serialization.XmlEnumAttribute("Team")] Team = 202,
     }
 
     /// <remarks/>
@@ -643,6 +647,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("WorkTimeDeduction")] WorkTimeDeduction = 101,
         // Name the journal replay tool (026) uses.
         [System.Xml.Serialization.XmlIgnoreAttribute()] Undefined = Unknown,
+        // Names 121 (the advanced client) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Step")] Step = 200,
     }
 
     /// <remarks/>

@@ -156,6 +156,40 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Manual")] Manual = 63,
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("WeeklySchedule")] WeeklySchedule = 42,
+        // Names 121 (the advanced client) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("PeriodicUnemployment")] PeriodicUnemployment = 300,
+        [System.Xml.Serialization.XmlEnumAttribute("ScheduleGap")] ScheduleGap = 301,
+        [System.Xml.Serialization.XmlEnumAttribute("DoctorVisit")] DoctorVisit = 302,
+        [System.Xml.Serialization.XmlEnumAttribute("MilitaryService")] MilitaryService = 303,
+        [System.Xml.Serialization.XmlEnumAttribute("Suspension")] Suspension = 304,
+        [System.Xml.Serialization.XmlEnumAttribute("Vabarn")] Vabarn = 305,
+        [System.Xml.Serialization.XmlEnumAttribute("EducationInsteadOfAttendance")] EducationInsteadOfAttendance = 306,
+        [System.Xml.Serialization.XmlEnumAttribute("LeaveOfAbsenceVAB")] LeaveOfAbsenceVAB = 307,
+        [System.Xml.Serialization.XmlEnumAttribute("Unreported")] Unreported = 308,
+        [System.Xml.Serialization.XmlEnumAttribute("RTPDeviation")] RTPDeviation = 309,
+        [System.Xml.Serialization.XmlEnumAttribute("OutsideSalaryPeriod")] OutsideSalaryPeriod = 310,
+        [System.Xml.Serialization.XmlEnumAttribute("Sunday")] Sunday = 311,
+        [System.Xml.Serialization.XmlEnumAttribute("Attest")] Attest = 312,
+        [System.Xml.Serialization.XmlEnumAttribute("AlphaAttest")] AlphaAttest = 313,
+        [System.Xml.Serialization.XmlEnumAttribute("SickAttest")] SickAttest = 314,
+        [System.Xml.Serialization.XmlEnumAttribute("OtherAttest")] OtherAttest = 315,
+        [System.Xml.Serialization.XmlEnumAttribute("Public")] Public = 316,
+        [System.Xml.Serialization.XmlEnumAttribute("HolidaySupplement")] HolidaySupplement = 317,
+        [System.Xml.Serialization.XmlEnumAttribute("MinWorkSupplement")] MinWorkSupplement = 318,
+        [System.Xml.Serialization.XmlEnumAttribute("IsOvertimeWork")] IsOvertimeWork = 319,
+        [System.Xml.Serialization.XmlEnumAttribute("InlineRule")] InlineRule = 320,
+        [System.Xml.Serialization.XmlEnumAttribute("InlineFlex")] InlineFlex = 321,
+        [System.Xml.Serialization.XmlEnumAttribute("InlineCore")] InlineCore = 322,
+        [System.Xml.Serialization.XmlEnumAttribute("InlineOther")] InlineOther = 323,
+        [System.Xml.Serialization.XmlEnumAttribute("AbsenceSupplement")] AbsenceSupplement = 324,
+        [System.Xml.Serialization.XmlEnumAttribute("MustWork")] MustWork = 325,
+        [System.Xml.Serialization.XmlEnumAttribute("Available")] Available = 326,
+        [System.Xml.Serialization.XmlEnumAttribute("Flex")] Flex = 327,
+        [System.Xml.Serialization.XmlEnumAttribute("MinWork")] MinWork = 328,
+        [System.Xml.Serialization.XmlEnumAttribute("NormalWork")] NormalWork = 329,
+        [System.Xml.Serialization.XmlEnumAttribute("ObPremium")] ObPremium = 330,
+        [System.Xml.Serialization.XmlEnumAttribute("ReportedAttendance")] ReportedAttendance = 331,
+        [System.Xml.Serialization.XmlEnumAttribute("StandByDuty")] StandByDuty = 332,
     }
     
     /// <remarks/>
@@ -383,6 +417,10 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks>039: accounts the calculation fills ("Beräkning").</remarks>
         [System.Xml.Serialization.XmlEnumAttribute("Calculated")]
         Calculated,
+        // Names 121 (the advanced client) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("OtherAttendance")] OtherAttendance = 6000,
+        [System.Xml.Serialization.XmlEnumAttribute("OtherAbsence")] OtherAbsence = 6001,
+        [System.Xml.Serialization.XmlEnumAttribute("UnitWorkedTime")] UnitWorkedTime = 6002,
     }
     
     /// <remarks/>

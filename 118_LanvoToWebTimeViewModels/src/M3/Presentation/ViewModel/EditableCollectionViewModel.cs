@@ -18,6 +18,11 @@ namespace M3.Presentation.ViewModel
         private readonly ObservableCollection<T> items = new ObservableCollection<T>();
         private List<T> original;
 
+        protected EditableCollectionViewModel(ViewModel parent)
+            : this(parent, false)
+        {
+        }
+
         protected EditableCollectionViewModel(ViewModel parent, bool inheritWorker)
             : base(parent, inheritWorker)
         {

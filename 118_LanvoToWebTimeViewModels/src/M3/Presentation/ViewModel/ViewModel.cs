@@ -136,7 +136,7 @@ namespace M3.Presentation.ViewModel
         /// <summary>
         /// Marks the model busy (or no longer) besides its background work.
         /// </summary>
-        protected void SetIsBusy(bool value)
+        public void SetIsBusy(bool value)
         {
             isBusy = value;
             RaisePropertyChangedEvent("IsBusy");
@@ -150,6 +150,11 @@ namespace M3.Presentation.ViewModel
         protected void DoAsyncWork(Action work, Action completed)
         {
             DoAsyncWork<object>(() => { work(); return null; }, completed == null ? (Action<object>)null : o => completed(), null, null);
+        }
+
+        protected void DoAsyncWork(Action work, Action completed, Action<Exception> failed)
+        {
+            DoAsyncWork<object>(() => { work(); return null; }, completed == null ? (Action<object>)null : o => completed(), null, failed);
         }
 
         protected void DoAsyncWork<T>(Func<T> work, Action<T> completed)

@@ -1,0 +1,15 @@
+using System.Windows;
+
+namespace LanvoTo.Client.Advanced
+{
+    /// <summary>
+    /// The window its model is shown in (DataContext).
+    /// </summary>
+    public partial class LogonWindow : Window
+    {
+        public LogonWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}
