@@ -32,11 +32,11 @@ namespace LanvoTo.Client.Advanced
             // Only granted checks count. The flags are only ever set to true here, so they stay
             // false when no matching check is granted.
             var l = permission.Where(o => o.HasPermission).ToList();
-            if (l.Any(o => o.RightsAttribute == RightsAttribute.SubordinateInquiryApprove))
+            if (l.Any(o => o.RightsAttribute == RightsAttribute.Inquiry_Approve))
             {
                 this.HasInquiryApprovePermission = true;
             }
-            if (l.Any(o => o.RightsAttribute == RightsAttribute.SubordianteInquiryDeny))
+            if (l.Any(o => o.RightsAttribute == RightsAttribute.Inquiry_Deny))
             {
                 this.HasInquiryDenyPermission = true;
             }

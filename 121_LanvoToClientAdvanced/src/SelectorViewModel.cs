@@ -38,7 +38,7 @@ namespace LanvoTo.Client.Advanced
             // First throws if the global list has no check for ViewInformation. The settings view
             // is added only when that right is granted.
             bool hasPermission =
-                GlobalViewModel.Instance.PermissionChecks.First(o => o.RightsAttribute == RightsAttribute.ViewInformation).HasPermission;
+                GlobalViewModel.Instance.PermissionChecks.First(o => o.RightsAttribute == RightsAttribute.ToolsTab_Read).HasPermission;
 
             if (hasPermission)
             {

@@ -1019,5 +1019,11 @@ namespace LanvoTo.WebTime.Bocif
         [global::System.Xml.Serialization.XmlEnumAttribute("USER_PAYROLL_CONFIGURATION")] USER_PAYROLL_CONFIGURATION = 1002,
         [global::System.Xml.Serialization.XmlEnumAttribute("CONFIG_SYSTEM_MANAGEMENT")] CONFIG_SYSTEM_MANAGEMENT = 1000,
         [global::System.Xml.Serialization.XmlEnumAttribute("SYSTEM_MANAGEMENT")] SYSTEM_MANAGEMENT = 1001,
+        // Rights the advanced client (121) lists (activity work plans).
+        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Read")] ActivityWorkPlan_Read = 1100,
+        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Create")] ActivityWorkPlan_Create = 1101,
+        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Update")] ActivityWorkPlan_Update = 1102,
+        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Delete")] ActivityWorkPlan_Delete = 1103,
+        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Approve")] ActivityWorkPlan_Approve = 1104,
     }
 }
