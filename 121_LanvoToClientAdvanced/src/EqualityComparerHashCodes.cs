@@ -10,7 +10,7 @@ namespace LanvoTo.Client.Advanced
     {
         public int GetHashCode(HourlyScheduleInterval obj)
         {
-            return obj.Start.GetHashCode() ^ obj.End.GetHashCode() ^ obj.Length.GetHashCode() ^ obj.GetItemType().GetHashCode() ^ obj.GetItemId();
+            return obj.Start.GetHashCode() ^ obj.End.GetHashCode() ^ (obj.Length ?? string.Empty).GetHashCode() ^ obj.GetItemType().GetHashCode() ^ obj.GetItemId();
         }
     }
 
