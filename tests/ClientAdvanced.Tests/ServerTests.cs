@@ -1,12 +1,10 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Text;
-using System.Threading;
 using System.Xml.Serialization;
 using Database.Tests;
+using Server.Tests;
 using LanvoTo.Entities;
 using LanvoTo.WebTime.DataModels;
 using LanvoTo.WebTime.ViewModels;
@@ -53,21 +51,12 @@ namespace ClientAdvanced.Tests
                 string file = Path.Combine(dir, "client121-" + hosts.m_tcpPort + ".xml");
                 using (FileStream s = File.Create(file))
                     serializer.Serialize(s, hosts);
-                var output = new StringBuilder();
-                using (var server = new Process { StartInfo = new ProcessStartInfo("mono", "WebTimeServer.exe -d " + file) { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } })
+                using (var server = new ServerProcess("-d " + file))
                 {
-                    DataReceivedEventHandler collect = (s, e) => { lock (output) output.AppendLine(e.Data); };
-                    server.OutputDataReceived += collect;
-                    server.ErrorDataReceived += collect;
-                    server.Start();
-                    server.BeginOutputReadLine();
-                    server.BeginErrorReadLine();
                     try
                     {
-                        System.Func<string> log = () => { lock (output) return output.ToString(); };
-                        for (int i = 0; i < 300 && !log().Contains("HTTP Server REST started") && !server.HasExited; i++)
-                            Thread.Sleep(100);
-                        Assert.True(log().Contains("HTTP Server REST started for prefix " + prefix), log());
+                        System.Func<string> log = () => server.Output;
+                        Assert.True(server.WaitFor("HTTP Server REST started for prefix " + prefix), log());
 
                         // A wrong password is refused by the server's authentication.
                         var refused = Record.Exception(() => BocifModel.Create(new BocifModelSettings { Uri = new Uri(prefix), Username = "service", Password = password + "x" }));
@@ -85,7 +74,6 @@ namespace ClientAdvanced.Tests
                     finally
                     {
                         BocifModel.Clear();
-                        if (!server.HasExited) server.Kill();
                     }
                 }
             }
