@@ -85,5 +85,33 @@ namespace ClientAdvanced.Tests
             Assert.Null(empty.EMail);
             Assert.Null(empty.OfficeTelephone);
         }
+
+        [Fact]
+        public void UnitAttestants_ListOnlyAttestants_AndAnEditWithAddedRowsCanBeCancelled()
+        {
+            var anna = new Employee { EmployeeNumber = "17", Name = new EmployeeName { FirstName = "Anna", LastName = "Berg", MiddleName = "Maria" } };
+            var olle = new Employee { EmployeeNumber = "18", Name = new EmployeeName { FirstName = "Olle", LastName = "Ek" } };
+            var attestants = new OrganizationalUnitAttestantsViewModel(null, new Identifier { Value = "7" }, new[]
+            {
+                new AdministrationMembership { Duty = AdministrationDuty.Attestant, Employee = anna, IsDeputy = true },
+                new AdministrationMembership { Duty = AdministrationDuty.AccessControl, Employee = olle }
+            });
+            var row = Assert.Single(attestants);
+            Assert.Equal("Berg, Anna Maria", row.EmployeeFullName);
+            var sent = row.GetAdministrationMembership();
+            Assert.True(sent.IsDeputySpecified && sent.IsDeputy);
+            Assert.Equal("17", sent.Employee.EmployeeNumber);
+
+            Assert.False(attestants.AddCommand.CanExecute(null));
+            attestants.BeginEdit();
+            attestants.AddCommand.Execute(null);
+            Assert.Equal(2, attestants.Count);
+            Assert.True(row.IsEditing);
+            row.IsDeputy = false;
+            attestants.CancelEdit();
+            Assert.Same(row, Assert.Single(attestants));
+            Assert.True(row.IsDeputy);
+            Assert.False(row.IsEditing);
+        }
     }
 }

@@ -43,11 +43,11 @@ namespace M3.Presentation.ViewModel
         public ICommand RemoveCommand { get; private set; }
 
         /// <summary>
-        /// A new row for AddCommand.
+        /// A new row for AddCommand: by default a row made by its parameterless constructor.
         /// </summary>
         protected virtual T CreateItem()
         {
-            throw new NotSupportedException("This list does not create rows.");
+            return (T)Activator.CreateInstance(typeof(T));
         }
 
         public void AddRange(IEnumerable<T> range)
