@@ -20,10 +20,10 @@ namespace LanvoTo.Client.Advanced
 		{
             // Refresh can only run once a unit has been selected.
             RefreshCommand = new DelegateCommand(OnRefresh, () => ouid.HasValue);
-            ViewState.RegisterOnChanged<SyvaRo.Time.Shared.Domain.SelectedOrganizationalUnit>(OnOrganizationalUnitChanged);
+            ViewState.RegisterOnChanged<SelectedOrganizationalUnit>(OnOrganizationalUnitChanged);
         }
 
-        private void OnOrganizationalUnitChanged(object sender, ViewStateChangedEventArgs<SyvaRo.Time.Shared.Domain.SelectedOrganizationalUnit> args)
+        private void OnOrganizationalUnitChanged(object sender, ViewStateChangedEventArgs<SelectedOrganizationalUnit> args)
         {
             // The selected unit's id is stored before refreshing, because OnRefresh and the
             // refresh command's can-execute check both read it.
@@ -270,7 +270,7 @@ namespace LanvoTo.Client.Advanced
 			{
 				// Only memberships with the attest duty are listed; other administration duties
 				// are dropped. A null list gives an empty collection.
-				AddRange(members.Where(a => a.Duty == bocif.AdministrationDuty.attest).Select(m => new OrganizationalUnitAdministrationMemberViewModel(this, m)));
+				AddRange(members.Where(a => a.Duty == bocif.AdministrationDuty.Attestant).Select(m => new OrganizationalUnitAdministrationMemberViewModel(this, m)));
 			}
 		}
 
@@ -406,7 +406,7 @@ namespace LanvoTo.Client.Advanced
 						return Localization.GetString("Text-OrganizationalUnitNoLongerAttestUnit");
 					return Localization.GetString("Text-OrganizationalUnitBecameAttestUnit");
 				}
-				if (type == bocif.OrganizationalUnitHistoryType.IsSelfAttestUnit)
+				if (type == bocif.OrganizationalUnitHistoryType.IsSelfAttestUnitChange)
 				{
 					if (!bool.Parse(historicValueChangeEvent.NewValue))
 						return Localization.GetString("Text-OrganizationalUnitNoLongerSelfAttestUnit");

@@ -3,20 +3,14 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using PRITANEX.Help;
-using PRITANEX.Help.Xml;
 using System.Xml;
 using LanvoTo.WebTime;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
-using LanvoTo.WebTime.DataModels.Events;
-using LanvoTo.WebTime.Exporting;
 using LanvoTo.WebTime.ViewModels;
-using Microsoft.Office.Interop.Excel;
 using PRITANEX.Collections;
-using PRITANEX.Help.Extensions;
 using System.Windows;
 using M3.Presentation.ViewModel;
-using PRITANEX.Help.Events;
 
 namespace LanvoTo.Client.Advanced
 {
@@ -790,7 +784,7 @@ namespace LanvoTo.Client.Advanced
 							return ProgressDurationType.HourOrMinute;
 						case ActivityAccountType.Unit:
 							return ProgressDurationType.Unit1;
-						case ActivityAccountType.Default:
+						case ActivityAccountType.None:
 							return ProgressDurationType.Hour;
 						default:
 							return ProgressDurationType.Hour;
@@ -812,7 +806,7 @@ namespace LanvoTo.Client.Advanced
 				{
 					// Default accounts count as time accounts, matching DurationType, which maps
 					// Default to Hour.
-					if (SelectedActivity.BocifActivity.ActivityItem.AccountType == ActivityAccountType.Time || SelectedActivity.BocifActivity.ActivityItem.AccountType == ActivityAccountType.Default)
+					if (SelectedActivity.BocifActivity.ActivityItem.AccountType == ActivityAccountType.Time || SelectedActivity.BocifActivity.ActivityItem.AccountType == ActivityAccountType.None)
 					{
 						return true;
 					}

@@ -2,12 +2,10 @@ namespace LanvoTo.Client.Advanced
 {
     using System;
     using PRITANEX.Localization;
-    using M3.Models.Shared;
     using M3.Presentation.ViewModel;
     using LanvoTo.Export.File;
     using LanvoTo.WebTime.Bocif;
     using LanvoTo.WebTime.DataModels;
-    using LanvoTo.WebTime.DataModels.Localization;
 
     /// <summary>
     /// Base view model for the editor of one file export; each export type has its own subclass.
@@ -33,9 +31,9 @@ namespace LanvoTo.Client.Advanced
                     return new EmployeeFileExportViewModel(parent, new EmployeeExport(fileExport));
                 case ExportType.Scala:
                     return new ScalaFileExportViewModel(parent, new ScalaExport(fileExport));
-                case ExportType.Zalnebex:
+                case ExportType.LandeNia:
                     return new LandeNiaExportViewModel(parent, new LandeNiaExport(fileExport));
-                case ExportType.VismaProject:
+                case ExportType.VismaProjekt:
                     return new VismaProjektExportViewModel(parent, new VismaProjektExport(fileExport));
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -54,9 +52,9 @@ namespace LanvoTo.Client.Advanced
                     return new EmployeeFileExportViewModel(parent, new EmployeeExport("Ny export", DateTime.Now, DateTime.Now));
                 case ExportType.Scala:
                     return new ScalaFileExportViewModel(parent, new ScalaExport("Ny export", DateTime.Now, DateTime.Now));
-                case ExportType.Zalnebex:
+                case ExportType.LandeNia:
                     return new LandeNiaExportViewModel(parent, new LandeNiaExport("Ny export", DateTime.Now, DateTime.Now));
-                case ExportType.VismaProject:
+                case ExportType.VismaProjekt:
                     return new VismaProjektExportViewModel(parent, new VismaProjektExport("Ny export", DateTime.Now, DateTime.Now));
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -32,11 +32,11 @@ namespace LanvoTo.Client.Advanced
             // Only granted checks count. The flags are only ever set to true here, so they stay
             // false when no matching check is granted.
             var l = permission.Where(o => o.HasPermission).ToList();
-            if (l.Any(o => o.RightsAttribute == RightsAttribute.SubordinateInquiryApprove))
+            if (l.Any(o => o.RightsAttribute == RightsAttribute.Inquiry_Approve))
             {
                 this.HasInquiryApprovePermission = true;
             }
-            if (l.Any(o => o.RightsAttribute == RightsAttribute.SubordianteInquiryDeny))
+            if (l.Any(o => o.RightsAttribute == RightsAttribute.Inquiry_Deny))
             {
                 this.HasInquiryDenyPermission = true;
             }
@@ -56,7 +56,7 @@ namespace LanvoTo.Client.Advanced
                 // The recipient is identified only by the employee id.
                 var message = new InternalMessage(loggedIn, new Employee { Id = _employeeId.ToIdentifierArray() }, null);
                 message.Subject = "Nekad förfrågan";
-                message.Category = MessageCategory.EmploymentSchedule;
+                message.Category = MessageCategory.Inquiry;
 
                 StringBuilder content = new StringBuilder();
                 content.AppendLine("Hej, följande förfrågan har blivit nekad.");
@@ -89,7 +89,7 @@ namespace LanvoTo.Client.Advanced
                 var loggedIn = GlobalViewModel.Instance.LoggedInEmployee;
                 var message = new InternalMessage(loggedIn, new Employee { Id = _employeeId.ToIdentifierArray() }, null);
                 message.Subject = "Godkänd förfrågan";
-                message.Category = MessageCategory.EmploymentSchedule;
+                message.Category = MessageCategory.Inquiry;
 
                 StringBuilder content = new StringBuilder();
                 content.AppendLine("Hej, följande förfrågan har blivit godkänd.");

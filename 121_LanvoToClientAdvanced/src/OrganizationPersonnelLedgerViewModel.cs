@@ -10,8 +10,6 @@ namespace LanvoTo.Client.Advanced
     using System.Windows.Input;
     using M3.Presentation.ViewModel;
     using LanvoTo.WebTime.DataModels;
-    using LanvoTo.WebTime.DataModels.Query;
-    using LanvoTo.WebTime.Transformations;
     using LanvoTo.WebTime.ViewModels;
     using LanvoTo.WebTime.Bocif;
     using ModelExtensions = LanvoTo.WebTime.DataModels.ModelExtensions;
@@ -42,7 +40,7 @@ namespace LanvoTo.Client.Advanced
             _personnelLedgers = new BulkObservableCollection<PersonnelLedgerListViewModel>();
             _personnelLedgerView = (ListCollectionView)CollectionViewSource.GetDefaultView(_personnelLedgers);
             _personnelLedgerView.SortDescriptions.Add(new SortDescription("Name", ListSortDirection.Ascending));
-            _newPersonelLedger = new NewPersonnelLedgerViewModel(this);
+            _newPersonelLedger = new NewPersonnelLedgerViewModel(this, false);
             _newPersonelLedger.PersonnelLedgerCreated +=
             (s, a) => OnPersonnelLedgerCreated();
             _lastNotifiedPersonnelLedger = new SelectedPersonnelLedgerChangedMessage();

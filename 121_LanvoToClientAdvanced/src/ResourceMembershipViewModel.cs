@@ -1,15 +1,11 @@
 using System;
 using System.Windows.Threading;
-using LanvoTo.Items;
-using LanvoTo.ViewModels;
 using System.Linq;
-using LanvoTo.ViewModels.Project;
+using LanvoTo.WebTime.ViewModels.Project;
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.DataModels;
-using LanvoTo.WebTime.Support;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.ViewModels;
-using LanvoTo.WebTime.Client.Views;
 using System.Windows;
 using M3.Presentation;
 using PRITANEX.Help;
@@ -37,7 +33,7 @@ namespace LanvoTo.Client.Advanced {
         public EmploymentHistoricEventViewModel(HistoricEvent change, EmploymentHistoryType type, ContractSelectorModel contracts) {
             DateTime = change.Time;
 
-            if (type == EmploymentHistoryType.CostCentreEnabled) {
+            if (type == EmploymentHistoryType.IsCostCentreEnabled) {
                 var costCentreChangeEvent = (HistoricValueChangeEvent)change;
 
                 // NewValue is compared case-insensitively with "true" and "false"; any other value
@@ -55,7 +51,7 @@ namespace LanvoTo.Client.Advanced {
                 } else if (costCentreChangeEvent.NewValue.ToLower() == "false") {
                     Description = Localization.GetString("Text-AutoReturnToCostCentreHomeDeactivated");
                 }
-            } else if (type == EmploymentHistoryType.WeeklyHoursChanged) {
+            } else if (type == EmploymentHistoryType.WeeklyWorkingHours) {
                 var weeklyHoursChangeEvent = (HistoricValueChangeEvent)change;
 
                 // OldValue and NewValue hold whole seconds as integer text; Int32.Parse throws on
@@ -64,7 +60,7 @@ namespace LanvoTo.Client.Advanced {
                 var oldValue = TimeAmountConverter.Format(TimeSpan.FromSeconds(Int32.Parse(weeklyHoursChangeEvent.OldValue)));
                 var newValue = TimeAmountConverter.Format(TimeSpan.FromSeconds(Int32.Parse(weeklyHoursChangeEvent.NewValue)));
                 Description = string.Format(Localization.GetString("Text-WeeklyHoursChangedFromTo"), oldValue, newValue);
-            } else if (type == EmploymentHistoryType.ContractChanged) {
+            } else if (type == EmploymentHistoryType.ContractChange) {
                 DateTime = change.Time;
                 // This fixed text is kept as the description unless both contracts are found in
                 // the supplied contracts.

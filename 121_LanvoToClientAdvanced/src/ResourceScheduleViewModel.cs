@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using LanvoTo.WebTime.DataModels;
 using LanvoTo.WebTime.ViewModels;
-using LanvoTo.WebTime.Help;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.Bocif;
 using System.Windows;
@@ -241,10 +240,10 @@ namespace LanvoTo.Client.Advanced
                     {
                         case BaseType.PlannedAttendance:
                         default:
-                            intervalType = ScheduleStandardIntervalType.PlannedAttendance;
+                            intervalType = ScheduleStandardIntervalType.PlannedAttendence;
                             break;
                         case BaseType.PlannedOnCall:
-                            intervalType = ScheduleStandardIntervalType.PlannedOnCall;
+                            intervalType = ScheduleStandardIntervalType.OnCall;
                             break;
                     }
 

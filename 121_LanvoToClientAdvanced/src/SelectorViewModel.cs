@@ -1,8 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using M3.Presentation.ViewModel;
-using PRITANEX.Shared.IO;
-using PRITANEX.Shared.Xml;
 using System.IO;
 using System.Windows.Data;
 using System.Windows.Media.Imaging;
@@ -12,7 +10,6 @@ using LanvoTo.WebTime.ViewModels;
 using LanvoTo.WebTime;
 using LanvoTo.WebTime.DataModels;
 using System.Linq;
-using PRITANEX.Shared.DataAccess;
 
 
 namespace LanvoTo.Client.Advanced
@@ -41,7 +38,7 @@ namespace LanvoTo.Client.Advanced
             // First throws if the global list has no check for ViewInformation. The settings view
             // is added only when that right is granted.
             bool hasPermission =
-                GlobalViewModel.Instance.PermissionChecks.First(o => o.RightsAttribute == RightsAttribute.ViewInformation).HasPermission;
+                GlobalViewModel.Instance.PermissionChecks.First(o => o.RightsAttribute == RightsAttribute.ToolsTab_Read).HasPermission;
 
             if (hasPermission)
             {

@@ -13,7 +13,7 @@ namespace ExcelClientExample
     {
         private static int Main(string[] args)
         {
-            var application = new Application("16.0");
+            Application application = new ApplicationClass();
             var automation = (IWebTimeAutomation)new ThisAddIn(application).RequestComAddInAutomationService();
             automation.SetCredentials(args[0], args[1], args[2]);
             string unit = args.Length > 3 ? args[3] : null;

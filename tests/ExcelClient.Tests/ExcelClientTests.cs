@@ -9,7 +9,7 @@ namespace ExcelClient.Tests
         [Fact]
         public void A_raw_table_is_written_under_its_header_with_row_headings_and_data_by_column_and_row()
         {
-            var application = new Application("16.0");
+            Application application = new ApplicationClass();
             var automation = (IWebTimeAutomation)new ThisAddIn(application).RequestComAddInAutomationService();
             // data is indexed [column, row]
             automation.ShowRawTable("Timmar", new[] { "Jan", "Feb" }, new[] { "Anna", "Bo" }, new object[,] { { 1.5, 2.0 }, { 3.25, null } });

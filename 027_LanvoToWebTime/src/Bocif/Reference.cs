@@ -363,6 +363,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlIgnoreAttribute()] InternalIdentifier = Id,
         [System.Xml.Serialization.XmlIgnoreAttribute()] Code = Id,
         [System.Xml.Serialization.XmlEnumAttribute("SocialSecurityNumber")] SocialSecurityNumber = 7,
+        // Names 121 (the advanced client) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("EmploymentID")] EmploymentID = 101,
     }
 
     /// <remarks/>
@@ -402,6 +404,8 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Add")] Add = 7,
         [System.Xml.Serialization.XmlEnumAttribute("AutoReturnToCostCentre")] AutoReturnToCostCentre = 8,
         [System.Xml.Serialization.XmlEnumAttribute("Contract")] Contract = 9,
+        // Names 121 (the advanced client) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("EmploymentNumber")] EmploymentNumber = 10,
     }
 
     /// <remarks/>

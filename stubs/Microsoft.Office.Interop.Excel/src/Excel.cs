@@ -1,4 +1,4 @@
-// Stand-in for Excel's interop types that 124 calls: an application, worksheets whose cells are held in memory, ranges, comments.
+// Stand-in for Excel's interop types that 121 and 124 call: an application in memory, worksheets whose cells are held in memory, ranges, comments.
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
@@ -9,19 +9,52 @@ namespace Microsoft.Office.Interop.Excel
 {
     public enum XlMousePointer { xlDefault, xlWait }
 
-    public class Application
+    public enum XlSheetType { xlWorksheet }
+
+    public interface Application
     {
-        public Application(string version)
+        string Version { get; }
+        bool Visible { get; set; }
+        bool ScreenUpdating { get; set; }
+        XlMousePointer Cursor { get; set; }
+        object ActiveSheet { get; }
+        Workbooks Workbooks { get; }
+        Microsoft.Office.Core.COMAddIns COMAddIns { get; }
+        void Quit();
+    }
+
+    public interface Workbooks
+    {
+        object Add(object Template);
+    }
+
+    /// <summary>Excel in memory: a new workbook is a worksheet, which becomes the active sheet.</summary>
+    public class ApplicationClass : Application, Workbooks
+    {
+        private readonly Microsoft.Office.Core.COMAddIns addIns = new Microsoft.Office.Core.AddIns();
+
+        public ApplicationClass()
         {
-            Version = version;
             ScreenUpdating = true;
             ActiveSheet = new Worksheet();
         }
 
-        public string Version { get; private set; }
+        public string Version { get { return "16.0"; } }
+        public bool Visible { get; set; }
         public bool ScreenUpdating { get; set; }
         public XlMousePointer Cursor { get; set; }
-        public object ActiveSheet { get; set; }
+        public object ActiveSheet { get; private set; }
+        public Workbooks Workbooks { get { return this; } }
+        public Microsoft.Office.Core.COMAddIns COMAddIns { get { return addIns; } }
+
+        public object Add(object Template)
+        {
+            return ActiveSheet = new Worksheet();
+        }
+
+        public void Quit()
+        {
+        }
     }
 
     public class Worksheet
