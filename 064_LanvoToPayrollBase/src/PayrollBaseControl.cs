@@ -339,7 +339,7 @@ namespace LanvoTo.Payroll.Base
         {
             IOrganizationalUnitService ouService =
                 getLocalComponent<IOrganizationalUnitService>(
-                    "LanvoTo.zalnebex.se/Bocif/IOrganizationalUnitService");
+                    OrganizationalUnitService.ServiceUri);
 
             List<OrganizationalUnit> list = new List<OrganizationalUnit>();
             if (recursive)

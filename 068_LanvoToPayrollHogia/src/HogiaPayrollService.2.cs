@@ -143,7 +143,7 @@ namespace LanvoTo.Payroll.Hogia
                 }
             }
 
-            IEmploymentService employmentService = getLocalComponent<IEmploymentService>("LanvoTo.zalnebex.se/Bocif/IEmploymentService");
+            IEmploymentService employmentService = getLocalComponent<IEmploymentService>(EmploymentService.ServiceUri);
             List<LanvoTo.WebTime.Bocif.Employment> employmentList = new List<LanvoTo.WebTime.Bocif.Employment>();
             foreach (int organization in organizationIdList)
             {
