@@ -408,10 +408,10 @@ namespace LanvoTo.Payroll.AGDA {
                             break;
                         case "Frånvarotid":
                             if (absence.Count > absenceIdx && absence[absenceIdx].AccountStartDate == Start.Date) {
-                                // Codes in decimal notation are written here as hours and minutes,
-                                // truncated.
+                                // Codes in decimal notation are written here as decimal hours,
+                                // rounded to the field's decimals (the unit and rule FormHoursMinutes takes).
                                 if (absence[absenceIdx].AccountCode.UnitSpecified && absence[absenceIdx].AccountCode.Unit == PayrollAccountCodeUnit.DecimalNotation) {
-                                    s += df.FormHoursMinutes((TimeSpan)absence[absenceIdx].AccountValue, PayrollAccountCodeUnit.HoursAndMinutes, PayrollAccountCodeRoundOffRule.Truncate);
+                                    s += df.FormHoursMinutes((TimeSpan)absence[absenceIdx].AccountValue, PayrollAccountCodeUnit.DecimalHour, PayrollAccountCodeRoundOffRule.Decimal2);
                                 } else {
                                     // Negative absence in other units stops the whole export with
                                     // an exception.

@@ -102,6 +102,8 @@ namespace LanvoTo.Payroll.Base
     public int? dummyId;
     public string WebTimeRelativePath;
     public string WebTimeFileNamePrefix;
+    // Not stored with the options (XmlSerializer cannot write an Encoding); the files fall back to Encoding.Default.
+    [System.Xml.Serialization.XmlIgnore]
     public System.Text.Encoding encode;
     public string PublishPath;
     public string PublishFileNamePrefix;
