@@ -60,6 +60,13 @@ namespace Components.Tests
 
         Server() { }
 
+        // The shipped components that start without a database: not the Bocif server (038), whose start needs one,
+        // nor the payroll systems and import parts that look its services up.
+        public static bool WithoutDatabase(string file)
+        {
+            return file != "LanvoTo.Component.Organization.dll" && !file.StartsWith("LanvoTo.Payroll.") && file != "LanvoTo.Component.Import.dll" && !file.StartsWith("LanvoTo.Import.");
+        }
+
         public string Output { get { lock (m_output) return m_output.ToString(); } }
 
         public bool WaitFor(string text)

@@ -13,7 +13,7 @@ namespace Components.Tests
     // The shipped components except licensing (no licence here) plus this assembly's plug-ins.
     public class PluginServer : IDisposable
     {
-        public readonly Server Server = new Server(10110, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll", "Components.Tests.dll;plugins");
+        public readonly Server Server = new Server(10110, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && Server.WithoutDatabase(f), "Components.Tests.dll;plugins");
         public PluginServer() { Server.WaitFor("Payroll system Legacy not found."); }
         public void Dispose() { Server.Dispose(); }
     }
@@ -27,7 +27,7 @@ namespace Components.Tests
         [Fact]
         public void ShippedComponentsStartAndAreFoundByUri()
         {
-            using (Server server = new Server(10111, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll"))
+            using (Server server = new Server(10111, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && Server.WithoutDatabase(f)))
             {
                 Assert.True(server.WaitFor("failed to go"), server.Output);
                 IComponentManager cm = server.Get<IComponentManager>("TsComponentManager");

@@ -9,12 +9,12 @@ using Server = Components.Tests.Server;
 namespace Payroll.Formats2.Tests
 {
     // The shipped components (with the menu of 039) without licensing and workpass, with the Bocif stand-ins of
-    // Payroll.Tests and the payroll parts 072-081 the shipped WebTimeServer.xml lists (not yet enabled there).
+    // Payroll.Tests and the payroll parts 072-081 the shipped WebTimeServer.xml lists (the Bocif server 038 left out).
     public class PayrollServer2 : IDisposable
     {
         public static readonly string[] Parts = { "NorskHogia", "PAXML", "PersonecL", "PI_HR_PLUS", "POL160", "POL_Logica", "SoftOne", "SPCS", "SvLon", "VISMA" };
         public static readonly string[] Files = Parts.Select(p => "LanvoTo.Payroll." + p + ".dll").ToArray();
-        public readonly Server Server = new Server(10192, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && !f.StartsWith("LanvoTo.Payroll."),
+        public readonly Server Server = new Server(10192, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && Server.WithoutDatabase(f),
             new[] { "Payroll.Tests.dll;plugins" }.Concat(Files.Select(f => f + ";")).ToArray());
         // the stand-in's stored system is of a type not loaded here, which the manager reports after all parts started
         public PayrollServer2() { Server.WaitFor("Payroll system Monthly not found."); }

@@ -73,13 +73,13 @@ namespace Payroll.Tests
         public void DeleteNamedPeriod(OrganizationIdentifier oid, Identifier identifier, ViewPeriod period) { throw new NotSupportedException(); }
     }
 
-    // The shipped components without licensing and workpass; the payroll parts the shipped WebTimeServer.xml
-    // lists (not yet enabled there) are loaded after the stand-ins.
+    // The shipped components without licensing, workpass and the Bocif server (038); the payroll parts the shipped
+    // WebTimeServer.xml lists are loaded after the stand-ins.
     public class PayrollServer : IDisposable
     {
         public static readonly string[] Files = { "LanvoTo.Payroll.AGDA.dll", "LanvoTo.Payroll.Agresso.dll", "LanvoTo.Payroll.LandeNia.dll", "LanvoTo.Payroll.Flex_v13.dll",
             "LanvoTo.Payroll.Heroma.dll", "LanvoTo.Payroll.Hogia.dll", "LanvoTo.Payroll.HuldtLillevik.dll", "LanvoTo.Payroll.iScala.dll", "LanvoTo.Payroll.Kontek.dll" };
-        public readonly Server Server = new Server(10190, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && Array.IndexOf(Files, f) < 0,
+        public readonly Server Server = new Server(10190, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && Server.WithoutDatabase(f),
             new[] { "Payroll.Tests.dll;plugins" }.Concat(Files.Select(f => f + ";")).ToArray());
         public PayrollServer() { Server.WaitFor("Payroll instance Monthly"); }
         public void Dispose() { Server.Dispose(); }

@@ -1,0 +1,173 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Xml;
+using System.Xml.Serialization;
+using LanvoTo.Entities;
+using LanvoTo.Import.TextFile;
+using PRITANEX.Shared.Items;
+using Server.Jobs;
+using TsMasterConfig;
+using Xunit;
+using Bocif = LanvoTo.WebTime.Bocif;
+
+namespace Import.Server.Tests
+{
+    // The shipped server with the Bocif server (038) on the database stand-in: the service user (as 122 creates it)
+    // and one active text-file import system polling a folder every second are stored before the start.
+    public class ImportJobServer : IDisposable
+    {
+        public readonly string Folder = Path.Combine(Path.GetTempPath(), "importjobs-" + Guid.NewGuid().ToString("N"));
+        public readonly JobServer Server;
+
+        public ImportJobServer()
+        {
+            Directory.CreateDirectory(Path.Combine(Folder, "archive"));
+            Server = new JobServer(10392, 10393, "Import.Server.Tests.dll", c =>
+            {
+                ServiceUser.Create(c, "webTime Service", "service", "secret");
+                ImportSystem system = c.ImportSystem.New();
+                system.Name = "Textfil";
+                system.Uri = "LanvoTo.zalnebex.se/TextFileImport";
+                system.Config = Config(TimeSpan.FromSeconds(1));
+                system.Active = true;
+                system.Save();
+            });
+            Server.WaitFor("HTTP Server Items started");
+        }
+
+        public string Config(TimeSpan poll)
+        {
+            var config = new TextFileImportConfiguration
+            {
+                FilePath = Folder, FileName = "import.txt", ArchivePath = Path.Combine(Folder, "archive"),
+                PollInterval = XmlConvert.ToString(poll), PollStart = DateTime.Now, PollStartSpecified = true,
+                ScheduleIntervalAttendance = "Arbete - Normal", ScheduleIntervalBreak = "Rast - rast",
+            };
+            var w = new StringWriter();
+            new XmlSerializer(typeof(TextFileImportConfiguration)).Serialize(w, config);
+            return w.ToString();
+        }
+
+        public void Dispose()
+        {
+            Server.Dispose();
+            Directory.Delete(Folder, true);
+        }
+    }
+
+    public class ServerJobTests : IClassFixture<ImportJobServer>
+    {
+        const string Menu = "LanvoTo.zalnebex.se/Menu", Subsidiary = "LanvoTo.zalnebex.se/RubberBand/Subsidiary", BaseParameters = "LanvoTo.zalnebex.se/RubberBand/Basparametrar";
+        readonly ImportJobServer m_fixture;
+        readonly JobServer m_server;
+        public ServerJobTests(ImportJobServer fixture) { m_fixture = fixture; m_server = fixture.Server; }
+
+        HttpWebResponse Call(string path, string language = "sv-SE", string encoding = null, object body = null)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(m_server.Prefix + "items/" + path);
+            request.Headers["Accept-Language"] = language;
+            if (encoding != null) request.Headers["Accept-Encoding"] = encoding;
+            request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("service:secret"));
+            if (body != null)
+            {
+                request.Method = "POST";
+                using (Stream s = request.GetRequestStream()) new XmlSerializer(body.GetType()).Serialize(s, body);
+            }
+            try { return (HttpWebResponse)request.GetResponse(); }
+            catch (WebException exc) when (exc.Response != null) { return (HttpWebResponse)exc.Response; }
+        }
+
+        static T Read<T>(HttpWebResponse response)
+        {
+            using (response)
+            {
+                Stream s = response.GetResponseStream();
+                if (response.Headers["Content-Encoding"] == "gzip") s = new GZipStream(s, CompressionMode.Decompress);
+                return (T)new XmlSerializer(typeof(T)).Deserialize(s);
+            }
+        }
+
+        T Get<T>(string path, string language = "sv-SE") { return Read<T>(Call(path, language)); }
+
+        static string Text(Item item, string key) { return ((TSValueData<string>)item.ValueList[key]).CurrentVal; }
+
+        // #15 job 1: the menu over remoting and over HTTP, with the entry the text-file import (056) added.
+        [Fact]
+        public void MenuOverRemotingAndHttp()
+        {
+            List<MenuEntry> menu = m_server.Get<IMenu>(Menu).GetMenu();
+            Assert.Contains(menu, e => e.Uri == Subsidiary && e.TextId == "Text_Editor_Subsidiary_Menu");
+            Assert.Contains(menu, e => e.Uri == "LanvoTo.zalnebex.se/TextFileImport/Editor");
+            Assert.Equal("Organisation/Företag", Get<List<MenuEntry>>(Menu + "?i=imenu&m=getmenu").Single(e => e.Uri == Subsidiary).Name);
+            Assert.NotEmpty(Get<List<MenuEntry>>(Menu + "?i=imenu&m=getmenu", "en-GB").Single(e => e.Uri == Subsidiary).Name);
+        }
+
+        // #15 job 2: a register read and changed over HTTP through 038's services; a refused call is a TSException.
+        [Fact]
+        public void RegisterItemsOverHttpThroughTheBocifServices()
+        {
+            Assert.Equal("Dotterföretag/filialer", Get<ItemDescription>(Subsidiary + "?i=iitemdescription&m=getitemdescription").Caption);
+            Item item = Get<Item>(Subsidiary + "?i=iitem&m=new");
+            item.ValueList["Name"] = new TSString("Filial Norr");
+            using (HttpWebResponse added = Call(Subsidiary + "?i=iitem&m=add", body: item)) Assert.Equal(HttpStatusCode.OK, added.StatusCode);
+            Item stored = Get<List<Item>>(Subsidiary + "?i=iitem&m=getitems").Single(i => Text(i, "Name") == "Filial Norr");
+            int count = Get<int>(Subsidiary + "?i=iitem&m=getitemscount");
+
+            stored.ValueList["Name"] = new TSString("Filial Syd");
+            using (HttpWebResponse updated = Call(Subsidiary + "?i=iitem&m=update", body: stored)) Assert.Equal(HttpStatusCode.OK, updated.StatusCode);
+            Assert.Contains("Filial Syd", Get<List<Item>>(Subsidiary + "?i=iitem&m=getitems").Select(i => Text(i, "Name")));
+            Assert.Equal("Filial Syd", m_fixture.Server.Entities.Subsidiary.Load().Single().Name);
+
+            using (HttpWebResponse deleted = Call(Subsidiary + "?i=iitem&m=delete", body: stored)) Assert.Equal(HttpStatusCode.OK, deleted.StatusCode);
+            Assert.Equal(count - 1, Get<int>(Subsidiary + "?i=iitem&m=getitemscount"));
+
+            Item nameless = Get<Item>(Subsidiary + "?i=iitem&m=new");
+            HttpWebResponse refused = Call(Subsidiary + "?i=iitem&m=add", encoding: "gzip", body: nameless);
+            Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
+            Assert.Equal("gzip", refused.Headers["Content-Encoding"]);
+            Assert.NotEmpty(Read<TSException>(refused).Text);
+        }
+
+        // #15 job 3: every register entry of the menu opens a published editor; without a licence the project and
+        // cost-centre settings are hidden.
+        [Fact]
+        public void RegistersReachableAndUnlicensedSettingsHidden()
+        {
+            Zalnebex.LanvoTo.Component.IComponentManager cm = m_server.Get<Zalnebex.LanvoTo.Component.IComponentManager>("TsComponentManager");
+            List<MenuEntry> registers = m_server.Get<IMenu>(Menu).GetMenu().Where(e => e.Uri.StartsWith("LanvoTo.zalnebex.se/RubberBand/")).ToList();
+            Assert.True(registers.Count >= 20, string.Join("\n", registers.Select(e => e.Uri)));
+            foreach (MenuEntry entry in registers)
+                Assert.IsAssignableFrom<IItemDescription>(cm.getComponents(entry.Uri).Single());
+            List<string> groups = Get<ItemDescription>(BaseParameters + "?i=iitemdescription&m=getitemdescription").GroupList.Select(g => g.GroupName).ToList();
+            Assert.NotEmpty(groups);
+            Assert.DoesNotContain("Inställningar för projektinmatning", groups);
+            Assert.DoesNotContain("Inställningar för inmatning av kostnadsställe", groups);
+            Assert.DoesNotContain(" failed to ", m_server.Output);
+        }
+
+        // #15 job 4: the stored import system starts with the server, its scheduled run takes the dropped file (an
+        // unknown employee is skipped) and archives it; a change stored through 038 restarts it.
+        [Fact]
+        public void StoredImportSystemStartsRunsAndRestartsOnChange()
+        {
+            Assert.True(m_server.WaitFor("Import system instance Textfil of type TextFile Import started"), m_server.Output);
+            File.WriteAllLines(Path.Combine(m_fixture.Folder, "import.txt"), new[] { "0,webTime", "1,20260302,20260302", "2,20260302,999,0800,1600,08:00,1" });
+            for (int i = 0; i < 100 && File.Exists(Path.Combine(m_fixture.Folder, "import.txt")); i++) System.Threading.Thread.Sleep(100);
+            Assert.False(File.Exists(Path.Combine(m_fixture.Folder, "import.txt")), m_server.Output);
+            Assert.Single(Directory.GetFiles(Path.Combine(m_fixture.Folder, "archive")));
+
+            var service = m_server.Get<Bocif.IBocifService<Bocif.ImportSystem>>("LanvoTo.zalnebex.se/Bocif/Services/IImportSystemService");
+            Bocif.ImportSystem stored = service.GetAll(Bocif.OrganizationIdentifier.Default, Bocif.ViewPeriod.Now, null).Single();
+            Assert.Equal("TextFile Import", stored.Type);
+            stored.Options = m_fixture.Config(TimeSpan.FromMinutes(5));
+            service.Update(Bocif.OrganizationIdentifier.Default, stored, stored.Id[0].Value, Bocif.ViewPeriod.Now);
+            Assert.True(m_server.WaitFor("Restarting import system Textfil due to configuration change"), m_server.Output);
+            Assert.True(m_server.WaitFor("Import system Textfil stopped"), m_server.Output);
+        }
+    }
+}
