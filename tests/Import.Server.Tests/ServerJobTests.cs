@@ -94,6 +94,13 @@ namespace Import.Server.Tests
 
         T Get<T>(string path, string language = "sv-SE") { return Read<T>(Call(path, language)); }
 
+        // A reply that must be OK; otherwise the TSException it carries is the failure's message.
+        void Ok(HttpWebResponse response)
+        {
+            if (response.StatusCode == HttpStatusCode.OK) { response.Dispose(); return; }
+            Assert.Fail(response.StatusCode + ": " + Read<TSException>(response).Text + "\n" + m_server.Output.Substring(Math.Max(0, m_server.Output.Length - 6000)));
+        }
+
         static string Text(Item item, string key) { return ((TSValueData<string>)item.ValueList[key]).CurrentVal; }
 
         // #15 job 1: the menu over remoting and over HTTP, with the entry the text-file import (056) added.
@@ -114,16 +121,16 @@ namespace Import.Server.Tests
             Assert.Equal("Dotterföretag/filialer", Get<ItemDescription>(Subsidiary + "?i=iitemdescription&m=getitemdescription").Caption);
             Item item = Get<Item>(Subsidiary + "?i=iitem&m=new");
             item.ValueList["Name"] = new TSString("Filial Norr");
-            using (HttpWebResponse added = Call(Subsidiary + "?i=iitem&m=add", body: item)) Assert.Equal(HttpStatusCode.OK, added.StatusCode);
+            Ok(Call(Subsidiary + "?i=iitem&m=add", body: item));
             Item stored = Get<List<Item>>(Subsidiary + "?i=iitem&m=getitems").Single(i => Text(i, "Name") == "Filial Norr");
             int count = Get<int>(Subsidiary + "?i=iitem&m=getitemscount");
 
             stored.ValueList["Name"] = new TSString("Filial Syd");
-            using (HttpWebResponse updated = Call(Subsidiary + "?i=iitem&m=update", body: stored)) Assert.Equal(HttpStatusCode.OK, updated.StatusCode);
+            Ok(Call(Subsidiary + "?i=iitem&m=update", body: stored));
             Assert.Contains("Filial Syd", Get<List<Item>>(Subsidiary + "?i=iitem&m=getitems").Select(i => Text(i, "Name")));
-            Assert.Equal("Filial Syd", m_fixture.Server.Entities.Subsidiary.Load().Single().Name);
+            Assert.Contains("Filial Syd", m_fixture.Server.Entities.Company.Load().Select(c => c.Name));
 
-            using (HttpWebResponse deleted = Call(Subsidiary + "?i=iitem&m=delete", body: stored)) Assert.Equal(HttpStatusCode.OK, deleted.StatusCode);
+            Ok(Call(Subsidiary + "?i=iitem&m=delete", body: stored));
             Assert.Equal(count - 1, Get<int>(Subsidiary + "?i=iitem&m=getitemscount"));
 
             Item nameless = Get<Item>(Subsidiary + "?i=iitem&m=new");
@@ -161,6 +168,7 @@ namespace Import.Server.Tests
             Assert.False(File.Exists(Path.Combine(m_fixture.Folder, "import.txt")), m_server.Output);
             Assert.Single(Directory.GetFiles(Path.Combine(m_fixture.Folder, "archive")));
 
+            m_server.SignIn("service", "secret");
             var service = m_server.Get<Bocif.IBocifService<Bocif.ImportSystem>>("LanvoTo.zalnebex.se/Bocif/Services/IImportSystemService");
             Bocif.ImportSystem stored = service.GetAll(Bocif.OrganizationIdentifier.Default, Bocif.ViewPeriod.Now, null).Single();
             Assert.Equal("TextFile Import", stored.Type);

@@ -85,8 +85,18 @@ namespace Server.Jobs
             return (T)Activator.GetObject(typeof(T), "tcp://localhost:" + Port + "/" + uri);
         }
 
-        public AuthenticationIdentity GetIdentity() { return new AuthenticationIdentity("tssystem", Key, 0); }
-        public event EventHandler IdentityChanged { add { } remove { } }
+        // Remoting calls go as tssystem until a database user signs in (as a client program does).
+        static string s_user, s_password;
+        public void SignIn(string user, string password)
+        {
+            Get<IComponentManager>("TsComponentManager");
+            s_user = user;
+            s_password = password;
+            if (s_client.IdentityChanged != null) s_client.IdentityChanged(s_client, EventArgs.Empty);
+        }
+
+        public AuthenticationIdentity GetIdentity() { return s_user == null ? new AuthenticationIdentity("tssystem", Key, 0) : new AuthenticationIdentity(s_user, s_password); }
+        public event EventHandler IdentityChanged;
 
         public void Dispose()
         {
