@@ -134,6 +134,7 @@ namespace Import.Server.Tests
             Assert.Equal(count - 1, Get<int>(Subsidiary + "?i=iitem&m=getitemscount"));
 
             Item nameless = Get<Item>(Subsidiary + "?i=iitem&m=new");
+            nameless.ValueList["Name"] = new TSString("");
             HttpWebResponse refused = Call(Subsidiary + "?i=iitem&m=add", encoding: "gzip", body: nameless);
             Assert.Equal(HttpStatusCode.InternalServerError, refused.StatusCode);
             Assert.Equal("gzip", refused.Headers["Content-Encoding"]);
