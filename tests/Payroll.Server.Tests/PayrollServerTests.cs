@@ -24,6 +24,7 @@ namespace Payroll.Server.Tests
         {
             Server = new JobServer(10390, 10391, "Payroll.Server.Tests.dll", c =>
             {
+                TsMasterConfig.ServiceUser.Create(c, "webTime Service", "service", "secret");
                 Monthly = Store(c, "Månadslön", "LanvoTo.zalnebex.se/Payroll/LandeNia", Options());
                 Store(c, "Gammal", "LanvoTo.zalnebex.se/Payroll/Retired", null);
             });
@@ -88,6 +89,20 @@ namespace Payroll.Server.Tests
                 Assert.Contains("Name", m_server.Get<IItemDescription>(uri).GetItemDescription().GroupList.SelectMany(g => g.DescrList).Select(d => d.Key));
                 Assert.Contains(menu, e => e.Uri == uri && e.TextId == "Text_Editor_Helper_Menu_" + (part == "AGDA" ? "Agda" : part));
             });
+        }
+
+        // Job 2's error path through 038: the run action on the stored system, which has no account codes, is
+        // refused as the code reports it.
+        [Fact]
+        public void RunActionOnASystemWithoutAccountCodesIsRefused()
+        {
+            m_server.SignIn("service", "secret");
+            string message = null;
+            try {
+            message = m_server.Get<PayrollBaseControl>("LanvoTo.zalnebex.se/Payroll/LandeNia")
+                .PayrollAction("Körning", new LanvoTo.WebTime.Bocif.PayrollSystem { Id = new[] { new LanvoTo.WebTime.Bocif.Identifier { Value = m_fixture.Monthly.ToString() } } });
+            } catch (Exception e) { System.Threading.Thread.Sleep(2000); System.IO.File.WriteAllText("/tmp/pi/crash.txt", e + "\n" + m_server.Output); throw; }
+            Assert.True(m_server.WaitFor("Lönearter saknas. Löneöverföringen avbryts."), message + "\n" + m_server.Output);
         }
     }
 }
