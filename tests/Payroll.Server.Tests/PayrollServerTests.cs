@@ -26,7 +26,7 @@ namespace Payroll.Server.Tests
             {
                 TsMasterConfig.ServiceUser.Create(c, "webTime Service", "service", "secret");
                 Monthly = Store(c, "Månadslön", "LanvoTo.zalnebex.se/Payroll/LandeNia", Options());
-                Store(c, "Gammal", "LanvoTo.zalnebex.se/Payroll/Retired", null);
+                Store(c, "Gammal", "LanvoTo.zalnebex.se/Payroll/Retired", Options());
             });
             Server.WaitFor("Payroll system Gammal not found.");
         }
@@ -97,12 +97,10 @@ namespace Payroll.Server.Tests
         public void RunActionOnASystemWithoutAccountCodesIsRefused()
         {
             m_server.SignIn("service", "secret");
-            string message = null;
-            try {
-            message = m_server.Get<PayrollBaseControl>("LanvoTo.zalnebex.se/Payroll/LandeNia")
+            string message = m_server.Get<PayrollBaseControl>("LanvoTo.zalnebex.se/Payroll/LandeNia")
                 .PayrollAction("Körning", new LanvoTo.WebTime.Bocif.PayrollSystem { Id = new[] { new LanvoTo.WebTime.Bocif.Identifier { Value = m_fixture.Monthly.ToString() } } });
-            } catch (Exception e) { System.Threading.Thread.Sleep(2000); System.IO.File.WriteAllText("/tmp/pi/crash.txt", e + "\n" + m_server.Output); throw; }
             Assert.True(m_server.WaitFor("Lönearter saknas. Löneöverföringen avbryts."), message + "\n" + m_server.Output);
+            Assert.Contains("Avslutar lönekörning för Månadslön", m_server.Output);
         }
     }
 }
