@@ -168,6 +168,9 @@ namespace Import.Server.Tests
             for (int i = 0; i < 100 && File.Exists(Path.Combine(m_fixture.Folder, "import.txt")); i++) System.Threading.Thread.Sleep(100);
             Assert.False(File.Exists(Path.Combine(m_fixture.Folder, "import.txt")), m_server.Output);
             Assert.Single(Directory.GetFiles(Path.Combine(m_fixture.Folder, "archive")));
+            // The unknown employee's lookup by number finds no one: reported and skipped, the rest of the file completes.
+            Assert.True(m_server.WaitFor("Textfil: Update completed."), m_server.Output);
+            Assert.Contains("Textfil: Error updating employee [999,", m_server.Output);
 
             m_server.SignIn("service", "secret");
             var service = m_server.Get<Bocif.IBocifService<Bocif.ImportSystem>>("LanvoTo.zalnebex.se/Bocif/Services/IImportSystemService");
