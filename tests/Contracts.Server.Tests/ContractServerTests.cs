@@ -60,7 +60,7 @@ namespace Contracts.Server.Tests
     {
         public static readonly string[] Rules = Regex.Matches(System.IO.File.ReadAllText(System.IO.Path.Combine(Server.Dir, "WebTimeServer.xml")),
             "<m_enabled>false</m_enabled><m_fileName>(LanvoTo\\.(?:Rule|Contract)\\.[^<]*)</m_fileName>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
-        public readonly Server Server = new Server(10260, f => f != "LanvoTo.Component.Licensing.dll" && Array.IndexOf(Rules, f) < 0,
+        public readonly Server Server = new Server(10260, f => f != "LanvoTo.Component.Licensing.dll" && Server.WithoutDatabase(f) && Array.IndexOf(Rules, f) < 0,
             new[] { "Contracts.Server.Tests.dll;plugins" }.Concat(Rules.Select(f => f + ";")).ToArray());
         public ContractServer() { Server.WaitFor("failed to go"); }
         public void Dispose() { Server.Dispose(); }
