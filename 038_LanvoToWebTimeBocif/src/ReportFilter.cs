@@ -55,7 +55,8 @@ namespace LanvoTo.WebTime.Bocif
 			// Matches by reference, so the expression must hold the very operand instances this
 			// filter returns, not copies.
 			ResourceFilterPropertyOperand op = Properties.Where(p => ReferenceEquals(p, property)).FirstOrNull();
-			if (op != null) {
+			// By reference: != on an operand builds a filter condition, false for a property not yet set.
+			if (!ReferenceEquals(op, null)) {
 				op.TryAssign (literal.GetObjectValue());
 			}
 		}
