@@ -1015,15 +1015,15 @@ namespace LanvoTo.WebTime.Bocif
         [System.Xml.Serialization.XmlEnumAttribute("WriteName")] WriteName = 441,
         [System.Xml.Serialization.XmlEnumAttribute("WriteSignature")] WriteSignature = 442,
         // Names the client view models (118) use.
-        // Rights the payroll system editors (064) name (stored by name: no aliases).
-        [global::System.Xml.Serialization.XmlEnumAttribute("USER_PAYROLL_CONFIGURATION")] USER_PAYROLL_CONFIGURATION = 1002,
-        [global::System.Xml.Serialization.XmlEnumAttribute("CONFIG_SYSTEM_MANAGEMENT")] CONFIG_SYSTEM_MANAGEMENT = 1000,
-        [global::System.Xml.Serialization.XmlEnumAttribute("SYSTEM_MANAGEMENT")] SYSTEM_MANAGEMENT = 1001,
         // Rights the advanced client (121) lists (activity work plans).
-        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Read")] ActivityWorkPlan_Read = 1100,
-        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Create")] ActivityWorkPlan_Create = 1101,
-        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Update")] ActivityWorkPlan_Update = 1102,
-        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Delete")] ActivityWorkPlan_Delete = 1103,
-        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Approve")] ActivityWorkPlan_Approve = 1104,
+        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Read")] ActivityWorkPlan_Read = 446,
+        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Create")] ActivityWorkPlan_Create = 447,
+        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Update")] ActivityWorkPlan_Update = 448,
+        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Delete")] ActivityWorkPlan_Delete = 449,
+        [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Approve")] ActivityWorkPlan_Approve = 450,
+        // Rights the payroll system editors (064) name (stored by name: no aliases), numbered on within the rights mask.
+        [global::System.Xml.Serialization.XmlEnumAttribute("USER_PAYROLL_CONFIGURATION")] USER_PAYROLL_CONFIGURATION = 445,
+        [global::System.Xml.Serialization.XmlEnumAttribute("CONFIG_SYSTEM_MANAGEMENT")] CONFIG_SYSTEM_MANAGEMENT = 443,
+        [global::System.Xml.Serialization.XmlEnumAttribute("SYSTEM_MANAGEMENT")] SYSTEM_MANAGEMENT = 444,
     }
 }
