@@ -7,6 +7,7 @@ using System.Windows.Input;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
 using SimTime.Framework;
+using EmployeeGroup = SimTime.Framework.EmployeeGroup;
 
 namespace SimTime.ViewModels
 {

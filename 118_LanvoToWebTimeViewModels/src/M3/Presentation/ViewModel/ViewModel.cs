@@ -44,7 +44,7 @@ namespace M3.Presentation.ViewModel
             dispatcher = value;
         }
 
-        public ViewModel ParentModel { get; private set; }
+        public ViewModel ParentModel { get; protected set; }
 
         public bool IsBusy
         {
