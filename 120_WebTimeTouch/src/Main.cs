@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Threading;
 using LanvoTo.Bocif;
 using LanvoTo.WebTime.ViewModels;
+using Localization = LanvoTo.WebTime.ViewModels.Localization;
 
 namespace WebTimeTouch
 {

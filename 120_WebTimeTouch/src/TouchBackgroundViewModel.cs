@@ -12,6 +12,7 @@ namespace WebTimeTouch
     using System.Windows;
     using M3.Presentation.ViewModel;
     using LanvoTo.WebTime.ViewModels;
+    using PRITANEX.Collections;
 
     #endregion
 

@@ -852,7 +852,7 @@ namespace WebTimeTouch
         /// The only path that changes the runtime state. A timeout auto-resets to Idle after that
         /// long, and null keeps the screen up indefinitely.
         /// </summary>
-        public void SetState(TouchViewState state, string message, TimeSpan? timeout)
+        public void SetState(TouchViewState state, string message, TimeSpan? timeout = null)
         {
             _state = state;
             _message = message;

@@ -96,6 +96,11 @@ namespace M3.Presentation.ViewModel
             DoAsyncWork<object>(() => { work(); return null; }, completed == null ? (Action<object>)null : o => completed(), null, null);
         }
 
+        protected void DoAsyncWork(Action work, Action completed, Action<Exception> failed)
+        {
+            DoAsyncWork<object>(() => { work(); return null; }, completed == null ? (Action<object>)null : o => completed(), null, failed);
+        }
+
         protected void DoAsyncWork<T>(Func<T> work, Action<T> completed)
         {
             DoAsyncWork(work, completed, null, null);
