@@ -153,15 +153,15 @@ namespace WebTimeTouch
             {
                 // Takes the first reason group whose function is Absence; other Absence groups are
                 // ignored.
-                var group = this.employment.Contract.RegistrationReasons.Where(o => o.ReasonGroup.FunctionSpecified == true && o.ReasonGroup.Function == RegistrationReasonGroupFunction.Absence).FirstOrDefault();
+                var group = this.employment.Contract.RegistrationReasons.Where(o => o.ReasonGroup.FunctionSpecified == true && o.ReasonGroup.Function == RegistrationReasonGroupFunction.SchedulePlanning).FirstOrDefault();
                 if (group != null && group.ReasonGroup != null && group.ReasonGroup.Reason != null)
                 {
                     // Only reasons with a planning schedule and usage All or TeamPlanning are
                     // offered, each as an interval prompt with both dates.
-                    this.intervalTypes = group.ReasonGroup.Reason.Where(o => o.PlanningSchedule != null && o.UsageSpecified == true && (o.Usage == RegistrationUsage.All || o.Usage == RegistrationUsage.TeamPlanning)).Select(
+                    this.intervalTypes = group.ReasonGroup.Reason.Where(o => o.PlanningSchedule != null && o.UsageSpecified == true && (o.Usage == RegistrationUsage.TerminalAndManual || o.Usage == RegistrationUsage.TeamPlanning)).Select(
                        i =>
                        {
-                           return new TerminalIntervalType(i.PlanningSchedule, RegistrationDatePrompt.Interval);
+                           return new TerminalIntervalType(i.PlanningSchedule, RegistrationDatePrompt.Range);
                        }
                            ).ToList();
                     // Sorted by name so the first entry, preselected below, is the alphabetically
@@ -391,7 +391,7 @@ namespace WebTimeTouch
         {
             get
             {
-                return datePrompt == RegistrationDatePrompt.Interval;
+                return datePrompt == RegistrationDatePrompt.Range;
             }
         }
 

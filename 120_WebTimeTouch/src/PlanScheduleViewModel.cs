@@ -99,10 +99,10 @@ namespace WebTimeTouch
             {
                 // Same selection as the absence screen but for Assignment groups, and a reason's
                 // date prompt is used when specified, otherwise None.
-                var group = this.employment.Contract.RegistrationReasons.Where(o => o.ReasonGroup.FunctionSpecified == true && o.ReasonGroup.Function == RegistrationReasonGroupFunction.Assignment).FirstOrDefault();
+                var group = this.employment.Contract.RegistrationReasons.Where(o => o.ReasonGroup.FunctionSpecified == true && o.ReasonGroup.Function == RegistrationReasonGroupFunction.ScheduleSubstitution).FirstOrDefault();
                 if (group != null && group.ReasonGroup != null && group.ReasonGroup.Reason != null)
                 {
-                    this.intervalTypes = group.ReasonGroup.Reason.Where(o => o.SubstitutionSchedule != null && o.UsageSpecified == true && (o.Usage == RegistrationUsage.All || o.Usage == RegistrationUsage.TeamPlanning)).Select(
+                    this.intervalTypes = group.ReasonGroup.Reason.Where(o => o.SubstitutionSchedule != null && o.UsageSpecified == true && (o.Usage == RegistrationUsage.TerminalAndManual || o.Usage == RegistrationUsage.TeamPlanning)).Select(
                        i =>
                        {
                            // Built from the substitution schedule's id and the reason text, so
@@ -159,9 +159,9 @@ namespace WebTimeTouch
                 {
                     case RegistrationDatePrompt.None:
                         return true;
-                    case RegistrationDatePrompt.Day:
+                    case RegistrationDatePrompt.From:
                         return true;
-                    case RegistrationDatePrompt.Interval:
+                    case RegistrationDatePrompt.Range:
                         return endTime >= startTime;
                 }
             }

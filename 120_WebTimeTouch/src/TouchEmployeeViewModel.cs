@@ -274,7 +274,7 @@ namespace WebTimeTouch
         var planScheduleReasonGroup =
           employment.Contract.RegistrationReasons.Where(o =>
             (o.ReasonGroup.FunctionSpecified) &&
-            (o.ReasonGroup.Function == RegistrationReasonGroupFunction.PlanSchedule)).FirstOrDefault();
+            (o.ReasonGroup.Function == RegistrationReasonGroupFunction.ScheduleSubstitution)).FirstOrDefault();
 
         if (planScheduleReasonGroup == null ||
           planScheduleReasonGroup.ReasonGroup == null ||
@@ -288,7 +288,7 @@ namespace WebTimeTouch
           (planScheduleReasonGroup.ReasonGroup.Reason.Where(o =>
             (o.SubstitutionSchedule != null) &&
             (o.UsageSpecified) &&
-            ((o.Usage == RegistrationUsage.Always) || (o.Usage == RegistrationUsage.User))).Count() > 0);
+            ((o.Usage == RegistrationUsage.TerminalAndManual) || (o.Usage == RegistrationUsage.User))).Count() > 0);
       }
     }
 

@@ -730,7 +730,7 @@ namespace WebTimeTouch
                                                                     StartSpecified = true,
                                                                     End = interval.End,
                                                                     EndSpecified = true,
-                                                                    Reason = ScheduleSubstitutionReason.Undefined, ReasonSpecified = false
+                                                                    Reason = ScheduleSubstitutionReason.Unknown, ReasonSpecified = false
                                                                 }
                                                         },
 

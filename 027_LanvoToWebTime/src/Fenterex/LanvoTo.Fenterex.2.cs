@@ -496,9 +496,7 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Both")] Both = 102,
         [System.Xml.Serialization.XmlEnumAttribute("WorkTime")] WorkTime = 103,
         [System.Xml.Serialization.XmlEnumAttribute("AttendanceTime")] AttendanceTime = 104,
-        // Names the touch terminal (120) uses: "All"/"Always" offered everywhere, "User" to the employee, "TeamPlanning" in team planning.
-        [System.Xml.Serialization.XmlIgnoreAttribute()] All = TerminalAndManual,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Always = TerminalAndManual,
+        // Names the touch terminal (120) uses: "User" offered to the employee, "TeamPlanning" in team planning.
         [System.Xml.Serialization.XmlEnumAttribute("User")] User = 105,
         [System.Xml.Serialization.XmlEnumAttribute("TeamPlanning")] TeamPlanning = 106,
     }
@@ -526,10 +524,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("SystemWorkTimeReduction")] SystemWorkTimeReduction = 5,
         // The contract base (043): "Arbete", the group offered when registering.
         [System.Xml.Serialization.XmlIgnoreAttribute()] Arbete = Registration,
-        // The touch terminal (120): absence is planned on the planning schedule, assignments and planned schedules substitute.
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Absence = SchedulePlanning,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Assignment = ScheduleSubstitution,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] PlanSchedule = ScheduleSubstitution,
     }
 
     /// <remarks/>
@@ -553,9 +547,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("No")] No = 3,
         [System.Xml.Serialization.XmlEnumAttribute("Optional")] Optional = 4,
         [System.Xml.Serialization.XmlEnumAttribute("Yes")] Yes = 5,
-        // The touch terminal (120): one day, or an interval with both dates.
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Day = From,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Interval = Range,
     }
 
     /// <remarks/>

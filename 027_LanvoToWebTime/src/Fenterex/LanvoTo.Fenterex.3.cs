@@ -179,8 +179,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Holiday")] Holiday = 3,
         [System.Xml.Serialization.XmlEnumAttribute("Scheduled")] Scheduled = 4,
         [System.Xml.Serialization.XmlEnumAttribute("Sick")] Sick = 5,
-        // The touch terminal (120): no reason given.
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Undefined = Unknown,
     }
     
     /// <remarks/>
