@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Input;
 using M3.Presentation.ViewModel;
+using PRITANEX.Collections;
 using LanvoTo.WebTime;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
@@ -81,7 +82,7 @@ namespace LanvoTo.WebTime.PersonalClient
                 delegate
                 {
                     return BocifModel.Current.GetEmployeeService().GetEmployeesWithInclude(OrganizationIdentifier.Default,
-                                new EmployeeIdentifier[] { new EmployeeIdentifier() { Item = employeeId, ItemElementName = EmployeeIdentifierType.PersonnelNumber } }, period,
+                                new EmployeeIdentifier[] { new EmployeeIdentifier() { Item = employeeId, ItemElementName = EmployeeIdentifierType.EmployeeNumber } }, period,
                                 "employment/resourcemembership/accountbalance/account" + "|employment/resourcemembership/workday/scheduleinterval");
                 },
                 delegate(Employee[] e)

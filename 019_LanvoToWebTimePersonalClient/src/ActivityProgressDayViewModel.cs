@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using M3.Presentation.ViewModel;
+using PRITANEX.Collections;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.ViewModels;
 

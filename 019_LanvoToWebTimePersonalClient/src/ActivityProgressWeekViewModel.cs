@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Input;
 using M3.Presentation.ViewModel;
+using PRITANEX.Collections;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.ViewModels;
 using LanvoTo.WebTime.DataModels;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows.Input;
 using M3.Presentation.ViewModel;
+using PRITANEX.Collections;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
 using LanvoTo.WebTime.ViewModels;
@@ -99,13 +100,13 @@ namespace LanvoTo.WebTime.PersonalClient
             switch (type)
             {
                 case DeviationType.Entry:
-                    OnSubmitRegistration(start, RegistrationType.In);
+                    OnSubmitRegistration(start, RegistrationType.Entry);
                     break;
                 case DeviationType.Exit:
                     // An exit is always sent on the start date with the end time of day, so an
                     // EndDate on another day is ignored; 1 May 08:00 start and 2 May 17:00 end
                     // give 1 May 17:00.
-                    OnSubmitRegistration(start.Date + end.TimeOfDay, RegistrationType.Out);
+                    OnSubmitRegistration(start.Date + end.TimeOfDay, RegistrationType.Exit);
                     break;
                 case DeviationType.PartDay:
                     OnSubmitPartDay(start, end);

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Input;
 using M3.Presentation.ViewModel;
+using PRITANEX.Collections;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
 using LanvoTo.WebTime.ViewModels;

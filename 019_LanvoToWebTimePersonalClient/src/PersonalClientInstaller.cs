@@ -5,6 +5,7 @@ namespace LanvoTo.WebTime.PersonalClient
     using System.Windows;
     using System.Windows.Controls;
     using LanvoTo.WebTime.ViewModels;
+    using Localization = LanvoTo.WebTime.ViewModels.Localization;
     using System.Globalization;
 
     public class PersonalClientInstaller

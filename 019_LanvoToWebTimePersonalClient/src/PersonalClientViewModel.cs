@@ -122,7 +122,7 @@ namespace LanvoTo.WebTime.PersonalClient
 
             // Reading registration reasons and contracts are both required; missing either hides
             // deviations and skips the remaining checks.
-            if (permissionChecks.First(o => o.RightsAttribute == RightsAttribute.RegistrationReasonRead).HasPermission)
+            if (permissionChecks.First(o => o.RightsAttribute == RightsAttribute.RegistrationReason_Read).HasPermission)
             {
                 _rights.Add("RegistrationReason_Read");
                 ShowDeviation = true;
@@ -133,7 +133,7 @@ namespace LanvoTo.WebTime.PersonalClient
                 return;
             }
 
-            if (permissionChecks.First(o => o.RightsAttribute == RightsAttribute.ContractRead).HasPermission)
+            if (permissionChecks.First(o => o.RightsAttribute == RightsAttribute.Contract_Read).HasPermission)
             {
                 _rights.Add("Contract_Read");
                 ShowDeviation = true;
@@ -144,28 +144,28 @@ namespace LanvoTo.WebTime.PersonalClient
                 return;
             }
 
-            if (permissionChecks.First(o => o.RightsAttribute == RightsAttribute.DeviationEntryCreate).HasPermission)
+            if (permissionChecks.First(o => o.RightsAttribute == RightsAttribute.DeviationEntry_Create).HasPermission)
             {
                 _rights.Add("DeviationEntry_Create");
                 ShowDeviation = true;
                 ShowDeviationEntry = true;
             }
 
-            if (permissionChecks.First(o => o.RightsAttribute == RightsAttribute.DeviationExitCreate).HasPermission)
+            if (permissionChecks.First(o => o.RightsAttribute == RightsAttribute.DeviationExit_Create).HasPermission)
             {
                 _rights.Add("DeviationExit_Create");
                 ShowDeviation = true;
                 ShowDeviationExit = true;
             }
 
-            if (permissionChecks.First(o => o.RightsAttribute == RightsAttribute.DeviationFullDayAbsenceCreate).HasPermission)
+            if (permissionChecks.First(o => o.RightsAttribute == RightsAttribute.DeviationFullDayAbsence_Create).HasPermission)
             {
                 _rights.Add("DeviationFullDayAbsence_Create");
                 ShowDeviation = true;
                 ShowDeviationFullDayAbsence = true;
             }
 
-            if (permissionChecks.First(o => o.RightsAttribute == RightsAttribute.DeviationFullDayAbsenceCreate).HasPermission)
+            if (permissionChecks.First(o => o.RightsAttribute == RightsAttribute.DeviationFullDayAbsence_Create).HasPermission)
             {
                 _rights.Add("DeviationFullDayAbsence_Create");
                 ShowDeviation = true;
@@ -175,7 +175,7 @@ namespace LanvoTo.WebTime.PersonalClient
             //Check if user has access to see list of deviations
             if (ShowDeviation)
             {
-                if (permissionChecks.First(o => o.RightsAttribute == RightsAttribute.DeviationRead).HasPermission)
+                if (permissionChecks.First(o => o.RightsAttribute == RightsAttribute.Deviation_Read).HasPermission)
                 {
                     _rights.Add("Deviation_Read");
                 }

@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Input;
 
 using M3.Presentation.ViewModel;
+using PRITANEX.Collections;
 
 using LanvoTo.WebTime.DataModels;
 using LanvoTo.WebTime.Bocif;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Input;
 using PRITANEX.Collections;
-using M3.Presentation.DataModel;
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;

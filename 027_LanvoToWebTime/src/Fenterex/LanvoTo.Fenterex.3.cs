@@ -156,6 +156,14 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Manual")] Manual = 63,
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("WeeklySchedule")] WeeklySchedule = 42,
+        // Names the personal client (019) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("AbsenceWithPay")] AbsenceWithPay = 120,
+        [System.Xml.Serialization.XmlEnumAttribute("HolidayOrAbsence")] HolidayOrAbsence = 121,
+        [System.Xml.Serialization.XmlEnumAttribute("NoAbsence")] NoAbsence = 122,
+        [System.Xml.Serialization.XmlEnumAttribute("PlannedAbsence")] PlannedAbsence = 123,
+        [System.Xml.Serialization.XmlEnumAttribute("PlannedAbsenceWithPay")] PlannedAbsenceWithPay = 124,
+        [System.Xml.Serialization.XmlEnumAttribute("PlannedAbsenceWithPayFirstDay")] PlannedAbsenceWithPayFirstDay = 125,
+        [System.Xml.Serialization.XmlEnumAttribute("Home")] Home = 126,
     }
     
     /// <remarks/>
@@ -383,6 +391,9 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks>039: accounts the calculation fills ("Beräkning").</remarks>
         [System.Xml.Serialization.XmlEnumAttribute("Calculated")]
         Calculated,
+        // Names the personal client (019) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("NoAccount")] NoAccount = 6000,
+        [System.Xml.Serialization.XmlEnumAttribute("VacationCardBalance")] VacationCardBalance = 6001,
     }
     
     /// <remarks/>

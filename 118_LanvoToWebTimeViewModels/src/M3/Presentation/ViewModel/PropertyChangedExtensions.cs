@@ -39,6 +39,21 @@ namespace M3.Presentation.ViewModel
             model.PropertyChanged += listener;
         }
 
+        /// <summary>
+        /// Calls handler with the named property's new value (read by reflection) each time the model raises it.
+        /// </summary>
+        public static void OnPropertyChanged<TProperty>(this INotifyPropertyChanged model, string propertyName, Action<TProperty> handler)
+        {
+            if (model == null)
+                return;
+            var property = model.GetType().GetProperty(propertyName);
+            model.PropertyChanged += (s, e) =>
+            {
+                if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == propertyName)
+                    handler((TProperty)property.GetValue(model, null));
+            };
+        }
+
         public static void UnregisterPropertyChanged<TModel, TProperty>(this TModel model, Expression<Func<TModel, TProperty>> property, Action<TProperty> handler)
             where TModel : INotifyPropertyChanged
         {

@@ -15,7 +15,7 @@ namespace M3.Presentation.ViewModel
     public class ViewModel : INotifyPropertyChanged
     {
         private static Dispatcher dispatcher;
-        private readonly Worker worker;
+        private Worker worker;
 
         public ViewModel()
             : this(null)
@@ -35,6 +35,15 @@ namespace M3.Presentation.ViewModel
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// From now on this model's background work counts in the other model's busy state and error.
+        /// </summary>
+        public void UseWorkerFrom(ViewModel other)
+        {
+            worker = other.worker;
+            RaisePropertyChangedEvent("IsBusy", "Exception", "HasException");
+        }
 
         /// <summary>
         /// The dispatcher results of background work are sent to.
