@@ -7,7 +7,7 @@ using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Deployment.Application;
 using LanvoTo.Bocif;
-using LanvoTo.Bocif.Client;
+using LanvoTo.WebTime.Bocif.Client;
 using LanvoTo.WebTime.DataModels;
 using LanvoTo.WebTime.ViewModels;
 
@@ -46,6 +46,8 @@ namespace AttendenceClient
 
             // Setting language for the whole client
             System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(Preferences.GetValueOrDefault("Client_Culture", "sv-SE"));
+            // The client's texts (Application.Current.Resources["Text-..."]) come from the language file.
+            LoadLanguage(System.Threading.Thread.CurrentThread.CurrentCulture);
         }
 
         /// <summary>

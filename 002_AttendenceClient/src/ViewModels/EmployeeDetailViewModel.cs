@@ -8,7 +8,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using LanvoTo.BocifClientSupport;
 using LanvoTo.WebTime.DataModels;
 using LanvoTo.WebTime.ViewModels;
 
@@ -33,9 +32,9 @@ namespace AttendenceClient.ViewModels
                     return string.Empty;
                 // Single throws if more than one work number is listed; the Any check only handles
                 // the case of none.
-                if (!_employee.ContactInformation.TelephoneNumber.Any(nr => nr.Type == TelephoneNumberType.Work))
+                if (!_employee.ContactInformation.TelephoneNumber.Any(nr => nr.Type == TelephoneNumberType.Office))
                     return string.Empty;
-                return _employee.ContactInformation.TelephoneNumber.Single(nr => nr.Type == TelephoneNumberType.Work).Number;
+                return _employee.ContactInformation.TelephoneNumber.Single(nr => nr.Type == TelephoneNumberType.Office).Number;
             }
         }
         public string MobilePhone
@@ -190,7 +189,7 @@ namespace AttendenceClient.ViewModels
                     retVal.AppendLine("Planerad närvaro:");
                     foreach (
                         ScheduleInterval interval in
-                            Enumerable.OrderBy(Enumerable.Where(intervals, o => o.StandardType == ScheduleStandardIntervalType.Presence),
+                            Enumerable.OrderBy(Enumerable.Where(intervals, o => o.StandardType == ScheduleStandardIntervalType.Attendence),
                                                o => o.Start))
                     {
                         // Times use the current culture's short time format.
@@ -253,10 +252,10 @@ namespace AttendenceClient.ViewModels
                     case Availability.Available:
                         availibiltystring = "Tillgänglig";
                         break;
-                    case Availability.AvailableOut:
+                    case Availability.AvailableOffsite:
                         availibiltystring = "Tillgänglig(ute)";
                         break;
-                    case Availability.NotAvailable:
+                    case Availability.Unavailable:
                         availibiltystring = "Ej tillgänglig";
                         break;
                     default:

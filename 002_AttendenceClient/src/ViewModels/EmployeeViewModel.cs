@@ -106,10 +106,10 @@ namespace AttendenceClient.ViewModels
                     case Availability.Available:
                         availibiltystring = "Tillgänglig";
                         break;
-                    case Availability.AvailableOut:
+                    case Availability.AvailableOffsite:
                         availibiltystring = "Tillgänglig(ute)";
                         break;
-                    case Availability.NotAvailable:
+                    case Availability.Unavailable:
                         availibiltystring = "Ej tillgänglig";
                         break;
                     default:

@@ -2,15 +2,10 @@
 
 using M3.Presentation.ViewModel;
 using LanvoTo.WebTime.DataModels;
-using M3.Presentation.Commanding;
-using LanvoTo.Bocif.Messages;
-using LanvoTo.Bocif.Messages.Outbound.Implied;
-using LanvoTo.Bocif.Messages.Inbound.Implied;
 using System.Resources;
-using LanvoTo.Bocif.Client;
+using LanvoTo.WebTime.Bocif.Client;
 using LanvoTo.WebTime.ViewModels;
 using System.Windows;
-using LanvoTo.Bocif.Messages.Inbound.Primitive;
 
 #endregion
 

@@ -19,6 +19,7 @@ namespace AttendenceClient.ViewModels
     using LanvoTo.WebTime.Bocif.Client;
     using LanvoTo.WebTime.DataModels;
     using LanvoTo.WebTime.ViewModels;
+    using Localization = LanvoTo.WebTime.ViewModels.Localization;
 
     public class MainWindowViewModel : ViewModel
     {

@@ -55,6 +55,14 @@ namespace M3.Presentation.ViewModel
 
         public ViewModel ParentModel { get; protected set; }
 
+        /// <summary>
+        /// The dispatcher set by SetDispatcher (the UI thread's), where model events are marshalled to.
+        /// </summary>
+        public Dispatcher ModelDispatcher
+        {
+            get { return dispatcher; }
+        }
+
         public bool IsBusy
         {
             get { return worker.Count > 0; }
