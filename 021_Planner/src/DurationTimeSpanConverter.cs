@@ -5,11 +5,10 @@ using System.Text;
 using System.Windows.Data;
 using System.Windows;
 using PRITANEX.Collections;
-using LanvoTo.Bocif.Client;
+using LanvoTo.WebTime.Bocif.Client;
 using M3.Presentation.ViewModel;
-using M3.Presentation.Xaml;
 using LanvoTo.Bocif;
-using LanvoTo.ViewModels;
+using LanvoTo.WebTime.ViewModels;
 
 namespace Planner
 {

@@ -24,7 +24,7 @@ namespace Planner
             {
                 // Sums attendance minutes over every interval of every plan; 130 minutes shows as
                 // "2:10", and hours keep counting past 24, so 1500 minutes gives "25:00".
-                var total = TimeSpan.FromMinutes(_myTimePlans.SelectMany(o => o.Intervals).Where(o => o.Type.StandardType == LanvoTo.WebTime.Bocif.ScheduleStandardIntervalType.ATTENDANCE).Sum(o => o.Lenght.TotalMinutes));
+                var total = TimeSpan.FromMinutes(_myTimePlans.SelectMany(o => o.Intervals).Where(o => o.Type.StandardType == LanvoTo.WebTime.Bocif.ScheduleStandardIntervalType.Attendence).Sum(o => o.Lenght.TotalMinutes));
                 return (int)total.TotalHours + ":" + total.Minutes.ToString("00");
             }
         }
@@ -33,7 +33,7 @@ namespace Planner
         {
             get
             {
-                var total = TimeSpan.FromMinutes(_myTimePlans.SelectMany(o => o.Intervals).Where(o => o.Type.StandardType == LanvoTo.WebTime.Bocif.ScheduleStandardIntervalType.BREAK).Sum(o => o.Lenght.TotalMinutes));
+                var total = TimeSpan.FromMinutes(_myTimePlans.SelectMany(o => o.Intervals).Where(o => o.Type.StandardType == LanvoTo.WebTime.Bocif.ScheduleStandardIntervalType.Break).Sum(o => o.Lenght.TotalMinutes));
                 return (int)total.TotalHours + ":" + total.Minutes.ToString("00");
             }
         }

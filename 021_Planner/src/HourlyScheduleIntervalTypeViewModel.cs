@@ -35,24 +35,24 @@ namespace Planner
             // Matching is by substring in order, so the first rule that matches wins.
             var cat = category.ToLower();
             if (cat.Contains("närvaro"))
-                return ScheduleStandardIntervalType.ATTENDANCE;
+                return ScheduleStandardIntervalType.Attendence;
             if (cat.Contains("flex"))
-                return ScheduleStandardIntervalType.FLEX;
+                return ScheduleStandardIntervalType.FlextimeWithdrawal;
             if (cat.Contains("frånvaro"))
-                return ScheduleStandardIntervalType.ALL_DAY_OCCASION;
+                return ScheduleStandardIntervalType.Absence;
             if (cat.Contains("rast") || cat.Contains("paus"))
-                return ScheduleStandardIntervalType.BREAK;
+                return ScheduleStandardIntervalType.Break;
             if (cat.Contains("övertid"))
-                return ScheduleStandardIntervalType.OVERTIME;
+                return ScheduleStandardIntervalType.Overtime;
             // The plain "ob" check matches any category containing those letters that no earlier
             // rule caught.
             if (cat.Contains("obekväm") || cat.Contains("ob"))
-                return ScheduleStandardIntervalType.UNSOCIAL_TIME;
+                return ScheduleStandardIntervalType.NightAndHoliday;
             if (cat.Contains("beredskap"))
-                return ScheduleStandardIntervalType.RESERVE_TIME;
+                return ScheduleStandardIntervalType.OnCall;
 
-            // Categories matching none of the words fall back to UNDEFINED.
-            return ScheduleStandardIntervalType.UNDEFINED;
+            // Categories matching none of the words fall back to Unknown.
+            return ScheduleStandardIntervalType.Unknown;
         }
 
         public string Name

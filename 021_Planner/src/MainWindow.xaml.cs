@@ -10,6 +10,7 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Globalization;
+using LanvoTo.WebTime.ViewModels.Project;
 
 namespace Planner
 {

@@ -491,7 +491,7 @@ namespace Planner
 
                     // Only the three standard interval types in this filter are offered for
                     // scheduling.
-                    _scheduleIntervalTypes = new ObservableCollection<HourlyScheduleIntervalTypeViewModel>(BocifModel.Current.ScheduleIntervalType.GetAll().Select(o => new HourlyScheduleIntervalTypeViewModel(this, o)).Where(o => o.StandardType == ScheduleStandardIntervalType.ScheduleStandardIntervalTypeTjänstledighet || o.StandardType == ScheduleStandardIntervalType.ScheduleStandardIntervalTypeSemester || o.StandardType == ScheduleStandardIntervalType.ScheduleStandardIntervalTypeFlex).ToArray());
+                    _scheduleIntervalTypes = new ObservableCollection<HourlyScheduleIntervalTypeViewModel>(BocifModel.Current.ScheduleIntervalType.GetAll().Select(o => new HourlyScheduleIntervalTypeViewModel(this, o)).Where(o => o.StandardType == ScheduleStandardIntervalType.LeaveOfAbsence || o.StandardType == ScheduleStandardIntervalType.Vacation || o.StandardType == ScheduleStandardIntervalType.FlextimeWithdrawal).ToArray());
 
                     var res = BocifModel.Current.OrganizationalUnits.GetAll();
 

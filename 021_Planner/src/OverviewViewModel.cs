@@ -1,9 +1,8 @@
 using System;
 using M3.Presentation.ViewModel;
 using LanvoTo.Bocif;
-using LanvoTo.ViewModels;
-using M3.Presentation.Command;
-using LanvoTo.Bocif.Client;
+using LanvoTo.WebTime.ViewModels;
+using LanvoTo.WebTime.Bocif.Client;
 using System.Windows;
 using PRITANEX.Collections;
 using System.Threading;

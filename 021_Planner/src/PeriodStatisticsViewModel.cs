@@ -23,7 +23,7 @@ namespace Planner
                 // no plans or no matching intervals the total is "0:00".
                 var span = TimeSpan.FromMinutes(
                     _mainWindowViewModel.TimePlans.SelectMany(o => o.Intervals)
-                    .Where(o => o.Type.StandardType == ScheduleStandardIntervalType.Attendance)
+                    .Where(o => o.Type.StandardType == ScheduleStandardIntervalType.Attendence)
                     .Sum(o => o.Lenght.TotalMinutes));
                 // Whole hours come from TotalHours, so totals past a day keep counting, e.g. 1530
                 // minutes gives "25:30"; Minutes pads to two digits.
@@ -37,7 +37,7 @@ namespace Planner
             {
                 var span = TimeSpan.FromMinutes(
                     _mainWindowViewModel.TimePlans.SelectMany(o => o.Intervals)
-                    .Where(o => o.Type.StandardType == ScheduleStandardIntervalType.WorkPause)
+                    .Where(o => o.Type.StandardType == ScheduleStandardIntervalType.Break)
                     .Sum(o => o.Lenght.TotalMinutes));
                 // Same format as attendance, e.g. 90 minutes of pauses shows "1:30".
                 return (int)span.TotalHours + ":" + span.Minutes.ToString("00");

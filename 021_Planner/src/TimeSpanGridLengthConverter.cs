@@ -2,10 +2,10 @@ using System;
 using System.Linq;
 using System.Windows.Data;
 using PRITANEX.Collections;
-using LanvoTo.Bocif.Client;
+using LanvoTo.WebTime.Bocif.Client;
 using System.Windows;
 using LanvoTo.Bocif;
-using LanvoTo.ViewModels;
+using LanvoTo.WebTime.ViewModels;
 
 namespace Planner
 {
