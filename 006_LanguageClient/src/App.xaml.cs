@@ -17,7 +17,7 @@ namespace LanguageClient
 			// Only the first argument is checked, case-sensitively. The result dialog is modal, so
 			// startup waits here until it closes, before any configuration is loaded.
 			if ((e.Args.Count() > 0) && (e.Args.First () == "/auto")) {
-				SyncResultWindow syncresultdlg = new SyncResultWindow (autoresize: true);
+				SyncResultWindow syncresultdlg = new SyncResultWindow (closeWhenDone: true);
 				syncresultdlg.ShowDialog ();
 			}
 

@@ -2,7 +2,6 @@ namespace LanguageClient.Controls
 {
     using LanguageClient.Classes;
     using PRITANEX.Shared.Orm;
-    using PRITANEX.Shared.Utilities;
     using System;
     using System.Collections.Generic;
     using System.Globalization;
