@@ -14,6 +14,9 @@ using PRITANEX.Shared.Orm;
 using ConfigurationState = TsMasterConfig.ConfigurationState;
 using Xunit;
 
+// BocifModel.Current and 006's Global are static: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WpfClients.Tests
 {
 	/// <summary>
