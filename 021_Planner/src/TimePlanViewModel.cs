@@ -143,7 +143,7 @@ namespace Planner
                 // The new interval starts where the latest-ending interval ends and lasts 4 hours,
                 // so an interval ending 12:00 gives 12:00–16:00; it takes the first interval type
                 // whose standard type is Plan, and throws if the main window has none.
-                _intervals.Add(new HourlyScheduleIntervalViewModel(this) { StartDate = tempInterval.End.Date, StartTime = tempInterval.EndTime, EndTime = tempInterval.EndTime.Add(TimeSpan.FromHours(4)), Type = _mainWindowViewModel.ScheduleIntervalTypes.First(o => o.StandardType == ScheduleStandardIntervalType.Plan) });
+                _intervals.Add(new HourlyScheduleIntervalViewModel(this) { StartDate = tempInterval.End.Date, StartTime = tempInterval.EndTime, EndTime = tempInterval.EndTime.Add(TimeSpan.FromHours(4)), Type = _mainWindowViewModel.ScheduleIntervalTypes.First(o => o.StandardType == ScheduleStandardIntervalType.FlextimeWithdrawal) });
 
             }
             else
@@ -153,7 +153,7 @@ namespace Planner
                         StartDate = PlaceholderStart.Date,
                         StartTime = PlaceholderStart.TimeOfDay,
                         EndTime = PlaceholderEnd.TimeOfDay,
-                        Type = _mainWindowViewModel.ScheduleIntervalTypes.First(o => o.StandardType == ScheduleStandardIntervalType.Plan)
+                        Type = _mainWindowViewModel.ScheduleIntervalTypes.First(o => o.StandardType == ScheduleStandardIntervalType.FlextimeWithdrawal)
                     });
             }
 
@@ -365,7 +365,7 @@ namespace Planner
         {
             get
             {
-                var time = TimeSpan.FromMinutes(_intervals.Where(o=>o.Type.StandardType==ScheduleStandardIntervalType.Plan).Sum(o => o.Lenght.TotalMinutes));
+                var time = TimeSpan.FromMinutes(_intervals.Where(o=>o.Type.StandardType==ScheduleStandardIntervalType.FlextimeWithdrawal).Sum(o => o.Lenght.TotalMinutes));
                 // Minutes are not zero-padded, so 7 h 5 min shows as "7:5"; the hours part is
                 // truncated, so 25.5 h shows as "25:30" rather than rolling into days.
                 return (int)time.TotalHours+":"+time.Minutes;
@@ -386,7 +386,7 @@ namespace Planner
             {
                 // Work hours are plan minutes times the number of employees: two 4-hour plan
                 // intervals and 3 employees give 480 × 3 = 1440 minutes, shown as "24:0".
-                var time = TimeSpan.FromMinutes(_intervals.Where(o => o.Type.StandardType == ScheduleStandardIntervalType.Plan).Sum(o => o.Lenght.TotalMinutes) * _employments.Count);
+                var time = TimeSpan.FromMinutes(_intervals.Where(o => o.Type.StandardType == ScheduleStandardIntervalType.FlextimeWithdrawal).Sum(o => o.Lenght.TotalMinutes) * _employments.Count);
                 return (int)time.TotalHours + ":" + time.Minutes;
             }
         }

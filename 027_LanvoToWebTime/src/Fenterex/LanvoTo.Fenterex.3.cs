@@ -164,8 +164,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("PlannedAbsenceWithPay")] PlannedAbsenceWithPay = 124,
         [System.Xml.Serialization.XmlEnumAttribute("PlannedAbsenceWithPayFirstDay")] PlannedAbsenceWithPayFirstDay = 125,
         [System.Xml.Serialization.XmlEnumAttribute("Home")] Home = 126,
-        // The planner (021): the planned interval of a time plan.
-        [System.Xml.Serialization.XmlEnumAttribute("Plan")] Plan = 127,
     }
     
     /// <remarks/>
