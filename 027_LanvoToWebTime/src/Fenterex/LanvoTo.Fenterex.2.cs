@@ -502,6 +502,9 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("AttendanceTime")] AttendanceTime = 104,
         // The TimeR terminal service (034): reasons offered on the terminal.
         [System.Xml.Serialization.XmlIgnoreAttribute()] Mobile = Terminal,
+        // Names the touch terminal (120) uses: "User" offered to the employee, "TeamPlanning" in team planning.
+        [System.Xml.Serialization.XmlEnumAttribute("User")] User = 105,
+        [System.Xml.Serialization.XmlEnumAttribute("TeamPlanning")] TeamPlanning = 106,
     }
 
     /// <remarks/>

@@ -211,6 +211,14 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("ObPremium")] ObPremium = 330,
         [System.Xml.Serialization.XmlEnumAttribute("ReportedAttendance")] ReportedAttendance = 331,
         [System.Xml.Serialization.XmlEnumAttribute("StandByDuty")] StandByDuty = 332,
+        // Names the personal client (019) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("AbsenceWithPay")] AbsenceWithPay = 120,
+        [System.Xml.Serialization.XmlEnumAttribute("HolidayOrAbsence")] HolidayOrAbsence = 121,
+        [System.Xml.Serialization.XmlEnumAttribute("NoAbsence")] NoAbsence = 122,
+        [System.Xml.Serialization.XmlEnumAttribute("PlannedAbsence")] PlannedAbsence = 123,
+        [System.Xml.Serialization.XmlEnumAttribute("PlannedAbsenceWithPay")] PlannedAbsenceWithPay = 124,
+        [System.Xml.Serialization.XmlEnumAttribute("PlannedAbsenceWithPayFirstDay")] PlannedAbsenceWithPayFirstDay = 125,
+        [System.Xml.Serialization.XmlEnumAttribute("Home")] Home = 126,
     }
     
     /// <remarks/>
@@ -449,6 +457,9 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("OtherAttendance")] OtherAttendance = 6000,
         [System.Xml.Serialization.XmlEnumAttribute("OtherAbsence")] OtherAbsence = 6001,
         [System.Xml.Serialization.XmlEnumAttribute("UnitWorkedTime")] UnitWorkedTime = 6002,
+        // Names the personal client (019) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("NoAccount")] NoAccount = 6000,
+        [System.Xml.Serialization.XmlEnumAttribute("VacationCardBalance")] VacationCardBalance = 6001,
     }
     
     /// <remarks/>
