@@ -81,20 +81,5 @@ namespace M3.Presentation.ViewModel
                 throw new ArgumentException("Not a property: " + property, "property");
             return member.Member.Name;
         }
-
-        /// <summary>
-        /// Calls the handler with the property's new value each time the model raises its change.
-        /// </summary>
-        public static void OnPropertyChanged<T>(this INotifyPropertyChanged model, string propertyName, Action<T> handler)
-        {
-            if (model == null)
-                return;
-            var property = model.GetType().GetProperty(propertyName);
-            model.PropertyChanged += (s, e) =>
-            {
-                if (e.PropertyName == propertyName)
-                    handler((T)property.GetValue(model, null));
-            };
-        }
     }
 }
