@@ -300,7 +300,8 @@ namespace LanvoTo.WebTime.Bocif
                 case EventType.Debug:
                     return LanvoTo.Entities.EventType.Debug;
                 default:
-                    throw new ArgumentOutOfRangeException("type");
+                    // The handlers log their changes (Change, Created, Deleted, ...) as information.
+                    return LanvoTo.Entities.EventType.Information;
             }
         }
 

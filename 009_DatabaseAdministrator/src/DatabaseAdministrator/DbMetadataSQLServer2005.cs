@@ -68,6 +68,9 @@ namespace DatabaseAdministrator
             // The cast throws unless the admin connection is a SqlConnection, since SMO needs one.
             SqlConnection sqlConnection = (SqlConnection)m_provider.ConnectionAdmin;
             // SMO takes a Microsoft.Data.SqlClient connection; it is opened on the provider's connection string.
+            // Under Mono that client has no network layer (SNI) and its first use starts a pool timer that
+            // fails on a pool thread and ends the process, so the list is refused here instead.
+            if (Type.GetType("Mono.Runtime") != null) throw new PlatformNotSupportedException("SMO needs the Windows network layer of Microsoft.Data.SqlClient.");
             ServerConnection serverConnection = new ServerConnection(new Microsoft.Data.SqlClient.SqlConnection(m_provider.ConnectionStringBuilder.ConnectionString));
 
             Server server = new Server(serverConnection);
