@@ -13,7 +13,7 @@ namespace Components.Tests
     // The shipped components except licensing (no licence here) plus this assembly's plug-ins.
     public class PluginServer : IDisposable
     {
-        public readonly Server Server = new Server(10110, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll", "Components.Tests.dll;plugins");
+        public readonly Server Server = new Server(10110, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Organization.dll" && f != "LanvoTo.Component.Workpass.dll", "Components.Tests.dll;plugins");
         public PluginServer() { Server.WaitFor("Payroll system Legacy not found."); }
         public void Dispose() { Server.Dispose(); }
     }
@@ -27,7 +27,7 @@ namespace Components.Tests
         [Fact]
         public void ShippedComponentsStartAndAreFoundByUri()
         {
-            using (Server server = new Server(10111, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll"))
+            using (Server server = new Server(10111, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Organization.dll" && f != "LanvoTo.Component.Workpass.dll"))
             {
                 Assert.True(server.WaitFor("failed to go"), server.Output);
                 IComponentManager cm = server.Get<IComponentManager>("TsComponentManager");
@@ -37,7 +37,7 @@ namespace Components.Tests
                 Assert.IsAssignableFrom<IPayrollManager>(cm.getComponents(Payroll).Single());
                 Assert.Contains("Component LanvoTo.zalnebex.se/PayrollManager failed to go: Local component LanvoTo.zalnebex.se/Bocif/IPayrollService not found.", server.Output);
                 // The registers (039) ask the licence runtime, left out here; the Basic calc engine's editors look up
-                // the Bocif named-period service, not yet shipped.
+                // the Bocif named-period service (038, left out here: it needs the database).
                 Assert.Equal(new[] { "LanvoTo.zalnebex.se/RubberBand/SimpleClientComponent", "LanvoTo.zalnebex.se/CalcEngines/Basic/Component" }, System.Text.RegularExpressions.Regex.Matches(server.Output, @"Component (\S+) failed to start").Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value));
             }
         }

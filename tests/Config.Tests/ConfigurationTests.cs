@@ -49,7 +49,7 @@ namespace Config.Tests
                     server.ErrorDataReceived += collect;
                     server.BeginOutputReadLine();
                     server.BeginErrorReadLine();
-                    for (int i = 0; i < 300 && !server.HasExited && !output.ToString().Contains("failed to go"); i++)
+                    for (int i = 0; i < 300 && !server.HasExited && !output.ToString().Contains("HTTP Server REST started"); i++)
                         Thread.Sleep(100);
                     if (!server.HasExited)
                         server.Kill();
@@ -57,7 +57,7 @@ namespace Config.Tests
                     lock (output) text = output.ToString();
                     Assert.Contains("tcp port:10131", text);
                     Assert.Contains("Database connection string:" + database.ConnectionString(), text);
-                    Assert.Contains("failed to go", text);
+                    Assert.Contains("HTTP Server REST started for prefix http://localhost:10132/webtime/rest/", text);
                 }
             }
         }

@@ -32,7 +32,7 @@ namespace Contracts.Server.Tests
         public override object InitializeLifetimeService() { return null; }
     }
 
-    // Stands in for the Bocif named-period service (038, not yet in the server) that every editor interface looks up at start.
+    // Stands in for the Bocif named-period service (038, left out here: it needs the database) that every editor interface looks up at start.
     public class NamedPeriodStandIn : MarshalByRefObject, IComponentControl, INamedPeriodService
     {
         public NamedPeriod[] GetNamedPeriods(OrganizationIdentifier oid, ViewPeriod period) { return new NamedPeriod[0]; }
@@ -60,7 +60,7 @@ namespace Contracts.Server.Tests
     {
         public static readonly string[] Rules = Regex.Matches(System.IO.File.ReadAllText(System.IO.Path.Combine(Server.Dir, "WebTimeServer.xml")),
             "<m_enabled>false</m_enabled><m_fileName>(LanvoTo\\.(?:Rule|Contract)\\.[^<]*)</m_fileName>").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
-        public readonly Server Server = new Server(10260, f => f != "LanvoTo.Component.Licensing.dll" && Array.IndexOf(Rules, f) < 0,
+        public readonly Server Server = new Server(10260, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Organization.dll" && Array.IndexOf(Rules, f) < 0,
             new[] { "Contracts.Server.Tests.dll;plugins" }.Concat(Rules.Select(f => f + ";")).ToArray());
         public ContractServer() { Server.WaitFor("failed to go"); }
         public void Dispose() { Server.Dispose(); }
