@@ -806,10 +806,10 @@ namespace LanvoTo.WebTime.Bocif
                 {
                     var parentCurrent = ResourceContext.OrganizationalUnitId.Value;
                     parentCurrents.Add(parentCurrent);
-                    // This walk stops only when the chain of parents reaches rootIndex. Each pass
+                    // This walk stops when the chain of parents reaches rootIndex. Each pass
                     // over parentIndex follows every edge whose child list contains the current
-                    // id, so a unit with no recorded parent in parentIndex keeps the loop running.
-                    while (parentCurrent != rootIndex)
+                    // id; a unit with no recorded parent (an unknown id) ends the walk.
+                    while (parentCurrent != rootIndex && parentIndex.Any(p => p.Value.Contains(parentCurrent)))
                     {
                         foreach (var parent in parentIndex)
                         {

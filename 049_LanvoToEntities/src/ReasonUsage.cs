@@ -18,7 +18,7 @@ namespace LanvoTo.Entities {
         /// </summary>
         TerminalAndManual = 2,
         // Names the server business layer (038) uses.
-        Attendance = 3,
+        Attendance = TerminalAndManual,
     }
 
     #endregion

@@ -180,13 +180,13 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("SubsidiaryChange")]
         SubsidiaryChange,
-        // Names the server business layer (038) uses.
-        [System.Xml.Serialization.XmlEnumAttribute("CompanyId")] CompanyId = 10,
-        [System.Xml.Serialization.XmlEnumAttribute("CostCentreId")] CostCentreId = 11,
-        [System.Xml.Serialization.XmlEnumAttribute("IsAttestUnit")] IsAttestUnit = 12,
-        [System.Xml.Serialization.XmlEnumAttribute("IsPayroll")] IsPayroll = 13,
-        [System.Xml.Serialization.XmlEnumAttribute("IsSelfAttest")] IsSelfAttest = 14,
-        [System.Xml.Serialization.XmlEnumAttribute("Name")] Name = 15,
+        // Names the server business layer (038) uses: other names of the members above (the history's element choice).
+        [System.Xml.Serialization.XmlEnumAttribute("CompanyId")] CompanyId = SubsidiaryChange,
+        [System.Xml.Serialization.XmlEnumAttribute("CostCentreId")] CostCentreId = CostCentreChange,
+        [System.Xml.Serialization.XmlEnumAttribute("IsAttestUnit")] IsAttestUnit = IsAttestUnitChange,
+        [System.Xml.Serialization.XmlEnumAttribute("IsPayroll")] IsPayroll = IsPayrollUnitChange,
+        [System.Xml.Serialization.XmlEnumAttribute("IsSelfAttest")] IsSelfAttest = IsSelfAttestUnitChange,
+        [System.Xml.Serialization.XmlEnumAttribute("Name")] Name = Rename,
     }
 
     /// <remarks/>
