@@ -1288,11 +1288,12 @@ namespace LanvoTo.WebTime.Bocif
 
 		private static object ValueOf(ResourceFilterOperand operand)
 		{
+			// Compared as objects: the operands' own == and != build filter expressions.
 			var literal = operand as ResourceFilterObjectLiteralOperand;
-			if (literal != null)
+			if ((object)literal != null)
 				return literal.Value;
 			var property = operand as ResourceFilterPropertyOperand;
-			if (property == null || !property.HasValue)
+			if ((object)property == null || !property.HasValue)
 				return null;
 			var value = property.GetType().GetProperty("Value");
 			return value == null ? null : value.GetValue(property, null);

@@ -72,7 +72,9 @@ namespace Bocif.Server.Tests
 		public void Anonymous_and_wrong_password_are_refused()
 		{
 			string anonymous = RemoteClient.Run(null, null, "Anonym grupp");
-			Assert.DoesNotContain("Anonym grupp", anonymous);
+			// The master's channel allows no anonymous calls: its sink throws before the call, and Mono's channel
+			// reports that as a transport error.
+			Assert.Equal("RemotingException: Tcp transport error.", anonymous);
 			string wrong = RemoteClient.Run(BocifServer.User, "wrong", "Fel grupp");
 			Assert.StartsWith("InvalidCredentialException", wrong);
 		}

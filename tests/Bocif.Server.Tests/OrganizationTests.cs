@@ -1,0 +1,60 @@
+using System.Linq;
+using System.Net;
+using System.Xml.Linq;
+using LanvoTo.Entities;
+using PRITANEX.Shared.Orm;
+using Xunit;
+
+namespace Bocif.Server.Tests
+{
+	/// <summary>Organization records over REST on the server without a licence runtime.</summary>
+	[Collection("Bocif server")]
+	public class OrganizationTests
+	{
+		const string Ns = RestTests.Ns;
+		static readonly XNamespace W = "http://www.lanvoto.se/2008/webTime";
+		readonly BocifServer server;
+		public OrganizationTests(BocifServer server) { this.server = server; }
+
+		// Job 7: reason codes are created in their group, changed and read back; an employment is stored for an employee.
+		[Fact]
+		public void Reason_codes_and_employments_are_stored()
+		{
+			string body;
+			Assert.Equal(HttpStatusCode.Created, server.Send("POST", "RegistrationReason", "<RegistrationReason " + Ns + "><Code>61</Code><Group>Org resor</Group><Text>Tjänsteresa</Text></RegistrationReason>", out body));
+			XElement reason = XDocument.Parse(server.Get("RegistrationReason")).Root.Elements(W + "RegistrationReason").Single(r => (string)r.Element(W + "Code") == "61");
+			string id = reason.Element(W + "Id").Value;
+			Assert.Equal("Org resor", reason.Element(W + "Group").Value);
+			Assert.Equal("TerminalAndManual", reason.Element(W + "Usage").Value);
+			Assert.Equal(HttpStatusCode.OK, server.Send("PUT", "RegistrationReason/" + id, "<RegistrationReason " + Ns + "><Id>" + id + "</Id><Code>61</Code><Group>Org resor</Group><Text>Resa i tjänsten</Text></RegistrationReason>", out body));
+			Assert.Contains("<Text>Resa i tjänsten</Text>", server.Get("RegistrationReason"));
+
+			// The service user (an employee of 122's) gets an employment from 2026-11-01.
+			Assert.Equal(HttpStatusCode.Created, server.Send("POST", "Subsidiary", "<Subsidiary " + Ns + "><Name>Org AB</Name></Subsidiary>", out body));
+			string subsidiary = RestTests.IdOf(server.Get("Subsidiary"), "Subsidiary", "Org AB");
+			var data = new LanvoToDataContext(new MsSqlDatabase(), server.Database.ConnectionString());
+			int employee = data.EmployeeOID.LoadSingleOrNull(e => e.LoginName == BocifServer.User).Id.Value;
+			Assert.Equal(HttpStatusCode.Created, server.Send("POST", "Employment?t=20261101-", "<Employment " + Ns + "><Employee><Id>" + employee + "</Id></Employee><EmploymentNumber>6101</EmploymentNumber><Subsidiary><Id>" + subsidiary + "</Id></Subsidiary></Employment>", out body));
+			Assert.Equal(employee, data.EmploymentOID.LoadSingleOrNull(e => e.EmploymentNo == "6101").EmpId);
+		}
+
+		// Creating an employee asks the licence runtime first; without one the request fails and nothing is stored.
+		[Fact]
+		public void Employee_creation_is_refused_without_a_licence()
+		{
+			string body;
+			Assert.Equal(HttpStatusCode.InternalServerError, server.Send("POST", "Employee?t=20261101-", "<Employee " + Ns + "><Name><FirstName>Anna</FirstName><LastName>Olicensierad</LastName></Name></Employee>", out body));
+			Assert.Equal(W + "Error", XDocument.Parse(body).Root.Name);
+			var data = new LanvoToDataContext(new MsSqlDatabase(), server.Database.ConnectionString());
+			Assert.Null(data.EmployeeOID.LoadSingleOrNull(e => e.LastName == "Olicensierad"));
+		}
+
+		// Texts: the database texts and 038's default texts (DefaultTexts) by domain.
+		[Fact]
+		public void Texts_include_the_default_texts()
+		{
+			XElement texts = XDocument.Parse(server.Get("Text/LanvoTo.Component.Organization")).Root;
+			Assert.Equal("Unknown resource", texts.Elements(W + "Text").Single(t => (string)t.Attribute("Name") == "UnknownResource").Value);
+		}
+	}
+}
