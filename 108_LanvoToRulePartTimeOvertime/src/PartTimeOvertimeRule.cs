@@ -32,7 +32,7 @@ namespace LanvoTo.Rule.PartTimeOvertime
         /// and collects the reason ids this rule answers for.
         /// </summary>
         public PartTimeOvertimeRule(RuleConfig config, LocalizedTextCache textCache)
-            : base(IntervalGroup.Attendance, config, textCache)
+            : base(IntervalGroup.EmploymentSchedule, config, textCache)
         {
             // Deserialisera konfigurationen
             this.configuration = DeSerialize<PartTimeOvertimeRuleConfiguration>(base.config.Config);

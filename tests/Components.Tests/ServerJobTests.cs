@@ -27,7 +27,10 @@ namespace Components.Tests
         [Fact]
         public void ShippedComponentsStartAndAreFoundByUri()
         {
-            using (Server server = new Server(10111, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll"))
+            // The Bocif server (038) and the contract and rule parts that look up its services start on a database
+            // (tests/Contracts.Server.Tests); they are left out here, where the shipped connection string reaches none.
+            using (Server server = new Server(10111, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll"
+                && f != "LanvoTo.Component.Organization.dll" && !f.StartsWith("LanvoTo.Rule.") && !(f.StartsWith("LanvoTo.Contract.") && f != "LanvoTo.Contract.WorkTimeReduction.dll")))
             {
                 Assert.True(server.WaitFor("failed to go"), server.Output);
                 IComponentManager cm = server.Get<IComponentManager>("TsComponentManager");

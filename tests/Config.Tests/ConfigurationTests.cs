@@ -49,7 +49,8 @@ namespace Config.Tests
                     server.ErrorDataReceived += collect;
                     server.BeginOutputReadLine();
                     server.BeginErrorReadLine();
-                    for (int i = 0; i < 300 && !server.HasExited && !output.ToString().Contains("failed to go"); i++)
+                    System.Func<string> read = () => { lock (output) return output.ToString(); };
+                    for (int i = 0; i < 300 && !server.HasExited && !read().Contains("failed to go"); i++)
                         Thread.Sleep(100);
                     if (!server.HasExited)
                         server.Kill();
