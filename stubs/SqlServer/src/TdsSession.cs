@@ -246,7 +246,7 @@ namespace SqlServer
 						Send(EnvChange(9, Writer.BVarByte(new byte[0]), Writer.BVarByte(BitConverter.GetBytes(transactionId))), Done(0xFD, 0, 0));
 						break;
 					case 8: // rollback, to a savepoint when it names one
-						string name = reader.End ? "" : reader.Chars(reader.Byte());
+						string name = reader.End ? "" : reader.Chars(reader.Byte() / 2);
 						if (name.Length > 0)
 						{
 							engine.ExecuteBatch("rollback transaction [" + name + "]", null, null);
@@ -259,7 +259,7 @@ namespace SqlServer
 						}
 						break;
 					case 9: // save
-						engine.ExecuteBatch("save transaction [" + reader.Chars(reader.Byte()) + "]", null, null);
+						engine.ExecuteBatch("save transaction [" + reader.Chars(reader.Byte() / 2) + "]", null, null);
 						Send(Done(0xFD, 0, 0));
 						break;
 					default:
