@@ -38,6 +38,8 @@ namespace Contracts.Server.Tests
             hosts.m_tcpPortSpecified = true;
             hosts.m_httpPort = Rest;
             hosts.m_hostComponents[0].m_component.RemoveAll(x => x.m_fileName == "LanvoTo.Component.Licensing.dll");
+            // The test's own licence runtime (LicenseStandIn), as a test may hand one to LicenseRuntimeCaller.
+            hosts.m_hostComponents[0].m_component.Insert(0, new XMLComponent { m_enabled = true, m_fileName = "Contracts.Server.Tests.dll", m_logLevel = Zalnebex.LanvoTo.Component.LogObject.Level.Info, m_parameters = "" });
             string file = Path.Combine(Dir, "contracts-" + Port + ".xml");
             using (FileStream s = File.Create(file))
                 serializer.Serialize(s, hosts);
