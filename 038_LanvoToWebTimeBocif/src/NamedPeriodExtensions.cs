@@ -19,6 +19,7 @@ namespace LanvoTo.WebTime.Bocif
             switch (category)
             {
                 case NamedPeriodCategory.Public:
+                case NamedPeriodCategory.Standard:
                     return DateSetCategory.Public;
                 case NamedPeriodCategory.Company:
                     return DateSetCategory.Company;

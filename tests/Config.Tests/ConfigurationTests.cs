@@ -50,7 +50,8 @@ namespace Config.Tests
                     server.BeginOutputReadLine();
                     server.BeginErrorReadLine();
                     System.Func<string> read = () => { lock (output) return output.ToString(); };
-                    for (int i = 0; i < 300 && !server.HasExited && !read().Contains("failed to go"); i++)
+                    // The server with the Bocif server (038) enabled: REST starts on the edited prefix once every component started.
+                    for (int i = 0; i < 900 && !server.HasExited && !read().Contains("HTTP Server REST started"); i++)
                         Thread.Sleep(100);
                     if (!server.HasExited)
                         server.Kill();
@@ -58,7 +59,7 @@ namespace Config.Tests
                     lock (output) text = output.ToString();
                     Assert.Contains("tcp port:10131", text);
                     Assert.Contains("Database connection string:" + database.ConnectionString(), text);
-                    Assert.Contains("failed to go", text);
+                    Assert.Contains("HTTP Server REST started for prefix http://localhost:10132/webtime/rest/", text);
                 }
             }
         }
