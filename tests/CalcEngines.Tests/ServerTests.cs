@@ -18,7 +18,7 @@ namespace CalcEngines.Tests
         public CalcServer()
         {
             Environment.SetEnvironmentVariable("LANG", "sv_SE.UTF-8");
-            Server = new Server(10120, f => f != "LanvoTo.Component.Licensing.dll", "CalcEngines.Tests.dll;calc");
+            Server = new Server(10120, f => f != "LanvoTo.Component.Licensing.dll" && Server.WithoutDatabase(f), "CalcEngines.Tests.dll;calc");
             Server.WaitFor("Calc probe ready.");
         }
         public void Dispose() { Server.Dispose(); }

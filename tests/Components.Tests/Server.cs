@@ -60,6 +60,13 @@ namespace Components.Tests
 
         Server() { }
 
+        // The Bocif server (038) and the contract and rule parts that look up its services start on a database
+        // (tests/Contracts.Server.Tests); a server on the shipped connection string, which reaches none, leaves them out.
+        public static bool WithoutDatabase(string f)
+        {
+            return f != "LanvoTo.Component.Organization.dll" && !f.StartsWith("LanvoTo.Rule.") && !(f.StartsWith("LanvoTo.Contract.") && f != "LanvoTo.Contract.WorkTimeReduction.dll");
+        }
+
         public string Output { get { lock (m_output) return m_output.ToString(); } }
 
         public bool WaitFor(string text)

@@ -13,7 +13,7 @@ namespace Components.Tests
     // The shipped components except licensing (no licence here) plus this assembly's plug-ins.
     public class PluginServer : IDisposable
     {
-        public readonly Server Server = new Server(10110, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll", "Components.Tests.dll;plugins");
+        public readonly Server Server = new Server(10110, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && Server.WithoutDatabase(f), "Components.Tests.dll;plugins");
         public PluginServer() { Server.WaitFor("Payroll system Legacy not found."); }
         public void Dispose() { Server.Dispose(); }
     }
@@ -27,10 +27,7 @@ namespace Components.Tests
         [Fact]
         public void ShippedComponentsStartAndAreFoundByUri()
         {
-            // The Bocif server (038) and the contract and rule parts that look up its services start on a database
-            // (tests/Contracts.Server.Tests); they are left out here, where the shipped connection string reaches none.
-            using (Server server = new Server(10111, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll"
-                && f != "LanvoTo.Component.Organization.dll" && !f.StartsWith("LanvoTo.Rule.") && !(f.StartsWith("LanvoTo.Contract.") && f != "LanvoTo.Contract.WorkTimeReduction.dll")))
+            using (Server server = new Server(10111, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && Server.WithoutDatabase(f)))
             {
                 Assert.True(server.WaitFor("failed to go"), server.Output);
                 IComponentManager cm = server.Get<IComponentManager>("TsComponentManager");

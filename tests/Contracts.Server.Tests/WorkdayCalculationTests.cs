@@ -197,9 +197,9 @@ namespace Contracts.Server.Tests
             queued.Save();
 
             Assert.True(m_server.WaitFor("Done for employment " + employmentOid.Id + " period[2024-03-0", 60) && !m_server.Output.Contains("Calculation error"), m_server.Output);
-            var intervals = c.ResultingIntervals.Load(o => o.IntervalSubTypeId == attendance).ToList();
-            Assert.True(intervals.Count == 1, string.Join("\n", c.ResultingIntervals.Load(o => o.From >= day & o.From < day.AddDays(1)).Select(i => i.From + " " + i.To + " " + i.IntervalSubTypeId + " " + i.Length)) + " of " + c.ResultingIntervals.Load().Count() + " in " + string.Join(",", new[] { planned, attendance, according }));
-            Assert.Equal(new TimeSpan?[] { TimeSpan.FromHours(11) }, intervals.Select(i => i.Length));
+            // The plan, the stamped attendance and the attendance within the plan (103), each stored once for the day.
+            Assert.Equal(new[] { planned + " 08:00-17:00 9", attendance + " 07:30-18:30 11", according + " 08:00-17:00 9" }.OrderBy(t => t),
+                c.ResultingIntervals.Load(o => o.From >= day & o.From < day.AddDays(1)).Select(i => i.IntervalSubTypeId + " " + i.From.ToString("HH:mm") + "-" + i.To.ToString("HH:mm") + " " + i.Length.Value.TotalHours).OrderBy(t => t));
         }
     }
 }

@@ -19,7 +19,7 @@ namespace OrganizationItem.Tests
     public class OrgServer : IDisposable
     {
         public const string Prefix = "http://localhost:10243/webtime/rest/";
-        public static bool Keep(string f) { return f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && f != "LanvoTo.Component.Organization.dll"; }
+        public static bool Keep(string f) { return f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && Server.WithoutDatabase(f); }
         public readonly Server Server = new Server(10240, Prefix, Keep, "OrganizationItem.Tests.dll;");
         public OrgServer() { Server.WaitFor("PayrollManager failed to go"); }
         public void Dispose() { Server.Dispose(); }

@@ -14,7 +14,7 @@ namespace Payroll.Formats2.Tests
     {
         public static readonly string[] Parts = { "NorskHogia", "PAXML", "PersonecL", "PI_HR_PLUS", "POL160", "POL_Logica", "SoftOne", "SPCS", "SvLon", "VISMA" };
         public static readonly string[] Files = Parts.Select(p => "LanvoTo.Payroll." + p + ".dll").ToArray();
-        public readonly Server Server = new Server(10192, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && !f.StartsWith("LanvoTo.Payroll."),
+        public readonly Server Server = new Server(10192, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && !f.StartsWith("LanvoTo.Payroll.") && Server.WithoutDatabase(f),
             new[] { "Payroll.Tests.dll;plugins" }.Concat(Files.Select(f => f + ";")).ToArray());
         // the stand-in's stored system is of a type not loaded here, which the manager reports after all parts started
         public PayrollServer2() { Server.WaitFor("Payroll system Monthly not found."); }

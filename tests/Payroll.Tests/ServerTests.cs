@@ -79,7 +79,7 @@ namespace Payroll.Tests
     {
         public static readonly string[] Files = { "LanvoTo.Payroll.AGDA.dll", "LanvoTo.Payroll.Agresso.dll", "LanvoTo.Payroll.LandeNia.dll", "LanvoTo.Payroll.Flex_v13.dll",
             "LanvoTo.Payroll.Heroma.dll", "LanvoTo.Payroll.Hogia.dll", "LanvoTo.Payroll.HuldtLillevik.dll", "LanvoTo.Payroll.iScala.dll", "LanvoTo.Payroll.Kontek.dll" };
-        public readonly Server Server = new Server(10190, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && Array.IndexOf(Files, f) < 0,
+        public readonly Server Server = new Server(10190, f => f != "LanvoTo.Component.Licensing.dll" && f != "LanvoTo.Component.Workpass.dll" && Array.IndexOf(Files, f) < 0 && Server.WithoutDatabase(f),
             new[] { "Payroll.Tests.dll;plugins" }.Concat(Files.Select(f => f + ";")).ToArray());
         public PayrollServer() { Server.WaitFor("Payroll instance Monthly"); }
         public void Dispose() { Server.Dispose(); }

@@ -23,7 +23,7 @@ namespace Rules.AccountsAttendance.Tests
             Assert.All(Rules, f => Assert.Contains(f, shipped));
 
             string[] extra = new[] { "Rules.AccountsAttendance.Tests.dll;standins" }.Concat(Rules.Select(f => f + ";")).ToArray();
-            using (Server server = new Server(10188, f => f != "LanvoTo.Component.Licensing.dll" && !Rules.Contains(f), extra))
+            using (Server server = new Server(10188, f => f != "LanvoTo.Component.Licensing.dll" && !Rules.Contains(f) && Server.WithoutDatabase(f), extra))
             {
                 Assert.True(server.WaitFor("failed to go"), server.Output);
                 Assert.DoesNotContain(server.Output.Split('\n'), l => l.Contains("/Rules/") && l.Contains("failed to start"));

@@ -80,7 +80,7 @@ namespace Rules.Tests
     public class RuleServer : IDisposable
     {
         public static readonly string[] Files = { "LanvoTo.Rule.Absence.Sick.dll", "LanvoTo.Rule.Absence.dll" };
-        public readonly Server Server = new Server(10175, f => f != "LanvoTo.Component.Licensing.dll" && Array.IndexOf(Files, f) < 0,
+        public readonly Server Server = new Server(10175, f => f != "LanvoTo.Component.Licensing.dll" && Array.IndexOf(Files, f) < 0 && Server.WithoutDatabase(f),
             "Rules.Tests.dll;plugins", Files[0] + ";", Files[1] + ";");
         public RuleServer() { Server.WaitFor("failed to go"); }
         public void Dispose() { Server.Dispose(); }
