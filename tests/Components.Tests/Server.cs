@@ -60,11 +60,13 @@ namespace Components.Tests
 
         Server() { }
 
-        // The shipped components that start without a database: not the Bocif server (038), whose start needs one,
-        // nor the payroll systems and import parts that look its services up.
-        public static bool WithoutDatabase(string file)
+        // The shipped components that start without a database: not the Bocif server (038), whose start needs one, nor the
+        // payroll systems, import parts, contract controls and rules that look its services up (the contract and rule parts
+        // start on a database in tests/Contracts.Server.Tests).
+        public static bool WithoutDatabase(string f)
         {
-            return file != "LanvoTo.Component.Organization.dll" && !file.StartsWith("LanvoTo.Payroll.") && file != "LanvoTo.Component.Import.dll" && !file.StartsWith("LanvoTo.Import.");
+            return f != "LanvoTo.Component.Organization.dll" && !f.StartsWith("LanvoTo.Payroll.") && f != "LanvoTo.Component.Import.dll" && !f.StartsWith("LanvoTo.Import.")
+                && !f.StartsWith("LanvoTo.Rule.") && !(f.StartsWith("LanvoTo.Contract.") && f != "LanvoTo.Contract.WorkTimeReduction.dll");
         }
 
         public string Output { get { lock (m_output) return m_output.ToString(); } }

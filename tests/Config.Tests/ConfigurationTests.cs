@@ -49,7 +49,9 @@ namespace Config.Tests
                     server.ErrorDataReceived += collect;
                     server.BeginOutputReadLine();
                     server.BeginErrorReadLine();
-                    for (int i = 0; i < 600 && !server.HasExited && !output.ToString().Contains("HTTP Server REST started"); i++)
+                    System.Func<string> read = () => { lock (output) return output.ToString(); };
+                    // The server with the Bocif server (038) enabled: REST starts on the edited prefix once every component started.
+                    for (int i = 0; i < 900 && !server.HasExited && !read().Contains("HTTP Server REST started"); i++)
                         Thread.Sleep(100);
                     if (!server.HasExited)
                         server.Kill();
