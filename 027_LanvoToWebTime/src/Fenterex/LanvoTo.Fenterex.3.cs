@@ -444,22 +444,23 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("TotalCalculated")] TotalCalculated = 5015,
         [System.Xml.Serialization.XmlEnumAttribute("Utilization")] Utilization = 5016,
         [System.Xml.Serialization.XmlEnumAttribute("Vacation")] Vacation = 5017,
+        
+        /// <remarks>039: accounts the calculation fills ("Beräkning").</remarks>
+        [System.Xml.Serialization.XmlEnumAttribute("Calculated")]
+        Calculated,
+        // Names the Excel add-in (124) and the employee web app (001) use.
         [System.Xml.Serialization.XmlEnumAttribute("Meeting")] Meeting = 5100,
         [System.Xml.Serialization.XmlEnumAttribute("Summary")] Summary = 5101,
         [System.Xml.Serialization.XmlEnumAttribute("Hidden")] Hidden = 5102,
         [System.Xml.Serialization.XmlEnumAttribute("CreditAvailable")] CreditAvailable = 5103,
         [System.Xml.Serialization.XmlIgnoreAttribute()] UnspecifiedType = Unknown,
-        
-        /// <remarks>039: accounts the calculation fills ("Beräkning").</remarks>
-        [System.Xml.Serialization.XmlEnumAttribute("Calculated")]
-        Calculated,
         // Names 121 (the advanced client) uses.
         [System.Xml.Serialization.XmlEnumAttribute("OtherAttendance")] OtherAttendance = 6000,
         [System.Xml.Serialization.XmlEnumAttribute("OtherAbsence")] OtherAbsence = 6001,
         [System.Xml.Serialization.XmlEnumAttribute("UnitWorkedTime")] UnitWorkedTime = 6002,
         // Names the personal client (019) uses.
-        [System.Xml.Serialization.XmlEnumAttribute("NoAccount")] NoAccount = 6000,
-        [System.Xml.Serialization.XmlEnumAttribute("VacationCardBalance")] VacationCardBalance = 6001,
+        [System.Xml.Serialization.XmlEnumAttribute("NoAccount")] NoAccount = 6003,
+        [System.Xml.Serialization.XmlEnumAttribute("VacationCardBalance")] VacationCardBalance = 6004,
     }
     
     /// <remarks/>
