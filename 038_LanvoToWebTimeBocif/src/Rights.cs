@@ -38,10 +38,10 @@ namespace LanvoTo.WebTime.Bocif
         }
         public static readonly Rights Empty = new Rights();
         /// <summary>
-        /// The mask holds one bit per enum value (indexed by value), packed 32 to an int. For example, 40 values need
+        /// The mask holds one bit per enum value, packed 32 to an int. For example, 40 values need
         /// 2 ints, and 8 bits are used in the last one.
         /// </summary>
-        private static int attributeCount = Enum.GetValues(typeof(RightsAttribute)).Cast<int>().Max() + 1;
+        private static int attributeCount = Enum.GetValues(typeof(RightsAttribute)).Length;
         private static int attributeDwords = (attributeCount + 31) / 32;
         private static readonly BitArray emptyBitArray = new BitArray(attributeCount);
 
