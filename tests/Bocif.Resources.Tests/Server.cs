@@ -1,11 +1,15 @@
 using System;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Xml;
 using System.Net;
 using System.Text;
 using System.Threading;
 using System.Xml.Serialization;
 using Database.Tests;
-using LanvoTo.Entities;
+using Entities = LanvoTo.Entities;
+using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.Bocif.Client;
 using master;
 using PRITANEX.License;
@@ -24,12 +28,28 @@ namespace Bocif.Resources.Tests
 	{
 		public const string Prefix = "http://localhost:10341/webtime/rest/";
 		public const string User = "service", Password = "service-secret";
+		public static readonly ViewPeriod From2026 = new ViewPeriod(new DateTime(2026, 1, 1), null);
+		/// <summary>Seeded: the unit "Lager" and its employees Anna Berg (login anna) and Bo Ek (login bo).</summary>
+		public Identifier[] Lager, Anna, Bo;
 		public readonly StandIn Database = new StandIn();
 		static readonly StringWriter log = new StringWriter();
 		static readonly TextWriter console = TextWriter.Synchronized(log);
-		readonly Master master;
+		Master master;
 
 		public Server()
+		{
+			try
+			{
+				Start();
+			}
+			catch (Exception e)
+			{
+				// Exceptions of the server's own types do not cross into the runner's domain: pass their text on.
+				throw new InvalidOperationException(e.ToString() + Log());
+			}
+		}
+
+		void Start()
 		{
 			Console.SetOut(console);
 			Console.SetError(console);
@@ -45,7 +65,8 @@ namespace Bocif.Resources.Tests
 			hosts.m_tcpPortSpecified = true;
 			hosts.m_httpPort = Prefix;
 			hosts.m_hostComponents[0].m_component.RemoveAll(x => x.m_fileName == "LanvoTo.Component.Licensing.dll");
-			hosts.m_hostComponents[0].m_component.Find(x => x.m_fileName == "LanvoTo.Component.Organization.dll").m_enabled = true;
+			foreach (string enabled in new[] { "LanvoTo.Component.Organization.dll", "LanvoTo.Payroll.PAXML.dll", "LanvoTo.Component.Import.dll", "LanvoTo.Import.TextFile.dll" })
+				hosts.m_hostComponents[0].m_component.Find(x => x.m_fileName == enabled).m_enabled = true;
 			string file = Path.Combine(dir, "resources-" + hosts.m_tcpPort + ".xml");
 			using (FileStream s = File.Create(file))
 				serializer.Serialize(s, hosts);
@@ -55,13 +76,14 @@ namespace Bocif.Resources.Tests
 				try
 				{
 					Get("ServerTime");
-					return;
+					break;
 				}
 				catch (WebException e) when (e.Response == null)
 				{
 					Thread.Sleep(100);
 				}
 			}
+			Seed();
 		}
 
 		/// <summary>What the server wrote to the console so far.</summary>
@@ -70,9 +92,42 @@ namespace Bocif.Resources.Tests
 			lock (log) return log.ToString();
 		}
 
-		public LanvoToDataContext Data()
+		void Seed()
 		{
-			return new LanvoToDataContext(new MsSqlDatabase(), Database.ConnectionString());
+			HttpClient http = Client();
+			new SubsidiaryClient(http).Create(new Subsidiary { Name = "Testbolaget AB" });
+			Subsidiary subsidiary = new SubsidiaryClient(http).GetAll()[0];
+			var ous = new OrganizationalUnitClient(http);
+			ous.Create(new OrganizationalUnit { Name = "Lager", Subsidiary = new Subsidiary { Id = subsidiary.Id }, ParentUnit = new OrganizationalUnitOrRoot { Item = new object() } }, From2026);
+			Lager = ous.GetAll().Single(u => u.Name == "Lager").Id;
+			Anna = Employ(http, "Anna", "Berg", "1001", "anna");
+			Bo = Employ(http, "Bo", "Ek", "1002", "bo");
+			Place(Anna, Lager, "1001");
+			Place(Bo, Lager, "1002");
+		}
+
+		Identifier[] Employ(HttpClient http, string first, string last, string number, string login)
+		{
+			var employees = new EmployeeClient(http);
+			employees.Create(new Employee { Name = new EmployeeName { FirstName = first, LastName = last }, EmployeeNumber = number, Login = new EmployeeLogin { LoginName = login, LoginPassword = login + "-pw" } }, From2026);
+			// An employee without employment is not listed: its id from the login 122's tables hold.
+			return Id(Data().EmployeeOID.LoadSingleOrNull(e => e.LoginName == login).Id.Value);
+		}
+
+		public void Place(Identifier[] employee, Identifier[] unit, string number)
+		{
+			new Rest<Employment>(Client(), "employment").Create(new Employment { Employee = new Employee { Id = employee }, EmploymentNumber = number, EffectiveStartDate = new DateTime(2026, 1, 1), EffectiveStartDateSpecified = true,
+				ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit }, IsPrimary = true, IsPrimarySpecified = true } } }, From2026);
+		}
+
+		public static Identifier[] Id(int id)
+		{
+			return new[] { new Identifier { Value = id.ToString() } };
+		}
+
+		public Entities.LanvoToDataContext Data()
+		{
+			return new Entities.LanvoToDataContext(new MsSqlDatabase(), Database.ConnectionString());
 		}
 
 		public HttpClient Client()
@@ -80,30 +135,48 @@ namespace Bocif.Resources.Tests
 			return new HttpClient(new Uri(Prefix), User, Password);
 		}
 
-		/// <summary>GET of a path under the prefix with the service user's credentials: the status and the body.</summary>
-		public static HttpWebResponse Get(string path, string user = User, string password = Password)
+		/// <summary>An answer: status, content type and body.</summary>
+		public class Reply
+		{
+			public HttpStatusCode Status;
+			public string ContentType;
+			public byte[] Body;
+			public string Text { get { return Encoding.UTF8.GetString(Body); } }
+		}
+
+		/// <summary>A request on a path under the prefix with the service user's credentials (none when user is null).</summary>
+		public static Reply Send(string method, string path, string body = null, string user = User, string password = Password)
 		{
 			var request = (HttpWebRequest)WebRequest.Create(Prefix + path);
+			request.Method = method;
 			if (user != null)
 				request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password));
+			if (body != null)
+			{
+				request.ContentType = "application/xml; charset=utf-8";
+				byte[] bytes = Encoding.UTF8.GetBytes(body);
+				using (Stream s = request.GetRequestStream()) s.Write(bytes, 0, bytes.Length);
+			}
+			HttpWebResponse response;
 			try
 			{
-				return (HttpWebResponse)request.GetResponse();
+				response = (HttpWebResponse)request.GetResponse();
 			}
 			catch (WebException e) when (e.Response != null)
 			{
-				return (HttpWebResponse)e.Response;
+				response = (HttpWebResponse)e.Response;
 			}
-		}
-
-		public static byte[] Body(HttpWebResponse response)
-		{
 			using (response)
 			using (var buffer = new MemoryStream())
 			{
 				response.GetResponseStream().CopyTo(buffer);
-				return buffer.ToArray();
+				return new Reply { Status = response.StatusCode, ContentType = response.ContentType, Body = buffer.ToArray() };
 			}
+		}
+
+		public static Reply Get(string path, string user = User, string password = Password)
+		{
+			return Send("GET", path, null, user, password);
 		}
 
 		public void Dispose()
@@ -111,6 +184,12 @@ namespace Bocif.Resources.Tests
 			try { master.terminate(); } catch { }
 			Database.Dispose();
 		}
+	}
+
+	/// <summary>A resource of the REST interface through 028's client, for resources 028 has no client of its own for.</summary>
+	public class Rest<T> : ResourceClient<T> where T : class
+	{
+		public Rest(HttpClient client, string name) : base(client, name) { }
 	}
 
 	[CollectionDefinition("server")]
