@@ -30,7 +30,7 @@ namespace Bocif.Resources.Tests
 		public const string User = "service", Password = "service-secret";
 		public static readonly ViewPeriod From2026 = new ViewPeriod(new DateTime(2026, 1, 1), null);
 		/// <summary>Seeded: the unit "Lager" and its employees Anna Berg (login anna) and Bo Ek (login bo).</summary>
-		public Identifier[] Lager, Anna, Bo;
+		public Identifier[] Lager, Anna, Bo, Company;
 		public readonly StandIn Database = new StandIn();
 		static readonly StringWriter log = new StringWriter();
 		static readonly TextWriter console = TextWriter.Synchronized(log);
@@ -97,6 +97,7 @@ namespace Bocif.Resources.Tests
 			HttpClient http = Client();
 			new SubsidiaryClient(http).Create(new Subsidiary { Name = "Testbolaget AB" });
 			Subsidiary subsidiary = new SubsidiaryClient(http).GetAll()[0];
+			Company = subsidiary.Id;
 			var ous = new OrganizationalUnitClient(http);
 			ous.Create(new OrganizationalUnit { Name = "Lager", Subsidiary = new Subsidiary { Id = subsidiary.Id }, ParentUnit = new OrganizationalUnitOrRoot { Item = new object() } }, From2026);
 			Lager = ous.GetAll().Single(u => u.Name == "Lager").Id;
@@ -181,6 +182,7 @@ namespace Bocif.Resources.Tests
 
 		public void Dispose()
 		{
+			File.WriteAllText("/tmp/resources-server.log", Log());
 			try { master.terminate(); } catch { }
 			Database.Dispose();
 		}

@@ -1,0 +1,56 @@
+using System.Linq;
+using System.Net;
+using Reports.Tests;
+using LanvoTo.WebTime.Bocif;
+using Xunit;
+
+namespace Bocif.Resources.Tests
+{
+	/// <summary>Job 1: reports over REST (GET /Report/&lt;key&gt;;&lt;selection&gt;?t=&lt;period&gt;&amp;f=pdf).</summary>
+	[Collection("server")]
+	public class ReportTests
+	{
+		readonly Server server;
+		public ReportTests(Server server) { this.server = server; }
+
+		static string Pdf(string path)
+		{
+			Server.Reply reply = Server.Get(path);
+			Assert.True(reply.Status == HttpStatusCode.OK && reply.ContentType == "application/pdf", reply.Text);
+			return string.Join(" ", PdfText.Pages(reply.Body).SelectMany(p => p));
+		}
+
+		[Fact]
+		public void Scheduled_time_reports_of_a_unit_list_its_employees_under_the_licensed_customer()
+		{
+			string unit = "ou=" + server.Lager[0].Value;
+			foreach (string key in new[] { "scheduledtimeoverview", "scheduledtimedetails" })
+			{
+				string text = Pdf("Report/" + key + ";" + unit + "?t=20261201-20261208&f=pdf");
+				Assert.Contains("Testkunden AB", text);
+				Assert.Contains("Berg, Anna", text);
+				Assert.Contains("Ek, Bo", text);
+				Assert.Contains("From 2026-12-01 Until 2026-12-07", text);
+			}
+		}
+
+		[Fact]
+		public void Personnel_ledger_comes_as_pdf_and_as_xml()
+		{
+			new Rest<PersonnelLedger>(server.Client(), "personnelledger").Create(new PersonnelLedger { Name = "PL-17", Description = "Bygget Norra", Company = new Company { Id = server.Company } });
+			string ledger = "ledger=" + server.Data().PersonnelLedger.Load(l => l.Name == "PL-17").Single().Id.Value;
+			Assert.Contains("Bygget Norra(PL-17)", Pdf("Report/selectedpersonnelledgerreport;" + ledger + "?t=20261201-20261208&f=pdf"));
+			Server.Reply xml = Server.Get("Report/selectedpersonnelledgerreportxml;" + ledger + "?t=20261201-20261208&f=pdf");
+			Assert.Equal(HttpStatusCode.OK, xml.Status);
+			Assert.StartsWith("<?xml", xml.Text.TrimStart('\uFEFF'));
+			Assert.Contains("PL-17", xml.Text);
+		}
+
+		[Fact]
+		public void Unknown_report_key_and_a_report_without_a_format_are_refused()
+		{
+			Assert.Equal(HttpStatusCode.NotFound, Server.Get("Report/nosuchreport;ou=1?f=pdf").Status);
+			Assert.Equal(HttpStatusCode.BadRequest, Server.Get("Report/scheduledtimeoverview;ou=" + server.Lager[0].Value + "?t=20261201-20261208&f=xls").Status);
+		}
+	}
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using LanvoTo.WebTime.Bocif;
+using LanvoTo.WebTime.Bocif.Client;
+using Xunit;
+
+namespace Bocif.Resources.Tests
+{
+	/// <summary>Jobs 3-7: payroll and import configuration, projects, terminals, rights, search/log/time.</summary>
+	[Collection("server")]
+	public class ResourceTests
+	{
+		readonly Server server;
+		public ResourceTests(Server server) { this.server = server; }
+
+		[Fact]
+		public void Payroll_and_import_system_types_come_from_their_managers_and_systems_are_stored()
+		{
+			HttpClient http = server.Client();
+			Assert.Contains("PAXML Lön", Server.Get("PayrollSystemType").Text);
+			Assert.Contains("TextFile Import", Server.Get("ImportSystemType").Text);
+			var payroll = new Rest<PayrollSystem>(http, "payrollsystem");
+			payroll.Create(new PayrollSystem { Name = "Lön Norr", Type = "PAXML Lön", IsActive = true, IsActiveSpecified = true });
+			PayrollSystem stored = payroll.GetAll().Single(p => p.Name == "Lön Norr");
+			Assert.Equal("PAXML Lön", stored.Type);
+			var import = new Rest<ImportSystem>(http, "importsystem");
+			import.Create(new ImportSystem { Name = "Filimport", Type = "TextFile Import", IsActive = true, IsActiveSpecified = true });
+			Assert.Equal("TextFile Import", import.GetAll().Single(p => p.Name == "Filimport").Type);
+		}
+
+		[Fact]
+		public void Project_tree_with_activities_is_stored_under_its_unit()
+		{
+			HttpClient http = server.Client();
+			var items = new ActivityItemClient(http);
+			items.Create(new ActivityItem { Name = "Rivning" });
+			items.Create(new ActivityItem { Name = "Målning" });
+			Func<string, Activity> activity = name => new Activity { ActivityItem = new ActivityItem { Id = items.GetAll().Single(i => i.Name == name).Id, Name = name } };
+			var projects = new ProjectClient(http);
+			projects.Create(new Project { Name = "Ombyggnad", OrganizationalUnit = new OrganizationalUnit { Id = server.Lager },
+				RootActivity = new Activity { Project = new Project { Name = "Ombyggnad" }, SubActivities = new[] { activity("Rivning"), activity("Målning") } } });
+			Project stored = projects.GetAll("activity").Single(p => p.Name == "Ombyggnad");
+			Assert.Equal(new[] { "Målning", "Ombyggnad", "Rivning" }, stored.Activities.Select(a => a.Name).OrderBy(n => n).ToArray());
+		}
+
+		[Fact]
+		public void Terminal_is_stored_with_its_serial_number()
+		{
+			var terminals = new Rest<TimeRTerminal>(server.Client(), "terminal");
+			terminals.Create(new TimeRTerminal { OrganizationalUnit = new OrganizationalUnit { Id = server.Lager }, TerminalNumber = 7, TerminalNumberSpecified = true,
+				SerialNumber = 40711, SerialNumberSpecified = true, TerminalType = "TimeR", Description = "Entrén", TimeZone = new TimeRTimeZone { Name = "Stockholm", TimeZone = "W. Europe Standard Time" } });
+			TimeRTerminal stored = terminals.GetAll().Single(t => t.Description == "Entrén");
+			Assert.Equal(40711, stored.SerialNumber);
+			Assert.NotNull(stored.BaseParameters);
+		}
+
+		[Fact]
+		public void Role_assigned_on_a_unit_answers_the_permission_check_for_its_rights_only()
+		{
+			HttpClient http = server.Client();
+			new Rest<Permission>(http, "permission").Create(new Permission { Item = new Employee { Id = server.Anna }, OrganizationalUnit = new OrganizationalUnit { Id = server.Lager },
+				Rights = new RightsGroup { Name = "Läsare", Granted = new[] { RightsAttribute.Employee_Read } } });
+			Assert.Contains(new Rest<RightsGroup>(http, "rightsgroup").GetAll(), g => g.Name == "Läsare");
+			var arguments = new Dictionary<string, string> { { "employeeid", server.Bo[0].Value }, { "attributes", "Employee_Read,Employee_Delete" } };
+			PermissionCheck[] checks = new PermissionCheckClient(new HttpClient(new Uri(Server.Prefix), "anna", "anna-pw")).GetAll(null, null, arguments);
+			Assert.True(checks.Single(c => c.RightsAttribute == RightsAttribute.Employee_Read).HasPermission);
+			Assert.False(checks.Single(c => c.RightsAttribute == RightsAttribute.Employee_Delete).HasPermission);
+		}
+
+		[Fact]
+		public void Server_time_event_log_and_search_answer()
+		{
+			Assert.Contains("<ServerTime><Time>" + DateTime.UtcNow.ToString("yyyy-MM-dd"), Server.Get("ServerTime").Text);
+			Assert.Contains("Berg", Server.Get("EventLog?t=20260101-20270101").Text);
+			Assert.Contains("<Name>Lager</Name>", Server.Get("Search/Lager").Text);
+		}
+	}
+}
