@@ -13,5 +13,7 @@ namespace LanvoTo.Entities
         Units = 4,
         // Names the server business layer (038) uses.
         Progress100 = 5,
+        // The wire enum's other member (027), so 038's translator finds each name here.
+        MarkedComplete = 100,
     }
 }

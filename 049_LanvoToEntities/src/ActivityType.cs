@@ -14,5 +14,10 @@ namespace LanvoTo.Entities
         // Names the server business layer (038) uses.
         GroupLevel = 5,
         LeafLevel = 6,
+        // The wire enum's other members (027), so 038's translator finds each name here.
+        Container = 7,
+        Final = 8,
+        Ghost = 100,
+        Default = 9,
     }
 }

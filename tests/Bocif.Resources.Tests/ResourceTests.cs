@@ -35,14 +35,18 @@ namespace Bocif.Resources.Tests
 		{
 			HttpClient http = server.Client();
 			var items = new ActivityItemClient(http);
-			items.Create(new ActivityItem { Name = "Rivning" });
-			items.Create(new ActivityItem { Name = "Målning" });
+			items.Create(new ActivityItem { Name = "Rivning", StartTime = new DateTime(2026, 1, 1), StartTimeSpecified = true, EndTime = new DateTime(2027, 12, 31), EndTimeSpecified = true });
+			items.Create(new ActivityItem { Name = "Målning", StartTime = new DateTime(2026, 1, 1), StartTimeSpecified = true, EndTime = new DateTime(2027, 12, 31), EndTimeSpecified = true });
 			Func<string, Activity> activity = name => new Activity { ActivityItem = new ActivityItem { Id = items.GetAll().Single(i => i.Name == name).Id, Name = name } };
 			var projects = new ProjectClient(http);
-			projects.Create(new Project { Name = "Ombyggnad", OrganizationalUnit = new OrganizationalUnit { Id = server.Lager },
+			projects.Create(new Project { Name = "Ombyggnad", Status = ProjectStatus.Current, StatusSpecified = true, OrganizationalUnit = new OrganizationalUnit { Id = server.Lager },
 				RootActivity = new Activity { Project = new Project { Name = "Ombyggnad" }, SubActivities = new[] { activity("Rivning"), activity("Målning") } } });
-			Project stored = projects.GetAll("activity").Single(p => p.Name == "Ombyggnad");
-			Assert.Equal(new[] { "Målning", "Ombyggnad", "Rivning" }, stored.Activities.Select(a => a.Name).OrderBy(n => n).ToArray());
+			// Activities come with the project when its unit is included too.
+			Project stored = projects.GetAll("activity|organizationalunit").Single(p => p.Name == "Ombyggnad");
+			Assert.Equal("Lager", stored.OrganizationalUnit.Name);
+			Activity root = stored.Activities.Single();
+			Assert.Equal(new[] { "Målning", "Rivning" }, root.SubActivities.Select(a => a.Name).OrderBy(n => n).ToArray());
+			Assert.All(root.SubActivities, a => Assert.Equal(root.Id[0].Value, a.ParentActivity.Id[0].Value));
 		}
 
 		[Fact]

@@ -51,6 +51,8 @@ namespace LanvoTo.WebTime.Bocif {
         Units = 3,
         // Names the project view models (119) use.
         [System.Xml.Serialization.XmlEnumAttribute("MarkedComplete")] MarkedComplete = 100,
+        // The entity enum's other member (049), so 038's translator finds each name here.
+        [System.Xml.Serialization.XmlEnumAttribute("Progress100")] Progress100 = 4,
     }
 
     /// <remarks/>
@@ -89,6 +91,8 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Automatic")]
         Automatic = 2,
+        // The entity enum's other member (049), so 038's translator finds each name here.
+        [System.Xml.Serialization.XmlEnumAttribute("LinearSchedule")] LinearSchedule = 3,
     }
 
     /// <remarks/>
