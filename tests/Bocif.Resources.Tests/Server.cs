@@ -146,9 +146,9 @@ namespace Bocif.Resources.Tests
 		}
 
 		/// <summary>A request on a path under the prefix with the service user's credentials (none when user is null).</summary>
-		public static Reply Send(string method, string path, string body = null, string user = User, string password = Password)
+		public static Reply Send(string method, string path, string body = null, string user = User, string password = Password, string prefix = Prefix)
 		{
-			var request = (HttpWebRequest)WebRequest.Create(Prefix + path);
+			var request = (HttpWebRequest)WebRequest.Create(prefix + path);
 			request.Method = method;
 			if (user != null)
 				request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(user + ":" + password));
