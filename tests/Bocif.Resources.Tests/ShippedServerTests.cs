@@ -43,8 +43,9 @@ namespace Bocif.Resources.Tests
 		public void Report_is_refused_without_a_licence()
 		{
 			Server.Reply reply = Get("Report/othersrightssummary?f=pdf");
-			Assert.NotEqual(HttpStatusCode.OK, reply.Status);
-			Assert.DoesNotContain("application/pdf", reply.ContentType ?? "");
+			// Without the licensing component the licence runtime is unset: the report header's customer read fails.
+			Assert.Equal(HttpStatusCode.InternalServerError, reply.Status);
+			Assert.Contains("<Error", reply.Text);
 		}
 	}
 }
