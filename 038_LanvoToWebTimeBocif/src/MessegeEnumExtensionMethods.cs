@@ -13,6 +13,14 @@ namespace LanvoTo.WebTime.Bocif
 		public static LanvoTo.Entities.MessageCategory ToEntity(this LanvoTo.WebTime.Bocif.MessageCategory value)
 		{
 			switch (value) {
+				case Bocif.MessageCategory.System:
+					return LanvoTo.Entities.MessageCategory.System;
+				case Bocif.MessageCategory.Personal:
+					return LanvoTo.Entities.MessageCategory.Personal;
+				case Bocif.MessageCategory.Inquiry:
+					return LanvoTo.Entities.MessageCategory.Inquiry;
+				case Bocif.MessageCategory.Info:
+					return LanvoTo.Entities.MessageCategory.Info;
 				case Bocif.MessageCategory.AbsenceRequest:
 					return LanvoTo.Entities.MessageCategory.AbsenceRequest;
 				case Bocif.MessageCategory.AbsenceState:
@@ -29,6 +37,14 @@ namespace LanvoTo.WebTime.Bocif
 		public static LanvoTo.WebTime.Bocif.MessageCategory ToBocif(this LanvoTo.Entities.MessageCategory value)
 		{
 			switch (value) {
+				case LanvoTo.Entities.MessageCategory.System:
+					return Bocif.MessageCategory.System;
+				case LanvoTo.Entities.MessageCategory.Personal:
+					return Bocif.MessageCategory.Personal;
+				case LanvoTo.Entities.MessageCategory.Inquiry:
+					return Bocif.MessageCategory.Inquiry;
+				case LanvoTo.Entities.MessageCategory.Info:
+					return Bocif.MessageCategory.Info;
 				case LanvoTo.Entities.MessageCategory.AbsenceRequest:
 					return Bocif.MessageCategory.AbsenceRequest;
 				case LanvoTo.Entities.MessageCategory.AbsenceState:
@@ -49,6 +65,10 @@ namespace LanvoTo.WebTime.Bocif
 		{
 			switch (value)
 			{
+				case Bocif.MessageStatus.Read:
+					return LanvoTo.Entities.MessageStatus.Read;
+				case Bocif.MessageStatus.UnRead:
+					return LanvoTo.Entities.MessageStatus.UnRead;
 				case Bocif.MessageStatus.Failure:
 					return LanvoTo.Entities.MessageStatus.Failure;
 				case Bocif.MessageStatus.Success:
@@ -62,6 +82,10 @@ namespace LanvoTo.WebTime.Bocif
 		{
 			switch (value)
 			{
+				case LanvoTo.Entities.MessageStatus.Read:
+					return Bocif.MessageStatus.Read;
+				case LanvoTo.Entities.MessageStatus.UnRead:
+					return Bocif.MessageStatus.UnRead;
 				case LanvoTo.Entities.MessageStatus.Failure:
 					return Bocif.MessageStatus.Failure;
 				case LanvoTo.Entities.MessageStatus.Success:

@@ -15,10 +15,11 @@ namespace LanvoTo.Entities
         AbsenceRequest = 4,
         AbsenceState = 5,
         DailyWorkCategory = 6,
-        InfoMessage = 7,
-        InquiryMessage = 8,
-        PersonalMessage = 9,
-        SystemMessage = 10,
+        // Other names of Info, Inquiry, Personal and System (the counts of 038's MyMessagesStatus read those).
+        InfoMessage = Info,
+        InquiryMessage = Inquiry,
+        PersonalMessage = Personal,
+        SystemMessage = System,
         TypeWork = 11,
     }
 }

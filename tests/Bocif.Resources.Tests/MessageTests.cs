@@ -1,0 +1,34 @@
+using System;
+using System.Linq;
+using LanvoTo.WebTime.Bocif;
+using LanvoTo.WebTime.Bocif.Client;
+using Xunit;
+
+namespace Bocif.Resources.Tests
+{
+	/// <summary>Job 2: internal messages between employees (content stored encrypted, read status per recipient).</summary>
+	[Collection("server")]
+	public class MessageTests
+	{
+		readonly Server server;
+		public MessageTests(Server server) { this.server = server; }
+
+		[Fact]
+		public void Message_to_an_employee_is_stored_encrypted_and_listed_unread_for_the_recipient()
+		{
+			var permissions = new Rest<Permission>(server.Client(), "permission");
+			foreach (Identifier[] employee in new[] { server.Anna, server.Bo })
+				permissions.Create(new Permission { Item = new Employee { Id = employee }, OrganizationalUnit = new OrganizationalUnit { Id = server.Lager },
+					Rights = new RightsGroup { Name = "Meddelanden", Granted = new[] { RightsAttribute.SendPersonalMessage, RightsAttribute.ReadPersonalMessage } } });
+			var anna = new HttpClient(new Uri(Server.Prefix), "anna", "anna-pw");
+			var bo = new HttpClient(new Uri(Server.Prefix), "bo", "bo-pw");
+			new MessageClient(anna).Create(new InternalMessage { From = new Employee { Id = server.Anna }, To = new Employee { Id = server.Bo }, Subject = "Byte av pass", Content = "Kan du ta fredag?", Category = MessageCategory.Personal });
+
+			Message received = new MessageClient(bo).GetAll().Single();
+			Assert.Equal("Kan du ta fredag?", received.Content);
+			Assert.Equal(MessageStatus.UnRead, received.Status);
+			Assert.Contains("<NumberOfUnReadPersonalMessages>1</NumberOfUnReadPersonalMessages>", Server.Send("GET", "MyMessagesStatus", null, "bo", "bo-pw").Text);
+			Assert.DoesNotContain(server.Data().Message.Load(), m => m.Content.Contains("fredag"));
+		}
+	}
+}
