@@ -182,7 +182,7 @@ namespace Bocif.Resources.Tests
 
 		public void Dispose()
 		{
-			File.WriteAllText("/tmp/resources-server.log", Log());
+			File.WriteAllText(Path.Combine(Path.GetTempPath(), "resources-server.log"), Log());
 			try { master.terminate(); } catch { }
 			Database.Dispose();
 		}
@@ -197,7 +197,7 @@ namespace Bocif.Resources.Tests
 	[CollectionDefinition("server")]
 	public class ServerCollection : ICollectionFixture<Server> { }
 
-	/// <summary>The test's licence runtime: every licence object valid, the customer "Testkunden AB".</summary>
+	/// <summary>The test's licence runtime: every licence object valid, the customer "Testkunden AB", valid 2026-2027.</summary>
 	public class TestLicence : MarshalByRefObject, ILicenseRuntime
 	{
 		public void LicenseObjectValid(int licenseId) { }
@@ -211,6 +211,6 @@ namespace Bocif.Resources.Tests
 		public bool IsLicenseObjectValid(string name) { return true; }
 		public int MaxUsers() { return 100; }
 		public LicensedCustomer LicensedCustomer { get { return new LicensedCustomer { CustomerName = "Testkunden AB" }; } }
-		public LicenseSystemPeriod LicensePeriod { get { return new LicenseSystemPeriod(); } }
+		public LicenseSystemPeriod LicensePeriod { get { return new LicenseSystemPeriod { ValidFrom = "2026-01-01", ValidTo = "2027-12-31" }; } }
 	}
 }

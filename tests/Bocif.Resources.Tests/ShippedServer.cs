@@ -43,7 +43,8 @@ namespace Bocif.Resources.Tests
 			hosts.m_tcpPortSpecified = true;
 			hosts.m_httpPort = Prefix;
 			hosts.m_hostComponents[0].m_component.RemoveAll(x => x.m_fileName == "LanvoTo.Component.Licensing.dll");
-			hosts.m_hostComponents[0].m_component.Find(x => x.m_fileName == "LanvoTo.Component.Organization.dll").m_enabled = true;
+			foreach (string enabled in new[] { "LanvoTo.Component.Organization.dll", "LanvoTo.Payroll.PAXML.dll" })
+				hosts.m_hostComponents[0].m_component.Find(x => x.m_fileName == enabled).m_enabled = true;
 			using (FileStream s = File.Create(file))
 				serializer.Serialize(s, hosts);
 			// The Mail and Logo pages' settings, in 122's own configuration form.
