@@ -31,6 +31,20 @@ namespace Bocif.Resources.Tests
 		}
 
 		[Fact]
+		public void Payroll_transaction_details_are_stored_and_read_back()
+		{
+			var transactions = new PayrollTransactionClient(server.Client());
+			transactions.Create(new PayrollTransaction { PayrollCreated = new DateTime(2026, 12, 1, 8, 0, 0), From = new DateTime(2026, 11, 1), To = new DateTime(2026, 12, 1),
+				Details = new[] { new PayrollTransactionDetails { EmployeeId = server.Anna[0], AccountId = new Identifier { Value = "7" }, Amount = "PT7H30M", WageType = "310",
+					From = new DateTime(2026, 11, 3), To = new DateTime(2026, 11, 4) } } });
+			PayrollTransaction stored = transactions.GetAll(new ViewPeriod(new DateTime(2026, 1, 1), new DateTime(2027, 1, 1))).Single(t => t.From == new DateTime(2026, 11, 1));
+			PayrollTransactionDetails details = stored.Details.Single();
+			Assert.Equal("310", details.WageType);
+			Assert.Equal("PT7H30M", details.Amount);
+			Assert.Equal(server.Anna[0].Value, details.EmployeeId.Value);
+		}
+
+		[Fact]
 		public void Project_tree_with_activities_is_stored_under_its_unit()
 		{
 			HttpClient http = server.Client();
