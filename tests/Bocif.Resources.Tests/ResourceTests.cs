@@ -35,7 +35,7 @@ namespace Bocif.Resources.Tests
 		{
 			var transactions = new PayrollTransactionClient(server.Client());
 			transactions.Create(new PayrollTransaction { PayrollCreated = new DateTime(2026, 12, 1, 8, 0, 0), From = new DateTime(2026, 11, 1), To = new DateTime(2026, 12, 1),
-				Details = new[] { new PayrollTransactionDetails { EmployeeId = server.Anna[0], AccountId = new Identifier { Value = "7" }, Amount = "PT7H30M", WageType = "310",
+				Details = new[] { new PayrollTransactionDetails { EmployeeId = server.Anna[0], OrganizationalUnitId = server.Lager[0], AccountId = new Identifier { Value = "7" }, Amount = "PT7H30M", WageType = "310",
 					From = new DateTime(2026, 11, 3), To = new DateTime(2026, 11, 4) } } });
 			PayrollTransaction stored = transactions.GetAll(new ViewPeriod(new DateTime(2026, 1, 1), new DateTime(2027, 1, 1))).Single(t => t.From == new DateTime(2026, 11, 1));
 			PayrollTransactionDetails details = stored.Details.Single();
