@@ -35,6 +35,18 @@ namespace Bocif.Resources.Tests
 		}
 
 		[Fact]
+		public void Report_families_without_calculated_workdays_render_for_a_unit_and_for_an_employee()
+		{
+			foreach (string key in new[] { "unittimebank", "unitflexitime", "costcentresummary", "costcentredetails", "othersrightssummary" })
+			{
+				Assert.Contains("Org. unit Lager", Pdf("Report/" + key + ";ou=" + server.Lager[0].Value + "?t=20261201-20261208&f=pdf"));
+				Assert.Contains("Berg, Anna - 1001", Pdf("Report/" + key + ";r=" + server.AnnaResource + "?t=20261201-20261208&f=pdf"));
+			}
+			foreach (string key in new[] { "projectemployeereport", "multipleprojectreport", "activitytotalsreport", "workdaynote", "rightsgroup" })
+				Assert.Contains("Testkunden AB", Pdf("Report/" + key + ";ou=" + server.Lager[0].Value + "?t=20261201-20261208&f=pdf"));
+		}
+
+		[Fact]
 		public void Personnel_ledger_comes_as_pdf_and_as_xml()
 		{
 			new Rest<PersonnelLedger>(server.Client(), "personnelledger").Create(new PersonnelLedger { Name = "PL-17", Description = "Bygget Norra", Company = new Company { Id = server.Company } });

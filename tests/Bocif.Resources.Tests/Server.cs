@@ -31,6 +31,8 @@ namespace Bocif.Resources.Tests
 		public static readonly ViewPeriod From2026 = new ViewPeriod(new DateTime(2026, 1, 1), null);
 		/// <summary>Seeded: the unit "Lager" and its employees Anna Berg (login anna) and Bo Ek (login bo).</summary>
 		public Identifier[] Lager, Anna, Bo, Company;
+		/// <summary>Anna's resource membership in Lager.</summary>
+		public int AnnaResource;
 		public readonly StandIn Database = new StandIn();
 		static readonly StringWriter log = new StringWriter();
 		static readonly TextWriter console = TextWriter.Synchronized(log);
@@ -105,6 +107,7 @@ namespace Bocif.Resources.Tests
 			Bo = Employ(http, "Bo", "Ek", "1002", "bo");
 			Place(Anna, Lager, "1001");
 			Place(Bo, Lager, "1002");
+			AnnaResource = Data().ResourceMembershipOID.Load().Min(r => r.Id.Value);
 		}
 
 		Identifier[] Employ(HttpClient http, string first, string last, string number, string login)
