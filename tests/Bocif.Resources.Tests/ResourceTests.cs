@@ -69,9 +69,12 @@ namespace Bocif.Resources.Tests
 			var terminals = new Rest<TimeRTerminal>(server.Client(), "terminal");
 			terminals.Create(new TimeRTerminal { OrganizationalUnit = new OrganizationalUnit { Id = server.Lager }, TerminalNumber = 7, TerminalNumberSpecified = true,
 				SerialNumber = 40711, SerialNumberSpecified = true, TerminalType = "TimeR", Description = "Entrén", TimeZone = new TimeRTimeZone { Name = "Stockholm", TimeZone = "W. Europe Standard Time" } });
-			TimeRTerminal stored = terminals.GetAll().Single(t => t.Description == "Entrén");
-			Assert.Equal(40711, stored.SerialNumber);
-			Assert.NotNull(stored.BaseParameters);
+			// Found by its serial number ("#<serial>"), with its time zone, the default base settings and the allowed employees' groups.
+			TimeRTerminal stored = terminals.Get("#40711", "terminaltimezone|terminalcontractgroup");
+			Assert.Equal("Entrén", stored.Description);
+			Assert.Equal("Stockholm", stored.TimeZone.Name);
+			Assert.Equal(20000, stored.BaseParameters.HeartBeatTime);
+			Assert.NotNull(stored.ContractGroups);
 		}
 
 		[Fact]

@@ -185,7 +185,6 @@ namespace Bocif.Resources.Tests
 
 		public void Dispose()
 		{
-			File.WriteAllText(Path.Combine(Path.GetTempPath(), "resources-server.log"), Log());
 			try { master.terminate(); } catch { }
 			Database.Dispose();
 		}
