@@ -13,6 +13,14 @@ namespace LanvoTo.WebTime.Bocif
 		{
 			switch (status)
 			{
+				case ProjectStatus.Inactive:
+					return LanvoTo.Entities.ProjectStatus.Inactive;
+				case ProjectStatus.Active:
+					return LanvoTo.Entities.ProjectStatus.Active;
+				case ProjectStatus.Completed:
+					return LanvoTo.Entities.ProjectStatus.Completed;
+				case ProjectStatus.Cancelled:
+					return LanvoTo.Entities.ProjectStatus.Cancelled;
 				case ProjectStatus.Reservation:
 					return LanvoTo.Entities.ProjectStatus.Reservation;
 				case ProjectStatus.Planned:
@@ -32,6 +40,14 @@ namespace LanvoTo.WebTime.Bocif
 		{
 			switch (status)
 			{
+				case LanvoTo.Entities.ProjectStatus.Inactive:
+					return ProjectStatus.Inactive;
+				case LanvoTo.Entities.ProjectStatus.Active:
+					return ProjectStatus.Active;
+				case LanvoTo.Entities.ProjectStatus.Completed:
+					return ProjectStatus.Completed;
+				case LanvoTo.Entities.ProjectStatus.Cancelled:
+					return ProjectStatus.Cancelled;
 				case LanvoTo.Entities.ProjectStatus.Reservation:
 					return ProjectStatus.Reservation;
 				case LanvoTo.Entities.ProjectStatus.Planned:

@@ -53,7 +53,7 @@ namespace Bocif.Resources.Tests
 			items.Create(new ActivityItem { Name = "Målning", StartTime = new DateTime(2026, 1, 1), StartTimeSpecified = true, EndTime = new DateTime(2027, 12, 31), EndTimeSpecified = true });
 			Func<string, Activity> activity = name => new Activity { ActivityItem = new ActivityItem { Id = items.GetAll().Single(i => i.Name == name).Id, Name = name } };
 			var projects = new ProjectClient(http);
-			projects.Create(new Project { Name = "Ombyggnad", Status = ProjectStatus.Current, StatusSpecified = true, OrganizationalUnit = new OrganizationalUnit { Id = server.Lager },
+			projects.Create(new Project { Name = "Ombyggnad", OrganizationalUnit = new OrganizationalUnit { Id = server.Lager },
 				RootActivity = new Activity { Project = new Project { Name = "Ombyggnad" }, SubActivities = new[] { activity("Rivning"), activity("Målning") } } });
 			// Activities come with the project when its unit is included too.
 			Project stored = projects.GetAll("activity|organizationalunit").Single(p => p.Name == "Ombyggnad");
@@ -61,6 +61,15 @@ namespace Bocif.Resources.Tests
 			Activity root = stored.Activities.Single();
 			Assert.Equal(new[] { "Målning", "Rivning" }, root.SubActivities.Select(a => a.Name).OrderBy(n => n).ToArray());
 			Assert.All(root.SubActivities, a => Assert.Equal(root.Id[0].Value, a.ParentActivity.Id[0].Value));
+
+			// Progress reported on an activity by an employee for a day.
+			var progress = new ActivityProgressClient(http);
+			progress.Create(new ActivityProgress { Item = new Activity { Id = root.SubActivities.Single(a => a.Name == "Rivning").Id }, ResourceMembership = new ResourceMembership { Id = Server.Id(server.AnnaResource) },
+				StartOrTime = new DateTime(2026, 12, 2, 8, 0, 0), End = new DateTime(2026, 12, 2, 10, 0, 0), EndSpecified = true, IsManualTransaction = true, IsManualTransactionSpecified = true, TimeAmount = "PT2H" });
+			ActivityProgress listed = new ResourceMembershipClient(http).Get(server.AnnaResource.ToString(), new ViewPeriod(new DateTime(2026, 12, 1), new DateTime(2026, 12, 8)), "activityprogress").ActivityProgresses.Single();
+			var row = server.Data().ProjectReporting.LoadById(int.Parse(listed.Id[0].Value));
+			Assert.Equal(new DateTime(2026, 12, 2, 8, 0, 0), row.From);
+			Assert.Equal(TimeSpan.FromHours(2), row.TimeAmount);
 		}
 
 		[Fact]
