@@ -1,8 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Xml;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -114,11 +112,11 @@ namespace Bocif.Resources.Tests
 		{
 			var employees = new EmployeeClient(http);
 			employees.Create(new Employee { Name = new EmployeeName { FirstName = first, LastName = last }, EmployeeNumber = number, Login = new EmployeeLogin { LoginName = login, LoginPassword = login + "-pw" } }, From2026);
-			// An employee without employment is not listed: its id from the login 122's tables hold.
+			// An employee without an employment is not listed yet: its id is read from the employee table by login.
 			return Id(Data().EmployeeOID.LoadSingleOrNull(e => e.LoginName == login).Id.Value);
 		}
 
-		public void Place(Identifier[] employee, Identifier[] unit, string number)
+		void Place(Identifier[] employee, Identifier[] unit, string number)
 		{
 			new Rest<Employment>(Client(), "employment").Create(new Employment { Employee = new Employee { Id = employee }, EmploymentNumber = number, EffectiveStartDate = new DateTime(2026, 1, 1), EffectiveStartDateSpecified = true,
 				ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit }, IsPrimary = true, IsPrimarySpecified = true } } }, From2026);
