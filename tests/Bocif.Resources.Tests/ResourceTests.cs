@@ -31,6 +31,17 @@ namespace Bocif.Resources.Tests
 		}
 
 		[Fact]
+		public void Salary_period_is_stored_as_its_calendar_period()
+		{
+			var periods = new Rest<SalaryPeriod>(server.Client(), "salaryperiod");
+			Func<CalendarEventIndexOrder, int, CalendarEvent> month = (order, number) => new CalendarEvent(1, order, new CalendarEventUnit(), new CalendarEventInterval(number, CalendarEventType.Month));
+			periods.Create(new SalaryPeriod { Name = "Vårperiod", Period = new CalendarPeriod { Start = month(CalendarEventIndexOrder.FromStart, 3), End = month(CalendarEventIndexOrder.FromEnd, 5) } });
+			SalaryPeriod stored = periods.GetAll().Single(p => p.Name == "Vårperiod");
+			Assert.Equal(CalendarEventType.Month, stored.Period.Start.Interval.ItemElementName);
+			Assert.Equal(new[] { 3, 5 }, new[] { Convert.ToInt32(stored.Period.Start.Interval.Item), Convert.ToInt32(stored.Period.End.Interval.Item) });
+		}
+
+		[Fact]
 		public void Payroll_transaction_details_are_stored_and_read_back()
 		{
 			var transactions = new PayrollTransactionClient(server.Client());
