@@ -1022,6 +1022,7 @@ namespace LanvoTo.WebTime.Bocif
         [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Delete")] ActivityWorkPlan_Delete = 449,
         [global::System.Xml.Serialization.XmlEnumAttribute("ActivityWorkPlan_Approve")] ActivityWorkPlan_Approve = 450,
         // Rights the payroll system editors (064) name (stored by name: no aliases), numbered on within the rights mask.
+        // Rights the payroll system editors (064) name (stored by name: no aliases; values go on from the last, as 038 keeps rights in bit masks indexed by value).
         [global::System.Xml.Serialization.XmlEnumAttribute("USER_PAYROLL_CONFIGURATION")] USER_PAYROLL_CONFIGURATION = 445,
         [global::System.Xml.Serialization.XmlEnumAttribute("CONFIG_SYSTEM_MANAGEMENT")] CONFIG_SYSTEM_MANAGEMENT = 443,
         [global::System.Xml.Serialization.XmlEnumAttribute("SYSTEM_MANAGEMENT")] SYSTEM_MANAGEMENT = 444,

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using LanvoTo.WebTime.Bocif;
+using LanvoTo.WebTime.Bocif.Client;
+using Xunit;
+
+namespace Bocif.Resources.Tests
+{
+	/// <summary>Jobs 3-7: payroll and import configuration, projects, terminals, rights, search/log/time.</summary>
+	[Collection("server")]
+	public class ResourceTests
+	{
+		readonly Server server;
+		public ResourceTests(Server server) { this.server = server; }
+
+		[Fact]
+		public void Payroll_and_import_system_types_come_from_their_managers_and_systems_are_stored()
+		{
+			HttpClient http = server.Client();
+			Assert.Contains("PAXML Lön", Server.Get("PayrollSystemType").Text);
+			Assert.Contains("TextFile Import", Server.Get("ImportSystemType").Text);
+			var payroll = new Rest<PayrollSystem>(http, "payrollsystem");
+			payroll.Create(new PayrollSystem { Name = "Lön Norr", Type = "PAXML Lön", IsActive = true, IsActiveSpecified = true });
+			PayrollSystem stored = payroll.GetAll().Single(p => p.Name == "Lön Norr");
+			Assert.Equal("PAXML Lön", stored.Type);
+			var import = new Rest<ImportSystem>(http, "importsystem");
+			import.Create(new ImportSystem { Name = "Filimport", Type = "TextFile Import", IsActive = true, IsActiveSpecified = true });
+			Assert.Equal("TextFile Import", import.GetAll().Single(p => p.Name == "Filimport").Type);
+		}
+
+		[Fact]
+		public void Salary_period_is_stored_as_its_calendar_period()
+		{
+			var periods = new Rest<SalaryPeriod>(server.Client(), "salaryperiod");
+			Func<CalendarEventIndexOrder, int, CalendarEvent> month = (order, number) => new CalendarEvent(1, order, new CalendarEventUnit(), new CalendarEventInterval(number, CalendarEventType.Month));
+			periods.Create(new SalaryPeriod { Name = "Vårperiod", Period = new CalendarPeriod { Start = month(CalendarEventIndexOrder.FromStart, 3), End = month(CalendarEventIndexOrder.FromEnd, 5) } });
+			SalaryPeriod stored = periods.GetAll().Single(p => p.Name == "Vårperiod");
+			Assert.Equal(CalendarEventType.Month, stored.Period.Start.Interval.ItemElementName);
+			Assert.Equal(new[] { 3, 5 }, new[] { Convert.ToInt32(stored.Period.Start.Interval.Item), Convert.ToInt32(stored.Period.End.Interval.Item) });
+		}
+
+		[Fact]
+		public void Payroll_transaction_details_are_stored_and_read_back()
+		{
+			var transactions = new PayrollTransactionClient(server.Client());
+			transactions.Create(new PayrollTransaction { PayrollCreated = new DateTime(2026, 12, 1, 8, 0, 0), From = new DateTime(2026, 11, 1), To = new DateTime(2026, 12, 1),
+				Details = new[] { new PayrollTransactionDetails { EmployeeId = server.Anna[0], OrganizationalUnitId = server.Lager[0], AccountId = new Identifier { Value = "7" }, Amount = "PT7H30M", WageType = "310",
+					From = new DateTime(2026, 11, 3), To = new DateTime(2026, 11, 4) } } });
+			PayrollTransaction stored = transactions.GetAll(new ViewPeriod(new DateTime(2026, 1, 1), new DateTime(2027, 1, 1))).Single(t => t.From == new DateTime(2026, 11, 1));
+			PayrollTransactionDetails details = stored.Details.Single();
+			Assert.Equal("310", details.WageType);
+			Assert.Equal("PT7H30M", details.Amount);
+			Assert.Equal(server.Anna[0].Value, details.EmployeeId.Value);
+		}
+
+		[Fact]
+		public void Project_tree_with_activities_is_stored_under_its_unit()
+		{
+			HttpClient http = server.Client();
+			var items = new ActivityItemClient(http);
+			items.Create(new ActivityItem { Name = "Rivning", StartTime = new DateTime(2026, 1, 1), StartTimeSpecified = true, EndTime = new DateTime(2027, 12, 31), EndTimeSpecified = true });
+			items.Create(new ActivityItem { Name = "Målning", StartTime = new DateTime(2026, 1, 1), StartTimeSpecified = true, EndTime = new DateTime(2027, 12, 31), EndTimeSpecified = true });
+			Func<string, Activity> activity = name => new Activity { ActivityItem = new ActivityItem { Id = items.GetAll().Single(i => i.Name == name).Id, Name = name } };
+			var projects = new ProjectClient(http);
+			projects.Create(new Project { Name = "Ombyggnad", OrganizationalUnit = new OrganizationalUnit { Id = server.Lager },
+				RootActivity = new Activity { Project = new Project { Name = "Ombyggnad" }, SubActivities = new[] { activity("Rivning"), activity("Målning") } } });
+			// Activities come with the project when its unit is included too.
+			Project stored = projects.GetAll("activity|organizationalunit").Single(p => p.Name == "Ombyggnad");
+			Assert.Equal("Lager", stored.OrganizationalUnit.Name);
+			Activity root = stored.Activities.Single();
+			Assert.Equal(new[] { "Målning", "Rivning" }, root.SubActivities.Select(a => a.Name).OrderBy(n => n).ToArray());
+			Assert.All(root.SubActivities, a => Assert.Equal(root.Id[0].Value, a.ParentActivity.Id[0].Value));
+
+			// Progress reported on an activity by an employee for a day.
+			var progress = new ActivityProgressClient(http);
+			progress.Create(new ActivityProgress { Item = new Activity { Id = root.SubActivities.Single(a => a.Name == "Rivning").Id }, ResourceMembership = new ResourceMembership { Id = Server.Id(server.AnnaResource) },
+				StartOrTime = new DateTime(2026, 12, 2, 8, 0, 0), End = new DateTime(2026, 12, 2, 10, 0, 0), EndSpecified = true, IsManualTransaction = true, IsManualTransactionSpecified = true, TimeAmount = "PT2H" });
+			ActivityProgress listed = new ResourceMembershipClient(http).Get(server.AnnaResource.ToString(), new ViewPeriod(new DateTime(2026, 12, 1), new DateTime(2026, 12, 8)), "activityprogress").ActivityProgresses.Single();
+			var row = server.Data().ProjectReporting.LoadById(int.Parse(listed.Id[0].Value));
+			Assert.Equal(new DateTime(2026, 12, 2, 8, 0, 0), row.From);
+			Assert.Equal(TimeSpan.FromHours(2), row.TimeAmount);
+		}
+
+		[Fact]
+		public void Terminal_is_stored_with_its_serial_number()
+		{
+			var terminals = new Rest<TimeRTerminal>(server.Client(), "terminal");
+			terminals.Create(new TimeRTerminal { OrganizationalUnit = new OrganizationalUnit { Id = server.Lager }, TerminalNumber = 7, TerminalNumberSpecified = true,
+				SerialNumber = 40711, SerialNumberSpecified = true, TerminalType = "TimeR", Description = "Entrén", TimeZone = new TimeRTimeZone { Name = "Stockholm", TimeZone = "W. Europe Standard Time" } });
+			// Found by its serial number ("#<serial>"), with its time zone, the default base settings and the allowed employees' groups.
+			TimeRTerminal stored = terminals.Get("#40711", "terminaltimezone|terminalcontractgroup");
+			Assert.Equal("Entrén", stored.Description);
+			Assert.Equal("Stockholm", stored.TimeZone.Name);
+			Assert.Equal(20000, stored.BaseParameters.HeartBeatTime);
+			Assert.NotNull(stored.ContractGroups);
+		}
+
+		[Fact]
+		public void Role_assigned_on_a_unit_answers_the_permission_check_for_its_rights_only()
+		{
+			HttpClient http = server.Client();
+			new Rest<Permission>(http, "permission").Create(new Permission { Item = new Employee { Id = server.Anna }, OrganizationalUnit = new OrganizationalUnit { Id = server.Lager },
+				Rights = new RightsGroup { Name = "Läsare", Granted = new[] { RightsAttribute.Employee_Read } } });
+			Assert.Contains(new Rest<RightsGroup>(http, "rightsgroup").GetAll(), g => g.Name == "Läsare");
+			var arguments = new Dictionary<string, string> { { "employeeid", server.Bo[0].Value }, { "attributes", "Employee_Read,Employee_Delete" } };
+			PermissionCheck[] checks = new PermissionCheckClient(new HttpClient(new Uri(Server.Prefix), "anna", "anna-pw")).GetAll(null, null, arguments);
+			Assert.True(checks.Single(c => c.RightsAttribute == RightsAttribute.Employee_Read).HasPermission);
+			Assert.False(checks.Single(c => c.RightsAttribute == RightsAttribute.Employee_Delete).HasPermission);
+		}
+
+		[Fact]
+		public void Server_time_event_log_and_search_answer()
+		{
+			Assert.Contains("<ServerTime><Time>" + DateTime.UtcNow.ToString("yyyy-MM-dd"), Server.Get("ServerTime").Text);
+			Assert.Contains("Berg", Server.Get("EventLog?t=20260101-20270101").Text);
+			Assert.Contains("<Name>Lager</Name>", Server.Get("Search/Lager").Text);
+		}
+	}
+}
