@@ -1015,9 +1015,9 @@ namespace LanvoTo.WebTime.Bocif
         [System.Xml.Serialization.XmlEnumAttribute("WriteName")] WriteName = 441,
         [System.Xml.Serialization.XmlEnumAttribute("WriteSignature")] WriteSignature = 442,
         // Names the client view models (118) use.
-        // Rights the payroll system editors (064) name (stored by name: no aliases).
-        [global::System.Xml.Serialization.XmlEnumAttribute("USER_PAYROLL_CONFIGURATION")] USER_PAYROLL_CONFIGURATION = 1002,
-        [global::System.Xml.Serialization.XmlEnumAttribute("CONFIG_SYSTEM_MANAGEMENT")] CONFIG_SYSTEM_MANAGEMENT = 1000,
-        [global::System.Xml.Serialization.XmlEnumAttribute("SYSTEM_MANAGEMENT")] SYSTEM_MANAGEMENT = 1001,
+        // Rights the payroll system editors (064) name (stored by name: no aliases; values go on from the last, as 038 keeps rights in bit masks indexed by value).
+        [global::System.Xml.Serialization.XmlEnumAttribute("USER_PAYROLL_CONFIGURATION")] USER_PAYROLL_CONFIGURATION = 445,
+        [global::System.Xml.Serialization.XmlEnumAttribute("CONFIG_SYSTEM_MANAGEMENT")] CONFIG_SYSTEM_MANAGEMENT = 443,
+        [global::System.Xml.Serialization.XmlEnumAttribute("SYSTEM_MANAGEMENT")] SYSTEM_MANAGEMENT = 444,
     }
 }
