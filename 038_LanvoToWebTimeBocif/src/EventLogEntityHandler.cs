@@ -285,7 +285,7 @@ namespace LanvoTo.WebTime.Bocif
         }
 
         /// <summary>
-        /// This is the reverse of ConvertEntityEventType, and both must stay in step.
+        /// This is the reverse of ConvertEntityEventType for the four levels; any other event is information.
         /// </summary>
         public static LanvoTo.Entities.EventType ConvertEventType(EventType type)
         {
@@ -300,7 +300,8 @@ namespace LanvoTo.WebTime.Bocif
                 case EventType.Debug:
                     return LanvoTo.Entities.EventType.Debug;
                 default:
-                    throw new ArgumentOutOfRangeException("type");
+                    // The events the handlers log (Create, Added, Change, Deletion, ...) are stored as information.
+                    return LanvoTo.Entities.EventType.Information;
             }
         }
 
