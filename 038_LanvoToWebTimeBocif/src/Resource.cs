@@ -1289,10 +1289,11 @@ namespace LanvoTo.WebTime.Bocif
 		private static object ValueOf(ResourceFilterOperand operand)
 		{
 			var literal = operand as ResourceFilterObjectLiteralOperand;
-			if (literal != null)
+			// Reference tests: the operands' == and != build filter expressions.
+			if (!object.ReferenceEquals(literal, null))
 				return literal.Value;
 			var property = operand as ResourceFilterPropertyOperand;
-			if (property == null || !property.HasValue)
+			if (object.ReferenceEquals(property, null) || !property.HasValue)
 				return null;
 			var value = property.GetType().GetProperty("Value");
 			return value == null ? null : value.GetValue(property, null);
