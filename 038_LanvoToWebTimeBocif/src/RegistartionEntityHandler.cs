@@ -489,6 +489,9 @@ namespace LanvoTo.WebTime.Bocif
 				case RegistrationType.Unspecified:
 					return RegistrationDirection.Unspecified;
 				default:
+					// The directions both enums name alike (Entry, Exit, AssumedEntry, ...) keep their name.
+					RegistrationDirection direction;
+					if (Enum.TryParse(registrationType.ToString(), out direction)) return direction;
 					throw new ArgumentException(Localization.GetText(Texts.UnknownRegistrationType));
 			}
 		}
@@ -508,6 +511,8 @@ namespace LanvoTo.WebTime.Bocif
 				case RegistrationDirection.Unspecified:
 					return RegistrationType.Unspecified;
 				default:
+					RegistrationType type;
+					if (Enum.TryParse(direction.ToString(), out type)) return type;
 					throw new ArgumentException(Localization.GetText(Texts.UnknownRegistrationType));
 			}
 		}

@@ -38,6 +38,9 @@ namespace LanvoTo.WebTime.Bocif
                 case RegistrationSourceType.Wap:
                     return ReigstrationSourceType.Wap;
                 default:
+                    // The sources both enums name alike (Manual, the default, Terminal, Automatic, Device, ...) keep their name.
+                    ReigstrationSourceType entity;
+                    if (Enum.TryParse(source.ToString(), out entity)) return entity;
                     throw new ArgumentException(Localization.GetText(Texts.UnknownRegistrationSourceType));
             }
         }
@@ -68,9 +71,10 @@ namespace LanvoTo.WebTime.Bocif
                     return RegistrationSourceType.Import;
                 case ReigstrationSourceType.Wap:
                     return RegistrationSourceType.Wap;
-                // Any value without a case, including an undefined cast integer, throws instead of
-                // falling back to a default source.
+                // Any other value keeps its name where the resource enum has it; else it throws.
                 default:
+                    RegistrationSourceType resource;
+                    if (Enum.TryParse(source.ToString(), out resource)) return resource;
                     throw new ArgumentException(Localization.GetText(Texts.UnknownRegistrationSourceType));
             }
         }

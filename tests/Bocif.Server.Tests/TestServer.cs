@@ -58,7 +58,7 @@ namespace Bocif.Server.Tests
 			components.RemoveAll(x => x.m_fileName == "LanvoTo.Component.Licensing.dll");
 			components.Find(x => x.m_fileName == "LanvoTo.Component.Organization.dll").m_enabled = true;
 			if (licence != null)
-				components.Insert(0, new XMLComponent { m_enabled = true, m_fileName = "Bocif.Server.Tests.dll", m_logLevel = LogObject.Level.Info, m_parameters = licence });
+				components.Insert(0, new XMLComponent { m_enabled = true, m_fileName = Path.GetFileName(typeof(LicenceStandIn).Assembly.Location), m_logLevel = LogObject.Level.Info, m_parameters = licence });
 			string file = Path.Combine(dir, "bocif-" + tcpPort + ".xml");
 			using (FileStream s = File.Create(file))
 				serializer.Serialize(s, hosts);

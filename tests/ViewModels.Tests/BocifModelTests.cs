@@ -6,6 +6,7 @@ using Xunit;
 
 namespace ViewModels.Tests
 {
+    [Collection("BocifModel.Current")]
     public class BocifModelTests
     {
         static int FreePort()
