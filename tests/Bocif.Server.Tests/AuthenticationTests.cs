@@ -10,7 +10,7 @@ namespace Bocif.Server.Tests
 {
 	/// <summary>
 	/// The Bocif server with two units: Anna (web login, employee number with signature, card) and the manager Bo in
-	/// Lager, Cecilia in Kontor. Bo sees the units (View on all) and reads employees (Get) on Lager only; the
+	/// Lager (Anna a person since 2025, employed since 2026), Cecilia in Kontor. Bo sees the units (View on all) and reads employees (Get) on Lager only; the
 	/// terminals' card number field is 6 digits.
 	/// </summary>
 	public class AuthenticationServer : IDisposable
@@ -28,7 +28,12 @@ namespace Bocif.Server.Tests
 			Cecilia = Server.CreateEmployee("Cecilia", "1003", Kontor);
 			Server.Grant("bo", null, "Läsare", RightsAttribute.View);
 			Server.Grant("bo", Lager, "Lagerchef", RightsAttribute.Get);
-			var settings = Server.Entities().Settings.New();
+			// Anna is a person since 2025, in Lager (an employment) since 2026.
+			var c = Server.Entities();
+			var history = c.EmployeeHistory.LoadSingleOrNullForUpdate(h => h.Oid_EmpId == int.Parse(Anna.Employee.Id[0].Value));
+			history.From = new DateTime(2025, 1, 1);
+			history.Save();
+			var settings = c.Settings.New();
 			settings.Name = "TimeRTerminal";
 			settings.SettingsValue = TerminalEntityHandler.SerializeBaseParameters(new TimeRBaseParameters { CardNumberField = new TimeRCardField { Length = 6 } });
 			settings.Save();
@@ -102,6 +107,16 @@ namespace Bocif.Server.Tests
 			Assert.Contains(RightsAttribute.Get, lager);
 			Assert.DoesNotContain(RightsAttribute.Get, kontor);
 			Assert.Contains(RightsAttribute.View, kontor);
+		}
+
+		[Fact]
+		public void UnitRightsReachAnEmployeeOnlyWhileTheEmployeeBelongsToTheUnit()
+		{
+			var employees = new EmployeeClient(s.Server.Client("bo", "chef"));
+			string anna = Id(s.Anna.Employee.Id).ToString();
+
+			Assert.NotNull(employees.Get(anna, new ViewPeriod(new DateTime(2026, 6, 1), new DateTime(2026, 6, 2))));
+			Assert.Null(employees.Get(anna, new ViewPeriod(new DateTime(2025, 6, 1), new DateTime(2025, 6, 2))));
 		}
 	}
 }
