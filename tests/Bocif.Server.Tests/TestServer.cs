@@ -31,6 +31,9 @@ namespace Bocif.Server.Tests
 	{
 		static readonly byte[] Key = AuthenticationIdentity.GenerateRandomHash();
 		static bool s_channel;
+
+		// Fixtures start servers side by side and wait on them; Mono's web requests need pool threads the waits hold.
+		static TestServer() { int w, io; ThreadPool.GetMinThreads(out w, out io); ThreadPool.SetMinThreads(Math.Max(w, 64), Math.Max(io, 64)); }
 		public const string User = "service";
 		public const string Password = "abc-de-f";
 		public readonly StandIn Database;
