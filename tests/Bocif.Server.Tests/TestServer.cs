@@ -183,6 +183,7 @@ namespace Bocif.Server.Tests
 			if (m_process != null)
 			{
 				if (!m_process.HasExited) m_process.Kill();
+				File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "bocif-" + TcpPort + ".log"), Output);
 				m_process.Dispose();
 			}
 			if (Database != null) Database.Dispose();
