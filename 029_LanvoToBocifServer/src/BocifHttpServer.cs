@@ -162,7 +162,8 @@ namespace LanvoTo.Bocif.Server
 			{
 				log.Warn("Unexpected error: {0} - {1}", error.GetType().Name, error.Message);
 
-				context.Response.StatusCode = (int)HttpStatusCode.InternalServerError;
+				// Once the body has started the status can no longer be set (Mono throws, which ended the server).
+				try { context.Response.StatusCode = (int)HttpStatusCode.InternalServerError; } catch (InvalidOperationException) { }
 			}
 			finally
 			{

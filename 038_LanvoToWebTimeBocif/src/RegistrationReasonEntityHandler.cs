@@ -341,7 +341,7 @@ namespace LanvoTo.WebTime.Bocif
             else
             {
                 query.Query = QueryContext.Entities.RegistrationReason.Load(
-                    null,
+                    Filter.Name.HasValue && int.TryParse(Filter.Name.Value, out var reasonId) ? o => o.Id == reasonId : (PRITANEX.Shared.Orm.Predicate<LanvoTo.Entities.RegistrationReason.Operands>)null, // the id in the url
                     order => order.Text.Ascending(),
                     include);
             }

@@ -126,7 +126,7 @@ namespace LanvoTo.WebTime.Bocif
 
             return new SubsidiaryQuery
                 {
-                    Query = QueryContext.Entities.Company.Load(predicate: null, include:
+                    Query = QueryContext.Entities.Company.Load(predicate: Filter.Id.HasValue ? o => o.Id == Filter.Id.Value : (PRITANEX.Shared.Orm.Predicate<LanvoTo.Entities.Company.Operands>)null, include:
                         new Include<LanvoTo.Entities.Company.Operands>(i => i.CompanyExternalIdOrNullByCompany & i.CompanyExternalIdOrNullByCompany.ExternalSystemOrNull)),
                 };
         }

@@ -21,8 +21,8 @@ namespace Bocif.Server.Tests
 	/// </summary>
 	public sealed class BocifServer : IDisposable
 	{
-		public const int TcpPort = 10310;
-		public const string Prefix = "http://localhost:10311/webtime/rest/";
+		public const int TcpPort = 10420;
+		public const string Prefix = "http://localhost:10421/webtime/rest/";
 		public const string User = "service", Password = "pw-12-3";
 		public readonly StandIn Database = new StandIn();
 		readonly Process process;
