@@ -391,7 +391,8 @@ namespace LanvoTo.WebTime.Bocif
                 {
                     ouExternalId.Delete();
                 }
-                foreach (var ouHistory in (entityToDelete).OUHistoryByOid_OUId)
+                // Reading the unit left unsaved rows in its history (HistoryTable.GetHistoryEntityInPeriod adds them); only stored rows are deleted.
+                foreach (var ouHistory in (entityToDelete).OUHistoryByOid_OUId.Where(h => h.Id != null))
                 {
                     ouHistory.Delete();
                 }

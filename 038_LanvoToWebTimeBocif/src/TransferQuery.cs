@@ -157,7 +157,7 @@ namespace LanvoTo.WebTime.Bocif {
             } else if (string.Compare(period, "nowuntilforever", true) == 0) {
                 return ViewPeriod.NowUntilForever;
             }
-            throw new ArgumentException(Localization.GetText(Texts.InvalidViewPeriodName));
+            throw new ArgumentException(Localization.GetText(Texts.InvalidViewPeriodName, period));
         }
 
         #endregion

@@ -68,7 +68,7 @@ namespace Bocif.Server.Tests
 		[InlineData("GET", "OrganizationalUnit/9999", null, HttpStatusCode.NotFound, null)]
 		[InlineData("GET", "NoSuchResource/1", null, HttpStatusCode.BadRequest, "Unknown resource")]
 		[InlineData("GET", "OrganizationalUnit?i=SubUnit/NoSuchResource", null, HttpStatusCode.BadRequest, "Unknown resource")]
-		[InlineData("GET", "OrganizationalUnit?t=yesterday", null, HttpStatusCode.BadRequest, null)]
+		[InlineData("GET", "OrganizationalUnit?t=yesterday", null, HttpStatusCode.BadRequest, "Invalid view period name yesterday.")]
 		[InlineData("POST", "RightsGroup/5", "<RightsGroup " + Ns + "><Name>x</Name></RightsGroup>", HttpStatusCode.BadRequest, null)]
 		[InlineData("POST", "RegistrationReason", "<RegistrationReason " + Ns + "><Code>77</Code><Text>Utan grupp</Text></RegistrationReason>", HttpStatusCode.BadRequest, "Value must be specified for RegistrationReason with Group.")]
 		[InlineData("DELETE", "RightsGroup", null, HttpStatusCode.BadRequest, null)]

@@ -36,8 +36,8 @@ namespace Bocif.Server.Tests
 		public void Server_settings_are_stored()
 		{
 			string body;
-			Assert.True(HttpStatusCode.Created == server.Send("POST", "Settings", "<Settings " + RestTests.Ns + "><ServerSettings><DefaultLanguage>sv-SE</DefaultLanguage><UseAutomaticProjectCreation>true</UseAutomaticProjectCreation><AutomaticProjectCreationDepth>3</AutomaticProjectCreationDepth></ServerSettings></Settings>", out body), body);
-			XElement settings = XDocument.Parse(server.Get("Settings?i=ServerSetting")).Root.Element(W + "ServerSettings");
+			Assert.True(HttpStatusCode.Created == server.Send("POST", "Setting", "<Settings " + RestTests.Ns + "><ServerSettings><DefaultLanguage>sv-SE</DefaultLanguage><UseAutomaticProjectCreation>true</UseAutomaticProjectCreation><AutomaticProjectCreationDepth>3</AutomaticProjectCreationDepth></ServerSettings></Settings>", out body), body);
+			XElement settings = XDocument.Parse(server.Get("Setting?i=ServerSetting")).Root.Element(W + "ServerSettings");
 			Assert.Equal("3", settings.Element(W + "AutomaticProjectCreationDepth").Value);
 			Assert.Equal("sv-SE", settings.Element(W + "DefaultLanguage").Value);
 		}

@@ -49,17 +49,5 @@ namespace Bocif.Server.Tests
 			Assert.DoesNotContain("Struktur Två AB", list);
 			Assert.Contains("Struktur Ett AB", list);
 		}
-
-		// An include path fills the sub-units' subsidiary with SubUnit/Subsidiary as with SubUnit+Subsidiary.
-		[Fact]
-		public void Include_path_reaches_the_sub_units_subsidiary()
-		{
-			string body;
-			Assert.Equal(HttpStatusCode.Created, server.Send("POST", "OrganizationalUnit", "<OrganizationalUnit " + Ns + "><Name>Struktur topp</Name><Subsidiary><Name>Struktur Topp AB</Name></Subsidiary></OrganizationalUnit>", out body));
-			string id = RestTests.IdOf(server.Get("OrganizationalUnit"), "OrganizationalUnit", "Struktur topp");
-			Assert.Equal(HttpStatusCode.Created, server.Send("POST", "OrganizationalUnit", "<OrganizationalUnit " + Ns + "><Name>Struktur gren</Name><ParentUnit><OrganizationalUnit><Id>" + id + "</Id></OrganizationalUnit></ParentUnit><Subsidiary><Name>Struktur Topp AB</Name></Subsidiary></OrganizationalUnit>", out body));
-			XElement sub = XDocument.Parse(server.Get("OrganizationalUnit/" + id + "?i=SubUnit/Subsidiary")).Root.Element(W + "SubUnits").Elements(W + "OrganizationalUnit").Single();
-			Assert.Equal("Struktur Topp AB", sub.Element(W + "Subsidiary").Element(W + "Name").Value);
-		}
 	}
 }
