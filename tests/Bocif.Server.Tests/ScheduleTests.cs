@@ -37,7 +37,8 @@ namespace Bocif.Server.Tests
 		{
 			string body;
 			Assert.True(HttpStatusCode.Created == server.Send("POST", "Setting", "<Settings " + RestTests.Ns + "><ServerSettings><DefaultLanguage>sv-SE</DefaultLanguage><UseAutomaticProjectCreation>true</UseAutomaticProjectCreation><AutomaticProjectCreationDepth>3</AutomaticProjectCreationDepth></ServerSettings></Settings>", out body), body);
-			XElement settings = XDocument.Parse(server.Get("Setting?i=ServerSetting")).Root.Element(W + "ServerSettings");
+			string answer = server.Get("Setting?i=ServerSetting");
+			XElement settings = XDocument.Parse(answer).Root.Descendants(W + "ServerSettings").Single();
 			Assert.Equal("3", settings.Element(W + "AutomaticProjectCreationDepth").Value);
 			Assert.Equal("sv-SE", settings.Element(W + "DefaultLanguage").Value);
 		}
