@@ -37,6 +37,17 @@ namespace LanvoTo.WebTime.Bocif
                     return ReigstrationSourceType.Import;
                 case RegistrationSourceType.Wap:
                     return ReigstrationSourceType.Wap;
+                // The members both enums name alike (Manual is the default source of a new registration).
+                case RegistrationSourceType.Manual:
+                    return ReigstrationSourceType.Manual;
+                case RegistrationSourceType.Automatic:
+                    return ReigstrationSourceType.Automatic;
+                case RegistrationSourceType.Device:
+                    return ReigstrationSourceType.Device;
+                case RegistrationSourceType.Terminal:
+                    return ReigstrationSourceType.Terminal;
+                case RegistrationSourceType.TouchTerminal:
+                    return ReigstrationSourceType.TouchTerminal;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownRegistrationSourceType));
             }
@@ -68,6 +79,16 @@ namespace LanvoTo.WebTime.Bocif
                     return RegistrationSourceType.Import;
                 case ReigstrationSourceType.Wap:
                     return RegistrationSourceType.Wap;
+                case ReigstrationSourceType.Manual:
+                    return RegistrationSourceType.Manual;
+                case ReigstrationSourceType.Automatic:
+                    return RegistrationSourceType.Automatic;
+                case ReigstrationSourceType.Device:
+                    return RegistrationSourceType.Device;
+                case ReigstrationSourceType.Terminal:
+                    return RegistrationSourceType.Terminal;
+                case ReigstrationSourceType.TouchTerminal:
+                    return RegistrationSourceType.TouchTerminal;
                 // Any value without a case, including an undefined cast integer, throws instead of
                 // falling back to a default source.
                 default:

@@ -61,5 +61,19 @@ namespace Bocif.Server.Tests
 			Assert.DoesNotContain("Tandläkare", reasons);
 			Assert.Contains("Läkarbesök", reasons);
 		}
+
+		// Job 7: a registration is stored for the employee and its day is queued for calculation.
+		[Fact]
+		public void Registration_queues_its_day_for_calculation()
+		{
+			string body;
+			int employment = Employ("Reg enhet", "7201");
+			int employee = Data().EmployeeOID.LoadSingleOrNull(e => e.LoginName == BocifServer.User).Id.Value;
+			HttpStatusCode status = server.Send("POST", "Registration", "<Registration " + Ns + "><Time>2026-11-10T08:00:00</Time><Employee><Id>" + employee + "</Id></Employee></Registration>", out body);
+			Assert.True(HttpStatusCode.Created == status, status + body);
+			Registration stored = Data().Registration.LoadSingleOrNull(r => r.EmpId == employee);
+			Assert.Equal(new DateTime(2026, 11, 10, 8, 0, 0), stored.Time);
+			Assert.Contains(Data().CalcQueue.Load(q => q.Oid_EmploymentId == employment), q => q.From <= stored.Time && (q.To == null || q.To >= stored.Time.Date));
+		}
 	}
 }
