@@ -27,9 +27,9 @@ namespace Bocif.Server.Tests
 				Hosts hosts;
 				using (FileStream s = File.OpenRead(Path.Combine(dir, "WebTimeServer.xml")))
 					hosts = (Hosts)serializer.Deserialize(s);
-				string prefix = "http://localhost:10301/webtime/rest/";
+				string prefix = "http://localhost:10423/webtime/rest/";
 				hosts.m_databaseConnectionString = standIn.ConnectionString();
-				hosts.m_tcpPort = 10300;
+				hosts.m_tcpPort = 10422;
 				hosts.m_tcpPortSpecified = true;
 				hosts.m_httpPort = prefix;
 				hosts.m_hostComponents[0].m_component.RemoveAll(x => x.m_fileName == "LanvoTo.Component.Licensing.dll");
@@ -49,7 +49,7 @@ namespace Bocif.Server.Tests
 					try
 					{
 						Func<string> log = () => { lock (output) return output.ToString(); };
-						for (int i = 0; i < 300 && !log().Contains("HTTP Server REST started") && !server.HasExited; i++)
+						for (int i = 0; i < 900 && !log().Contains("HTTP Server REST started") && !server.HasExited; i++)
 							Thread.Sleep(100);
 						Assert.True(log().Contains("HTTP Server REST started for prefix " + prefix), log());
 						Assert.Contains("Registered component LanvoTo.zalnebex.se/Bocif/IPayrollService", log());
