@@ -1,11 +1,13 @@
 using System.Linq;
 using System.Net;
 using System.Xml.Linq;
+using LanvoTo.Entities;
+using PRITANEX.Shared.Orm;
 using Xunit;
 
 namespace Bocif.Server.Tests
 {
-	/// <summary>Named periods and the server settings over REST.</summary>
+	/// <summary>Named periods, the server settings and the texts over REST.</summary>
 	[Collection("Bocif server")]
 	public class ScheduleTests
 	{
@@ -41,6 +43,22 @@ namespace Bocif.Server.Tests
 			XElement settings = XDocument.Parse(answer).Root.Descendants(W + "ServerSettings").Single();
 			Assert.Equal("3", settings.Element(W + "AutomaticProjectCreationDepth").Value);
 			Assert.Equal("sv-SE", settings.Element(W + "DefaultLanguage").Value);
+		}
+
+		// Job 7: a text stored in the database is served in its domain, in the server's language.
+		[Fact]
+		public void Database_texts_are_served_by_domain()
+		{
+			var data = new LanvoToDataContext(new MsSqlDatabase(), server.Database.ConnectionString());
+			var text = data.Text.New();
+			text.DomainId = "Schema.Texter";
+			text.TextId = "Halsning";
+			text.LanguageId = "sv-SE";
+			text.IsCustoom = true;
+			text.TextValue = "Hej på dig";
+			text.Save();
+			XElement texts = XDocument.Parse(server.Get("Text/Schema.Texter")).Root;
+			Assert.Equal("Hej på dig", texts.Elements(W + "Text").Single(t => (string)t.Attribute("Name") == "Halsning").Value);
 		}
 	}
 }
