@@ -10,6 +10,12 @@ namespace LanvoTo.WebTime.Bocif
 		{
 			switch(function)
 			{
+				case RegistrationReasonGroupFunction.Registration:
+					return ReasonGroupFunction.Registration;
+				case RegistrationReasonGroupFunction.SchedulePlanning:
+					return ReasonGroupFunction.SchedulePlanning;
+				case RegistrationReasonGroupFunction.ScheduleSubstitution:
+					return ReasonGroupFunction.ScheduleSubstitution;
 				case RegistrationReasonGroupFunction.None:
 					return ReasonGroupFunction.NotSet;
 				case RegistrationReasonGroupFunction.SystemSick:
@@ -25,6 +31,12 @@ namespace LanvoTo.WebTime.Bocif
 		{
 			switch(function)
 			{
+				case ReasonGroupFunction.Registration:
+					return RegistrationReasonGroupFunction.Registration;
+				case ReasonGroupFunction.SchedulePlanning:
+					return RegistrationReasonGroupFunction.SchedulePlanning;
+				case ReasonGroupFunction.ScheduleSubstitution:
+					return RegistrationReasonGroupFunction.ScheduleSubstitution;
 				case ReasonGroupFunction.NotSet:
 					return RegistrationReasonGroupFunction.None;
 				case ReasonGroupFunction.SystemSick:

@@ -83,6 +83,26 @@ namespace CC3.Tests
 		}
 
 		[Fact]
+		public void Employee_list_holds_the_allowed_employee_with_card_and_entry()
+		{
+			using (TerminalClient terminal = LoggedIn())
+			{
+				// The poller fills the list every two seconds.
+				EmplistXyAck list = null;
+				for (int i = 0; i < 30 && (list == null || list.entries == 0); i++, Thread.Sleep(1000))
+					list = (EmplistXyAck)terminal.Request(msgApplication_e.MSG_TERMINAL_EMPLISTBEGIN, new EmpListReq { entries = 10 }).Payload;
+				Assert.True(list.entries == 1, server.Output);
+				Assert.Equal((uint)TerminalServer.EmployeeId, list.list[0].empId);
+
+				var request = new EmpEntryListReq { nrOfEmpIds = 1 };
+				request.list.Add(new EmpEntryReq { empId = list.list[0].empId });
+				var entry = (EmpEntry3ListAck)terminal.Request(msgApplication_e.MSG_TERMINAL_EMPENTRYLIST_3, request).Payload;
+				Assert.Equal(TerminalServer.Card, Converter.BytesToString(entry.list[0].cardNo).TrimEnd('\0', ' '));
+				Assert.Equal(TerminalServer.EmployeeNumber, Converter.BytesToString(entry.list[0].empNo).TrimEnd('\0', ' '));
+			}
+		}
+
+		[Fact]
 		public void Parameters_texts_cultures_and_lunch_menu_are_sent()
 		{
 			using (TerminalClient terminal = LoggedIn())
@@ -116,7 +136,7 @@ namespace CC3.Tests
 			Directory.CreateDirectory(ftpRoot);
 			using (TerminalClient terminal = LoggedIn())
 			using (var ftp = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/python3",
-				"-m pyftpdlib -i 127.0.0.1 -p " + TerminalServer.FtpPort + " -w -r 10354-10356 -d " + ftpRoot) { UseShellExecute = false, RedirectStandardError = true }))
+				"-m pyftpdlib -i 127.0.0.1 -p " + TerminalServer.FtpPort + " -w -r 10434-10436 -d " + ftpRoot) { UseShellExecute = false, RedirectStandardError = true }))
 			{
 				try
 				{

@@ -6,6 +6,9 @@ using System.Text;
 using System.Threading;
 using System.Xml.Serialization;
 using Database.Tests;
+using LanvoTo.Entities;
+using PRITANEX.Shared.DateSet;
+using PRITANEX.Shared.Orm;
 using LanvoTo.WebTime.Bocif;
 using master;
 using PRITANEX.Shared.Remoting;
@@ -18,15 +21,15 @@ namespace CC3.Tests
 	/// <summary>
 	/// The server host from the shipped configuration (the licence component left out) with the Bocif server (038) and
 	/// the TimeR terminal service (034) enabled, on the database stand-in holding one organizational unit and the
-	/// terminal with serial number 4711 (terminal port 10352).
+	/// terminal with serial number 4711 (terminal port 10432).
 	/// </summary>
 	public sealed class TerminalServer : IDisposable, IIdentityProvider
 	{
 		static readonly byte[] Key = AuthenticationIdentity.GenerateRandomHash();
 		static bool channel;
-		public const int TerminalPort = 10352;
+		public const int TerminalPort = 10432;
 		public const ushort Serial = 4711;
-		public const int FtpPort = 10353;
+		public const int FtpPort = 10433;
 		public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
 		public readonly StandIn StandIn;
 		readonly Process process;
@@ -41,9 +44,9 @@ namespace CC3.Tests
 			using (FileStream s = File.OpenRead(Path.Combine(Dir, "WebTimeServer.xml")))
 				hosts = (Hosts)serializer.Deserialize(s);
 			hosts.m_databaseConnectionString = StandIn.ConnectionString();
-			hosts.m_tcpPort = 10350;
+			hosts.m_tcpPort = 10430;
 			hosts.m_tcpPortSpecified = true;
-			hosts.m_httpPort = "http://localhost:10351/webtime/rest/";
+			hosts.m_httpPort = "http://localhost:10431/webtime/rest/";
 			hosts.m_hostComponents[0].m_component.RemoveAll(x => x.m_fileName == "LanvoTo.Component.Licensing.dll");
 			hosts.m_hostComponents[0].m_component.Find(x => x.m_fileName == "LanvoTo.Component.Organization.dll").m_enabled = true;
 			XMLComponent cc3 = hosts.m_hostComponents[0].m_component.Find(x => x.m_fileName == "LanvoTo.Component.CC3.dll");
@@ -75,7 +78,7 @@ namespace CC3.Tests
 				AuthenticationHelper.RegisterClientChannel("cc3", this, false);
 				channel = true;
 			}
-			return (T)Activator.GetObject(typeof(T), "tcp://localhost:10350/" + uri);
+			return (T)Activator.GetObject(typeof(T), "tcp://localhost:10430/" + uri);
 		}
 
 		public AuthenticationIdentity GetIdentity() { return new AuthenticationIdentity("tssystem", Key, 0); }
@@ -117,6 +120,106 @@ namespace CC3.Tests
 			var xml = new StringWriter();
 			new XmlSerializer(typeof(TimeRBaseParameters)).Serialize(xml, TimeRBaseParameters.defaultBaseParameters);
 			Execute("INSERT INTO TSTerminal (rowVersion, terminalNo, fk_terminalTypeId, serialNo, description, fk_timeZoneId, baseParameters, fk_oid_OUId) VALUES (1, 1, 1, @p0, @p1, 1, @p2, 1)", (int)Serial, "Entrén", xml.ToString());
+			SeedEmployee();
+		}
+
+		public const string EmployeeNumber = "101", Card = "4455";
+		public static int EmployeeId;
+
+		/// <summary>
+		/// One employee allowed on the terminal: history (card and employee number), employment on a contract, a resource
+		/// membership in the unit, and a role granting Terminal_Register on the unit; stored through 049's entities.
+		/// </summary>
+		void SeedEmployee()
+		{
+			var c = new LanvoToDataContext(new MsSqlDatabase(), StandIn.ConnectionString());
+			var schedule = c.Schedule.New();
+			schedule.Name = "Frånvaro";
+			schedule.Valid = new DateSetStarting();
+			schedule.IsShared = false;
+			schedule.IsHidden = false;
+			schedule.ScheduleModel = ScheduleModel.Uknown;
+			schedule.Save();
+			var contract = c.Contract.New();
+			contract.Name = "Tjänstemän";
+			contract.UriConfig = "LanvoTo.zalnebex.se/Contracts/Identity/Component";
+			contract.IsHidden = false;
+			contract.Save();
+			var group = c.ReasonGroup.New();
+			group.Name = "Frånvaro";
+			group.Text = "Frånvaro";
+			group.ReasonGroupFunction = ReasonGroupFunction.Registration;
+			group.Save();
+			var reason = c.RegistrationReason.New();
+			reason.ReasonGroupId = group.Id.Value;
+			reason.Code = "SJ";
+			reason.Position = 1;
+			reason.Text = "Sjuk";
+			reason.Usage = ReasonUsage.Terminal;
+			reason.DatePrompt = DatePrompt.No;
+			reason.Save();
+			var contractGroup = c.Contract2ReasonGroup.New();
+			contractGroup.ContractId = contract.Id.Value;
+			contractGroup.ReasonGroupId = group.Id.Value;
+			contractGroup.Position = 1;
+			contractGroup.Save();
+			var employee = c.EmployeeOID.New();
+			employee.FirstName = "Åsa";
+			employee.LastName = "Berg";
+			employee.Signature = "1234";
+			employee.Save();
+			EmployeeId = employee.Id.Value;
+			var history = c.EmployeeHistory.New();
+			history.Oid_EmpId = employee.Id.Value;
+			history.From = new DateTime(2020, 1, 1);
+			history.EmpNo = EmployeeNumber;
+			history.Identification = Card;
+			history.Save();
+			var employmentOid = c.EmploymentOID.New();
+			employmentOid.EmpId = employee.Id.Value;
+			employmentOid.CompanyId = 1;
+			employmentOid.ScheduleAbsenceId = schedule.Id.Value;
+			employmentOid.EmploymentNo = EmployeeNumber;
+			employmentOid.Save();
+			var employment = c.Employment.New();
+			employment.Oid_EmploymentId = employmentOid.Id.Value;
+			employment.ContractId = contract.Id.Value;
+			employment.From = new DateTime(2020, 1, 1);
+			employment.WeeklyWorkingHours = 40;
+			employment.IsCostCentreEnabled = false;
+			employment.AutoReturnToCostCentreHome = false;
+			employment.Save();
+			var membershipOid = c.ResourceMembershipOID.New();
+			membershipOid.Oid_EmploymentId = employmentOid.Id.Value;
+			membershipOid.Save();
+			var membership = c.ResourceMembership.New();
+			membership.Oid_ResourceMembershipId = membershipOid.Id.Value;
+			membership.Oid_OUId = 1;
+			membership.From = new DateTime(2020, 1, 1);
+			membership.IsAttestDelegated = false;
+			membership.IsPayrollDelegated = false;
+			membership.IsPrimary = true;
+			membership.ScheduleIdRegularId = schedule.Id.Value;
+			membership.ScheduleIdSupplementalId = schedule.Id.Value;
+			membership.IsOnCallEnabled = false;
+			membership.Save();
+			var attribute = c.RoleAttribute.New();
+			attribute.Name = "Terminal_Register";
+			attribute.Save();
+			var role = c.Role.New();
+			role.Name = "Terminal";
+			role.Usage = default(RoleUsage);
+			role.Save();
+			var granted = c.RoleGrantedAttribute.New();
+			granted.RoleId = role.Id.Value;
+			granted.AttributeId = attribute.Id.Value;
+			granted.Denied = false;
+			granted.Save();
+			var assignment = c.Employee2OURoleAssignment.New();
+			assignment.Oid_EmpId = employee.Id.Value;
+			assignment.Oid_OUId = 1;
+			assignment.RoleId = role.Id.Value;
+			assignment.Save();
 		}
 
 		public void Dispose()

@@ -355,7 +355,7 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Name")]
         Name = 4,
         // Names the server business layer (038) uses.
-        [System.Xml.Serialization.XmlEnumAttribute("BCHR")] BCHR = 5,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] BCHR = Id, // RegistrationService picks one employee by its id under this name
         [System.Xml.Serialization.XmlEnumAttribute("Current")] Current = 6,
         // Names the client view models (118) use.
         [System.Xml.Serialization.XmlEnumAttribute("UserAlias")] UserAlias = 100,
