@@ -356,6 +356,12 @@ namespace LanvoTo.Component.CC3
 			// A list takes everything left in the frame, so it can only be the last field.
 			while (frame.Reader.BaseStream.Position < frame.Reader.BaseStream.Length)
 			{
+				// An entry of a derived payload type holds its base fields first, as ObjectToBytes writes them.
+				if (entryType.BaseType != typeof(Payload) && typeof(Payload).IsAssignableFrom(entryType))
+				{
+					list.Add(ParseFrame(entryType, frame));
+					continue;
+				}
 				object o = Activator.CreateInstance(entryType);
 				ProcessFields(entryType, frame, fieldInfos, o);
 				list.Add(o);

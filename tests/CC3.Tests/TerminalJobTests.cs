@@ -96,7 +96,9 @@ namespace CC3.Tests
 
 				var request = new EmpEntryListReq { nrOfEmpIds = 1 };
 				request.list.Add(new EmpEntryReq { empId = list.list[0].empId });
-				var entry = (EmpEntry3ListAck)terminal.Request(msgApplication_e.MSG_TERMINAL_EMPENTRYLIST_3, request).Payload;
+				Reply reply = terminal.Request(msgApplication_e.MSG_TERMINAL_EMPENTRYLIST_3, request);
+				Assert.True(reply.Payload is EmpEntry3ListAck, reply.ToString());
+				var entry = (EmpEntry3ListAck)reply.Payload;
 				Assert.Equal(TerminalServer.Card, Converter.BytesToString(entry.list[0].cardNo).TrimEnd('\0', ' '));
 				Assert.Equal(TerminalServer.EmployeeNumber, Converter.BytesToString(entry.list[0].empNo).TrimEnd('\0', ' '));
 			}
