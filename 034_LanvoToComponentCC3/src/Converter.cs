@@ -22,11 +22,12 @@ namespace LanvoTo.Component.CC3
 		public static FieldInfo[] headerFieldInfos = FieldOrderReflection.GetFieldInfos(typeof(FrameHeader));
 
 		/// <summary>
-		/// Encoding.Default is the system code page, the same one BytesToString reads with.
+		/// The terminal's texts are in the Windows system code page (1252, one byte a character, as the text lengths and
+		/// fixed fields count them), the one Encoding.Default gives on Windows; under Mono Encoding.Default is UTF-8.
 		/// </summary>
 		public static byte[] StringToBytes(String str)
 		{
-			System.Text.Encoding enc = System.Text.Encoding.Default;
+			System.Text.Encoding enc = System.Text.Encoding.GetEncoding(1252);
 			byte[] bytes = enc.GetBytes(str);
 			return bytes;
 		}
@@ -46,7 +47,7 @@ namespace LanvoTo.Component.CC3
 				}
 				len++;
 			}
-			string result = System.Text.Encoding.Default.GetString(buf, 0, len);
+			string result = System.Text.Encoding.GetEncoding(1252).GetString(buf, 0, len);
 			return result;
 		}
 

@@ -84,6 +84,14 @@ namespace CC3.Tests
 		}
 
 		[Fact]
+		public void Swedish_texts_take_one_byte_a_character_as_their_length_counts()
+		{
+			byte[] text = Converter.StringToBytes("Frånvaro är registrerad");
+			Assert.Equal("Frånvaro är registrerad".Length, text.Length);
+			Assert.Equal("Frånvaro är registrerad", Converter.BytesToString(text));
+		}
+
+		[Fact]
 		public void Unknown_short_and_long_frames_are_reported_in_the_message()
 		{
 			Message unknown = Decode(Request(MsgPort_e.MSG_PORT_WEB, 1, ProtocolVerEnum.Nap));

@@ -104,6 +104,24 @@ namespace CC3.Tests
 			}
 		}
 
+		[Fact(Skip = "CreateRegistration's first text lookup (038 LocalizedTextService.AddDefaultText) waits for a pool thread whose TSText insert the stand-in's one SQLite write lock holds back while another session writes")]
+		public void In_and_out_stamps_are_stored_and_a_stamp_without_a_schedule_is_not_allowed()
+		{
+			using (TerminalClient terminal = LoggedIn())
+			{
+				uint now = (uint)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+				Reply stampIn = terminal.Request(msgApplication_e.MSG_TERMINAL_EMPREG, new EmpRegReq { empId = (uint)TerminalServer.EmployeeId, time = now - 600 });
+				Assert.True(stampIn.IsAck, stampIn + server.Output);
+				Assert.True(terminal.Request(msgApplication_e.MSG_TERMINAL_EMPREG, new EmpRegReq { empId = (uint)TerminalServer.EmployeeId, time = now - 60 }).IsAck);
+				Assert.Equal(2L, server.Scalar("SELECT COUNT(*) FROM TSRegistration WHERE fk_empId = @p0 AND deleted = 0", TerminalServer.EmployeeId));
+
+				// The seeded schedule has no intervals, so HandleAllowEmpRegReq finds no schedule for today.
+				Reply allow = terminal.Request(msgApplication_e.MSG_TERMINAL_ALLOWEMPREG, new AllowEmpRegReq { empId = (uint)TerminalServer.EmployeeId, time = now });
+				Assert.True(allow.IsNak, allow.ToString());
+				Assert.Equal((byte)ErrorCode.REGISTRATION_FAILURE, allow.Raw[0]);
+			}
+		}
+
 		[Fact]
 		public void Parameters_texts_cultures_and_lunch_menu_are_sent()
 		{

@@ -110,6 +110,24 @@ namespace CC3.Tests
 			}
 		}
 
+		/// <summary>
+		/// The first value a query gives, its values as parameters.
+		/// </summary>
+		public object Scalar(string sql, params object[] values)
+		{
+			using (var connection = new SqlConnection(StandIn.ConnectionString()))
+			{
+				connection.Open();
+				using (var command = new SqlCommand(sql, connection))
+				{
+					for (int i = 0; i < values.Length; i++)
+						command.Parameters.AddWithValue("@p" + i, values[i]);
+					object value = command.ExecuteScalar();
+					return value is int ? (long)(int)value : value;
+				}
+			}
+		}
+
 		void Seed()
 		{
 			Execute("INSERT INTO TSCompany (rowVersion, name) VALUES (1, @p0)", "Företaget");

@@ -36,6 +36,9 @@ namespace SqlServer
 		public readonly SqliteConnection Connection;
 		public string Database = "WebTime";
 		public bool BrowseMode, FormatOnly, InTransaction;
+		// A begun transaction takes SQLite's one write lock only at its first write (or locking read), as SQL Server
+		// locks rows only when they are touched: reads before it run as committed reads and block no other session.
+		bool pending;
 
 		public SqliteEngine(SqliteConnection connection) { Connection = connection; }
 
@@ -148,7 +151,7 @@ namespace SqlServer
 				if (first.Is("commit")) Commit(); else Rollback();
 				return new Result();
 			}
-			if (first.Is("save") && (second == "tran" || second == "transaction")) { Execute("savepoint [" + words[2].Name + "]"); return new Result(); }
+			if (first.Is("save") && (second == "tran" || second == "transaction")) { Open(); Execute("savepoint [" + words[2].Name + "]"); return new Result(); }
 			if (first.Is("if")) return If(words, parameters, log);
 			if (FormatOnly && !first.Is("select")) return new Result();
 
@@ -164,6 +167,7 @@ namespace SqlServer
 			else sql = SqlRewriter.Rewrite(words);
 			if (sql == null) return new Result();
 			if (log != null) log("sqlite: " + sql);
+			if (!first.Is("select") || words.Any(t => t.Is("updlock") || t.Is("xlock") || t.Is("holdlock") || t.Is("tablockx"))) Open();
 			return Run(sql, parameters);
 		}
 
@@ -254,23 +258,29 @@ namespace SqlServer
 
 		public void Begin()
 		{
-			if (!InTransaction) Execute("begin immediate");
+			if (!InTransaction) pending = true;
 			InTransaction = true;
+		}
+
+		void Open()
+		{
+			if (pending) Execute("begin immediate");
+			pending = false;
 		}
 
 		public void Commit()
 		{
-			if (InTransaction) Execute("commit");
-			InTransaction = false;
+			if (InTransaction && !pending) Execute("commit");
+			InTransaction = pending = false;
 		}
 
 		public void Rollback()
 		{
-			if (InTransaction)
+			if (InTransaction && !pending)
 			{
 				try { Execute("rollback"); } catch (SqliteException) { }
 			}
-			InTransaction = false;
+			InTransaction = pending = false;
 		}
 
 		/// <summary>IF [NOT] EXISTS (query) statement [ELSE statement]</summary>
