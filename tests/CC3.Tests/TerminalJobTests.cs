@@ -83,6 +83,46 @@ namespace CC3.Tests
 		}
 
 		[Fact]
+		public void Employee_list_holds_the_allowed_employee_with_card_and_entry()
+		{
+			using (TerminalClient terminal = LoggedIn())
+			{
+				// The poller fills the list every two seconds.
+				EmplistXyAck list = null;
+				for (int i = 0; i < 30 && (list == null || list.entries == 0); i++, Thread.Sleep(1000))
+					list = (EmplistXyAck)terminal.Request(msgApplication_e.MSG_TERMINAL_EMPLISTBEGIN, new EmpListReq { entries = 10 }).Payload;
+				Assert.True(list.entries == 1, server.Output);
+				Assert.Equal((uint)TerminalServer.EmployeeId, list.list[0].empId);
+
+				var request = new EmpEntryListReq { nrOfEmpIds = 1 };
+				request.list.Add(new EmpEntryReq { empId = list.list[0].empId });
+				Reply reply = terminal.Request(msgApplication_e.MSG_TERMINAL_EMPENTRYLIST_3, request);
+				Assert.True(reply.Payload is EmpEntry3ListAck, reply.ToString());
+				var entry = (EmpEntry3ListAck)reply.Payload;
+				Assert.Equal(TerminalServer.Card, Converter.BytesToString(entry.list[0].cardNo).TrimEnd('\0', ' '));
+				Assert.Equal(TerminalServer.EmployeeNumber, Converter.BytesToString(entry.list[0].empNo).TrimEnd('\0', ' '));
+			}
+		}
+
+		[Fact(Skip = "CreateRegistration's first text lookup (038 LocalizedTextService.AddDefaultText) waits for a pool thread whose TSText insert the stand-in's one SQLite write lock holds back while another session writes")]
+		public void In_and_out_stamps_are_stored_and_a_stamp_without_a_schedule_is_not_allowed()
+		{
+			using (TerminalClient terminal = LoggedIn())
+			{
+				uint now = (uint)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+				Reply stampIn = terminal.Request(msgApplication_e.MSG_TERMINAL_EMPREG, new EmpRegReq { empId = (uint)TerminalServer.EmployeeId, time = now - 600 });
+				Assert.True(stampIn.IsAck, stampIn + server.Output);
+				Assert.True(terminal.Request(msgApplication_e.MSG_TERMINAL_EMPREG, new EmpRegReq { empId = (uint)TerminalServer.EmployeeId, time = now - 60 }).IsAck);
+				Assert.Equal(2L, server.Scalar("SELECT COUNT(*) FROM TSRegistration WHERE fk_empId = @p0 AND deleted = 0", TerminalServer.EmployeeId));
+
+				// The seeded schedule has no intervals, so HandleAllowEmpRegReq finds no schedule for today.
+				Reply allow = terminal.Request(msgApplication_e.MSG_TERMINAL_ALLOWEMPREG, new AllowEmpRegReq { empId = (uint)TerminalServer.EmployeeId, time = now });
+				Assert.True(allow.IsNak, allow.ToString());
+				Assert.Equal((byte)ErrorCode.REGISTRATION_FAILURE, allow.Raw[0]);
+			}
+		}
+
+		[Fact]
 		public void Parameters_texts_cultures_and_lunch_menu_are_sent()
 		{
 			using (TerminalClient terminal = LoggedIn())
@@ -116,7 +156,7 @@ namespace CC3.Tests
 			Directory.CreateDirectory(ftpRoot);
 			using (TerminalClient terminal = LoggedIn())
 			using (var ftp = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("/usr/bin/python3",
-				"-m pyftpdlib -i 127.0.0.1 -p " + TerminalServer.FtpPort + " -w -r 10354-10356 -d " + ftpRoot) { UseShellExecute = false, RedirectStandardError = true }))
+				"-m pyftpdlib -i 127.0.0.1 -p " + TerminalServer.FtpPort + " -w -r 10434-10436 -d " + ftpRoot) { UseShellExecute = false, RedirectStandardError = true }))
 			{
 				try
 				{
