@@ -18,8 +18,8 @@ namespace Contracts.Server.Tests
     // master's key.
     public sealed class ShippedServer : IDisposable, IIdentityProvider
     {
-        public const int Port = 10330;
-        public const string Rest = "http://localhost:10331/webtime/rest/";
+        public const int Port = 10410;
+        public const string Rest = "http://localhost:10411/webtime/rest/";
         public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
         static readonly byte[] Key = AuthenticationIdentity.GenerateRandomHash();
         static bool s_channel;
