@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using LanvoTo.Rule.Break;
+using LanvoTo.Rule.Overtime.Base;
+using PRITANEX.Shared.DateSet;
+using Xunit;
+
+namespace Contracts.Server.Tests
+{
+    // The contract's rules on real workdays, calculated by the shipped server's calc queue (038 EagerCalculationService
+    // → WorkpassCalculator → 044 Identity contract → rules).
+    public class RuleCalculationTests : IClassFixture<ContractServer>
+    {
+        readonly ShippedServer m_server;
+        public RuleCalculationTests(ContractServer fixture) { m_server = fixture.Server; }
+
+        static readonly DateSet Weekdays = new WDay("mo,tu,we,th,fr");
+
+        // Job 2: a day stamped 07:30-18:30 against the plan 08:00-17:00 gives attendance (103), a lunch break planned after
+        // four hours (093) and overtime in the overtime window beyond the schedule (105).
+        [Fact]
+        public void StampedDayGivesAttendanceBreakAndOvertime()
+        {
+            var w = new Workday(m_server);
+            int attendance, according;
+            w.Identity(out attendance, out according);
+            int lunch = w.SubType("Rast"), pause = w.SubType("Paus"), filler = w.SubType("Rastutfyllnad"), overtime = w.SubType("Övertid");
+            w.Rule("Break", Workday.Xml(new BreakRuleConfiguration { Header = new BreakRuleConfigurationHeader {
+                IntervalSubTypeIdPlannedAttendance = w.Planned, IntervalSubTypeIdBreak = lunch, IntervalSubTypeIdFirstPause = pause, IntervalSubTypeIdSecondPause = pause, IntervalSubTypeIdBreakFiller = filler,
+                planBreakIfNotPlanned = true, breakAfter = "PT4H", breakLength = "PT1H", minimumBreakLength = "PT30M",
+                firstPauseAfter = "PT0S", firstPauseLength = "PT0S", secondPauseAfter = "PT0S", secondPauseLength = "PT0S" }, Intervals = new BreakRuleInterval[0] }), w.Planned, lunch, pause, filler);
+            w.Rule("Overtime", Workday.Xml(new OvertimeRuleConfiguration {
+                Header = new OvertimeRuleConfigurationHeader { IntervalSubTypeIdPlannedAttendance = w.Planned, IntervalSubTypeIdAttendance = attendance },
+                Intervals = new[] { new OvertimeRuleInterval { condition = Weekdays, IntervalSubTypeIdPlannedAttendance = overtime } },
+                ExcludeIntervalSubtypes = new[] { new OvertimeRuleIntervalSubtypeToExclude { IntervalSubTypeId = lunch } } }), w.Planned, attendance, overtime, lunch);
+            var day = new DateTime(2024, 3, 11);
+            w.Hire(day.AddHours(7.5), day.AddHours(18.5)).Calculate(day);
+
+            // The plan split by the lunch break 12:00-13:00; the stamped attendance without the break; overtime before and after the plan.
+            Assert.Equal(new[] { w.Planned + " 08:00-12:00 4", w.Planned + " 13:00-17:00 4", attendance + " 07:30-12:00 4.5", attendance + " 13:00-18:30 5.5",
+                according + " 08:00-12:00 4", according + " 13:00-17:00 4", lunch + " 12:00-13:00 1", overtime + " 07:30-08:00 0.5", overtime + " 17:00-18:30 1.5" }.OrderBy(t => t, StringComparer.Ordinal),
+                w.Results(day));
+        }
+    }
+}

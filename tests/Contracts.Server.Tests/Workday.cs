@@ -1,0 +1,248 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Serialization;
+using LanvoTo.Entities;
+using PRITANEX.Shared.DateSet;
+using PRITANEX.Shared.Orm;
+
+namespace Contracts.Server.Tests
+{
+    // One employee of the shipped server's database under a contract of the given type, with a weekly schedule
+    // 08:00-17:00 (Monday to Friday), rules whose intervals each book on one account, stamps and the calc queue.
+    public class Workday
+    {
+        public readonly LanvoToDataContext c;
+        readonly ShippedServer m_server;
+        public readonly LanvoTo.Entities.Contract Contract;
+        public readonly int Account, IntervalType, Planned;
+        public int Employee, EmploymentOid, Membership;
+        static int s_count;
+
+        public Workday(ShippedServer server, string contractType = "Identity")
+        {
+            m_server = server;
+            c = new LanvoToDataContext(new MsSqlDatabase(), server.Database.ConnectionString());
+            Contract = c.Contract.New();
+            Contract.Name = "Avtal " + ++s_count;
+            Contract.UriConfig = "LanvoTo.zalnebex.se/Contracts/" + contractType + "/Component";
+            Contract.IsHidden = false;
+            Contract.Save();
+            var type = c.IntervalType.New();
+            type.Name = "Arbete " + s_count;
+            type.Save();
+            IntervalType = type.Id.Value;
+            Account = NewAccount("Närvaro " + s_count);
+            Planned = SubType("Ordinarie");
+        }
+
+        public int NewAccount(string name)
+        {
+            var domain = c.AccountDomain.New();
+            domain.Name = name;
+            domain.AllowMultipleAccountAssignmentsToActivityFromDomain = false;
+            domain.Save();
+            var group = c.AccountGroup.New();
+            group.Name = name;
+            group.AccountDomainId = domain.Id.Value;
+            group.Save();
+            var account = c.Account.New();
+            account.Name = name;
+            account.Unit = AccountUnit.Time;
+            account.AccountGroupId = group.Id.Value;
+            account.Properties = default(AccountPropterties);
+            account.IsPrivileged = false;
+            account.LockedByAttest = false;
+            account.Save();
+            return account.Id.Value;
+        }
+
+        public int SubType(string name)
+        {
+            var s = c.IntervalSubType.New();
+            s.IntervalTypeId = IntervalType;
+            s.Name = name;
+            s.Save();
+            return s.Id.Value;
+        }
+
+        // The standard interval type (the DefaultIntervalSubType rows 038's enum cache keeps by name).
+        public int Standard(string name)
+        {
+            var d = c.DefaultIntervalSubType.LoadSingleOrNull(o => o.Name == name);
+            if (d == null)
+            {
+                d = c.DefaultIntervalSubType.New();
+                d.Name = name;
+                d.Save();
+            }
+            return d.Id.Value;
+        }
+
+        public static string Xml<T>(T configuration)
+        {
+            var w = new StringWriter();
+            new XmlSerializer(typeof(T)).Serialize(w, configuration);
+            return w.ToString();
+        }
+
+        // The rule instance on the contract with its configuration; each subtype is referenced by its own id and booked
+        // on the account by the first rule that names it (the planned subtype as the standard Attendence interval).
+        readonly System.Collections.Generic.HashSet<int> m_booked = new System.Collections.Generic.HashSet<int>();
+        public int Rule(string name, string config, params int[] subTypes)
+        {
+            var rule = c.RalnerelInstance.New();
+            rule.Name = name;
+            rule.UriConfig = "LanvoTo.zalnebex.se/Rules/" + name + "/Component";
+            rule.Config = config;
+            rule.IsActive = true;
+            rule.ContractId = Contract.Id.Value;
+            rule.Save();
+            foreach (int id in subTypes.Distinct())
+            {
+                var r = c.RalnerelInstance2IntervalSubType.New();
+                r.RalnerelInstanceId = rule.Id.Value;
+                r.IntervalSubTypeId = id;
+                r.Value = id;
+                r.Save();
+                if (!m_booked.Add(id))
+                    continue;
+                var i = c.RalnerelIntervalRule.New();
+                i.RalnerelInstanceId = rule.Id.Value;
+                i.IntervalSubTypeId = id;
+                i.AccountId = Account;
+                i.DefaultIntervalSubTypeId = id == Planned ? Standard("Attendence") : (int?)null;
+                i.Save();
+            }
+            return rule.Id.Value;
+        }
+
+        public int Identity(out int attendance, out int according)
+        {
+            int a = attendance = SubType("Närvaro"), p = according = SubType("Närvaro enligt plan");
+            return Rule("Identity", "<IdentityRuleConfiguration><Header><IntervalSubTypeIdPlannedAttendance>" + Planned + "</IntervalSubTypeIdPlannedAttendance><IntervalSubTypeIdAttendance>" + a +
+                "</IntervalSubTypeIdAttendance><IntervalSubTypeIdAttendanceAccordingToPlan>" + p + "</IntervalSubTypeIdAttendanceAccordingToPlan></Header></IdentityRuleConfiguration>", Planned, a, p);
+        }
+
+        // The employee, employed from 2024 under the contract, member of a unit with the weekly schedule, with the stamps.
+        public Workday Hire(params DateTime[] stamps)
+        {
+            var company = c.Company.New();
+            company.Name = "Lanvo";
+            company.Save();
+            var absence = NewSchedule("Frånvaro");
+            var week = NewSchedule("Vecka");
+            var entry = c.ScheduleEntry.New();
+            entry.ParentScheduleId = week;
+            entry.IntervalSubTypeId = Planned;
+            entry.Schedule = new DateSetAnd(new DateSetDuringExclusive(new DateSetAnd(new DHour("8"), new HMin("0")), new DateSetAnd(new DHour("17"), new HMin("0"))), new WDay("mo,tu,we,th,fr"));
+            entry.Save();
+
+            var employee = c.EmployeeOID.New();
+            employee.FirstName = "Anna";
+            employee.LastName = "Berg " + s_count;
+            employee.Save();
+            Employee = employee.Id.Value;
+            var employmentOid = c.EmploymentOID.New();
+            employmentOid.EmpId = Employee;
+            employmentOid.CompanyId = company.Id.Value;
+            employmentOid.ScheduleAbsenceId = absence;
+            employmentOid.EmploymentNo = "E-" + s_count;
+            employmentOid.Save();
+            EmploymentOid = employmentOid.Id.Value;
+            var unit = c.OUOID.New();
+            unit.Save();
+            var membershipOid = c.ResourceMembershipOID.New();
+            membershipOid.Oid_EmploymentId = EmploymentOid;
+            membershipOid.Save();
+            var membership = c.ResourceMembership.New();
+            membership.Oid_ResourceMembershipId = membershipOid.Id.Value;
+            membership.Oid_OUId = unit.Id.Value;
+            membership.ScheduleIdRegularId = week;
+            membership.ScheduleIdSupplementalId = absence;
+            membership.IsPrimary = true;
+            membership.IsAttestDelegated = false;
+            membership.IsPayrollDelegated = false;
+            membership.IsOnCallEnabled = false;
+            membership.Save();
+            Membership = membership.Id.Value;
+            Stamp(stamps);
+            // The employment last: storing it puts the whole employment on the calc queue.
+            var employment = c.Employment.New();
+            employment.Oid_EmploymentId = EmploymentOid;
+            employment.From = new DateTime(2024, 1, 1);
+            employment.WeeklyWorkingHours = 40;
+            employment.IsCostCentreEnabled = false;
+            employment.AutoReturnToCostCentreHome = false;
+            employment.ContractId = Contract.Id.Value;
+            employment.Save();
+            return this;
+        }
+
+        int NewSchedule(string name)
+        {
+            var s = c.Schedule.New();
+            s.Name = name;
+            s.Valid = new DateSetStarting();
+            s.IsShared = false;
+            s.IsHidden = false;
+            s.ScheduleModel = ScheduleModel.IntervalsFlat;
+            s.Save();
+            return s.Id.Value;
+        }
+
+        public void Stamp(params DateTime[] times)
+        {
+            var source = c.RegistrationSource.New();
+            source.Name = "Terminal";
+            source.RegistrationSourceType = default(ReigstrationSourceType);
+            source.Save();
+            foreach (var time in times)
+            {
+                var r = c.Registration.New();
+                r.EmpId = Employee;
+                r.SourceId = source.Id.Value;
+                r.Time = time;
+                r.Deleted = false;
+                r.Direction = default(RegistrationDirection);
+                r.Save();
+            }
+        }
+
+        DateTime m_from;
+        int Done { get { return Regex.Matches(m_server.Output, "Done for employment " + EmploymentOid + " period\\[" + m_from.ToString("yyyy-MM-dd")).Count; } }
+
+        // Puts the days on the calc queue and waits until the server's calculation has done them once more.
+        public void Calculate(DateTime from, int days = 1)
+        {
+            m_from = from;
+            int done = Done;
+            var queued = c.CalcQueue.New();
+            queued.Oid_EmploymentId = EmploymentOid;
+            queued.From = from;
+            queued.To = from.AddDays(days);
+            queued.ExpireAt = DateTime.Now;
+            queued.Save();
+            WaitCalculated(done);
+        }
+
+        public void WaitCalculated(int done)
+        {
+            for (int i = 0; i < 600 && Done <= done; i++)
+                System.Threading.Thread.Sleep(100);
+            if (Done <= done || m_server.Output.Contains("Calculation error"))
+                throw new Exception("not calculated: " + m_server.Output.Substring(Math.Max(0, m_server.Output.Length - 6000)));
+        }
+
+        public int Calculations { get { return Done; } }
+
+        // The day's resulting intervals as "subtype HH:mm-HH:mm hours", sorted.
+        public string[] Results(DateTime day, params int[] subTypes)
+        {
+            return new LanvoToDataContext(new MsSqlDatabase(), m_server.Database.ConnectionString()).ResultingIntervals.Load(o => o.From >= day & o.From < day.AddDays(1)).ToArray()
+                .Where(i => subTypes.Length == 0 || subTypes.Contains(i.IntervalSubTypeId))
+                .Select(i => i.IntervalSubTypeId + " " + i.From.ToString("HH:mm") + "-" + i.To.ToString("HH:mm") + " " + i.Length.Value.TotalHours).OrderBy(t => t, StringComparer.Ordinal).ToArray();
+        }
+    }
+}
