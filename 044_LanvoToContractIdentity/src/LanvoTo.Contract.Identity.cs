@@ -1248,7 +1248,7 @@ namespace LanvoTo.Contract.Identity
                 attendanceToPlan = absenceRule.GetAttendanceToPlan(resultingIntervals, workDayPeriod);
                 plannedAttendance = absenceRule.GetPlannedAttendance(resultingIntervals, workDayPeriod);
 
-                absenceIntervals = absenceRule.EvaluateAbsence(workDay, ref absencePeriod, attendanceToPlan, plannedAttendance, resultingRegistrations, effectiveScheduleIntervals, workDayPeriod);
+                absenceIntervals = absenceRule.EvaluateAbsence(resultingIntervals, workDay, ref absencePeriod, attendanceToPlan, plannedAttendance, resultingRegistrations, effectiveScheduleIntervals, workDayPeriod);
                 resultingIntervals.AddRange(absenceIntervals);
             }
             else if (!ReferenceEquals(attendanceRule, null))

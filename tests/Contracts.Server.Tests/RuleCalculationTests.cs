@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using LanvoTo.Rule.Break;
+using LanvoTo.Rule.Flex.Base;
 using LanvoTo.Rule.Overtime.Base;
 using PRITANEX.Shared.DateSet;
 using Xunit;
@@ -40,6 +41,30 @@ namespace Contracts.Server.Tests
             Assert.Equal(new[] { w.Planned + " 08:00-12:00 4", w.Planned + " 13:00-17:00 4", attendance + " 07:30-12:00 4.5", attendance + " 13:00-18:30 5.5",
                 according + " 08:00-12:00 4", according + " 13:00-17:00 4", lunch + " 12:00-13:00 1", overtime + " 07:30-08:00 0.5", overtime + " 17:00-18:30 1.5" }.OrderBy(t => t, StringComparer.Ordinal),
                 w.Results(day));
+        }
+
+        // Job 2: under a flex rule (097) with a flex window of an hour either side of the planned start, a day stamped
+        // 07:30-17:00 gives plus flex 07:30-08:00.
+        [Fact]
+        public void EarlyStartInTheFlexWindowGivesPlusFlex()
+        {
+            var w = new Workday(m_server);
+            int attendance, according;
+            w.Identity(out attendance, out according);
+            int window = w.SubType("Flexfönster"), plus = w.SubType("Plusflex"), minus = w.SubType("Minusflex");
+            w.Rule("Flex", Workday.Xml(new FlexRuleConfiguration {
+                Header = new FlexRuleConfigurationHeader { IntervalSubTypeIdPlannedAttendance = w.Planned, IntervalSubTypeIdAttendance = attendance, IntervalSubTypeIdAttendanceAccordingToPlan = according,
+                    MaxMinFlexTime = new FlexRuleRangeXmlCoded { plusFlex = "PT10H", minusFlex = "PT10H" } },
+                flexIntervals = new[] { new FlexRuleInterval { intervalOrder = IntervalSubTypeOrder.All, IntervalSubTypeIdParent = w.Planned, IntervalSubTypeIdFlex = window,
+                    StartInterval = new FlexRuleRangeXmlCoded { plusFlex = "PT1H", minusFlex = "PT1H" }, EndInterval = new FlexRuleRangeXmlCoded { plusFlex = "PT0S", minusFlex = "PT0S" },
+                    IntervalSubTypeIdPlusFlex = plus, IntervalSubTypeIdMinusFlex = minus } } }), w.Planned, attendance, according, window, plus, minus);
+            var late = new DateTime(2024, 3, 12);
+            w.Hire(late.AddHours(9), late.AddHours(17), late.AddDays(1).AddHours(7.5), late.AddDays(1).AddHours(17)).Calculate(late, 2);
+
+            Assert.Equal(new[] { plus + " 07:30-08:00 0.5" }, w.Results(late.AddDays(1), plus, minus));
+            // Open: the late day's hour 08:00-09:00 inside the window gives no minus flex yet (the stored day holds only the
+            // plan and the attendance 09:00-17:00).
+            Assert.Equal(new string[0], w.Results(late, plus, minus));
         }
     }
 }
