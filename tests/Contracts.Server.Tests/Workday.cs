@@ -153,6 +153,15 @@ namespace Contracts.Server.Tests
             EmploymentOid = employmentOid.Id.Value;
             var unit = c.OUOID.New();
             unit.Save();
+            var history = c.OUHistory.New();
+            history.Oid_OUId = unit.Id.Value;
+            history.Name = "Enhet " + s_count;
+            history.CompanyId = company.Id.Value;
+            history.IsAttest = true;
+            history.IsSelfAttest = false;
+            history.IsPayroll = false;
+            history.DisplayType = 0;
+            history.Save();
             var membershipOid = c.ResourceMembershipOID.New();
             membershipOid.Oid_EmploymentId = EmploymentOid;
             membershipOid.Save();
