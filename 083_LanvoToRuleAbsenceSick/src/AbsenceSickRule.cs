@@ -28,7 +28,7 @@ namespace LanvoTo.Rule.Absence.Sick
 		#region Construct
 
 		public AbsenceSickRule(RuleConfig config, LocalizedTextCache textCache)
-			: base(IntervalGroup.Absence, config, textCache)
+			: base(IntervalGroup.SickHelper, config, textCache)
 		{
 			// References are remapped into the deserialized configuration before Header is read.
 			// ReMapReferences writes into the same Header object.
