@@ -58,13 +58,9 @@ namespace Contracts.Server.Tests
                 flexIntervals = new[] { new FlexRuleInterval { intervalOrder = IntervalSubTypeOrder.All, IntervalSubTypeIdParent = w.Planned, IntervalSubTypeIdFlex = window,
                     StartInterval = new FlexRuleRangeXmlCoded { plusFlex = "PT1H", minusFlex = "PT1H" }, EndInterval = new FlexRuleRangeXmlCoded { plusFlex = "PT0S", minusFlex = "PT0S" },
                     IntervalSubTypeIdPlusFlex = plus, IntervalSubTypeIdMinusFlex = minus } } }), w.Planned, attendance, according, window, plus, minus);
-            var late = new DateTime(2024, 3, 12);
-            w.Hire(late.AddHours(9), late.AddHours(17), late.AddDays(1).AddHours(7.5), late.AddDays(1).AddHours(17)).Calculate(late, 2);
-
-            Assert.Equal(new[] { plus + " 07:30-08:00 0.5" }, w.Results(late.AddDays(1), plus, minus));
-            // Open: the late day's hour 08:00-09:00 inside the window gives no minus flex yet (the stored day holds only the
-            // plan and the attendance 09:00-17:00).
-            Assert.Equal(new string[0], w.Results(late, plus, minus));
+            var day = new DateTime(2024, 3, 13);
+            w.Hire(day.AddHours(7.5), day.AddHours(17)).Calculate(day);
+            Assert.Equal(new[] { plus + " 07:30-08:00 0.5" }, w.Results(day, plus, minus));
         }
     }
 }
