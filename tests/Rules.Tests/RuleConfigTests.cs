@@ -36,7 +36,7 @@ namespace Rules.Tests
         public void RuleIsCreatedFromItsXmlWithExportedIdsMappedToLocalOnes()
         {
             AbsenceSickRule rule = SickRule();
-            Assert.Equal(IntervalGroup.Absence, rule.GetIntervalGroup());
+            Assert.Equal(IntervalGroup.SickHelper, rule.GetIntervalGroup());
             Assert.Equal(107, rule.Configuration.Header.IntervalSubTypeIdAbsenceSick);
             Assert.Equal(130, rule.Configuration.Header.unitAccountDaysUntilMedicalCertificate);
             Assert.Equal(new[] { 108 }, rule.GetIntervalSubTypes());
