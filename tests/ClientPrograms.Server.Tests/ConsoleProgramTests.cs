@@ -1,0 +1,70 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using LanvoTo.WebTime.Bocif;
+using LanvoTo.WebTime.Bocif.Client;
+using LanvoTo.WebTime.DataModels;
+using Xunit;
+
+namespace ClientPrograms.Server.Tests
+{
+    // 022 and 026 run under mono from a folder holding their input files, answering their prompts on stdin.
+    [Collection("Client programs")]
+    public class ConsoleProgramTests
+    {
+        readonly Server server;
+        public ConsoleProgramTests(Server server) { this.server = server; }
+
+        static string Run(string exe, string input, params string[] files)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "clientprograms-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            try
+            {
+                for (int i = 0; i < files.Length; i += 2) File.WriteAllText(Path.Combine(dir, files[i]), files[i + 1]);
+                var start = new ProcessStartInfo("mono", "\"" + Path.Combine(Server.Dir, exe) + "\"") { WorkingDirectory = dir, UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
+                start.EnvironmentVariables["MONO_IOMAP"] = "all";
+                using (Process p = Process.Start(start))
+                {
+                    p.StandardInput.Write(input);
+                    p.StandardInput.Close();
+                    var error = p.StandardError.ReadToEndAsync();
+                    string output = p.StandardOutput.ReadToEnd();
+                    Assert.True(p.WaitForExit(120000));
+                    return output + error.Result;
+                }
+            }
+            finally { Directory.Delete(dir, true); }
+        }
+
+        Project[] Projects() { return new ProjectClient(server.Client).GetAll(new ViewPeriod(DateTime.Today, null), "activity/activityitem|activity/activity/activityitem"); }
+
+        // Job 1: 022's two imports create their projects with activity trees under the named unit; 026 replays a
+        // journal dump, one registration per distinct line.
+        [Fact]
+        public void Batch_maker_and_journal_replay_write_to_the_server()
+        {
+            string login = Server.Prefix + "\n" + Server.User + "\n" + Server.Password + "\n";
+            string output = Run("ProjectBatchMaker.exe", "1\n" + login + "500\n100\nKlienter\n\n",
+                "projekt.txt", "Z1\nZ2\nZ1\n", "aktiviteter.xml", "<root><Bygg_Hus><Grund/><Tak/></Bygg_Hus><Resa/></root>");
+            Assert.Contains("Skapat projekt : Z2", output);
+            Project z2 = Projects().Single(p => p.Name == "Z2");
+            Assert.Equal(new[] { "Bygg Hus", "Resa" }, z2.Activities.Select(a => a.ActivityItem.Name));
+            Assert.Equal(new[] { "Grund", "Tak" }, z2.Activities[0].SubActivities.Select(a => a.ActivityItem.Name));
+
+            output = Run("ProjectBatchMaker.exe", "2\n" + login + "Klienter\n\n",
+                "PrinotiaProjektkombinationer.txt", "p1,montage,el\np1,montage,vvs\np1,resa,el\n", "PrinotiaAktiviteter.txt", "Planering\n");
+            Assert.Contains("Skapat projekt: P1", output);
+            Project p1 = Projects().Single(p => p.Name == "P1");
+            Assert.Equal(new[] { "MONTAGE", "RESA" }, p1.Activities.Select(a => a.ActivityItem.Name));
+            Assert.Equal(new[] { "EL", "VVS" }, p1.Activities[0].SubActivities.Select(a => a.ActivityItem.Name));
+
+            output = Run("TimeRJournalRegTool.exe", login, "JournalContentDump.txt",
+                server.EmployeeId + ",2026-12-01 07:58\n" + server.EmployeeId + ",2026-12-01 07:58\n" + server.EmployeeId + ",2026-12-01 16:02\n");
+            Assert.Contains("Klar!", output);
+            Employee employee = new EmployeeClient(server.Client).Get(server.EmployeeId, new ViewPeriod(new DateTime(2026, 12, 1), new DateTime(2026, 12, 2)), "registration");
+            Assert.Equal(new[] { new DateTime(2026, 12, 1, 7, 58, 0), new DateTime(2026, 12, 1, 16, 2, 0) }, employee.Registrations.Select(r => r.Time).OrderBy(t => t));
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using System.Xml.Serialization;
+using Database.Tests;
+using LanvoTo.WebTime.DataModels;
+using LanvoTo.WebTime.Bocif;
+using LanvoTo.WebTime.Bocif.Client;
+using master;
+using PRITANEX.Shared.Orm;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ClientPrograms.Server.Tests
+{
+    // The server host from the shipped WebTimeServer.xml with the licensing entry replaced by this assembly's
+    // LicenseStandIn (as Contracts.Server.Tests does), its database the SQL Server stand-in, the service user made by
+    // 122's ServiceUser.Create; one unit with one employee (a login of its own) created over REST with 028's clients.
+    public sealed class Server : IDisposable
+    {
+        public const int TcpPort = 10450;
+        public const string Prefix = "http://localhost:10451/webtime/rest/";
+        public const string User = "service", Password = "pw-12-3";
+        public const string EmployeeLogin = "anna", EmployeePassword = "anna-pw";
+        public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
+        public readonly StandIn Database = new StandIn();
+        public readonly HttpClient Client = new HttpClient(new Uri(Prefix), User, Password);
+        public readonly string UnitId, EmployeeId;
+        readonly Process process;
+        readonly StringBuilder output = new StringBuilder();
+
+        public Server()
+        {
+            var serializer = new XmlSerializer(typeof(Hosts));
+            Hosts hosts;
+            using (FileStream s = File.OpenRead(Path.Combine(Dir, "WebTimeServer.xml")))
+                hosts = (Hosts)serializer.Deserialize(s);
+            hosts.m_databaseConnectionString = Database.ConnectionString();
+            hosts.m_tcpPort = TcpPort;
+            hosts.m_tcpPortSpecified = true;
+            hosts.m_httpPort = Prefix;
+            hosts.m_hostComponents[0].m_component.RemoveAll(x => x.m_fileName == "LanvoTo.Component.Licensing.dll");
+            hosts.m_hostComponents[0].m_component.Insert(0, new XMLComponent { m_enabled = true, m_fileName = "ClientPrograms.Server.Tests.dll", m_logLevel = Zalnebex.LanvoTo.Component.LogObject.Level.Info, m_parameters = "" });
+            string file = Path.Combine(Dir, "clients-" + TcpPort + ".xml");
+            using (FileStream s = File.Create(file))
+                serializer.Serialize(s, hosts);
+            process = new Process { StartInfo = new ProcessStartInfo("mono", "WebTimeServer.exe " + file) { WorkingDirectory = Dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
+            DataReceivedEventHandler collect = (s, e) => { lock (output) output.AppendLine(e.Data); };
+            process.OutputDataReceived += collect;
+            process.ErrorDataReceived += collect;
+            process.Start();
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            for (int i = 0; i < 900 && !Log.Contains("HTTP Server REST started") && !process.HasExited; i++)
+                Thread.Sleep(100);
+            if (!Log.Contains("HTTP Server REST started")) throw new InvalidOperationException(Log);
+            TsMasterConfig.ServiceUser.Create(new LanvoTo.Entities.LanvoToDataContext(new MsSqlDatabase(), Database.ConnectionString()), "Tjänsteanvändare", User, Password);
+
+            var units = new OrganizationalUnitClient(Client);
+            units.Create(new OrganizationalUnit { Name = "Klienter", Subsidiary = new Subsidiary { Name = "Klient AB" } });
+            OrganizationalUnit unit = units.GetAll().Single(u => u.Name == "Klienter");
+            UnitId = unit.Id.ToInternalIdentifier().Value;
+            var employees = new EmployeeClient(Client);
+            employees.Create(new Employee
+            {
+                EmployeeNumber = "701",
+                Name = new EmployeeName { FirstName = "Anna", LastName = "Klient" },
+                Login = new EmployeeLogin(EmployeeLogin, EmployeePassword),
+                Employments = new[] { new Employment { EmploymentNumber = "701", ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit.Id } } } } }
+            }, new ViewPeriod(new DateTime(2026, 11, 1), null));
+            EmployeeId = employees.Get("@701").Id.ToInternalIdentifier().Value;
+        }
+
+        public string Log { get { lock (output) return output.ToString(); } }
+
+        public void Dispose()
+        {
+            if (!process.HasExited) process.Kill();
+            process.WaitForExit();
+            process.Dispose();
+            File.WriteAllText(Path.Combine(Dir, "clients-" + TcpPort + ".log"), Log);
+            Database.Dispose();
+        }
+    }
+
+    [CollectionDefinition("Client programs")]
+    public class ServerCollection : ICollectionFixture<Server> { }
+}
