@@ -57,13 +57,19 @@ namespace ClientPrograms.Server.Tests
             process.BeginErrorReadLine();
             for (int i = 0; i < 900 && !Log.Contains("HTTP Server REST started") && !process.HasExited; i++)
                 Thread.Sleep(100);
-            if (!Log.Contains("HTTP Server REST started")) throw new InvalidOperationException(Log);
+            if (!Log.Contains("HTTP Server REST started")) { Dispose(); throw new InvalidOperationException(Log); }
+            try { UnitId = Populate(out EmployeeId); }
+            catch { Dispose(); throw; }
+        }
+
+        string Populate(out string employeeId)
+        {
             TsMasterConfig.ServiceUser.Create(new LanvoTo.Entities.LanvoToDataContext(new MsSqlDatabase(), Database.ConnectionString()), "Tjänsteanvändare", User, Password);
 
             var units = new OrganizationalUnitClient(Client);
             units.Create(new OrganizationalUnit { Name = "Klienter", Subsidiary = new Subsidiary { Name = "Klient AB" } });
             OrganizationalUnit unit = units.GetAll().Single(u => u.Name == "Klienter");
-            UnitId = unit.Id.ToInternalIdentifier().Value;
+            string unitId = unit.Id.ToInternalIdentifier().Value;
             var employees = new EmployeeClient(Client);
             employees.Create(new Employee
             {
@@ -72,7 +78,8 @@ namespace ClientPrograms.Server.Tests
                 Login = new EmployeeLogin(EmployeeLogin, EmployeePassword),
                 Employments = new[] { new Employment { EmploymentNumber = "701", ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit.Id } } } } }
             }, new ViewPeriod(new DateTime(2026, 11, 1), null));
-            EmployeeId = employees.Get("@701").Id.ToInternalIdentifier().Value;
+            employeeId = employees.Get("@701").Id.ToInternalIdentifier().Value;
+            return unitId;
         }
 
         public string Log { get { lock (output) return output.ToString(); } }
