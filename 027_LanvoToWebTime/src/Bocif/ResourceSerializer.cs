@@ -57,6 +57,9 @@ namespace LanvoTo.WebTime.Bocif
 					parameters.TempFiles = new TempFileCollection();
 					parameters.IncludeDebugInformation = false;
 					parameters.GenerateInMemory = true;
+					// A name of its own: under Mono, Assembly.Load finds an in-memory "LanvoTo.Bocif.XmlSerializers" and every
+					// later new XmlSerializer(type) of these types (employee details, terminal parameters) then fails to write.
+					parameters.OutputAssembly = Path.Combine(Path.GetTempPath(), "LanvoTo.Bocif.ResourceSerializers.dll");
 					Assembly serializer = XmlSerializer.GenerateSerializer(serializableTypes.ToArray(), mappings.ToArray(), parameters);
 					// The generated assembly exposes its serializers through this contract type,
 					// which then serves every later GetSerializer call.
