@@ -323,10 +323,11 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("IdentificationChange")]
         IdentificationChange = 3,
         // Names the server business layer (038) uses.
-        [System.Xml.Serialization.XmlEnumAttribute("Created")] Created = 4,
-        [System.Xml.Serialization.XmlEnumAttribute("Deleted")] Deleted = 5,
-        [System.Xml.Serialization.XmlEnumAttribute("EmpNoChanged")] EmpNoChanged = 6,
-        [System.Xml.Serialization.XmlEnumAttribute("IdentificationChanged")] IdentificationChanged = 7,
+        // Other names of the events above (the choice's element names): aliases.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Created = Create,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Deleted = Delete,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] EmpNoChanged = EmployeeNumberChange,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] IdentificationChanged = IdentificationChange,
     }
 
     /// <remarks/>
@@ -401,9 +402,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("WeeklyWorkingHours")]
         WeeklyWorkingHours = 6,
         // Names the server business layer (038) uses.
-        [System.Xml.Serialization.XmlEnumAttribute("Add")] Add = 7,
-        [System.Xml.Serialization.XmlEnumAttribute("AutoReturnToCostCentre")] AutoReturnToCostCentre = 8,
-        [System.Xml.Serialization.XmlEnumAttribute("Contract")] Contract = 9,
+        // Other names of the events above (the choice's element names): aliases.
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Add = Create,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AutoReturnToCostCentre = AutoReturnToCostCentreHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Contract = ContractChange,
         // Names 121 (the advanced client) uses.
         [System.Xml.Serialization.XmlEnumAttribute("EmploymentNumber")] EmploymentNumber = 10,
     }
