@@ -13,5 +13,7 @@ namespace LanvoTo.Entities
         Units = 4,
         // Names the server business layer (038) uses.
         Progress100 = 5,
+        // 027's name of the same condition (038's EnumTranslator pairs the two enums by name).
+        MarkedComplete = Progress100,
     }
 }

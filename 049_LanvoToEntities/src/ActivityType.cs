@@ -14,5 +14,10 @@ namespace LanvoTo.Entities
         // Names the server business layer (038) uses.
         GroupLevel = 5,
         LeafLevel = 6,
+        // 027's names of the same types (038's EnumTranslator pairs the two enums by name).
+        Container = GroupLevel,
+        Final = LeafLevel,
+        Default = Activity,
+        Ghost = 100,
     }
 }

@@ -48,21 +48,21 @@ namespace ClientPrograms.Server.Tests
             string login = Server.Prefix + "\n" + Server.User + "\n" + Server.Password + "\n";
             string output = Run("ProjectBatchMaker.exe", "1\n" + login + "500\n100\nKlienter\n\n",
                 "projekt.txt", "Z1\nZ2\nZ1\n", "aktiviteter.xml", "<root><Bygg_Hus><Grund/><Tak/></Bygg_Hus><Resa/></root>");
-            Assert.Contains("Skapat projekt : Z2", output);
+            Assert.True(output.Contains("Skapat projekt : Z2"), output);
             Project z2 = Projects().Single(p => p.Name == "Z2");
             Assert.Equal(new[] { "Bygg Hus", "Resa" }, z2.Activities.Select(a => a.ActivityItem.Name));
             Assert.Equal(new[] { "Grund", "Tak" }, z2.Activities[0].SubActivities.Select(a => a.ActivityItem.Name));
 
             output = Run("ProjectBatchMaker.exe", "2\n" + login + "Klienter\n\n",
                 "PrinotiaProjektkombinationer.txt", "p1,montage,el\np1,montage,vvs\np1,resa,el\n", "PrinotiaAktiviteter.txt", "Planering\n");
-            Assert.Contains("Skapat projekt: P1", output);
+            Assert.True(output.Contains("Skapat projekt: P1"), output);
             Project p1 = Projects().Single(p => p.Name == "P1");
             Assert.Equal(new[] { "MONTAGE", "RESA" }, p1.Activities.Select(a => a.ActivityItem.Name));
             Assert.Equal(new[] { "EL", "VVS" }, p1.Activities[0].SubActivities.Select(a => a.ActivityItem.Name));
 
             output = Run("TimeRJournalRegTool.exe", login, "JournalContentDump.txt",
                 server.EmployeeId + ",2026-12-01 07:58\n" + server.EmployeeId + ",2026-12-01 07:58\n" + server.EmployeeId + ",2026-12-01 16:02\n");
-            Assert.Contains("Klar!", output);
+            Assert.True(output.Contains("Klar!"), output);
             Employee employee = new EmployeeClient(server.Client).Get(server.EmployeeId, new ViewPeriod(new DateTime(2026, 12, 1), new DateTime(2026, 12, 2)), "registration");
             Assert.Equal(new[] { new DateTime(2026, 12, 1, 7, 58, 0), new DateTime(2026, 12, 1, 16, 2, 0) }, employee.Registrations.Select(r => r.Time).OrderBy(t => t));
         }

@@ -49,6 +49,7 @@ namespace ClientPrograms.Server.Tests
             using (FileStream s = File.Create(file))
                 serializer.Serialize(s, hosts);
             process = new Process { StartInfo = new ProcessStartInfo("mono", "WebTimeServer.exe " + file) { WorkingDirectory = Dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
+            process.StartInfo.EnvironmentVariables["MONO_ENV_OPTIONS"] = "--trace=E:System.InvalidOperationException";
             DataReceivedEventHandler collect = (s, e) => { lock (output) output.AppendLine(e.Data); };
             process.OutputDataReceived += collect;
             process.ErrorDataReceived += collect;

@@ -21,8 +21,8 @@ namespace LanvoTo.WebTime.Bocif {
         Units = 2,
         // Names the server business layer (038) uses.
         [System.Xml.Serialization.XmlEnumAttribute("Generic")] Generic = 3,
-        [System.Xml.Serialization.XmlEnumAttribute("Time")] Time = 4,
-        [System.Xml.Serialization.XmlEnumAttribute("Unit")] Unit = 5,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Time = Hours,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Unit = Units,
         // Names the client view models (118) use.
         [System.Xml.Serialization.XmlEnumAttribute("PRG")] PRG = 100,
         [System.Xml.Serialization.XmlEnumAttribute("VAC")] VAC = 101,
@@ -51,6 +51,8 @@ namespace LanvoTo.WebTime.Bocif {
         Units = 3,
         // Names the project view models (119) use.
         [System.Xml.Serialization.XmlEnumAttribute("MarkedComplete")] MarkedComplete = 100,
+        // 049's name of the same condition (038's EnumTranslator pairs the two enums by name).
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Progress100 = MarkedComplete,
     }
 
     /// <remarks/>
@@ -89,6 +91,8 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Automatic")]
         Automatic = 2,
+        // 049's name of automatic scheduling (038's EnumTranslator pairs the two enums by name).
+        [System.Xml.Serialization.XmlIgnoreAttribute()] LinearSchedule = Automatic,
     }
 
     /// <remarks/>
