@@ -13,10 +13,11 @@ namespace LanvoTo.Entities {
         Completed = 3,
         Cancelled = 4,
         // Names the server business layer (038) uses.
-        Finished = 5,
+        // (Started and Finished are other names of Active and Completed: a project made Active is read back as Current.)
+        Finished = Completed,
         Planned = 6,
         Reservation = 7,
-        Started = 8,
+        Started = Active,
     }
 
     #endregion
