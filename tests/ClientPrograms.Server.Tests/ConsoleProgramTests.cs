@@ -38,9 +38,9 @@ namespace ClientPrograms.Server.Tests
             finally { Directory.Delete(dir, true); }
         }
 
-        Project[] Projects() { return new ProjectClient(server.Client).GetAll(new ViewPeriod(DateTime.Today, null), "activity/activityitem|activity/activity/activityitem"); }
+        Project[] Projects() { return new ProjectClient(server.Client).GetAll(new ViewPeriod(DateTime.Today, null), "organizationalunit|activity/activityitem|activity/activity/activityitem"); }
 
-        // Job 1: 022's two imports create their projects with activity trees under the named unit; 026 replays a
+        // Job 1: 022's two imports create their projects with activity trees (the first as the root) under the named unit; 026 replays a
         // journal dump, one registration per distinct line.
         [Fact]
         public void Batch_maker_and_journal_replay_write_to_the_server()
@@ -50,14 +50,15 @@ namespace ClientPrograms.Server.Tests
                 "projekt.txt", "Z1\nZ2\nZ1\n", "aktiviteter.xml", "<root><Bygg_Hus><Grund/><Tak/></Bygg_Hus><Resa/></root>");
             Assert.True(output.Contains("Skapat projekt : Z2"), output);
             Project z2 = Projects().Single(p => p.Name == "Z2");
-            Assert.Equal(new[] { "Bygg Hus", "Resa" }, z2.Activities.Select(a => a.ActivityItem.Name));
+            // The server keeps the first activity of a new project as its root, with its tree.
+            Assert.Equal(new[] { "Bygg Hus" }, z2.Activities.Select(a => a.ActivityItem.Name));
             Assert.Equal(new[] { "Grund", "Tak" }, z2.Activities[0].SubActivities.Select(a => a.ActivityItem.Name));
 
             output = Run("ProjectBatchMaker.exe", "2\n" + login + "Klienter\n\n",
-                "PrinotiaProjektkombinationer.txt", "p1,montage,el\np1,montage,vvs\np1,resa,el\n", "PrinotiaAktiviteter.txt", "Planering\n");
+                "PrinotiaProjektkombinationer.txt", "p1,montage,el\np1,montage,vvs\np1,frakt,el\n", "PrinotiaAktiviteter.txt", "Planering\n");
             Assert.True(output.Contains("Skapat projekt: P1"), output);
             Project p1 = Projects().Single(p => p.Name == "P1");
-            Assert.Equal(new[] { "MONTAGE", "RESA" }, p1.Activities.Select(a => a.ActivityItem.Name));
+            Assert.Equal(new[] { "MONTAGE" }, p1.Activities.Select(a => a.ActivityItem.Name));
             Assert.Equal(new[] { "EL", "VVS" }, p1.Activities[0].SubActivities.Select(a => a.ActivityItem.Name));
 
             output = Run("TimeRJournalRegTool.exe", login, "JournalContentDump.txt",

@@ -43,13 +43,14 @@ namespace ClientPrograms.Server.Tests
             hosts.m_tcpPort = TcpPort;
             hosts.m_tcpPortSpecified = true;
             hosts.m_httpPort = Prefix;
-            hosts.m_hostComponents[0].m_component.RemoveAll(x => x.m_fileName == "LanvoTo.Component.Licensing.dll");
+            // The workpass generator (042) is left out too: its worker thread ends the server on the first failed read
+            // from the database, and these programs do not need it.
+            hosts.m_hostComponents[0].m_component.RemoveAll(x => x.m_fileName == "LanvoTo.Component.Licensing.dll" || x.m_fileName == "LanvoTo.Component.Workpass.dll");
             hosts.m_hostComponents[0].m_component.Insert(0, new XMLComponent { m_enabled = true, m_fileName = "ClientPrograms.Server.Tests.dll", m_logLevel = Zalnebex.LanvoTo.Component.LogObject.Level.Info, m_parameters = "" });
             string file = Path.Combine(Dir, "clients-" + TcpPort + ".xml");
             using (FileStream s = File.Create(file))
                 serializer.Serialize(s, hosts);
             process = new Process { StartInfo = new ProcessStartInfo("mono", "WebTimeServer.exe " + file) { WorkingDirectory = Dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true } };
-            process.StartInfo.EnvironmentVariables["MONO_ENV_OPTIONS"] = "--trace=E:System.InvalidOperationException";
             DataReceivedEventHandler collect = (s, e) => { lock (output) output.AppendLine(e.Data); };
             process.OutputDataReceived += collect;
             process.ErrorDataReceived += collect;
@@ -81,6 +82,14 @@ namespace ClientPrograms.Server.Tests
             }, new ViewPeriod(new DateTime(2026, 11, 1), null));
             employeeId = employees.Get("@701").Id.ToInternalIdentifier().Value;
             return unitId;
+        }
+
+        public string Raw(string path)
+        {
+            var request = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(Prefix + path);
+            request.Credentials = new System.Net.NetworkCredential(User, Password);
+            try { using (var r = request.GetResponse()) using (var reader = new StreamReader(r.GetResponseStream())) return reader.ReadToEnd(); }
+            catch (System.Net.WebException e) { return e.Message; }
         }
 
         public string Log { get { lock (output) return output.ToString(); } }
