@@ -40,10 +40,9 @@ namespace ClientPrograms.Server.Tests
 
         Project[] Projects() { return new ProjectClient(server.Client).GetAll(new ViewPeriod(DateTime.Today, null), "organizationalunit|activity/activityitem|activity/activity/activityitem"); }
 
-        // Job 1: 022's two imports create their projects with activity trees (the first as the root) under the named unit; 026 replays a
-        // journal dump, one registration per distinct line.
+        // Job 1: 022's two imports create their projects with activity trees (the first as the root) under the named unit.
         [Fact]
-        public void Batch_maker_and_journal_replay_write_to_the_server()
+        public void Batch_maker_creates_projects_from_both_input_formats()
         {
             string login = Server.Prefix + "\n" + Server.User + "\n" + Server.Password + "\n";
             string output = Run("ProjectBatchMaker.exe", "1\n" + login + "500\n100\nKlienter\n\n",
@@ -60,8 +59,14 @@ namespace ClientPrograms.Server.Tests
             Project p1 = Projects().Single(p => p.Name == "P1");
             Assert.Equal(new[] { "MONTAGE" }, p1.Activities.Select(a => a.ActivityItem.Name));
             Assert.Equal(new[] { "EL", "VVS" }, p1.Activities[0].SubActivities.Select(a => a.ActivityItem.Name));
+        }
 
-            output = Run("TimeRJournalRegTool.exe", login, "JournalContentDump.txt",
+        // 026 replays a journal dump, one registration per distinct line.
+        [Fact]
+        public void Journal_replay_writes_one_registration_per_distinct_line()
+        {
+            string login = Server.Prefix + "\n" + Server.User + "\n" + Server.Password + "\n";
+            string output = Run("TimeRJournalRegTool.exe", login, "JournalContentDump.txt",
                 server.EmployeeId + ",2026-12-01 07:58\n" + server.EmployeeId + ",2026-12-01 07:58\n" + server.EmployeeId + ",2026-12-01 16:02\n");
             Assert.True(output.Contains("Klar!"), output);
             Employee employee = new EmployeeClient(server.Client).Get(server.EmployeeId, new ViewPeriod(new DateTime(2026, 12, 1), new DateTime(2026, 12, 2)), "registration");
