@@ -1,0 +1,68 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace ClientPrograms.Server.Tests
+{
+    // 001's web app served by the xsp4 stand-in (stubs/AspNetHost) from a copy of its folder whose Web.config names the
+    // test server's REST prefix.
+    [Collection("Client programs")]
+    public class WebAppTests
+    {
+        const int Port = 10452;
+        readonly Server server;
+        public WebAppTests(Server server) { this.server = server; }
+
+        static HttpStatusCode Post(CookieContainer cookies, string path, string form, out string body)
+        {
+            var request = (HttpWebRequest)WebRequest.Create("http://localhost:" + Port + "/" + path);
+            request.Method = "POST";
+            request.CookieContainer = cookies;
+            request.ContentType = "application/x-www-form-urlencoded";
+            request.Timeout = 120000;
+            byte[] bytes = Encoding.UTF8.GetBytes(form);
+            using (Stream s = request.GetRequestStream()) s.Write(bytes, 0, bytes.Length);
+            HttpWebResponse response;
+            try { response = (HttpWebResponse)request.GetResponse(); }
+            catch (WebException e) when (e.Response != null) { response = (HttpWebResponse)e.Response; }
+            using (response)
+            using (var reader = new StreamReader(response.GetResponseStream()))
+            {
+                body = response.StatusDescription + " " + reader.ReadToEnd();
+                return response.StatusCode;
+            }
+        }
+
+        // Job 3 (part): without a session the schedule is refused.
+        [Fact]
+        public void Schedule_is_refused_without_a_session()
+        {
+            string source = Path.GetFullPath(Path.Combine(Server.Dir, "..", "..", "..", "..", "001_AdvancedWebClientControllers"));
+            string root = Path.Combine(Path.GetTempPath(), "webapp-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(root, "bin"));
+            foreach (string f in Directory.GetFiles(Path.Combine(source, "bin"))) File.Copy(f, Path.Combine(root, "bin", Path.GetFileName(f)));
+            File.Copy(Path.Combine(source, "Global.asax"), Path.Combine(root, "Global.asax"));
+            File.WriteAllText(Path.Combine(root, "Web.config"), File.ReadAllText(Path.Combine(source, "Web.config")).Replace("http://localhost:10003/webtime/rest/", Server.Prefix));
+            var host = Process.Start(new ProcessStartInfo("mono", "bin/AspNetHost.exe " + Port + " .") { WorkingDirectory = root, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+            try
+            {
+                Assert.Contains("Listening", host.StandardOutput.ReadLine());
+                var cookies = new CookieContainer();
+                string body;
+                Assert.Equal(HttpStatusCode.Unauthorized, Post(cookies, "Schedule/GetShedule", "from=2026-12-01&to=2026-12-07", out body));
+                // (Account/LogOn as the employee answers 401 "Object reference not set to an instance of an object" inside
+                // the web app, so the signed-in actions are not reached here yet.)
+            }
+            finally
+            {
+                if (!host.HasExited) host.Kill();
+                host.WaitForExit();
+                Directory.Delete(root, true);
+            }
+        }
+    }
+}
