@@ -296,7 +296,7 @@ namespace LanvoTo.WebTime.Bocif
             }
             // Entries are applied in key order up to and including dateTime, so each property ends
             // with the value in force at that time.
-            H he = relatedHistory.New();
+            H he = relatedHistory.New(false); // a view of the values, not a row of the history
             for (int i = 0; i < changes.Count; i++)
             {
                 if (changes.Keys[i] > dateTime)
@@ -323,7 +323,7 @@ namespace LanvoTo.WebTime.Bocif
             {
                 throw new ArgumentException(Localization.GetText(Texts.HistoryContainNoValues));
             }
-            H he = relatedHistory.New();
+            H he = relatedHistory.New(false); // a view of the values, not a row of the history
             for (int i = 0; i < changes.Count; i++)
             {
                 // The period end is exclusive: an entry starting exactly at the end is not
