@@ -25,7 +25,7 @@ namespace LanvoTo.WebTime.Bocif
         var substitutions = ScheduleSubstitutionQuery.GetIndexedResultsOrNull(s => s.Oid_ResourceMembershipId);
         var balances = AccountBalanceQuery.GetIndexedResultsOrNull(b => b.ResourceMembershipId);
         var summaries = AdministrationSummaryQuery.GetIndexedDistinctResultsOrNull(s => s.ResourceMembershipId);
-        var workdays = WorkdayQuery.GetIndexedResultsOrNull(w => w.ResourceMembershipId);
+        var workdays = WorkdayQuery.GetResourcesOrNull()?.Index(w => w.Resource.Id.ToInternalId().Value); // a workday has no entity: keyed by its membership
         var progresses = ActivityProgressQuery.GetIndexedResultsOrNull(p => p.ResourceMembershipOId);
         var onCalls = OnCallQuery.GetIndexedResultsOrNull(o => o.ResourceMembershipOId);
 
