@@ -34,9 +34,21 @@ namespace LanvoTo.WebTime.Bocif {
             return null;
         }
 
+        private static ViewFilterNode FindAnywhere(ViewFilterNode node, object handler) {
+            if (node.Next == null) return null;
+            foreach (var next in node.Next) {
+                var found = IsSameResource(next, handler) ? next : FindAnywhere(next, handler);
+                if (found != null) return found;
+            }
+            return null;
+        }
+
         /// <summary>The query of the included resource of the handler's kind below the current node, or null.</summary>
         public EntityHandler<E, R, F>.EntityQuery TryGetQuery<E, R, F>(EntityHandler<E, R, F> handler) where R : class where F : ResourceFilter, new() {
             var node = FindNext(handler);
+            // Schedule details asked for anywhere in the request hold for each planned schedule of it (056 and 057
+            // include them on the employment's schedules and read the memberships' interval types).
+            if (node == null && handler is PlannedScheduleDetailsEntityHandler) node = FindAnywhere(Root, handler);
             if (node == null) return null;
 
             var current = Current;
