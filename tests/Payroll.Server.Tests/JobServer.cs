@@ -32,7 +32,7 @@ namespace Server.Jobs
         Process m_process;
         readonly StringBuilder m_output = new StringBuilder();
 
-        public JobServer(int port, int httpPort, string testAssembly, Action<LanvoToDataContext> seed)
+        public JobServer(int port, int httpPort, string testAssembly, Action<LanvoToDataContext> seed, bool licensed = false)
         {
             Port = port;
             Prefix = "http://localhost:" + httpPort + "/webtime/rest/";
@@ -48,7 +48,9 @@ namespace Server.Jobs
             hosts.m_httpPort = Prefix;
             hosts.m_databaseConnectionString = Database.ConnectionString();
             List<XMLComponent> components = hosts.m_hostComponents[0].m_component;
-            components.Find(c => c.m_fileName == "LanvoTo.Component.Licensing.dll").m_fileName = testAssembly;
+            XMLComponent licensing = components.Find(c => c.m_fileName == "LanvoTo.Component.Licensing.dll");
+            licensing.m_fileName = testAssembly;
+            licensing.m_parameters = licensed ? "licensed" : "";
             string file = Path.Combine(Dir, "jobs-" + port + ".xml");
             using (FileStream s = File.Create(file))
                 serializer.Serialize(s, hosts);
@@ -108,27 +110,29 @@ namespace Server.Jobs
     }
 
     // The licence runtime in place of 037 (which needs a signed licence): no licence object is valid, and what a
-    // licence guards refuses.
+    // licence guards refuses; started with the parameter "licensed" (a test's own runtime) every object is valid.
     public class NoLicence : MarshalByRefObject, IComponentControl, ILicenseRuntime
     {
+        bool m_licensed;
         public void setup(IMaster master, IComponentManager cm, LogObject.Level logLevel, ulong logMask) { master.registerComponent(this, Environment.MachineName, LicenseRuntimeCaller.ServiceUri); }
-        public void setup(IMaster master, IComponentManager cm, LogObject.Level logLevel, ulong logMask, string[] parameters) { setup(master, cm, logLevel, logMask); }
+        public void setup(IMaster master, IComponentManager cm, LogObject.Level logLevel, ulong logMask, string[] parameters) { m_licensed = parameters != null && Array.IndexOf(parameters, "licensed") >= 0; setup(master, cm, logLevel, logMask); }
+        void Refuse() { if (!m_licensed) throw new InvalidOperationException("Not licensed"); }
         public void start() { }
         public void secondStart() { }
         public void stop(bool forced) { }
         public string name { get { return LicenseRuntimeCaller.ServiceUri; } }
         public override object InitializeLifetimeService() { return null; }
-        public bool IsLicenseObjectValid(string name) { return false; }
-        public void LicenseObjectValid(int licenseId) { throw new InvalidOperationException("Not licensed"); }
-        public void LicenseObjectParameterEqualValid(int licenseId, int parameterId, object val) { throw new InvalidOperationException("Not licensed"); }
-        public void LicenseObjectParameterGreaterValid(int licenseId, int parameterId, object val) { throw new InvalidOperationException("Not licensed"); }
-        public void LicenseObjectParameterLessValid(int licenseId, int parameterId, object val) { throw new InvalidOperationException("Not licensed"); }
-        public void LicenseObjectValid(string name) { throw new InvalidOperationException("Not licensed"); }
-        public void LicenseObjectParameterEqualValid(string licenseName, string parameterName, object val) { throw new InvalidOperationException("Not licensed"); }
-        public void LicenseObjectParameterGreaterValid(string licenseName, string parameterName, object val) { throw new InvalidOperationException("Not licensed"); }
-        public void LicenseObjectParameterLessValid(string licenseName, string parameterName, object val) { throw new InvalidOperationException("Not licensed"); }
-        public int MaxUsers() { return 0; }
-        public LicensedCustomer LicensedCustomer { get { throw new InvalidOperationException("Not licensed"); } }
-        public LicenseSystemPeriod LicensePeriod { get { throw new InvalidOperationException("Not licensed"); } }
+        public bool IsLicenseObjectValid(string name) { return m_licensed; }
+        public void LicenseObjectValid(int licenseId) { Refuse(); }
+        public void LicenseObjectParameterEqualValid(int licenseId, int parameterId, object val) { Refuse(); }
+        public void LicenseObjectParameterGreaterValid(int licenseId, int parameterId, object val) { Refuse(); }
+        public void LicenseObjectParameterLessValid(int licenseId, int parameterId, object val) { Refuse(); }
+        public void LicenseObjectValid(string name) { Refuse(); }
+        public void LicenseObjectParameterEqualValid(string licenseName, string parameterName, object val) { Refuse(); }
+        public void LicenseObjectParameterGreaterValid(string licenseName, string parameterName, object val) { Refuse(); }
+        public void LicenseObjectParameterLessValid(string licenseName, string parameterName, object val) { Refuse(); }
+        public int MaxUsers() { return m_licensed ? 100 : 0; }
+        public LicensedCustomer LicensedCustomer { get { Refuse(); return new LicensedCustomer { CustomerName = "Lanvo", CustomerId = "1" }; } }
+        public LicenseSystemPeriod LicensePeriod { get { Refuse(); return new LicenseSystemPeriod { ValidFrom = "2000-01-01", ValidTo = "2099-12-31" }; } }
     }
 }
