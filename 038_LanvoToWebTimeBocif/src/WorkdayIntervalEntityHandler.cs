@@ -194,8 +194,8 @@ namespace LanvoTo.WebTime.Bocif
 
                 // Registrations without a workpass id are grouped under long.MaxValue so they
                 // never match a real workpass.
-                var registrationByWorkpass =
-                    RegistrationQuery.GetResults()
+                var registrationByWorkpass = // registrations only when included (the payroll exports (064) leave them out)
+                    (RegistrationQuery?.GetResults()).EmptyIfNull()
                     .ToListDictionary(r => r.Key.WorkPassId ?? long.MaxValue, r => r.Value);
                 var resultingIntervalsByWorkpass =
                     ResultingIntervalQuery.GetResults()

@@ -151,7 +151,7 @@ namespace Server.Jobs
             history.From = new DateTime(2020, 1, 1);
             history.EmpNo = number;
             history.Save();
-            var absence = Schedule("Frånvaro " + number, ScheduleModel.Hourly);
+            var absence = Schedule("Frånvaro " + number, weekly ? ScheduleModel.IntervalsFlat : ScheduleModel.Hourly);
             var regular = Schedule("Ordinarie " + number, weekly ? ScheduleModel.IntervalsFlat : ScheduleModel.Hourly);
             if (weekly)
             {
