@@ -454,10 +454,6 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Hidden")] Hidden = 5102,
         [System.Xml.Serialization.XmlEnumAttribute("CreditAvailable")] CreditAvailable = 5103,
         [System.Xml.Serialization.XmlIgnoreAttribute()] UnspecifiedType = Unknown,
-        
-        /// <remarks>039: accounts the calculation fills ("Beräkning").</remarks>
-        [System.Xml.Serialization.XmlEnumAttribute("Calculated")]
-        Calculated = 5104, // after CreditAvailable, as before UnspecifiedType was added above it (else it equals Attendence)
         // Names 121 (the advanced client) uses.
         [System.Xml.Serialization.XmlEnumAttribute("OtherAttendance")] OtherAttendance = 6000,
         [System.Xml.Serialization.XmlEnumAttribute("OtherAbsence")] OtherAbsence = 6001,
