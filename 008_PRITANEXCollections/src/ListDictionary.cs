@@ -29,6 +29,19 @@ namespace PRITANEX.Collections
         }
 
         /// <summary>
+        /// The key's list; a missing key gives an empty list (not stored), as the callers index it directly.
+        /// </summary>
+        public new List<V> this[K key]
+        {
+            get
+            {
+                List<V> list;
+                return TryGetValue(key, out list) ? list : new List<V>();
+            }
+            set { base[key] = value; }
+        }
+
+        /// <summary>
         /// The key's list, or null for a missing key.
         /// </summary>
         /// <summary>

@@ -77,7 +77,7 @@ namespace Payroll.Server.Tests
         public PayrollRunServerTests(PayrollRunServer fixture) { m_fixture = fixture; m_server = fixture.Server; }
 
         // #17 job 2: the days the server calculated go through 038 into the LandeNia file of the run action.
-        [Fact(Skip = "038's workday intervals index registrations per workpass in a ListDictionary (008) whose indexer throws for a workpass without registrations (KeyNotFoundException); the calculated days, the account code and the unit selection above are in place")]
+        [Fact(Skip = "the run action now reaches the calculated days and stops at an ArgumentException whose text the server cannot format (@@INVALID FORMAT@@); the calculated days, the account code and the unit selection above are in place")]
         public void RunActionWritesTheCalculatedDaysInTheFormat()
         {
             Assert.True(m_server.WaitFor("Done for employment " + m_fixture.Anna.Employment + " period[2024-03-0", 120), m_server.Output);
