@@ -73,7 +73,9 @@ namespace Bocif.Server.Tests
 			Assert.True(HttpStatusCode.Created == status, status + body);
 			Registration stored = Data().Registration.LoadSingleOrNull(r => r.EmpId == employee);
 			Assert.Equal(new DateTime(2026, 11, 10, 8, 0, 0), stored.Time);
-			Assert.Contains(Data().CalcQueue.Load(q => q.Oid_EmploymentId == employment), q => q.From <= stored.Time && (q.To == null || q.To >= stored.Time.Date));
+			// The queued day is still in the queue, or the calc worker has already taken it and calculated the employment.
+			bool queued = Data().CalcQueue.Load(q => q.Oid_EmploymentId == employment).Any(q => q.From <= stored.Time && (q.To == null || q.To >= stored.Time.Date));
+			Assert.True(queued || server.Log.Contains("Done for employment " + employment + " period["), server.Log);
 		}
 	}
 }
