@@ -91,15 +91,11 @@ namespace Microsoft.Office.Interop.Excel
     public class Comment
     {
         private readonly Cell cell;
-        private readonly string text;
 
-        internal Comment(Cell cell, string text)
+        internal Comment(Cell cell)
         {
             this.cell = cell;
-            this.text = text;
         }
-
-        public string Text() { return text; }
 
         public void Delete() { if (cell.Comment == this) cell.Comment = null; }
     }
@@ -157,7 +153,7 @@ namespace Microsoft.Office.Interop.Excel
         {
             var cell = sheet.Cell(Row, Column);
             if (cell.Comment != null) throw new InvalidOperationException("The cell already has a comment.");
-            return cell.Comment = new Comment(cell, (string)text);
+            return cell.Comment = new Comment(cell);
         }
     }
 }

@@ -55,11 +55,8 @@ namespace Microsoft.Office.Tools.Excel
             this.sheet = sheet;
             this.row = row;
             this.column = column;
-            Name = name;
             sheet.CellChanged += CellChanged;
         }
-
-        public string Name { get; private set; }
 
         public Xl.Range Range
         {
