@@ -75,6 +75,8 @@ namespace Bocif.Server.Tests
 			Assert.Equal(new DateTime(2026, 11, 10, 8, 0, 0), stored.Time);
 			// The queued day is still in the queue, or the calc worker has already taken it and calculated the employment.
 			bool queued = Data().CalcQueue.Load(q => q.Oid_EmploymentId == employment).Any(q => q.From <= stored.Time && (q.To == null || q.To >= stored.Time.Date));
+			for (int i = 0; i < 600 && !queued && !server.Log.Contains("Done for employment " + employment + " period["); i++)
+				System.Threading.Thread.Sleep(100);
 			Assert.True(queued || server.Log.Contains("Done for employment " + employment + " period["), server.Log);
 		}
 	}
