@@ -1,27 +1,36 @@
 using System;
 using System.Data.SqlClient;
-using System.Diagnostics;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
-using System.Xml.Linq;
+using Config.Tests;
+using Database.Tests;
 using LanvoTo.CasaWin.Import;
+using Server.Jobs;
+using TsMasterConfig;
 using Zalnebex.LanvoTo.Component;
 using Xunit;
 
-namespace Import.Tests
+namespace Import.Server.Tests
 {
-	/// <summary>055: Extract.Export reads a CasaWin database on the SQL Server stand-in and writes the gzipped
-	/// Organization and Registrations files.</summary>
-	public class CasaWinExtractTests : IDisposable
+	/// <summary>055 and 122: Extract.Export reads a CasaWin database on the SQL Server stand-in and writes the gzipped
+	/// Organization and Registrations files; 122's import panel brings them into webTime through the shipped server
+	/// (its licence runtime licensed, as employee creation is guarded).</summary>
+	public class CasaWinImportServerTests : IDisposable
 	{
-		readonly string db = Path.Combine(Path.GetTempPath(), "casawin-" + Guid.NewGuid().ToString("N") + ".db");
 		readonly string dir = Path.Combine(Path.GetTempPath(), "casawin-" + Guid.NewGuid().ToString("N"));
-		readonly Process process;
-		readonly int port;
+		readonly StandIn casaWin = new StandIn(false);
+		readonly JobServer server = new JobServer(11600, 11601, "Import.Server.Tests.dll", c =>
+		{
+			ServiceUser.Create(c, "webTime Service", "service", "secret");
+			// The extract leaves the contracts out of the file: the employees' contract is the one the site already has.
+			var contract = c.Contract.New();
+			contract.Name = "Tjänsteman";
+			contract.UriConfig = "LanvoTo.zalnebex.se/Contracts/Identity/Component";
+			contract.IsHidden = false;
+			contract.Save();
+		}, licensed: true);
 
 		// The tables and columns the C7* readers take, all text as CasaWin stores them.
 		static readonly string[] Schema =
@@ -37,35 +46,17 @@ namespace Import.Tests
 			"create table c7termreg (c7termnum varchar(4), c7ipadress varchar(20), c7kommentar varchar(40))",
 		};
 
-		public CasaWinExtractTests()
-		{
-			var listener = new TcpListener(IPAddress.Loopback, 0);
-			listener.Start();
-			port = ((IPEndPoint)listener.LocalEndpoint).Port;
-			listener.Stop();
-			process = Process.Start(new ProcessStartInfo("mono", string.Format("\"{0}\" -port {1} -file \"{2}\" -schema none", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SqlServer.exe"), port, db))
-				{ UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
-			for (int i = 0; i < 300; i++)
-			{
-				try { using (new TcpClient("127.0.0.1", port)) break; }
-				catch (SocketException) { Thread.Sleep(100); }
-			}
-		}
-
-		string ConnectionString { get { return "Data Source=localhost," + port + ";Initial Catalog=CasaWin;User ID=webtime;Password=webtime"; } }
-
 		public void Dispose()
 		{
-			SqlConnection.ClearAllPools();
-			if (!process.HasExited) process.Kill();
-			process.WaitForExit();
-			foreach (var f in new[] { db, db + "-wal", db + "-shm" }) if (File.Exists(f)) File.Delete(f);
+			File.WriteAllText(Path.Combine(JobServer.Dir, "casawin-11600.log"), server.Output);
+			server.Dispose();
+			casaWin.Dispose();
 			if (Directory.Exists(dir)) Directory.Delete(dir, true);
 		}
 
 		void Execute(params string[] statements)
 		{
-			using (var con = new SqlConnection(ConnectionString))
+			using (var con = new SqlConnection(casaWin.ConnectionString("CasaWin")))
 			{
 				con.Open();
 				foreach (var s in statements)
@@ -93,13 +84,21 @@ namespace Import.Tests
 			public string getLogConfiguration() { return null; }
 		}
 
-		static XDocument Unzip(string file)
+		// 122's import panel as its buttons run it: the file is read on the loading worker and sent on the import worker
+		// through the panel's REST client to the server, as the service user.
+		void Import(string file)
 		{
-			using (var gz = new GZipStream(File.OpenRead(file), CompressionMode.Decompress)) return XDocument.Load(gz);
+			Display.Ensure();
+			var panel = new ImportConfigurationPanel();
+			typeof(ImportConfigurationPanel).GetField("client", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, new BocifRestClient(new Uri(server.Prefix), "service", "secret"));
+			typeof(ImportConfigurationPanel).GetField("importFile", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(panel, file);
+			foreach (string worker in new[] { "loadImportFileWorker_DoWork", "importWorker_DoWork" })
+				typeof(ImportConfigurationPanel).GetMethod(worker, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { null, null });
 		}
 
+		// #15 job 7: employee 101 with two stamps today in CasaWin is exported and imported into webTime.
 		[Fact]
-		public void ExportWritesOrganizationAndRegistrations()
+		public void ExportedOrganizationAndRegistrationsAreImportedIntoWebTime()
 		{
 			Execute(Schema);
 			string today = DateTime.Today.ToString("yyyyMMdd");
@@ -111,13 +110,14 @@ namespace Import.Tests
 			// The file names carry the short date, as the product's Swedish culture writes it (2026-03-02).
 			var culture = Thread.CurrentThread.CurrentCulture;
 			Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("sv-SE");
-			try { Extract.Export(new Master(), Path.Combine(dir, "Organization"), Path.Combine(dir, "Registrations"), ConnectionString); }
+			try { Extract.Export(new Master(), Path.Combine(dir, "Organization"), Path.Combine(dir, "Registrations"), casaWin.ConnectionString("CasaWin")); }
 			finally { Thread.CurrentThread.CurrentCulture = culture; }
-			var organization = Unzip(Directory.GetFiles(dir, "Organization-*.xml.gz").Single());
-			var registrations = Unzip(Directory.GetFiles(dir, "Registrations-*.xml.gz").Single());
-			Assert.Equal("http://www.lanvoto.se/2008/webTime", organization.Root.Name.NamespaceName);
-			Assert.Contains(organization.Descendants(), e => e.Name.LocalName == "EmployeeNumber" && e.Value == "101");
-			Assert.Equal(2, registrations.Root.Elements().Count());
+			Assert.True(server.WaitFor("HTTP Server Items started", 120), server.Output);
+
+			Import(Directory.GetFiles(dir, "Organization-*.xml.gz").Single());
+			Import(Directory.GetFiles(dir, "Registrations-*.xml.gz").Single());
+			int employee = server.Entities.EmployeeHistory.Load().Single(h => h.EmpNo == "101").Oid_EmpId;
+			Assert.Equal(new[] { 8, 16 }, server.Entities.Registration.Load().Where(r => r.EmpId == employee).Select(r => r.Time.Hour).OrderBy(h => h));
 		}
 	}
 }
