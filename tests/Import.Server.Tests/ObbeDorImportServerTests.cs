@@ -37,7 +37,7 @@ namespace Import.Server.Tests
                 Anna = new Staff(c).Add("100", "Anna", "Berg");
                 var onCall = c.Schedule.New();
                 onCall.Name = "Jour - Beredskap";
-                onCall.Valid = new PRITANEX.Shared.DateSet.DateSetStarting();
+                onCall.Valid = new PRITANEX.Shared.DateSet.DateGreg { Start = DateTime.MinValue, End = DateTime.MaxValue };
                 onCall.IsShared = true;
                 onCall.IsHidden = false;
                 onCall.ScheduleModel = ScheduleModel.Hourly;
