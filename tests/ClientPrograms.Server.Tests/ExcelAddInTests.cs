@@ -14,10 +14,10 @@ namespace ClientPrograms.Server.Tests
         readonly Server server;
         public ExcelAddInTests(Server server) { this.server = server; }
 
-        // Job 2: signed in, the unit's employees fill the sheet; the
+        // Job 2: signed in, the unit's employees fill the sheet and a change is saved back; the
         // account, cost-centre and project lists write their period over their sheets.
         [Fact]
-        public void Employee_list_and_balance_lists_fill_their_sheets()
+        public void Employee_list_is_filled_and_saved_back_and_balance_lists_fill_their_sheets()
         {
             Application application = new ApplicationClass();
             var addin = new ThisAddIn(application);
@@ -30,8 +30,11 @@ namespace ClientPrograms.Server.Tests
             var sheet = (Worksheet)application.ActiveSheet;
             Assert.Equal(new object[] { "Id", "Anstnr", "Förnamn", "Efternamn", "Avtal", "Enhet" }, new[] { sheet.GetValue(0, 1), sheet.GetValue(1, 1), sheet.GetValue(2, 1), sheet.GetValue(3, 1), sheet.GetValue(4, 1), sheet.GetValue(5, 1) });
             Assert.Equal(new object[] { server.EmployeeId, "701", "Anna", "Klient", null, server.UnitId }, new[] { sheet.GetValue(0, 2), sheet.GetValue(1, 2), sheet.GetValue(2, 2), sheet.GetValue(3, 2), sheet.GetValue(4, 2), sheet.GetValue(5, 2) });
-            // (List.Save() of a changed cell is refused by the server: 038's ResourceMembershipHistoryTable meets a
-            // history row without an id, "Nullable object must have a value"; the add-in then shows a message box.)
+            sheet.SetValue(2, 2, "Annie");
+            // A changed first name is saved back from the date in the sheet's first row.
+            addin.List.Save();
+            Assert.Null(sheet.GetCell(0, 2).Comment);
+            Assert.Equal("Annie", new EmployeeClient(server.Client).Get("@701").Name.FirstName);
 
             // The account and cost-centre lists write the period across the first row, the project list down the first column.
             Show(() => automation.ShowAccountBalanceList(server.UnitId, true, true, from, to), false);

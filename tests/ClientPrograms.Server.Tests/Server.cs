@@ -19,7 +19,7 @@ namespace ClientPrograms.Server.Tests
 {
     // The server host from the shipped WebTimeServer.xml with the licensing entry replaced by this assembly's
     // LicenseStandIn (as Contracts.Server.Tests does), its database the SQL Server stand-in, the service user made by
-    // 122's ServiceUser.Create; one unit with one employee (a login of its own) created over REST with 028's clients.
+    // 122's ServiceUser.Create; one unit with one employee (a login of its own, every right on itself as its personal rights) created over REST with 028's clients.
     public sealed class Server : IDisposable
     {
         public const int TcpPort = 10450;
@@ -78,7 +78,8 @@ namespace ClientPrograms.Server.Tests
                 EmployeeNumber = "701",
                 Name = new EmployeeName { FirstName = "Anna", LastName = "Klient" },
                 Login = new EmployeeLogin(EmployeeLogin, EmployeePassword),
-                Employments = new[] { new Employment { EmploymentNumber = "701", ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit.Id } } } } }
+                Employments = new[] { new Employment { EmploymentNumber = "701", ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit.Id },
+                    PersonalRights = new PersonalRights { Item = new RightsGroup { Name = "Personlig", Granted = (RightsAttribute[])Enum.GetValues(typeof(RightsAttribute)) } } } } } }
             }, new ViewPeriod(new DateTime(2026, 11, 1), null));
             employeeId = employees.Get("@701").Id.ToInternalIdentifier().Value;
             return unitId;

@@ -24,6 +24,7 @@ namespace ClientPrograms.Server.Tests
             request.CookieContainer = cookies;
             request.ContentType = "application/x-www-form-urlencoded";
             request.Timeout = 120000;
+            request.AllowAutoRedirect = false; // the actions answer their errors with 300
             byte[] bytes = Encoding.UTF8.GetBytes(form);
             using (Stream s = request.GetRequestStream()) s.Write(bytes, 0, bytes.Length);
             HttpWebResponse response;
@@ -37,9 +38,10 @@ namespace ClientPrograms.Server.Tests
             }
         }
 
-        // Job 3 (part): without a session the schedule is refused.
+        // Job 3: without a session (or with a wrong password) the schedule is refused; signed in as the employee, the
+        // schedule of a week and a day's summary.
         [Fact]
-        public void Schedule_is_refused_without_a_session()
+        public void Signed_in_employee_works_with_the_schedule_and_is_refused_without_a_session()
         {
             string source = Path.GetFullPath(Path.Combine(Server.Dir, "..", "..", "..", "..", "001_AdvancedWebClientControllers"));
             string root = Path.Combine(Path.GetTempPath(), "webapp-" + Guid.NewGuid().ToString("N"));
@@ -54,8 +56,18 @@ namespace ClientPrograms.Server.Tests
                 var cookies = new CookieContainer();
                 string body;
                 Assert.Equal(HttpStatusCode.Unauthorized, Post(cookies, "Schedule/GetShedule", "from=2026-12-01&to=2026-12-07", out body));
-                // (Account/LogOn as the employee answers 401 "Object reference not set to an instance of an object" inside
-                // the web app, so the signed-in actions are not reached here yet.)
+                Assert.Equal(HttpStatusCode.Unauthorized, Post(cookies, "Account/LogOn", "username=" + Server.EmployeeLogin + "&password=x", out body));
+
+                Assert.True(HttpStatusCode.OK == Post(cookies, "Account/LogOn", "username=" + Server.EmployeeLogin + "&password=" + Server.EmployeePassword, out body), body);
+                Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/GetShedule", "from=2026-12-01&to=2026-12-07", out body), body);
+                Assert.Contains("{\"date\":\"2026-12-07\",\"intervals\":[]}", body);
+                Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/GetWorkdaySummery", "day=20261201", out body), body);
+                Assert.Contains("\"saldo\":\"n/a\"", body);
+                // The employee has no contract, so no day is calculated: attesting a day finds no workday and is answered with
+                // 300 and the reason; deleting an interval sends the remaining planned absence (none).
+                Assert.Equal((HttpStatusCode)300, Post(cookies, "Schedule/MakeAttest", "date=20261201", out body));
+                Assert.Contains("no matching element", body);
+                Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/DeleteInterval", "id=202612020800-202612021200-1", out body), body);
             }
             finally
             {
