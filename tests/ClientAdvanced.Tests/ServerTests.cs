@@ -19,6 +19,7 @@ namespace ClientAdvanced.Tests
     /// Job 1 (sign in) against the running server: the server host from the shipped configuration (licence entry left out)
     /// with the Bocif server (038) on the SQL Server stand-in, and the service user 122 creates.
     /// </summary>
+    [Collection("Signed in")]
     public class ServerTests
     {
         static T Inner<T>(Exception e) where T : Exception
@@ -56,7 +57,10 @@ namespace ClientAdvanced.Tests
                     try
                     {
                         System.Func<string> log = () => server.Output;
-                        Assert.True(server.WaitFor("HTTP Server REST started for prefix " + prefix), log());
+                        bool started = false; // REST starts after the default texts are seeded, most of a minute here
+                        for (int i = 0; i < 3 && !started; i++)
+                            started = server.WaitFor("HTTP Server REST started for prefix " + prefix);
+                        Assert.True(started, log());
 
                         // A wrong password is refused by the server's authentication.
                         var refused = Record.Exception(() => BocifModel.Create(new BocifModelSettings { Uri = new Uri(prefix), Username = "service", Password = password + "x" }));

@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Serialization;
+using Database.Tests;
+using Server.Tests;
+using LanvoTo.Client.Advanced;
+using LanvoTo.Entities;
+using LanvoTo.WebTime.Bocif;
+using LanvoTo.WebTime.DataModels;
+using LanvoTo.WebTime.ViewModels;
+using master;
+using PRITANEX.Shared.Orm;
+using TsMasterConfig;
+using Xunit;
+
+namespace ClientAdvanced.Tests
+{
+    /// <summary>
+    /// The server host from the shipped configuration with this assembly's licence runtime (LicenseStandIn) loaded in
+    /// place of the licensing entry, as a test may, so that 121's sign-in gets past the licence-guarded organization.
+    /// </summary>
+    public sealed class LicensedServer : IDisposable
+    {
+        public const string Prefix = "http://localhost:11501/webtime/rest/";
+        public readonly string Password = ServiceUser.GeneratePassword();
+        readonly StandIn standIn = new StandIn();
+        readonly ServerProcess server;
+
+        public LicensedServer()
+        {
+            ServiceUser.Create(new LanvoToDataContext(new MsSqlDatabase(), standIn.ConnectionString()), "webTime Service", "service", Password);
+            var serializer = new XmlSerializer(typeof(Hosts));
+            Hosts hosts;
+            using (FileStream s = File.OpenRead(Path.Combine(ServerProcess.Dir, "WebTimeServer.xml")))
+                hosts = (Hosts)serializer.Deserialize(s);
+            hosts.m_databaseConnectionString = standIn.ConnectionString();
+            hosts.m_tcpPort = 11500;
+            hosts.m_tcpPortSpecified = true;
+            hosts.m_httpPort = Prefix;
+            hosts.m_hostComponents[0].m_component.RemoveAll(x => x.m_fileName == "LanvoTo.Component.Licensing.dll" || x.m_fileName == "LanvoTo.Component.Workpass.dll");
+            hosts.m_hostComponents[0].m_component.Insert(0, new XMLComponent { m_enabled = true, m_fileName = "ClientAdvanced.Tests.dll", m_logLevel = Zalnebex.LanvoTo.Component.LogObject.Level.Info, m_parameters = "" });
+            string file = Path.Combine(ServerProcess.Dir, "client121-" + hosts.m_tcpPort + ".xml");
+            using (FileStream s = File.Create(file))
+                serializer.Serialize(s, hosts);
+            server = new ServerProcess(file);
+            // REST starts after the default texts are seeded, which takes the stand-in most of a minute.
+            bool started = false;
+            for (int i = 0; i < 3 && !started; i++)
+                started = server.WaitFor("HTTP Server REST started for prefix " + Prefix);
+            if (!started)
+            {
+                string output = server.Output;
+                Dispose();
+                throw new InvalidOperationException(output);
+            }
+        }
+
+        public void Dispose()
+        {
+            BocifModel.Clear();
+            server?.Dispose();
+            standIn.Dispose();
+        }
+    }
+
+    [Collection("Signed in")]
+    public class LicensedServerTests : IClassFixture<LicensedServer>
+    {
+        readonly LicensedServer server;
+
+        public LicensedServerTests(LicensedServer server)
+        {
+            this.server = server;
+            BocifModel.Create(new BocifModelSettings { Uri = new Uri(LicensedServer.Prefix), Username = "service", Password = server.Password });
+        }
+
+        static void Wait(M3.Presentation.ViewModel.ViewModel model)
+        {
+            for (int i = 0; i < 600 && model.IsBusy; i++)
+                Thread.Sleep(100);
+            Assert.Null(model.Exception);
+        }
+
+        // Job 1 (sign in) and job 5: signed in, the organization carries the licence, which shows the licensed views.
+        [Fact]
+        public void SignIn_WithALicence_ReadsTheOrganizationAndShowsTheLicensedViews()
+        {
+            Assert.NotNull(BocifModel.Current);
+            Assert.StartsWith("Lanvo" + Environment.NewLine + "Max aktiva användare: 100", new LicenceWindowViewModel(null).Message);
+            Assert.True(LicenseViewModel.Current.HasProjectReporting);
+            Assert.True(LicenseViewModel.Current.HasPersonnelLedger);
+        }
+
+        // Job 1 (edit a unit's basics): the edit saved by 121's model is the unit's name on the server from today.
+        [Fact]
+        public void UnitBasics_EditedAndSaved_AreTheUnitsOnTheServer()
+        {
+            var service = BocifModel.Current.GetOrganizationalUnitService();
+            service.CreateOrganizationalUnit(OrganizationIdentifier.Default, null, new OrganizationalUnit { Name = "Lager", Subsidiary = new Subsidiary { Name = "AB", Orgnr = "556000-0000" } }, new ViewPeriod(new DateTime(2026, 1, 1), null));
+            OrganizationalUnit unit = BocifModel.Current.OrganizationalUnits.GetAll(ViewPeriod.Now, "subsidiary|costcentre").Single(u => u.Name == "Lager");
+
+            var basics = new OrganizationalUnitBasicsViewModel(null, unit.Id.ToInternalIdentifier(), unit);
+            Wait(basics);
+            basics.BeginEdit();
+            basics.Name = "Butik";
+            basics.Save();
+            Wait(basics);
+            Assert.False(basics.IsEditing);
+            Assert.Equal("Butik", BocifModel.Current.OrganizationalUnits.Get(unit.Id.ToInternalIdentifier().Value, ViewPeriod.Now).Name);
+            Assert.Equal("Lager", BocifModel.Current.OrganizationalUnits.Get(unit.Id.ToInternalIdentifier().Value, new ViewPeriod(new DateTime(2026, 2, 1), new DateTime(2026, 2, 2))).Name);
+        }
+    }
+}
