@@ -33,6 +33,26 @@ namespace Bocif.Server.Tests
 			Assert.DoesNotContain("Schema kopian", server.Get("NamedPeriod"));
 		}
 
+		// Job 7: a shared weekly schedule is created, read with its entries in a view period, changed and deleted.
+		[Fact]
+		public void Planned_schedule_is_created_changed_and_deleted()
+		{
+			string body;
+			string schedule = "<PlannedSchedule xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:type=\"WeeklySchedule\" " + RestTests.Ns + "><Name>Dagtid</Name><IsShared>true</IsShared>"
+				+ "<Entries><DayOfWeek>1</DayOfWeek><Attendance><Start>08:00:00</Start><End>17:00:00</End></Attendance><LunchBreak><Start>12:00:00</Start><End>13:00:00</End></LunchBreak></Entries></PlannedSchedule>";
+			Assert.True(HttpStatusCode.Created == server.Send("POST", "PlannedSchedule", schedule, out body), body);
+			string id = RestTests.IdOf(server.Get("PlannedSchedule"), "PlannedSchedule", "Dagtid");
+			XElement read = XDocument.Parse(server.Get("PlannedSchedule/" + id + "?t=20260101-20261231&i=PlannedScheduleDetails")).Root;
+			Assert.Equal("13:00:00", read.Element(W + "Entries").Element(W + "LunchBreak").Element(W + "End").Value.Substring(0, 8));
+
+			Assert.True(HttpStatusCode.OK == server.Send("PUT", "PlannedSchedule/" + id, schedule.Replace("<Name>Dagtid</Name>", "<Id>" + id + "</Id><Name>Dagtid sommar</Name>").Replace("17:00:00", "16:00:00"), out body), body);
+			read = XDocument.Parse(server.Get("PlannedSchedule/" + id + "?i=PlannedScheduleDetails")).Root;
+			Assert.Equal("Dagtid sommar", read.Element(W + "Name").Value);
+			Assert.Equal("16:00:00", read.Element(W + "Entries").Element(W + "Attendance").Element(W + "End").Value.Substring(0, 8));
+			Assert.True(HttpStatusCode.OK == server.Send("DELETE", "PlannedSchedule/" + id, null, out body), body);
+			Assert.DoesNotContain("Dagtid", server.Get("PlannedSchedule"));
+		}
+
 		// Job 7: the server settings are stored and read back through the Settings resource.
 		[Fact]
 		public void Server_settings_are_stored()
