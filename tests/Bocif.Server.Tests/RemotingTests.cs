@@ -1,7 +1,10 @@
 using System;
 using System.Linq;
 using LanvoTo.Bocif;
+using LanvoTo.Entities;
 using LanvoTo.WebTime.Bocif;
+using PRITANEX.Localization;
+using PRITANEX.Shared.Orm;
 using PRITANEX.Shared.Remoting;
 using PRITANEX.Shared.Remoting.Helpers;
 using Xunit;
@@ -39,13 +42,28 @@ namespace Bocif.Server.Tests
 			}
 		}
 
+		/// <summary>The texts of a domain through the localized text service the resolver names, one "id=value" a line.</summary>
+		public string ReadTexts(string user, string password, string domain)
+		{
+			this.user = user;
+			this.password = password;
+			AuthenticationHelper.RegisterClientChannel("bocif-client", this, false);
+			var resolver = (IComponentUriResolver)Activator.GetObject(typeof(IComponentUriResolver), "tcp://localhost:" + BocifServer.TcpPort + "/LanvoTo.zalnebex.se/ComponentUriResolver");
+			var texts = (ILocalizedTextProvider)Activator.GetObject(typeof(ILocalizedTextProvider), resolver.GetUri("LanvoTo.zalnebex.se/Bocif/ILocalizedTextService"));
+			return string.Join("\n", texts.GetText(domain).Select(t => t.Key + "=" + t.Value));
+		}
+
 		public static string Run(string user, string password, string name)
+		{
+			return InDomain(name, client => client.CreateAndList(user, password, name));
+		}
+
+		public static T InDomain<T>(string name, Func<RemoteClient, T> call)
 		{
 			AppDomain domain = AppDomain.CreateDomain("client-" + name, null, AppDomain.CurrentDomain.SetupInformation);
 			try
 			{
-				var client = (RemoteClient)domain.CreateInstanceAndUnwrap(typeof(RemoteClient).Assembly.FullName, typeof(RemoteClient).FullName);
-				return client.CreateAndList(user, password, name);
+				return call((RemoteClient)domain.CreateInstanceAndUnwrap(typeof(RemoteClient).Assembly.FullName, typeof(RemoteClient).FullName));
 			}
 			finally
 			{
@@ -57,7 +75,8 @@ namespace Bocif.Server.Tests
 	[Collection("Bocif server")]
 	public class RemotingTests
 	{
-		public RemotingTests(BocifServer server) { }
+		readonly BocifServer server;
+		public RemotingTests(BocifServer server) { this.server = server; }
 
 		// Job 4: with credentials the generic service found through the resolver reads and creates.
 		[Fact]
@@ -77,6 +96,25 @@ namespace Bocif.Server.Tests
 			Assert.Equal("RemotingException: Tcp transport error.", anonymous);
 			string wrong = RemoteClient.Run(BocifServer.User, "wrong", "Fel grupp");
 			Assert.StartsWith("InvalidCredentialException", wrong);
+		}
+
+		// Job 7: a remote client reads a domain's texts from LocalizedTextService: the DefaultTexts the server stored at its
+		// first message and a text of the database.
+		[Fact]
+		public void Client_reads_database_and_default_texts()
+		{
+			string body;
+			server.Send("GET", "NoSuchResource/1", null, out body);
+			var text = new LanvoToDataContext(new MsSqlDatabase(), server.Database.ConnectionString()).Text.New();
+			text.DomainId = "LanvoTo.Component.Organization";
+			text.TextId = "RemoteGreeting";
+			text.LanguageId = "sv-SE";
+			text.IsCustoom = true;
+			text.TextValue = "Hej från databasen";
+			text.Save();
+			string[] texts = RemoteClient.InDomain("texts", c => c.ReadTexts(BocifServer.User, BocifServer.Password, "LanvoTo.Component.Organization")).Split('\n');
+			Assert.Contains("UnknownResource=Unknown resource", texts);
+			Assert.Contains("RemoteGreeting=Hej från databasen", texts);
 		}
 	}
 }
