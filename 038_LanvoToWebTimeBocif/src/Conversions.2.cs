@@ -9,7 +9,7 @@ namespace LanvoTo.WebTime.Bocif
     public static class WorkpassStatusExtensions
     {
         /// <summary>
-        /// Every known storage status maps to the value of the same name; any other value throws
+        /// Every known storage status maps to the value of the same name or meaning; any other value throws
         /// with a localized message rather than passing through.
         /// </summary>
         public static WorkdayStatus ToWorkdayStatus(this Entities.WorkpassStatus status)
@@ -24,6 +24,14 @@ namespace LanvoTo.WebTime.Bocif
                 case Entities.WorkpassStatus.UpdatingStopped: return WorkdayStatus.UpdatingStopped;
                 case Entities.WorkpassStatus.UpdatingStoppedAndJournalNotAllowed: return WorkdayStatus.UpdatingStoppedAndJournalNotAllowed;
                 case Entities.WorkpassStatus.Locked: return WorkdayStatus.Locked;
+                // The statuses the calculation stores (ContractWorkpassProvider, WorkpassPeriodCalculator), by their meaning.
+                case Entities.WorkpassStatus.Unknown: return WorkdayStatus.Unprocessed;
+                case Entities.WorkpassStatus.Ok: return WorkdayStatus.Processed;
+                case Entities.WorkpassStatus.NotCompleted: return WorkdayStatus.Future;
+                case Entities.WorkpassStatus.Warning: return WorkdayStatus.Violation;
+                case Entities.WorkpassStatus.InvalidAttestation: return WorkdayStatus.Violation;
+                case Entities.WorkpassStatus.Error: return WorkdayStatus.NotProcessable;
+                case Entities.WorkpassStatus.Ignore: return WorkdayStatus.AttestNotNeeded;
                 default: throw new ArgumentException(Localization.GetText(Texts.UnknownWorkpassStatus));
             }
         }
@@ -45,9 +53,8 @@ namespace LanvoTo.WebTime.Bocif
     public static class WorkpassViolationTypeExtensions
     {
         /// <summary>
-        /// Any storage value outside the three listed, including a default or zero value not among
-        /// them, throws ArgumentOutOfRangeException, which would abort the whole result
-        /// enumeration.
+        /// Any storage value not listed throws ArgumentOutOfRangeException, which would abort the
+        /// whole result enumeration.
         /// </summary>
         public static WorkdayViolationType ToResource(this Entities.ViolationType type)
         {
@@ -56,6 +63,10 @@ namespace LanvoTo.WebTime.Bocif
                 case Entities.ViolationType.OvertimeError: return WorkdayViolationType.OvertimeError;
                 case Entities.ViolationType.RestTimeError: return WorkdayViolationType.RestTimeError;
                 case Entities.ViolationType.Violation: return WorkdayViolationType.Violation;
+                // The values both enums name alike (a calculated workpass without violation has None).
+                case Entities.ViolationType.None: return WorkdayViolationType.None;
+                case Entities.ViolationType.Truancy: return WorkdayViolationType.Truancy;
+                case Entities.ViolationType.DoctorsNoteRequired: return WorkdayViolationType.DoctorsNoteRequired;
                 default: throw new ArgumentOutOfRangeException();
             }
         }
@@ -77,7 +88,7 @@ namespace LanvoTo.WebTime.Bocif
 
     /// <summary>
     /// Maps violation levels in both directions; NoViolation, IndividualViolation and
-    /// CommonViolation are the only accepted values.
+    /// CommonViolation (and, read out, Low, Medium and High) are the only accepted values.
     /// </summary>
     public static class WorkpassViolationLevelExtensions
     {
@@ -92,6 +103,10 @@ namespace LanvoTo.WebTime.Bocif
                 case Entities.ViolationLevel.NoViolation: return WorkdayViolationLevel.NoViolation;
                 case Entities.ViolationLevel.IndividualViolation: return WorkdayViolationLevel.IndividualViolation;
                 case Entities.ViolationLevel.CommonViolation: return WorkdayViolationLevel.CommonViolation;
+                // The levels both enums name alike.
+                case Entities.ViolationLevel.Low: return WorkdayViolationLevel.Low;
+                case Entities.ViolationLevel.Medium: return WorkdayViolationLevel.Medium;
+                case Entities.ViolationLevel.High: return WorkdayViolationLevel.High;
                 default: throw new ArgumentOutOfRangeException();
             }
         }

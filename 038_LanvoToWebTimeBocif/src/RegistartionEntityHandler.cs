@@ -526,6 +526,15 @@ namespace LanvoTo.WebTime.Bocif
 					return RegistrationType.Association;
 				case RegistrationDirection.Unspecified:
 					return RegistrationType.Unspecified;
+				// Values with more than one name (the calculation's AssumedIn, ManualIn, ...), whatever name ToString gives.
+				case RegistrationDirection.AssumedEntry:
+					return RegistrationType.AssumedEntry;
+				case RegistrationDirection.AssumedExit:
+					return RegistrationType.AssumedExit;
+				case RegistrationDirection.Entry:
+					return RegistrationType.Entry;
+				case RegistrationDirection.Exit:
+					return RegistrationType.Exit;
 				default:
 					RegistrationType type;
 					if (Enum.TryParse(direction.ToString(), out type)) return type;

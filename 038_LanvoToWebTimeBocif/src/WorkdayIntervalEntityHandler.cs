@@ -197,16 +197,16 @@ namespace LanvoTo.WebTime.Bocif
                 var registrationByWorkpass = // registrations only when included (the payroll exports (064) leave them out)
                     (RegistrationQuery?.GetResults()).EmptyIfNull()
                     .ToListDictionary(r => r.Key.WorkPassId ?? long.MaxValue, r => r.Value);
-                var resultingIntervalsByWorkpass =
-                    ResultingIntervalQuery.GetResults()
+                var resultingIntervalsByWorkpass = // likewise resulting intervals, transactions and administration (118's workday leaves resulting intervals out)
+                    (ResultingIntervalQuery?.GetResults()).EmptyIfNull()
                     .ToListDictionary(i => i.Key.WorkPassId, i => i.Value);
                 var accountTransactionsByWorkpass =
-                    AccountTransactionQuery.GetResults()
+                    (AccountTransactionQuery?.GetResults()).EmptyIfNull()
                     .ToListDictionary(t => t.Key.WorkPassId, t => t.Value);
                 // A plain dictionary, so at most one administration entry per workpass is
                 // expected; a duplicate key throws.
                 var administrationByWorkpass =
-                    AdministrationQuery.GetResults()
+                    (AdministrationQuery?.GetResults()).EmptyIfNull()
                     .ToDictionary(a => a.Key.WorkpassId, a => a.Value);
 
                 foreach (var workpass in workpasses)

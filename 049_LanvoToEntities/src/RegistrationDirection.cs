@@ -27,12 +27,13 @@ namespace LanvoTo.Entities {
         In = Entry,
         Out = Exit,
         Association = 5,
-        AssumedIn = 6,
-        AssumedOut = 7,
+        // The calculation's names of the same stored values: a direction it assumed, or one given by the registration.
+        AssumedIn = AssumedEntry,
+        AssumedOut = AssumedExit,
         CheckIn = 8,
         CheckOut = 9,
-        ManualIn = 10,
-        ManualOut = 11,
+        ManualIn = Entry,
+        ManualOut = Exit,
         Normal = 12,
         Unspecified = 13,
         // Names the server business layer (038) uses.

@@ -22,9 +22,10 @@ namespace LanvoTo.Entities {
         High = 2,
         // Names the server business layer (038) uses.
         CommonViolation = 3,
-        Fox_1 = 4,
-        Fox_2 = 5,
-        Fox_3 = 6,
+        // The calculation's names of the three levels (as in 047's ViolationLevel).
+        Fox_1 = Low,
+        Fox_2 = Medium,
+        Fox_3 = High,
         IndividualViolation = 7,
         NoViolation = 8,
         // Names the server business layer (038) uses.

@@ -60,7 +60,7 @@ namespace ViewModels.Tests
 			Assert.Equal("Anna", rest.Employees.Get("!").Name.FirstName);
 			Assert.Equal("Lager", rest.OrganizationalUnits.GetAll().Single().Name);
 			var unit = rest.OrganizationalUnits.Get(s.Lager.Id[0].Value, ViewPeriod.Now, "resourcemembership/employment/employee");
-			Assert.Equal("Anna", unit.Resources.Single().Employment.Employee.Name.FirstName);
+			Assert.Contains("Anna", unit.Resources.Select(r => r.Employment.Employee.Name.FirstName));
 
 			var remoting = Create(Remoting);
 			Assert.IsType<BocifRemotingModel>(remoting);
@@ -96,6 +96,36 @@ namespace ViewModels.Tests
 				lock (received) change = received.FirstOrDefault(n => n.Resource == "Employee" && n.Identifier == anna);
 			Assert.NotNull(change);
 			Assert.Equal("Registration", change.SubResource);
+		}
+
+		// Job 1: a registration stored through the model is read in its workday (WorkdayViewModel's include) once the calc
+		// worker has calculated the day; the calculation needs the employment's contract and the membership's schedules.
+		[Fact]
+		public void StoredRegistrationIsReadInItsWorkday()
+		{
+			var contracts = new ContractClient(s.Server.Service);
+			contracts.Create(new Contract { Name = "Bas", Type = "Basavtal" });
+			var employments = new EmploymentClient(s.Server.Service);
+			employments.Create(new Employment
+			{
+				EmploymentNumber = "1002",
+				Employee = new Employee { Name = new EmployeeName { FirstName = "Bertil", LastName = "Test" }, EmployeeNumber = "1002" },
+				Contract = new Contract { Id = contracts.GetAll().Single(c => c.Name == "Bas").Id },
+				ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = s.Lager.Id }, IsPrimary = true, IsPrimarySpecified = true, PlannedSchedule = new ResourcePlannedSchedule() } }
+			}, TestServer.Since2026);
+			var bertil = employments.GetAll(ViewPeriod.Now, "employee+resourcemembership").Single(e => e.EmploymentNumber == "1002");
+
+			var model = Create(s.Server.Prefix);
+			var day = DateTime.Today.AddDays(-1);
+			model.Registrations.Create(new Registration { Employee = new Employee { Id = bertil.Employee.Id }, Time = day.AddHours(7), TimeSpecified = true, Type = RegistrationType.Entry, TypeSpecified = true }, ViewPeriod.Now);
+			Registration read = null;
+			for (int i = 0; i < 120 && read == null; i++, Thread.Sleep(500))
+				read = (model.ResourceMemberships.Get(bertil.ResourceMemberships[0].Id[0].Value, new ViewPeriod(day, day.AddDays(1)),
+						"workday/workdayinterval/registration|workday/workdayinterval/workdayintervaladministration|workday/workdayinterval/accounttransaction/account").Workdays ?? new Workday[0])
+					.SelectMany(w => w.WorkdayIntervals ?? new WorkdayInterval[0]).SelectMany(w => w.Registrations).FirstOrDefault();
+			Assert.NotNull(read);
+			Assert.Equal(day.AddHours(7), read.Time);
+			Assert.Equal(RegistrationType.Entry, read.Type);
 		}
 
 		[Fact]
