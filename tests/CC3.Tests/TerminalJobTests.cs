@@ -43,6 +43,17 @@ namespace CC3.Tests
 			}
 		}
 
+		/// <summary>
+		/// The terminal's employee list, once the poller (every two seconds) has filled it.
+		/// </summary>
+		static EmplistXyAck EmployeeList(TerminalClient terminal)
+		{
+			EmplistXyAck list = null;
+			for (int i = 0; i < 30 && (list == null || list.entries == 0); i++, Thread.Sleep(1000))
+				list = (EmplistXyAck)terminal.Request(msgApplication_e.MSG_TERMINAL_EMPLISTBEGIN, new EmpListReq { entries = 10 }).Payload;
+			return list;
+		}
+
 		[Fact]
 		public void Registered_terminal_logs_in_and_gets_the_versions_an_unknown_one_the_NAK()
 		{
@@ -87,10 +98,7 @@ namespace CC3.Tests
 		{
 			using (TerminalClient terminal = LoggedIn())
 			{
-				// The poller fills the list every two seconds.
-				EmplistXyAck list = null;
-				for (int i = 0; i < 30 && (list == null || list.entries == 0); i++, Thread.Sleep(1000))
-					list = (EmplistXyAck)terminal.Request(msgApplication_e.MSG_TERMINAL_EMPLISTBEGIN, new EmpListReq { entries = 10 }).Payload;
+				EmplistXyAck list = EmployeeList(terminal);
 				Assert.True(list.entries == 1, server.Output);
 				Assert.Equal((uint)TerminalServer.EmployeeId, list.list[0].empId);
 
@@ -104,7 +112,7 @@ namespace CC3.Tests
 			}
 		}
 
-		[Fact(Skip = "CreateRegistration's first text lookup (038 LocalizedTextService.AddDefaultText) waits for a pool thread whose TSText insert the stand-in's one SQLite write lock holds back while another session writes")]
+		[Fact]
 		public void In_and_out_stamps_are_stored_and_a_stamp_without_a_schedule_is_not_allowed()
 		{
 			using (TerminalClient terminal = LoggedIn())
@@ -119,6 +127,56 @@ namespace CC3.Tests
 				Reply allow = terminal.Request(msgApplication_e.MSG_TERMINAL_ALLOWEMPREG, new AllowEmpRegReq { empId = (uint)TerminalServer.EmployeeId, time = now });
 				Assert.True(allow.IsNak, allow.ToString());
 				Assert.Equal((byte)ErrorCode.REGISTRATION_FAILURE, allow.Raw[0]);
+			}
+		}
+
+		[Fact]
+		public void Absence_entered_at_the_terminal_is_stored_with_its_reason()
+		{
+			using (TerminalClient terminal = LoggedIn())
+			{
+				var functions = (TermFuncListAck)terminal.Request(msgApplication_e.MSG_TERMINAL_TERMFUNCBEGIN, new TermFuncListReq { nrOfEntries = 10 }).Payload;
+				TermFuncEntryAck sick = functions.list.Single(f => f.C7TYP == (byte)AllowedEntries.Reasons && Converter.BytesToString(f.C7TEXT).TrimEnd('\0', ' ') == "Sjuk");
+				uint now = (uint)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+				Reply reply = terminal.Request(msgApplication_e.MSG_TERMINAL_TERMFUNCREG, new TermFuncReg { empId = (uint)TerminalServer.EmployeeId, time = now - 7200, c7Grp = sick.C7GRP, c7Pos = sick.C7POS });
+				Assert.True(reply.IsAck, reply + server.Output);
+				Assert.Equal(1L, server.Scalar("SELECT COUNT(*) FROM TSRegistration WHERE fk_empId = @p0 AND fk_reason IS NOT NULL", TerminalServer.EmployeeId));
+			}
+		}
+
+		[Fact]
+		public void Activity_stamp_is_stored_once_and_a_cost_centre_stamp_creates_its_registration()
+		{
+			using (TerminalClient terminal = LoggedIn())
+			{
+				EmployeeList(terminal);
+				uint now = (uint)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+				var work = new WorkRegReq { empId = (uint)TerminalServer.EmployeeId, time = now - 3600 };
+				Buffer.BlockCopy(Converter.StringToBytes("P1"), 0, work.workSys1, 0, 2);
+				for (int i = 0; i < 2; i++)
+				{
+					Reply reply = terminal.Request(msgApplication_e.MSG_TERMINAL_WORKREG, work);
+					Assert.True(reply.IsAck, reply + server.Output);
+				}
+				Assert.Equal(1L, server.Scalar("SELECT COUNT(*) FROM TSProjectReporting WHERE fk_activity = 1"));
+
+				var cost = new CostCentreRegistrationReq { empId = (uint)TerminalServer.EmployeeId, time = now - 1800 };
+				Buffer.BlockCopy(Converter.StringToBytes("KST1"), 0, cost.account, 0, 4);
+				Reply costReply = terminal.Request(msgApplication_e.MSG_TERMINAL_COSTREG, cost);
+				Assert.True(costReply.IsAck, costReply + server.Output);
+				Assert.Equal(1L, server.Scalar("SELECT COUNT(*) FROM TSCostCentreRegistration WHERE fk_empId = @p0", TerminalServer.EmployeeId));
+			}
+		}
+
+		[Fact]
+		public void Time_bank_and_account_balances_are_sent()
+		{
+			using (TerminalClient terminal = LoggedIn())
+			{
+				var info = (AccountInfoAck)terminal.Request(msgApplication_e.MSG_TERMINAL_ACCOUNTINFO, new AccountInfoReq { empId = (uint)TerminalServer.EmployeeId }).Payload;
+				// Six rows always: the seeded time bank of 2:30, then blank rows.
+				string[] rows = info.rows.Select(r => Converter.BytesToString(r.accountInfoRow).TrimEnd('\0', ' ')).ToArray();
+				Assert.Equal(new[] { "Tidbank                 2:30t", "", "", "", "", "" }, rows);
 			}
 		}
 

@@ -132,13 +132,24 @@ namespace CC3.Tests
 		{
 			Execute("INSERT INTO TSCompany (rowVersion, name) VALUES (1, @p0)", "Företaget");
 			Execute("INSERT INTO TSOUOID (rowVersion) VALUES (1)");
-			Execute("INSERT INTO TSOUHistory (rowVersion, fk_oid_OUId, fk_oid_parent, [from], [to], name, fk_company, IsAttest, IsSelfAttest, IsPayroll, displayType) VALUES (1, 1, NULL, NULL, NULL, @p0, 1, 0, 0, 0, 0)", "Verkstaden");
+			Execute("INSERT INTO TSCostCentre (rowVersion, name) VALUES (1, @p0)", "KST1");
+			Execute("INSERT INTO TSOUHistory (rowVersion, fk_oid_OUId, fk_oid_parent, [from], [to], name, fk_company, IsAttest, IsSelfAttest, IsPayroll, displayType, fk_costCentre) VALUES (1, 1, NULL, NULL, NULL, @p0, 1, 0, 0, 0, 0, 1)", "Verkstaden");
+			// Project P1 with its root activity, for the terminal's activity stamps.
+			Execute("INSERT INTO TSProject (rowVersion, name, terminalCode, status, details, fk_OUOid) VALUES (1, @p0, @p1, 2, @p2, 1)", "Projekt 1", "P1", "");
+			Execute("INSERT INTO TSActivity (rowVersion, fk_project, scheduleModel, completionCondition, position, length, priority, status, scheduleOptions) VALUES (1, 1, 1, 1, 0, 0, 0, 1, 0)");
 			Execute("INSERT INTO TSTimeZone (rowVersion, name, timeZone) VALUES (1, @p0, @p1)", "Stockholm", "W. Europe Standard Time");
 			Execute("INSERT INTO TSTerminalType (rowVersion, terminalType) VALUES (1, @p0)", "TimeR");
 			var xml = new StringWriter();
 			new XmlSerializer(typeof(TimeRBaseParameters)).Serialize(xml, TimeRBaseParameters.defaultBaseParameters);
 			Execute("INSERT INTO TSTerminal (rowVersion, terminalNo, fk_terminalTypeId, serialNo, description, fk_timeZoneId, baseParameters, fk_oid_OUId) VALUES (1, 1, 1, @p0, @p1, 1, @p2, 1)", (int)Serial, "Entrén", xml.ToString());
 			SeedEmployee();
+			// A time bank of 2:30 booked on the employee's resource membership on 2026-01-02.
+			Execute("INSERT INTO TSAccountDomain (rowVersion, name, allowMultipleAccountAssignmentsToActivityFromDomain) VALUES (1, @p0, 0)", "Tid");
+			Execute("INSERT INTO TSAccountGroup (rowVersion, name, fk_accountDomain) VALUES (1, @p0, 1)", "Saldon");
+			Execute("INSERT INTO TSDefaultAccountType (rowVersion, name) VALUES (1, @p0)", "TimeBank");
+			Execute("INSERT INTO TSAccount (rowVersion, name, unit, fk_accountGroup, fk_defaultAccountType, properties, IsPrivileged, lockedByAttest) VALUES (1, @p0, 1, 1, 1, 0, 0, 0)", "Tidbank");
+			Execute("INSERT INTO TSAccountPeriod (rowVersion, [from], [to], fk_account, balanceIn, fk_resourceMembershipId) VALUES (1, @p0, @p1, 1, 0, 1)", 1767225600, 1798761600);
+			Execute("INSERT INTO TSAccountLedger (rowVersion, fk_accountPeriod, transactionTime, amount, sum, dirty, fk_account, fk_resourceMembershipId, isManual) VALUES (1, 1, @p0, 9000, 9000, 0, 1, 1, 0)", 1767340800);
 		}
 
 		public const string EmployeeNumber = "101", Card = "4455";

@@ -61,19 +61,17 @@ namespace ClientPrograms.Server.Tests
             Assert.Equal(new[] { "EL", "VVS" }, p1.Activities[0].SubActivities.Select(a => a.ActivityItem.Name));
         }
 
-        // 026 replays a journal dump, one registration per distinct line. Skipped: a registration's request, inside its
-        // transaction, waits for 038's LocalizedTextService.AddDefaultText, whose pool thread writes texts on another
-        // connection; the SQL Server stand-in (one SQLite writer) holds that write until the command times out and the
-        // server ends on the unhandled exception.
-        [Fact(Skip = "the SQL Server stand-in lets one transaction write at a time; see the comment")]
+        // 026 replays a journal dump, one registration per distinct line (read from the database: an employee's
+        // registrations are listed over REST through their calculated workpass).
+        [Fact]
         public void Journal_replay_writes_one_registration_per_distinct_line()
         {
             string login = Server.Prefix + "\n" + Server.User + "\n" + Server.Password + "\n";
             string output = Run("TimeRJournalRegTool.exe", login, "JournalContentDump.txt",
                 server.EmployeeId + ",2026-12-01 07:58\n" + server.EmployeeId + ",2026-12-01 07:58\n" + server.EmployeeId + ",2026-12-01 16:02\n");
             Assert.True(output.Contains("Klar!"), output);
-            Employee employee = new EmployeeClient(server.Client).Get(server.EmployeeId, new ViewPeriod(new DateTime(2026, 12, 1), new DateTime(2026, 12, 2)), "registration");
-            Assert.Equal(new[] { new DateTime(2026, 12, 1, 7, 58, 0), new DateTime(2026, 12, 1, 16, 2, 0) }, employee.Registrations.Select(r => r.Time).OrderBy(t => t));
+            var data = new LanvoTo.Entities.LanvoToDataContext(new PRITANEX.Shared.Orm.MsSqlDatabase(), server.Database.ConnectionString());
+            Assert.Equal(new[] { new DateTime(2026, 12, 1, 7, 58, 0), new DateTime(2026, 12, 1, 16, 2, 0) }, data.Registration.Load(r => r.EmpId == int.Parse(server.EmployeeId)).Select(r => r.Time).OrderBy(t => t));
         }
     }
 }

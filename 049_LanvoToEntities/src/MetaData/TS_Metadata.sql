@@ -964,6 +964,8 @@ ALTER TABLE [dbo].[TSProjectReporting]
   ADD CONSTRAINT [PK_TSProjectReporting]
   PRIMARY KEY ([pk])
 
+CREATE UNIQUE INDEX [IX_TSProjectReporting_fk_resourceMembershipOID_from] ON [dbo].[TSProjectReporting] ([fk_resourceMembershipOID] ASC, [from] ASC)
+
 CREATE TABLE [dbo].[TSRalnerelInstance]
 (
 [pk_ralnerelInstance] int IDENTITY  NOT NULL, 
