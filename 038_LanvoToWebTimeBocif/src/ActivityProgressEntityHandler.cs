@@ -47,6 +47,8 @@ namespace LanvoTo.WebTime.Bocif
 
             protected override IEnumerable<KeyValuePair<ProjectReporting, ActivityProgress>> GetResultsInternal()
             {
+                // The activities the include asked for (activity/...), by id.
+                var activities = ActivityQuery.GetIndexedDistinctResultsOrNull(a => a.Id.Value);
                 // Only registrations that have an activity, that are still open or end on or after
                 // the view start, and whose resource membership the caller may read are returned.
                 // The rights check runs per row, so rows without the right are silently dropped
@@ -57,7 +59,12 @@ namespace LanvoTo.WebTime.Bocif
                     var progress = new ActivityProgress
                     {
                         Id = pa.Id.ToIdentifierArray(),
-                        Progress = "-1"
+                        Progress = "-1",
+                        StartOrTime = pa.From,
+                        End = pa.To ?? default(DateTime),
+                        EndSpecified = pa.To.HasValue,
+                        ResourceMembership = new ResourceMembership { Id = pa.ResourceMembershipOId.ToIdentifierArray() },
+                        Item = activities != null && activities.ContainsKey(pa.ActivityId.Value) ? activities[pa.ActivityId.Value] : null
                     };
 
                         // When the id has no external mapping, the internal id is exposed as an

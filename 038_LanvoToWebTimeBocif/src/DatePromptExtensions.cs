@@ -15,6 +15,9 @@ namespace LanvoTo.WebTime.Bocif
         {
             switch (prompt)
             {
+                case LanvoTo.Entities.DatePrompt.None: return RegistrationDatePrompt.None;
+                case LanvoTo.Entities.DatePrompt.From: return RegistrationDatePrompt.From;
+                case LanvoTo.Entities.DatePrompt.Range: return RegistrationDatePrompt.Range;
                 case LanvoTo.Entities.DatePrompt.No: return RegistrationDatePrompt.No;
                 case LanvoTo.Entities.DatePrompt.Optional: return RegistrationDatePrompt.Optional;
                 case LanvoTo.Entities.DatePrompt.Yes: return RegistrationDatePrompt.Yes;
@@ -31,6 +34,9 @@ namespace LanvoTo.WebTime.Bocif
         {
             switch (prompt)
             {
+                case RegistrationDatePrompt.None: return LanvoTo.Entities.DatePrompt.None;
+                case RegistrationDatePrompt.From: return LanvoTo.Entities.DatePrompt.From;
+                case RegistrationDatePrompt.Range: return LanvoTo.Entities.DatePrompt.Range;
                 case RegistrationDatePrompt.No: return LanvoTo.Entities.DatePrompt.No;
                 case RegistrationDatePrompt.Optional: return LanvoTo.Entities.DatePrompt.Optional;
                 case RegistrationDatePrompt.Yes: return LanvoTo.Entities.DatePrompt.Yes;

@@ -121,7 +121,7 @@ namespace CC3.Tests
 				Reply stampIn = terminal.Request(msgApplication_e.MSG_TERMINAL_EMPREG, new EmpRegReq { empId = (uint)TerminalServer.EmployeeId, time = now - 600 });
 				Assert.True(stampIn.IsAck, stampIn + server.Output);
 				Assert.True(terminal.Request(msgApplication_e.MSG_TERMINAL_EMPREG, new EmpRegReq { empId = (uint)TerminalServer.EmployeeId, time = now - 60 }).IsAck);
-				Assert.Equal(2L, server.Scalar("SELECT COUNT(*) FROM TSRegistration WHERE fk_empId = @p0 AND deleted = 0", TerminalServer.EmployeeId));
+				Assert.Equal(2L, server.Scalar("SELECT COUNT(*) FROM TSRegistration WHERE fk_empId = @p0 AND fk_reason IS NULL", TerminalServer.EmployeeId));
 
 				// The seeded schedule has no intervals, so HandleAllowEmpRegReq finds no schedule for today.
 				Reply allow = terminal.Request(msgApplication_e.MSG_TERMINAL_ALLOWEMPREG, new AllowEmpRegReq { empId = (uint)TerminalServer.EmployeeId, time = now });
@@ -131,16 +131,22 @@ namespace CC3.Tests
 		}
 
 		[Fact]
-		public void Absence_entered_at_the_terminal_is_stored_with_its_reason()
+		public void Absence_and_schedule_change_entered_at_the_terminal_are_stored()
 		{
 			using (TerminalClient terminal = LoggedIn())
 			{
 				var functions = (TermFuncListAck)terminal.Request(msgApplication_e.MSG_TERMINAL_TERMFUNCBEGIN, new TermFuncListReq { nrOfEntries = 10 }).Payload;
-				TermFuncEntryAck sick = functions.list.Single(f => f.C7TYP == (byte)AllowedEntries.Reasons && Converter.BytesToString(f.C7TEXT).TrimEnd('\0', ' ') == "Sjuk");
+				Func<string, TermFuncEntryAck> function = text => functions.list.Single(f => f.C7TYP == (byte)AllowedEntries.Reasons && Converter.BytesToString(f.C7TEXT).TrimEnd('\0', ' ') == text);
 				uint now = (uint)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
+				TermFuncEntryAck sick = function("Sjuk");
 				Reply reply = terminal.Request(msgApplication_e.MSG_TERMINAL_TERMFUNCREG, new TermFuncReg { empId = (uint)TerminalServer.EmployeeId, time = now - 7200, c7Grp = sick.C7GRP, c7Pos = sick.C7POS });
 				Assert.True(reply.IsAck, reply + server.Output);
 				Assert.Equal(1L, server.Scalar("SELECT COUNT(*) FROM TSRegistration WHERE fk_empId = @p0 AND fk_reason IS NOT NULL", TerminalServer.EmployeeId));
+
+				TermFuncEntryAck evening = function("Kvällsskift");
+				reply = terminal.Request(msgApplication_e.MSG_TERMINAL_TERMFUNCREG, new TermFuncReg { empId = (uint)TerminalServer.EmployeeId, time = now, c7Grp = evening.C7GRP, c7Pos = evening.C7POS, c7From = now });
+				Assert.True(reply.IsAck, reply + server.Output);
+				Assert.Equal(1L, server.Scalar("SELECT COUNT(*) FROM TSScheduleSwap WHERE fk_oid_ResourceMembershipId = 1"));
 			}
 		}
 

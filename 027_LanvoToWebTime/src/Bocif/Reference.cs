@@ -367,7 +367,7 @@ namespace LanvoTo.WebTime.Bocif {
         // Names the TimeR terminal service (034) uses (an employee by internal id).
         [System.Xml.Serialization.XmlIgnoreAttribute()] InternalIdentifier = Id,
         [System.Xml.Serialization.XmlIgnoreAttribute()] Code = Id,
-        [System.Xml.Serialization.XmlEnumAttribute("SocialSecurityNumber")] SocialSecurityNumber = 7,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] SocialSecurityNumber = Id, // the employee id the terminal sends
         // Names 121 (the advanced client) uses.
         [System.Xml.Serialization.XmlEnumAttribute("EmploymentID")] EmploymentID = 101,
     }
