@@ -9,13 +9,23 @@ namespace LanvoTo.WebTime.Bocif
     public static class WorkpassStatusExtensions
     {
         /// <summary>
-        /// Every known storage status maps to the value of the same name; any other value throws
-        /// with a localized message rather than passing through.
+        /// Every known storage status maps to the value of the same name, and the calculation's
+        /// statuses to the value of their meaning; any other value throws with a localized message
+        /// rather than passing through.
         /// </summary>
         public static WorkdayStatus ToWorkdayStatus(this Entities.WorkpassStatus status)
         {
             switch (status)
             {
+                case Entities.WorkpassStatus.Created: return WorkdayStatus.Created;
+                case Entities.WorkpassStatus.Unprocessed: case Entities.WorkpassStatus.NotCalculated: case Entities.WorkpassStatus.Unknown: return WorkdayStatus.Unprocessed;
+                case Entities.WorkpassStatus.Processed: case Entities.WorkpassStatus.Ok: return WorkdayStatus.Processed;
+                case Entities.WorkpassStatus.Estimate: return WorkdayStatus.Estimate;
+                case Entities.WorkpassStatus.Violation: case Entities.WorkpassStatus.Error: case Entities.WorkpassStatus.Warning: return WorkdayStatus.Violation;
+                case Entities.WorkpassStatus.NotProcessable: case Entities.WorkpassStatus.Ignore: return WorkdayStatus.NotProcessable;
+                case Entities.WorkpassStatus.Future: return WorkdayStatus.Future;
+                case Entities.WorkpassStatus.AttestNotNeeded: return WorkdayStatus.AttestNotNeeded;
+                case Entities.WorkpassStatus.InvalidAttestation: return WorkdayStatus.Updated;
                 case Entities.WorkpassStatus.Existing: return WorkdayStatus.Existing;
                 case Entities.WorkpassStatus.Updated: return WorkdayStatus.Updated;
                 case Entities.WorkpassStatus.UpdatedWithJournalNotAllowed: return WorkdayStatus.UpdatedWithJournalNotAllowed;
@@ -39,15 +49,14 @@ namespace LanvoTo.WebTime.Bocif
     }
 
     /// <summary>
-    /// Maps violation types in both directions; only Violation, OvertimeError and RestTimeError are
-    /// supported.
+    /// Maps violation types in both directions; the calculation's types (none, conflict, direction,
+    /// rule) are read out too.
     /// </summary>
     public static class WorkpassViolationTypeExtensions
     {
         /// <summary>
-        /// Any storage value outside the three listed, including a default or zero value not among
-        /// them, throws ArgumentOutOfRangeException, which would abort the whole result
-        /// enumeration.
+        /// Any storage value not listed throws ArgumentOutOfRangeException, which would abort the
+        /// whole result enumeration.
         /// </summary>
         public static WorkdayViolationType ToResource(this Entities.ViolationType type)
         {
@@ -55,7 +64,10 @@ namespace LanvoTo.WebTime.Bocif
             {
                 case Entities.ViolationType.OvertimeError: return WorkdayViolationType.OvertimeError;
                 case Entities.ViolationType.RestTimeError: return WorkdayViolationType.RestTimeError;
-                case Entities.ViolationType.Violation: return WorkdayViolationType.Violation;
+                case Entities.ViolationType.Violation: case Entities.ViolationType.Conflict: case Entities.ViolationType.RegistrationDirection: case Entities.ViolationType.RuleViolation: return WorkdayViolationType.Violation;
+                case Entities.ViolationType.None: return WorkdayViolationType.None;
+                case Entities.ViolationType.Truancy: return WorkdayViolationType.Truancy;
+                case Entities.ViolationType.DoctorsNoteRequired: return WorkdayViolationType.DoctorsNoteRequired;
                 default: throw new ArgumentOutOfRangeException();
             }
         }
@@ -76,8 +88,8 @@ namespace LanvoTo.WebTime.Bocif
     }
 
     /// <summary>
-    /// Maps violation levels in both directions; NoViolation, IndividualViolation and
-    /// CommonViolation are the only accepted values.
+    /// Maps violation levels in both directions; the calculation's levels (Fox_1-3, the default Low)
+    /// are read out as Low, Medium and High.
     /// </summary>
     public static class WorkpassViolationLevelExtensions
     {
@@ -92,6 +104,9 @@ namespace LanvoTo.WebTime.Bocif
                 case Entities.ViolationLevel.NoViolation: return WorkdayViolationLevel.NoViolation;
                 case Entities.ViolationLevel.IndividualViolation: return WorkdayViolationLevel.IndividualViolation;
                 case Entities.ViolationLevel.CommonViolation: return WorkdayViolationLevel.CommonViolation;
+                case Entities.ViolationLevel.Low: case Entities.ViolationLevel.Fox_1: return WorkdayViolationLevel.Low;
+                case Entities.ViolationLevel.Medium: case Entities.ViolationLevel.Fox_2: return WorkdayViolationLevel.Medium;
+                case Entities.ViolationLevel.High: case Entities.ViolationLevel.Fox_3: return WorkdayViolationLevel.High;
                 default: throw new ArgumentOutOfRangeException();
             }
         }

@@ -146,6 +146,7 @@ namespace LanvoTo.WebTime.Bocif
 						{
 							Resource = new ResourceMembership { Id = LanvoTo.Transformations.IdentifierTransformations.ToIdentifierArray(resourceMembershipId) },
 							Date = date,
+							DateSpecified = true,
 							WorkdayIntervals = workdayIntervalsForDate,
 							Schedule = scheduleIntervalsForDate,
 							ManualTransactions = manualTransactionsForDate,
