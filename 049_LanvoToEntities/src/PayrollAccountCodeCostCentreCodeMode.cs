@@ -10,10 +10,10 @@ namespace LanvoTo.Entities {
         Always = 2,
         AccountCodeOnlyIfCostCentreCodeNotHome = 3,
         // Names the server business layer (038) uses.
-        Override = 4,
-        Skip = 5,
-        Use = 6,
-        UseDefault = 7,
+        Override = IfCostCentreCodeNotHome,
+        Skip = NotUsed,
+        Use = Always,
+        UseDefault = AccountCodeOnlyIfCostCentreCodeNotHome,
     }
 
     #endregion

@@ -401,10 +401,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("AccountCodeOnlyIfCostCentreCodeNotHome")]
         AccountCodeOnlyIfCostCentreCodeNotHome,
         // Names the server business layer (038) uses.
-        [System.Xml.Serialization.XmlEnumAttribute("AccountData")] AccountData = 4,
-        [System.Xml.Serialization.XmlEnumAttribute("Default")] Default = 5,
-        [System.Xml.Serialization.XmlEnumAttribute("Ignore")] Ignore = 6,
-        [System.Xml.Serialization.XmlEnumAttribute("PayrollAccountCode")] PayrollAccountCode = 7,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] AccountData = Always,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Default = AccountCodeOnlyIfCostCentreCodeNotHome,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Ignore = NotUsed,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] PayrollAccountCode = IfCostCentreCodeNotHome,
         // Names the payroll exports (064, 062-071) use.
         [System.Xml.Serialization.XmlIgnoreAttribute()] NotHome = IfCostCentreCodeNotHome,
         // Names the payroll exports (072-081) use.
