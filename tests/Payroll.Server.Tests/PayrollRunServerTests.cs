@@ -17,7 +17,7 @@ namespace Payroll.Server.Tests
     {
         public static readonly DateTime Day = new DateTime(2024, 3, 4);
         public readonly JobServer Server;
-        public int System;
+        public int System, Present;
         public Staff.Employee Anna, Bo;
 
         public PayrollRunServer()
@@ -48,13 +48,14 @@ namespace Payroll.Server.Tests
                 system.Active = true;
                 system.Save();
                 System = system.Id.Value;
+                Present = staff.Present;
                 PayrollAccountCode code = c.PayrollAccountCode.New();
                 code.AccountId = staff.Present;
                 code.PayrollSystemId = System;
                 code.Code = "110";
                 code.Description = "Närvaro";
                 code.Active = true;
-                code.Unit = PayrollAccountCodeUnit.Hour;
+                code.Unit = PayrollAccountCodeUnit.Minute;
                 code.RoundOffRule = PayrollAccountCodeRoundOffRule.Round;
                 code.Grouping = PayrollAccountCodeGrouping.WageType;
                 code.Period = PayrollAccountCodePeriod.All;
@@ -77,11 +78,13 @@ namespace Payroll.Server.Tests
         public PayrollRunServerTests(PayrollRunServer fixture) { m_fixture = fixture; m_server = fixture.Server; }
 
         // #17 job 2: the days the server calculated go through 038 into the LandeNia file of the run action.
-        [Fact(Skip = "the run action now reaches the calculated days and stops at an ArgumentException whose text the server cannot format (@@INVALID FORMAT@@); the calculated days, the account code and the unit selection above are in place")]
+        [Fact]
         public void RunActionWritesTheCalculatedDaysInTheFormat()
         {
             Assert.True(m_server.WaitFor("Done for employment " + m_fixture.Anna.Employment + " period[2024-03-0", 120), m_server.Output);
             Assert.True(m_server.WaitFor("Done for employment " + m_fixture.Bo.Employment + " period[2024-03-0", 60), m_server.Output);
+            // Sign-in reaches 038's authentication only once the start has run through the payroll manager.
+            Assert.True(m_server.WaitFor("Payroll instance Lon of type", 60), m_server.Output);
             DateTime start = DateTime.Now.AddSeconds(-1);
             m_server.SignIn("service", "secret");
             string message = m_server.Get<PayrollBaseControl>("LanvoTo.zalnebex.se/Payroll/LandeNia")
@@ -89,8 +92,12 @@ namespace Payroll.Server.Tests
             string written = Directory.GetFiles(JobServer.Dir, "*_Lon.txt", SearchOption.AllDirectories).SingleOrDefault(f => File.GetLastWriteTime(f) >= start);
             Assert.True(written != null, message + "\n" + m_server.Output.Substring(Math.Max(0, m_server.Output.Length - 8000)));
             string text = File.ReadAllText(written);
-            Assert.Contains("1001,,110,", text);
-            Assert.Contains("1002,,110,", text);
+            foreach (Staff.Employee e in new[] { m_fixture.Anna, m_fixture.Bo })
+            {
+                // The day's calculated transactions (seconds) on the account with code 110, in minutes as the code's unit says.
+                int seconds = m_server.Entities.AccountLedger.Load(o => o.ResourceMembershipId == e.Membership & o.AccountId == m_fixture.Present & o.WorkPassId.IsNotNull()).Sum(t => t.Amount);
+                Assert.Contains((e == m_fixture.Anna ? "1001" : "1002") + ",,110," + (seconds / 60).ToString("000000000") + ",20240304,20240304,", text);
+            }
         }
     }
 }
