@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Xml.Serialization;
 using LanvoTo.Entities;
 using LanvoTo.Payroll.Base;
@@ -18,6 +21,7 @@ namespace Payroll.Server.Tests
         public static readonly DateTime Day = new DateTime(2024, 3, 4);
         public readonly JobServer Server;
         public int System, Present;
+        public readonly Dictionary<string, int> Systems = new Dictionary<string, int>();
         public Staff.Employee Anna, Bo;
 
         public PayrollRunServer()
@@ -31,37 +35,54 @@ namespace Payroll.Server.Tests
                 staff.Stamp(Anna, Day, 7.5, 18.5);
                 staff.Stamp(Bo, Day, 8, 17);
 
-                PayrollBaseOptions options = PayrollBaseOptions.Default;
-                options.UserSelection.IntervalStart = Day;
-                options.UserSelection.IntervalEnd = Day.AddDays(1);
-                options.UserSelection.OnlyAttestedData = false;
-                options.UserSelection.IfPayrollFlagSet = false;
-                options.UserSelection.SetPayrollFlag = false;
-                options.UserSelection.OrganizationalUnit = new Bocif.OrganizationalUnit { Id = new[] { new Bocif.Identifier { Value = staff.Unit.ToString() } } };
-                options.Config.encode = null;
-                var w = new StringWriter();
-                new XmlSerializer(typeof(PayrollBaseOptions)).Serialize(w, options);
-                PayrollSystem system = c.PayrollSystem.New();
-                system.Name = "Lon";
-                system.Uri = "LanvoTo.zalnebex.se/Payroll/LandeNia";
-                system.Config = w.ToString();
-                system.Active = true;
-                system.Save();
-                System = system.Id.Value;
                 Present = staff.Present;
-                PayrollAccountCode code = c.PayrollAccountCode.New();
-                code.AccountId = staff.Present;
-                code.PayrollSystemId = System;
-                code.Code = "110";
-                code.Description = "Närvaro";
-                code.Active = true;
-                code.Unit = PayrollAccountCodeUnit.Minute;
-                code.RoundOffRule = PayrollAccountCodeRoundOffRule.Round;
-                code.Grouping = PayrollAccountCodeGrouping.WageType;
-                code.Period = PayrollAccountCodePeriod.All;
-                code.CostCentreMode = PayrollAccountCodeCostCentreCodeMode.Skip;
-                code.Save();
+                // An attest unit: Hogia exports only the memberships of attest units.
+                OUHistory unit = c.OUHistory.Load(o => o.Oid_OUId == staff.Unit).Single();
+                unit.IsAttest = true;
+                unit.Save();
+                foreach (string part in PayrollJobServer.Parts)
+                    Systems[part] = Store(c, part == "LandeNia" ? "Lon" : part, part, staff);
+                System = Systems["LandeNia"];
             }, licensed: true);
+        }
+
+        // A payroll system of the part for the unit and the day, with the options its editor stores (the part's own
+        // options type where it has one), and account code 110 in minutes on the attendance account.
+        static int Store(LanvoToDataContext c, string name, string part, Staff staff)
+        {
+            Type type = Assembly.Load("LanvoTo.Payroll." + part).GetTypes().FirstOrDefault(t => t.Name.EndsWith("Options") && t.GetField("UserSelection") != null) ?? typeof(PayrollBaseOptions);
+            PropertyInfo standard = type.GetProperty("Default", BindingFlags.Static | BindingFlags.Public);
+            object options = standard != null ? standard.GetValue(null) : Activator.CreateInstance(type);
+            FieldInfo selection = type.GetField("UserSelection"), config = type.GetField("Config");
+            if (selection.GetValue(options) == null) selection.SetValue(options, new PayrollBaseSelection());
+            if (config.GetValue(options) == null) config.SetValue(options, PayrollBaseConfig.Default);
+            PayrollBaseSelection s = (PayrollBaseSelection)selection.GetValue(options);
+            s.IntervalStart = Day;
+            s.IntervalEnd = Day.AddDays(1);
+            s.OnlyAttestedData = s.IfPayrollFlagSet = s.SetPayrollFlag = false;
+            s.OrganizationalUnit = new Bocif.OrganizationalUnit { Id = new[] { new Bocif.Identifier { Value = staff.Unit.ToString() } } };
+            ((PayrollBaseConfig)config.GetValue(options)).encode = null;
+            var w = new StringWriter();
+            new XmlSerializer(type).Serialize(w, options);
+            PayrollSystem system = c.PayrollSystem.New();
+            system.Name = name;
+            system.Uri = "LanvoTo.zalnebex.se/Payroll/" + part;
+            system.Config = w.ToString();
+            system.Active = true;
+            system.Save();
+            PayrollAccountCode code = c.PayrollAccountCode.New();
+            code.AccountId = staff.Present;
+            code.PayrollSystemId = system.Id.Value;
+            code.Code = part == "Hogia" || part == "POL_Logica" ? "L110" : "110";
+            code.Description = "Närvaro";
+            code.Active = true;
+            code.Unit = PayrollAccountCodeUnit.Minute;
+            code.RoundOffRule = PayrollAccountCodeRoundOffRule.Round;
+            code.Grouping = PayrollAccountCodeGrouping.WageType;
+            code.Period = PayrollAccountCodePeriod.All;
+            code.CostCentreMode = PayrollAccountCodeCostCentreCodeMode.Skip;
+            code.Save();
+            return system.Id.Value;
         }
 
         public void Dispose()
@@ -77,19 +98,31 @@ namespace Payroll.Server.Tests
         readonly JobServer m_server;
         public PayrollRunServerTests(PayrollRunServer fixture) { m_fixture = fixture; m_server = fixture.Server; }
 
+        // The run action of the part on the stored system once the day is calculated, signed in as the service user; sign-in reaches 038's
+        // authentication only once the server's start has ended (the payroll manager creates every stored system first).
+        string Run(string part, int system)
+        {
+            Assert.True(m_server.WaitFor("Done for employment " + m_fixture.Anna.Employment + " period[2024-03-0", 120), m_server.Output);
+            Assert.True(m_server.WaitFor("Done for employment " + m_fixture.Bo.Employment + " period[2024-03-0", 60), m_server.Output);
+            for (int i = 0; ; i++)
+            {
+                m_server.SignIn("service", "secret");
+                try
+                {
+                    return m_server.Get<PayrollBaseControl>("LanvoTo.zalnebex.se/Payroll/" + part)
+                        .PayrollAction("Körning", new Bocif.PayrollSystem { Id = new[] { new Bocif.Identifier { Value = system.ToString() } } });
+                }
+                catch (System.Security.Authentication.InvalidCredentialException) when (i < 60) { System.Threading.Thread.Sleep(1000); }
+            }
+        }
+
         // #17 job 2: the days the server calculated go through 038 into the LandeNia file of the run action.
         [Fact]
         public void RunActionWritesTheCalculatedDaysInTheFormat()
         {
-            Assert.True(m_server.WaitFor("Done for employment " + m_fixture.Anna.Employment + " period[2024-03-0", 120), m_server.Output);
-            Assert.True(m_server.WaitFor("Done for employment " + m_fixture.Bo.Employment + " period[2024-03-0", 60), m_server.Output);
-            // Sign-in reaches 038's authentication only once the start has run through the payroll manager.
-            Assert.True(m_server.WaitFor("Payroll instance Lon of type", 60), m_server.Output);
             DateTime start = DateTime.Now.AddSeconds(-1);
-            m_server.SignIn("service", "secret");
-            string message = m_server.Get<PayrollBaseControl>("LanvoTo.zalnebex.se/Payroll/LandeNia")
-                .PayrollAction("Körning", new Bocif.PayrollSystem { Id = new[] { new Bocif.Identifier { Value = m_fixture.System.ToString() } } });
-            string written = Directory.GetFiles(JobServer.Dir, "*_Lon.txt", SearchOption.AllDirectories).SingleOrDefault(f => File.GetLastWriteTime(f) >= start);
+            string message = Run("LandeNia", m_fixture.System);
+            string written = Directory.GetFiles(Path.Combine(JobServer.Dir, "Payroll", m_fixture.System + "-Lon"), "*_Lon.txt", SearchOption.AllDirectories).SingleOrDefault(f => File.GetLastWriteTime(f) >= start);
             Assert.True(written != null, message + "\n" + m_server.Output.Substring(Math.Max(0, m_server.Output.Length - 8000)));
             string text = File.ReadAllText(written);
             foreach (Staff.Employee e in new[] { m_fixture.Anna, m_fixture.Bo })
@@ -97,6 +130,41 @@ namespace Payroll.Server.Tests
                 // The day's calculated transactions (seconds) on the account with code 110, in minutes as the code's unit says.
                 int seconds = m_server.Entities.AccountLedger.Load(o => o.ResourceMembershipId == e.Membership & o.AccountId == m_fixture.Present & o.WorkPassId.IsNotNull()).Sum(t => t.Amount);
                 Assert.Contains((e == m_fixture.Anna ? "1001" : "1002") + ",,110," + (seconds / 60).ToString("000000000") + ",20240304,20240304,", text);
+            }
+        }
+
+        // #17 job 2, each format: the run action of every other payroll part writes the same calculated days (code 110 in
+        // minutes, {1}; Hogia and POL Logica as L110) of each employee ({0}) in its layout, or refuses as its rules say:
+        // Heroma and SvLön take no plain attendance, SoftOne only codes grouped per day.
+        static readonly Dictionary<string, string> Layouts = new Dictionary<string, string>
+        {
+            { "AGDA", "^00000000000000{0}C110 {11}0*{1} 00000000 00000000 " }, { "Agresso", "^;{0};;110;;;;;;;;{1};;20240304;20240304;;" },
+            { "Flex_v13", "^{0}\t110\t{11}{1}\t" }, { "Heroma", "\\A(?![\\s\\S]*{0})" }, { "Hogia", "^2140060+{0}L110 0*{1}0+20240304" },
+            { "HuldtLillevik", "^00{0}00110[0 ]{84}0403240*{1}00" }, { "iScala", "^00{0}00 0110 0{8} +0*{1}0{10} +\\+" },
+            { "Kontek", "<z:Tidtransar Transtyp='1' AnstId='{0}' Kod='110' DatumFrom='20240304' DatumTom='20240304' Antal='{1}' Kostnadsstalle='' />" },
+            { "NorskHogia", "^214005{0} +110 +0*{1}0+403202404032024" },
+            { "PAXML", "<tidtrans anstid='{0}'>\\s*<tidkod>110</tidkod>\\s*<datum>2024-03-04</datum>\\s*<timmar>{1}</timmar>" },
+            { "PersonecL", "^LON02 +{0} +110 +2024-03-042024-03-040+{1}0{9} " }, { "PI_HR_PLUS", "^A0+{0} +110 +01240304010+{1}0" },
+            { "POL160", "^16000000 +0+{0} +1100+{1}0+ " }, { "POL_Logica", "^13100000 +0+{0} +{1}110043\\+" },
+            { "SoftOne", "Välj gruppering per dag för löneart: 110" }, { "SPCS", "#ANST {0}\\s*\\{\\s*#LART 110 {1} 0\\.00" },
+            { "SvLon", "Invalid time transaction, not 45 or 52" }, { "VISMA", "EmploymentNo='{0}'[\\s\\S]*?TimeCode='110' SumOfHours='{1}'" },
+        };
+
+        [Fact]
+        public void EachFormatWritesTheCalculatedDays()
+        {
+            foreach (string part in PayrollJobServer.Parts.Where(p => p != "LandeNia"))
+            {
+                DateTime start = DateTime.Now.AddSeconds(-1);
+                string message = Run(part, m_fixture.Systems[part]);
+                string text = string.Concat(Directory.GetFiles(Path.Combine(JobServer.Dir, "Payroll", m_fixture.Systems[part] + "-" + part), "*_Lon.txt", SearchOption.AllDirectories)
+                    .Where(f => File.GetLastWriteTime(f) >= start).Select(File.ReadAllText));
+                foreach (Staff.Employee e in new[] { m_fixture.Anna, m_fixture.Bo })
+                {
+                    int seconds = m_server.Entities.AccountLedger.Load(o => o.ResourceMembershipId == e.Membership & o.AccountId == m_fixture.Present & o.WorkPassId.IsNotNull()).Sum(t => t.Amount);
+                    string layout = Layouts[part].Replace("{0}", e == m_fixture.Anna ? "1001" : "1002").Replace("{1}", (seconds / 60).ToString());
+                    Assert.True(Regex.IsMatch(message.StartsWith("*") ? message : text, layout, RegexOptions.Multiline), part + ": " + layout + "\n" + message + "\n" + text);
+                }
             }
         }
     }
