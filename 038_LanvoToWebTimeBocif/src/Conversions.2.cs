@@ -9,13 +9,23 @@ namespace LanvoTo.WebTime.Bocif
     public static class WorkpassStatusExtensions
     {
         /// <summary>
-        /// Every known storage status maps to the value of the same name or meaning; any other value throws
-        /// with a localized message rather than passing through.
+        /// Every known storage status maps to the value of the same name, and the calculation's
+        /// statuses to the value of their meaning; any other value throws with a localized message
+        /// rather than passing through.
         /// </summary>
         public static WorkdayStatus ToWorkdayStatus(this Entities.WorkpassStatus status)
         {
             switch (status)
             {
+                case Entities.WorkpassStatus.Created: return WorkdayStatus.Created;
+                case Entities.WorkpassStatus.Unprocessed: case Entities.WorkpassStatus.NotCalculated: case Entities.WorkpassStatus.Unknown: return WorkdayStatus.Unprocessed;
+                case Entities.WorkpassStatus.Processed: case Entities.WorkpassStatus.Ok: return WorkdayStatus.Processed;
+                case Entities.WorkpassStatus.Estimate: return WorkdayStatus.Estimate;
+                case Entities.WorkpassStatus.Violation: case Entities.WorkpassStatus.Error: case Entities.WorkpassStatus.Warning: return WorkdayStatus.Violation;
+                case Entities.WorkpassStatus.NotProcessable: case Entities.WorkpassStatus.Ignore: return WorkdayStatus.NotProcessable;
+                case Entities.WorkpassStatus.Future: return WorkdayStatus.Future;
+                case Entities.WorkpassStatus.AttestNotNeeded: return WorkdayStatus.AttestNotNeeded;
+                case Entities.WorkpassStatus.InvalidAttestation: return WorkdayStatus.Updated;
                 case Entities.WorkpassStatus.Existing: return WorkdayStatus.Existing;
                 case Entities.WorkpassStatus.Updated: return WorkdayStatus.Updated;
                 case Entities.WorkpassStatus.UpdatedWithJournalNotAllowed: return WorkdayStatus.UpdatedWithJournalNotAllowed;
@@ -24,14 +34,6 @@ namespace LanvoTo.WebTime.Bocif
                 case Entities.WorkpassStatus.UpdatingStopped: return WorkdayStatus.UpdatingStopped;
                 case Entities.WorkpassStatus.UpdatingStoppedAndJournalNotAllowed: return WorkdayStatus.UpdatingStoppedAndJournalNotAllowed;
                 case Entities.WorkpassStatus.Locked: return WorkdayStatus.Locked;
-                // The statuses the calculation stores (ContractWorkpassProvider, WorkpassPeriodCalculator), by their meaning.
-                case Entities.WorkpassStatus.Unknown: return WorkdayStatus.Unprocessed;
-                case Entities.WorkpassStatus.Ok: return WorkdayStatus.Processed;
-                case Entities.WorkpassStatus.NotCompleted: return WorkdayStatus.Future;
-                case Entities.WorkpassStatus.Warning: return WorkdayStatus.Violation;
-                case Entities.WorkpassStatus.InvalidAttestation: return WorkdayStatus.Violation;
-                case Entities.WorkpassStatus.Error: return WorkdayStatus.NotProcessable;
-                case Entities.WorkpassStatus.Ignore: return WorkdayStatus.AttestNotNeeded;
                 default: throw new ArgumentException(Localization.GetText(Texts.UnknownWorkpassStatus));
             }
         }
@@ -47,8 +49,8 @@ namespace LanvoTo.WebTime.Bocif
     }
 
     /// <summary>
-    /// Maps violation types in both directions; only Violation, OvertimeError and RestTimeError are
-    /// supported.
+    /// Maps violation types in both directions; the calculation's types (none, conflict, direction,
+    /// rule) are read out too.
     /// </summary>
     public static class WorkpassViolationTypeExtensions
     {
@@ -62,8 +64,7 @@ namespace LanvoTo.WebTime.Bocif
             {
                 case Entities.ViolationType.OvertimeError: return WorkdayViolationType.OvertimeError;
                 case Entities.ViolationType.RestTimeError: return WorkdayViolationType.RestTimeError;
-                case Entities.ViolationType.Violation: return WorkdayViolationType.Violation;
-                // The values both enums name alike (a calculated workpass without violation has None).
+                case Entities.ViolationType.Violation: case Entities.ViolationType.Conflict: case Entities.ViolationType.RegistrationDirection: case Entities.ViolationType.RuleViolation: return WorkdayViolationType.Violation;
                 case Entities.ViolationType.None: return WorkdayViolationType.None;
                 case Entities.ViolationType.Truancy: return WorkdayViolationType.Truancy;
                 case Entities.ViolationType.DoctorsNoteRequired: return WorkdayViolationType.DoctorsNoteRequired;
