@@ -50,13 +50,27 @@ namespace LanvoTo.WebTime.Bocif
                 // Only registrations that have an activity, that are still open or end on or after
                 // the view start, and whose resource membership the caller may read are returned.
                 // The rights check runs per row, so rows without the right are silently dropped
-                // rather than failing the query.
+                // rather than failing the query. Memberships and activities come when included.
+                var resources = ResourceQuery.GetIndexedDistinctResultsOrNull(r => r.Id.Value);
+                var activities = ActivityQuery.GetIndexedDistinctResultsOrNull(a => a.Id.Value);
                 foreach (var pa in Query.Where(p => p.ActivityId.HasValue).Where(o => o.To == null || o.To >= QueryContext.ViewPeriod.Start).Where(p => Authorization.TryAssertResourceMembershipRight(p.ResourceMembershipOId, RightsAttribute.Read)))
 
                 {
                     var progress = new ActivityProgress
                     {
                         Id = pa.Id.ToIdentifierArray(),
+                        Item = activities.GetValueOrNull(pa.ActivityId),
+                        ResourceMembership = resources.GetValueOrNull(pa.ResourceMembershipOId),
+                        StartOrTime = pa.From,
+                        End = pa.To ?? default(DateTime),
+                        EndSpecified = pa.To.HasValue,
+                        TimeAmount = pa.TimeAmount.HasValue ? XmlConvert.ToString(pa.TimeAmount.Value) : null,
+                        UnitAmount = pa.UnitAmount ?? 0,
+                        UnitAmountSpecified = pa.UnitAmount.HasValue,
+                        SecondUnitAmount = pa.SecondUnitAmount ?? 0,
+                        SecondUnitAmountSpecified = pa.SecondUnitAmount.HasValue,
+                        IsManualTransaction = pa.IsManualTransaction,
+                        IsManualTransactionSpecified = true,
                         Progress = "-1"
                     };
 

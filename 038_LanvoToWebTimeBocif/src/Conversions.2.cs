@@ -9,8 +9,8 @@ namespace LanvoTo.WebTime.Bocif
     public static class WorkpassStatusExtensions
     {
         /// <summary>
-        /// Every known storage status maps to the value of the same name; any other value throws
-        /// with a localized message rather than passing through.
+        /// Every known storage status maps to the value of the same name or, for the calculation's
+        /// results, to the one the contracts name; any other value throws with a localized message.
         /// </summary>
         public static WorkdayStatus ToWorkdayStatus(this Entities.WorkpassStatus status)
         {
@@ -24,6 +24,12 @@ namespace LanvoTo.WebTime.Bocif
                 case Entities.WorkpassStatus.UpdatingStopped: return WorkdayStatus.UpdatingStopped;
                 case Entities.WorkpassStatus.UpdatingStoppedAndJournalNotAllowed: return WorkdayStatus.UpdatingStoppedAndJournalNotAllowed;
                 case Entities.WorkpassStatus.Locked: return WorkdayStatus.Locked;
+                // The calculation's results (ContractWorkpassProvider) as the contracts' statuses (047) name them.
+                case Entities.WorkpassStatus.Future: return WorkdayStatus.Future;
+                case Entities.WorkpassStatus.NotCalculated: return WorkdayStatus.Estimate;
+                case Entities.WorkpassStatus.Ok: return WorkdayStatus.AttestNotNeeded;
+                case Entities.WorkpassStatus.Unknown: case Entities.WorkpassStatus.Ignore: return WorkdayStatus.NotProcessable;
+                case Entities.WorkpassStatus.Error: case Entities.WorkpassStatus.Warning: return WorkdayStatus.Violation;
                 default: throw new ArgumentException(Localization.GetText(Texts.UnknownWorkpassStatus));
             }
         }
@@ -39,15 +45,14 @@ namespace LanvoTo.WebTime.Bocif
     }
 
     /// <summary>
-    /// Maps violation types in both directions; only Violation, OvertimeError and RestTimeError are
-    /// supported.
+    /// Maps violation types in both directions; the reverse takes only Violation, OvertimeError and
+    /// RestTimeError.
     /// </summary>
     public static class WorkpassViolationTypeExtensions
     {
         /// <summary>
-        /// Any storage value outside the three listed, including a default or zero value not among
-        /// them, throws ArgumentOutOfRangeException, which would abort the whole result
-        /// enumeration.
+        /// Any storage value not listed throws ArgumentOutOfRangeException, which would abort the
+        /// whole result enumeration.
         /// </summary>
         public static WorkdayViolationType ToResource(this Entities.ViolationType type)
         {
@@ -56,6 +61,11 @@ namespace LanvoTo.WebTime.Bocif
                 case Entities.ViolationType.OvertimeError: return WorkdayViolationType.OvertimeError;
                 case Entities.ViolationType.RestTimeError: return WorkdayViolationType.RestTimeError;
                 case Entities.ViolationType.Violation: return WorkdayViolationType.Violation;
+                // The exchange format's own values, and the calculation's (ContractWorkpassProvider) as a violation.
+                case Entities.ViolationType.None: return WorkdayViolationType.None;
+                case Entities.ViolationType.Truancy: return WorkdayViolationType.Truancy;
+                case Entities.ViolationType.DoctorsNoteRequired: return WorkdayViolationType.DoctorsNoteRequired;
+                case Entities.ViolationType.Conflict: case Entities.ViolationType.RegistrationDirection: case Entities.ViolationType.RuleViolation: return WorkdayViolationType.Violation;
                 default: throw new ArgumentOutOfRangeException();
             }
         }
@@ -76,8 +86,8 @@ namespace LanvoTo.WebTime.Bocif
     }
 
     /// <summary>
-    /// Maps violation levels in both directions; NoViolation, IndividualViolation and
-    /// CommonViolation are the only accepted values.
+    /// Maps violation levels in both directions; the reverse takes only NoViolation,
+    /// IndividualViolation and CommonViolation.
     /// </summary>
     public static class WorkpassViolationLevelExtensions
     {
@@ -92,6 +102,10 @@ namespace LanvoTo.WebTime.Bocif
                 case Entities.ViolationLevel.NoViolation: return WorkdayViolationLevel.NoViolation;
                 case Entities.ViolationLevel.IndividualViolation: return WorkdayViolationLevel.IndividualViolation;
                 case Entities.ViolationLevel.CommonViolation: return WorkdayViolationLevel.CommonViolation;
+                // The exchange format's own levels; the calculation's (ContractWorkpassProvider) levels 1-3 in their order.
+                case Entities.ViolationLevel.Low: case Entities.ViolationLevel.Fox_1: return WorkdayViolationLevel.Low;
+                case Entities.ViolationLevel.Medium: case Entities.ViolationLevel.Fox_2: return WorkdayViolationLevel.Medium;
+                case Entities.ViolationLevel.High: case Entities.ViolationLevel.Fox_3: return WorkdayViolationLevel.High;
                 default: throw new ArgumentOutOfRangeException();
             }
         }

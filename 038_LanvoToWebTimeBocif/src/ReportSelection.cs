@@ -232,7 +232,7 @@ namespace LanvoTo.WebTime.Bocif
             int? internalId = Convert.ToInt32(id);
             QueryContext.ViewFilter.Current
                             .AddNext(Resource.Project, new ResourceFilter<IdentifierResourceFilter>(f => f.Id == internalId))
-                            .AddFromString("activity/activityprogress/resourcemembership/employment/employee|activity/activityitem|activity/accounttransaction/account|activity/accounttransaction/resourcemembership/employment/employee");
+                            .AddFromString("organizationalunit|activity/activityprogress/resourcemembership/employment/employee|activity/activityitem|activity/accounttransaction/account|activity/accounttransaction/resourcemembership/employment/employee");
 
             QueryContext.Parameters.Add("isStatisticsQuery", "true");
             var query = QueryContext.ViewFilter.TryGetQuery(Resource.Project);
@@ -270,7 +270,7 @@ namespace LanvoTo.WebTime.Bocif
             QueryContext.Parameters.Add("ignoreBalance", "true");
             QueryContext.ViewFilter.Current
                 .AddNext(Resource.Project)
-                .AddFromString("activity/activityprogress/resourcemembership/employment/employee|activity/activityitem|activity/accounttransaction/account|activity/accounttransaction/resourcemembership/employment/employee");
+                .AddFromString("organizationalunit|activity/activityprogress/resourcemembership/employment/employee|activity/activityitem|activity/accounttransaction/account|activity/accounttransaction/resourcemembership/employment/employee");
 
             QueryContext.Parameters.Add("isStatisticsQuery", "true");
 

@@ -256,7 +256,7 @@ namespace LanvoTo.WebTime.Bocif
             }.Append(EnumerableExtensions.Range(0, standardTypes.Length).Select(i => days.SelectMany(d => d.Units.SelectMany(u => u.Value.Select(t => t.WorkdayInterval))).GetStandardSum(standardTypes[i]).FormatWithZero(Selection.DurationFormat))).ToList().ToArray()
           }).ToList().ToArray();
 
-        page.AddTable(table);
+        report.AddTable(table);
         pageNo++;
       }
       return report;

@@ -194,19 +194,19 @@ namespace LanvoTo.WebTime.Bocif
 
                 // Registrations without a workpass id are grouped under long.MaxValue so they
                 // never match a real workpass.
-                var registrationByWorkpass = // registrations only when included (the payroll exports (064) leave them out)
+                var registrationByWorkpass = // each kind only when included (the payroll exports (064) leave registrations out, reports take only transactions)
                     (RegistrationQuery?.GetResults()).EmptyIfNull()
                     .ToListDictionary(r => r.Key.WorkPassId ?? long.MaxValue, r => r.Value);
                 var resultingIntervalsByWorkpass =
-                    ResultingIntervalQuery.GetResults()
+                    (ResultingIntervalQuery?.GetResults()).EmptyIfNull()
                     .ToListDictionary(i => i.Key.WorkPassId, i => i.Value);
                 var accountTransactionsByWorkpass =
-                    AccountTransactionQuery.GetResults()
+                    (AccountTransactionQuery?.GetResults()).EmptyIfNull()
                     .ToListDictionary(t => t.Key.WorkPassId, t => t.Value);
                 // A plain dictionary, so at most one administration entry per workpass is
                 // expected; a duplicate key throws.
                 var administrationByWorkpass =
-                    AdministrationQuery.GetResults()
+                    (AdministrationQuery?.GetResults()).EmptyIfNull()
                     .ToDictionary(a => a.Key.WorkpassId, a => a.Value);
 
                 foreach (var workpass in workpasses)

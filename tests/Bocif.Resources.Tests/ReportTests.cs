@@ -1,7 +1,9 @@
+using System;
 using System.Linq;
 using System.Net;
 using Reports.Tests;
 using LanvoTo.WebTime.Bocif;
+using LanvoTo.WebTime.Bocif.Client;
 using Xunit;
 
 namespace Bocif.Resources.Tests
@@ -35,15 +37,38 @@ namespace Bocif.Resources.Tests
 		}
 
 		[Fact]
-		public void Report_families_without_calculated_workdays_render_for_a_unit_and_for_an_employee()
+		public void Report_families_render_for_a_unit_and_for_an_employee()
 		{
-			foreach (string key in new[] { "unittimebank", "unitflexitime", "costcentresummary", "costcentredetails", "othersrightssummary" })
+			// The families over calculated workdays read the days the calculation stored for the employments' contract.
+			foreach (string key in new[] { "unittimebank", "unitflexitime", "costcentresummary", "costcentredetails", "othersrightssummary", "unitabsence", "unitattendence", "unitovertime", "unittotals", "resourcealerts", "unitdoctorsnote", "projectaccountreport" })
 			{
 				Assert.Contains("Org. unit Lager", Pdf("Report/" + key + ";ou=" + server.Lager[0].Value + "?t=20261201-20261208&f=pdf"));
 				Assert.Contains("Berg, Anna - 1001", Pdf("Report/" + key + ";r=" + server.AnnaResource + "?t=20261201-20261208&f=pdf"));
 			}
-			foreach (string key in new[] { "projectemployeereport", "multipleprojectreport", "activitytotalsreport", "workdaynote", "rightsgroup" })
+			// One page per employee.
+			foreach (string key in new[] { "resourcetime", "resourcecostcentre" })
+				Assert.Contains("Ek, Bo - 1002", Pdf("Report/" + key + ";ou=" + server.Lager[0].Value + "?t=20261201-20261208&f=pdf"));
+			foreach (string key in new[] { "projectemployeereport", "multipleprojectreport", "activitytotalsreport", "workdaynote", "rightsgroup", "projectvsattendancereportperday", "projectvsattendancereportperperiod" })
 				Assert.Contains("Testkunden AB", Pdf("Report/" + key + ";ou=" + server.Lager[0].Value + "?t=20261201-20261208&f=pdf"));
+		}
+
+		[Fact]
+		public void Payroll_transaction_and_selected_project_reports_show_the_stored_records()
+		{
+			HttpClient http = server.Client();
+			new AccountClient(http).Create(new TimeAccount { Name = "Övertid", Group = "Lön", Domain = AccountDomain.ReservedTimeAccountDomain, Resolution = TimeAccountResolution.Hour, ResolutionSpecified = true });
+			Identifier account = Server.Id(server.Data().Account.Load(a => a.Name == "Övertid").Single().Id.Value)[0];
+			new PayrollTransactionClient(http).Create(new PayrollTransaction { PayrollCreated = new DateTime(2026, 11, 1), From = new DateTime(2026, 10, 1), To = new DateTime(2026, 11, 1),
+				Details = new[] { new PayrollTransactionDetails { EmployeeId = server.Anna[0], OrganizationalUnitId = server.Lager[0], AccountId = account, Amount = "PT3H", WageType = "320", From = new DateTime(2026, 10, 5), To = new DateTime(2026, 10, 6) } } });
+			int transaction = server.Data().PayrollTransaction.Load(t => t.PayrollCreated == new DateTime(2026, 11, 1)).Single().Id.Value;
+			string text = Pdf("Report/payrolltransaction;" + transaction + "?f=pdf");
+			Assert.Contains("Berg, Anna 1001", text);
+			Assert.Contains("Övertid 320", text);
+
+			// The selected project is loaded with its activities (none of them has calculated time here).
+			new ProjectClient(http).Create(new Project { Name = "Takbyte", OrganizationalUnit = new OrganizationalUnit { Id = server.Lager }, RootActivity = new Activity { Project = new Project { Name = "Takbyte" } } });
+			int project = server.Data().Project.Load(p => p.Name == "Takbyte").Single().Id.Value;
+			Assert.Contains("Testkunden AB Projektrapport", Pdf("Report/selectedprojectreport;proj=" + project + "?t=20261201-20261208&f=pdf"));
 		}
 
 		[Fact]

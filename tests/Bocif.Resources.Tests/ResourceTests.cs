@@ -78,9 +78,8 @@ namespace Bocif.Resources.Tests
 			progress.Create(new ActivityProgress { Item = new Activity { Id = root.SubActivities.Single(a => a.Name == "Rivning").Id }, ResourceMembership = new ResourceMembership { Id = Server.Id(server.AnnaResource) },
 				StartOrTime = new DateTime(2026, 12, 2, 8, 0, 0), End = new DateTime(2026, 12, 2, 10, 0, 0), EndSpecified = true, IsManualTransaction = true, IsManualTransactionSpecified = true, TimeAmount = "PT2H" });
 			ActivityProgress listed = new ResourceMembershipClient(http).Get(server.AnnaResource.ToString(), new ViewPeriod(new DateTime(2026, 12, 1), new DateTime(2026, 12, 8)), "activityprogress").ActivityProgresses.Single();
-			var row = server.Data().ProjectReporting.LoadById(int.Parse(listed.Id[0].Value));
-			Assert.Equal(new DateTime(2026, 12, 2, 8, 0, 0), row.From);
-			Assert.Equal(TimeSpan.FromHours(2), row.TimeAmount);
+			Assert.Equal(new DateTime(2026, 12, 2, 8, 0, 0), listed.StartOrTime);
+			Assert.Equal("PT2H", listed.TimeAmount);
 		}
 
 		[Fact]
@@ -116,6 +115,7 @@ namespace Bocif.Resources.Tests
 			Assert.Contains("<ServerTime><Time>" + DateTime.UtcNow.ToString("yyyy-MM-dd"), Server.Get("ServerTime").Text);
 			Assert.Contains("Berg", Server.Get("EventLog?t=20260101-20270101").Text);
 			Assert.Contains("<Name>Lager</Name>", Server.Get("Search/Lager").Text);
+			Assert.Contains("<LastName>Berg</LastName>", Server.Get("Search/Berg").Text);
 		}
 	}
 }

@@ -28,7 +28,7 @@ namespace Bocif.Resources.Tests
 		public const string User = "service", Password = "service-secret";
 		public static readonly ViewPeriod From2026 = new ViewPeriod(new DateTime(2026, 1, 1), null);
 		/// <summary>Seeded: the unit "Lager" and its employees Anna Berg (login anna) and Bo Ek (login bo).</summary>
-		public Identifier[] Lager, Anna, Bo, Company;
+		public Identifier[] Lager, Anna, Bo, Company, Contract;
 		/// <summary>Anna's resource membership in Lager.</summary>
 		public int AnnaResource;
 		public readonly StandIn Database = new StandIn();
@@ -101,6 +101,9 @@ namespace Bocif.Resources.Tests
 			var ous = new OrganizationalUnitClient(http);
 			ous.Create(new OrganizationalUnit { Name = "Lager", Subsidiary = new Subsidiary { Id = subsidiary.Id }, ParentUnit = new OrganizationalUnitOrRoot { Item = new object() } }, From2026);
 			Lager = ous.GetAll().Single(u => u.Name == "Lager").Id;
+			// Employments get a contract and their memberships schedules, as the clients give them (121's new resource, 025): the calculation needs both.
+			new Rest<Contract>(http, "contract").Create(new Contract { Name = "Basavtal", Type = "Basavtal" });
+			Contract = new Rest<Contract>(http, "contract").GetAll().Single().Id;
 			Anna = Employ(http, "Anna", "Berg", "1001", "anna");
 			Bo = Employ(http, "Bo", "Ek", "1002", "bo");
 			Place(Anna, Lager, "1001");
@@ -118,8 +121,8 @@ namespace Bocif.Resources.Tests
 
 		void Place(Identifier[] employee, Identifier[] unit, string number)
 		{
-			new Rest<Employment>(Client(), "employment").Create(new Employment { Employee = new Employee { Id = employee }, EmploymentNumber = number, EffectiveStartDate = new DateTime(2026, 1, 1), EffectiveStartDateSpecified = true,
-				ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit }, IsPrimary = true, IsPrimarySpecified = true } } }, From2026);
+			new Rest<Employment>(Client(), "employment").Create(new Employment { Employee = new Employee { Id = employee }, EmploymentNumber = number, EffectiveStartDate = new DateTime(2026, 1, 1), EffectiveStartDateSpecified = true, Contract = new Contract { Id = Contract },
+				ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit }, IsPrimary = true, IsPrimarySpecified = true, PlannedSchedule = new ResourcePlannedSchedule() } } }, From2026);
 		}
 
 		public static Identifier[] Id(int id)

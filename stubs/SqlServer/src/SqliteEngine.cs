@@ -131,6 +131,11 @@ namespace SqlServer
 		{
 			Token first = words[0];
 			string second = words.Count > 1 ? words[1].Text.ToLowerInvariant() : "";
+			// T-SQL's + joins strings: next to a string literal or a string parameter it is SQLite's ||.
+			object value;
+			Func<Token, bool> text = t => t.Kind == TokenKind.String || t.Kind == TokenKind.Param && parameters != null && parameters.TryGetValue(t.Text, out value) && value is string;
+			for (int i = 1; i < words.Count - 1; i++)
+				if (words[i].Kind == TokenKind.Punct && words[i].Text == "+" && (text(words[i - 1]) || text(words[i + 1]))) words[i] = new Token(TokenKind.Punct, "||");
 
 			// Statements with no counterpart in a one-file SQLite database.
 			if (first.Is("use") || first.Is("print") || first.Is("grant") || first.Is("deny") || first.Is("dbcc") || first.Is("declare")
