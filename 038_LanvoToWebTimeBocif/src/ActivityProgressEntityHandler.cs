@@ -47,24 +47,31 @@ namespace LanvoTo.WebTime.Bocif
 
             protected override IEnumerable<KeyValuePair<ProjectReporting, ActivityProgress>> GetResultsInternal()
             {
-                // The activities the include asked for (activity/...), by id.
-                var activities = ActivityQuery.GetIndexedDistinctResultsOrNull(a => a.Id.Value);
                 // Only registrations that have an activity, that are still open or end on or after
                 // the view start, and whose resource membership the caller may read are returned.
                 // The rights check runs per row, so rows without the right are silently dropped
-                // rather than failing the query.
+                // rather than failing the query. Memberships and activities come when included.
+                var resources = ResourceQuery.GetIndexedDistinctResultsOrNull(r => r.Id.Value);
+                var activities = ActivityQuery.GetIndexedDistinctResultsOrNull(a => a.Id.Value);
                 foreach (var pa in Query.Where(p => p.ActivityId.HasValue).Where(o => o.To == null || o.To >= QueryContext.ViewPeriod.Start).Where(p => Authorization.TryAssertResourceMembershipRight(p.ResourceMembershipOId, RightsAttribute.Read)))
 
                 {
                     var progress = new ActivityProgress
                     {
                         Id = pa.Id.ToIdentifierArray(),
-                        Progress = "-1",
+                        Item = activities.GetValueOrNull(pa.ActivityId),
+                        ResourceMembership = resources.GetValueOrNull(pa.ResourceMembershipOId) ?? new ResourceMembership { Id = pa.ResourceMembershipOId.ToIdentifierArray() },
                         StartOrTime = pa.From,
                         End = pa.To ?? default(DateTime),
                         EndSpecified = pa.To.HasValue,
-                        ResourceMembership = new ResourceMembership { Id = pa.ResourceMembershipOId.ToIdentifierArray() },
-                        Item = activities != null && activities.ContainsKey(pa.ActivityId.Value) ? activities[pa.ActivityId.Value] : null
+                        TimeAmount = pa.TimeAmount.HasValue ? XmlConvert.ToString(pa.TimeAmount.Value) : null,
+                        UnitAmount = pa.UnitAmount ?? 0,
+                        UnitAmountSpecified = pa.UnitAmount.HasValue,
+                        SecondUnitAmount = pa.SecondUnitAmount ?? 0,
+                        SecondUnitAmountSpecified = pa.SecondUnitAmount.HasValue,
+                        IsManualTransaction = pa.IsManualTransaction,
+                        IsManualTransactionSpecified = true,
+                        Progress = "-1"
                     };
 
                         // When the id has no external mapping, the internal id is exposed as an

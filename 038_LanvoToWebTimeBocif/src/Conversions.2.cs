@@ -10,7 +10,7 @@ namespace LanvoTo.WebTime.Bocif
     {
         /// <summary>
         /// Every known storage status maps to the value of the same name, and the calculation's
-        /// statuses to the value of their meaning; any other value throws with a localized message
+        /// statuses to the one the contracts' statuses (047) alias them to; any other value throws with a localized message
         /// rather than passing through.
         /// </summary>
         public static WorkdayStatus ToWorkdayStatus(this Entities.WorkpassStatus status)
@@ -18,13 +18,13 @@ namespace LanvoTo.WebTime.Bocif
             switch (status)
             {
                 case Entities.WorkpassStatus.Created: return WorkdayStatus.Created;
-                case Entities.WorkpassStatus.Unprocessed: case Entities.WorkpassStatus.NotCalculated: case Entities.WorkpassStatus.Unknown: return WorkdayStatus.Unprocessed;
-                case Entities.WorkpassStatus.Processed: case Entities.WorkpassStatus.Ok: return WorkdayStatus.Processed;
-                case Entities.WorkpassStatus.Estimate: return WorkdayStatus.Estimate;
+                case Entities.WorkpassStatus.Unprocessed: return WorkdayStatus.Unprocessed;
+                case Entities.WorkpassStatus.Processed: return WorkdayStatus.Processed;
+                case Entities.WorkpassStatus.Estimate: case Entities.WorkpassStatus.NotCalculated: case Entities.WorkpassStatus.Unknown: return WorkdayStatus.Estimate;
                 case Entities.WorkpassStatus.Violation: case Entities.WorkpassStatus.Error: case Entities.WorkpassStatus.Warning: return WorkdayStatus.Violation;
                 case Entities.WorkpassStatus.NotProcessable: case Entities.WorkpassStatus.Ignore: return WorkdayStatus.NotProcessable;
                 case Entities.WorkpassStatus.Future: return WorkdayStatus.Future;
-                case Entities.WorkpassStatus.AttestNotNeeded: return WorkdayStatus.AttestNotNeeded;
+                case Entities.WorkpassStatus.AttestNotNeeded: case Entities.WorkpassStatus.Ok: return WorkdayStatus.AttestNotNeeded;
                 case Entities.WorkpassStatus.InvalidAttestation: return WorkdayStatus.Updated;
                 case Entities.WorkpassStatus.Existing: return WorkdayStatus.Existing;
                 case Entities.WorkpassStatus.Updated: return WorkdayStatus.Updated;
