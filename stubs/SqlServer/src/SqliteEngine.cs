@@ -39,6 +39,15 @@ namespace SqlServer
 		// A begun transaction takes SQLite's one write lock only at its first write (or locking read), as SQL Server
 		// locks rows only when they are touched: reads before it run as committed reads and block no other session.
 		bool pending;
+		// SQL Server locks rows, so a write outside a transaction is not held up by another session's open transaction
+		// that touched other rows; SQLite has one writer. Such a batch waits for the holder's transaction up to the
+		// 5 seconds SQL Server's deadlock monitor waits, then runs in it (on its connection, under its Sync), and
+		// again on its own should the holder roll back. (038 seeds its texts on a pool thread while a request's
+		// transaction waits for that thread.)
+		static volatile SqliteEngine writer;
+		SqliteEngine joinedTo;
+		public readonly object Sync = new object();
+		readonly List<Tuple<SqliteEngine, string, Dictionary<string, object>>> joined = new List<Tuple<SqliteEngine, string, Dictionary<string, object>>>();
 
 		public SqliteEngine(SqliteConnection connection) { Connection = connection; }
 
@@ -95,6 +104,35 @@ namespace SqlServer
 		/// Runs each statement of a T-SQL batch; stops at the first error, which ends the list.
 		/// </summary>
 		public List<Result> ExecuteBatch(string batch, Dictionary<string, object> parameters, Action<string> log)
+		{
+			SqliteEngine holder = writer;
+			// Once joined, its reads run there too, so that it reads what it wrote.
+			if (!InTransaction && holder != null && holder != this && Plain(batch, holder != joinedTo))
+			{
+				for (int i = 0; i < 50 && holder != joinedTo && writer == holder; i++) System.Threading.Thread.Sleep(100);
+				lock (holder.Sync)
+				{
+					if (writer == holder)
+					{
+						if (log != null) log("joins the transaction that holds the write lock");
+						joinedTo = holder;
+						holder.joined.Add(Tuple.Create(this, batch, parameters));
+						return new SqliteEngine(holder.Connection) { Database = Database, BrowseMode = BrowseMode, FormatOnly = FormatOnly }.Run(batch, parameters, log);
+					}
+				}
+			}
+			lock (Sync) return Run(batch, parameters, log);
+		}
+
+		/// <summary>A batch of plain reads and writes (no transaction or DDL statement), that writes if write is set.</summary>
+		static bool Plain(string batch, bool write)
+		{
+			var first = SqlRewriter.Split(batch).Select(statement => SqlRewriter.Words(statement)[0]).ToList();
+			return (!write || first.Any(t => t.Is("insert") || t.Is("update") || t.Is("delete")))
+				&& first.All(t => t.Is("insert") || t.Is("update") || t.Is("delete") || t.Is("select") || t.Is("set"));
+		}
+
+		List<Result> Run(string batch, Dictionary<string, object> parameters, Action<string> log)
 		{
 			var results = new List<Result>();
 			foreach (List<Token> statement in SqlRewriter.Split(batch))
@@ -264,23 +302,41 @@ namespace SqlServer
 
 		void Open()
 		{
-			if (pending) Execute("begin immediate");
+			if (pending) { Execute("begin immediate"); writer = this; }
 			pending = false;
 		}
 
 		public void Commit()
 		{
-			if (InTransaction && !pending) Execute("commit");
-			InTransaction = pending = false;
+			lock (Sync)
+			{
+				if (InTransaction && !pending) Execute("commit");
+				InTransaction = pending = false;
+				if (writer == this) writer = null;
+				Unjoin();
+			}
 		}
 
 		public void Rollback()
 		{
-			if (InTransaction && !pending)
+			lock (Sync)
 			{
-				try { Execute("rollback"); } catch (SqliteException) { }
+				if (InTransaction && !pending)
+				{
+					try { Execute("rollback"); } catch (SqliteException) { }
+				}
+				InTransaction = pending = false;
+				if (writer == this) writer = null;
+				// The batches of other sessions that ran in this transaction were theirs: they run again.
+				foreach (var batch in joined.ToList()) Run(batch.Item2, batch.Item3, null);
+				Unjoin();
 			}
-			InTransaction = pending = false;
+		}
+
+		void Unjoin()
+		{
+			foreach (var batch in joined) batch.Item1.joinedTo = null;
+			joined.Clear();
 		}
 
 		/// <summary>IF [NOT] EXISTS (query) statement [ELSE statement]</summary>
