@@ -266,6 +266,7 @@ namespace LanvoTo.Component.CC3 {
 			} catch (Exception e) {
 				logger.Error("Error in HandleTermFuncReg (sending Nack)", e);
 					Converter.SendNack(new NackReason { ReasonCode = (int)ErrorCode.REGISTRATION_FAILURE }.Buffer(), mess.Header, responseStream);
+					return;
 			}
 			Converter.SendEmptyAck(mess.Header, responseStream);
 			#endregion

@@ -285,6 +285,11 @@ namespace CC3.Tests
 				Assert.True(function.IsNak);
 				Assert.Equal((byte)ErrorCode.TERMFUNCREG_FAILURE, function.Raw[0]);
 
+				// A schedule change for an employee the server does not know fails: the NAK is its only reply.
+				Reply swap = terminal.Request(msgApplication_e.MSG_TERMINAL_TERMFUNCREG, new TermFuncReg { empId = 999, c7Grp = 2, c7Pos = 1 });
+				Assert.True(swap.IsNak, swap.ToString());
+				Assert.Equal((byte)ErrorCode.REGISTRATION_FAILURE, swap.Raw[0]);
+
 				var texts = (TextListAck)terminal.TextList(1053, 16, 9, 1).Payload;
 				Assert.Equal(0, texts.nrOfTexts);
 			}
