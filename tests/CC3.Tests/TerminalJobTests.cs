@@ -131,7 +131,7 @@ namespace CC3.Tests
 		}
 
 		[Fact]
-		public void Absence_and_schedule_change_entered_at_the_terminal_are_stored()
+		public void Absence_planned_absence_and_schedule_change_entered_at_the_terminal_are_stored()
 		{
 			using (TerminalClient terminal = LoggedIn())
 			{
@@ -147,6 +147,11 @@ namespace CC3.Tests
 				reply = terminal.Request(msgApplication_e.MSG_TERMINAL_TERMFUNCREG, new TermFuncReg { empId = (uint)TerminalServer.EmployeeId, time = now, c7Grp = evening.C7GRP, c7Pos = evening.C7POS, c7From = now });
 				Assert.True(reply.IsAck, reply + server.Output);
 				Assert.Equal(1L, server.Scalar("SELECT COUNT(*) FROM TSScheduleSwap WHERE fk_oid_ResourceMembershipId = 1"));
+
+				TermFuncEntryAck vacation = function("Semester");
+				reply = terminal.Request(msgApplication_e.MSG_TERMINAL_TERMFUNCREG, new TermFuncReg { empId = (uint)TerminalServer.EmployeeId, time = now, c7Grp = vacation.C7GRP, c7Pos = vacation.C7POS, c7From = now + 86400, c7To = now + 3 * 86400 });
+				Assert.True(reply.IsAck, reply + server.Output);
+				Assert.Equal(1L, server.Scalar("SELECT COUNT(*) FROM TSScheduleEntry e JOIN TSEmploymentOID o ON o.fk_scheduleAbsence = e.fk_parentSchedule WHERE e.fk_intervalSubType = 1"));
 			}
 		}
 

@@ -535,7 +535,7 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Start")] Start = 6,
         [System.Xml.Serialization.XmlEnumAttribute("Stop")] Stop = 7,
         [System.Xml.Serialization.XmlEnumAttribute("Project")] Project = 8,
-        [System.Xml.Serialization.XmlEnumAttribute("EmploymentUpdate")] EmploymentUpdate = 9,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] EmploymentUpdate = SchedulePlanning, // full-day absence planned on the employment
     }
 
     /// <remarks/>
