@@ -48,19 +48,39 @@ namespace Contracts.Server.Tests
         [Fact]
         public void EarlyStartInTheFlexWindowGivesPlusFlex()
         {
+            int plus, minus;
+            var w = Flex(out plus, out minus);
+            var day = new DateTime(2024, 3, 13);
+            w.Hire(day.AddHours(7.5), day.AddHours(17)).Calculate(day);
+            Assert.Equal(new[] { plus + " 07:30-08:00 0.5" }, w.Results(day, plus, minus));
+        }
+
+        // Job 2: under the same flex rule a day stamped 09:00-17:00 gives minus flex 08:00-09:00, stored as a negative length.
+        [Fact]
+        public void LateStartInTheFlexWindowGivesMinusFlex()
+        {
+            int plus, minus;
+            var w = Flex(out plus, out minus);
+            var day = new DateTime(2024, 3, 14);
+            w.Hire(day.AddHours(9), day.AddHours(17)).Calculate(day);
+            Assert.Equal(new[] { minus + " 08:00-09:00 -1" }, w.Results(day, plus, minus));
+        }
+
+        Workday Flex(out int plus, out int minus)
+        {
             var w = new Workday(m_server);
             int attendance, according;
             w.Identity(out attendance, out according);
-            int window = w.SubType("Flexfönster"), plus = w.SubType("Plusflex"), minus = w.SubType("Minusflex");
+            int window = w.SubType("Flexfönster");
+            plus = w.SubType("Plusflex");
+            minus = w.SubType("Minusflex");
             w.Rule("Flex", Workday.Xml(new FlexRuleConfiguration {
                 Header = new FlexRuleConfigurationHeader { IntervalSubTypeIdPlannedAttendance = w.Planned, IntervalSubTypeIdAttendance = attendance, IntervalSubTypeIdAttendanceAccordingToPlan = according,
                     MaxMinFlexTime = new FlexRuleRangeXmlCoded { plusFlex = "PT10H", minusFlex = "PT10H" } },
                 flexIntervals = new[] { new FlexRuleInterval { intervalOrder = IntervalSubTypeOrder.All, IntervalSubTypeIdParent = w.Planned, IntervalSubTypeIdFlex = window,
                     StartInterval = new FlexRuleRangeXmlCoded { plusFlex = "PT1H", minusFlex = "PT1H" }, EndInterval = new FlexRuleRangeXmlCoded { plusFlex = "PT0S", minusFlex = "PT0S" },
                     IntervalSubTypeIdPlusFlex = plus, IntervalSubTypeIdMinusFlex = minus } } }), w.Planned, attendance, according, window, plus, minus);
-            var day = new DateTime(2024, 3, 13);
-            w.Hire(day.AddHours(7.5), day.AddHours(17)).Calculate(day);
-            Assert.Equal(new[] { plus + " 07:30-08:00 0.5" }, w.Results(day, plus, minus));
+            return w;
         }
     }
 }

@@ -58,12 +58,14 @@ namespace Contracts.Server.Tests
             return account.Id.Value;
         }
 
+        readonly System.Collections.Generic.List<int> m_subTypes = new System.Collections.Generic.List<int>();
         public int SubType(string name)
         {
             var s = c.IntervalSubType.New();
             s.IntervalTypeId = IntervalType;
             s.Name = name;
             s.Save();
+            m_subTypes.Add(s.Id.Value);
             return s.Id.Value;
         }
 
@@ -125,7 +127,7 @@ namespace Contracts.Server.Tests
                 "</IntervalSubTypeIdAttendance><IntervalSubTypeIdAttendanceAccordingToPlan>" + p + "</IntervalSubTypeIdAttendanceAccordingToPlan></Header></IdentityRuleConfiguration>", Planned, a, p);
         }
 
-        // The employee, employed from 2024 under the contract, member of a unit with the weekly schedule, with the stamps.
+        // The employee, employed in the first half of 2024 under the contract, member of a unit with the weekly schedule, with the stamps.
         public Workday Hire(params DateTime[] stamps)
         {
             var company = c.Company.New();
@@ -181,6 +183,9 @@ namespace Contracts.Server.Tests
             var employment = c.Employment.New();
             employment.Oid_EmploymentId = EmploymentOid;
             employment.From = new DateTime(2024, 1, 1);
+            // Ended before today: a day still to come gets its status text, whose first lookup seeds 038's texts inside
+            // the calculation's transaction, which the SQL Server stand-in's one write lock holds back (README).
+            employment.To = new DateTime(2024, 6, 30);
             employment.WeeklyWorkingHours = 40;
             employment.IsCostCentreEnabled = false;
             employment.AutoReturnToCostCentreHome = false;
@@ -198,6 +203,7 @@ namespace Contracts.Server.Tests
             s.IsHidden = false;
             s.ScheduleModel = ScheduleModel.IntervalsFlat;
             s.Save();
+            m_subTypes.Add(s.Id.Value);
             return s.Id.Value;
         }
 
@@ -219,13 +225,12 @@ namespace Contracts.Server.Tests
             }
         }
 
-        DateTime m_from;
-        int Done { get { return Regex.Matches(m_server.Output, "Done for employment " + EmploymentOid + " period\\[" + m_from.ToString("yyyy-MM-dd")).Count; } }
+        // The calc queue merges the employment's own entry with the day's, so any period done counts.
+        int Done { get { return Regex.Matches(m_server.Output, "Done for employment " + EmploymentOid + " period\\[").Count; } }
 
         // Puts the days on the calc queue and waits until the server's calculation has done them once more.
         public void Calculate(DateTime from, int days = 1)
         {
-            m_from = from;
             int done = Done;
             var queued = c.CalcQueue.New();
             queued.Oid_EmploymentId = EmploymentOid;
@@ -246,11 +251,11 @@ namespace Contracts.Server.Tests
 
         public int Calculations { get { return Done; } }
 
-        // The day's resulting intervals as "subtype HH:mm-HH:mm hours", sorted.
+        // The day's resulting intervals of this employee's subtypes (or of the given ones) as "subtype HH:mm-HH:mm hours", sorted.
         public string[] Results(DateTime day, params int[] subTypes)
         {
             return new LanvoToDataContext(new MsSqlDatabase(), m_server.Database.ConnectionString()).ResultingIntervals.Load(o => o.From >= day & o.From < day.AddDays(1)).ToArray()
-                .Where(i => subTypes.Length == 0 || subTypes.Contains(i.IntervalSubTypeId))
+                .Where(i => (subTypes.Length == 0 ? m_subTypes.ToArray() : subTypes).Contains(i.IntervalSubTypeId))
                 .Select(i => i.IntervalSubTypeId + " " + i.From.ToString("HH:mm") + "-" + i.To.ToString("HH:mm") + " " + i.Length.Value.TotalHours).OrderBy(t => t, StringComparer.Ordinal).ToArray();
         }
     }

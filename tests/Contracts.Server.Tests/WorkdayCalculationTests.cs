@@ -149,14 +149,6 @@ namespace Contracts.Server.Tests
             employmentOid.ScheduleAbsenceId = absence.Id.Value;
             employmentOid.EmploymentNo = "E-1";
             employmentOid.Save();
-            var employment = c.Employment.New();
-            employment.Oid_EmploymentId = employmentOid.Id.Value;
-            employment.From = new DateTime(2024, 1, 1);
-            employment.WeeklyWorkingHours = 40;
-            employment.IsCostCentreEnabled = false;
-            employment.AutoReturnToCostCentreHome = false;
-            employment.ContractId = contract.Id.Value;
-            employment.Save();
             var unit = c.OUOID.New();
             unit.Save();
             var membershipOid = c.ResourceMembershipOID.New();
@@ -189,6 +181,16 @@ namespace Contracts.Server.Tests
                 r.Save();
             }
 
+            // The employment last: storing it puts the whole employment on the calc queue.
+            var employment = c.Employment.New();
+            employment.Oid_EmploymentId = employmentOid.Id.Value;
+            employment.From = new DateTime(2024, 1, 1);
+            employment.To = new DateTime(2024, 6, 30);
+            employment.WeeklyWorkingHours = 40;
+            employment.IsCostCentreEnabled = false;
+            employment.AutoReturnToCostCentreHome = false;
+            employment.ContractId = contract.Id.Value;
+            employment.Save();
             var queued = c.CalcQueue.New();
             queued.Oid_EmploymentId = employmentOid.Id.Value;
             queued.From = day;
@@ -196,7 +198,7 @@ namespace Contracts.Server.Tests
             queued.ExpireAt = DateTime.Now;
             queued.Save();
 
-            Assert.True(m_server.WaitFor("Done for employment " + employmentOid.Id + " period[2024-03-0", 60) && !m_server.Output.Contains("Calculation error"), m_server.Output);
+            Assert.True(m_server.WaitFor("Done for employment " + employmentOid.Id + " period[", 60) && !m_server.Output.Contains("Calculation error"), m_server.Output);
             // The plan, the stamped attendance and the attendance within the plan (103), each stored once for the day.
             Assert.Equal(new[] { planned + " 08:00-17:00 9", attendance + " 07:30-18:30 11", according + " 08:00-17:00 9" }.OrderBy(t => t),
                 c.ResultingIntervals.Load(o => o.From >= day & o.From < day.AddDays(1)).Select(i => i.IntervalSubTypeId + " " + i.From.ToString("HH:mm") + "-" + i.To.ToString("HH:mm") + " " + i.Length.Value.TotalHours).OrderBy(t => t));
