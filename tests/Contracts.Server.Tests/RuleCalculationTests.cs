@@ -66,6 +66,34 @@ namespace Contracts.Server.Tests
             Assert.Equal(new[] { minus + " 08:00-09:00 -1" }, w.Results(day, plus, minus));
         }
 
+        // Job 2: under the absence rule (082) a day without stamps planned as vacation gives vacation over the plan; under the
+        // sick rule (083) the first planned sick day is the waiting day (the employment's weekly hours / 5, 8 hours, the
+        // rest of the day sick pay) and the next day, the sickness carried over, is sick pay.
+        [Fact]
+        public void PlannedAbsenceAndSickDaysWithoutStamps()
+        {
+            var w = new Workday(m_server);
+            int attendance, according;
+            w.Identity(out attendance, out according);
+            int vacation = w.SubType("Semester"), sick = w.SubType("Sjuk"), improper = w.SubType("Otillåten frånvaro"), waiting = w.SubType("Karens"), sickPay = w.SubType("Sjuklön");
+            w.Rule("Absence", "<AbsenceRuleConfiguration><Header><IntervalSubTypeIdPlannedAttendance>" + w.Planned + "</IntervalSubTypeIdPlannedAttendance><IntervalSubTypeIdAttendanceAccordingToPlan>" + according +
+                "</IntervalSubTypeIdAttendanceAccordingToPlan><IntervalSubTypeIdAttendance>" + attendance + "</IntervalSubTypeIdAttendance><IntervalSubTypeIdImproperAbsence>" + improper +
+                "</IntervalSubTypeIdImproperAbsence></Header></AbsenceRuleConfiguration>", w.Planned, attendance, according, vacation, sick, improper);
+            w.Rule("Absence.Sick", "<AbsenceSickRuleConfiguration><Header><IntervalSubTypeIdPlannedAttendance>" + w.Planned + "</IntervalSubTypeIdPlannedAttendance><IntervalSubTypeIdAbsenceSick>" + sick +
+                "</IntervalSubTypeIdAbsenceSick><IntervalSubTypeIdImproperAbsence>" + improper + "</IntervalSubTypeIdImproperAbsence><NewSicknessAfter>5</NewSicknessAfter><NumberOfRollingMonths>12</NumberOfRollingMonths>" +
+                "<MaxNumberOfDayOfQualifyingPeriod>10</MaxNumberOfDayOfQualifyingPeriod><DaysWithoutMedicalCertificate>7</DaysWithoutMedicalCertificate><DaysBeforeWarning>7</DaysBeforeWarning></Header><absenceSickIntervals>" +
+                "<AbsenceSickRuleInterval><Rule>DayOfQualifyingPeriod</Rule><startDay>0</startDay><endDay>1</endDay><IntervalSubTypeIdInterval>" + waiting + "</IntervalSubTypeIdInterval></AbsenceSickRuleInterval>" +
+                "<AbsenceSickRuleInterval><Rule>SickPeriod</Rule><startDay>1</startDay><endDay>14</endDay><IntervalSubTypeIdInterval>" + sickPay + "</IntervalSubTypeIdInterval></AbsenceSickRuleInterval>" +
+                "</absenceSickIntervals><unsocialHoursIntervals /></AbsenceSickRuleConfiguration>", w.Planned, sick, improper, waiting, sickPay);
+            DateTime monday = new DateTime(2024, 3, 18), tuesday = monday.AddDays(1), wednesday = monday.AddDays(2);
+            w.Absent(vacation, monday).Absent(sick, tuesday, wednesday).Hire().Calculate(monday, 3);
+
+            int[] absence = { vacation, sick, improper, waiting, sickPay };
+            Assert.Equal(new[] { vacation + " 08:00-17:00 9" }, w.Results(monday, absence));
+            Assert.Equal(new[] { waiting + " 08:00-16:00 8", sickPay + " 16:00-17:00 1" }.OrderBy(t => t, StringComparer.Ordinal), w.Results(tuesday, absence));
+            Assert.Equal(new[] { sickPay + " 08:00-17:00 9" }, w.Results(wednesday, absence));
+        }
+
         Workday Flex(out int plus, out int minus)
         {
             var w = new Workday(m_server);

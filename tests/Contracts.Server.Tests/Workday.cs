@@ -179,6 +179,14 @@ namespace Contracts.Server.Tests
             membership.Save();
             Membership = membership.Id.Value;
             Stamp(stamps);
+            foreach (var a in m_absent)
+            {
+                var e = c.ScheduleEntry.New();
+                e.ParentScheduleId = absence;
+                e.IntervalSubTypeId = a.Key;
+                e.Schedule = new DateGreg { Start = a.Value.AddHours(8), End = a.Value.AddHours(17) };
+                e.Save();
+            }
             // The employment last: storing it puts the whole employment on the calc queue.
             var employment = c.Employment.New();
             employment.Oid_EmploymentId = EmploymentOid;
@@ -186,11 +194,20 @@ namespace Contracts.Server.Tests
             // Ended before today: a day still to come gets its status text, whose first lookup seeds 038's texts inside
             // the calculation's transaction, which the SQL Server stand-in's one write lock holds back (README).
             employment.To = new DateTime(2024, 6, 30);
-            employment.WeeklyWorkingHours = 40;
+            employment.WeeklyWorkingHours = 40 * 3600; // seconds
             employment.IsCostCentreEnabled = false;
             employment.AutoReturnToCostCentreHome = false;
             employment.ContractId = Contract.Id.Value;
             employment.Save();
+            return this;
+        }
+
+        // A planned absence of the subtype 08:00-17:00 on each day, in the absence schedule Hire creates.
+        readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, DateTime>> m_absent = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, DateTime>>();
+        public Workday Absent(int subType, params DateTime[] days)
+        {
+            foreach (var day in days)
+                m_absent.Add(new System.Collections.Generic.KeyValuePair<int, DateTime>(subType, day));
             return this;
         }
 
