@@ -55,7 +55,8 @@ namespace Contracts.Server.Tests
             Assert.Equal(new[] { plus + " 07:30-08:00 0.5" }, w.Results(day, plus, minus));
         }
 
-        // Job 2: under the same flex rule a day stamped 09:00-17:00 gives minus flex 08:00-09:00, stored as a negative length.
+        // Job 2: under the same flex rule a day stamped 09:00-17:00 gives minus flex 08:00-09:00, stored as a negative length
+        // and booked as -1 hour on the flex account.
         [Fact]
         public void LateStartInTheFlexWindowGivesMinusFlex()
         {
@@ -64,6 +65,7 @@ namespace Contracts.Server.Tests
             var day = new DateTime(2024, 3, 14);
             w.Hire(day.AddHours(9), day.AddHours(17)).Calculate(day);
             Assert.Equal(new[] { minus + " 08:00-09:00 -1" }, w.Results(day, plus, minus));
+            Assert.Equal(-1, w.Booked(day, w.BookedOn[minus]));
         }
 
         // Job 2: under the absence rule (082) a day without stamps planned as vacation gives vacation over the plan; under the
@@ -102,6 +104,7 @@ namespace Contracts.Server.Tests
             int window = w.SubType("Flexfönster");
             plus = w.SubType("Plusflex");
             minus = w.SubType("Minusflex");
+            w.BookedOn[minus] = w.NewAccount("Flex");
             w.Rule("Flex", Workday.Xml(new FlexRuleConfiguration {
                 Header = new FlexRuleConfigurationHeader { IntervalSubTypeIdPlannedAttendance = w.Planned, IntervalSubTypeIdAttendance = attendance, IntervalSubTypeIdAttendanceAccordingToPlan = according,
                     MaxMinFlexTime = new FlexRuleRangeXmlCoded { plusFlex = "PT10H", minusFlex = "PT10H" } },

@@ -90,8 +90,10 @@ namespace Contracts.Server.Tests
         }
 
         // The rule instance on the contract with its configuration; each subtype is referenced by its own id and booked
-        // on the account by the first rule that names it (the planned subtype as the standard Attendence interval).
+        // on the account (or the one BookedOn names for it) by the first rule that names it (the planned subtype as the standard
+        // Attendence interval).
         readonly System.Collections.Generic.HashSet<int> m_booked = new System.Collections.Generic.HashSet<int>();
+        public readonly System.Collections.Generic.Dictionary<int, int> BookedOn = new System.Collections.Generic.Dictionary<int, int>();
         public int Rule(string name, string config, params int[] subTypes)
         {
             var rule = c.RalnerelInstance.New();
@@ -113,7 +115,8 @@ namespace Contracts.Server.Tests
                 var i = c.RalnerelIntervalRule.New();
                 i.RalnerelInstanceId = rule.Id.Value;
                 i.IntervalSubTypeId = id;
-                i.AccountId = Account;
+                int account;
+                i.AccountId = BookedOn.TryGetValue(id, out account) ? account : Account;
                 i.DefaultIntervalSubTypeId = id == Planned ? Standard("Attendence") : (int?)null;
                 i.Save();
             }
@@ -267,6 +270,13 @@ namespace Contracts.Server.Tests
         }
 
         public int Calculations { get { return Done; } }
+
+        // The hours the day's calculated transactions (038's account ledger) book on the account.
+        public double Booked(DateTime day, int account)
+        {
+            return new LanvoToDataContext(new MsSqlDatabase(), m_server.Database.ConnectionString()).AccountLedger.Load(o => o.AccountId == account & o.TransactionTime >= day & o.TransactionTime < day.AddDays(1))
+                .Sum(t => t.Amount) / 3600.0;
+        }
 
         // The day's resulting intervals of this employee's subtypes (or of the given ones) as "subtype HH:mm-HH:mm hours", sorted.
         public string[] Results(DateTime day, params int[] subTypes)
