@@ -2,6 +2,9 @@ using System;
 using System.Linq;
 using System.Threading;
 using LanvoTo.Entities;
+using LanvoTo.WebTime.Bocif;
+using Contract = LanvoTo.WebTime.Bocif.Contract;
+using ViewPeriod = LanvoTo.WebTime.Bocif.ViewPeriod;
 using PRITANEX.Shared.Orm;
 using Xunit;
 
@@ -10,7 +13,8 @@ namespace Contracts.Server.Tests
     public class RecalculationTests : IClassFixture<ContractServer>
     {
         readonly LanvoToDataContext c;
-        public RecalculationTests(ContractServer fixture) { c = new LanvoToDataContext(new MsSqlDatabase(), fixture.Server.Database.ConnectionString()); }
+        readonly ShippedServer m_server;
+        public RecalculationTests(ContractServer fixture) { m_server = fixture.Server; c = new LanvoToDataContext(new MsSqlDatabase(), m_server.Database.ConnectionString()); }
 
         // Job 5: at its first start the eager calculation service (038) seeds the standard named periods; the ones named
         // for a year are stored deleted.
@@ -22,6 +26,30 @@ namespace Contracts.Server.Tests
                 sets = c.NamedDateSet.Load().ToArray();
             Assert.True(sets.Count(s => s.Name.EndsWith("2049")) > 5);
             Assert.All(sets.Where(s => s.Name.EndsWith("2049")), s => Assert.True(s.IsDeleted));
+        }
+
+        // Job 7: a contract stored again over 038's contract service under another name is invalidated, and the days of its
+        // employment are queued and calculated again.
+        [Fact]
+        public void ChangedContractRecalculatesItsEmployments()
+        {
+            var w = new Workday(m_server);
+            int attendance, according;
+            w.Identity(out attendance, out according);
+            var day = new DateTime(2024, 3, 21);
+            w.Hire(day.AddHours(8), day.AddHours(17)).Calculate(day);
+            // The test process signs in as the master's tssystem; as an employee login with the administrators' rights group
+            // (122) it may update contracts.
+            TsMasterConfig.ServiceUser.Create(c, "System", "tssystem", "tssystem");
+            var contracts = m_server.Get<IContractService>(ContractService.ServiceUri);
+            var period = new ViewPeriod(day, day.AddDays(1));
+            Contract contract = contracts.GetContracts(OrganizationIdentifier.Default, null, period).Single(k => k.Id[0].Value == w.Contract.Id.ToString());
+            contract.Name += " (ändrat)";
+            int done = w.Calculations;
+            contracts.UpdateContract(OrganizationIdentifier.Default, contract, period);
+            w.WaitCalculated(done);
+            Assert.Contains("Contract id " + w.Contract.Id + " invalidated.", m_server.Output);
+            Assert.Equal(contract.Name, c.Contract.LoadSingleOrNull(o => o.Id == w.Contract.Id.Value).Name);
         }
     }
 }
