@@ -476,7 +476,7 @@ namespace LanvoTo.Contract.Base
             ScheduleStandardIntervalTypeEnumHandler handler = EnumCache.Get<ScheduleStandardIntervalTypeEnumHandler>(true);
 
             // On-call processing builds planned providers only from OnDuty intervals. Regular
-            // processing builds them from Work and MealBreak intervals.
+            // processing builds them from planned attendance (Attendence) and Break intervals.
             if (oncallWorkpasses)
             {
                 plannedStandardIntervalIds.Add(handler.GetId(ScheduleStandardIntervalType.OnDuty));     
@@ -484,8 +484,8 @@ namespace LanvoTo.Contract.Base
             else
             {
 
-                plannedStandardIntervalIds.Add(handler.GetId(ScheduleStandardIntervalType.Work));
-                plannedStandardIntervalIds.Add(handler.GetId(ScheduleStandardIntervalType.MealBreak));
+                plannedStandardIntervalIds.Add(handler.GetId(ScheduleStandardIntervalType.Attendence));
+                plannedStandardIntervalIds.Add(handler.GetId(ScheduleStandardIntervalType.Break));
             }
 
             // Each schedule interval with a matching standard type id gets its own planned

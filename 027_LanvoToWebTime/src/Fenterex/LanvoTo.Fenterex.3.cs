@@ -146,9 +146,9 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("OB40")] OB40 = 102,
         [System.Xml.Serialization.XmlEnumAttribute("OntOvertime")] OntOvertime = 103,
         [System.Xml.Serialization.XmlEnumAttribute("PostedSchedule")] PostedSchedule = 104,
-        // Names the contract base (043) uses for the planned work and meal-break intervals.
-        [System.Xml.Serialization.XmlIgnoreAttribute()] Work = Attendence,
-        [System.Xml.Serialization.XmlIgnoreAttribute()] MealBreak = Break,
+        // Names the advanced client (121) uses.
+        [System.Xml.Serialization.XmlEnumAttribute("Work")] Work = 60,
+        [System.Xml.Serialization.XmlEnumAttribute("MealBreak")] MealBreak = 61,
         [System.Xml.Serialization.XmlIgnoreAttribute()] OnDuty = OnCall,
         [System.Xml.Serialization.XmlIgnoreAttribute()] AccountBorderInterval = AccountingPeriodBorder,
         // Names the base contract (044) uses: the empty-workday marker and manually entered intervals.
