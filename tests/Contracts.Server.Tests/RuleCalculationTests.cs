@@ -96,6 +96,24 @@ namespace Contracts.Server.Tests
             Assert.Equal(new[] { sickPay + " 08:00-17:00 9" }, w.Results(wednesday, absence));
         }
 
+        // Job 2: the time bank rule (112) turns the day's attendance, at a factor of a half, into time-bank intervals booked on
+        // the time-bank account.
+        [Fact]
+        public void TimeBankBooksAttendanceAtItsFactor()
+        {
+            var w = new Workday(m_server);
+            int attendance, according;
+            w.Identity(out attendance, out according);
+            int bank = w.SubType("Tidbank");
+            w.BookedOn[bank] = w.NewAccount("Tidbank");
+            w.Rule("TimeBank", "<TimeBankRuleConfiguration><Header><IntervalSubTypeIdResult>" + bank + "</IntervalSubTypeIdResult><calcOrder>1</calcOrder></Header><terms><TimeBankRuleTerm>" +
+                "<IntervalSubTypeId>" + attendance + "</IntervalSubTypeId><factor>0.5</factor></TimeBankRuleTerm></terms></TimeBankRuleConfiguration>", attendance, bank);
+            var day = new DateTime(2024, 3, 22);
+            w.Hire(day.AddHours(8), day.AddHours(17)).Calculate(day);
+            Assert.Equal(new[] { bank + " 08:00-17:00 4.5" }, w.Results(day, bank));
+            Assert.Equal(4.5, w.Booked(day, w.BookedOn[bank]));
+        }
+
         Workday Flex(out int plus, out int minus)
         {
             var w = new Workday(m_server);
