@@ -48,19 +48,88 @@ namespace Contracts.Server.Tests
         [Fact]
         public void EarlyStartInTheFlexWindowGivesPlusFlex()
         {
+            int plus, minus;
+            var w = Flex(out plus, out minus);
+            var day = new DateTime(2024, 3, 13);
+            w.Hire(day.AddHours(7.5), day.AddHours(17)).Calculate(day);
+            Assert.Equal(new[] { plus + " 07:30-08:00 0.5" }, w.Results(day, plus, minus));
+        }
+
+        // Job 2: under the same flex rule a day stamped 09:00-17:00 gives minus flex 08:00-09:00, stored as a negative length
+        // and booked as -1 hour on the flex account.
+        [Fact]
+        public void LateStartInTheFlexWindowGivesMinusFlex()
+        {
+            int plus, minus;
+            var w = Flex(out plus, out minus);
+            var day = new DateTime(2024, 3, 14);
+            w.Hire(day.AddHours(9), day.AddHours(17)).Calculate(day);
+            Assert.Equal(new[] { minus + " 08:00-09:00 -1" }, w.Results(day, plus, minus));
+            Assert.Equal(-1, w.Booked(day, w.BookedOn[minus]));
+        }
+
+        // Job 2: under the absence rule (082) a day without stamps planned as vacation gives vacation over the plan; under the
+        // sick rule (083) the first planned sick day is the waiting day (the employment's weekly hours / 5, 8 hours, the
+        // rest of the day sick pay) and the next day, the sickness carried over, is sick pay.
+        [Fact]
+        public void PlannedAbsenceAndSickDaysWithoutStamps()
+        {
             var w = new Workday(m_server);
             int attendance, according;
             w.Identity(out attendance, out according);
-            int window = w.SubType("Flexfönster"), plus = w.SubType("Plusflex"), minus = w.SubType("Minusflex");
+            int vacation = w.SubType("Semester"), sick = w.SubType("Sjuk"), improper = w.SubType("Otillåten frånvaro"), waiting = w.SubType("Karens"), sickPay = w.SubType("Sjuklön");
+            w.Rule("Absence", "<AbsenceRuleConfiguration><Header><IntervalSubTypeIdPlannedAttendance>" + w.Planned + "</IntervalSubTypeIdPlannedAttendance><IntervalSubTypeIdAttendanceAccordingToPlan>" + according +
+                "</IntervalSubTypeIdAttendanceAccordingToPlan><IntervalSubTypeIdAttendance>" + attendance + "</IntervalSubTypeIdAttendance><IntervalSubTypeIdImproperAbsence>" + improper +
+                "</IntervalSubTypeIdImproperAbsence></Header></AbsenceRuleConfiguration>", w.Planned, attendance, according, vacation, sick, improper);
+            w.Rule("Absence.Sick", "<AbsenceSickRuleConfiguration><Header><IntervalSubTypeIdPlannedAttendance>" + w.Planned + "</IntervalSubTypeIdPlannedAttendance><IntervalSubTypeIdAbsenceSick>" + sick +
+                "</IntervalSubTypeIdAbsenceSick><IntervalSubTypeIdImproperAbsence>" + improper + "</IntervalSubTypeIdImproperAbsence><NewSicknessAfter>5</NewSicknessAfter><NumberOfRollingMonths>12</NumberOfRollingMonths>" +
+                "<MaxNumberOfDayOfQualifyingPeriod>10</MaxNumberOfDayOfQualifyingPeriod><DaysWithoutMedicalCertificate>7</DaysWithoutMedicalCertificate><DaysBeforeWarning>7</DaysBeforeWarning></Header><absenceSickIntervals>" +
+                "<AbsenceSickRuleInterval><Rule>DayOfQualifyingPeriod</Rule><startDay>0</startDay><endDay>1</endDay><IntervalSubTypeIdInterval>" + waiting + "</IntervalSubTypeIdInterval></AbsenceSickRuleInterval>" +
+                "<AbsenceSickRuleInterval><Rule>SickPeriod</Rule><startDay>1</startDay><endDay>14</endDay><IntervalSubTypeIdInterval>" + sickPay + "</IntervalSubTypeIdInterval></AbsenceSickRuleInterval>" +
+                "</absenceSickIntervals><unsocialHoursIntervals /></AbsenceSickRuleConfiguration>", w.Planned, sick, improper, waiting, sickPay);
+            DateTime monday = new DateTime(2024, 3, 18), tuesday = monday.AddDays(1), wednesday = monday.AddDays(2);
+            w.Absent(vacation, monday).Absent(sick, tuesday, wednesday).Hire().Calculate(monday, 3);
+
+            int[] absence = { vacation, sick, improper, waiting, sickPay };
+            Assert.Equal(new[] { vacation + " 08:00-17:00 9" }, w.Results(monday, absence));
+            Assert.Equal(new[] { waiting + " 08:00-16:00 8", sickPay + " 16:00-17:00 1" }.OrderBy(t => t, StringComparer.Ordinal), w.Results(tuesday, absence));
+            Assert.Equal(new[] { sickPay + " 08:00-17:00 9" }, w.Results(wednesday, absence));
+        }
+
+        // Job 2: the time bank rule (112) turns the day's attendance, at a factor of a half, into time-bank intervals booked on
+        // the time-bank account.
+        [Fact]
+        public void TimeBankBooksAttendanceAtItsFactor()
+        {
+            var w = new Workday(m_server);
+            int attendance, according;
+            w.Identity(out attendance, out according);
+            int bank = w.SubType("Tidbank");
+            w.BookedOn[bank] = w.NewAccount("Tidbank");
+            w.Rule("TimeBank", "<TimeBankRuleConfiguration><Header><IntervalSubTypeIdResult>" + bank + "</IntervalSubTypeIdResult><calcOrder>1</calcOrder></Header><terms><TimeBankRuleTerm>" +
+                "<IntervalSubTypeId>" + attendance + "</IntervalSubTypeId><factor>0.5</factor></TimeBankRuleTerm></terms></TimeBankRuleConfiguration>", attendance, bank);
+            var day = new DateTime(2024, 3, 22);
+            w.Hire(day.AddHours(8), day.AddHours(17)).Calculate(day);
+            Assert.Equal(new[] { bank + " 08:00-17:00 4.5" }, w.Results(day, bank));
+            Assert.Equal(4.5, w.Booked(day, w.BookedOn[bank]));
+        }
+
+        Workday Flex(out int plus, out int minus)
+        {
+            var w = new Workday(m_server);
+            int attendance, according;
+            w.Identity(out attendance, out according);
+            int window = w.SubType("Flexfönster");
+            plus = w.SubType("Plusflex");
+            minus = w.SubType("Minusflex");
+            w.BookedOn[minus] = w.NewAccount("Flex");
             w.Rule("Flex", Workday.Xml(new FlexRuleConfiguration {
                 Header = new FlexRuleConfigurationHeader { IntervalSubTypeIdPlannedAttendance = w.Planned, IntervalSubTypeIdAttendance = attendance, IntervalSubTypeIdAttendanceAccordingToPlan = according,
                     MaxMinFlexTime = new FlexRuleRangeXmlCoded { plusFlex = "PT10H", minusFlex = "PT10H" } },
                 flexIntervals = new[] { new FlexRuleInterval { intervalOrder = IntervalSubTypeOrder.All, IntervalSubTypeIdParent = w.Planned, IntervalSubTypeIdFlex = window,
                     StartInterval = new FlexRuleRangeXmlCoded { plusFlex = "PT1H", minusFlex = "PT1H" }, EndInterval = new FlexRuleRangeXmlCoded { plusFlex = "PT0S", minusFlex = "PT0S" },
                     IntervalSubTypeIdPlusFlex = plus, IntervalSubTypeIdMinusFlex = minus } } }), w.Planned, attendance, according, window, plus, minus);
-            var day = new DateTime(2024, 3, 13);
-            w.Hire(day.AddHours(7.5), day.AddHours(17)).Calculate(day);
-            Assert.Equal(new[] { plus + " 07:30-08:00 0.5" }, w.Results(day, plus, minus));
+            return w;
         }
     }
 }

@@ -58,12 +58,14 @@ namespace Contracts.Server.Tests
             return account.Id.Value;
         }
 
+        readonly System.Collections.Generic.List<int> m_subTypes = new System.Collections.Generic.List<int>();
         public int SubType(string name)
         {
             var s = c.IntervalSubType.New();
             s.IntervalTypeId = IntervalType;
             s.Name = name;
             s.Save();
+            m_subTypes.Add(s.Id.Value);
             return s.Id.Value;
         }
 
@@ -88,8 +90,10 @@ namespace Contracts.Server.Tests
         }
 
         // The rule instance on the contract with its configuration; each subtype is referenced by its own id and booked
-        // on the account by the first rule that names it (the planned subtype as the standard Attendence interval).
+        // on the account (or the one BookedOn names for it) by the first rule that names it (the planned subtype as the standard
+        // Attendence interval).
         readonly System.Collections.Generic.HashSet<int> m_booked = new System.Collections.Generic.HashSet<int>();
+        public readonly System.Collections.Generic.Dictionary<int, int> BookedOn = new System.Collections.Generic.Dictionary<int, int>();
         public int Rule(string name, string config, params int[] subTypes)
         {
             var rule = c.RalnerelInstance.New();
@@ -111,7 +115,8 @@ namespace Contracts.Server.Tests
                 var i = c.RalnerelIntervalRule.New();
                 i.RalnerelInstanceId = rule.Id.Value;
                 i.IntervalSubTypeId = id;
-                i.AccountId = Account;
+                int account;
+                i.AccountId = BookedOn.TryGetValue(id, out account) ? account : Account;
                 i.DefaultIntervalSubTypeId = id == Planned ? Standard("Attendence") : (int?)null;
                 i.Save();
             }
@@ -125,7 +130,7 @@ namespace Contracts.Server.Tests
                 "</IntervalSubTypeIdAttendance><IntervalSubTypeIdAttendanceAccordingToPlan>" + p + "</IntervalSubTypeIdAttendanceAccordingToPlan></Header></IdentityRuleConfiguration>", Planned, a, p);
         }
 
-        // The employee, employed from 2024 under the contract, member of a unit with the weekly schedule, with the stamps.
+        // The employee, employed in the first half of 2024 under the contract, member of a unit with the weekly schedule, with the stamps.
         public Workday Hire(params DateTime[] stamps)
         {
             var company = c.Company.New();
@@ -177,15 +182,35 @@ namespace Contracts.Server.Tests
             membership.Save();
             Membership = membership.Id.Value;
             Stamp(stamps);
+            foreach (var a in m_absent)
+            {
+                var e = c.ScheduleEntry.New();
+                e.ParentScheduleId = absence;
+                e.IntervalSubTypeId = a.Key;
+                e.Schedule = new DateGreg { Start = a.Value.AddHours(8), End = a.Value.AddHours(17) };
+                e.Save();
+            }
             // The employment last: storing it puts the whole employment on the calc queue.
             var employment = c.Employment.New();
             employment.Oid_EmploymentId = EmploymentOid;
             employment.From = new DateTime(2024, 1, 1);
-            employment.WeeklyWorkingHours = 40;
+            // Ended before today: a day still to come gets its status text, whose first lookup seeds 038's texts inside
+            // the calculation's transaction, which the SQL Server stand-in's one write lock holds back (README).
+            employment.To = new DateTime(2024, 6, 30);
+            employment.WeeklyWorkingHours = 40 * 3600; // seconds
             employment.IsCostCentreEnabled = false;
             employment.AutoReturnToCostCentreHome = false;
             employment.ContractId = Contract.Id.Value;
             employment.Save();
+            return this;
+        }
+
+        // A planned absence of the subtype 08:00-17:00 on each day, in the absence schedule Hire creates.
+        readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, DateTime>> m_absent = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, DateTime>>();
+        public Workday Absent(int subType, params DateTime[] days)
+        {
+            foreach (var day in days)
+                m_absent.Add(new System.Collections.Generic.KeyValuePair<int, DateTime>(subType, day));
             return this;
         }
 
@@ -198,6 +223,7 @@ namespace Contracts.Server.Tests
             s.IsHidden = false;
             s.ScheduleModel = ScheduleModel.IntervalsFlat;
             s.Save();
+            m_subTypes.Add(s.Id.Value);
             return s.Id.Value;
         }
 
@@ -219,13 +245,12 @@ namespace Contracts.Server.Tests
             }
         }
 
-        DateTime m_from;
-        int Done { get { return Regex.Matches(m_server.Output, "Done for employment " + EmploymentOid + " period\\[" + m_from.ToString("yyyy-MM-dd")).Count; } }
+        // The calc queue merges the employment's own entry with the day's, so any period done counts.
+        int Done { get { return Regex.Matches(m_server.Output, "Done for employment " + EmploymentOid + " period\\[").Count; } }
 
         // Puts the days on the calc queue and waits until the server's calculation has done them once more.
         public void Calculate(DateTime from, int days = 1)
         {
-            m_from = from;
             int done = Done;
             var queued = c.CalcQueue.New();
             queued.Oid_EmploymentId = EmploymentOid;
@@ -246,11 +271,18 @@ namespace Contracts.Server.Tests
 
         public int Calculations { get { return Done; } }
 
-        // The day's resulting intervals as "subtype HH:mm-HH:mm hours", sorted.
+        // The hours the day's calculated transactions (038's account ledger) book on the account.
+        public double Booked(DateTime day, int account)
+        {
+            return new LanvoToDataContext(new MsSqlDatabase(), m_server.Database.ConnectionString()).AccountLedger.Load(o => o.AccountId == account & o.TransactionTime >= day & o.TransactionTime < day.AddDays(1))
+                .Sum(t => t.Amount) / 3600.0;
+        }
+
+        // The day's resulting intervals of this employee's subtypes (or of the given ones) as "subtype HH:mm-HH:mm hours", sorted.
         public string[] Results(DateTime day, params int[] subTypes)
         {
             return new LanvoToDataContext(new MsSqlDatabase(), m_server.Database.ConnectionString()).ResultingIntervals.Load(o => o.From >= day & o.From < day.AddDays(1)).ToArray()
-                .Where(i => subTypes.Length == 0 || subTypes.Contains(i.IntervalSubTypeId))
+                .Where(i => (subTypes.Length == 0 ? m_subTypes.ToArray() : subTypes).Contains(i.IntervalSubTypeId))
                 .Select(i => i.IntervalSubTypeId + " " + i.From.ToString("HH:mm") + "-" + i.To.ToString("HH:mm") + " " + i.Length.Value.TotalHours).OrderBy(t => t, StringComparer.Ordinal).ToArray();
         }
     }
