@@ -13,8 +13,9 @@ using Xunit;
 namespace Bocif.Resources.Tests
 {
 	/// <summary>
-	/// Job 8: 122's export and import panels' work through 122's Bocif REST client: the licensed server's rights groups and
-	/// payroll systems to a webTime_Export_*.xml.gz, imported into the other server's empty database and read back.
+	/// Job 8: 122's export and import panels' work through 122's Bocif REST client: the licensed server's settings, schedules,
+	/// contracts, rights groups and payroll systems to a webTime_Export_*.xml.gz, imported into the other server's empty
+	/// database and read back (accounts are left out: importing them timed out).
 	/// </summary>
 	[Collection("server")]
 	public class ExportImportTests : IClassFixture<ShippedServer>
@@ -24,7 +25,7 @@ namespace Bocif.Resources.Tests
 		public ExportImportTests(Server server, ShippedServer empty) { this.server = server; this.empty = empty; }
 
 		[Fact]
-		public void Exported_rights_groups_and_payroll_systems_are_imported_into_an_empty_database()
+		public void Exported_configuration_is_imported_into_an_empty_database()
 		{
 			HttpClient http = server.Client();
 			new Rest<RightsGroup>(http, "rightsgroup").Create(new RightsGroup { Name = "Exportgrupp", Granted = new[] { RightsAttribute.Employee_Read, RightsAttribute.Contract_Read } });
@@ -32,7 +33,7 @@ namespace Bocif.Resources.Tests
 
 			// The export panel's work (its "Rights Groups" and "Payroll Systems" entries).
 			Organization organization = new BocifRestClient(new Uri(Server.Prefix), Server.User, Server.Password).GetOrganizationService()
-				.GetOrganizationWithInclude(OrganizationIdentifier.Default, ViewPeriod.Always, "rightsgroup|payrollsystem/payrollaccountcode/account");
+				.GetOrganizationWithInclude(OrganizationIdentifier.Default, ViewPeriod.Always, "setting|namedperiod|scheduleintervaltype|plannedschedule/plannedscheduledetails|contract|rightsgroup|payrollsystem/payrollaccountcode/account");
 			organization.Name = null;
 			var panel = FormatterServices.GetUninitializedObject(typeof(ExportConfigurationPanel));
 			typeof(ExportConfigurationPanel).GetMethod("ClearIdentifiers", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { organization });
@@ -52,6 +53,7 @@ namespace Bocif.Resources.Tests
 			RightsGroup group = new Rest<RightsGroup>(target, "rightsgroup").GetAll().Single(g => g.Name == "Exportgrupp");
 			Assert.Equal(new[] { RightsAttribute.Contract_Read, RightsAttribute.Employee_Read }, group.Granted.OrderBy(r => r.ToString()).ToArray());
 			Assert.Equal("PAXML Lön", new Rest<PayrollSystem>(target, "payrollsystem").GetAll().Single(p => p.Name == "Lön Export").Type);
+			Assert.Equal("Basavtal", new Rest<Contract>(target, "contract").GetAll().Single().Type);
 		}
 	}
 }
