@@ -25,6 +25,9 @@ namespace Bocif.Resources.Tests
 			payroll.Create(new PayrollSystem { Name = "Lön Norr", Type = "PAXML Lön", IsActive = true, IsActiveSpecified = true });
 			PayrollSystem stored = payroll.GetAll().Single(p => p.Name == "Lön Norr");
 			Assert.Equal("PAXML Lön", stored.Type);
+			// Changed: renamed and made inactive.
+			payroll.Update(new PayrollSystem { Name = "Lön Nord", Type = "PAXML Lön", IsActive = false, IsActiveSpecified = true }, stored.Id[0].Value);
+			Assert.False(payroll.GetAll().Single(p => p.Name == "Lön Nord").IsActive);
 			var import = new Rest<ImportSystem>(http, "importsystem");
 			import.Create(new ImportSystem { Name = "Filimport", Type = "TextFile Import", IsActive = true, IsActiveSpecified = true });
 			Assert.Equal("TextFile Import", import.GetAll().Single(p => p.Name == "Filimport").Type);
