@@ -88,15 +88,20 @@ namespace Bocif.Resources.Tests
 		[Fact]
 		public void Terminal_is_stored_with_its_serial_number()
 		{
+			// Anna may register on the unit's terminals (with her card, seeded).
+			new Rest<Permission>(server.Client(), "permission").Create(new Permission { Item = new Employee { Id = server.Anna }, OrganizationalUnit = new OrganizationalUnit { Id = server.Lager },
+				Rights = new RightsGroup { Name = "Terminal", Granted = new[] { RightsAttribute.Terminal_Register } } });
 			var terminals = new Rest<TimeRTerminal>(server.Client(), "terminal");
 			terminals.Create(new TimeRTerminal { OrganizationalUnit = new OrganizationalUnit { Id = server.Lager }, TerminalNumber = 7, TerminalNumberSpecified = true,
 				SerialNumber = 40711, SerialNumberSpecified = true, TerminalType = "TimeR", Description = "Entrén", TimeZone = new TimeRTimeZone { Name = "Stockholm", TimeZone = "W. Europe Standard Time" } });
-			// Found by its serial number ("#<serial>"), with its time zone, the default base settings and the allowed employees' groups.
-			TimeRTerminal stored = terminals.Get("#40711", "terminaltimezone|terminalcontractgroup");
+			// Found by its serial number ("#<serial>"), with its time zone, the default base settings and the allowed employees by contract.
+			TimeRTerminal stored = terminals.Get("#40711", "terminaltimezone|terminalcontractgroup/contract");
 			Assert.Equal("Entrén", stored.Description);
 			Assert.Equal("Stockholm", stored.TimeZone.Name);
 			Assert.Equal(20000, stored.BaseParameters.HeartBeatTime);
-			Assert.NotNull(stored.ContractGroups);
+			TerminalContractGroup group = stored.ContractGroups.Single();
+			Assert.Equal("Basavtal", group.Contract.Name);
+			Assert.Equal("C1001", group.Resources.Single().Employment.Employee.Identification);
 		}
 
 		[Fact]

@@ -114,7 +114,7 @@ namespace Bocif.Resources.Tests
 		Identifier[] Employ(HttpClient http, string first, string last, string number, string login)
 		{
 			var employees = new EmployeeClient(http);
-			employees.Create(new Employee { Name = new EmployeeName { FirstName = first, LastName = last }, EmployeeNumber = number, Login = new EmployeeLogin { LoginName = login, LoginPassword = login + "-pw" } }, From2026);
+			employees.Create(new Employee { Name = new EmployeeName { FirstName = first, LastName = last }, EmployeeNumber = number, Identification = "C" + number, Login = new EmployeeLogin { LoginName = login, LoginPassword = login + "-pw" } }, From2026);
 			// An employee without an employment is not listed yet: its id is read from the employee table by login.
 			return Id(Data().EmployeeOID.LoadSingleOrNull(e => e.LoginName == login).Id.Value);
 		}
