@@ -29,7 +29,7 @@ namespace ClientPrograms.Server.Tests
             automation.ShowEmployeeList(server.UnitId, true, from, to);
             var sheet = (Worksheet)application.ActiveSheet;
             Assert.Equal(new object[] { "Id", "Anstnr", "Förnamn", "Efternamn", "Avtal", "Enhet" }, new[] { sheet.GetValue(0, 1), sheet.GetValue(1, 1), sheet.GetValue(2, 1), sheet.GetValue(3, 1), sheet.GetValue(4, 1), sheet.GetValue(5, 1) });
-            Assert.Equal(new object[] { server.EmployeeId, "701", "Anna", "Klient", null, server.UnitId }, new[] { sheet.GetValue(0, 2), sheet.GetValue(1, 2), sheet.GetValue(2, 2), sheet.GetValue(3, 2), sheet.GetValue(4, 2), sheet.GetValue(5, 2) });
+            Assert.Equal(new object[] { server.EmployeeId, "701", "Anna", "Klient", "Bas", server.UnitId }, new[] { sheet.GetValue(0, 2), sheet.GetValue(1, 2), sheet.GetValue(2, 2), sheet.GetValue(3, 2), sheet.GetValue(4, 2), sheet.GetValue(5, 2) });
             sheet.SetValue(2, 2, "Annie");
             // A changed first name is saved back from the date in the sheet's first row.
             addin.List.Save();

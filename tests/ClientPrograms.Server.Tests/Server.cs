@@ -69,16 +69,20 @@ namespace ClientPrograms.Server.Tests
             TsMasterConfig.ServiceUser.Create(new LanvoTo.Entities.LanvoToDataContext(new MsSqlDatabase(), Database.ConnectionString()), "Tjänsteanvändare", User, Password);
 
             var units = new OrganizationalUnitClient(Client);
-            units.Create(new OrganizationalUnit { Name = "Klienter", Subsidiary = new Subsidiary { Name = "Klient AB" } });
+            units.Create(new OrganizationalUnit { Name = "Klienter", IsSelfAttestUnit = true, IsSelfAttestUnitSpecified = true, Subsidiary = new Subsidiary { Name = "Klient AB" } });
             OrganizationalUnit unit = units.GetAll().Single(u => u.Name == "Klienter");
             string unitId = unit.Id.ToInternalIdentifier().Value;
+            // The employment gets a contract and its membership a schedule, as the clients give them: the calculation needs both.
+            var contracts = new ContractClient(Client);
+            contracts.Create(new Contract { Name = "Bas", Type = "Basavtal" });
             var employees = new EmployeeClient(Client);
             employees.Create(new Employee
             {
                 EmployeeNumber = "701",
                 Name = new EmployeeName { FirstName = "Anna", LastName = "Klient" },
                 Login = new EmployeeLogin(EmployeeLogin, EmployeePassword),
-                Employments = new[] { new Employment { EmploymentNumber = "701", ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit.Id },
+                Employments = new[] { new Employment { EmploymentNumber = "701", Contract = new Contract { Id = contracts.GetAll().Single().Id },
+                    ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit.Id }, IsPrimary = true, IsPrimarySpecified = true, PlannedSchedule = new ResourcePlannedSchedule(),
                     PersonalRights = new PersonalRights { Item = new RightsGroup { Name = "Personlig", Granted = (RightsAttribute[])Enum.GetValues(typeof(RightsAttribute)) } } } } } }
             }, new ViewPeriod(new DateTime(2026, 11, 1), null));
             employeeId = employees.Get("@701").Id.ToInternalIdentifier().Value;

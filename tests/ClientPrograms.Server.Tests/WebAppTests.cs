@@ -4,6 +4,8 @@ using System.IO;
 using System.Net;
 using System.Text;
 using System.Threading;
+using LanvoTo.WebTime.Bocif;
+using LanvoTo.WebTime.Bocif.Client;
 using Xunit;
 
 namespace ClientPrograms.Server.Tests
@@ -39,7 +41,7 @@ namespace ClientPrograms.Server.Tests
         }
 
         // Job 3: without a session (or with a wrong password) the schedule is refused; signed in as the employee, the
-        // schedule of a week and a day's summary.
+        // schedule of a week, a day's summary, attest and remove attest of a calculated day, a planned absence, delete an interval.
         [Fact]
         public void Signed_in_employee_works_with_the_schedule_and_is_refused_without_a_session()
         {
@@ -63,9 +65,23 @@ namespace ClientPrograms.Server.Tests
                 Assert.Contains("{\"date\":\"2026-12-07\",\"intervals\":[]}", body);
                 Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/GetWorkdaySummery", "day=20261201", out body), body);
                 Assert.Contains("\"saldo\":\"n/a\"", body);
-                // The employee has no contract, so no day is calculated: attesting a day finds no workday and is answered with
-                // 300 and the reason; deleting an interval sends the remaining planned absence (none).
-                Assert.Equal((HttpStatusCode)300, Post(cookies, "Schedule/MakeAttest", "date=20261201", out body));
+                // The employee's unit is a self-attest unit and the calc worker calculates the day (a contract and a schedule; the
+                // schedule is read again until it is): its self attest is read, but an empty workday keeps the status Unknown, is
+                // not approved and cannot be attested, so both actions send the day unchanged.
+                HttpStatusCode attest = 0;
+                for (int i = 0; i < 60 && attest != HttpStatusCode.OK; i++, Thread.Sleep(1000))
+                    if (Post(cookies, "Schedule/GetShedule", "from=2026-12-01&to=2026-12-07", out body) == HttpStatusCode.OK)
+                        attest = Post(cookies, "Schedule/MakeAttest", "date=20261201", out body);
+                Assert.True(HttpStatusCode.OK == attest, body);
+                Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/RemoveAttest", "date=20261201", out body), body);
+                WorkdayIntervalSelfAttest self = new EmployeeClient(new HttpClient(new Uri(Server.Prefix), Server.EmployeeLogin, Server.EmployeePassword)).Get(server.EmployeeId,
+                    new ViewPeriod(new DateTime(2026, 12, 1), new DateTime(2026, 12, 2)), "employment/resourcemembership/workday/workdayinterval/workdayintervaladministration")
+                    .Employments[0].ResourceMemberships[0].Workdays[0].WorkdayIntervals[0].Administration.SelfAttest;
+                Assert.False(self.IsFulfilled);
+                Assert.False(self.CanChangeFulfillment);
+                // No absence interval is read in the shown days, so no absence type is cached and the planned absence is
+                // answered with 300; deleting an interval sends the remaining planned absence (none).
+                Assert.Equal((HttpStatusCode)300, Post(cookies, "Schedule/SavePlannedAbsence", "from=2026-12-04 08:00&to=2026-12-04 12:00&absenceTypeId=1", out body));
                 Assert.Contains("no matching element", body);
                 Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/DeleteInterval", "id=202612020800-202612021200-1", out body), body);
             }
