@@ -97,9 +97,9 @@ namespace Contracts.Server.Tests
         }
 
         // Job 2: the time bank rule (112) turns the day's attendance, at a factor of a half, into time-bank intervals booked on
-        // the time-bank account.
+        // the time-bank account; the account limit rule (084) holds that account at 4 hours and moves the rest to another.
         [Fact]
-        public void TimeBankBooksAttendanceAtItsFactor()
+        public void TimeBankBooksAttendanceAtItsFactorUpToTheAccountLimit()
         {
             var w = new Workday(m_server);
             int attendance, according;
@@ -108,10 +108,13 @@ namespace Contracts.Server.Tests
             w.BookedOn[bank] = w.NewAccount("Tidbank");
             w.Rule("TimeBank", "<TimeBankRuleConfiguration><Header><IntervalSubTypeIdResult>" + bank + "</IntervalSubTypeIdResult><calcOrder>1</calcOrder></Header><terms><TimeBankRuleTerm>" +
                 "<IntervalSubTypeId>" + attendance + "</IntervalSubTypeId><factor>0.5</factor></TimeBankRuleTerm></terms></TimeBankRuleConfiguration>", attendance, bank);
+            int overflow = w.NewAccount("Tidbank över gräns");
+            w.Refer(w.Rule("Account.Limit", "<AccountLimitRuleConfiguration><Header><accountToLimit>" + w.BookedOn[bank] + "</accountToLimit><transferAccount>" + overflow +
+                "</transferAccount><maxLimit>true</maxLimit><limitXmlCoded>PT4H</limitXmlCoded><calcOrder>1</calcOrder></Header></AccountLimitRuleConfiguration>"), w.BookedOn[bank], overflow);
             var day = new DateTime(2024, 3, 22);
             w.Hire(day.AddHours(8), day.AddHours(17)).Calculate(day);
             Assert.Equal(new[] { bank + " 08:00-17:00 4.5" }, w.Results(day, bank));
-            Assert.Equal(4.5, w.Booked(day, w.BookedOn[bank]));
+            Assert.Equal(new[] { 4, 0.5 }, new[] { w.Booked(day, w.BookedOn[bank]), w.Booked(day, overflow) });
         }
 
         Workday Flex(out int plus, out int minus)

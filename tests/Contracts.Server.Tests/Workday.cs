@@ -123,6 +123,19 @@ namespace Contracts.Server.Tests
             return rule.Id.Value;
         }
 
+        // The accounts the rule's configuration names, each referenced by its own id.
+        public void Refer(int rule, params int[] accounts)
+        {
+            foreach (int id in accounts)
+            {
+                var r = c.RalnerelInstance2Account.New();
+                r.RalnerelInstanceId = rule;
+                r.AccountId = id;
+                r.Value = id;
+                r.Save();
+            }
+        }
+
         public int Identity(out int attendance, out int according)
         {
             int a = attendance = SubType("Närvaro"), p = according = SubType("Närvaro enligt plan");
