@@ -97,7 +97,8 @@ namespace Contracts.Server.Tests
         }
 
         // Job 2: the time bank rule (112) turns the day's attendance, at a factor of a half, into time-bank intervals booked on
-        // the time-bank account; the account limit rule (084) holds that account at 4 hours and moves the rest to another.
+        // the time-bank account; the account limit rule (084) holds that account at 4 hours and moves the rest to another; the
+        // balances come out in the employee's AccountBalance resource.
         [Fact]
         public void TimeBankBooksAttendanceAtItsFactorUpToTheAccountLimit()
         {
@@ -115,6 +116,14 @@ namespace Contracts.Server.Tests
             w.Hire(day.AddHours(8), day.AddHours(17)).Calculate(day);
             Assert.Equal(new[] { bank + " 08:00-17:00 4.5" }, w.Results(day, bank));
             Assert.Equal(new[] { 4, 0.5 }, new[] { w.Booked(day, w.BookedOn[bank]), w.Booked(day, overflow) });
+            // The day's balances in the employee's AccountBalance resource (the test process's tssystem as an employee login with
+            // the administrators' rights group, 122).
+            if (w.c.Employee2OURoleAssignment.Load().ToArray().Length == 0)
+                TsMasterConfig.ServiceUser.Create(w.c, "System", "tssystem", "tssystem");
+            var employee = m_server.Get<LanvoTo.WebTime.Bocif.IBocifService<LanvoTo.WebTime.Bocif.Employee>>("LanvoTo.zalnebex.se/Bocif/Services/IEmployeeService")
+                .Get(LanvoTo.WebTime.Bocif.OrganizationIdentifier.Default, w.Employee.ToString(), new LanvoTo.WebTime.Bocif.ViewPeriod(day, day.AddDays(1)), "employment/resourcemembership/accountbalance");
+            Assert.Equal(new[] { "Tidbank PT0S PT4H", "Tidbank över gräns PT0S PT30M" }, employee.Employments[0].ResourceMemberships[0].AccountBalance.OfType<LanvoTo.WebTime.Bocif.TimeAccountBalance>()
+                .Where(b => b.Account.Name.StartsWith("Tidbank")).Select(b => b.Account.Name + " " + b.BalanceForward + " " + b.Balance).OrderBy(t => t, StringComparer.Ordinal));
         }
 
         Workday Flex(out int plus, out int minus)

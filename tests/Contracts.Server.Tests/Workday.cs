@@ -162,6 +162,11 @@ namespace Contracts.Server.Tests
             employee.LastName = "Berg " + s_count;
             employee.Save();
             Employee = employee.Id.Value;
+            var employeeHistory = c.EmployeeHistory.New();
+            employeeHistory.Oid_EmpId = Employee;
+            employeeHistory.From = new DateTime(2024, 1, 1);
+            employeeHistory.EmpNo = "E-" + s_count;
+            employeeHistory.Save();
             var employmentOid = c.EmploymentOID.New();
             employmentOid.EmpId = Employee;
             employmentOid.CompanyId = company.Id.Value;
@@ -236,7 +241,6 @@ namespace Contracts.Server.Tests
             s.IsHidden = false;
             s.ScheduleModel = ScheduleModel.IntervalsFlat;
             s.Save();
-            m_subTypes.Add(s.Id.Value);
             return s.Id.Value;
         }
 
