@@ -54,8 +54,6 @@ namespace Contracts.Server.Tests
             WaitFor("HTTP Server REST started");
         }
 
-        ShippedServer(bool client) { }
-
         public string Output { get { lock (m_output) return m_output.ToString(); } }
 
         public bool WaitFor(string text, int seconds = 60)
@@ -69,7 +67,7 @@ namespace Contracts.Server.Tests
         {
             if (!s_channel)
             {
-                AuthenticationHelper.RegisterClientChannel("contracts", new ShippedServer(true), false);
+                AuthenticationHelper.RegisterClientChannel("contracts", this, false); // the identity is the static key's
                 s_channel = true;
             }
             return (T)Activator.GetObject(typeof(T), "tcp://localhost:" + Port + "/" + uri);
