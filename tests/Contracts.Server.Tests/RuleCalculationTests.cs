@@ -97,9 +97,10 @@ namespace Contracts.Server.Tests
         }
 
         // Job 2: the time bank rule (112) turns the day's attendance, at a factor of a half, into time-bank intervals booked on
-        // the time-bank account.
+        // the time-bank account; the account limit rule (084) holds that account at 4 hours and moves the rest to another; the
+        // balances come out in the employee's AccountBalance resource.
         [Fact]
-        public void TimeBankBooksAttendanceAtItsFactor()
+        public void TimeBankBooksAttendanceAtItsFactorUpToTheAccountLimit()
         {
             var w = new Workday(m_server);
             int attendance, according;
@@ -108,10 +109,21 @@ namespace Contracts.Server.Tests
             w.BookedOn[bank] = w.NewAccount("Tidbank");
             w.Rule("TimeBank", "<TimeBankRuleConfiguration><Header><IntervalSubTypeIdResult>" + bank + "</IntervalSubTypeIdResult><calcOrder>1</calcOrder></Header><terms><TimeBankRuleTerm>" +
                 "<IntervalSubTypeId>" + attendance + "</IntervalSubTypeId><factor>0.5</factor></TimeBankRuleTerm></terms></TimeBankRuleConfiguration>", attendance, bank);
+            int overflow = w.NewAccount("Tidbank över gräns");
+            w.Refer(w.Rule("Account.Limit", "<AccountLimitRuleConfiguration><Header><accountToLimit>" + w.BookedOn[bank] + "</accountToLimit><transferAccount>" + overflow +
+                "</transferAccount><maxLimit>true</maxLimit><limitXmlCoded>PT4H</limitXmlCoded><calcOrder>1</calcOrder></Header></AccountLimitRuleConfiguration>"), w.BookedOn[bank], overflow);
             var day = new DateTime(2024, 3, 22);
             w.Hire(day.AddHours(8), day.AddHours(17)).Calculate(day);
             Assert.Equal(new[] { bank + " 08:00-17:00 4.5" }, w.Results(day, bank));
-            Assert.Equal(4.5, w.Booked(day, w.BookedOn[bank]));
+            Assert.Equal(new[] { 4, 0.5 }, new[] { w.Booked(day, w.BookedOn[bank]), w.Booked(day, overflow) });
+            // The day's balances in the employee's AccountBalance resource (the test process's tssystem as an employee login with
+            // the administrators' rights group, 122).
+            if (w.c.Employee2OURoleAssignment.Load().ToArray().Length == 0)
+                TsMasterConfig.ServiceUser.Create(w.c, "System", "tssystem", "tssystem");
+            var employee = m_server.Get<LanvoTo.WebTime.Bocif.IBocifService<LanvoTo.WebTime.Bocif.Employee>>("LanvoTo.zalnebex.se/Bocif/Services/IEmployeeService")
+                .Get(LanvoTo.WebTime.Bocif.OrganizationIdentifier.Default, w.Employee.ToString(), new LanvoTo.WebTime.Bocif.ViewPeriod(day, day.AddDays(1)), "employment/resourcemembership/accountbalance");
+            Assert.Equal(new[] { "Tidbank PT0S PT4H", "Tidbank över gräns PT0S PT30M" }, employee.Employments[0].ResourceMemberships[0].AccountBalance.OfType<LanvoTo.WebTime.Bocif.TimeAccountBalance>()
+                .Where(b => b.Account.Name.StartsWith("Tidbank")).Select(b => b.Account.Name + " " + b.BalanceForward + " " + b.Balance).OrderBy(t => t, StringComparer.Ordinal));
         }
 
         Workday Flex(out int plus, out int minus)

@@ -123,6 +123,19 @@ namespace Contracts.Server.Tests
             return rule.Id.Value;
         }
 
+        // The accounts the rule's configuration names, each referenced by its own id.
+        public void Refer(int rule, params int[] accounts)
+        {
+            foreach (int id in accounts)
+            {
+                var r = c.RalnerelInstance2Account.New();
+                r.RalnerelInstanceId = rule;
+                r.AccountId = id;
+                r.Value = id;
+                r.Save();
+            }
+        }
+
         public int Identity(out int attendance, out int according)
         {
             int a = attendance = SubType("Närvaro"), p = according = SubType("Närvaro enligt plan");
@@ -149,6 +162,11 @@ namespace Contracts.Server.Tests
             employee.LastName = "Berg " + s_count;
             employee.Save();
             Employee = employee.Id.Value;
+            var employeeHistory = c.EmployeeHistory.New();
+            employeeHistory.Oid_EmpId = Employee;
+            employeeHistory.From = new DateTime(2024, 1, 1);
+            employeeHistory.EmpNo = "E-" + s_count;
+            employeeHistory.Save();
             var employmentOid = c.EmploymentOID.New();
             employmentOid.EmpId = Employee;
             employmentOid.CompanyId = company.Id.Value;
@@ -223,7 +241,6 @@ namespace Contracts.Server.Tests
             s.IsHidden = false;
             s.ScheduleModel = ScheduleModel.IntervalsFlat;
             s.Save();
-            m_subTypes.Add(s.Id.Value);
             return s.Id.Value;
         }
 
