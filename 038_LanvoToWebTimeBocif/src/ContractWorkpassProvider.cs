@@ -556,6 +556,11 @@ namespace LanvoTo.WebTime.Bocif
 						this.status = LanvoTo.Entities.WorkpassStatus.Warning;
 					break;
 
+				// A day that has not ended (the contracts' Future) is stored as not completed, as 038 stores a future empty day.
+				case LanvoTo.Contracts.WorkpassStatus.Future:
+					this.status = LanvoTo.Entities.WorkpassStatus.NotCompleted;
+					break;
+
 				default:
 					throw new ArgumentException(Localization.GetText(Texts.UnknownWorkpassStatus));
 				}
@@ -1017,6 +1022,9 @@ namespace LanvoTo.WebTime.Bocif
 
 				case LanvoTo.Entities.WorkpassStatus.Warning:
 					return LanvoTo.Contracts.WorkpassStatus.WARNING;
+
+				case LanvoTo.Entities.WorkpassStatus.NotCompleted:
+					return LanvoTo.Contracts.WorkpassStatus.Future;
 
 				default:
 					return LanvoTo.Contracts.WorkpassStatus.IGNORE;
