@@ -29,7 +29,7 @@ namespace Payroll.Server.Tests
             Server = new JobServer(10445, 10446, "Payroll.Server.Tests.dll", c =>
             {
                 TsMasterConfig.ServiceUser.Create(c, "webTime Service", "service", "secret");
-                var staff = new Staff(c);
+                var staff = new Staff(c) { Hired = Day.AddDays(-7), EmployedUntil = Day.AddDays(6) };
                 Anna = staff.Add("1001", "Anna", "Berg", weekly: true);
                 Bo = staff.Add("1002", "Bo", "Ek", weekly: true);
                 staff.Stamp(Anna, Day, 7.5, 18.5);
@@ -102,8 +102,8 @@ namespace Payroll.Server.Tests
         // authentication only once the server's start has ended (the payroll manager creates every stored system first).
         string Run(string part, int system)
         {
-            Assert.True(m_server.WaitFor("Done for employment " + m_fixture.Anna.Employment + " period[2024-03-0", 120), m_server.Output);
-            Assert.True(m_server.WaitFor("Done for employment " + m_fixture.Bo.Employment + " period[2024-03-0", 60), m_server.Output);
+            Assert.True(m_server.WaitFor("Done for employment " + m_fixture.Anna.Employment + " period[", 120), m_server.Output);
+            Assert.True(m_server.WaitFor("Done for employment " + m_fixture.Bo.Employment + " period[", 60), m_server.Output);
             for (int i = 0; ; i++)
             {
                 m_server.SignIn("service", "secret");
@@ -128,7 +128,7 @@ namespace Payroll.Server.Tests
             foreach (Staff.Employee e in new[] { m_fixture.Anna, m_fixture.Bo })
             {
                 // The day's calculated transactions (seconds) on the account with code 110, in minutes as the code's unit says.
-                int seconds = m_server.Entities.AccountLedger.Load(o => o.ResourceMembershipId == e.Membership & o.AccountId == m_fixture.Present & o.WorkPassId.IsNotNull()).Sum(t => t.Amount);
+                int seconds = m_server.Entities.AccountLedger.Load(o => o.ResourceMembershipId == e.Membership & o.AccountId == m_fixture.Present & o.WorkPassId.IsNotNull() & o.TransactionTime >= PayrollRunServer.Day & o.TransactionTime < PayrollRunServer.Day.AddDays(1)).Sum(t => t.Amount);
                 Assert.Contains((e == m_fixture.Anna ? "1001" : "1002") + ",,110," + (seconds / 60).ToString("000000000") + ",20240304,20240304,", text);
             }
         }
@@ -161,7 +161,7 @@ namespace Payroll.Server.Tests
                     .Where(f => File.GetLastWriteTime(f) >= start).Select(File.ReadAllText));
                 foreach (Staff.Employee e in new[] { m_fixture.Anna, m_fixture.Bo })
                 {
-                    int seconds = m_server.Entities.AccountLedger.Load(o => o.ResourceMembershipId == e.Membership & o.AccountId == m_fixture.Present & o.WorkPassId.IsNotNull()).Sum(t => t.Amount);
+                    int seconds = m_server.Entities.AccountLedger.Load(o => o.ResourceMembershipId == e.Membership & o.AccountId == m_fixture.Present & o.WorkPassId.IsNotNull() & o.TransactionTime >= PayrollRunServer.Day & o.TransactionTime < PayrollRunServer.Day.AddDays(1)).Sum(t => t.Amount);
                     string layout = Layouts[part].Replace("{0}", e == m_fixture.Anna ? "1001" : "1002").Replace("{1}", (seconds / 60).ToString());
                     Assert.True(Regex.IsMatch(message.StartsWith("*") ? message : text, layout, RegexOptions.Multiline), part + ": " + layout + "\n" + message + "\n" + text);
                 }

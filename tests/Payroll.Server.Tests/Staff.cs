@@ -12,6 +12,9 @@ namespace Server.Jobs
     {
         readonly LanvoToDataContext c;
         public int Planned, Attendance, According, Break, Contract, Company, Unit, Flex, Present, Source;
+        // The employments added run from Hired to EmployedUntil (none: until further notice); the calculation covers them up to today.
+        public DateTime Hired = new DateTime(2020, 1, 1);
+        public DateTime? EmployedUntil;
 
         public Staff(LanvoToDataContext c)
         {
@@ -169,7 +172,8 @@ namespace Server.Jobs
             employmentOid.Save();
             var employment = c.Employment.New();
             employment.Oid_EmploymentId = employmentOid.Id.Value;
-            employment.From = new DateTime(2020, 1, 1);
+            employment.From = Hired;
+            employment.To = EmployedUntil;
             employment.WeeklyWorkingHours = 40;
             employment.IsCostCentreEnabled = false;
             employment.AutoReturnToCostCentreHome = false;
@@ -181,7 +185,7 @@ namespace Server.Jobs
             var membership = c.ResourceMembership.New();
             membership.Oid_ResourceMembershipId = membershipOid.Id.Value;
             membership.Oid_OUId = Unit;
-            membership.From = new DateTime(2020, 1, 1);
+            membership.From = Hired;
             membership.ScheduleIdRegularId = regular.Id.Value;
             membership.ScheduleIdSupplementalId = absence.Id.Value;
             membership.IsPrimary = true;
