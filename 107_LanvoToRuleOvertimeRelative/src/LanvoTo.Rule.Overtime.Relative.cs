@@ -25,7 +25,7 @@ namespace LanvoTo.Rule.Overtime.Relative
         /// Every sub type id and named period id in the stored configuration is mapped through the
         /// reference map before use, so comparisons below see mapped ids.
         /// </summary>
-        public OvertimeRelativeRule(RuleConfig config) : base(IntervalGroup.Attendance, config) {
+        public OvertimeRelativeRule(RuleConfig config) : base(IntervalGroup.Flex, config) {
             configuration = DeSerialize<OvertimeRelativeRuleConfiguration>(this.config.Config);
 
             ReferenceMapCollection rm = ReferenceMapCollection.Create(this.config.References);
