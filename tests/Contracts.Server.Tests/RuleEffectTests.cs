@@ -6,6 +6,7 @@ using LanvoTo.Rule.Flex.Base;
 using LanvoTo.Rule.Flex.Conditional;
 using LanvoTo.Rule.Overtime.Base;
 using LanvoTo.Rule.UnsocialWorkingHours;
+using LanvoTo.Rule.WorkTimeReduction;
 using PRITANEX.Shared.DateSet;
 using Xunit;
 using Attest = LanvoTo.Rule.Automatic.Attest;
@@ -96,6 +97,15 @@ namespace Contracts.Server.Tests
                     xmlCodedFullTimeWorkingHours = "PT10H", IntervalSubTypeIdAttendance = attendance, IntervalSubTypeIdPlannedAttendance = w.Planned, IntervalSubTypeIdPartTimeOvertime = partTime,
                     IntervalSubTypeIdFullTime = according } }), w.Planned, attendance, according, partTime);
                 return Day(Long, d => w.Results(d, partTime), partTime + " 07:30-08:00 0.5", partTime + " 17:00-17:30 0.5");
+            },
+            // 116: each qualifying hour up to the reference hours gives its whole minutes of reduction at the end of the day; the
+            // fractional rest (1 hour in 8: 7.5 minutes an hour) is carried to the next day.
+            ["116 working-time reduction"] = (w, attendance, according) =>
+            {
+                int reduction = w.SubType("ATF");
+                w.Rule("WorkTimeReduction", Workday.Xml(new WorkTimeReductionRuleConfiguration { Header = new WorkTimeReductionRuleConfigurationHeader { timeReductionXMLCoded = "PT1H", periodLengthXMLCoded = "PT8H",
+                    IntervalSubTypeIdReferenceHours = w.Planned, IntervalSubTypeIdQualifyingHours = according, IntervalSubTypeIdReusltingHours = reduction } }), w.Planned, according, reduction);
+                return Day(new[] { 8.0, 17, 32, 41 }, d => w.Results(d, reduction).Concat(w.Results(d.AddDays(1), reduction)), reduction + " 15:53-17:00 1.11666666666667", reduction + " 15:52-17:00 1.13333333333333");
             },
         };
 
