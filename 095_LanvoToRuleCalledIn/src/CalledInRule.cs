@@ -32,7 +32,7 @@ namespace LanvoTo.Rule.CalledIn
     #region Constructor
 
     public CalledInRule(RuleConfig config, LocalizedTextCache textCache) :
-      base(IntervalGroup.Absence, config, textCache)
+      base(IntervalGroup.CalledIn, config, textCache)
     {
       configuration = base.DeSerialize<CalledInRuleConfiguration>(this.config.Config);
       // References must be remapped before the lookup dictionaries below are built, because those

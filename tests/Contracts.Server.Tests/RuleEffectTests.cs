@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using LanvoTo.Rule.Break.Multiple;
+using LanvoTo.Rule.CalledIn;
 using LanvoTo.Rule.Flex.Base;
 using LanvoTo.Rule.Flex.Conditional;
 using LanvoTo.Rule.Overtime.Base;
@@ -106,6 +107,16 @@ namespace Contracts.Server.Tests
                 w.Rule("WorkTimeReduction", Workday.Xml(new WorkTimeReductionRuleConfiguration { Header = new WorkTimeReductionRuleConfigurationHeader { timeReductionXMLCoded = "PT1H", periodLengthXMLCoded = "PT8H",
                     IntervalSubTypeIdReferenceHours = w.Planned, IntervalSubTypeIdQualifyingHours = according, IntervalSubTypeIdReusltingHours = reduction } }), w.Planned, according, reduction);
                 return Day(new[] { 8.0, 17, 32, 41 }, d => w.Results(d, reduction).Concat(w.Results(d.AddDays(1), reduction)), reduction + " 15:53-17:00 1.11666666666667", reduction + " 15:52-17:00 1.13333333333333");
+            },
+            // 095 beside overtime (105): overtime without a called-in reason code gets no compensation and stays as it is.
+            ["095 called-in"] = (w, attendance, according) =>
+            {
+                int overtime = w.SubType("Övertid"), extra = w.SubType("Utryckning");
+                w.Rule("Overtime", Workday.Xml(new OvertimeRuleConfiguration { Header = new OvertimeRuleConfigurationHeader { IntervalSubTypeIdPlannedAttendance = w.Planned, IntervalSubTypeIdAttendance = attendance },
+                    Intervals = new[] { new OvertimeRuleInterval { condition = Weekdays, IntervalSubTypeIdPlannedAttendance = overtime } } }), w.Planned, attendance, overtime);
+                w.Rule("CalledIn", Workday.Xml(new CalledInRuleConfiguration { Header = new CalledInRuleConfigurationHeader { minimumCompensationXmlCoded = "PT3H", minimumDistanceToPlannedAttendanceXmlCoded = "PT0S",
+                    IntervalSubTypeIdPlannedAttendance = w.Planned }, intervalMap = new[] { new CalledInRuleMap { intervalSubTypeIdOvertime = overtime, intervalSubtypeIdExtra = extra } } }), w.Planned, overtime, extra);
+                return Day(Long, d => w.Results(d, overtime, extra), overtime + " 07:30-08:00 0.5", overtime + " 17:00-18:30 1.5");
             },
         };
 
