@@ -33,7 +33,7 @@ namespace Rules.FlexOvertime.Tests
             Tuple.Create(typeof(LanvoTo.Rule.Flex.Conditional.FlexRuleConditionalControl), typeof(LanvoTo.Rule.Flex.Conditional.FlexRuleConditionalConfiguration), IntervalGroup.Flextime),
             Tuple.Create(typeof(LanvoTo.Rule.Flex.Scheduled.FlexScheduledRuleControl), typeof(LanvoTo.Rule.Flex.Scheduled.FlexScheduledRuleConfiguration), IntervalGroup.Flextime),
             Tuple.Create(typeof(LanvoTo.Rule.Overtime.RuleOvertimeControl), typeof(LanvoTo.Rule.Overtime.Base.OvertimeRuleConfiguration), IntervalGroup.Overtime),
-            Tuple.Create(typeof(LanvoTo.Rule.Overtime.Relative.RuleOvertimeRelativeControl), typeof(LanvoTo.Rule.Overtime.Relative.OvertimeRelativeRuleConfiguration), IntervalGroup.Attendance),
+            Tuple.Create(typeof(LanvoTo.Rule.Overtime.Relative.RuleOvertimeRelativeControl), typeof(LanvoTo.Rule.Overtime.Relative.OvertimeRelativeRuleConfiguration), IntervalGroup.Flex),
             Tuple.Create(typeof(LanvoTo.Rule.PartTimeOvertime.PartTimeOvertimeRuleControl), typeof(LanvoTo.Rule.PartTimeOvertime.PartTimeOvertimeRuleConfiguration), IntervalGroup.EmploymentSchedule),
             Tuple.Create(typeof(LanvoTo.Rule.PartTimeOvertime.Relative.PartTimeOvertimeRelativeRuleControl), typeof(LanvoTo.Rule.PartTimeOvertime.Relative.PartTimeOvertimeRelativeRuleConfiguration), IntervalGroup.PartTimeOvertime),
         };

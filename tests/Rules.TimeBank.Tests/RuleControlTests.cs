@@ -29,7 +29,7 @@ namespace Rules.TimeBank.Tests
         // control type, configuration class (none for the thin 110/111), the interval group its rule registers under
         public static readonly Tuple<Type, Type, IntervalGroup>[] Parts =
         {
-            Tuple.Create(typeof(LanvoTo.Rule.CalledIn.CalledInRuleControl), typeof(LanvoTo.Rule.CalledIn.CalledInRuleConfiguration), IntervalGroup.Absence),
+            Tuple.Create(typeof(LanvoTo.Rule.CalledIn.CalledInRuleControl), typeof(LanvoTo.Rule.CalledIn.CalledInRuleConfiguration), IntervalGroup.CalledIn),
             Tuple.Create(typeof(LanvoTo.Rule.CalledIn.PieceWork.CalledInPieceWorkRuleControl), typeof(LanvoTo.Rule.CalledIn.PieceWork.CalledInPieceWorkRuleConfiguration), IntervalGroup.CalledInPieceWork),
             Tuple.Create(typeof(LanvoTo.Rule.Force.ReasonCode.RuleControl), typeof(LanvoTo.Rule.Force.ReasonCode.RuleConfiguration), IntervalGroup.ForceReasonCode),
             Tuple.Create(typeof(LanvoTo.Rule.Identity.IdentityRuleControl), typeof(LanvoTo.Rule.Identity.IdentityRuleConfiguration), IntervalGroup.Attendence),
