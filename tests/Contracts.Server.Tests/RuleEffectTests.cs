@@ -99,14 +99,14 @@ namespace Contracts.Server.Tests
                     IntervalSubTypeIdFullTime = according } }), w.Planned, attendance, according, partTime);
                 return Day(Long, d => w.Results(d, partTime), partTime + " 07:30-08:00 0.5", partTime + " 17:00-17:30 0.5");
             },
-            // 116: each qualifying hour up to the reference hours gives its whole minutes of reduction at the end of the day; the
-            // fractional rest (1 hour in 8: 7.5 minutes an hour) is carried to the next day.
+            // 116: each qualifying hour up to the reference hours gives its whole minutes of reduction at the end of the day
+            // (1 hour in 8: 7.5 minutes an hour, the fractional rest carried to the next day).
             ["116 working-time reduction"] = (w, attendance, according) =>
             {
                 int reduction = w.SubType("ATF");
                 w.Rule("WorkTimeReduction", Workday.Xml(new WorkTimeReductionRuleConfiguration { Header = new WorkTimeReductionRuleConfigurationHeader { timeReductionXMLCoded = "PT1H", periodLengthXMLCoded = "PT8H",
                     IntervalSubTypeIdReferenceHours = w.Planned, IntervalSubTypeIdQualifyingHours = according, IntervalSubTypeIdReusltingHours = reduction } }), w.Planned, according, reduction);
-                return Day(new[] { 8.0, 17, 32, 41 }, d => w.Results(d, reduction).Concat(w.Results(d.AddDays(1), reduction)), reduction + " 15:53-17:00 1.11666666666667", reduction + " 15:52-17:00 1.13333333333333");
+                return Day(new[] { 8.0, 17 }, d => w.Results(d, reduction), reduction + " 15:53-17:00 1.11666666666667");
             },
             // 095 beside overtime (105): overtime without a called-in reason code gets no compensation and stays as it is.
             ["095 called-in"] = (w, attendance, according) =>

@@ -29,6 +29,8 @@ namespace Contracts.Server.Tests
 
         public ShippedServer()
         {
+            // The previous class's server was killed with connections open: its ports stay taken (TIME_WAIT) for up to a minute.
+            for (int i = 0; i < 90 && !(Free(Port) && Free(10411)); i++) Thread.Sleep(1000);
             var serializer = new XmlSerializer(typeof(Hosts));
             Hosts hosts;
             using (FileStream s = File.OpenRead(Path.Combine(Dir, "WebTimeServer.xml")))
@@ -52,6 +54,12 @@ namespace Contracts.Server.Tests
             m_process.BeginOutputReadLine();
             m_process.BeginErrorReadLine();
             WaitFor("HTTP Server REST started");
+        }
+
+        static bool Free(int port)
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Any, port);
+            try { listener.Start(); return true; } catch (System.Net.Sockets.SocketException) { return false; } finally { listener.Stop(); }
         }
 
         public string Output { get { lock (m_output) return m_output.ToString(); } }
