@@ -15,6 +15,7 @@ namespace CC3.Tests
 	public class TerminalJobTests : IClassFixture<TerminalServer>
 	{
 		readonly TerminalServer server;
+		Reply connected;
 
 		public TerminalJobTests(TerminalServer server)
 		{
@@ -31,8 +32,8 @@ namespace CC3.Tests
 				var terminal = new TerminalClient("localhost", TerminalServer.TerminalPort);
 				try
 				{
-					Reply reply = terminal.Login(TerminalServer.Serial, 96000);
-					Assert.True(reply.IsAck, reply + server.Output);
+					connected = terminal.Login(TerminalServer.Serial, 96000);
+					Assert.True(connected.IsAck, connected + server.Output);
 					return terminal;
 				}
 				catch (IOException) when (i < 20)
@@ -57,11 +58,9 @@ namespace CC3.Tests
 		[Fact]
 		public void Registered_terminal_logs_in_and_gets_the_versions_an_unknown_one_the_NAK()
 		{
-			using (var terminal = new TerminalClient("localhost", TerminalServer.TerminalPort))
+			using (LoggedIn())
 			{
-				Reply reply = terminal.Login(TerminalServer.Serial, 96000);
-				Assert.True(reply.IsAck, reply + server.Output);
-				ConnectAck ack = (ConnectAck)reply.Payload;
+				ConnectAck ack = (ConnectAck)connected.Payload;
 				Assert.Equal(0x177B4u, ack.primOsId);
 				Assert.Equal(0x177BEu, ack.primApId);
 				Assert.Equal(20000u, ack.intervalTimerHeartBeat);
