@@ -21,10 +21,10 @@ namespace Rules.FlexOvertime.Tests
             string shipped = File.ReadAllText(Path.Combine(Server.Dir, "WebTimeServer.xml"));
             Assert.All(Rules, f => Assert.Contains("<m_fileName>" + f + "</m_fileName>", shipped));
 
-            string[] extra = new[] { "Rules.FlexOvertime.Tests.dll;flexovertime" }.Concat(Rules.Select(f => f + ";")).ToArray();
+            string[] extra = new[] { "Rules.FlexOvertime.Tests.dll;standins" }.Concat(Rules.Select(f => f + ";")).ToArray();
             using (Server server = new Server(10171, f => f == "LanvoTo.Component.Contracts.dll", extra))
             {
-                Assert.True(server.WaitFor("FlexOvertime stand-ins started"), server.Output);
+                Assert.True(server.WaitFor("Rule stand-ins started"), server.Output);
                 Assert.DoesNotContain("failed to start", server.Output);
                 IContractManager contracts = server.Get<IContractManager>(ContractManager.URI);
                 Assert.Equal(new[] { "regel för Flex", "regel för Relativövertid", "regel för Schemalagdflex", "regel för datumstyrd Flex", "regel för mertid",

@@ -7,9 +7,9 @@ using Zalnebex.LanvoTo.Component;
 
 namespace Rules.FlexOvertime.Tests
 {
-    // What the rule controls find in the server beside them, none of it in the build yet: the enum names 039's editors
+    // What the rule controls find in the server beside them, stood in for here (no 038, 039 or 043-046 loaded): the enum names 039's editors
     // register, the named-period service of the Bocif server (038) and the four contract types of 043-046 and 005.
-    // They register only when the parameters name "flexovertime".
+    // They register only when the parameters name "standins" (this file is linked into Rules.TimeBank.Tests too).
     public abstract class StandIn : MarshalByRefObject, IComponentControl
     {
         readonly string m_name;
@@ -17,7 +17,7 @@ namespace Rules.FlexOvertime.Tests
         public void setup(IMaster master, IComponentManager cm, LogObject.Level logLevel, ulong logMask) { }
         public void setup(IMaster master, IComponentManager cm, LogObject.Level logLevel, ulong logMask, string[] parameters)
         {
-            if (Array.IndexOf(parameters, "flexovertime") >= 0) Register(master);
+            if (Array.IndexOf(parameters, "standins") >= 0) Register(master);
         }
         public void Register(IMaster master)
         {
@@ -35,7 +35,7 @@ namespace Rules.FlexOvertime.Tests
     public class NamedPeriods : StandIn, INamedPeriodService
     {
         public NamedPeriods() : base("LanvoTo.zalnebex.se/Bocif/INamedPeriodService") { }
-        public override void secondStart() { Console.WriteLine("FlexOvertime stand-ins started"); }
+        public override void secondStart() { Console.WriteLine("Rule stand-ins started"); }
         public NamedPeriod[] GetNamedPeriods(OrganizationIdentifier oid, ViewPeriod period) { return new NamedPeriod[0]; }
         public NamedPeriod GetNamedPeriod(OrganizationIdentifier oid, Identifier identifier, ViewPeriod period) { throw new NotSupportedException(); }
         public NamedPeriod GetNamedPeriodByName(OrganizationIdentifier oid, string name, ViewPeriod period) { throw new NotSupportedException(); }

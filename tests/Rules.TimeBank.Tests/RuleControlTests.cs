@@ -10,6 +10,7 @@ using LanvoTo.Contracts;
 using LanvoTo.Items.Rubberband;
 using LanvoTo.Rule.Base;
 using master;
+using Rules.FlexOvertime.Tests;
 using PRITANEX.Shared.Items;
 using Xunit;
 using Zalnebex.LanvoTo.Component;

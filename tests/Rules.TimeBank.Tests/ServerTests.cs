@@ -4,6 +4,7 @@ using System.Linq;
 using Components.Tests;
 using LanvoTo.Component.Contracts;
 using LanvoTo.Contracts;
+using Rules.FlexOvertime.Tests;
 using Xunit;
 
 namespace Rules.TimeBank.Tests
@@ -22,10 +23,10 @@ namespace Rules.TimeBank.Tests
             string shipped = File.ReadAllText(Path.Combine(Server.Dir, "WebTimeServer.xml"));
             Assert.All(Rules, f => Assert.Contains("<m_fileName>" + f + "</m_fileName>", shipped));
 
-            string[] extra = new[] { "Rules.TimeBank.Tests.dll;timebank" }.Concat(Rules.Select(f => f + ";")).ToArray();
+            string[] extra = new[] { "Rules.TimeBank.Tests.dll;standins" }.Concat(Rules.Select(f => f + ";")).ToArray();
             using (Server server = new Server(10191, f => f == "LanvoTo.Component.Contracts.dll", extra))
             {
-                Assert.True(server.WaitFor("TimeBank stand-ins started"), server.Output);
+                Assert.True(server.WaitFor("Rule stand-ins started"), server.Output);
                 Assert.DoesNotContain("failed to start", server.Output);
                 IContractManager contracts = server.Get<IContractManager>(ContractManager.URI);
                 Assert.Equal(new[] { "Närvaroregel", "regel för Närvaro", "regel för Obekväm arbetstid", "regel för Tidbank", "regel för Tidbank från konto",
