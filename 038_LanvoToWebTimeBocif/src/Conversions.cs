@@ -41,6 +41,25 @@ namespace LanvoTo.WebTime.Bocif
                     return LanvoTo.Entities.PayrollAccountCodeUnit.Unknown;
                 case WebTime.Bocif.PayrollAccountCodeUnit.Percent:
                     return LanvoTo.Entities.PayrollAccountCodeUnit.Percent;
+                // The units the account code editor offers (Days and Minutes are Day and Minute).
+                case WebTime.Bocif.PayrollAccountCodeUnit.Default:
+                    return LanvoTo.Entities.PayrollAccountCodeUnit.Default;
+                case WebTime.Bocif.PayrollAccountCodeUnit.Hours:
+                    return LanvoTo.Entities.PayrollAccountCodeUnit.Hours;
+                case WebTime.Bocif.PayrollAccountCodeUnit.HoursMinutes:
+                    return LanvoTo.Entities.PayrollAccountCodeUnit.HoursMinutes;
+                case WebTime.Bocif.PayrollAccountCodeUnit.HoursHundreds:
+                    return LanvoTo.Entities.PayrollAccountCodeUnit.HoursHundreds;
+                case WebTime.Bocif.PayrollAccountCodeUnit.DaysHours:
+                    return LanvoTo.Entities.PayrollAccountCodeUnit.DaysHours;
+                case WebTime.Bocif.PayrollAccountCodeUnit.DaysHoursMinutes:
+                    return LanvoTo.Entities.PayrollAccountCodeUnit.DaysHoursMinutes;
+                case WebTime.Bocif.PayrollAccountCodeUnit.DaysHoursHundreds:
+                    return LanvoTo.Entities.PayrollAccountCodeUnit.DaysHoursHundreds;
+                case WebTime.Bocif.PayrollAccountCodeUnit.CalendarDays:
+                    return LanvoTo.Entities.PayrollAccountCodeUnit.CalendarDays;
+                case WebTime.Bocif.PayrollAccountCodeUnit.Number:
+                    return LanvoTo.Entities.PayrollAccountCodeUnit.Number;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeUnit));
             }
@@ -78,6 +97,24 @@ namespace LanvoTo.WebTime.Bocif
                     return WebTime.Bocif.PayrollAccountCodeUnit.Unknown;
                 case LanvoTo.Entities.PayrollAccountCodeUnit.Percent:
                     return WebTime.Bocif.PayrollAccountCodeUnit.Percent;
+                case LanvoTo.Entities.PayrollAccountCodeUnit.Default:
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Default;
+                case LanvoTo.Entities.PayrollAccountCodeUnit.Hours:
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Hours;
+                case LanvoTo.Entities.PayrollAccountCodeUnit.HoursMinutes:
+                    return WebTime.Bocif.PayrollAccountCodeUnit.HoursMinutes;
+                case LanvoTo.Entities.PayrollAccountCodeUnit.HoursHundreds:
+                    return WebTime.Bocif.PayrollAccountCodeUnit.HoursHundreds;
+                case LanvoTo.Entities.PayrollAccountCodeUnit.DaysHours:
+                    return WebTime.Bocif.PayrollAccountCodeUnit.DaysHours;
+                case LanvoTo.Entities.PayrollAccountCodeUnit.DaysHoursMinutes:
+                    return WebTime.Bocif.PayrollAccountCodeUnit.DaysHoursMinutes;
+                case LanvoTo.Entities.PayrollAccountCodeUnit.DaysHoursHundreds:
+                    return WebTime.Bocif.PayrollAccountCodeUnit.DaysHoursHundreds;
+                case LanvoTo.Entities.PayrollAccountCodeUnit.CalendarDays:
+                    return WebTime.Bocif.PayrollAccountCodeUnit.CalendarDays;
+                case LanvoTo.Entities.PayrollAccountCodeUnit.Number:
+                    return WebTime.Bocif.PayrollAccountCodeUnit.Number;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeUnit));
             }
@@ -107,6 +144,17 @@ namespace LanvoTo.WebTime.Bocif
                     return LanvoTo.Entities.PayrollAccountCodeGrouping.Control;
                 case WebTime.Bocif.PayrollAccountCodeGrouping.ProjectByIntervalLength:
                     return LanvoTo.Entities.PayrollAccountCodeGrouping.ProjectByIntervalLength;
+                // The names the account code editor offers.
+                case WebTime.Bocif.PayrollAccountCodeGrouping.Default:
+                    return LanvoTo.Entities.PayrollAccountCodeGrouping.Default;
+                case WebTime.Bocif.PayrollAccountCodeGrouping.ByDay:
+                    return LanvoTo.Entities.PayrollAccountCodeGrouping.ByDay;
+                case WebTime.Bocif.PayrollAccountCodeGrouping.Continuous:
+                    return LanvoTo.Entities.PayrollAccountCodeGrouping.Continuous;
+                case WebTime.Bocif.PayrollAccountCodeGrouping.ByPeriod:
+                    return LanvoTo.Entities.PayrollAccountCodeGrouping.ByPeriod;
+                case WebTime.Bocif.PayrollAccountCodeGrouping.ContinuousFullDays:
+                    return LanvoTo.Entities.PayrollAccountCodeGrouping.ContinuousFullDays;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeGrouping));
             }
@@ -126,6 +174,16 @@ namespace LanvoTo.WebTime.Bocif
                     return WebTime.Bocif.PayrollAccountCodeGrouping.Control;
                 case LanvoTo.Entities.PayrollAccountCodeGrouping.ProjectByIntervalLength:
                     return WebTime.Bocif.PayrollAccountCodeGrouping.ProjectByIntervalLength;
+                case LanvoTo.Entities.PayrollAccountCodeGrouping.Default:
+                    return WebTime.Bocif.PayrollAccountCodeGrouping.Default;
+                case LanvoTo.Entities.PayrollAccountCodeGrouping.ByDay:
+                    return WebTime.Bocif.PayrollAccountCodeGrouping.ByDay;
+                case LanvoTo.Entities.PayrollAccountCodeGrouping.Continuous:
+                    return WebTime.Bocif.PayrollAccountCodeGrouping.Continuous;
+                case LanvoTo.Entities.PayrollAccountCodeGrouping.ByPeriod:
+                    return WebTime.Bocif.PayrollAccountCodeGrouping.ByPeriod;
+                case LanvoTo.Entities.PayrollAccountCodeGrouping.ContinuousFullDays:
+                    return WebTime.Bocif.PayrollAccountCodeGrouping.ContinuousFullDays;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeGrouping));
             }
@@ -154,6 +212,15 @@ namespace LanvoTo.WebTime.Bocif
                     return LanvoTo.Entities.PayrollAccountCodeRoundOffRule.NoThresholdUp;
                 case WebTime.Bocif.PayrollAccountCodeRoundOffRule.Up:
                     return LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Up;
+                // The names the account code editor offers.
+                case WebTime.Bocif.PayrollAccountCodeRoundOffRule.Default:
+                    return LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Default;
+                case WebTime.Bocif.PayrollAccountCodeRoundOffRule.Truncate:
+                    return LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Truncate;
+                case WebTime.Bocif.PayrollAccountCodeRoundOffRule.Floor:
+                    return LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Floor;
+                case WebTime.Bocif.PayrollAccountCodeRoundOffRule.Ceiling:
+                    return LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Ceiling;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeRoundOffRule));
             }
@@ -173,6 +240,14 @@ namespace LanvoTo.WebTime.Bocif
                     return WebTime.Bocif.PayrollAccountCodeRoundOffRule.Round;
                 case LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Up:
                     return WebTime.Bocif.PayrollAccountCodeRoundOffRule.Up;
+                case LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Default:
+                    return WebTime.Bocif.PayrollAccountCodeRoundOffRule.Default;
+                case LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Truncate:
+                    return WebTime.Bocif.PayrollAccountCodeRoundOffRule.Truncate;
+                case LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Floor:
+                    return WebTime.Bocif.PayrollAccountCodeRoundOffRule.Floor;
+                case LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Ceiling:
+                    return WebTime.Bocif.PayrollAccountCodeRoundOffRule.Ceiling;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeRoundOffRule));
             }
@@ -180,8 +255,8 @@ namespace LanvoTo.WebTime.Bocif
     }
 
     /// <summary>
-    /// Only All and Week exist; the default value of the service enum is what a new code without a
-    /// period gets.
+    /// All and Week, and the editor's PeriodBalance and CumulativeBalance; the default value of the
+    /// service enum (PeriodBalance) is what a new code without a period gets.
     /// </summary>
     public static class PayrollAccountCodePeriodExtensions
     {
@@ -197,6 +272,11 @@ namespace LanvoTo.WebTime.Bocif
                     return LanvoTo.Entities.PayrollAccountCodePeriod.All;
                 case WebTime.Bocif.PayrollAccountCodePeriod.Week:
                     return LanvoTo.Entities.PayrollAccountCodePeriod.Week;
+                // The names the account code editor offers.
+                case WebTime.Bocif.PayrollAccountCodePeriod.PeriodBalance:
+                    return LanvoTo.Entities.PayrollAccountCodePeriod.PeriodBalance;
+                case WebTime.Bocif.PayrollAccountCodePeriod.CumulativeBalance:
+                    return LanvoTo.Entities.PayrollAccountCodePeriod.CumulativeBalance;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodePeriod));
             }
@@ -210,6 +290,10 @@ namespace LanvoTo.WebTime.Bocif
                     return WebTime.Bocif.PayrollAccountCodePeriod.All;
                 case LanvoTo.Entities.PayrollAccountCodePeriod.Week:
                     return WebTime.Bocif.PayrollAccountCodePeriod.Week;
+                case LanvoTo.Entities.PayrollAccountCodePeriod.PeriodBalance:
+                    return WebTime.Bocif.PayrollAccountCodePeriod.PeriodBalance;
+                case LanvoTo.Entities.PayrollAccountCodePeriod.CumulativeBalance:
+                    return WebTime.Bocif.PayrollAccountCodePeriod.CumulativeBalance;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodePeriod));
             }

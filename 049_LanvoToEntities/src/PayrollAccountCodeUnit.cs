@@ -89,10 +89,10 @@ namespace LanvoTo.Entities {
         /// </summary>
         Number = 11,
         // Names the server business layer (038) uses.
-        Day = 12,
+        Day = Days,
         Fraction = 13,
         Hour = 14,
-        Minute = 15,
+        Minute = Minutes,
         Moment = 16,
         Money = 17,
         Quantity = 18,

@@ -313,10 +313,10 @@ namespace LanvoTo.WebTime.Bocif {
         [System.Xml.Serialization.XmlEnumAttribute("Number")]
         Number,
         // Names the server business layer (038) uses.
-        [System.Xml.Serialization.XmlEnumAttribute("Day")] Day = 12,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Day = Days,
         [System.Xml.Serialization.XmlEnumAttribute("Fraction")] Fraction = 13,
         [System.Xml.Serialization.XmlEnumAttribute("Hour")] Hour = 14,
-        [System.Xml.Serialization.XmlEnumAttribute("Minute")] Minute = 15,
+        [System.Xml.Serialization.XmlIgnoreAttribute()] Minute = Minutes,
         [System.Xml.Serialization.XmlEnumAttribute("Moment")] Moment = 16,
         [System.Xml.Serialization.XmlEnumAttribute("Money")] Money = 17,
         [System.Xml.Serialization.XmlEnumAttribute("Quantity")] Quantity = 18,
