@@ -20,20 +20,23 @@ namespace Payroll.Server.Tests
     {
         public static readonly DateTime Day = new DateTime(2024, 3, 4);
         public readonly JobServer Server;
-        public int System, Present;
+        public int System, Present, Absences, Edited;
         public readonly Dictionary<string, int> Systems = new Dictionary<string, int>();
         public Staff.Employee Anna, Bo;
+        public Staff Staff;
 
         public PayrollRunServer()
         {
             Server = new JobServer(10445, 10446, "Payroll.Server.Tests.dll", c =>
             {
                 TsMasterConfig.ServiceUser.Create(c, "webTime Service", "service", "secret");
-                var staff = new Staff(c) { Hired = Day.AddDays(-7), EmployedUntil = Day.AddDays(6) };
+                var staff = Staff = new Staff(c) { Hired = Day.AddDays(-7), EmployedUntil = Day.AddDays(6) };
+                staff.AbsenceAndFlex();
                 Anna = staff.Add("1001", "Anna", "Berg", weekly: true);
                 Bo = staff.Add("1002", "Bo", "Ek", weekly: true);
                 staff.Stamp(Anna, Day, 7.5, 18.5);
                 staff.Stamp(Bo, Day, 8, 17);
+                staff.Absent(Bo, staff.Vacation, Day.AddDays(1));
 
                 Present = staff.Present;
                 // An attest unit: Hogia exports only the memberships of attest units.
@@ -41,14 +44,17 @@ namespace Payroll.Server.Tests
                 unit.IsAttest = true;
                 unit.Save();
                 foreach (string part in PayrollJobServer.Parts)
-                    Systems[part] = Store(c, part == "LandeNia" ? "Lon" : part, part, staff);
+                    Systems[part] = Store(c, part == "LandeNia" ? "Lon" : part, part, staff, 1, staff.Present);
                 System = Systems["LandeNia"];
+                // Monday and Tuesday with codes 110, 120 and 130 on attendance, flex and absence; one with no codes yet.
+                Absences = Store(c, "Franvaro", "LandeNia", staff, 2, staff.Present, staff.Flex, staff.Away);
+                Edited = Store(c, "Redigerad", "LandeNia", staff, 1);
             }, licensed: true);
         }
 
         // A payroll system of the part for the unit and the day, with the options its editor stores (the part's own
-        // options type where it has one), and account code 110 in minutes on the attendance account.
-        static int Store(LanvoToDataContext c, string name, string part, Staff staff)
+        // options type where it has one), for the days from Day, with account codes 110, 120, ... in minutes on the accounts.
+        static int Store(LanvoToDataContext c, string name, string part, Staff staff, int days, params int[] accounts)
         {
             Type type = Assembly.Load("LanvoTo.Payroll." + part).GetTypes().FirstOrDefault(t => t.Name.EndsWith("Options") && t.GetField("UserSelection") != null) ?? typeof(PayrollBaseOptions);
             PropertyInfo standard = type.GetProperty("Default", BindingFlags.Static | BindingFlags.Public);
@@ -58,7 +64,7 @@ namespace Payroll.Server.Tests
             if (config.GetValue(options) == null) config.SetValue(options, PayrollBaseConfig.Default);
             PayrollBaseSelection s = (PayrollBaseSelection)selection.GetValue(options);
             s.IntervalStart = Day;
-            s.IntervalEnd = Day.AddDays(1);
+            s.IntervalEnd = Day.AddDays(days);
             s.OnlyAttestedData = s.IfPayrollFlagSet = s.SetPayrollFlag = false;
             s.OrganizationalUnit = new Bocif.OrganizationalUnit { Id = new[] { new Bocif.Identifier { Value = staff.Unit.ToString() } } };
             ((PayrollBaseConfig)config.GetValue(options)).encode = null;
@@ -70,18 +76,21 @@ namespace Payroll.Server.Tests
             system.Config = w.ToString();
             system.Active = true;
             system.Save();
-            PayrollAccountCode code = c.PayrollAccountCode.New();
-            code.AccountId = staff.Present;
-            code.PayrollSystemId = system.Id.Value;
-            code.Code = part == "Hogia" || part == "POL_Logica" ? "L110" : "110";
-            code.Description = "Närvaro";
-            code.Active = true;
-            code.Unit = PayrollAccountCodeUnit.Minute;
-            code.RoundOffRule = PayrollAccountCodeRoundOffRule.Round;
-            code.Grouping = PayrollAccountCodeGrouping.WageType;
-            code.Period = PayrollAccountCodePeriod.All;
-            code.CostCentreMode = PayrollAccountCodeCostCentreCodeMode.Skip;
-            code.Save();
+            for (int i = 0; i < accounts.Length; i++)
+            {
+                PayrollAccountCode code = c.PayrollAccountCode.New();
+                code.AccountId = accounts[i];
+                code.PayrollSystemId = system.Id.Value;
+                code.Code = (part == "Hogia" || part == "POL_Logica" ? "L" : "") + (110 + 10 * i);
+                code.Description = "Närvaro";
+                code.Active = true;
+                code.Unit = PayrollAccountCodeUnit.Minute;
+                code.RoundOffRule = PayrollAccountCodeRoundOffRule.Round;
+                code.Grouping = PayrollAccountCodeGrouping.WageType;
+                code.Period = PayrollAccountCodePeriod.All;
+                code.CostCentreMode = PayrollAccountCodeCostCentreCodeMode.Skip;
+                code.Save();
+            }
             return system.Id.Value;
         }
 
@@ -98,22 +107,83 @@ namespace Payroll.Server.Tests
         readonly JobServer m_server;
         public PayrollRunServerTests(PayrollRunServer fixture) { m_fixture = fixture; m_server = fixture.Server; }
 
-        // The run action of the part on the stored system once the day is calculated, signed in as the service user; sign-in reaches 038's
-        // authentication only once the server's start has ended (the payroll manager creates every stored system first).
+        // The run action of the part on the stored system.
         string Run(string part, int system)
+        {
+            return Signed(() => m_server.Get<PayrollBaseControl>("LanvoTo.zalnebex.se/Payroll/" + part)
+                .PayrollAction("Körning", new Bocif.PayrollSystem { Id = Id(system) }));
+        }
+
+        // A call once the day is calculated, signed in as the service user; sign-in reaches 038's authentication only once the
+        // server's start has ended (the payroll manager creates every stored system first).
+        T Signed<T>(Func<T> call)
         {
             Assert.True(m_server.WaitFor("Done for employment " + m_fixture.Anna.Employment + " period[", 120), m_server.Output);
             Assert.True(m_server.WaitFor("Done for employment " + m_fixture.Bo.Employment + " period[", 60), m_server.Output);
             for (int i = 0; ; i++)
             {
                 m_server.SignIn("service", "secret");
-                try
-                {
-                    return m_server.Get<PayrollBaseControl>("LanvoTo.zalnebex.se/Payroll/" + part)
-                        .PayrollAction("Körning", new Bocif.PayrollSystem { Id = new[] { new Bocif.Identifier { Value = system.ToString() } } });
-                }
+                try { return call(); }
                 catch (System.Security.Authentication.InvalidCredentialException) when (i < 60) { System.Threading.Thread.Sleep(1000); }
             }
+        }
+
+        static Bocif.Identifier[] Id(int id) { return new[] { new Bocif.Identifier { Value = id.ToString() } }; }
+
+        // The seconds the calculation booked on the account for the employee's day, waited for (the days are calculated one by one).
+        int Booked(Staff.Employee e, int account, DateTime day)
+        {
+            for (int i = 0; ; i++)
+            {
+                var rows = m_server.Entities.AccountLedger.Load(o => o.ResourceMembershipId == e.Membership & o.AccountId == account & o.WorkPassId.IsNotNull() & o.TransactionTime >= day & o.TransactionTime < day.AddDays(1)).ToArray();
+                if (rows.Length > 0 || i == 120)
+                    return rows.Sum(t => t.Amount);
+                System.Threading.Thread.Sleep(1000);
+            }
+        }
+
+        // The LandeNia file the run of the system wrote.
+        string Written(int system, string name)
+        {
+            DateTime start = DateTime.Now.AddSeconds(-1);
+            string message = Run("LandeNia", system);
+            string written = Directory.GetFiles(Path.Combine(JobServer.Dir, "Payroll", system + "-" + name), "*_Lon.txt", SearchOption.AllDirectories).SingleOrDefault(f => File.GetLastWriteTime(f) >= start);
+            Assert.True(written != null, message + "\n" + m_server.Output.Substring(Math.Max(0, m_server.Output.Length - 8000)));
+            return File.ReadAllText(written);
+        }
+
+        // #17 job 2, absence and flex: Anna's plus flex (stamped in at 07:30 against the plan's 08:00) on Monday and Bo's planned vacation
+        // on Tuesday, as the calculation booked them on the flex (code 120) and absence (130) accounts, reach the LandeNia file in minutes.
+        [Fact]
+        public void AbsenceAndFlexDaysReachThePayrollFile()
+        {
+            int flex = Booked(m_fixture.Anna, m_fixture.Staff.Flex, PayrollRunServer.Day), vacation = Booked(m_fixture.Bo, m_fixture.Staff.Away, PayrollRunServer.Day.AddDays(1));
+            string text = Written(m_fixture.Absences, "Franvaro");
+            Assert.True(flex > 0 && vacation > 0, flex + " " + vacation + "\n" + text);
+            Assert.Contains("1001,,120," + (flex / 60).ToString("000000000") + ",20240304,20240304,", text);
+            Assert.Contains("1002,,130," + (vacation / 60).ToString("000000000") + ",20240305,20240305,", text);
+        }
+
+        // #17 job 2: an account code stored as the account code editor stores it (038's IPayrollService.UpdatePayrollSystem), with the
+        // unit, grouping, round-off and period names the editor offers (Minutes is 038's Minute), reads back with them and writes the
+        // day's attendance in minutes.
+        [Fact]
+        public void AccountCodeWithTheEditorsUnitIsStoredAndRun()
+        {
+            var service = m_server.Get<Bocif.IPayrollService>("LanvoTo.zalnebex.se/Bocif/IPayrollService");
+            Func<int, Bocif.PayrollSystem> get = id => Signed(() => service.GetPayrollSystems(Bocif.OrganizationIdentifier.Default, Id(id), Bocif.ViewPeriod.Now)).Single();
+            Bocif.PayrollSystem edited = get(m_fixture.Edited);
+            Bocif.PayrollAccountCode code = get(m_fixture.System).AccountCodes.Single();
+            code.Id = null;
+            code.Unit = Bocif.PayrollAccountCodeUnit.Minutes;
+            code.Grouping = Bocif.PayrollAccountCodeGrouping.ByDay;
+            code.RoundOffRule = Bocif.PayrollAccountCodeRoundOffRule.Truncate;
+            code.Period = Bocif.PayrollAccountCodePeriod.PeriodBalance;
+            edited.AccountCodes = new[] { code };
+            service.UpdatePayrollSystem(Bocif.OrganizationIdentifier.Default, edited, Bocif.ViewPeriod.Now);
+            Bocif.PayrollAccountCode stored = get(m_fixture.Edited).AccountCodes.Single();
+            Assert.Equal(new object[] { code.Unit, code.Grouping, code.RoundOffRule, code.Period }, new object[] { stored.Unit, stored.Grouping, stored.RoundOffRule, stored.Period });
+            Assert.Contains("1001,,110," + (Booked(m_fixture.Anna, m_fixture.Present, PayrollRunServer.Day) / 60).ToString("000000000") + ",20240304,20240304,", Written(m_fixture.Edited, "Redigerad"));
         }
 
         // #17 job 2: the days the server calculated go through 038 into the LandeNia file of the run action.

@@ -100,7 +100,7 @@ namespace Payroll.Server.Tests
             string message = m_server.Get<PayrollBaseControl>("LanvoTo.zalnebex.se/Payroll/LandeNia")
                 .PayrollAction("Körning", new LanvoTo.WebTime.Bocif.PayrollSystem { Id = new[] { new LanvoTo.WebTime.Bocif.Identifier { Value = m_fixture.Monthly.ToString() } } });
             Assert.True(m_server.WaitFor("Lönearter saknas. Löneöverföringen avbryts."), message + "\n" + m_server.Output);
-            Assert.Contains("Avslutar lönekörning för Månadslön", m_server.Output);
+            Assert.True(m_server.WaitFor("Avslutar lönekörning för Månadslön"), m_server.Output);
             Assert.DoesNotContain("lönekörning för Gammal", m_server.Output);
         }
     }

@@ -196,6 +196,63 @@ namespace Server.Jobs
             return new Employee { Id = employee.Id.Value, Employment = employmentOid.Id.Value, Membership = membershipOid.Id.Value, Regular = regular.Id.Value, Absence = absence.Id.Value };
         }
 
+        // The absence rule (082) with a subtype "Semester" and the flex rule (097) with a flex window of an hour either side of
+        // the planned start, plus and minus flex (and the window) booked on the account Flex, the absences on an account "Frånvaro".
+        public int Vacation, Away;
+        public void AbsenceAndFlex()
+        {
+            int absence = Type("Frånvaro"), improper = SubType(absence, "Otillåten frånvaro");
+            Vacation = SubType(absence, "Semester");
+            Away = Account(c.Account.LoadById(Flex).AccountGroupId, "Frånvaro");
+            Rule("Absence", "<AbsenceRuleConfiguration><Header><IntervalSubTypeIdPlannedAttendance>" + Planned + "</IntervalSubTypeIdPlannedAttendance><IntervalSubTypeIdAttendanceAccordingToPlan>" + According +
+                "</IntervalSubTypeIdAttendanceAccordingToPlan><IntervalSubTypeIdAttendance>" + Attendance + "</IntervalSubTypeIdAttendance><IntervalSubTypeIdImproperAbsence>" + improper +
+                "</IntervalSubTypeIdImproperAbsence></Header></AbsenceRuleConfiguration>", Away, Planned, Attendance, According, Vacation, improper);
+            int work = c.IntervalSubType.LoadById(Planned).IntervalTypeId, window = SubType(work, "Flexfönster"), plus = SubType(work, "Plusflex"), minus = SubType(work, "Minusflex");
+            Rule("Flex", "<FlexRuleConfiguration><Header><MaxMinFlexTime><plusFlex>PT10H</plusFlex><minusFlex>PT10H</minusFlex></MaxMinFlexTime><IntervalSubTypeIdPlannedAttendance>" + Planned +
+                "</IntervalSubTypeIdPlannedAttendance><IntervalSubTypeIdAttendanceAccordingToPlan>" + According + "</IntervalSubTypeIdAttendanceAccordingToPlan><IntervalSubTypeIdAttendance>" + Attendance +
+                "</IntervalSubTypeIdAttendance></Header><flexIntervals><FlexRuleInterval><intervalOrder>All</intervalOrder><IntervalSubTypeIdParent>" + Planned + "</IntervalSubTypeIdParent><IntervalSubTypeIdFlex>" + window +
+                "</IntervalSubTypeIdFlex><StartInterval><plusFlex>PT1H</plusFlex><minusFlex>PT1H</minusFlex></StartInterval><EndInterval><plusFlex>PT0S</plusFlex><minusFlex>PT0S</minusFlex></EndInterval><IntervalSubTypeIdPlusFlex>" + plus +
+                "</IntervalSubTypeIdPlusFlex><IntervalSubTypeIdMinusFlex>" + minus + "</IntervalSubTypeIdMinusFlex></FlexRuleInterval></flexIntervals></FlexRuleConfiguration>", Flex, Planned, Attendance, According, window, plus, minus);
+        }
+
+        // A rule of the contract referring to the subtypes; those not booked by the Identity rule are booked on the account.
+        void Rule(string name, string config, int account, params int[] subTypes)
+        {
+            var rule = c.RalnerelInstance.New();
+            rule.Name = name;
+            rule.UriConfig = "LanvoTo.zalnebex.se/Rules/" + name + "/Component";
+            rule.Config = config;
+            rule.IsActive = true;
+            rule.ContractId = Contract;
+            rule.Save();
+            foreach (int id in subTypes)
+            {
+                var r = c.RalnerelInstance2IntervalSubType.New();
+                r.RalnerelInstanceId = rule.Id.Value;
+                r.IntervalSubTypeId = id;
+                r.Value = id;
+                r.Save();
+                if (id == Planned || id == Attendance || id == According)
+                    continue;
+                var i = c.RalnerelIntervalRule.New();
+                i.RalnerelInstanceId = rule.Id.Value;
+                i.IntervalSubTypeId = id;
+                i.AccountId = account;
+                i.Save();
+            }
+        }
+
+        // A planned absence of the subtype 08:00-17:00 on the day in the employee's absence schedule, the day queued.
+        public void Absent(Employee e, int subType, DateTime day)
+        {
+            var entry = c.ScheduleEntry.New();
+            entry.ParentScheduleId = e.Absence;
+            entry.IntervalSubTypeId = subType;
+            entry.Schedule = new DateGreg { Start = day.AddHours(8), End = day.AddHours(17) };
+            entry.Save();
+            Stamp(e, day);
+        }
+
         // Stamps of one day and the day queued for the server's calc queue worker.
         public void Stamp(Employee e, DateTime day, params double[] hours)
         {
