@@ -640,7 +640,7 @@ namespace LanvoTo.WebTime.Bocif
 			{
 				Dictionary<int, ScheduleIntervalType> intervalTypes = null;
 
-				if (IncludeDetails)
+				if (IntervalTypeQuery != null)
 				{
 					intervalTypes = IntervalTypeQuery.GetResults()
 						.Select(kvp => kvp.Value).OrderBy(i => i.Id.ToInternalId().Value).ToDictionary(i => i.Id.ToInternalId().Value);

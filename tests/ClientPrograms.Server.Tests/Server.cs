@@ -30,6 +30,7 @@ namespace ClientPrograms.Server.Tests
         public readonly StandIn Database = new StandIn();
         public readonly HttpClient Client = new HttpClient(new Uri(Prefix), User, Password);
         public readonly string UnitId, EmployeeId;
+        public string VacationTypeId { get; private set; }
         readonly Process process;
         readonly StringBuilder output = new StringBuilder();
 
@@ -73,14 +74,22 @@ namespace ClientPrograms.Server.Tests
             OrganizationalUnit unit = units.GetAll().Single(u => u.Name == "Klienter");
             string unitId = unit.Id.ToInternalIdentifier().Value;
             // The employment gets a contract and its membership a schedule, as the clients give them: the calculation needs both.
+            // The contract's absence rule (082) offers vacation for planned absence.
             var contracts = new ContractClient(Client);
-            contracts.Create(new Contract { Name = "Bas", Type = "Basavtal" });
+            contracts.Create(new Contract { Name = "Bas", Type = "Basavtal", Rules = new[] { new ContractRule { Name = "Frånvaro", Type = "regel för Frånvaro", IsActive = true, IsActiveSpecified = true,
+                Options = "<AbsenceRuleConfiguration><Header><IntervalSubTypeIdImproperAbsence>1</IntervalSubTypeIdImproperAbsence></Header></AbsenceRuleConfiguration>",
+                References = new ContractReferenceCollection { ScheduleIntervalTypeReferences = new[] { new ScheduleIntervalTypeReference(1, true, new ScheduleIntervalType { Name = "Otillåten frånvaro", Category = "Frånvaro" }) } },
+                RuleInterval = new[] { new ContractRuleInterval { ScheduleInterval = new ScheduleIntervalType { Name = "Semester", Category = "Frånvaro" }, ScheduleStandardInterval = ScheduleStandardIntervalType.Vacation, ScheduleStandardIntervalSpecified = true,
+                    Item = new TimeAccount { Name = "Semester", Group = "Frånvaro", Domain = "Frånvaro", Resolution = TimeAccountResolution.Interval, ResolutionSpecified = true } } } } } });
+            VacationTypeId = new ScheduleIntervalTypeClient(Client).GetAll().Single(t => t.Name == "Semester").Id.ToInternalIdentifier().Value;
             var employees = new EmployeeClient(Client);
             employees.Create(new Employee
             {
                 EmployeeNumber = "701",
                 Name = new EmployeeName { FirstName = "Anna", LastName = "Klient" },
                 Login = new EmployeeLogin(EmployeeLogin, EmployeePassword),
+                // Globally she may list the interval types (those her contract offers come with her schedule).
+                Permissions = new[] { new Permission { IsGlobal = true, IsGlobalSpecified = true, Rights = new RightsGroup { Name = "Anställd", Granted = new[] { RightsAttribute.ManageScheduleIntervalList } } } },
                 Employments = new[] { new Employment { EmploymentNumber = "701", Contract = new Contract { Id = contracts.GetAll().Single().Id },
                     ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit.Id }, IsPrimary = true, IsPrimarySpecified = true, PlannedSchedule = new ResourcePlannedSchedule(),
                     PersonalRights = new PersonalRights { Item = new RightsGroup { Name = "Personlig", Granted = (RightsAttribute[])Enum.GetValues(typeof(RightsAttribute)) } } } } } }

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -74,16 +75,22 @@ namespace ClientPrograms.Server.Tests
                         attest = Post(cookies, "Schedule/MakeAttest", "date=20261201", out body);
                 Assert.True(HttpStatusCode.OK == attest, body);
                 Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/RemoveAttest", "date=20261201", out body), body);
-                WorkdayIntervalSelfAttest self = new EmployeeClient(new HttpClient(new Uri(Server.Prefix), Server.EmployeeLogin, Server.EmployeePassword)).Get(server.EmployeeId,
+                var anna = new EmployeeClient(new HttpClient(new Uri(Server.Prefix), Server.EmployeeLogin, Server.EmployeePassword));
+                WorkdayIntervalSelfAttest self = anna.Get(server.EmployeeId,
                     new ViewPeriod(new DateTime(2026, 12, 1), new DateTime(2026, 12, 2)), "employment/resourcemembership/workday/workdayinterval/workdayintervaladministration")
                     .Employments[0].ResourceMemberships[0].Workdays[0].WorkdayIntervals[0].Administration.SelfAttest;
                 Assert.False(self.IsFulfilled);
                 Assert.False(self.CanChangeFulfillment);
-                // No absence interval is read in the shown days, so no absence type is cached and the planned absence is
-                // answered with 300; deleting an interval sends the remaining planned absence (none).
-                Assert.Equal((HttpStatusCode)300, Post(cookies, "Schedule/SavePlannedAbsence", "from=2026-12-04 08:00&to=2026-12-04 12:00&absenceTypeId=1", out body));
-                Assert.Contains("no matching element", body);
-                Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/DeleteInterval", "id=202612020800-202612021200-1", out body), body);
+                // The contract's absence rule offers vacation for planned absence: two vacation mornings are saved (the schedule read
+                // again between them), and deleting one by its id (start-end-type) leaves the other.
+                foreach (string day in new[] { "2026-12-03", "2026-12-04" })
+                {
+                    Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/SavePlannedAbsence", "from=" + day + " 08:00&to=" + day + " 12:00&absenceTypeId=" + server.VacationTypeId, out body), body);
+                    Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/GetShedule", "from=2026-12-01&to=2026-12-07", out body), body);
+                }
+                Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/DeleteInterval", "id=202612040800-202612041200-" + server.VacationTypeId, out body), body);
+                var planned = (HourlySchedule)anna.Get(server.EmployeeId, new ViewPeriod(null, null), "employment/plannedschedule/plannedscheduledetails").Employments[0].PlannedSchedule.Absence.Item;
+                Assert.Equal(new[] { new DateTime(2026, 12, 3, 8, 0, 0) }, planned.Intervals.Select(i => i.Start));
             }
             finally
             {
