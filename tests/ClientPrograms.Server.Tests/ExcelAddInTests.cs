@@ -22,7 +22,8 @@ namespace ClientPrograms.Server.Tests
             Application application = new ApplicationClass();
             var addin = new ThisAddIn(application);
             var automation = (IWebTimeAutomation)addin.RequestComAddInAutomationService();
-            // SetCredentials first loads 118's WPF texts (Localization), which Mono cannot load; the sign-in it then does:
+            // SetCredentials first sets up 118's Localization (Swedish culture, the original culture ExcelColumn's list separator
+            // reads, 118's WPF text dictionaries); the class has a WPF-typed static field, so Mono cannot load it. The sign-in it then does:
             addin.BocifModel = BocifModel.Create(new BocifModelSettings { IdentificationType = IdentificationType.ExternalIdentity, Username = Server.User, Password = Server.Password, Uri = new Uri(Server.Prefix) });
             DateTime from = new DateTime(2026, 12, 1), to = new DateTime(2027, 1, 1);
 
