@@ -155,6 +155,8 @@ namespace LanvoTo.WebTime.Bocif
                     return LanvoTo.Entities.PayrollAccountCodeGrouping.ByPeriod;
                 case WebTime.Bocif.PayrollAccountCodeGrouping.ContinuousFullDays:
                     return LanvoTo.Entities.PayrollAccountCodeGrouping.ContinuousFullDays;
+                case WebTime.Bocif.PayrollAccountCodeGrouping.EachTransaction:
+                    return LanvoTo.Entities.PayrollAccountCodeGrouping.EachTransaction;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeGrouping));
             }
@@ -184,6 +186,8 @@ namespace LanvoTo.WebTime.Bocif
                     return WebTime.Bocif.PayrollAccountCodeGrouping.ByPeriod;
                 case LanvoTo.Entities.PayrollAccountCodeGrouping.ContinuousFullDays:
                     return WebTime.Bocif.PayrollAccountCodeGrouping.ContinuousFullDays;
+                case LanvoTo.Entities.PayrollAccountCodeGrouping.EachTransaction:
+                    return WebTime.Bocif.PayrollAccountCodeGrouping.EachTransaction;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeGrouping));
             }
@@ -221,6 +225,8 @@ namespace LanvoTo.WebTime.Bocif
                     return LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Floor;
                 case WebTime.Bocif.PayrollAccountCodeRoundOffRule.Ceiling:
                     return LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Ceiling;
+                case WebTime.Bocif.PayrollAccountCodeRoundOffRule.NearestQuarter:
+                    return LanvoTo.Entities.PayrollAccountCodeRoundOffRule.NearestQuarter;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeRoundOffRule));
             }
@@ -248,6 +254,8 @@ namespace LanvoTo.WebTime.Bocif
                     return WebTime.Bocif.PayrollAccountCodeRoundOffRule.Floor;
                 case LanvoTo.Entities.PayrollAccountCodeRoundOffRule.Ceiling:
                     return WebTime.Bocif.PayrollAccountCodeRoundOffRule.Ceiling;
+                case LanvoTo.Entities.PayrollAccountCodeRoundOffRule.NearestQuarter:
+                    return WebTime.Bocif.PayrollAccountCodeRoundOffRule.NearestQuarter;
                 default:
                     throw new ArgumentException(Localization.GetText(Texts.UnknownPayrollAccountCodeRoundOffRule));
             }

@@ -26,6 +26,8 @@ namespace LanvoTo.Entities {
         Project = 7,
         ProjectByIntervalLength = 8,
         WageType = 9,
+        // The name the account code editor (064) starts a new code with.
+        EachTransaction = 102,
     }
 
     #endregion

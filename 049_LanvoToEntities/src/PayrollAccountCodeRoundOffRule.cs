@@ -18,6 +18,8 @@ namespace LanvoTo.Entities {
         NoThresholdDown = 6,
         NoThresholdUp = 7,
         Up = 8,
+        // The name the account code editor (064) starts a new code with.
+        NearestQuarter = 102,
     }
 
     #endregion    

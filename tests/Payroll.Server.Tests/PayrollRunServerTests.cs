@@ -165,7 +165,8 @@ namespace Payroll.Server.Tests
         }
 
         // #17 job 2: an account code stored as the account code editor stores it (038's IPayrollService.UpdatePayrollSystem), with the
-        // unit, grouping, round-off and period names the editor offers (Minutes is 038's Minute), reads back with them and writes the
+        // unit, grouping, round-off and period names the editor offers (Minutes is 038's Minute; EachTransaction the editor's default
+        // grouping, while 052 formats no value with its default round-off NearestQuarter), reads back with them and writes the
         // day's attendance in minutes.
         [Fact]
         public void AccountCodeWithTheEditorsUnitIsStoredAndRun()
@@ -176,7 +177,7 @@ namespace Payroll.Server.Tests
             Bocif.PayrollAccountCode code = get(m_fixture.System).AccountCodes.Single();
             code.Id = null;
             code.Unit = Bocif.PayrollAccountCodeUnit.Minutes;
-            code.Grouping = Bocif.PayrollAccountCodeGrouping.ByDay;
+            code.Grouping = Bocif.PayrollAccountCodeGrouping.EachTransaction;
             code.RoundOffRule = Bocif.PayrollAccountCodeRoundOffRule.Truncate;
             code.Period = Bocif.PayrollAccountCodePeriod.PeriodBalance;
             edited.AccountCodes = new[] { code };
