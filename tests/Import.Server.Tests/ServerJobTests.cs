@@ -17,12 +17,14 @@ using Bocif = LanvoTo.WebTime.Bocif;
 
 namespace Import.Server.Tests
 {
-    // The shipped server with the Bocif server (038) on the database stand-in: the service user (as 122 creates it)
-    // and one active text-file import system polling a folder every second are stored before the start.
+    // The shipped server with the Bocif server (038) on the database stand-in: the service user (as 122 creates it),
+    // employee 100 (Identity contract, hourly schedules, unit "Lager") and one active text-file import system (056)
+    // polling a folder every second are stored before the start.
     public class ImportJobServer : IDisposable
     {
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "importjobs-" + Guid.NewGuid().ToString("N"));
         public readonly JobServer Server;
+        public Staff.Employee Anna;
 
         public ImportJobServer()
         {
@@ -30,22 +32,24 @@ namespace Import.Server.Tests
             Server = new JobServer(10392, 10393, "Import.Server.Tests.dll", c =>
             {
                 ServiceUser.Create(c, "webTime Service", "service", "secret");
+                Anna = new Staff(c).Add("100", "Anna", "Berg");
                 ImportSystem system = c.ImportSystem.New();
                 system.Name = "Textfil";
                 system.Uri = "LanvoTo.zalnebex.se/TextFileImport";
-                system.Config = Config(TimeSpan.FromSeconds(1));
+                system.Config = Config();
                 system.Active = true;
                 system.Save();
             });
-            Server.WaitFor("HTTP Server Items started");
+            Server.WaitFor("HTTP Server Items started", 120);
         }
 
-        public string Config(TimeSpan poll)
+        // The configuration polls every second from now (a new one each call, so storing it is a change).
+        public string Config()
         {
             var config = new TextFileImportConfiguration
             {
                 FilePath = Folder, FileName = "import.txt", ArchivePath = Path.Combine(Folder, "archive"),
-                PollInterval = XmlConvert.ToString(poll), PollStart = DateTime.Now, PollStartSpecified = true,
+                PollInterval = XmlConvert.ToString(TimeSpan.FromSeconds(1)), PollStart = DateTime.Now, PollStartSpecified = true,
                 ScheduleIntervalAttendance = "Arbete - Normal", ScheduleIntervalBreak = "Rast - rast",
             };
             var w = new StringWriter();
@@ -53,14 +57,30 @@ namespace Import.Server.Tests
             return w.ToString();
         }
 
+        // Drops the file and waits for the run that takes it to complete.
+        public void Import(params string[] lines)
+        {
+            int runs = Count("Textfil: Update completed.");
+            File.WriteAllLines(Path.Combine(Folder, "import.txt"), lines);
+            for (int i = 0; i < 600 && Count("Textfil: Update completed.") == runs; i++) System.Threading.Thread.Sleep(100);
+            Assert.True(Count("Textfil: Update completed.") > runs, Server.Output);
+        }
+
+        int Count(string text) { return Server.Output.Split(new[] { text }, StringSplitOptions.None).Length - 1; }
+
         public void Dispose()
         {
+            File.WriteAllText(Path.Combine(JobServer.Dir, "importjobs-10392.log"), Server.Output);
             Server.Dispose();
             Directory.Delete(Folder, true);
         }
     }
 
-    public class ServerJobTests : IClassFixture<ImportJobServer>
+    [CollectionDefinition("Import jobs")]
+    public class ImportJobs : ICollectionFixture<ImportJobServer> { }
+
+    [Collection("Import jobs")]
+    public class ServerJobTests
     {
         const string Menu = "LanvoTo.zalnebex.se/Menu", Subsidiary = "LanvoTo.zalnebex.se/RubberBand/Subsidiary", BaseParameters = "LanvoTo.zalnebex.se/RubberBand/Basparametrar";
         readonly ImportJobServer m_fixture;
@@ -158,25 +178,17 @@ namespace Import.Server.Tests
             Assert.DoesNotContain(" failed to ", m_server.Output);
         }
 
-        // #15 job 4: the stored import system starts with the server, its scheduled run takes the dropped file (an
-        // unknown employee is skipped) and archives it; a change stored through 038 restarts it.
+        // #15 job 4: the stored import system starts with the server and a change stored through 038 restarts it (its
+        // scheduled run takes the dropped file in job 5's test).
         [Fact]
-        public void StoredImportSystemStartsRunsAndRestartsOnChange()
+        public void StoredImportSystemStartsAndRestartsOnChange()
         {
             Assert.True(m_server.WaitFor("Import system instance Textfil of type TextFile Import started"), m_server.Output);
-            File.WriteAllLines(Path.Combine(m_fixture.Folder, "import.txt"), new[] { "0,webTime", "1,20260302,20260302", "2,20260302,999,0800,1600,08:00,1" });
-            for (int i = 0; i < 100 && File.Exists(Path.Combine(m_fixture.Folder, "import.txt")); i++) System.Threading.Thread.Sleep(100);
-            Assert.False(File.Exists(Path.Combine(m_fixture.Folder, "import.txt")), m_server.Output);
-            Assert.Single(Directory.GetFiles(Path.Combine(m_fixture.Folder, "archive")));
-            // The unknown employee's lookup by number finds no one: reported and skipped, the rest of the file completes.
-            Assert.True(m_server.WaitFor("Textfil: Update completed."), m_server.Output);
-            Assert.Contains("Textfil: Error updating employee [999,", m_server.Output);
-
             m_server.SignIn("service", "secret");
             var service = m_server.Get<Bocif.IBocifService<Bocif.ImportSystem>>("LanvoTo.zalnebex.se/Bocif/Services/IImportSystemService");
             Bocif.ImportSystem stored = service.GetAll(Bocif.OrganizationIdentifier.Default, Bocif.ViewPeriod.Now, null).Single();
             Assert.Equal("TextFile Import", stored.Type);
-            stored.Options = m_fixture.Config(TimeSpan.FromMinutes(5));
+            stored.Options = m_fixture.Config();
             service.Update(Bocif.OrganizationIdentifier.Default, stored, stored.Id[0].Value, Bocif.ViewPeriod.Now);
             Assert.True(m_server.WaitFor("Restarting import system Textfil due to configuration change"), m_server.Output);
             Assert.True(m_server.WaitFor("Import system Textfil stopped"), m_server.Output);

@@ -3,75 +3,18 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Xml;
-using System.Xml.Serialization;
-using LanvoTo.Entities;
-using LanvoTo.Import.TextFile;
 using Server.Jobs;
-using TsMasterConfig;
 using Xunit;
 using Bocif = LanvoTo.WebTime.Bocif;
 
 namespace Import.Server.Tests
 {
-    // The shipped server on the database stand-in with employee 100 (Identity contract, hourly schedules, unit "Lager")
-    // and an active text-file import system (056) polling a folder every second.
-    public class TextFileImportServer : IDisposable
+    [Collection("Import jobs")]
+    public class TextFileImportServerTests
     {
-        public readonly string Folder = Path.Combine(Path.GetTempPath(), "textfilejobs-" + Guid.NewGuid().ToString("N"));
-        public readonly JobServer Server;
-        public Staff Staff;
-        public Staff.Employee Anna;
-
-        public TextFileImportServer()
-        {
-            Directory.CreateDirectory(Path.Combine(Folder, "archive"));
-            Server = new JobServer(10440, 10441, "Import.Server.Tests.dll", c =>
-            {
-                ServiceUser.Create(c, "webTime Service", "service", "secret");
-                Staff = new Staff(c);
-                Anna = Staff.Add("100", "Anna", "Berg");
-                ImportSystem system = c.ImportSystem.New();
-                system.Name = "Textfil";
-                system.Uri = "LanvoTo.zalnebex.se/TextFileImport";
-                var config = new TextFileImportConfiguration
-                {
-                    FilePath = Folder, FileName = "import.txt", ArchivePath = Path.Combine(Folder, "archive"),
-                    PollInterval = XmlConvert.ToString(TimeSpan.FromSeconds(1)), PollStart = DateTime.Now, PollStartSpecified = true,
-                    ScheduleIntervalAttendance = "Arbete - Normal", ScheduleIntervalBreak = "Rast - rast",
-                };
-                var w = new StringWriter();
-                new XmlSerializer(typeof(TextFileImportConfiguration)).Serialize(w, config);
-                system.Config = w.ToString();
-                system.Active = true;
-                system.Save();
-            });
-            Server.WaitFor("Import system instance Textfil of type TextFile Import started", 120);
-        }
-
-        // Drops the file and waits for the run that takes it to complete.
-        public void Import(params string[] lines)
-        {
-            int runs = Count("Textfil: Update completed.");
-            File.WriteAllLines(Path.Combine(Folder, "import.txt"), lines);
-            for (int i = 0; i < 600 && Count("Textfil: Update completed.") == runs; i++) Thread.Sleep(100);
-            Assert.True(Count("Textfil: Update completed.") > runs, Server.Output);
-        }
-
-        int Count(string text) { return Server.Output.Split(new[] { text }, StringSplitOptions.None).Length - 1; }
-
-        public void Dispose()
-        {
-            File.WriteAllText(Path.Combine(JobServer.Dir, "textfile-10440.log"), Server.Output);
-            Server.Dispose();
-            Directory.Delete(Folder, true);
-        }
-    }
-
-    public class TextFileImportServerTests : IClassFixture<TextFileImportServer>
-    {
-        readonly TextFileImportServer m_fixture;
+        readonly ImportJobServer m_fixture;
         readonly JobServer m_server;
-        public TextFileImportServerTests(TextFileImportServer fixture) { m_fixture = fixture; m_server = fixture.Server; }
+        public TextFileImportServerTests(ImportJobServer fixture) { m_fixture = fixture; m_server = fixture.Server; }
 
         // #15 job 5: a dropped file imports employee 100's schedule and a manual transaction through 038, is archived, and
         // the line of an unknown employee is reported and skipped; a balance row then sets Flex to the value given.
