@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -30,31 +31,42 @@ namespace ClientAdvanced.Tests
 
         public LicensedServer()
         {
-            ServiceUser.Create(new LanvoToDataContext(new MsSqlDatabase(), standIn.ConnectionString()), "webTime Service", "service", Password);
+            server = Start(standIn, Password, 11500, Prefix, "", components =>
+            {
+                components.RemoveAll(x => x.m_fileName == "LanvoTo.Component.Licensing.dll" || x.m_fileName == "LanvoTo.Component.Workpass.dll");
+                components.Insert(0, new XMLComponent { m_enabled = true, m_fileName = "ClientAdvanced.Tests.dll", m_logLevel = Zalnebex.LanvoTo.Component.LogObject.Level.Info, m_parameters = "" });
+            });
+        }
+
+        // The server host from the shipped configuration on the stand-in holding the service user 122 creates, at the TCP
+        // port and REST prefix given with its components changed, started with the options once REST is up (else its output
+        // is thrown and the stand-in disposed).
+        public static ServerProcess Start(StandIn standIn, string password, int port, string prefix, string options, Action<List<XMLComponent>> components)
+        {
+            ServiceUser.Create(new LanvoToDataContext(new MsSqlDatabase(), standIn.ConnectionString()), "webTime Service", "service", password);
             var serializer = new XmlSerializer(typeof(Hosts));
             Hosts hosts;
             using (FileStream s = File.OpenRead(Path.Combine(ServerProcess.Dir, "WebTimeServer.xml")))
                 hosts = (Hosts)serializer.Deserialize(s);
             hosts.m_databaseConnectionString = standIn.ConnectionString();
-            hosts.m_tcpPort = 11500;
+            hosts.m_tcpPort = port;
             hosts.m_tcpPortSpecified = true;
-            hosts.m_httpPort = Prefix;
-            hosts.m_hostComponents[0].m_component.RemoveAll(x => x.m_fileName == "LanvoTo.Component.Licensing.dll" || x.m_fileName == "LanvoTo.Component.Workpass.dll");
-            hosts.m_hostComponents[0].m_component.Insert(0, new XMLComponent { m_enabled = true, m_fileName = "ClientAdvanced.Tests.dll", m_logLevel = Zalnebex.LanvoTo.Component.LogObject.Level.Info, m_parameters = "" });
-            string file = Path.Combine(ServerProcess.Dir, "client121-" + hosts.m_tcpPort + ".xml");
+            hosts.m_httpPort = prefix;
+            components(hosts.m_hostComponents[0].m_component);
+            string file = Path.Combine(ServerProcess.Dir, "client121-" + port + ".xml");
             using (FileStream s = File.Create(file))
                 serializer.Serialize(s, hosts);
-            server = new ServerProcess(file);
+            var server = new ServerProcess(options + file);
             // REST starts after the default texts are seeded, which takes the stand-in most of a minute.
             bool started = false;
             for (int i = 0; i < 3 && !started; i++)
-                started = server.WaitFor("HTTP Server REST started for prefix " + Prefix);
-            if (!started)
-            {
-                string output = server.Output;
-                Dispose();
-                throw new InvalidOperationException(output);
-            }
+                started = server.WaitFor("HTTP Server REST started for prefix " + prefix);
+            if (started)
+                return server;
+            string output = server.Output;
+            server.Dispose();
+            standIn.Dispose();
+            throw new InvalidOperationException(output);
         }
 
         public void Dispose()
