@@ -624,8 +624,8 @@ namespace LanvoTo.WebTime.Bocif
 
             string projectName = null;
             // Walks from the activity to its parent activities. Where no further activity row is
-            // found, the project name is used for the last id. Each name must match an
-            // ActivityOrProject account, otherwise an exception is thrown.
+            // found, the project name is used for the last id. Each name must match an account of
+            // the Activity type the project tree gives its accounts, otherwise an exception is thrown.
             while (id > 0)
             {
                 ActivityName activity = QueryContext.Entities.Activity.Load<ActivityName>(
@@ -661,7 +661,7 @@ namespace LanvoTo.WebTime.Bocif
             foreach (var act in activities)
             {
                 var accountEntity = QueryContext.Entities.Account.Load(
-                        o => o.DefaultAccountTypeId == EnumCache.Get<StandardAccountTypeEnumHandler>(false).GetId(StandardAccountType.ActivityOrProject) && o.Name == act.Value).FirstOrNull();
+                        o => o.DefaultAccountTypeId == EnumCache.Get<StandardAccountTypeEnumHandler>(false).GetId(StandardAccountType.Activity) && o.Name == act.Value).FirstOrNull();
                 if (accountEntity == null)
                 {
                     throw new ArgumentException("Det finns inget konto som hör ihop med aktivitet/projekt " + act.Value);
