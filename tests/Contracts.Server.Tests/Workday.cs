@@ -17,7 +17,9 @@ namespace Contracts.Server.Tests
         readonly ShippedServer m_server;
         public readonly LanvoTo.Entities.Contract Contract;
         public readonly int Account, IntervalType, Planned;
-        public int Employee, EmploymentOid, Membership;
+        public int Employee, EmploymentOid, Membership, MembershipOid, Unit;
+        public bool CostCentres; // the employment books time on the cost centres stamped
+        public Action<Workday> Seed; // what Hire stores before the employment (a day calculated is not calculated again)
         static int s_count;
 
         public Workday(ShippedServer server, string contractType = "Identity")
@@ -176,6 +178,7 @@ namespace Contracts.Server.Tests
             EmploymentOid = employmentOid.Id.Value;
             var unit = c.OUOID.New();
             unit.Save();
+            Unit = unit.Id.Value;
             var history = c.OUHistory.New();
             history.Oid_OUId = unit.Id.Value;
             history.Name = "Enhet " + s_count;
@@ -188,6 +191,7 @@ namespace Contracts.Server.Tests
             var membershipOid = c.ResourceMembershipOID.New();
             membershipOid.Oid_EmploymentId = EmploymentOid;
             membershipOid.Save();
+            MembershipOid = membershipOid.Id.Value;
             var membership = c.ResourceMembership.New();
             membership.Oid_ResourceMembershipId = membershipOid.Id.Value;
             membership.Oid_OUId = unit.Id.Value;
@@ -208,6 +212,8 @@ namespace Contracts.Server.Tests
                 e.Schedule = new DateGreg { Start = a.Value.AddHours(8), End = a.Value.AddHours(17) };
                 e.Save();
             }
+            if (Seed != null)
+                Seed(this);
             // The employment last: storing it puts the whole employment on the calc queue.
             var employment = c.Employment.New();
             employment.Oid_EmploymentId = EmploymentOid;
@@ -216,7 +222,7 @@ namespace Contracts.Server.Tests
             // the calculation's transaction, which the SQL Server stand-in's one write lock holds back (README).
             employment.To = new DateTime(2024, 6, 30);
             employment.WeeklyWorkingHours = 40 * 3600; // seconds
-            employment.IsCostCentreEnabled = false;
+            employment.IsCostCentreEnabled = CostCentres;
             employment.AutoReturnToCostCentreHome = false;
             employment.ContractId = Contract.Id.Value;
             employment.Save();
