@@ -634,6 +634,11 @@ namespace LanvoTo.Contract.Identity
 
             try
             {
+                // Stamps near now without a reason code are rejected (101) before anything else sees them.
+                var forceReasonCodeRule = base.GetRule(IntervalGroup.Registration).FirstOrNull();
+                if (forceReasonCodeRule != null)
+                    forceReasonCodeRule.PreProcessRegistrations(tempRegistrations, effectiveScheduleIntervals, workDayPeriod);
+
                 var registrationRoundingRule = base.GetRule(IntervalGroup.RegistrationRounding).FirstOrNull();
                 // Rounding runs only after the day is over. Break handling also runs during the
                 // day once there is any registration.

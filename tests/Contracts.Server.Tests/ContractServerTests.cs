@@ -48,5 +48,19 @@ namespace Contracts.Server.Tests
             Assert.Equal(new[] { "LanvoTo.zalnebex.se/CalcEngines/Basic/Component" }, engines.GetCalcEngineTypes().Select(t => t.Uri));
             Assert.Equal("Grundläggande projektberäkningsmodell", engines.GetCalcEngineTypes().Single().Name);
         }
+
+        // #13 job 3, 101 (here, as its rejection fails the calculation, which the other classes' days must not see): a stamp
+        // made now without a reason code, in fixed time or extra time alike, rejects the day's calculation.
+        [Fact]
+        public void StampWithoutReasonCodeIsRejected()
+        {
+            var w = new Workday(m_server) { From = DateTime.Today, To = DateTime.Today.AddDays(1) };
+            int attendance, according;
+            w.Identity(out attendance, out according);
+            w.Rule("Force.ReasonCode", Workday.Xml(new LanvoTo.Rule.Force.ReasonCode.RuleConfiguration { Header = new LanvoTo.Rule.Force.ReasonCode.RuleConfigurationHeader {
+                IntervalSubTypeIdPlannedAttendance = w.Planned, checkAbsence = true, checkExtraTime = true, preLength = "PT10M", postLength = "PT10M" } }), w.Planned);
+            w.Hire(DateTime.Now.AddSeconds(-10)).Queue(DateTime.Today);
+            Assert.True(m_server.WaitFor("Registration rejected."), m_server.Output);
+        }
     }
 }

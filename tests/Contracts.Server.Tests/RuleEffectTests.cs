@@ -1,16 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using LanvoTo.Rule.Border;
 using LanvoTo.Rule.Break.Multiple;
 using LanvoTo.Rule.CalledIn;
 using LanvoTo.Rule.Flex.Base;
 using LanvoTo.Rule.Flex.Conditional;
+using LanvoTo.Rule.Flex.Scheduled;
 using LanvoTo.Rule.Overtime.Base;
 using LanvoTo.Rule.UnsocialWorkingHours;
 using LanvoTo.Rule.WorkTimeReduction;
 using PRITANEX.Shared.DateSet;
 using Xunit;
 using Attest = LanvoTo.Rule.Automatic.Attest;
+using Registration = LanvoTo.Rule.Automatic.Registration;
+using PartTimeOvertime = LanvoTo.Rule.PartTimeOvertime;
 using PartTimeRelative = LanvoTo.Rule.PartTimeOvertime.Relative;
 using Relative = LanvoTo.Rule.Overtime.Relative;
 
@@ -26,8 +30,8 @@ namespace Contracts.Server.Tests
         static readonly DateSet Weekdays = new WDay("mo,tu,we,th,fr");
         static DateSet Hours(string from, string to) { return new DateSetAnd(new DateSetDuringExclusive(new DateSetAnd(new DHour(from), new HMin("0")), new DateSetAnd(new DHour(to), new HMin("0"))), Weekdays); }
 
-        // A family's day: the stamps (hours of the day), what is read back from the calculated day and what is expected.
-        class Case { public double[] Stamps; public Func<DateTime, IEnumerable<string>> Read; public string[] Expected; }
+        // A family's day: the stamps (hours from the day's start), the days calculated from it, what is read back from the calculated day and what is expected.
+        class Case { public double[] Stamps; public Func<DateTime, IEnumerable<string>> Read; public string[] Expected; public int Days = 1; }
         static Case Day(double[] stamps, Func<DateTime, IEnumerable<string>> read, params string[] expected) { return new Case { Stamps = stamps, Read = read, Expected = expected }; }
         static readonly double[] Long = { 7.5, 18.5 }, Early = { 7.5, 17 };
 
@@ -100,13 +104,16 @@ namespace Contracts.Server.Tests
                 return Day(Long, d => w.Results(d, partTime), partTime + " 07:30-08:00 0.5", partTime + " 17:00-17:30 0.5");
             },
             // 116: each qualifying hour up to the reference hours gives its whole minutes of reduction at the end of the day
-            // (1 hour in 8: 7.5 minutes an hour, the fractional rest carried to the next day).
+            // (1 hour in 8: 7.5 minutes an hour, the fractional rest carried to the next day: 67 minutes, then 68).
             ["116 working-time reduction"] = (w, attendance, according) =>
             {
                 int reduction = w.SubType("ATF");
                 w.Rule("WorkTimeReduction", Workday.Xml(new WorkTimeReductionRuleConfiguration { Header = new WorkTimeReductionRuleConfigurationHeader { timeReductionXMLCoded = "PT1H", periodLengthXMLCoded = "PT8H",
                     IntervalSubTypeIdReferenceHours = w.Planned, IntervalSubTypeIdQualifyingHours = according, IntervalSubTypeIdReusltingHours = reduction } }), w.Planned, according, reduction);
-                return Day(new[] { 8.0, 17 }, d => w.Results(d, reduction), reduction + " 15:53-17:00 1.11666666666667");
+                var c = Day(new[] { 8.0, 17, 32, 41 }, d => w.Results(d, reduction).Concat(w.Results(d.AddDays(1), reduction)),
+                    reduction + " 15:53-17:00 1.11666666666667", reduction + " 15:52-17:00 1.13333333333333");
+                c.Days = 2;
+                return c;
             },
             // 095 beside overtime (105): overtime without a called-in reason code gets no compensation and stays as it is.
             ["095 called-in"] = (w, attendance, according) =>
@@ -117,6 +124,44 @@ namespace Contracts.Server.Tests
                 w.Rule("CalledIn", Workday.Xml(new CalledInRuleConfiguration { Header = new CalledInRuleConfigurationHeader { minimumCompensationXmlCoded = "PT3H", minimumDistanceToPlannedAttendanceXmlCoded = "PT0S",
                     IntervalSubTypeIdPlannedAttendance = w.Planned }, intervalMap = new[] { new CalledInRuleMap { intervalSubTypeIdOvertime = overtime, intervalSubtypeIdExtra = extra } } }), w.Planned, overtime, extra);
                 return Day(Long, d => w.Results(d, overtime, extra), overtime + " 07:30-08:00 0.5", overtime + " 17:00-18:30 1.5");
+            },
+            // 090: a day with one stamp before the plan's midpoint gets the missing one at the plan's end (none: both at its start and end).
+            ["090 automatic registration"] = (w, attendance, according) =>
+            {
+                w.Rule("Automatic.Registration", Workday.Xml(new Registration.RuleConfiguration { Header = new Registration.RuleConfigurationHeader { IntervalSubTypeIdPlannedAttendance = w.Planned } }), w.Planned);
+                return Day(new[] { 7.5 }, d => w.Results(d, attendance), attendance + " 07:30-17:00 9.5");
+            },
+            // 108: attendance outside the plan counts as part-time overtime inside the schedule's part-time windows only.
+            ["108 part-time overtime"] = (w, attendance, according) =>
+            {
+                int partTime = w.SubType("Mertid");
+                w.Plan(partTime, Hours("7", "8")).Plan(partTime, Hours("17", "18"));
+                w.Rule("PartTimeOvertime", Workday.Xml(new PartTimeOvertime.PartTimeOvertimeRuleConfiguration { Header = new PartTimeOvertime.PartTimeOvertimeRuleConfigurationHeader {
+                    IntervalSubTypeIdAttendance = attendance, IntervalSubTypeIdPlannedAttendance = w.Planned, IntervalSubTypeIdPartTimeOvertime = partTime } }), w.Planned, attendance, partTime);
+                return Day(Long, d => w.Results(d, partTime), partTime + " 07:30-08:00 0.5", partTime + " 17:00-18:00 1");
+            },
+            // 100: attendance in the schedule's flex window before the plan gives plus flex.
+            ["100 scheduled flex"] = (w, attendance, according) =>
+            {
+                int window = w.SubType("Flexfönster"), plus = w.SubType("Plusflex"), minus = w.SubType("Minusflex");
+                w.Plan(window, Hours("7", "8"));
+                w.Rule("Flex.Scheduled", Workday.Xml(new FlexScheduledRuleConfiguration { Header = new FlexScheduledRuleConfigurationHeader { IntervalSubTypeIdPlannedAttendance = w.Planned,
+                    IntervalSubTypeIdAttendance = attendance, IntervalSubTypeIdAttendanceAccordingToPlan = according, IntervalSubTypeIdFlexPlanned = window, IntervalSubTypeIdPlusFlex = plus,
+                    IntervalSubTypeIdMinusFlex = minus, MaxMinFlexTime = new FlexRuleRangeXmlCoded { plusFlex = "PT10H", minusFlex = "PT10H" } } }), w.Planned, attendance, according, window, plus, minus);
+                return Day(Early, d => w.Results(d, plus, minus), plus + " 07:30-08:00 0.5");
+            },
+            // 092: a border day without plan (Saturday) gets the border interval at its end and a workpass of its own; the day
+            // after, without a border, stays an empty workday.
+            ["092 border"] = (w, attendance, according) =>
+            {
+                int border = w.SubType("Periodgräns");
+                w.StandardOf[border] = "AccountingPeriodBorder";
+                w.Rule("Border", Workday.Xml(new BorderRuleConfiguration { Header = new BorderRuleConfigurationHeader { IntervalSubTypeIdBorder = border, borderRule = new WDay("sa") } }), border);
+                var c = Day(Long, d => w.c.Workpass.Load(o => o.ResourceMembershipId == w.Membership & o.AccountDate >= d.AddDays(5) & o.AccountDate < d.AddDays(7)).ToArray().Select(p => p.AccountDate.Value.DayOfWeek + " " + p.Type)
+                    .Concat(w.c.PlannedIntervals.Load(o => o.IntervalSubTypeId == border & o.From >= d & o.From < d.AddDays(7)).ToArray().Select(p => p.From.DayOfWeek + " " + p.From.ToString("HH:mm:ss"))),
+                    "Saturday 23:59:59", "Saturday Ordinary", "Sunday EmptyWorkday");
+                c.Days = 7;
+                return c;
             },
         };
 
@@ -134,7 +179,7 @@ namespace Contracts.Server.Tests
             w.Hire(c.Stamps.Select(h => day.AddHours(h)).ToArray());
             // The employment's first calculation (on storing it) first, then the day once more.
             m_server.WaitFor("Done for employment " + w.EmploymentOid + " period[2024-01-01");
-            w.Calculate(day);
+            w.Calculate(day, c.Days);
             Assert.Equal(c.Expected.OrderBy(s => s, StringComparer.Ordinal), c.Read(day).OrderBy(s => s, StringComparer.Ordinal));
         }
     }

@@ -91,9 +91,10 @@ namespace Contracts.Server.Tests
 
         // The rule instance on the contract with its configuration; each subtype is referenced by its own id and booked
         // on the account (or the one BookedOn names for it) by the first rule that names it (the planned subtype as the standard
-        // Attendence interval).
+        // Attendence interval, another as the standard interval StandardOf names for it).
         readonly System.Collections.Generic.HashSet<int> m_booked = new System.Collections.Generic.HashSet<int>();
         public readonly System.Collections.Generic.Dictionary<int, int> BookedOn = new System.Collections.Generic.Dictionary<int, int>();
+        public readonly System.Collections.Generic.Dictionary<int, string> StandardOf = new System.Collections.Generic.Dictionary<int, string>();
         public int Rule(string name, string config, params int[] subTypes)
         {
             var rule = c.RalnerelInstance.New();
@@ -117,7 +118,8 @@ namespace Contracts.Server.Tests
                 i.IntervalSubTypeId = id;
                 int account;
                 i.AccountId = BookedOn.TryGetValue(id, out account) ? account : Account;
-                i.DefaultIntervalSubTypeId = id == Planned ? Standard("Attendence") : (int?)null;
+                string standard;
+                i.DefaultIntervalSubTypeId = id == Planned ? Standard("Attendence") : StandardOf.TryGetValue(id, out standard) ? Standard(standard) : (int?)null;
                 i.Save();
             }
             return rule.Id.Value;
@@ -156,6 +158,14 @@ namespace Contracts.Server.Tests
             entry.IntervalSubTypeId = Planned;
             entry.Schedule = new DateSetAnd(new DateSetDuringExclusive(new DateSetAnd(new DHour("8"), new HMin("0")), new DateSetAnd(new DHour("17"), new HMin("0"))), new WDay("mo,tu,we,th,fr"));
             entry.Save();
+            foreach (var p in m_planned)
+            {
+                var e = c.ScheduleEntry.New();
+                e.ParentScheduleId = week;
+                e.IntervalSubTypeId = p.Key;
+                e.Schedule = p.Value;
+                e.Save();
+            }
 
             var employee = c.EmployeeOID.New();
             employee.FirstName = "Anna";
@@ -211,10 +221,8 @@ namespace Contracts.Server.Tests
             // The employment last: storing it puts the whole employment on the calc queue.
             var employment = c.Employment.New();
             employment.Oid_EmploymentId = EmploymentOid;
-            employment.From = new DateTime(2024, 1, 1);
-            // Ended before today: a day still to come gets its status text, whose first lookup seeds 038's texts inside
-            // the calculation's transaction, which the SQL Server stand-in's one write lock holds back (README).
-            employment.To = new DateTime(2024, 6, 30);
+            employment.From = From;
+            employment.To = To;
             employment.WeeklyWorkingHours = 40 * 3600; // seconds
             employment.IsCostCentreEnabled = false;
             employment.AutoReturnToCostCentreHome = false;
@@ -222,6 +230,18 @@ namespace Contracts.Server.Tests
             employment.Save();
             return this;
         }
+
+        // A further entry of the subtype in the weekly schedule Hire creates.
+        readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, DateSet>> m_planned = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, DateSet>>();
+        public Workday Plan(int subType, DateSet schedule)
+        {
+            m_planned.Add(new System.Collections.Generic.KeyValuePair<int, DateSet>(subType, schedule));
+            return this;
+        }
+
+        // The employment's period, by default ended before today: a day still to come gets its status text, whose first lookup
+        // seeds 038's texts inside the calculation's transaction, which the SQL Server stand-in's one write lock holds back (README).
+        public DateTime From = new DateTime(2024, 1, 1), To = new DateTime(2024, 6, 30);
 
         // A planned absence of the subtype 08:00-17:00 on each day, in the absence schedule Hire creates.
         readonly System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, DateTime>> m_absent = new System.Collections.Generic.List<System.Collections.Generic.KeyValuePair<int, DateTime>>();
@@ -269,13 +289,18 @@ namespace Contracts.Server.Tests
         public void Calculate(DateTime from, int days = 1)
         {
             int done = Done;
+            Queue(from, days);
+            WaitCalculated(done);
+        }
+
+        public void Queue(DateTime from, int days = 1)
+        {
             var queued = c.CalcQueue.New();
             queued.Oid_EmploymentId = EmploymentOid;
             queued.From = from;
             queued.To = from.AddDays(days);
             queued.ExpireAt = DateTime.Now;
             queued.Save();
-            WaitCalculated(done);
         }
 
         public void WaitCalculated(int done)
