@@ -39,13 +39,17 @@ namespace SqlServer
 		// A begun transaction takes SQLite's one write lock only at its first write (or locking read), as SQL Server
 		// locks rows only when they are touched: reads before it run as committed reads and block no other session.
 		bool pending;
-		// SQL Server locks rows, so a write outside a transaction is not held up by another session's open transaction
-		// that touched other rows; SQLite has one writer. Such a batch waits for the holder's transaction up to the
-		// 5 seconds SQL Server's deadlock monitor waits, then runs in it (on its connection, under its Sync), and
-		// again on its own should the holder roll back. (038 seeds its texts on a pool thread while a request's
-		// transaction waits for that thread.)
+		// SQL Server locks rows, so a session's writes are not held up by another session's open transaction that touched
+		// other rows; SQLite has one writer. A batch that the holder's transaction holds up for the 5 seconds SQL Server's
+		// deadlock monitor waits runs in it (on its connection, under its Sync), and so does the rest of its own transaction.
+		// Each transaction there begins at a savepoint and every batch run there is logged: one that rolls back goes back to
+		// its savepoint and runs again what the others did since; the shared transaction commits when the last one in it
+		// ends. (038 seeds its texts on a pool thread while a request's transaction waits for that thread, and calculates
+		// an employment's days in one transaction while requests write.)
 		static volatile SqliteEngine writer;
-		SqliteEngine joinedTo;
+		static int ids;
+		int id = System.Threading.Interlocked.Increment(ref ids);
+		SqliteEngine joinedTo, host;
 		public readonly object Sync = new object();
 		readonly List<Tuple<SqliteEngine, string, Dictionary<string, object>>> joined = new List<Tuple<SqliteEngine, string, Dictionary<string, object>>>();
 
@@ -107,21 +111,33 @@ namespace SqlServer
 		{
 			SqliteEngine holder = writer;
 			// Once joined, its reads run there too, so that it reads what it wrote.
-			if (!InTransaction && holder != null && holder != this && Plain(batch, holder != joinedTo))
+			if (holder != null && holder != this && (InTransaction ? holder == joinedTo || pending && Writes(batch) : Plain(batch, holder != joinedTo)))
 			{
 				for (int i = 0; i < 50 && holder != joinedTo && writer == holder; i++) System.Threading.Thread.Sleep(100);
 				lock (holder.Sync)
 				{
 					if (writer == holder)
 					{
-						if (log != null) log("joins the transaction that holds the write lock");
+						if (log != null && holder != joinedTo) log("joins the transaction that holds the write lock");
 						joinedTo = holder;
+						if (InTransaction && pending) holder.Enter(this);
 						holder.joined.Add(Tuple.Create(this, batch, parameters));
-						return new SqliteEngine(holder.Connection) { Database = Database, BrowseMode = BrowseMode, FormatOnly = FormatOnly }.Run(batch, parameters, log);
+						return new SqliteEngine(holder.Connection) { id = id, host = holder, Database = Database, BrowseMode = BrowseMode, FormatOnly = FormatOnly }.Run(batch, parameters, log);
 					}
 				}
 			}
-			lock (Sync) return Run(batch, parameters, log);
+			lock (Sync)
+			{
+				if (writer == this) joined.Add(Tuple.Create(this, batch, parameters));
+				return Run(batch, parameters, log);
+			}
+		}
+
+		/// <summary>A batch that takes the write lock in a transaction: anything but reads without lock hints.</summary>
+		static bool Writes(string batch)
+		{
+			return SqlRewriter.Split(batch).Select(SqlRewriter.Words).Any(words => !words[0].Is("select") && !words[0].Is("set")
+				|| words.Any(t => t.Is("updlock") || t.Is("xlock") || t.Is("holdlock") || t.Is("tablockx")));
 		}
 
 		/// <summary>A batch of plain reads and writes (no transaction or DDL statement), that writes if write is set.</summary>
@@ -190,11 +206,11 @@ namespace SqlServer
 			if (first.Is("begin") && (second == "tran" || second == "transaction")) { Begin(); return new Result(); }
 			if ((first.Is("commit") || first.Is("rollback")) && (words.Count == 1 || second == "tran" || second == "transaction" || second == "work"))
 			{
-				if (words.Count > 2 && first.Is("rollback")) { Execute("rollback to [" + words[2].Name + "]"); return new Result(); }
+				if (words.Count > 2 && first.Is("rollback")) { (host ?? this).Undo(id, words[2].Name); return new Result(); }
 				if (first.Is("commit")) Commit(); else Rollback();
 				return new Result();
 			}
-			if (first.Is("save") && (second == "tran" || second == "transaction")) { Open(); Execute("savepoint [" + words[2].Name + "]"); return new Result(); }
+			if (first.Is("save") && (second == "tran" || second == "transaction")) { Open(); Execute("savepoint [" + id + "_" + words[2].Name + "]"); return new Result(); }
 			if (first.Is("if")) return If(words, parameters, log);
 			if (FormatOnly && !first.Is("select")) return new Result();
 
@@ -307,39 +323,58 @@ namespace SqlServer
 
 		void Open()
 		{
-			if (pending) { Execute("begin immediate"); writer = this; }
-			pending = false;
+			if (pending && writer != this) { Execute("begin immediate"); writer = this; }
+			if (pending) Enter(this);
+		}
+
+		/// <summary>A session's transaction begins in this one's: at a savepoint, logged.</summary>
+		void Enter(SqliteEngine session)
+		{
+			session.pending = false;
+			joined.Add(Tuple.Create(session, "save transaction [#]", (Dictionary<string, object>)null));
+			Execute("savepoint [" + session.id + "_#]");
 		}
 
 		public void Commit()
 		{
-			lock (Sync)
+			SqliteEngine holder = InTransaction && !pending && joinedTo != null ? joinedTo : this;
+			lock (holder.Sync)
 			{
-				if (InTransaction && !pending) Execute("commit");
 				InTransaction = pending = false;
-				if (writer == this) writer = null;
-				Unjoin();
+				holder.End();
 			}
 		}
 
 		public void Rollback()
 		{
-			lock (Sync)
+			bool entered = InTransaction && !pending;
+			SqliteEngine holder = entered && joinedTo != null ? joinedTo : this;
+			lock (holder.Sync)
 			{
-				if (InTransaction && !pending)
-				{
-					try { Execute("rollback"); } catch (SqliteException) { }
-				}
 				InTransaction = pending = false;
-				if (writer == this) writer = null;
-				// The batches of other sessions that ran in this transaction were theirs: they run again.
-				foreach (var batch in joined.ToList()) Run(batch.Item2, batch.Item3, null);
-				Unjoin();
+				if (entered && writer == holder) holder.Undo(id, "#");
+				holder.End();
 			}
 		}
 
-		void Unjoin()
+		/// <summary>Goes back to a session's savepoint in this transaction and runs again what the other sessions did since.</summary>
+		void Undo(int session, string savepoint)
 		{
+			int from = Math.Max(0, joined.FindLastIndex(j => j.Item1.id == session && j.Item2 == "save transaction [" + savepoint + "]"));
+			try { Execute("rollback to [" + session + "_" + savepoint + "]"); } catch (SqliteException) { return; }
+			var since = joined.Skip(from).Where(j => j.Item1.id != session || j.Item2 == "save transaction [" + savepoint + "]").ToList();
+			joined.RemoveRange(from, joined.Count - from);
+			joined.AddRange(since);
+			foreach (var batch in since.Where(j => j.Item1.id != session))
+				new SqliteEngine(Connection) { id = batch.Item1.id, host = this, Database = Database }.Run(batch.Item2, batch.Item3, null);
+		}
+
+		/// <summary>Commits the shared transaction when no session's transaction is left in it.</summary>
+		void End()
+		{
+			if (writer != this || InTransaction && !pending || joined.Any(j => j.Item1.InTransaction && !j.Item1.pending && j.Item1.joinedTo == this)) return;
+			try { Execute("commit"); } catch (SqliteException) { }
+			writer = null;
 			foreach (var batch in joined) batch.Item1.joinedTo = null;
 			joined.Clear();
 		}
