@@ -105,7 +105,7 @@ namespace LanvoTo.WebTime.Bocif
                 // read only after CreateOrUpdate. If the name matches, the new group sits at the
                 // top level of the domain. Otherwise the root group is updated and its id becomes
                 // the parent.
-                if (root.Name == "ReservedAccountDomain - CynotiaTimeAccounts")
+                if (root.Name == AccountDomain.ReservedTimeAccountDomain)
                 {
                     entity.ParentId = null;
                 }
