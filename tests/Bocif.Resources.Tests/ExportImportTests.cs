@@ -14,8 +14,8 @@ namespace Bocif.Resources.Tests
 {
 	/// <summary>
 	/// Job 8: 122's export and import panels' work through 122's Bocif REST client: the licensed server's settings, schedules,
-	/// contracts, rights groups and payroll systems to a webTime_Export_*.xml.gz, imported into the other server's empty
-	/// database and read back (accounts are left out: importing them timed out).
+	/// accounts, contracts, rights groups and payroll systems to a webTime_Export_*.xml.gz, imported into the other server's
+	/// empty database and read back.
 	/// </summary>
 	[Collection("server")]
 	public class ExportImportTests : IClassFixture<ShippedServer>
@@ -29,11 +29,13 @@ namespace Bocif.Resources.Tests
 		{
 			HttpClient http = server.Client();
 			new Rest<RightsGroup>(http, "rightsgroup").Create(new RightsGroup { Name = "Exportgrupp", Granted = new[] { RightsAttribute.Employee_Read, RightsAttribute.Contract_Read } });
-			new Rest<PayrollSystem>(http, "payrollsystem").Create(new PayrollSystem { Name = "Lön Export", Type = "PAXML Lön", IsActive = true, IsActiveSpecified = true });
+			new AccountClient(http).Create(new TimeAccount { Name = "Restid", Group = "Resor", Domain = AccountDomain.ReservedTimeAccountDomain, Resolution = TimeAccountResolution.Hour, ResolutionSpecified = true });
+			new Rest<PayrollSystem>(http, "payrollsystem").Create(new PayrollSystem { Name = "Lön Export", Type = "PAXML Lön", IsActive = true, IsActiveSpecified = true, AccountCodes = new[] { new PayrollAccountCode { Code = "340", Unit = PayrollAccountCodeUnit.Hour, UnitSpecified = true,
+				Period = PayrollAccountCodePeriod.All, PeriodSpecified = true, Account = new Account { Name = "Restid", Group = "Resor" } } } });
 
-			// The export panel's work (its "Rights Groups" and "Payroll Systems" entries).
+			// The export panel's work (its "Schedules", "Accounts", "Rights Groups" and "Payroll Systems" entries).
 			Organization organization = new BocifRestClient(new Uri(Server.Prefix), Server.User, Server.Password).GetOrganizationService()
-				.GetOrganizationWithInclude(OrganizationIdentifier.Default, ViewPeriod.Always, "setting|namedperiod|scheduleintervaltype|plannedschedule/plannedscheduledetails|contract|rightsgroup|payrollsystem/payrollaccountcode/account");
+				.GetOrganizationWithInclude(OrganizationIdentifier.Default, ViewPeriod.Always, "setting|namedperiod|scheduleintervaltype|plannedschedule/plannedscheduledetails|accountgroup/account|accountdomain|contract|rightsgroup|payrollsystem/payrollaccountcode/account");
 			organization.Name = null;
 			var panel = FormatterServices.GetUninitializedObject(typeof(ExportConfigurationPanel));
 			typeof(ExportConfigurationPanel).GetMethod("ClearIdentifiers", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { organization });
@@ -52,7 +54,10 @@ namespace Bocif.Resources.Tests
 
 			RightsGroup group = new Rest<RightsGroup>(target, "rightsgroup").GetAll().Single(g => g.Name == "Exportgrupp");
 			Assert.Equal(new[] { RightsAttribute.Contract_Read, RightsAttribute.Employee_Read }, group.Granted.OrderBy(r => r.ToString()).ToArray());
-			Assert.Equal("PAXML Lön", new Rest<PayrollSystem>(target, "payrollsystem").GetAll().Single(p => p.Name == "Lön Export").Type);
+			PayrollSystem payroll = new Rest<PayrollSystem>(target, "payrollsystem").GetAll("payrollaccountcode/account").Single(p => p.Name == "Lön Export");
+			Assert.Equal("PAXML Lön", payroll.Type);
+			Assert.Equal("Restid", payroll.AccountCodes.Single(c => c.Code == "340").Account.Name);
+			Assert.Equal("Resor", new AccountClient(target).GetAll().Single(a => a.Name == "Restid").Group);
 			Assert.Equal("Basavtal", new Rest<Contract>(target, "contract").GetAll().Single().Type);
 		}
 	}

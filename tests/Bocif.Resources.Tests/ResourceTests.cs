@@ -22,9 +22,13 @@ namespace Bocif.Resources.Tests
 			Assert.Contains("PAXML Lön", Server.Get("PayrollSystemType").Text);
 			Assert.Contains("TextFile Import", Server.Get("ImportSystemType").Text);
 			var payroll = new Rest<PayrollSystem>(http, "payrollsystem");
-			payroll.Create(new PayrollSystem { Name = "Lön Norr", Type = "PAXML Lön", IsActive = true, IsActiveSpecified = true });
-			PayrollSystem stored = payroll.GetAll().Single(p => p.Name == "Lön Norr");
+			// With an account code on an account of the time account domain.
+			new AccountClient(http).Create(new TimeAccount { Name = "Mertid", Group = "Lön", Domain = AccountDomain.ReservedTimeAccountDomain, Resolution = TimeAccountResolution.Hour, ResolutionSpecified = true });
+			payroll.Create(new PayrollSystem { Name = "Lön Norr", Type = "PAXML Lön", IsActive = true, IsActiveSpecified = true, AccountCodes = new[] { new PayrollAccountCode { Code = "331", Unit = PayrollAccountCodeUnit.Hour, UnitSpecified = true,
+				Period = PayrollAccountCodePeriod.All, PeriodSpecified = true, Account = new Account { Name = "Mertid", Group = "Lön" } } } });
+			PayrollSystem stored = payroll.GetAll("payrollaccountcode/account").Single(p => p.Name == "Lön Norr");
 			Assert.Equal("PAXML Lön", stored.Type);
+			Assert.Equal("Mertid", stored.AccountCodes.Single(c => c.Code == "331").Account.Name);
 			// Changed: renamed and made inactive.
 			payroll.Update(new PayrollSystem { Name = "Lön Nord", Type = "PAXML Lön", IsActive = false, IsActiveSpecified = true }, stored.Id[0].Value);
 			Assert.False(payroll.GetAll().Single(p => p.Name == "Lön Nord").IsActive);
