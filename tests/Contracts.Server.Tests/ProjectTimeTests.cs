@@ -53,16 +53,17 @@ namespace Contracts.Server.Tests
         public void ActivityReportedOnACalculatedDayIsBookedOnItsProjectAccounts()
         {
             var day = new DateTime(2024, 3, 18);
-            int attendance, root = 0, activity = 0, montage = 0, takbyte = 0;
+            int attendance, root = 0, activity = 0, montage = 0, takbyte = 0, projectId = 0;
             Day(day, true, w =>
             {
                 var c = w.c;
                 var project = c.Project.New();
                 project.Name = "Takbyte";
-                project.Details = "";
+                project.Details = new LanvoTo.WebTime.Bocif.ResourceSerializer().Serialize(new LanvoTo.WebTime.Bocif.ProjectProperties()); // as 038 stores a project
                 project.Status = ProjectStatus.Active;
                 project.OUOId = w.Unit;
                 project.Save();
+                projectId = project.Id.Value;
                 root = Activity(c, project.Id.Value, null, null);
                 var item = c.ActivityItem.New();
                 item.Oid_EmpIdOperatorId = w.Employee;
@@ -93,6 +94,13 @@ namespace Contracts.Server.Tests
             Assert.Equal(3, Booked(day, montage, o => o.ActivityId == activity));
             Assert.Equal(3, Booked(day, takbyte, o => o.ActivityId == root));
             Assert.Equal(9, Booked(day, attendance, o => o.ActivityId.IsNull()));
+            // Issue 14 job 1: the selected project report (GET /Report over REST, as tssystem with the administrators' rights group, 122) prints them.
+            TsMasterConfig.ServiceUser.Create(new LanvoToDataContext(new MsSqlDatabase(), m_server.Database.ConnectionString()), "System", "tssystem", "tssystem");
+            var web = new System.Net.WebClient();
+            web.Headers["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("tssystem:tssystem"));
+            string text = string.Join(" ", Reports.Tests.PdfText.Pages(web.DownloadData(ShippedServer.Rest + "Report/selectedprojectreport;proj=" + projectId + "?t=20240318-20240319&f=pdf")).SelectMany(p => p));
+            Assert.Contains("Takbyte Hr Montage 3:00", text);
+            Assert.Contains("Anna 3:00 Total 3:00", text);
         }
 
         // The employee stamps a cost centre (a membership of another unit) at 13:00: the attendance after it is booked there,
