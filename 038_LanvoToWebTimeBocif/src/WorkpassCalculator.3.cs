@@ -93,11 +93,12 @@ namespace LanvoTo.WebTime.Bocif
 		private static void EnqueueEmploymentRecalculation(int employmentId, ViewPeriod period, bool exceptionOnAttest, bool highPriority)
 		{
 			// Changed dates that fall on workpasses with an attest ledger that is not Approved
-			// abort the whole enqueue with a ResourceLockedException that lists those dates.
+			// abort the whole enqueue with a ResourceLockedException that lists those dates; a
+			// workpass counts from its day's start, whatever the time of the change.
 			if (exceptionOnAttest && QueryContext.ChangedDates.Any())
 			{
 				var attestedDates = QueryContext.Entities.Workpass.Load(o => o.ResourceMembership.Oid_EmploymentId == employmentId
-					& o.AccountDate.InDateTimeRange(period.Start, DateTime.Today)
+					& o.AccountDate.InDateTimeRange(period.Start.Date, DateTime.Today)
 					& o.AttestLedgerOrNullByWorkPass.Id != null
 					& o.AttestLedgerOrNullByWorkPass.Type != AttestDuty.Approved).Select(o => o.AccountDate.Value.Date).ToList();
 				if (attestedDates.AnyAndNotNull())

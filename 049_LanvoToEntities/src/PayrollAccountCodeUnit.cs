@@ -175,15 +175,18 @@ namespace LanvoTo.Entities {
         Future = 7,
         AttestNotNeeded = 8,
         // Names the server business layer (038) uses.
-        Absent = 9,
-        AbsentWorkday = 10,
-        Approved = 11,
-        Auto = 12,
+        // The attest path and the alerts (038) read the statuses the contract's calculation stores (ContractWorkpassProvider)
+        // under these names: a day nothing was reported on is approved, an Error day counts as approved once its approval is
+        // entered, an Ok day (the contracts' OK/Approved) needs no attest, and Error and Warning days are the violations alerted.
+        Absent = Error,
+        AbsentWorkday = Error,
+        Approved = Unknown,
+        Auto = Warning,
         Error = 13,
         Existing = 14,
         Ignore = 15,
         Imported = 16,
-        Irrelevant = 17,
+        Irrelevant = Ok,
         Locked = 18,
         NotCalculated = 19,
         Ok = 20,
@@ -194,7 +197,7 @@ namespace LanvoTo.Entities {
         UpdatingRequiredAndJournalNotAllowed = 25,
         UpdatingStopped = 26,
         UpdatingStoppedAndJournalNotAllowed = 27,
-        Violations = 28,
+        Violations = Error,
         Warning = 29,
         // Names the server business layer (038) uses.
         Cancelled = 30,

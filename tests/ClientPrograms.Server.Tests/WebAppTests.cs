@@ -66,19 +66,19 @@ namespace ClientPrograms.Server.Tests
                 Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/GetWorkdaySummery", "day=20261201", out body), body);
                 Assert.Contains("\"saldo\":\"n/a\"", body);
                 // The employee's unit is a self-attest unit and the calc worker calculates the day (a contract and a schedule; the
-                // schedule is read again until it is): its self attest is read, but an empty workday keeps the status Unknown, is
-                // not approved and cannot be attested, so both actions send the day unchanged.
+                // schedule is read again until it is): the day, with nothing to report, needs no approval and is self attested,
+                // then the attest is removed.
                 HttpStatusCode attest = 0;
                 for (int i = 0; i < 60 && attest != HttpStatusCode.OK; i++, Thread.Sleep(1000))
                     if (Post(cookies, "Schedule/GetShedule", "from=2026-12-01&to=2026-12-07", out body) == HttpStatusCode.OK)
                         attest = Post(cookies, "Schedule/MakeAttest", "date=20261201", out body);
                 Assert.True(HttpStatusCode.OK == attest, body);
-                Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/RemoveAttest", "date=20261201", out body), body);
-                WorkdayIntervalSelfAttest self = new EmployeeClient(new HttpClient(new Uri(Server.Prefix), Server.EmployeeLogin, Server.EmployeePassword)).Get(server.EmployeeId,
+                Func<WorkdayIntervalSelfAttest> self = () => new EmployeeClient(new HttpClient(new Uri(Server.Prefix), Server.EmployeeLogin, Server.EmployeePassword)).Get(server.EmployeeId,
                     new ViewPeriod(new DateTime(2026, 12, 1), new DateTime(2026, 12, 2)), "employment/resourcemembership/workday/workdayinterval/workdayintervaladministration")
                     .Employments[0].ResourceMemberships[0].Workdays[0].WorkdayIntervals[0].Administration.SelfAttest;
-                Assert.False(self.IsFulfilled);
-                Assert.False(self.CanChangeFulfillment);
+                Assert.True(self().IsFulfilled);
+                Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/RemoveAttest", "date=20261201", out body), body);
+                Assert.False(self().IsFulfilled);
                 // No absence interval is read in the shown days, so no absence type is cached and the planned absence is
                 // answered with 300; deleting an interval sends the remaining planned absence (none).
                 Assert.Equal((HttpStatusCode)300, Post(cookies, "Schedule/SavePlannedAbsence", "from=2026-12-04 08:00&to=2026-12-04 12:00&absenceTypeId=1", out body));
