@@ -28,6 +28,37 @@ namespace Contracts.Server.Tests
             Assert.All(sets.Where(s => s.Name.EndsWith("2049")), s => Assert.True(s.IsDeleted));
         }
 
+        // Job 5: the employee's weekly schedule changed over 038's planned schedule service (to 08:00-16:00) puts the days of the
+        // employment under it on the calc queue, and the day is calculated again on the new plan.
+        [Fact]
+        public void ChangedScheduleRecalculatesItsDays()
+        {
+            var w = new Workday(m_server);
+            int attendance, according;
+            int identity = w.Identity(out attendance, out according);
+            // The contract plans a weekly schedule's intervals (of their standard type) as the planned subtype.
+            var weekly = c.RalnerelIntervalRule.New();
+            weekly.RalnerelInstanceId = identity;
+            weekly.IntervalSubTypeId = w.Planned;
+            weekly.AccountId = w.Account;
+            weekly.DefaultIntervalSubTypeId = w.Standard("WeeklySchedule");
+            weekly.Save();
+            var day = new DateTime(2024, 3, 21);
+            w.Hire(day.AddHours(8), day.AddHours(17)).Calculate(day);
+            Assert.Equal(new[] { according + " 08:00-17:00 9" }, w.Results(day, according));
+            TsMasterConfig.ServiceUser.Create(c, "System", "tssystem", "tssystem");
+            int week = c.ResourceMembership.LoadSingleOrNull(o => o.Id == w.Membership).ScheduleIdRegularId.Value;
+            Func<int, WeeklyScheduleEntry> entry = d => new WeeklyScheduleEntry { Item = d, Attendance = new WeeklyScheduleEntryInterval { Start = new DateTime(1, 1, 1, 8, 0, 0), End = new DateTime(1, 1, 1, 16, 0, 0) } };
+            // The employment's own queue entry (storing it) may still be calculated after the day's.
+            for (int i = 0; i < 100 && c.CalcQueue.Load().Any(); i++) Thread.Sleep(100);
+            Thread.Sleep(1000);
+            int done = w.Calculations;
+            m_server.Get<IPlannedScheduleService>(PlannedScheduleService.ServiceUri).UpdatePlannedSchedule(OrganizationIdentifier.Default,
+                new WeeklySchedule { Id = new[] { new Identifier { Value = week.ToString() } }, Name = "Vecka", Entries = Enumerable.Range(1, 5).Select(entry).ToArray() }, new ViewPeriod(day, day.AddDays(1)));
+            w.WaitCalculated(done);
+            Assert.Equal(new[] { according + " 08:00-16:00 8" }, w.Results(day, according));
+        }
+
         // Job 7: a contract stored again over 038's contract service under another name is invalidated, and the days of its
         // employment are queued and calculated again.
         [Fact]
