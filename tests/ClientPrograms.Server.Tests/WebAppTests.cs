@@ -67,19 +67,19 @@ namespace ClientPrograms.Server.Tests
                 Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/GetWorkdaySummery", "day=20261201", out body), body);
                 Assert.Contains("\"saldo\":\"n/a\"", body);
                 // The employee's unit is a self-attest unit and the calc worker calculates the day (a contract and a schedule; the
-                // schedule is read again until it is): the day, with nothing to report, needs no approval and is self attested,
+                // schedule is read again and the day attested until it is): a day with nothing to report (026's test stamps the first) needs no approval and is self attested,
                 // then the attest is removed.
-                HttpStatusCode attest = 0;
-                for (int i = 0; i < 60 && attest != HttpStatusCode.OK; i++, Thread.Sleep(1000))
-                    if (Post(cookies, "Schedule/GetShedule", "from=2026-12-01&to=2026-12-07", out body) == HttpStatusCode.OK)
-                        attest = Post(cookies, "Schedule/MakeAttest", "date=20261201", out body);
-                Assert.True(HttpStatusCode.OK == attest, body);
                 var anna = new EmployeeClient(new HttpClient(new Uri(Server.Prefix), Server.EmployeeLogin, Server.EmployeePassword));
                 Func<WorkdayIntervalSelfAttest> self = () => anna.Get(server.EmployeeId,
-                    new ViewPeriod(new DateTime(2026, 12, 1), new DateTime(2026, 12, 2)), "employment/resourcemembership/workday/workdayinterval/workdayintervaladministration")
+                    new ViewPeriod(new DateTime(2026, 12, 2), new DateTime(2026, 12, 3)), "employment/resourcemembership/workday/workdayinterval/workdayintervaladministration")
                     .Employments[0].ResourceMemberships[0].Workdays[0].WorkdayIntervals[0].Administration.SelfAttest;
-                Assert.True(self().IsFulfilled);
-                Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/RemoveAttest", "date=20261201", out body), body);
+                bool attested = false;
+                for (int i = 0; i < 60 && !attested; i++, Thread.Sleep(1000))
+                    if (Post(cookies, "Schedule/GetShedule", "from=2026-12-01&to=2026-12-07", out body) == HttpStatusCode.OK
+                        && Post(cookies, "Schedule/MakeAttest", "date=20261202", out body) == HttpStatusCode.OK)
+                        attested = self().IsFulfilled;
+                Assert.True(attested, body);
+                Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/RemoveAttest", "date=20261202", out body), body);
                 Assert.False(self().IsFulfilled);
                 // The contract's absence rule offers vacation for planned absence: two vacation mornings are saved (the schedule read
                 // again between them), and deleting one by its id (start-end-type) leaves the other.
