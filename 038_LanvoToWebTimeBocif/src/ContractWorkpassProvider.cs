@@ -235,14 +235,14 @@ namespace LanvoTo.WebTime.Bocif
 			}
 
 		/// <summary>
-		/// This is true only for workpasses built from a planned interval of the ON_CALL type.
+		/// This is true only for workpasses built from a planned interval of the on-call schedule type (OnCallSchedule, the one the period calculator reads on-call entries under).
 		/// </summary>
 		public bool IsOnCall
 			{
 			get
 				{
 				var handler = EnumCache.Get<ScheduleStandardIntervalTypeEnumHandler>(false);
-				return mainInterval != null && mainInterval.IntervalStandardTypeId == handler.GetId(ScheduleStandardIntervalType.ON_CALL);
+				return mainInterval != null && mainInterval.IntervalStandardTypeId == handler.GetId(ScheduleStandardIntervalType.OnCallSchedule);
 				}
 			}
 

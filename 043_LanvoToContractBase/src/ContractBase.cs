@@ -475,11 +475,11 @@ namespace LanvoTo.Contract.Base
             
             ScheduleStandardIntervalTypeEnumHandler handler = EnumCache.Get<ScheduleStandardIntervalTypeEnumHandler>(true);
 
-            // On-call processing builds planned providers only from OnDuty intervals. Regular
-            // processing builds them from planned attendance (Attendence) and Break intervals.
+            // On-call processing builds planned providers only from on-call schedule intervals (OnCallSchedule, as
+            // 038 reads them). Regular processing builds them from planned attendance (Attendence) and Break intervals.
             if (oncallWorkpasses)
             {
-                plannedStandardIntervalIds.Add(handler.GetId(ScheduleStandardIntervalType.OnDuty));     
+                plannedStandardIntervalIds.Add(handler.GetId(ScheduleStandardIntervalType.OnCallSchedule));     
             }
             else
             {
