@@ -18,8 +18,8 @@ namespace Contracts.Server.Tests
     // master's key.
     public sealed class ShippedServer : IDisposable, IIdentityProvider
     {
-        public const int Port = 10410;
-        public const string Rest = "http://localhost:10411/webtime/rest/";
+        public readonly int Port;
+        public readonly string Rest;
         public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
         static readonly byte[] Key = AuthenticationIdentity.GenerateRandomHash();
         static bool s_channel;
@@ -27,10 +27,14 @@ namespace Contracts.Server.Tests
         readonly Process m_process;
         readonly StringBuilder m_output = new StringBuilder();
 
-        public ShippedServer()
+        // The server on the port (and the next for REST), its database holding what seed stores before it starts.
+        public ShippedServer(int port = 10410, Action<StandIn> seed = null)
         {
+            Port = port;
+            Rest = "http://localhost:" + (port + 1) + "/webtime/rest/";
+            if (seed != null) seed(Database);
             // The previous class's server was killed with connections open: its ports stay taken (TIME_WAIT) for up to a minute.
-            for (int i = 0; i < 90 && !(Free(Port) && Free(10411)); i++) Thread.Sleep(1000);
+            for (int i = 0; i < 90 && !(Free(Port) && Free(Port + 1)); i++) Thread.Sleep(1000);
             var serializer = new XmlSerializer(typeof(Hosts));
             Hosts hosts;
             using (FileStream s = File.OpenRead(Path.Combine(Dir, "WebTimeServer.xml")))
