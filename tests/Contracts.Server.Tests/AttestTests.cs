@@ -38,7 +38,7 @@ namespace Contracts.Server.Tests
             Assert.Equal(WorkpassStatus.Violations, pass.Status);
             int unit = c.ResourceMembership.LoadSingleOrNull(o => o.Oid_ResourceMembershipId == pass.ResourceMembershipId).Oid_OUId;
             var period = new ViewPeriod(day, day.AddDays(1));
-            var alerts = new AlertClient(new HttpClient(new Uri(ShippedServer.Rest), "tssystem", "tssystem"));
+            var alerts = new AlertClient(new HttpClient(new Uri(m_server.Rest), "tssystem", "tssystem"));
             Func<string[]> listed = () => alerts.GetAll(period, null, new Dictionary<string, string> { { "include", "attest" } }).Select(a => a.WorkdayInterval.ViolationDescription).OrderBy(t => t).ToArray();
             Assert.Equal(new[] { "Minst en stämpling saknas.", "Saknar attest" }, listed());
 

@@ -98,7 +98,7 @@ namespace Contracts.Server.Tests
             TsMasterConfig.ServiceUser.Create(new LanvoToDataContext(new MsSqlDatabase(), m_server.Database.ConnectionString()), "System", "tssystem", "tssystem");
             var web = new System.Net.WebClient();
             web.Headers["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("tssystem:tssystem"));
-            string text = string.Join(" ", Reports.Tests.PdfText.Pages(web.DownloadData(ShippedServer.Rest + "Report/selectedprojectreport;proj=" + projectId + "?t=20240318-20240319&f=pdf")).SelectMany(p => p));
+            string text = string.Join(" ", Reports.Tests.PdfText.Pages(web.DownloadData(m_server.Rest + "Report/selectedprojectreport;proj=" + projectId + "?t=20240318-20240319&f=pdf")).SelectMany(p => p));
             Assert.Contains("Takbyte Hr Montage 3:00", text);
             Assert.Contains("Anna 3:00 Total 3:00", text);
         }
