@@ -97,7 +97,12 @@ namespace Bocif.Server.Tests
 		public OrganizationalUnit CreateUnit(string name, OrganizationalUnit parent = null)
 		{
 			var subsidiaries = new SubsidiaryClient(Service);
-			if (subsidiaries.GetAll().Length == 0)
+			Subsidiary[] all = null;
+			// The first request after the start was once answered 400 under CI's load: it is asked again for up to 30 s.
+			for (int i = 0; all == null; i++)
+				try { all = subsidiaries.GetAll(); }
+				catch (WebException e) when (i < 60 && (e.Response as HttpWebResponse)?.StatusCode == HttpStatusCode.BadRequest) { Thread.Sleep(500); }
+			if (all.Length == 0)
 				subsidiaries.Create(new Subsidiary { Name = "AB" });
 			var units = new OrganizationalUnitClient(Service);
 			units.Create(new OrganizationalUnit
