@@ -62,5 +62,24 @@ namespace Contracts.Server.Tests
             w.Hire(DateTime.Now.AddSeconds(-10)).Queue(DateTime.Today);
             Assert.True(m_server.WaitFor("Registration rejected."), m_server.Output);
         }
+
+        // #13 job 3, 088: an employee stamped in now under the attendance status rule is reported available in the
+        // AttendanceStatus resource (the attendance board's employment/attendancestatus) from the server's calculation.
+        [Fact]
+        public void StampedInEmployeeIsReportedAvailable()
+        {
+            var w = new Workday(m_server) { From = DateTime.Today, To = DateTime.Today.AddDays(1) };
+            int attendance, according;
+            w.Identity(out attendance, out according);
+            w.Rule("Attendance.Status", "<AttendanceStatusRuleConfiguration><Header><IntervalSubTypeIdPlannedAttendance>" + w.Planned +
+                "</IntervalSubTypeIdPlannedAttendance></Header></AttendanceStatusRuleConfiguration>", w.Planned);
+            w.Hire(DateTime.Now.AddSeconds(-10));
+            Assert.True(m_server.WaitFor("Done for employment " + w.EmploymentOid + " period["), m_server.Output);
+            if (w.c.Employee2OURoleAssignment.Load().ToArray().Length == 0)
+                TsMasterConfig.ServiceUser.Create(w.c, "System", "tssystem", "tssystem");
+            var employee = m_server.Get<IBocifService<LanvoTo.WebTime.Bocif.Employee>>("LanvoTo.zalnebex.se/Bocif/Services/IEmployeeService")
+                .Get(OrganizationIdentifier.Default, w.Employee.ToString(), new LanvoTo.WebTime.Bocif.ViewPeriod(DateTime.Today, DateTime.Today.AddDays(1)), "employment/attendancestatus");
+            Assert.Equal(LanvoTo.WebTime.Bocif.Availability.Available, employee.Employments[0].Attendance.Availability);
+        }
     }
 }
