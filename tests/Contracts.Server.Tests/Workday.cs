@@ -309,9 +309,10 @@ namespace Contracts.Server.Tests
             queued.Save();
         }
 
+        // Up to three minutes: under CI's load (test projects run side by side) a queued day once took longer than one.
         public void WaitCalculated(int done)
         {
-            for (int i = 0; i < 600 && Done <= done; i++)
+            for (int i = 0; i < 1800 && Done <= done; i++)
                 System.Threading.Thread.Sleep(100);
             if (Done <= done || m_server.Output.Contains("Calculation error"))
                 throw new Exception("not calculated: " + m_server.Output.Substring(Math.Max(0, m_server.Output.Length - 6000)));
