@@ -4,9 +4,6 @@ using PRITANEX.Shared.Crypto;
 using PRITANEX.Shared.Items;
 using Xunit;
 
-// Mono 6.8 crashed now and then (SIGSEGV in g_str_hash) loading these classes' types in parallel.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Items.Tests
 {
     public class PasswordTests
