@@ -67,6 +67,23 @@ namespace LanvoTo.Client.Advanced
       this.changeEnd = this.MaximumChangeEnd;
     }
 
+    /// <summary>
+    /// Sends the names, number, identification and signature for the change window.
+    /// </summary>
+    protected override void OnBeginSave()
+    {
+      var employee = new Employee
+      {
+        Id = new Identifier[] { this.id },
+        Name = new EmployeeName { FirstName = this.FirstName, MiddleName = this.MiddleName, LastName = this.LastName },
+        EmployeeNumber = this.EmployeeNumber,
+        Identification = this.Identification,
+        Signature = this.Signature
+      };
+      var viewPeriod = new ViewPeriod { Start = DateTimeBoundary.CreateAbsolute( this.ChangeStart.Date ), End = DateTimeBoundary.CreateAbsolute( this.ChangeEnd.Date ) };
+      DoAsyncWork( () => BocifModel.Current.Employees.Update( employee, this.id.ToString(), viewPeriod ), () => OnEndSave() );
+    }
+
     public string Id 
     { 
       get 
@@ -375,6 +392,15 @@ namespace LanvoTo.Client.Advanced
     }
 
     /// <summary>
+    /// Sends the first employment with the edited period.
+    /// </summary>
+    protected override void OnBeginSave()
+    {
+      var employment = this.UpdateEmployment( this.employee.Employments.First() );
+      DoAsyncWork( () => BocifModel.Current.Employments.Update( employment, employment.Id[0].ToString(), ViewPeriod.Always ), () => OnEndSave() );
+    }
+
+    /// <summary>
     /// Builds an Employment update carrying the edited period. Every membership is sent with both
     /// dates marked as specified, so each one is written explicitly.
     /// </summary>
@@ -470,6 +496,15 @@ namespace LanvoTo.Client.Advanced
       if ( login == null )
         return;
       this.LoginName = login.LoginName;
+    }
+
+    /// <summary>
+    /// Sends the login name, and the password when one was typed.
+    /// </summary>
+    protected override void OnBeginSave()
+    {
+      var employee = new Employee { Id = new Identifier[] { this.id }, Login = new EmployeeLogin { LoginName = this.LoginName, LoginPassword = this.Password } };
+      DoAsyncWork( () => BocifModel.Current.Employees.Update( employee, this.id.ToString(), ViewPeriod.Now ), () => OnEndSave() );
     }
 
     protected override void OnEndSave()

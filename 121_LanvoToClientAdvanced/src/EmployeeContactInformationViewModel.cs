@@ -61,6 +61,23 @@ namespace LanvoTo.Client.Advanced
             }
         }
 
+        /// <summary>
+        /// Sends the address and the numbers as the employee's contact information.
+        /// </summary>
+        protected override void OnBeginSave()
+        {
+            var employee = new Employee
+            {
+                Id = new Identifier[] { id },
+                ContactInformation = new ContactInformation
+                {
+                    Email = string.IsNullOrEmpty(EMail) ? new string[0] : new[] { EMail },
+                    TelephoneNumber = GetTelephoneNumbers().ToArray()
+                }
+            };
+            DoAsyncWork(() => BocifModel.Current.Employees.Update(employee, id.ToString(), ViewPeriod.Now), () => OnEndSave());
+        }
+
         #region Properties
 
         public string EMail

@@ -69,6 +69,29 @@ namespace LanvoTo.Client.Advanced
         }
 
 
+        /// <summary>
+        /// Sends the personal details, and the image when it was picked or deleted (no bytes
+        /// delete it).
+        /// </summary>
+        protected override void OnBeginSave()
+        {
+            var gender = GetPropertyValue<Gender?>(genderProperty);
+            var employee = new Employee
+            {
+                Id = new Identifier[] { id },
+                PersonalInformation = new PersonalInformation
+                {
+                    Title = GetPropertyValue<string>(titleProperty),
+                    NationalIdentityNumber = GetPropertyValue<string>(nationalIdentityNumberProperty),
+                    Gender = gender.GetValueOrDefault(),
+                    GenderSpecified = gender.HasValue,
+                    Location = GetPropertyValue<string>(locationProperty)
+                },
+                Image = IsPropertyChanged(imageProperty) ? new EmployeeImage { Image = GetPropertyValue<byte[]>(imageProperty) } : null
+            };
+            DoAsyncWork(() => BocifModel.Current.Employees.Update(employee, id.ToString(), ViewPeriod.Now), () => OnEndSave());
+        }
+
         #region Properties
 
         /// <summary>

@@ -80,6 +80,33 @@ namespace LanvoTo.Client.Advanced
       this.changeEnd = this.MaximumChangeEnd;
     }
 
+    /// <summary>
+    /// Sends the number, contract, weekly hours and cost-centre flags for the change window; the
+    /// period only when it was edited.
+    /// </summary>
+    protected override void OnBeginSave()
+    {
+      TimeSpan weeklyHours;
+      var employment = new Employment
+      {
+        Id = new Identifier[] { this.employmentId },
+        EmploymentNumber = this.EmploymentNumber,
+        Contract = this.IsPropertyChanged( EmploymentViewModel.ContractProperty ) && this.Contract != null ? new Contract { Id = new Identifier[] { this.Contract.Id } } : null,
+        IsCostCentreEnabled = this.IsCostCentreEnabled,
+        IsCostCentreEnabledSpecified = true,
+        AutoReturnToCostCentreHome = this.AutoReturnToCostCentreHome,
+        AutoReturnToCostCentreHomeSpecified = true,
+        WeeklyWorkingHoursSpecified = TimeAmountConverter.TryParse( this.WeeklyWorkingHours ?? "", out weeklyHours ),
+        WeeklyWorkingHours = ( int )weeklyHours.TotalSeconds,
+        Created = this.FromDate,
+        CreatedSpecified = this.IsPropertyChanged( EmploymentViewModel.FromDateProperty ),
+        Deleted = this.ToDate,
+        DeletedSpecified = this.IsPropertyChanged( EmploymentViewModel.ToDateProperty )
+      };
+      var viewPeriod = new ViewPeriod { Start = DateTimeBoundary.CreateAbsolute( this.ChangeStart.Date ), End = DateTimeBoundary.CreateAbsolute( this.ChangeEnd.Date ) };
+      DoAsyncWork( () => BocifModel.Current.Employments.Update( employment, this.employmentId.ToString(), viewPeriod ), () => OnEndSave() );
+    }
+
     public string EmploymentNumber
     {
       get

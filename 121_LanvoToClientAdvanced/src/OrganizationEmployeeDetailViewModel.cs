@@ -84,7 +84,7 @@ namespace LanvoTo.Client.Advanced
                 // Captures the id at request time. OnEmployeeLoaded then drops the result if the
                 // selection has changed while the call was running.
                 var queriedId = selectedEmployeeId.Value;
-                var employeeIdentifier = new EmployeeIdentifier { ItemElementName = EmployeeIdentifierType.EmployeeNumber, Item = new Identifier { Value = selectedEmployeeId.Value.ToString() } };
+                var employeeIdentifier = new EmployeeIdentifier { ItemElementName = EmployeeIdentifierType.Id, Item = new Identifier { Value = selectedEmployeeId.Value.ToString() } };
                 // The first attempt asks for the current view period. If no employee comes back,
                 // OnEmployeeLoaded retries with the full history.
                 var viewPeriod = onViewPeriodNow ? ViewPeriod.Now : ViewPeriod.Always;
