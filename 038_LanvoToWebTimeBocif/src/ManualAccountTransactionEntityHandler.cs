@@ -227,7 +227,7 @@ namespace LanvoTo.WebTime.Bocif
 						{
 							var tat = new TimeAccountTransaction
 							{
-								Account = new TimeAccount { Id = n.Account.Id.ToIdentifierArray(), Name = n.Account.Name, Group = n.Account.AccountGroup.Name },
+								Account = new TimeAccount { Id = n.Account.Id.ToIdentifierArray(), Name = n.Account.Name, Group = n.Account.AccountGroup.Name, ResolutionSpecified = true, Resolution = n.Account.Unit == LanvoTo.Entities.AccountUnit.Minute ? TimeAccountResolution.Interval : TimeAccountResolution.Hour },
 								Amount = XmlConvert.ToString(TimeSpan.FromSeconds(n.Amount)),
 								IsManual = true,
 								IsManualSpecified = true,

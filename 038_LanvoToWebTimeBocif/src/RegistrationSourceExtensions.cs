@@ -44,6 +44,8 @@ namespace LanvoTo.WebTime.Bocif
                     return ReigstrationSourceType.Automatic;
                 case RegistrationSourceType.Device:
                     return ReigstrationSourceType.Device;
+                case RegistrationSourceType.Application:
+                    return ReigstrationSourceType.ApplicationRegistration;
                 case RegistrationSourceType.Terminal:
                     return ReigstrationSourceType.Terminal;
                 case RegistrationSourceType.TouchTerminal:
@@ -85,6 +87,8 @@ namespace LanvoTo.WebTime.Bocif
                     return RegistrationSourceType.Automatic;
                 case ReigstrationSourceType.Device:
                     return RegistrationSourceType.Device;
+                case ReigstrationSourceType.ApplicationRegistration:
+                    return RegistrationSourceType.Application;
                 case ReigstrationSourceType.Terminal:
                     return RegistrationSourceType.Terminal;
                 case ReigstrationSourceType.TouchTerminal:

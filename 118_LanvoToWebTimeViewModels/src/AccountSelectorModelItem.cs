@@ -45,7 +45,7 @@ namespace LanvoTo.WebTime.ViewModels
         /// <summary>
         /// When group is null the account's own Group text is used instead. Throws
         /// ArgumentException for any account that is neither a unit account nor a time account with
-        /// minute or day resolution.
+        /// minute (the server names it Interval) or day resolution.
         /// </summary>
         public AccountSelectorModelItem(ViewModel parent, AccountGroup group, Account account)
             : base(parent)
@@ -61,7 +61,7 @@ namespace LanvoTo.WebTime.ViewModels
 
             if (account is UnitAccount)
                 this.unit = AccountUnit.Units;
-            else if (account is TimeAccount && ((TimeAccount)account).Resolution == TimeAccountResolution.Minute)
+            else if (account is TimeAccount && (((TimeAccount)account).Resolution == TimeAccountResolution.Minute || ((TimeAccount)account).Resolution == TimeAccountResolution.Interval))
                 this.unit = AccountUnit.Time;
             else if (account is TimeAccount && ((TimeAccount)account).Resolution == TimeAccountResolution.Day)
                 this.unit = AccountUnit.Days;

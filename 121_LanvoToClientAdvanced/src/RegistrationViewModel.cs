@@ -15,7 +15,7 @@ namespace LanvoTo.Client.Advanced {
     public class RegistrationViewModel : ViewModel {
 
         private int? employeeId;
-        private List<RegistrationReasonGroupViewModel> groups;
+        private List<RegistrationReasonGroupViewModel> groups = new List<RegistrationReasonGroupViewModel>();
 
 
         public RegistrationViewModel(ViewModel parent) : base(parent) {
@@ -27,7 +27,7 @@ namespace LanvoTo.Client.Advanced {
         }
         
         private void OnGetEmployeeNumber() {
-            var employeeIdentifier = new EmployeeIdentifier { ItemElementName = EmployeeIdentifierType.Id, Item = new object() };
+            var employeeIdentifier = new EmployeeIdentifier { ItemElementName = EmployeeIdentifierType.CurrentEmployee, Item = new object() };
             DoAsyncWork(
                 () => BocifModel.Current.GetEmployeeService().GetEmployeesWithInclude(OrganizationIdentifier.Default, new[] { employeeIdentifier }, ViewPeriod.Now, null).FirstOrDefault(),
                 (e) => {
@@ -47,7 +47,7 @@ namespace LanvoTo.Client.Advanced {
                 // The include path asks the service to load employment, contract and reason groups
                 // in one call, which the completion handler then walks.
                 DoAsyncWork(
-                    () => BocifModel.Current.GetEmployeeService().GetEmployeesWithInclude(OrganizationIdentifier.Default, new[] { new EmployeeIdentifier { Item = employeeId.ToIdentifier(), ItemElementName=EmployeeIdentifierType.EmployeeNumber } }, ViewPeriod.Now, "employment/contract/contractreason/registrationreasongroup/registrationreason"), 
+                    () => BocifModel.Current.GetEmployeeService().GetEmployeesWithInclude(OrganizationIdentifier.Default, new[] { new EmployeeIdentifier { Item = employeeId.ToIdentifier(), ItemElementName=EmployeeIdentifierType.Id } }, ViewPeriod.Now, "employment/contract/contractreason/registrationreasongroup/registrationreason"), 
                     (e) => OnRefreshComplete(e.FirstOrDefault())
                 );
             }
@@ -71,7 +71,7 @@ namespace LanvoTo.Client.Advanced {
             var registration = new Registration {
                 Employee = new Employee { Id = employeeId.ToIdentifierArray() },
                 Reason = source.RegistrationReason,
-                Source = new RegistrationSource { Type = RegistrationSourceType.None }
+                Source = new RegistrationSource { Type = RegistrationSourceType.Application }
             };
 
             // Once the registration is created, the completion handler broadcasts a
@@ -85,8 +85,8 @@ namespace LanvoTo.Client.Advanced {
 
         public IEnumerable<object> Reasons {
             get {
-                // Groups are only listed after the id is known; if the id is set but no refresh
-                // has completed, groups is still null and enumeration throws.
+                // Groups are only listed after the id is known; until a refresh finds the
+                // contract's reason groups, only the in/out entry is listed.
                 if (employeeId != null) {
                     yield return new InOutRegistrationReasonViewModel(this);
                     foreach (var group in this.groups) {
