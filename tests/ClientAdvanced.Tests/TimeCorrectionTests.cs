@@ -128,6 +128,19 @@ namespace ClientAdvanced.Tests
             Assert.StartsWith("Resource membership has attested workpass", e.Message);
         }
 
+        // Job 27: the calculated day of the attest unit, not yet attested, is listed by the alert dialog as missing attest for her.
+        [Fact]
+        public void CalculatedDay_IsListedAsMissingAttest()
+        {
+            DateTime day = Day.AddDays(3);
+            Calculated(day, true);
+            var model = new AlertDialogViewModel(new ViewPeriod(day, day.AddDays(1)));
+            Assert.Equal(0, model.TotalCount);
+            Wait(model);
+            AlertTypeViewModel type = model.AlertsByType.Single(t => t.Description == "Saknar attest");
+            Assert.Equal(s_employee, type.Employees.Single().Employee.Id.ToInternalIdentifier().Value);
+        }
+
         // The day's one open fulfilment of the type sent as AdministrationFulfillmentCommand sends it.
         static void Fulfill(Workday workday, AdministrationType type)
         {
