@@ -80,7 +80,8 @@ namespace ClientAdvanced.Tests
         }
 
         // Job 10: a registration, a note and a manual transaction made as the correction view makes them (118's models) and
-        // saved as it saves them (the employee's registrations, the primary membership's day) are read back by its query.
+        // saved as it saves them (the employee's registrations, the primary membership's day) are read back by its query, with
+        // the account balance.
         [Fact]
         public void CorrectedDay_IsReadBackIntoTheCorrectionModels()
         {
@@ -100,6 +101,9 @@ namespace ClientAdvanced.Tests
             var days = employment.ResourceMemberships.SelectMany(r => r.Workdays).ToList();
             Assert.Equal("Läkarbesök", new CorrectionNoteModel(parent, days.SelectMany(w => w.Notes).Single()).Text);
             Assert.Equal(TimeSpan.FromHours(1), new CorrectionManualTransactionModel(parent, days.SelectMany(w => w.ManualTransactions).Single()).AmountTimeSpan);
+            employment = BocifModel.Current.Employments.Get(s_employment, period, "resourcemembership/workday/workdayinterval/accounttransaction/account/accountdomain|resourcemembership/workday/workdayinterval/accounttransaction");
+            // Calculated, the manual hour is booked on its account, whose balance the view sums.
+            Assert.Equal(TimeSpan.FromHours(1), CorrectionAccountTransactionViewModel.FromEmployment(employment, parent, false).OfType<CorrectionTimeAccountTransactionViewModel>().Single(t => t.Account.Name == "Flex").Total);
         }
 
         // Job 11: the day recalculated as the correction view asks for it holds the registration stored on it in a workday interval.
