@@ -189,7 +189,7 @@ namespace LanvoTo.WebTime.Bocif
             protected override IEnumerable<KeyValuePair<Entities.PersonnelLedgerRegistration, Bocif.PersonnelLedgerRegistration>> GetResultsInternal()
             {
                 ListDictionary<int, Entities.PersonnelLedgerRegistration> ld = Query.ToListDictionary(r => r.EmpId);
-                ListDictionary<int, Registration> lm = RegistrationQuery.GetResults()
+                ListDictionary<int, Registration> lm = RegistrationQuery == null ? new ListDictionary<int, Registration>() : RegistrationQuery.GetResults()
                     .ToListDictionary(r => r.EmpId);
 
                 foreach (KeyValuePair<int, List<Entities.PersonnelLedgerRegistration>> kv in ld)

@@ -57,6 +57,15 @@ namespace ClientAdvanced.Tests
             s_membership = employee.Employments[0].ResourceMemberships[0].Id.ToInternalIdentifier().Value;
         }
 
+        // What OrganizationCorrectionViewModel.OnRefresh asks for of the employment (with project reporting licensed).
+        const string ViewQuery = "contract|employee/costcentreregistration;getpreviousinside=true|employee/personnelledgerregistration;getpreviousinside=true" +
+            "|plannedschedule/scheduleintervaltype+plannedscheduledetails|resourcemembership/organizationalunit/costcentre|resourcemembership/schedulesubstitution" +
+            "|resourcemembership/plannedschedule/scheduleintervaltype+plannedscheduledetails|resourcemembership/workday/manualaccounttransaction/employee" +
+            "|resourcemembership/workday/scheduleinterval+workdaynote|resourcemembership/workday/workdayinterval/registration+resultinginterval+workdayintervaladministration" +
+            "|resourcemembership/workday/workdayinterval/accounttransaction/account/accountdomain|resourcemembership/workday/workdayinterval/accounttransaction/activity/project" +
+            "|resourcemembership/workday/workdayinterval/accounttransaction/activity/activityItem|resourcemembership/workday/activityprogress;getpreviousinside=true/activity/activityItem" +
+            "|resourcemembership/workday/activityprogress;getpreviousinside=true/activity/project";
+
         static void Wait(ViewModel model)
         {
             for (int i = 0; i < 600 && model.IsBusy; i++)
@@ -81,7 +90,7 @@ namespace ClientAdvanced.Tests
 
         // Job 10: a registration, a note and a manual transaction made as the correction view makes them (118's models) and
         // saved as it saves them (the employee's registrations, the primary membership's day) are read back by its query, with
-        // the account balance.
+        // the account balance, once the day is calculated.
         [Fact]
         public void CorrectedDay_IsReadBackIntoTheCorrectionModels()
         {
@@ -95,13 +104,12 @@ namespace ClientAdvanced.Tests
             BocifModel.Current.ResourceMemberships.Update(new ResourceMembership { Id = new[] { new Identifier { Value = s_membership } },
                 Workdays = new[] { new Workday { Notes = new[] { note.GetNote() }, ManualTransactions = new[] { transaction.GetTransaction() } } } }, s_membership, period);
 
-            Assert.Equal(Day.AddHours(8), Calculated(Day, false).WorkdayIntervals.SelectMany(i => i.Registrations).Single().Time);
-            Employment employment = BocifModel.Current.Employments.Get(s_employment, period,
-                "resourcemembership/workday/manualaccounttransaction/employee|resourcemembership/workday/scheduleinterval+workdaynote");
+            Calculated(Day, false);
+            Employment employment = BocifModel.Current.Employments.Get(s_employment, period, ViewQuery);
             var days = employment.ResourceMemberships.SelectMany(r => r.Workdays).ToList();
+            Assert.Equal(Day.AddHours(8), days.SelectMany(w => w.WorkdayIntervals).SelectMany(i => i.Registrations).Single().Time);
             Assert.Equal("Läkarbesök", new CorrectionNoteModel(parent, days.SelectMany(w => w.Notes).Single()).Text);
             Assert.Equal(TimeSpan.FromHours(1), new CorrectionManualTransactionModel(parent, days.SelectMany(w => w.ManualTransactions).Single()).AmountTimeSpan);
-            employment = BocifModel.Current.Employments.Get(s_employment, period, "resourcemembership/workday/workdayinterval/accounttransaction/account/accountdomain|resourcemembership/workday/workdayinterval/accounttransaction");
             // Calculated, the manual hour is booked on its account, whose balance the view sums.
             Assert.Equal(TimeSpan.FromHours(1), CorrectionAccountTransactionViewModel.FromEmployment(employment, parent, false).OfType<CorrectionTimeAccountTransactionViewModel>().Single(t => t.Account.Name == "Flex").Total);
         }
