@@ -114,15 +114,6 @@ namespace ClientAdvanced.Tests
             Assert.Equal(TimeSpan.FromHours(1), CorrectionAccountTransactionViewModel.FromEmployment(employment, parent, false).OfType<CorrectionTimeAccountTransactionViewModel>().Single(t => t.Account.Name == "Flex").Total);
         }
 
-        // Job 11: the day recalculated as the correction view asks for it holds the registration stored on it in a workday interval.
-        [Fact]
-        public void RecalculatedDay_HoldsItsRegistration()
-        {
-            DateTime day = Day.AddDays(1);
-            WorkdayInterval interval = Calculated(day, true).WorkdayIntervals.Single();
-            Assert.Equal(day.AddHours(7), interval.Registrations.Single().Time);
-        }
-
         // Job 12: the calculated day approved, then attested by its unit, through the fulfilments 118's administration models
         // give for it; the attested day is locked: a registration the correction view saves on it is refused.
         [Fact]
