@@ -46,6 +46,8 @@ namespace LanvoTo.WebTime.Bocif
                     return ReigstrationSourceType.Device;
                 case RegistrationSourceType.Application:
                     return ReigstrationSourceType.ApplicationRegistration;
+                case RegistrationSourceType.Web:
+                    return ReigstrationSourceType.WebRegistration;
                 case RegistrationSourceType.Terminal:
                     return ReigstrationSourceType.Terminal;
                 case RegistrationSourceType.TouchTerminal:
@@ -89,6 +91,8 @@ namespace LanvoTo.WebTime.Bocif
                     return RegistrationSourceType.Device;
                 case ReigstrationSourceType.ApplicationRegistration:
                     return RegistrationSourceType.Application;
+                case ReigstrationSourceType.WebRegistration:
+                    return RegistrationSourceType.Web;
                 case ReigstrationSourceType.Terminal:
                     return RegistrationSourceType.Terminal;
                 case ReigstrationSourceType.TouchTerminal:
