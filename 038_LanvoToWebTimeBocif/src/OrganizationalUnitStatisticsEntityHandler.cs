@@ -60,6 +60,7 @@ namespace LanvoTo.WebTime.Bocif
                     res.TerminalCount = termcount;
                     subUnits.TryGetValue(o, out int subcount);
                     res.SubUnitCount = subcount;
+                    res.ResourceCountSpecified = res.PrimaryResourceCountSpecified = res.EmployeeGroupCountSpecified = res.TerminalCountSpecified = res.SubUnitCountSpecified = true;
                     yield return new KeyValuePair<OrganizationalUnitKey, OrganizationalUnitStatistics>(new OrganizationalUnitKey { Id = o }, res);
                 }
             }

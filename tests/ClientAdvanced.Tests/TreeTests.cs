@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using LanvoTo.Client.Advanced;
+using LanvoTo.WebTime.Bocif;
+using LanvoTo.WebTime.Bocif.Client;
+using LanvoTo.WebTime.DataModels;
+using LanvoTo.WebTime.ViewModels;
+using Xunit;
+
+namespace ClientAdvanced.Tests
+{
+    /// <summary>
+    /// Job 1 (the unit tree) and job 3 (a unit's employee list) against the licensed server. OrganizationHierarchyModel's
+    /// refresh makes a NewOrganizationalUnitModel (a WPF window field) and OrganizationResourceViewModel holds a
+    /// ListCollectionView, so neither runs under Mono: their server calls are made as they make them and the answers fed
+    /// to the models they build (OrganizationalUnitModel, ResourceListModel).
+    /// </summary>
+    [Collection("Signed in")]
+    public class TreeTests : IClassFixture<LicensedServer>
+    {
+        static readonly ViewPeriod Today = new ViewPeriod { Start = DateTime.Today, End = DateTime.Today.AddDays(1), StartSpecified = true, EndSpecified = true };
+        readonly IOrganizationalUnitService units;
+
+        public TreeTests(LicensedServer server)
+        {
+            BocifModel.Create(new BocifModelSettings { Uri = new Uri(LicensedServer.Prefix), Username = "service", Password = server.Password });
+            units = BocifModel.Current.GetOrganizationalUnitService();
+        }
+
+        // OrganizationHierarchyModel.OnRefresh's query with ShowAttests on, as the tree's models.
+        static OrganizationalUnitModel Unit(string name)
+        {
+            OrganizationalUnit[] ous = BocifModel.Current.GetOrganizationalUnitService().GetOrganizationalUnitDescendantsWithInclude(OrganizationIdentifier.Default, null, Today,
+                "subsidiary|costcentre|organizationalunitstatistics|organizationaluniteffectiverights|workdayintervaladministrationsummary");
+            return OrganizationalUnitModel.CreateModels(null, null, ous, 0).Descendants().SingleOrDefault(u => u.Name == name);
+        }
+
+        OrganizationalUnitModel CreateUnit(string name, int? parent)
+        {
+            units.CreateOrganizationalUnit(OrganizationIdentifier.Default, parent == null ? null : parent.ToIdentifier(), new OrganizationalUnit { Name = name, Subsidiary = new Subsidiary { Name = "AB", Orgnr = "556000-0000" } }, new ViewPeriod(new DateTime(2026, 1, 1), null));
+            return Unit(name);
+        }
+
+        // NewResourceModel.OnSave's hire of a primary member of the unit.
+        static void Hire(string first, string last, string number, int unit)
+        {
+            BocifModel.Current.GetEmployeeService().CreateEmployee(OrganizationIdentifier.Default, null, new Employee
+            {
+                Name = new EmployeeName { FirstName = first, LastName = last },
+                EmployeeNumber = number,
+                Employments = new[] { new Employment { EmploymentNumber = number, ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit.ToIdentifierArray() }, IsPrimary = true, IsPrimarySpecified = true } } } }
+            }, new ViewPeriod(new DateTime(2026, 1, 1), null));
+        }
+
+        [Fact]
+        public void UnitTree_ShowsTheUnitUnderItsParentWithItsStaff_AndDeletesIt()
+        {
+            var region = CreateUnit("Region", null);
+            var kontor = CreateUnit("Kontor", region.Id);
+            Hire("Bo", "Ek", "3001", region.Id);
+            region = Unit("Region");
+            Assert.Equal("Region · Kontor", kontor.Path);
+            Assert.Equal(new[] { "AB", "AB" }, new[] { region.Subsidiary, kontor.Subsidiary });
+            Assert.Equal(new int?[] { 1, 0 }, new[] { region.ResourceCount, kontor.ResourceCount });
+            Assert.Equal(1, region.TotalDescendingResourceCount);
+
+            // OnDeleteOuCommand's call.
+            units.DeleteOrganizationalUnit(OrganizationIdentifier.Default, ((int?)kontor.Id).ToIdentifier(), ViewPeriod.Always);
+            Assert.Null(Unit("Kontor"));
+            Assert.Null(Unit("Region").Children);
+        }
+
+        [Fact]
+        public void UnitTree_AUnitWithStaff_IsNotDeleted()
+        {
+            var lager = CreateUnit("Förråd", null);
+            Hire("Cilla", "Ek", "3002", lager.Id);
+            var e = Assert.Throws<BocifRequestException>(() => units.DeleteOrganizationalUnit(OrganizationIdentifier.Default, ((int?)lager.Id).ToIdentifier(), ViewPeriod.Always));
+            Assert.Contains("Organizaional unit have children", e.Message);
+            Assert.NotNull(Unit("Förråd"));
+        }
+
+        // OrganizationResourceViewModel.CreateAccountModels' account columns and an employment's row.
+        static ResourceListModel Row(List<ResourceMembership> members)
+        {
+            var accounts = CorrectionAccountModel.FromResourceBalances(members, null, false, t => t != StandardAccountType.OtherAttendance && t != StandardAccountType.OtherAbsence).Concat(
+                CorrectionAccountModel.FromResourceBalances(members, null, true, CorrectionStandardAccountGroupModel.ShowsTotalBalance)).ToList();
+            var standardAccounts = CorrectionStandardAccountGroupModel.Group(null, accounts, true).Where(a => a.Type != StandardAccountType.OtherAttendance).ToList();
+            var levels = AdministrationLevels.FromWorkdayAdministrationSummary(null, members.Where(r => r.WorkdayAdministrationSummary != null).Select(r => r.WorkdayAdministrationSummary));
+            return new ResourceListModel(null, true, members[0].Employment, members, standardAccounts, levels, null, null, Today);
+        }
+
+        [Fact]
+        public void EmployeeList_ListsTheUnitsStaffWithTheirCalculationState()
+        {
+            var butik = CreateUnit("Butik", null);
+            Hire("Anna", "Berg", "2001", butik.Id);
+
+            // OrganizationResourceViewModel.OnRefresh's query with details and accounts shown, and the rows
+            // OnOrganizationalUnitLoaded builds from it, one per employment.
+            OrganizationalUnit ou = BocifModel.Current.OrganizationalUnits.Get(butik.Id.ToString(), Today,
+                "resourcemembership/employment/employee|resourcemembership/organizationalunit/costcentre|resourcemembership/oncall/plannedschedule|resourcemembership/workday/scheduleinterval" +
+                "|resourcemembership/employment/contract|resourcemembership/plannedschedule|resourcemembership/accountbalance/account|resourcemembership/workdayintervaladministrationsummary");
+            var row = Row(ou.Resources.Where(r => r.Employment != null && r.Employment.Employee != null).ToList());
+            Assert.Equal("2001: Berg, Anna", row.FormattedName);
+            Assert.True(row.IsPrimary);
+            Assert.Equal(butik.Id, row.OrganizationalUnitId);
+
+            // The hire queued the employment for calculation; the queue is read as the list reads it and empties.
+            List<int> busy = null;
+            for (int i = 0; i < 120 && (busy == null || busy.Contains(row.EmploymentId)); i++, Thread.Sleep(500))
+                busy = BocifModel.Current.CalcQueue.GetAll(Today).Select(q => q.EmploymentId.ToInternalInt().Value).ToList();
+            Assert.DoesNotContain(row.EmploymentId, busy);
+        }
+
+        static TimeAccountBalance Balance(string name, StandardAccountType type, string balance)
+        {
+            return new TimeAccountBalance { Account = new TimeAccount { Id = name.GetHashCode().ToIdentifierArray(), Name = name, Group = "G", StandardType = type, StandardTypeSpecified = true }, Balance = balance, BalanceForward = "PT0S" };
+        }
+
+        // A row's balance columns: zero balances are left out but for the total of a balance account.
+        [Fact]
+        public void EmployeeList_ShowsNonZeroBalancesAndTheBalanceTotal()
+        {
+            var row = Row(new List<ResourceMembership> { new ResourceMembership
+            {
+                Id = 5.ToIdentifierArray(), IsPrimary = true, OrganizationalUnit = new OrganizationalUnit { Id = 1.ToIdentifierArray() },
+                Employment = new Employment { Id = 4.ToIdentifierArray(), Employee = new Employee { Name = new EmployeeName { FirstName = "A", LastName = "B" }, EmployeeNumber = "1" } },
+                AccountBalance = new AccountBalance[] { Balance("Flex", StandardAccountType.Balance, "PT2H"), Balance("Komp", StandardAccountType.Balance, "PT0S"), Balance("Semester", StandardAccountType.Vacation, "PT0S"), Balance("Ledigt", StandardAccountType.Free, "PT1H30M") }
+            } });
+            Assert.Equal(new[] { "Balance 2", "Free 1.5", "Balance total 2" }, row.AccountTransactions.Select(a => a.Account.Type + (a.Account.ShowTotal ? " total " : " ") + a.AmountAsDouble.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+            Assert.Equal(new[] { "Flex", "Flex", "Komp" }, row.AccountTransactions.Where(a => a.Account.Type == StandardAccountType.Balance).SelectMany(a => a.Account.Accounts).Select(a => a.Name));
+        }
+    }
+}
