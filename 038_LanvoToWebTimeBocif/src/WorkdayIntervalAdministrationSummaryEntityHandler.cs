@@ -128,8 +128,10 @@ namespace LanvoTo.WebTime.Bocif
 
 			protected override IEnumerable<KeyValuePair<WorkdayIntervalAdministrationSummaryEntity, WorkdayIntervalAdministrationSummary>> GetResultsInternal()
 			{
-				// ledgers is built here but is not read again in this method.
+				// Each work pass gets its own ledger entries and its attest path on its account date.
 				var ledgers = Query.ToListDictionary(a => a.WorkPassId);
+				var units = OrganizationalUnitQuery.ToList();
+				var ouHistory = HistoryTree.Create<int, OUHistory>(units, OrganizationalUnitHistoryTreeValueProvider.Instance);
 				// Work passes are grouped per pair of resource membership and unit, so one
 				// membership that belongs to two units in the period gives two groups and two
 				// yielded entities.
@@ -137,13 +139,17 @@ namespace LanvoTo.WebTime.Bocif
 				// Without a unit in the context, the filter falls back to the first loaded unit
 				// history for which IsCurrentOrientation holds; First throws if none of the
 				// histories loaded for the view period does.
-				var ousFilter = ResourceContext.OrganizationalUnitId ?? OrganizationalUnitQuery.First(o => IsCurrentOrientation(o)).Oid_OUId;
+				var ousFilter = ResourceContext.OrganizationalUnitId ?? units.First(o => IsCurrentOrientation(o)).Oid_OUId;
 
 				foreach (var group in workpasses) {
 					var resourceMembershipWorkpasses = group.Value;
 					var resourceMembershipId = group.Key.ResourceMembershipId;
 
 					var workpassItem = new WorkdayIntervalAdministrationSummaryEntity { ResourceMembershipId = resourceMembershipId, OrganizationalUnitId = ousFilter };
+					foreach (var w in resourceMembershipWorkpasses) {
+						w.AttestPath = ouHistory.GetParentsAndSelfAt(w.OrganizationalUnitId, w.AccountDate).ToList();
+						w.Attests = (ledgers.TryGetValue2(w.WorkpassId) ?? new List<LanvoTo.Entities.AttestLedger>()).ToList();
+					}
 
 					foreach (var localWorkpass in resourceMembershipWorkpasses) {
 						var accountDate = localWorkpass.AccountDate;
@@ -166,7 +172,8 @@ namespace LanvoTo.WebTime.Bocif
 						workpassItem.Summaries.Add(item);
 					}
 
-					yield return new KeyValuePair<WorkdayIntervalAdministrationSummaryEntity, WorkdayIntervalAdministrationSummary>(workpassItem, null);
+					// The group's summary is its first item (they all hold the same counts), none when every pass failed.
+					yield return new KeyValuePair<WorkdayIntervalAdministrationSummaryEntity, WorkdayIntervalAdministrationSummary>(workpassItem, workpassItem.Summaries.FirstOrNull());
 				}
 			}
 

@@ -44,13 +44,13 @@ namespace ClientAdvanced.Tests
         }
 
         // NewResourceModel.OnSave's hire of a primary member of the unit.
-        static void Hire(string first, string last, string number, int unit)
+        static void Hire(string first, string last, string number, int unit, Contract contract = null)
         {
             BocifModel.Current.GetEmployeeService().CreateEmployee(OrganizationIdentifier.Default, null, new Employee
             {
                 Name = new EmployeeName { FirstName = first, LastName = last },
                 EmployeeNumber = number,
-                Employments = new[] { new Employment { EmploymentNumber = number, ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit.ToIdentifierArray() }, IsPrimary = true, IsPrimarySpecified = true } } } }
+                Employments = new[] { new Employment { EmploymentNumber = number, Contract = contract, ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit.ToIdentifierArray() }, IsPrimary = true, IsPrimarySpecified = true, PlannedSchedule = new ResourcePlannedSchedule() } } } }
             }, new ViewPeriod(new DateTime(2026, 1, 1), null));
         }
 
@@ -93,26 +93,33 @@ namespace ClientAdvanced.Tests
         }
 
         [Fact]
-        public void EmployeeList_ListsTheUnitsStaffWithTheirCalculationState()
+        public void EmployeeList_ListsTheUnitsCalculatedStaffWithTheirAttestState()
         {
             var butik = CreateUnit("Butik", null);
-            Hire("Anna", "Berg", "2001", butik.Id);
+            BocifModel.Current.Contracts.Create(new Contract { Name = "Bas", Type = "Basavtal" });
+            Hire("Anna", "Berg", "2001", butik.Id, new Contract { Id = BocifModel.Current.Contracts.GetAll().Single(c => c.Name == "Bas").Id });
 
-            // OrganizationResourceViewModel.OnRefresh's query with details and accounts shown, and the rows
-            // OnOrganizationalUnitLoaded builds from it, one per employment.
-            OrganizationalUnit ou = BocifModel.Current.OrganizationalUnits.Get(butik.Id.ToString(), Today,
+            // OrganizationResourceViewModel.OnRefresh's query with details and accounts shown, and the row
+            // OnOrganizationalUnitLoaded builds from it for the employment.
+            Func<ResourceListModel> load = () => Row(BocifModel.Current.OrganizationalUnits.Get(butik.Id.ToString(), Today,
                 "resourcemembership/employment/employee|resourcemembership/organizationalunit/costcentre|resourcemembership/oncall/plannedschedule|resourcemembership/workday/scheduleinterval" +
-                "|resourcemembership/employment/contract|resourcemembership/plannedschedule|resourcemembership/accountbalance/account|resourcemembership/workdayintervaladministrationsummary");
-            var row = Row(ou.Resources.Where(r => r.Employment != null && r.Employment.Employee != null).ToList());
-            Assert.Equal("2001: Berg, Anna", row.FormattedName);
-            Assert.True(row.IsPrimary);
-            Assert.Equal(butik.Id, row.OrganizationalUnitId);
+                "|resourcemembership/employment/contract|resourcemembership/plannedschedule|resourcemembership/accountbalance/account|resourcemembership/workdayintervaladministrationsummary")
+                .Resources.Where(r => r.Employment != null && r.Employment.Employee != null).ToList());
+            var row = load();
 
-            // The hire queued the employment for calculation; the queue is read as the list reads it and empties.
+            // The hire queued the employment for calculation: the row is busy while the queue holds it, then loaded again.
             List<int> busy = null;
             for (int i = 0; i < 120 && (busy == null || busy.Contains(row.EmploymentId)); i++, Thread.Sleep(500))
                 busy = BocifModel.Current.CalcQueue.GetAll(Today).Select(q => q.EmploymentId.ToInternalInt().Value).ToList();
             Assert.DoesNotContain(row.EmploymentId, busy);
+            row = load();
+            Assert.Equal("2001: Berg, Anna", row.FormattedName);
+            Assert.Equal("Bas", row.ContractName);
+            Assert.Equal(butik.Id, row.OrganizationalUnitId);
+            // Today's calculated day is neither approved nor paid.
+            Assert.Equal(new[] { "Approval Unfulfilled", "Payroll Unfulfilled" }, row.Administration.Status.Select(s => s.Type + " " + s.Fulfillment));
+            // The tree with attests shown reads the calculated days too.
+            Assert.NotNull(Unit("Butik"));
         }
 
         static TimeAccountBalance Balance(string name, StandardAccountType type, string balance)
