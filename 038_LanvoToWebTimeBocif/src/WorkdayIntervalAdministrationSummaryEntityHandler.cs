@@ -130,22 +130,17 @@ namespace LanvoTo.WebTime.Bocif
 			{
 				// Each work pass gets its own ledger entries and its attest path on its account date.
 				var ledgers = Query.ToListDictionary(a => a.WorkPassId);
-				var units = OrganizationalUnitQuery.ToList();
-				var ouHistory = HistoryTree.Create<int, OUHistory>(units, OrganizationalUnitHistoryTreeValueProvider.Instance);
+				var ouHistory = HistoryTree.Create<int, OUHistory>(OrganizationalUnitQuery, OrganizationalUnitHistoryTreeValueProvider.Instance);
 				// Work passes are grouped per pair of resource membership and unit, so one
 				// membership that belongs to two units in the period gives two groups and two
 				// yielded entities.
 				var workpasses = WorkpassQuery.ToListDictionary(w => new { w.ResourceMembershipId, w.OrganizationalUnitId });
-				// Without a unit in the context, the filter falls back to the first loaded unit
-				// history for which IsCurrentOrientation holds; First throws if none of the
-				// histories loaded for the view period does.
-				var ousFilter = ResourceContext.OrganizationalUnitId ?? units.First(o => IsCurrentOrientation(o)).Oid_OUId;
 
 				foreach (var group in workpasses) {
 					var resourceMembershipWorkpasses = group.Value;
 					var resourceMembershipId = group.Key.ResourceMembershipId;
 
-					var workpassItem = new WorkdayIntervalAdministrationSummaryEntity { ResourceMembershipId = resourceMembershipId, OrganizationalUnitId = ousFilter };
+					var workpassItem = new WorkdayIntervalAdministrationSummaryEntity { ResourceMembershipId = resourceMembershipId, OrganizationalUnitId = group.Key.OrganizationalUnitId };
 					foreach (var w in resourceMembershipWorkpasses) {
 						w.AttestPath = ouHistory.GetParentsAndSelfAt(w.OrganizationalUnitId, w.AccountDate).ToList();
 						w.Attests = (ledgers.TryGetValue2(w.WorkpassId) ?? new List<LanvoTo.Entities.AttestLedger>()).ToList();
@@ -175,15 +170,6 @@ namespace LanvoTo.WebTime.Bocif
 					// The group's summary is its first item (they all hold the same counts), none when every pass failed.
 					yield return new KeyValuePair<WorkdayIntervalAdministrationSummaryEntity, WorkdayIntervalAdministrationSummary>(workpassItem, workpassItem.Summaries.FirstOrNull());
 				}
-			}
-
-			/// <summary>
-			/// True for the history row that places the unit in the tree now.
-			/// </summary>
-			private static bool IsCurrentOrientation(OUHistory o)
-			{
-				var now = DateTime.Now;
-				return (o.From == null || o.From <= now) && (o.To == null || o.To > now);
 			}
 
 			private WorkdayIntervalApprovalSummary GetApprovalSummary(IEnumerable<WorkpassInfo> workpasses)

@@ -95,7 +95,8 @@ namespace ClientAdvanced.Tests
         [Fact]
         public void EmployeeList_ListsTheUnitsCalculatedStaffWithTheirAttestState()
         {
-            var butik = CreateUnit("Butik", null);
+            var centrum = CreateUnit("Centrum", null);
+            var butik = CreateUnit("Butik", centrum.Id);
             BocifModel.Current.Contracts.Create(new Contract { Name = "Bas", Type = "Basavtal" });
             Hire("Anna", "Berg", "2001", butik.Id, new Contract { Id = BocifModel.Current.Contracts.GetAll().Single(c => c.Name == "Bas").Id });
 
@@ -118,8 +119,9 @@ namespace ClientAdvanced.Tests
             Assert.Equal(butik.Id, row.OrganizationalUnitId);
             // Today's calculated day is neither approved nor paid.
             Assert.Equal(new[] { "Approval Unfulfilled", "Payroll Unfulfilled" }, row.Administration.Status.Select(s => s.Type + " " + s.Fulfillment));
-            // The tree with attests shown reads the calculated days too.
-            Assert.NotNull(Unit("Butik"));
+            // The tree with attests shown gives the day's attest state to its unit only.
+            Assert.Equal(Fulfillment.Unfulfilled, Unit("Butik").Attests.Approval);
+            Assert.Null(Unit("Centrum").Attests);
         }
 
         static TimeAccountBalance Balance(string name, StandardAccountType type, string balance)
