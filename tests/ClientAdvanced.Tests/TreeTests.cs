@@ -58,11 +58,16 @@ namespace ClientAdvanced.Tests
         public void UnitTree_ShowsTheUnitUnderItsParentWithItsStaff_AndDeletesIt()
         {
             var region = CreateUnit("Region", null);
-            var kontor = CreateUnit("Kontor", region.Id);
+            // NewOrganizationalUnitModel.OnSave's unit: subsidiary and cost centre by name, no start date.
+            BocifModel.Current.CostCentre.Create(new CostCentre { Name = "K1" });
+            units.CreateOrganizationalUnit(OrganizationIdentifier.Default, ((int?)region.Id).ToIdentifier(), new OrganizationalUnit { Name = "Kontor", IsAttestUnit = true, IsAttestUnitSpecified = true,
+                IsSelfAttestUnitSpecified = true, Subsidiary = new Subsidiary { Name = "AB" }, CostCentre = new CostCentre { Name = "K1" } }, new ViewPeriod(DateTime.MinValue, false, DateTime.MaxValue, false));
+            var kontor = Unit("Kontor");
             Hire("Bo", "Ek", "3001", region.Id);
             region = Unit("Region");
             Assert.Equal("Region · Kontor", kontor.Path);
-            Assert.Equal(new[] { "AB", "AB" }, new[] { region.Subsidiary, kontor.Subsidiary });
+            Assert.Equal(new[] { "AB", "AB", "K1" }, new[] { region.Subsidiary, kontor.Subsidiary, kontor.CostCentre });
+            Assert.True(kontor.IsAttestUnit);
             Assert.Equal(new int?[] { 1, 0 }, new[] { region.ResourceCount, kontor.ResourceCount });
             Assert.Equal(1, region.TotalDescendingResourceCount);
 
