@@ -123,5 +123,20 @@ namespace ClientAdvanced.Tests
             Assert.Equal("Butik", BocifModel.Current.OrganizationalUnits.Get(unit.Id.ToInternalIdentifier().Value, ViewPeriod.Now).Name);
             Assert.Equal("Lager", BocifModel.Current.OrganizationalUnits.Get(unit.Id.ToInternalIdentifier().Value, new ViewPeriod(new DateTime(2026, 2, 1), new DateTime(2026, 2, 2))).Name);
         }
+
+        // Job 6 (reports): the rights-group report as the reports view asks for it, saved as the PDF the viewer is started on.
+        [Fact]
+        public void RightsGroupReport_IsSavedAsAPdf()
+        {
+            Report report = BocifModel.Current.GetReportService().GetReport(OrganizationIdentifier.Default, "rightsgroup", string.Empty, ViewPeriod.Now);
+            Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(LanvoTo.Client.Advanced.ReportHelper.SaveReport(report)), 0, 4));
+        }
+
+        // Job 6: the settings workspace lists the server's menu (039), reached through ItemServices' resolver over REST.
+        [Fact]
+        public void Settings_ListTheServersMenu()
+        {
+            Assert.Contains(new SettingsViewModel(null).Entries, e => e.Uri == "LanvoTo.zalnebex.se/RubberBand/Subsidiary");
+        }
     }
 }
