@@ -35,13 +35,7 @@ namespace ClientAdvanced.Tests
                 BocifModel.Current.GetOrganizationalUnitService().CreateOrganizationalUnit(OrganizationIdentifier.Default, null, new OrganizationalUnit { Name = "Personal", Subsidiary = new Subsidiary { Name = "AB", Orgnr = "556000-0000" } }, Since2026);
                 unit = BocifModel.Current.OrganizationalUnits.GetAll(ViewPeriod.Now, null).Single(u => u.Name == "Personal");
             }
-            var employee = new Employee
-            {
-                Name = new EmployeeName { FirstName = "Anna", LastName = "Berg" },
-                EmployeeNumber = number,
-                Employments = new[] { new Employment { EmploymentNumber = number, ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit.Id }, IsPrimary = true, IsPrimarySpecified = true } } } }
-            };
-            BocifModel.Current.GetEmployeeService().CreateEmployee(OrganizationIdentifier.Default, null, employee, Since2026);
+            TreeTests.Hire("Anna", "Berg", number, unit.Id.ToInternalInt().Value);
             return BocifModel.Current.Employees.GetAll(ViewPeriod.Now).Single(e => e.EmployeeNumber == number).Id.ToInternalInt().Value;
         }
 

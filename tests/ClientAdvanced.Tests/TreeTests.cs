@@ -44,7 +44,7 @@ namespace ClientAdvanced.Tests
         }
 
         // NewResourceModel.OnSave's hire of a primary member of the unit.
-        static void Hire(string first, string last, string number, int unit, Contract contract = null)
+        internal static void Hire(string first, string last, string number, int unit, Contract contract = null)
         {
             BocifModel.Current.GetEmployeeService().CreateEmployee(OrganizationIdentifier.Default, null, new Employee
             {
