@@ -62,24 +62,27 @@ namespace Bocif.Server.Tests
 			Assert.Contains("Läkarbesök", reasons);
 		}
 
-		// Job 7: a registration is stored for the employee, with the source the web clients (024, 025, 055) send, and its day
-		// is queued for calculation.
+		// Job 7: a registration is stored for the employee and its day is queued for calculation.
 		[Fact]
 		public void Registration_queues_its_day_for_calculation()
 		{
 			string body;
 			int employment = Employ("Reg enhet", "7201");
 			int employee = Data().EmployeeOID.LoadSingleOrNull(e => e.LoginName == BocifServer.User).Id.Value;
-			HttpStatusCode status = server.Send("POST", "Registration", "<Registration " + Ns + "><Time>2026-11-10T08:00:00</Time><Employee><Id>" + employee + "</Id></Employee><Source><Type>Web</Type></Source></Registration>", out body);
+			HttpStatusCode status = server.Send("POST", "Registration", "<Registration " + Ns + "><Time>2026-11-10T08:00:00</Time><Employee><Id>" + employee + "</Id></Employee></Registration>", out body);
 			Assert.True(HttpStatusCode.Created == status, status + body);
 			Registration stored = Data().Registration.LoadSingleOrNull(r => r.EmpId == employee);
 			Assert.Equal(new DateTime(2026, 11, 10, 8, 0, 0), stored.Time);
-			Assert.Equal(LanvoTo.Entities.ReigstrationSourceType.WebRegistration, Data().RegistrationSource.LoadSingleOrNull(s => s.Id == stored.SourceId).RegistrationSourceType);
 			// The queued day is still in the queue, or the calc worker has already taken it and calculated the employment.
 			bool queued = Data().CalcQueue.Load(q => q.Oid_EmploymentId == employment).Any(q => q.From <= stored.Time && (q.To == null || q.To >= stored.Time.Date));
 			for (int i = 0; i < 600 && !queued && !server.Log.Contains("Done for employment " + employment + " period["); i++)
 				System.Threading.Thread.Sleep(100);
 			Assert.True(queued || server.Log.Contains("Done for employment " + employment + " period["), server.Log);
+			// One from the web clients (024, 025, 055) keeps its source.
+			status = server.Send("POST", "Registration", "<Registration " + Ns + "><Time>2026-11-10T16:00:00</Time><Employee><Id>" + employee + "</Id></Employee><Source><Type>Web</Type></Source></Registration>", out body);
+			Assert.True(HttpStatusCode.Created == status, status + body);
+			Registration web = Data().Registration.Load(r => r.EmpId == employee).Single(r => r.Time.Hour == 16);
+			Assert.Equal(LanvoTo.Entities.ReigstrationSourceType.WebRegistration, Data().RegistrationSource.LoadSingleOrNull(s => s.Id == web.SourceId).RegistrationSourceType);
 		}
 	}
 }
