@@ -74,8 +74,10 @@ namespace Bocif.Server.Tests
 			Registration stored = Data().Registration.LoadSingleOrNull(r => r.EmpId == employee);
 			Assert.Equal(new DateTime(2026, 11, 10, 8, 0, 0), stored.Time);
 			// The queued day is still in the queue, or the calc worker has already taken it and calculated the employment.
-			bool queued = Data().CalcQueue.Load(q => q.Oid_EmploymentId == employment).Any(q => q.From <= stored.Time && (q.To == null || q.To >= stored.Time.Date));
-			for (int i = 0; i < 600 && !queued && !server.Log.Contains("Done for employment " + employment + " period["); i++)
+			// (Asked again while waiting: the stand-in shows other sessions a shared transaction's writes once it commits.)
+			bool queued = false;
+			for (int i = 0; i < 600 && !(queued = Data().CalcQueue.Load(q => q.Oid_EmploymentId == employment).Any(q => q.From <= stored.Time && (q.To == null || q.To >= stored.Time.Date)))
+				&& !server.Log.Contains("Done for employment " + employment + " period["); i++)
 				System.Threading.Thread.Sleep(100);
 			Assert.True(queued || server.Log.Contains("Done for employment " + employment + " period["), server.Log);
 			// One from the web clients (024, 025, 055) keeps its source.
