@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using LanvoTo.Client.Advanced;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.DataModels;
@@ -51,9 +50,7 @@ namespace ClientAdvanced.Tests
             model.BeginEdit();
             edit();
             model.Save();
-            for (int i = 0; i < 600 && model.IsBusy; i++)
-                Thread.Sleep(100);
-            Assert.Null(model.Exception);
+            LicensedServerTests.Wait(model);
             Assert.False(model.IsEditing);
         }
 

@@ -88,7 +88,7 @@ namespace ClientAdvanced.Tests
             BocifModel.Create(new BocifModelSettings { Uri = new Uri(LicensedServer.Prefix), Username = "service", Password = server.Password });
         }
 
-        static void Wait(M3.Presentation.ViewModel.ViewModel model)
+        internal static void Wait(M3.Presentation.ViewModel.ViewModel model)
         {
             for (int i = 0; i < 600 && model.IsBusy; i++)
                 Thread.Sleep(100);

@@ -66,22 +66,15 @@ namespace ClientAdvanced.Tests
             "|resourcemembership/workday/workdayinterval/accounttransaction/activity/activityItem|resourcemembership/workday/activityprogress;getpreviousinside=true/activity/activityItem" +
             "|resourcemembership/workday/activityprogress;getpreviousinside=true/activity/project";
 
-        static void Wait(ViewModel model)
-        {
-            for (int i = 0; i < 600 && model.IsBusy; i++)
-                Thread.Sleep(100);
-            Assert.Null(model.Exception);
-        }
-
         // Job 29: the employee signed in clocks in through the plain in/out entry; the registration is hers on the server.
         [Fact]
         public void ClockIn_ForOneself_IsTheEmployeesRegistration()
         {
             SignIn("rut", "Rut-801");
             var model = new RegistrationViewModel(null);
-            Wait(model);
+            LicensedServerTests.Wait(model);
             model.RegisterCommand.Execute(model.Reasons.OfType<InOutRegistrationReasonViewModel>().Single());
-            Wait(model);
+            LicensedServerTests.Wait(model);
 
             SignIn("service", server.Password);
             Registration registration = Calculated(DateTime.Today, false).WorkdayIntervals.SelectMany(i => i.Registrations).Single();
@@ -139,7 +132,7 @@ namespace ClientAdvanced.Tests
             Calculated(day, true);
             var model = new AlertDialogViewModel(new ViewPeriod(day, day.AddDays(1)));
             Assert.Equal(0, model.TotalCount);
-            Wait(model);
+            LicensedServerTests.Wait(model);
             AlertTypeViewModel type = model.AlertsByType.Single(t => t.Description == "Saknar attest");
             Assert.Equal(s_employee, type.Employees.Single().Employee.Id.ToInternalIdentifier().Value);
         }
