@@ -1,7 +1,5 @@
 using System;
 using System.Diagnostics;
-using System.IO;
-using System.Threading;
 
 namespace Config.Tests
 {
@@ -14,11 +12,10 @@ namespace Config.Tests
         {
             if (!String.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
                 return;
-            int display = 90 + new Random().Next(9);
-            // The shell ends the Xvfb when this process ends and its input closes.
-            s_xvfb = Process.Start(new ProcessStartInfo("sh", "-c \"Xvfb :" + display + " -nolisten tcp 2>/dev/null & read x; kill $!\"") { UseShellExecute = false, RedirectStandardInput = true });
-            for (int i = 0; i < 100 && !File.Exists("/tmp/.X11-unix/X" + display); i++)
-                Thread.Sleep(100);
+            // The shell ends the Xvfb when this process ends and its input closes. Xvfb takes a free display itself (test
+            // projects run side by side) and writes its number once it accepts connections.
+            s_xvfb = Process.Start(new ProcessStartInfo("sh", "-c \"Xvfb -displayfd 1 -nolisten tcp 2>/dev/null & read x; kill $!\"") { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            string display = s_xvfb.StandardOutput.ReadLine();
             Environment.SetEnvironmentVariable("DISPLAY", ":" + display);
         }
     }
