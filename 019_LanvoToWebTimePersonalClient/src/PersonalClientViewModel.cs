@@ -97,6 +97,7 @@ namespace LanvoTo.WebTime.PersonalClient
                 if (LicenseViewModel.Current.HasProjectReporting)
                 {
                     this.ViewModels.Add(new ProjectRegistrationViewModel(this, true, employee));
+                    this.ViewModels.Add(new ActivityProgressWeekViewModel(this, true, employee));
                 }
 
                 // These properties raise no change themselves, so the explicit event below is what
