@@ -223,9 +223,9 @@ namespace LanvoTo.WebTime.ViewModels
                         }
 
 
-                        // Also refreshes the HasActivity and IsTimeAccount or IsUnitAccount
-                        // bindings, which depend on Item.
-                        RaisePropertyChangedEvent("Activity", "HasActivity", "IsTimeAccount", "IsUnitAccount");
+                        // Also refreshes the selected item and the HasActivity and IsTimeAccount or
+                        // IsUnitAccount bindings, which depend on Item.
+                        RaisePropertyChangedEvent("ActivityItemSelectorViewModel", "HasActivity", "IsTimeAccount", "IsUnitAccount");
                         OnChange();
                     }
                 }
