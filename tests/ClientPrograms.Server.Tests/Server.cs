@@ -19,13 +19,14 @@ namespace ClientPrograms.Server.Tests
 {
     // The server host from the shipped WebTimeServer.xml with the licensing entry replaced by this assembly's
     // LicenseStandIn (as Contracts.Server.Tests does), its database the SQL Server stand-in, the service user made by
-    // 122's ServiceUser.Create; one unit with one employee (a login of its own, every right on itself as its personal rights) created over REST with 028's clients.
+    // 122's ServiceUser.Create; one unit with two employees (Anna and Berit, each with a login of its own, every right on itself as its personal rights) created over REST with 028's clients.
     public sealed class Server : IDisposable
     {
         public const int TcpPort = 10450;
         public const string Prefix = "http://localhost:10451/webtime/rest/";
         public const string User = "service", Password = "pw-12-3";
         public const string EmployeeLogin = "anna", EmployeePassword = "anna-pw";
+        public const string SecondLogin = "berit", SecondPassword = "berit-pw";
         public static readonly string Dir = AppDomain.CurrentDomain.BaseDirectory;
         public readonly StandIn Database = new StandIn();
         public readonly HttpClient Client = new HttpClient(new Uri(Prefix), User, Password);
@@ -83,14 +84,16 @@ namespace ClientPrograms.Server.Tests
                     Item = new TimeAccount { Name = "Semester", Group = "Frånvaro", Domain = "Frånvaro", Resolution = TimeAccountResolution.Interval, ResolutionSpecified = true } } } } } });
             VacationTypeId = new ScheduleIntervalTypeClient(Client).GetAll().Single(t => t.Name == "Semester").Id.ToInternalIdentifier().Value;
             var employees = new EmployeeClient(Client);
+            // Berit (702) is hired alike, for a second employee signed in at the same time.
+            foreach (string[] e in new[] { new[] { "701", "Anna", EmployeeLogin, EmployeePassword }, new[] { "702", "Berit", SecondLogin, SecondPassword } })
             employees.Create(new Employee
             {
-                EmployeeNumber = "701",
-                Name = new EmployeeName { FirstName = "Anna", LastName = "Klient" },
-                Login = new EmployeeLogin(EmployeeLogin, EmployeePassword),
+                EmployeeNumber = e[0],
+                Name = new EmployeeName { FirstName = e[1], LastName = "Klient" },
+                Login = new EmployeeLogin(e[2], e[3]),
                 // Globally she may list the interval types (those her contract offers come with her schedule).
                 Permissions = new[] { new Permission { IsGlobal = true, IsGlobalSpecified = true, Rights = new RightsGroup { Name = "Anställd", Granted = new[] { RightsAttribute.ManageScheduleIntervalList } } } },
-                Employments = new[] { new Employment { EmploymentNumber = "701", Contract = new Contract { Id = contracts.GetAll().Single().Id },
+                Employments = new[] { new Employment { EmploymentNumber = e[0], Contract = new Contract { Id = contracts.GetAll().Single().Id },
                     ResourceMemberships = new[] { new ResourceMembership { OrganizationalUnit = new OrganizationalUnit { Id = unit.Id }, IsPrimary = true, IsPrimarySpecified = true, PlannedSchedule = new ResourcePlannedSchedule(),
                     PersonalRights = new PersonalRights { Item = new RightsGroup { Name = "Personlig", Granted = (RightsAttribute[])Enum.GetValues(typeof(RightsAttribute)) } } } } } }
             }, new ViewPeriod(new DateTime(2026, 11, 1), null));

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -91,6 +92,21 @@ namespace ClientPrograms.Server.Tests
                 Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/DeleteInterval", "id=202612040800-202612041200-" + server.VacationTypeId, out body), body);
                 var planned = (HourlySchedule)anna.Get(server.EmployeeId, new ViewPeriod(null, null), "employment/plannedschedule/plannedscheduledetails").Employments[0].PlannedSchedule.Absence.Item;
                 Assert.Equal(new[] { new DateTime(2026, 12, 3, 8, 0, 0) }, planned.Intervals.Select(i => i.Start));
+
+                // Berit signs in from a second session between Anna's requests: each session reads its own schedule (Anna's with
+                // Berit's rights would fail), also with their requests at the same time and after one that fails (a bad date), and
+                // Berit saves a vacation morning on her own employee.
+                var berit = new CookieContainer();
+                Assert.True(HttpStatusCode.OK == Post(berit, "Account/LogOn", "username=" + Server.SecondLogin + "&password=" + Server.SecondPassword, out body), body);
+                Assert.True(HttpStatusCode.OK == Post(cookies, "Schedule/GetShedule", "from=2026-12-01&to=2026-12-07", out body), body);
+                Assert.Equal(HttpStatusCode.InternalServerError, Post(berit, "Schedule/GetShedule", "from=1.12.2026&to=7.12.2026", out body));
+                Assert.All(Enumerable.Range(0, 16).AsParallel().WithDegreeOfParallelism(8).Select(k => { string b; return Post(k % 2 == 0 ? cookies : berit, "Schedule/GetShedule", "from=2026-12-01&to=2026-12-07", out b); }).ToList(),
+                    c => Assert.Equal(HttpStatusCode.OK, c));
+                Assert.True(HttpStatusCode.OK == Post(berit, "Schedule/SavePlannedAbsence", "from=2026-12-10 08:00&to=2026-12-10 12:00&absenceTypeId=" + server.VacationTypeId, out body), body);
+                Func<string, string, IEnumerable<DateTime>> absence = (login, password) => ((HourlySchedule)new EmployeeClient(new HttpClient(new Uri(Server.Prefix), login, password))
+                    .Get("!", new ViewPeriod(null, null), "employment/plannedschedule/plannedscheduledetails").Employments[0].PlannedSchedule.Absence.Item).Intervals.Select(i => i.Start);
+                Assert.Equal(new[] { new DateTime(2026, 12, 10, 8, 0, 0) }, absence(Server.SecondLogin, Server.SecondPassword));
+                Assert.Equal(new[] { new DateTime(2026, 12, 3, 8, 0, 0) }, absence(Server.EmployeeLogin, Server.EmployeePassword));
             }
             finally
             {
