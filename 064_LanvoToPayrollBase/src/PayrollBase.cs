@@ -1161,9 +1161,10 @@ namespace LanvoTo.Payroll.Base
 
 		/// <summary>
 		/// Folds one transaction into the running group "ag" for the current pay type. An empty
-		/// group starts with it. For Date/DateTime grouping, a new date flushes the group as one
-		/// record, clears it and recurses, so the transaction opens a fresh group. The recursion is
-		/// one level deep, because after Clear the state is empty again.
+		/// group starts with it. For Date/DateTime grouping, and for every grouping without a case
+		/// of its own, a new date flushes the group as one record, clears it and recurses, so the
+		/// transaction opens a fresh group; EachTransaction flushes on every transaction. The
+		/// recursion is one level deep, because after Clear the state is empty again.
 		/// </summary>
 		private void GroupPayrollRecord(StreamWriter wr, PayrollAccountGroupingSums ag, PayrollAccountCode payrollAccountCode, AccountTransaction transaction, WorkdayInterval wi, Workday wd, ResourceMembership r, PayrollStatistics ps, Dictionary<KeyIntervalReason, int> accountToIntervalMap, ref bool bTimeblock)
 		{
@@ -1191,7 +1192,8 @@ namespace LanvoTo.Payroll.Base
 						{
 							case PayrollAccountCodeGrouping.Date:
 							case PayrollAccountCodeGrouping.DateTime:
-								if (ag.AccountLastDate == wd.Date)
+							default:
+								if (payrollAccountCode.Grouping != PayrollAccountCodeGrouping.EachTransaction && ag.AccountLastDate == wd.Date)
 								{
 									ag.Add(wd, payrollAccountCode, transaction, accountToIntervalMap);
 									break;

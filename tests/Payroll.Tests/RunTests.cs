@@ -27,6 +27,17 @@ namespace Payroll.Tests
             }
         }
 
+        // #26: a grouping the run has no case of its own for (WageType) writes each day, as Date does; Tuesday is not dropped.
+        [Fact]
+        public void GroupingWithoutACaseOfItsOwnWritesEveryDay()
+        {
+            using (Run run = new Run())
+            {
+                Export(run, Unit(), null, Code("110", Attendance, PayrollAccountCodeUnit.DecimalHour, PayrollAccountCodeGrouping.WageType));
+                Assert.Equal(new[] { "1001,,110,000008.00,20240108,20240108,,,", "1001,,110,000006.00,20240109,20240109,,,", "1002,,110,000008.00,20240108,20240108,,," }, run.Lines("_Lon.txt"));
+            }
+        }
+
         [Fact]
         public void FullDayGroupingKeepsDaysWithTheSameShareTogether()
         {
