@@ -94,9 +94,9 @@ namespace LanvoTo.Payroll.Base
         }
 
         /// <summary>
-        /// Scheduled work time of the day: the summed length of its resulting work-schedule
-        /// intervals. nowork is set to the number of the day's resulting intervals that are not
-        /// work schedule.
+        /// Scheduled work time of the day: the summed length (or span) of its planned attendance
+        /// intervals (the day's schedule as 038 hands it over with the workday). nowork is set to the number
+        /// of the day's planned intervals that are not attendance.
         /// </summary>
         public static TimeSpan GetSchemaWorkTime(Workday wd, ref int nowork)
         {
@@ -104,8 +104,8 @@ namespace LanvoTo.Payroll.Base
             nowork = 0;
             foreach (ScheduleInterval si in ScheduleIntervals(wd))
             {
-                if (si.StandardType == ScheduleStandardIntervalType.PlannedAttendence)
-                    sum += si.End - si.Start;
+                if (si.StandardType == ScheduleStandardIntervalType.Attendence)
+                    sum += si.LengthTS ?? si.End - si.Start;
                 else
                     nowork++;
             }
@@ -114,12 +114,10 @@ namespace LanvoTo.Payroll.Base
 
         private static IEnumerable<ScheduleInterval> ScheduleIntervals(Workday wd)
         {
-            if (wd == null || wd.WorkdayIntervals == null)
+            if (wd == null || wd.Schedule == null)
                 yield break;
-            foreach (WorkdayInterval wi in wd.WorkdayIntervals)
-                if (wi.ResultingIntervals != null)
-                    foreach (ScheduleInterval si in wi.ResultingIntervals)
-                        yield return si;
+            foreach (ScheduleInterval si in wd.Schedule)
+                yield return si;
         }
 
         /// <summary>
@@ -169,7 +167,7 @@ namespace LanvoTo.Payroll.Base
                 dayValue = TimeSpan.Zero;
                 foreach (ScheduleInterval si in ScheduleIntervals(wd))
                 {
-                    if (si.StandardType != ScheduleStandardIntervalType.PlannedAttendence)
+                    if (si.StandardType != ScheduleStandardIntervalType.Attendence)
                         continue;
                     if (scheduleStart == DateTime.MinValue || si.Start < scheduleStart)
                         scheduleStart = si.Start;

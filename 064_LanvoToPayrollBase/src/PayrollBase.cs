@@ -1429,7 +1429,7 @@ namespace LanvoTo.Payroll.Base
 						}
 						day = wd.Date.ToShortDateString();
 
-						List<ScheduleInterval> intervals = wd.WorkdayIntervals.SelectMany(o=> o.ResultingIntervals.Where(i => i.StandardType == ScheduleStandardIntervalType.PlannedAttendence)).ToList();
+						List<ScheduleInterval> intervals = (wd.Schedule ?? new ScheduleInterval[0]).Where(i => i.StandardType == ScheduleStandardIntervalType.Attendence).ToList();
 						List<ScheduleInterval> resultingIntervals = new List<ScheduleInterval>();
 						// A day without work-schedule intervals gets a zero-length record, unless
 						// the previous interval already ended on that date.
@@ -1444,7 +1444,7 @@ namespace LanvoTo.Payroll.Base
 							DateTime sindate    = intervals.Select(o => o.Start).Min();
 							DateTime seindate   = intervals.Select(o => o.End).Max();
 							TimeSpan sinlenght = TimeSpan.Zero;
-							intervals.ForEach(o => sinlenght = sinlenght.Add(o.LengthTS.Value));
+							intervals.ForEach(o => sinlenght = sinlenght.Add(o.LengthTS ?? o.End - o.Start));
 							if (bperday == true)
 							{
 								// if workday is not marked as worktime we have to fake it.
@@ -1477,7 +1477,7 @@ namespace LanvoTo.Payroll.Base
 												// This changes the shared ScheduleInterval object
 												// from the source data.
 												resultingIntervals[i - 1].End = entry.End;
-												tLength = entry.LengthTS.Value + resultingIntervals[i - 1].LengthTS.Value;
+												tLength = (entry.LengthTS ?? entry.End - entry.Start) + (resultingIntervals[i - 1].LengthTS ?? entry.Start - resultingIntervals[i - 1].Start);
 												resultingIntervals[i - 1].Length = string.Format("PT{0}H{1}M", tLength.Hours, tLength.Minutes);
 											}
 											else

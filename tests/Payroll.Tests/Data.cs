@@ -66,11 +66,12 @@ namespace Payroll.Tests
             {
                 Time = date, TimeSpecified = true,
                 Administration = new WorkdayIntervalAdministration { Payroll = new WorkdayIntervalPayroll { IsProcessed = false, IsProcessedSpecified = true, CanChangeIsProcessed = true, CanChangeIsProcessedSpecified = true } },
-                ResultingIntervals = scheduled ? new[] { new ScheduleInterval { Start = date.AddHours(8), End = date.AddHours(16), Length = XmlConvert.ToString(TimeSpan.FromHours(8)), StandardType = ScheduleStandardIntervalType.PlannedAttendence } } : new ScheduleInterval[0],
                 AccountTransactions = transactions.Select(t => (AccountTransaction)new TimeAccountTransaction { TransactionTime = date + t.From, Amount = XmlConvert.ToString(t.Amount),
                     Account = new TimeAccount { Id = Id(t.Account), StandardType = StandardTypeOf(t.Account), StandardTypeSpecified = true } }).ToArray(),
             };
-            return new Workday { Date = date, DateSpecified = true, WorkdayIntervals = new[] { wi } };
+            // The planned schedule as 038 hands it over with the workday: the plan's intervals of standard type Attendence.
+            ScheduleInterval[] plan = scheduled ? new[] { new ScheduleInterval { Start = date.AddHours(8), End = date.AddHours(16), Length = XmlConvert.ToString(TimeSpan.FromHours(8)), StandardType = ScheduleStandardIntervalType.Attendence } } : null;
+            return new Workday { Date = date, DateSpecified = true, Schedule = plan, WorkdayIntervals = new[] { wi } };
         }
 
         public static ResourceMembership Member(int id, string number, string first, string last, bool home, params Workday[] days)
