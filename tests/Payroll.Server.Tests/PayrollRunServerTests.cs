@@ -14,13 +14,13 @@ using Bocif = LanvoTo.WebTime.Bocif;
 namespace Payroll.Server.Tests
 {
     // The shipped server (licensed test runtime: the calculation is licence-guarded) with unit "Lager" of two employees
-    // on the Identity contract, a plan of 08:00-17:00 and stamps on Monday 2024-03-04 that the calc queue calculates, and a
-    // LandeNia payroll system for the unit and that day with account code 110 on the attendance account.
+    // on the Identity contract, a plan of 08:00-17:00 and stamps on Monday 2024-03-04 (Anna's also on Tuesday) that the calc
+    // queue calculates, and a LandeNia payroll system for the unit and that day with account code 110 on the attendance account.
     public class PayrollRunServer : IDisposable
     {
         public static readonly DateTime Day = new DateTime(2024, 3, 4);
         public readonly JobServer Server;
-        public int System, Present, Absences, Edited;
+        public int System, Present, Absences, TwoDays, Edited;
         public readonly Dictionary<string, int> Systems = new Dictionary<string, int>();
         public Staff.Employee Anna, Bo;
         public Staff Staff;
@@ -36,6 +36,7 @@ namespace Payroll.Server.Tests
                 Bo = staff.Add("1002", "Bo", "Ek", weekly: true);
                 staff.Stamp(Anna, Day, 7.5, 18.5);
                 staff.Stamp(Bo, Day, 8, 17);
+                staff.Stamp(Anna, Day.AddDays(1), 8, 17);
                 staff.Absent(Bo, staff.Vacation, Day.AddDays(1));
 
                 Present = staff.Present;
@@ -44,17 +45,19 @@ namespace Payroll.Server.Tests
                 unit.IsAttest = true;
                 unit.Save();
                 foreach (string part in PayrollJobServer.Parts)
-                    Systems[part] = Store(c, part == "LandeNia" ? "Lon" : part, part, staff, 1, staff.Present);
+                    Systems[part] = Store(c, part == "LandeNia" ? "Lon" : part, part, staff, 1, PayrollAccountCodeGrouping.WageType, staff.Present);
                 System = Systems["LandeNia"];
-                // Monday and Tuesday with codes 110, 120 and 130 on attendance, flex and absence; one with no codes yet.
-                Absences = Store(c, "Franvaro", "LandeNia", staff, 2, staff.Present, staff.Flex, staff.Away);
-                Edited = Store(c, "Redigerad", "LandeNia", staff, 1);
+                // Monday and Tuesday with codes 110, 120 and 130 on attendance, flex and absence; the same days with 110 grouped as
+                // the code editor's default (EachTransaction); one with no codes yet.
+                Absences = Store(c, "Franvaro", "LandeNia", staff, 2, PayrollAccountCodeGrouping.WageType, staff.Present, staff.Flex, staff.Away);
+                TwoDays = Store(c, "TvaDagar", "LandeNia", staff, 2, PayrollAccountCodeGrouping.EachTransaction, staff.Present);
+                Edited = Store(c, "Redigerad", "LandeNia", staff, 1, PayrollAccountCodeGrouping.WageType);
             }, licensed: true);
         }
 
         // A payroll system of the part for the unit and the day, with the options its editor stores (the part's own
         // options type where it has one), for the days from Day, with account codes 110, 120, ... in minutes on the accounts.
-        static int Store(LanvoToDataContext c, string name, string part, Staff staff, int days, params int[] accounts)
+        static int Store(LanvoToDataContext c, string name, string part, Staff staff, int days, PayrollAccountCodeGrouping grouping, params int[] accounts)
         {
             Type type = Assembly.Load("LanvoTo.Payroll." + part).GetTypes().FirstOrDefault(t => t.Name.EndsWith("Options") && t.GetField("UserSelection") != null) ?? typeof(PayrollBaseOptions);
             PropertyInfo standard = type.GetProperty("Default", BindingFlags.Static | BindingFlags.Public);
@@ -86,7 +89,7 @@ namespace Payroll.Server.Tests
                 code.Active = true;
                 code.Unit = PayrollAccountCodeUnit.Minute;
                 code.RoundOffRule = PayrollAccountCodeRoundOffRule.Round;
-                code.Grouping = PayrollAccountCodeGrouping.WageType;
+                code.Grouping = grouping;
                 code.Period = PayrollAccountCodePeriod.All;
                 code.CostCentreMode = PayrollAccountCodeCostCentreCodeMode.Skip;
                 code.Save();
@@ -142,12 +145,13 @@ namespace Payroll.Server.Tests
             }
         }
 
-        // The LandeNia file the run of the system wrote.
-        string Written(int system, string name)
+        // The file the run of the system of the part (LandeNia unless named) wrote (the newest, should an earlier test's run
+        // of the system have ended within the second before).
+        string Written(int system, string name, string part = "LandeNia")
         {
             DateTime start = DateTime.Now.AddSeconds(-1);
-            string message = Run("LandeNia", system);
-            string written = Directory.GetFiles(Path.Combine(JobServer.Dir, "Payroll", system + "-" + name), "*_Lon.txt", SearchOption.AllDirectories).SingleOrDefault(f => File.GetLastWriteTime(f) >= start);
+            string message = Run(part, system);
+            string written = Directory.GetFiles(Path.Combine(JobServer.Dir, "Payroll", system + "-" + name), "*_Lon.txt", SearchOption.AllDirectories).Where(f => File.GetLastWriteTime(f) >= start).OrderBy(File.GetLastWriteTime).LastOrDefault();
             Assert.True(written != null, message + "\n" + m_server.Output.Substring(Math.Max(0, m_server.Output.Length - 8000)));
             return File.ReadAllText(written);
         }
@@ -187,21 +191,26 @@ namespace Payroll.Server.Tests
             Assert.Contains("1001,,110," + (Booked(m_fixture.Anna, m_fixture.Present, PayrollRunServer.Day) / 60).ToString("000000000") + ",20240304,20240304,", Written(m_fixture.Edited, "Redigerad"));
         }
 
-        // #17 job 2: the days the server calculated go through 038 into the LandeNia file of the run action.
+        // #17 job 2, #26 job 1: the days the server calculated go through 038 into the LandeNia file of the run action; with the
+        // code editor's default grouping (EachTransaction) every transaction on the attendance account (code 110, in minutes)
+        // is a record of its own, Anna's Tuesday after her Monday as well.
         [Fact]
-        public void RunActionWritesTheCalculatedDaysInTheFormat()
+        public void RunActionWritesEachTransactionOfTheCalculatedDays()
         {
-            DateTime start = DateTime.Now.AddSeconds(-1);
-            string message = Run("LandeNia", m_fixture.System);
-            string written = Directory.GetFiles(Path.Combine(JobServer.Dir, "Payroll", m_fixture.System + "-Lon"), "*_Lon.txt", SearchOption.AllDirectories).SingleOrDefault(f => File.GetLastWriteTime(f) >= start);
-            Assert.True(written != null, message + "\n" + m_server.Output.Substring(Math.Max(0, m_server.Output.Length - 8000)));
-            string text = File.ReadAllText(written);
-            foreach (Staff.Employee e in new[] { m_fixture.Anna, m_fixture.Bo })
-            {
-                // The day's calculated transactions (seconds) on the account with code 110, in minutes as the code's unit says.
-                int seconds = m_server.Entities.AccountLedger.Load(o => o.ResourceMembershipId == e.Membership & o.AccountId == m_fixture.Present & o.WorkPassId.IsNotNull() & o.TransactionTime >= PayrollRunServer.Day & o.TransactionTime < PayrollRunServer.Day.AddDays(1)).Sum(t => t.Amount);
-                Assert.Contains((e == m_fixture.Anna ? "1001" : "1002") + ",,110," + (seconds / 60).ToString("000000000") + ",20240304,20240304,", text);
-            }
+            Booked(m_fixture.Anna, m_fixture.Present, PayrollRunServer.Day.AddDays(1));
+            var rows = m_server.Entities.AccountLedger.Load(o => o.AccountId == m_fixture.Present & o.WorkPassId.IsNotNull() & o.TransactionTime >= PayrollRunServer.Day & o.TransactionTime < PayrollRunServer.Day.AddDays(2)).Where(t => t.Amount != 0).ToArray();
+            string text = Written(m_fixture.TwoDays, "TvaDagar");
+            Assert.Equal(2, rows.Where(t => t.ResourceMembershipId == m_fixture.Anna.Membership).Select(t => t.TransactionTime.Date).Distinct().Count());
+            foreach (var t in rows)
+                Assert.Contains((t.ResourceMembershipId == m_fixture.Anna.Membership ? "1001" : "1002") + ",,110," + (t.Amount / 60).ToString("000000000") + "," + t.TransactionTime.ToString("yyyyMMdd") + "," + t.TransactionTime.ToString("yyyyMMdd") + ",", text);
+        }
+
+        // #26 job 2: Anna's planned 08:00-17:00 on Monday, as 038 hands the day's schedule over, is the nine hours of the PAXML
+        // file's schedule part.
+        [Fact]
+        public void ScheduleGivesThePlannedHours()
+        {
+            Assert.Matches("<schema anstid='1001'>\\s*<dag datum='2024-03-04' timmar='9'/>", Written(m_fixture.Systems["PAXML"], "PAXML", "PAXML"));
         }
 
         // #17 job 2, each format: the run action of every other payroll part writes the same calculated days (code 110 in
