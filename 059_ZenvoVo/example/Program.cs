@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Windows.Forms;
 using System.Xml;
+using PRITANEX.Shared.Items;
 using ZenvoVo;
 
 namespace ZenvoVoExample
@@ -29,7 +30,8 @@ namespace ZenvoVoExample
     }
 
     // The main menu from the server; a register chosen in it opens in the tree editor, its selected record in the detail editor.
-    class MainForm : Form
+    // A new record ("Ny") opens in the detail editor; once saved, the tree is reloaded with it selected.
+    public class MainForm : Form
     {
         readonly ItemMainMenu menu = new ItemMainMenu();
         readonly ItemTreeEditor tree = new ItemTreeEditor { Dock = DockStyle.Left, Width = 260 };
@@ -45,6 +47,13 @@ namespace ZenvoVoExample
             menu.MenuItemClicked += (s, e) => tree.SetItemSource(ItemDescriptionHelper.GetItemDescription(e.Uri));
             menu.ClearView += (s, e) => tree.SetItemSource(null);
             tree.SelectedItemChanged += (s, e) => detail.Item = e.Item;
+            ActionExecutedEventHandler executed = (s, e) =>
+            {
+                if (e.Product != null && e.Action.Group == ActionDescription.ActionGroup.New) detail.Item = e.Product;
+                else if (e.Product != null) tree.RefreshView(e.Product);
+            };
+            tree.ActionExecuted += executed;
+            detail.ActionExecuted += executed;
             Load += (s, e) => { if (!menu.TryInitialize()) Close(); };
         }
     }

@@ -103,7 +103,7 @@ namespace ZenvoVo
                     throw new InvalidOperationException();
                 }
             }
-            else if (action.Action.Scope == ActionDescription.ActionScope.Selected)
+            else if (action.Action.Scope == ActionDescription.ActionScope.Selected || action.Action.Scope == ActionDescription.ActionScope.One2One)
             {
                 ItemContainer item = GetSelectedOrNull();
                 if (item != null)

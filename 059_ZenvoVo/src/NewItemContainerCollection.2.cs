@@ -45,7 +45,7 @@ namespace ZenvoVo
 
 			string myKey = ItemDescriptionHelper.GetIdentity(description).Key;
 			if (ident != null && item.ValueList.ContainsKey(myKey))
-				item.ValueList[myKey].SetCurrentValue(ident);
+				item.ValueList[myKey].SetCurrentValue((TSValue)ident);
 
 			foreach (ItemContainer container in foreign)
 			{
