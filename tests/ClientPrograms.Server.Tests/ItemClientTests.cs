@@ -33,7 +33,7 @@ namespace ClientPrograms.Server.Tests
             Application.DoEvents();
         }
 
-        // Job 1 (#27): a changed subsidiary saved with "Spara" is stored; "Ny" then "Spara" adds one.
+        // #27 job 1: a changed subsidiary saved with "Spara" is stored; "Ny" then "Spara" adds one.
         [Fact]
         public void Register_record_is_saved_and_a_new_one_added_over_remoting()
         {
@@ -59,6 +59,8 @@ namespace ClientPrograms.Server.Tests
             {
                 form.Show();
                 Application.DoEvents();
+                // every entry of the server's menu has its name (#27 job 2)
+                Assert.DoesNotContain(form.Menu.MenuItems.Cast<MenuItem>(), m => m.Text.Contains("@@UNKNOWN@@"));
                 form.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Organisation").MenuItems.Cast<MenuItem>().Single(m => m.Text == "Företag").PerformClick();
                 Application.DoEvents();
                 ItemDetailEditor detail = All(form).OfType<ItemDetailEditor>().Single();

@@ -35,7 +35,7 @@ namespace OrganizationItem.Tests
         public static HttpWebResponse Call(string prefix, string path, string language = "sv-SE", string encoding = null, object body = null, string user = "anna:secret")
         {
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(prefix + "items/" + path);
-            request.Headers["Accept-Language"] = language;
+            if (language != null) request.Headers["Accept-Language"] = language;
             if (encoding != null) request.Headers["Accept-Encoding"] = encoding;
             if (user != null) request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes(user));
             if (body != null)
@@ -127,11 +127,11 @@ namespace OrganizationItem.Tests
             Assert.DoesNotContain("SimpleClientComponent failed to start", m_server.Output);
         }
 
-        // Job 3: without the project and cost-centre licences their settings are hidden.
-        [Fact]
-        public void UnlicensedSettingsAreHidden()
+        // Job 3: without the project and cost-centre licences their settings are hidden, with a language or without one.
+        [Theory, InlineData("sv-SE"), InlineData(null)]
+        public void UnlicensedSettingsAreHidden(string language)
         {
-            List<string> groups = Get<ItemDescription>(BaseParameters + "?i=iitemdescription&m=getitemdescription").GroupList.Select(g => g.GroupName).ToList();
+            List<string> groups = Get<ItemDescription>(BaseParameters + "?i=iitemdescription&m=getitemdescription", language).GroupList.Select(g => g.GroupName).ToList();
             Assert.DoesNotContain(ProjectGroup, groups);
             Assert.DoesNotContain(CostCentreGroup, groups);
             Assert.NotEmpty(groups);

@@ -118,6 +118,8 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 					}
 				}
 
+				// The description without a language was built before the groups were removed.
+				item.ClientEditor.CreateItemDescription();
 				item.start();
 			}
 		}
