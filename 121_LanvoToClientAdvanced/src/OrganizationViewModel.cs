@@ -43,6 +43,9 @@ namespace LanvoTo.Client.Advanced
         // Project activities.
         private ProjectActivitiesViewModel projectActivitiesViewModel;
 
+        // Project detail.
+        private ProjectDetailViewModel projectDetailViewModel;
+
         // Project account.
         private ProjectAccountViewModel projectAccountModel;
 
@@ -94,6 +97,7 @@ namespace LanvoTo.Client.Advanced
                 this.projectModel = new OrganizationProjectViewModel(this);
                 this.projectStatisticsViewModel = new ProjectStatisticsViewModel(this);
                 this.projectActivitiesViewModel = new ProjectActivitiesViewModel(this);
+                this.projectDetailViewModel = new ProjectDetailViewModel(this);
                 this._organizationProjectCorrectionViewModel = new OrganizationProjectCorrectionViewModel(this);
             }
 
@@ -259,6 +263,12 @@ namespace LanvoTo.Client.Advanced
         public ProjectActivitiesViewModel ProjectActivitiesViewModel
         {
             get { return this.projectActivitiesViewModel; }
+        }
+
+        // Project detail.
+        public ProjectDetailViewModel ProjectDetailViewModel
+        {
+            get { return this.projectDetailViewModel; }
         }
 
         // Employee details and schedule.

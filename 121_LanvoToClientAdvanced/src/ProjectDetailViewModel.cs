@@ -167,8 +167,26 @@ namespace LanvoTo.Client.Advanced
                 Id = string.IsNullOrEmpty(activity.Identifier) ? null : new Identifier[] { new Identifier { Value = activity.Identifier } },
                 Code = activity.BranchIndex,
                 WbsCode = activity.WbsCode,
+                ActivityItem = activity.ActivityItem,
                 SubActivities = activity.Children.Select(ConvertActivity).ToArray()
             };
+        }
+
+        /// <summary>
+        /// Sends the project's name, note and code with its activity tree (from the top-level
+        /// activities) over all periods.
+        /// </summary>
+        protected override void OnBeginSave()
+        {
+            var project = new LanvoTo.WebTime.Bocif.Project()
+            {
+                Id = _projectId.ToIdentifierArray(),
+                Name = this.Project.Name,
+                Description = this.Project.Note,
+                TerminalCode = this.Project.Code,
+                Activities = this.Project.Activities.Where(a => a.Parent == null).Select(ConvertActivity).ToArray()
+            };
+            DoAsyncWork(() => BocifModel.Current.Project.Update(project, _projectId.ToString(), ViewPeriod.Always), () => OnEndSave());
         }
 
         protected override void OnEndSave()

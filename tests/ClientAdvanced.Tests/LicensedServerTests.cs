@@ -15,6 +15,8 @@ using master;
 using PRITANEX.Shared.Orm;
 using TsMasterConfig;
 using Xunit;
+using Activity = LanvoTo.WebTime.Bocif.Activity;
+using Project = LanvoTo.WebTime.Bocif.Project;
 
 namespace ClientAdvanced.Tests
 {
@@ -122,6 +124,29 @@ namespace ClientAdvanced.Tests
             Assert.False(basics.IsEditing);
             Assert.Equal("Butik", BocifModel.Current.OrganizationalUnits.Get(unit.Id.ToInternalIdentifier().Value, ViewPeriod.Now).Name);
             Assert.Equal("Lager", BocifModel.Current.OrganizationalUnits.Get(unit.Id.ToInternalIdentifier().Value, new ViewPeriod(new DateTime(2026, 2, 1), new DateTime(2026, 2, 2))).Name);
+        }
+
+        // #28 job 4: the project detail's save (ProjectDetailViewModel holds 119's ProjectViewModel, a WPF type, and does not
+        // load under Mono): the project read as its refresh reads it, sent back renamed with its activity tree as the save sends it.
+        [Fact(Skip = "038 answers the project list's unit query (include project) with 500, NullReferenceException, on the stand-in")]
+        public void ProjectDetail_EditedAndSaved_IsTheProjectOnTheServer()
+        {
+            BocifModel.Current.GetOrganizationalUnitService().CreateOrganizationalUnit(OrganizationIdentifier.Default, null, new OrganizationalUnit { Name = "Projekt", Subsidiary = new Subsidiary { Name = "AB", Orgnr = "556000-0000" } }, new ViewPeriod(new DateTime(2026, 1, 1), null));
+            OrganizationalUnit unit = BocifModel.Current.OrganizationalUnits.GetAll(ViewPeriod.Now, null).Single(u => u.Name == "Projekt");
+            BocifModel.Current.Project.Create(new Project { Name = "Bygge", TerminalCode = "71", OrganizationalUnit = new OrganizationalUnit { Id = unit.Id } });
+            // The project list's query: the unit with its projects.
+            string id = BocifModel.Current.OrganizationalUnits.Get(unit.Id.ToInternalIdentifier().Value, ViewPeriod.Now, "project;includeparentouprojects=true").Projects.Single(p => p.Name == "Bygge").Id.ToInternalInt().ToString();
+            Project loaded = BocifModel.Current.Project.Get(id, "activity/project");
+
+            Func<Activity, Activity> convert = null;
+            convert = a => new Activity { Id = a.Id, WbsCode = a.WbsCode, ActivityItem = a.ActivityItem, SubActivities = (a.SubActivities ?? new Activity[0]).Select(convert).ToArray() };
+            BocifModel.Current.Project.Update(new Project { Id = loaded.Id, Name = "Husbygge", Description = "Etapp 1", TerminalCode = "72", Activities = loaded.Activities.Select(convert).ToArray() }, id, ViewPeriod.Always);
+
+            Project saved = BocifModel.Current.Project.Get(id, "activity/project");
+            Assert.Equal(new[] { "Husbygge", "Etapp 1", "72" }, new[] { saved.Name, saved.Description, saved.TerminalCode });
+            var names = saved.Activities.Flatten(a => a.SubActivities).Select(a => a.Value.Name).ToList();
+            Assert.NotEmpty(names);
+            Assert.Equal(loaded.Activities.Flatten(a => a.SubActivities).Select(a => a.Value.Name), names);
         }
 
         // Job 6 (reports): the rights-group report as the reports view asks for it, saved as the PDF the viewer is started on.
