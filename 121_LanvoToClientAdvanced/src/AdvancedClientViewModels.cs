@@ -114,7 +114,7 @@ namespace LanvoTo.Client.Advanced
     }
 
     /// <summary>
-    /// Help search over the help pages in the Help folder beside the program (020's searcher).
+    /// Help search over the help pages in the Help folder beside the program (020's searcher, indexed when made).
     /// </summary>
     public class HelpViewModel : ViewModel
     {
@@ -123,7 +123,9 @@ namespace LanvoTo.Client.Advanced
         public HelpViewModel(ViewModel parent)
             : base(parent)
         {
-            Searcher = new HelpSearcher { DocumentBase = HelpFolder };
+            // 020 indexes on a pool thread and reports the end through the dispatcher given.
+            Searcher = new HelpSearcher { DocumentBase = HelpFolder, Dispatcher = a => ModelDispatcher.BeginInvoke(a) };
+            Searcher.Reindex();
         }
 
         /// <summary>

@@ -27,12 +27,12 @@ namespace ClientAdvanced.Tests
                     "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<html xmlns=\"http://www.w3.org/1999/xhtml\"><head><title>Tidkorrigering</title></head>" +
                     "<body><p>Registreringar och attest korrigeras per dag.</p></body></html>");
                 Assert.True(HelpViewModel.IsHelpAvailable);
+                // The model indexes the pages itself; the end of indexing is sent to the dispatcher no one runs here.
                 var searcher = new HelpViewModel(null).Searcher;
-                searcher.Reindex();
-                var watch = Stopwatch.StartNew();
-                while (searcher.IsIndexing && watch.Elapsed < TimeSpan.FromSeconds(30))
-                    Thread.Sleep(50);
                 searcher.SearchText = "attest";
+                var watch = Stopwatch.StartNew();
+                while (!searcher.SearchResults.Any() && watch.Elapsed < TimeSpan.FromSeconds(30))
+                    Thread.Sleep(50);
                 Assert.Equal(new[] { "Tidkorrigering" }, searcher.SearchResults.Select(h => h.Title));
             }
             finally
