@@ -329,13 +329,14 @@ namespace LanvoTo.WebTime.Bocif
           }
         }
 
-        // Without an explicit root, a single activity becomes the root. Otherwise a default root
-        // is built with the listed activities (possibly null) as its children.
+        // Without an explicit root, a single activity becomes the root (of this project when it
+        // names none). Otherwise a default root is built with the listed activities (possibly null) as its children.
         if (ReferenceEquals(resource.RootActivity, null))
         {
           if (resource.Activities != null && resource.Activities.Length == 1)
           {
             resource.RootActivity = resource.Activities[0];
+            resource.RootActivity.Project = resource.RootActivity.Project ?? resource;
           }
           else
           {
@@ -677,8 +678,8 @@ namespace LanvoTo.WebTime.Bocif
       /// <inheritdoc />
       protected override IEnumerable<KeyValuePair<LanvoTo.Entities.Project, LanvoTo.WebTime.Bocif.Project>> GetResultsInternal()
       {
-        // Activities are listed per project id, and units indexed by their id.
-        var cache = this.ActivityQuery.GetIndexedResults(a => a.ProjectId);
+        // Activities (when the view filter holds them) are listed per project id, and units indexed by their id.
+        var cache = this.ActivityQuery.GetIndexedResultsOrNull(a => a.ProjectId);
         var ous = this.OuQuery != null ? this.OuQuery.GetIndexedDistinctResults(o => o.Id.Value) : null;
         // Rows are dropped when the user lacks read rights on the project's unit, and the rest are
         // sorted by name using the current culture.
@@ -689,6 +690,7 @@ namespace LanvoTo.WebTime.Bocif
             {
               Id = p.Id.ToIdentifierArray(),
               Name = p.Name,
+              Description = p.Description,
               TerminalCode = p.TerminalCode == null ? string.Empty : p.TerminalCode.ToString(),
               Status = p.Status.ToResourceType(),
               StatusSpecified = true,
@@ -701,15 +703,21 @@ namespace LanvoTo.WebTime.Bocif
               IsHidden = p.IsHidden != null && p.IsHidden.Value == true
             };
 
-            // The unit and activities are filled in only when a unit query is present in the view
-            // filter. Activities are looked up by this project's id in the cache.
+            // The unit is filled in only when a unit query is present in the view filter, the
+            // activities when an activity query is. Activities are looked up by this project's id in the cache.
+            if (Authorization.TryAssertOrganizationalUnitRight(p.OUOId, RightsAttribute.ProjectRead))
+            {
+              resource.Activities = cache.GetValueOrNull(p.Id.Value)?.ToArray();
+            }
+
             if (this.OuQuery != null)
             {
               resource.OrganizationalUnit = ous.GetValueOrNull(p.OUOId);
-              if (Authorization.TryAssertOrganizationalUnitRight(p.OUOId, RightsAttribute.ProjectRead))
-              {
-                resource.Activities = cache.GetValueOrNull(p.Id.Value)?.ToArray();
-              }
+            }
+            else if (QueryContext.ViewFilter.PreviousIs(Resource.OrganizationalUnit))
+            {
+              // Included in a unit (the unit's project list): the project names its unit by id.
+              resource.OrganizationalUnit = new OrganizationalUnit { Id = p.OUOId.ToIdentifierArray() };
             }
 
             return resource;

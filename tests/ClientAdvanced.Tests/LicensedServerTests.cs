@@ -128,7 +128,7 @@ namespace ClientAdvanced.Tests
 
         // #28 job 4: the project detail's save (ProjectDetailViewModel holds 119's ProjectViewModel, a WPF type, and does not
         // load under Mono): the project read as its refresh reads it, sent back renamed with its activity tree as the save sends it.
-        [Fact(Skip = "038 answers the project list's unit query (include project) with 500, NullReferenceException, on the stand-in")]
+        [Fact]
         public void ProjectDetail_EditedAndSaved_IsTheProjectOnTheServer()
         {
             BocifModel.Current.GetOrganizationalUnitService().CreateOrganizationalUnit(OrganizationIdentifier.Default, null, new OrganizationalUnit { Name = "Projekt", Subsidiary = new Subsidiary { Name = "AB", Orgnr = "556000-0000" } }, new ViewPeriod(new DateTime(2026, 1, 1), null));
@@ -144,9 +144,9 @@ namespace ClientAdvanced.Tests
 
             Project saved = BocifModel.Current.Project.Get(id, "activity/project");
             Assert.Equal(new[] { "Husbygge", "Etapp 1", "72" }, new[] { saved.Name, saved.Description, saved.TerminalCode });
-            var names = saved.Activities.Flatten(a => a.SubActivities).Select(a => a.Value.Name).ToList();
-            Assert.NotEmpty(names);
-            Assert.Equal(loaded.Activities.Flatten(a => a.SubActivities).Select(a => a.Value.Name), names);
+            // The tree is the one read, kept by id; its root activity is the project's and bears its new name.
+            Assert.Equal(loaded.Activities.Flatten(a => a.SubActivities).Select(a => a.Value.Id.ToInternalInt()), saved.Activities.Flatten(a => a.SubActivities).Select(a => a.Value.Id.ToInternalInt()));
+            Assert.Equal("Husbygge", saved.Activities.Single().Name);
         }
 
         // Job 6 (reports): the rights-group report as the reports view asks for it, saved as the PDF the viewer is started on.
