@@ -93,6 +93,11 @@ namespace LanvoTo.Client.Advanced
 
         #region Public Properties
 
+        public string Name
+        {
+            get { return "Filexporter"; }
+        }
+
         public Dictionary<int, String> FileExports { get; set; }
         public System.Windows.Input.ICommand OpenFileExportCommand { get; set; }
         public System.Windows.Input.ICommand NewFileExportCommand { get; set; }

@@ -46,6 +46,7 @@ namespace LanvoTo.Client.Advanced
             }
 			
             this._models.Add( new ItemViewModel( this ) );
+            this._models.Add( new FileExportListViewModel( this ) );
 
 			// The organization view is kept separately so it can be made current below and exposed
 			// through GetOrganizationView.
