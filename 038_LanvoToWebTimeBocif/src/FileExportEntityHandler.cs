@@ -73,6 +73,14 @@ namespace LanvoTo.WebTime.Bocif
     {
       switch (exportType)
       {
+        case WebTime.Bocif.ExportType.Employee:
+          return LanvoTo.Entities.ExportType.Employee;
+        case WebTime.Bocif.ExportType.Scala:
+          return LanvoTo.Entities.ExportType.Scala;
+        case WebTime.Bocif.ExportType.LandeNia:
+          return LanvoTo.Entities.ExportType.LandeNia;
+        case WebTime.Bocif.ExportType.VismaProjekt:
+          return LanvoTo.Entities.ExportType.VismaProjekt;
         case WebTime.Bocif.ExportType.ADInformation:
           return LanvoTo.Entities.ExportType.ADInformation;
         case WebTime.Bocif.ExportType.AttendanceEmployee:
@@ -103,6 +111,14 @@ namespace LanvoTo.WebTime.Bocif
       {
         switch (exportType)
         {
+          case LanvoTo.Entities.ExportType.Employee:
+            return WebTime.Bocif.ExportType.Employee;
+          case LanvoTo.Entities.ExportType.Scala:
+            return WebTime.Bocif.ExportType.Scala;
+          case LanvoTo.Entities.ExportType.LandeNia:
+            return WebTime.Bocif.ExportType.LandeNia;
+          case LanvoTo.Entities.ExportType.VismaProjekt:
+            return WebTime.Bocif.ExportType.VismaProjekt;
           case LanvoTo.Entities.ExportType.ADInformation:
             return WebTime.Bocif.ExportType.ADInformation;
           case LanvoTo.Entities.ExportType.AttendanceEmployee:

@@ -149,6 +149,22 @@ namespace ClientAdvanced.Tests
             Assert.Equal("Husbygge", saved.Activities.Single().Name);
         }
 
+        // #28 job 1 (exports): an employee export saved as FileExportWindowViewModel's save sends it is listed and opens again
+        // in its editor with its file (the server stored only the types 121 does not edit).
+        [Fact]
+        public void FileExport_SavedAndListed_OpensInItsEditor()
+        {
+            var model = (EmployeeFileExportViewModel)FileExportViewModel.FromFileExportType(null, LanvoTo.WebTime.Bocif.ExportType.Employee);
+            model.Name = "Personal";
+            model.FileName = "personal.xml";
+            ((LanvoTo.Export.File.IFileExport)model.FileExport).SerializeDetails();
+            BocifModel.Current.FileExport.Create(new LanvoTo.WebTime.Bocif.FileExport { Name = model.FileExport.Name, Type = model.ExportType, TypeSpecified = true, Details = model.FileExport.Details });
+
+            LanvoTo.WebTime.Bocif.FileExport stored = BocifModel.Current.FileExport.GetAll().Single(e => e.Name == "Personal");
+            var opened = FileExportViewModel.FromFileExport(null, BocifModel.Current.FileExport.Get(stored.Id.ToInternalInt().ToString()));
+            Assert.Equal("personal.xml", Assert.IsType<EmployeeFileExportViewModel>(opened).FileName);
+        }
+
         // Job 6 (reports): the rights-group report as the reports view asks for it, saved as the PDF the viewer is started on.
         [Fact]
         public void RightsGroupReport_IsSavedAsAPdf()
