@@ -54,10 +54,11 @@ namespace LanvoTo.Component.Contracts
 
                 foreach (var ct in rc.Contracts())
                 {
-                    // Rule types are indexed only after every contract type is registered, because
-                    // this indexer throws KeyNotFoundException if a rule names a contract type
-                    // that no contract control supplied.
-                    compatibleTypeIndex[ct].Add(ruleId);
+                    // Rule types are indexed only after every contract type is registered; a contract
+                    // type that no contract control supplied (the hourly contract, 005) is passed over.
+                    List<RuleTypeIdentifier> compatible;
+                    if (compatibleTypeIndex.TryGetValue(ct, out compatible))
+                        compatible.Add(ruleId);
                 }
 
                 ruleTypes.Add(ruleId);

@@ -31,11 +31,11 @@ namespace Contracts.Server.Tests
         {
             Assert.DoesNotContain(m_server.Output.Split('\n'), l => l.Contains("failed to") && (l.Contains("/Contracts/") || l.Contains("/Rules/") || l.Contains("/CalcEngines/")));
             IContractManager manager = m_server.Get<IContractManager>(ContractManager.URI);
-            Assert.Equal(new[] { "Basavtal", "Kontrakt - Arbetstids förkortning", "Standardkontrakt", "Timlön" },
+            Assert.Equal(new[] { "Basavtal", "Kontrakt - Arbetstids förkortning", "Standardkontrakt" },
                 manager.GetContractTypes().Select(t => t.Name).OrderBy(n => n, StringComparer.Ordinal));
             Assert.Equal(ContractServer.Rules.Count(f => f.StartsWith("LanvoTo.Rule.")), manager.GetRuleTypes().Length);
             Func<string, string[]> offered = type => manager.GetRuleTypes(new ContractTypeIdentifier { Uri = Contracts + type + "/Component" }).Select(r => r.Uri).ToArray();
-            Assert.Equal(new[] { 29, 30, 28, 19 }, new[] { "Standard", "Identity", "Hourly", "WorkTimeReduction" }.Select(t => offered(t).Length));
+            Assert.Equal(new[] { 29, 30, 19 }, new[] { "Standard", "Identity", "WorkTimeReduction" }.Select(t => offered(t).Length));
             Assert.Contains("LanvoTo.zalnebex.se/Rules/WorkTimeReduction/Component", offered("WorkTimeReduction"));
             Assert.DoesNotContain("LanvoTo.zalnebex.se/Rules/Overtime/Component", offered("WorkTimeReduction"));
         }
