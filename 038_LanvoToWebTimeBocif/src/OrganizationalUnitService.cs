@@ -53,9 +53,10 @@ namespace LanvoTo.WebTime.Bocif
                     } : new object()
                 };
 
-                // Neither the database nor the query context is committed here, unlike in
-                // UpdateOrganizationalUnit.
+                // The query context and the database are committed as in UpdateOrganizationalUnit.
                 int id = Resource.OrganizationalUnit.Create(ou);
+                QueryContext.Commit();
+                QueryContext.Entities.Database.Commit();
                 return new OrganizationalUnit
                 {
                     Id = id.ToIdentifierArray()

@@ -53,6 +53,17 @@ namespace Bocif.Server.Tests
 			return string.Join("\n", texts.GetText(domain).Select(t => t.Key + "=" + t.Value));
 		}
 
+		/// <summary>Creates a root unit through the unit service 118's remoting model uses and reads its name back by the id given.</summary>
+		public string CreateUnit(string user, string password, string name)
+		{
+			this.user = user;
+			this.password = password;
+			AuthenticationHelper.RegisterClientChannel("bocif-client", this, false);
+			var units = (IOrganizationalUnitService)Activator.GetObject(typeof(IOrganizationalUnitService), "tcp://localhost:" + BocifServer.TcpPort + "/LanvoTo.zalnebex.se/Bocif/IOrganizationalUnitService");
+			OrganizationalUnit created = units.CreateOrganizationalUnit(OrganizationIdentifier.Default, null, new OrganizationalUnit { Name = name, Subsidiary = new Subsidiary { Name = name + " AB" } }, ViewPeriod.NowUntilForever);
+			return string.Join(",", units.GetOrganizationalUnits(OrganizationIdentifier.Default, created.Id, ViewPeriod.Now).Select(u => u.Name));
+		}
+
 		public static string Run(string user, string password, string name)
 		{
 			return InDomain(name, client => client.CreateAndList(user, password, name));
@@ -96,6 +107,13 @@ namespace Bocif.Server.Tests
 			Assert.Equal("RemotingException: Tcp transport error.", anonymous);
 			string wrong = RemoteClient.Run(BocifServer.User, "wrong", "Fel grupp");
 			Assert.StartsWith("InvalidCredentialException", wrong);
+		}
+
+		// #31 job 4: a unit created over remoting is stored (the service commits it, as the update does).
+		[Fact]
+		public void Client_creates_a_unit_that_is_read_back()
+		{
+			Assert.Equal("Fjärrenhet", RemoteClient.InDomain("unit", c => c.CreateUnit(BocifServer.User, BocifServer.Password, "Fjärrenhet")));
 		}
 
 		// Job 7: a remote client reads a domain's texts from LocalizedTextService: the DefaultTexts the server stored at its
