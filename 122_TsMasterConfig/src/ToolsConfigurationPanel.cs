@@ -43,6 +43,12 @@ namespace LanvoTo.Config
 
         private void createButton_Click(object sender, EventArgs e)
         {
+            // An empty name, login or password is refused, as the Mail page refuses an empty field.
+            if (displayNameTextBox.Text == String.Empty || loginTextBox.Text == String.Empty || passwordTextBox.Text == String.Empty)
+            {
+                statusLabel.Text = "Name, login and password must not be empty.";
+                return;
+            }
             try
             {
                 LanvoToDataContext dataContext = new LanvoToDataContext(new MsSqlDatabase(), ConfigurationState.DatabaseConnectionString);

@@ -63,6 +63,7 @@ namespace Config.Tests
             MainForm form = Ui.Open(file);
             form.Page<TextBox>("Database", "connectionStringTextBox").Text = "Data Source=localhost,1;Initial Catalog=WebTime;User ID=webtime;Password=webtime;Connect Timeout=2";
             Assert.True(form.Save(file), form.Status());
+            form.Page<TextBox>("Tools", "displayNameTextBox").Text = "webTime Service";
             form.Page<TextBox>("Tools", "loginTextBox").Text = "service";
             Assert.NotEqual("The service user service is in the database.", Create(form));
             Assert.Null(form.ConfigurationState.GetTempOption("serviceusername"));
