@@ -36,10 +36,15 @@ namespace LanvoTo.WebTime.Bocif
         public override EntityQuery GetQuery()
         {
             var query = new OnCallEntityQuery();
-            // With a resource membership in the view filter, only that membership's periods are
+            // With an id (OnCall/<id>) that on-call is loaded, whatever the view period. With a
+            // resource membership in the view filter, only that membership's periods are
             // listed; otherwise every membership's. Either way a period is chosen by its start
             // falling in the view period, so one that starts earlier but runs into it is left out.
-            if (QueryContext.ViewFilter.GetFilter<Entities.ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>(Resource.ResourceMembership).Id != null)
+            if (Filter.Id.HasValue)
+            {
+                query.Query = QueryContext.Entities.OnCall.Load(o => o.Id == Filter.Id.Value);
+            }
+            else if (QueryContext.ViewFilter.GetFilter<Entities.ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>(Resource.ResourceMembership).Id != null)
             {
                 query.Query = QueryContext.Entities.OnCall.Load(
                     o => o.ResourceMembershipOId == QueryContext.ViewFilter.GetFilter<Entities.ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>(Resource.ResourceMembership).Id.Value &

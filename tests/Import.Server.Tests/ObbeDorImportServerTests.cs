@@ -2,8 +2,11 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Text;
 using System.Threading;
 using System.Xml;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 using LanvoTo.Entities;
 using LanvoTo.Import.ObbeDorApi;
@@ -117,6 +120,13 @@ namespace Import.Server.Tests
             for (int i = 0; i < 100 && Attendance()[0] != "09:00-17:00 Normal"; i++) Thread.Sleep(200);
             Assert.Equal(new[] { "09:00-17:00 Normal", "19:00-23:00 on call" }, Attendance());
             Assert.DoesNotContain("ObbeDor: Error updating employee", m_server.Output);
+
+            // #31 job 3: the on-call written again reads back over REST, in the employee's include and by its id.
+            var rest = new WebClient { Encoding = Encoding.UTF8 };
+            rest.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("service:secret"));
+            string employee = rest.DownloadString(m_server.Prefix + "Employee/" + m_fixture.Anna.Id + "?t=20260302-20260303&i=Employment/ResourceMembership/OnCall");
+            string id = XDocument.Parse(employee).Descendants().Single(e => e.Name.LocalName == "OnCall").Elements().First().Value;
+            Assert.Contains("2026-03-02T19:00:00", rest.DownloadString(m_server.Prefix + "OnCall/" + id));
         }
     }
 }

@@ -712,13 +712,14 @@ namespace LanvoTo.WebTime.Bocif {
         /// <remarks/>
         [System.Xml.Serialization.XmlEnumAttribute("Move")]
         Move,
-        // Names the server business layer (038) uses.
-        [System.Xml.Serialization.XmlEnumAttribute("AttestedDelegated")] AttestedDelegated = 10,
-        [System.Xml.Serialization.XmlEnumAttribute("DelegatedRights")] DelegatedRights = 11,
-        [System.Xml.Serialization.XmlEnumAttribute("IsPrimary")] IsPrimary = 12,
-        [System.Xml.Serialization.XmlEnumAttribute("PayrollDelegated")] PayrollDelegated = 13,
-        [System.Xml.Serialization.XmlEnumAttribute("Schedule")] Schedule = 14,
-        [System.Xml.Serialization.XmlEnumAttribute("SupplementalSchedule")] SupplementalSchedule = 15,
+        // Names the server business layer (038) uses, aliases of the element names above (ResourceHistory's
+        // XML elements and 121's tests know only those).
+        [System.Xml.Serialization.XmlEnumAttribute("AttestedDelegated")] AttestedDelegated = IsAttestDelegatedChange,
+        [System.Xml.Serialization.XmlEnumAttribute("DelegatedRights")] DelegatedRights = DelegatedRightsChange,
+        [System.Xml.Serialization.XmlEnumAttribute("IsPrimary")] IsPrimary = IsPrimaryChange,
+        [System.Xml.Serialization.XmlEnumAttribute("PayrollDelegated")] PayrollDelegated = IsPayrollDelegatedChange,
+        [System.Xml.Serialization.XmlEnumAttribute("Schedule")] Schedule = AttendenceScheduleChange,
+        [System.Xml.Serialization.XmlEnumAttribute("SupplementalSchedule")] SupplementalSchedule = AttendenceSupplementScheduleChange,
     }
 
 }
