@@ -14,14 +14,6 @@ namespace LanguageClient
 	{
 		protected override void OnStartup (StartupEventArgs e)
 		{
-			// Only the first argument is checked, case-sensitively. The result dialog is modal, so
-			// startup waits here until it closes, before any configuration is loaded.
-			if ((e.Args.Count() > 0) && (e.Args.First () == "/auto")) {
-				SyncResultWindow syncresultdlg = new SyncResultWindow (closeWhenDone: true);
-				syncresultdlg.ShowDialog ();
-			}
-
-
 			if (File.Exists (ConfigurationState.DefaultFilename)) {
 				using (XmlTextReader reader = new XmlTextReader (ConfigurationState.DefaultFilename)) {
 					LanguageClient.Classes.Global.Instance.MasterConfiguration = ConfigurationState.Load (reader);
@@ -37,6 +29,13 @@ namespace LanguageClient
 			} else {
 				MessageBox.Show ("No config file, start setup using webtimeconfig.exe ");
 				Application.Current.Shutdown ();
+			}
+
+			// Only the first argument is checked, case-sensitively. The result dialog is modal and reads
+			// the configuration loaded above, so startup waits here until it closes.
+			if ((e.Args.Count() > 0) && (e.Args.First () == "/auto")) {
+				SyncResultWindow syncresultdlg = new SyncResultWindow (closeWhenDone: true);
+				syncresultdlg.ShowDialog ();
 			}
 		}
 	}

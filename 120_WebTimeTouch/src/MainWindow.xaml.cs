@@ -8,6 +8,7 @@ namespace WebTimeTouch
         public MainWindow()
         {
             InitializeComponent();
+            SourceInitialized += (s, e) => ((TouchViewModel)DataContext).SourceInitializedCommand.Execute(null);
         }
     }
 }

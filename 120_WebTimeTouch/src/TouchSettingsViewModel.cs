@@ -26,7 +26,7 @@ namespace WebTimeTouch
     public class TouchSettingsViewModel : ViewModel
     {
         /// <summary>
-        /// Used both when the file has no Uri element and when saving with a blank server address.
+        /// Used when there is no file, when the file has no Uri element and when saving with a blank server address.
         /// </summary>
         private const string DEFAULT_URI = "http://localhost:10003/webtime/rest/";
 
@@ -138,11 +138,7 @@ namespace WebTimeTouch
             }
         }
 
-        /// <summary>
-        /// Always zero as far as this class goes, because the value read from the file lands in
-        /// _backgroundInterval; SaveConfigFile writes this property.
-        /// </summary>
-        public double BackgroundInterval { get; private set; }
+        public double BackgroundInterval { get { return _backgroundInterval; } }
 
 
         public bool ActivateUsbReader
@@ -399,6 +395,7 @@ namespace WebTimeTouch
                 return true;
             }
 
+            this._uri = this._uri ?? DEFAULT_URI;
             return false;
         }
 

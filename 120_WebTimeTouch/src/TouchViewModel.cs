@@ -76,6 +76,7 @@ namespace WebTimeTouch
             CancelAbsence = new DelegateCommand(OnCancelAbsence);
             CancelSchedule = new DelegateCommand(OnCancelSchedule);
             CancelPersonnelLedger = new DelegateCommand(OnCancelPersonnelLedger);
+            SourceInitializedCommand = new DelegateCommand(UsbReaderInit);
            _expandRss = false;
 
 

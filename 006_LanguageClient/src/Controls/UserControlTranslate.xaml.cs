@@ -269,8 +269,9 @@ namespace LanguageClient.Controls
         private void tbSearch_TextChanged(object sender, TextChangedEventArgs e)
         {
             _filterText = tbSearch.Text;
-            // Re-evaluates FilterTexts for every row.
-            _textSource.Refresh();
+            // Re-evaluates FilterTexts for every row; null until a source language has been picked.
+            if (_textSource != null)
+                _textSource.Refresh();
         }
     }
 }
