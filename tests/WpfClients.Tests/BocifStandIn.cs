@@ -54,6 +54,7 @@ namespace WpfClients.Tests
 			{
 				case "employee": return typeof(Employee);
 				case "registration": return typeof(Registration);
+				case "message": return typeof(Message);
 				default: return typeof(object);
 			}
 		}
