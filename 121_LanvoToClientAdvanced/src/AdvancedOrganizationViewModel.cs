@@ -55,6 +55,7 @@ namespace LanvoTo.Client.Advanced
                 // The id passed on is the one stored when the selection changed, not one read from
                 // the returned unit.
                 Basics = new OrganizationalUnitBasicsViewModel(this, ouid.ToIdentifier(), unit);
+                Attestants = new OrganizationalUnitAttestantsViewModel(this, ouid.ToIdentifier(), unit.Administration);
                 History = new OrganizationalUnitHistoryViewModel(this, unit);    
             }
             else

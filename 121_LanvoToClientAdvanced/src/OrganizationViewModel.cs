@@ -98,6 +98,7 @@ namespace LanvoTo.Client.Advanced
                 this.projectStatisticsViewModel = new ProjectStatisticsViewModel(this);
                 this.projectActivitiesViewModel = new ProjectActivitiesViewModel(this);
                 this.projectDetailViewModel = new ProjectDetailViewModel(this);
+                this.projectAccountModel = new ProjectAccountViewModel(this);
                 this._organizationProjectCorrectionViewModel = new OrganizationProjectCorrectionViewModel(this);
             }
 
@@ -286,7 +287,7 @@ namespace LanvoTo.Client.Advanced
         // Project account.
         public ProjectAccountViewModel ProjectAccountViewModel
         {
-            // The field is never assigned in the code shown, so this returns null.
+            // Null unless the licence includes project reporting.
             get { return this.projectAccountModel; }
         }
 
