@@ -11,9 +11,11 @@ namespace LanvoTo.WebTime.Bocif
         {
             switch (duty)
             {
-                // Only Unspecified maps, to AccessControl; any other duty throws.
+                // Unspecified maps to AccessControl and Attestant to Attest; any other duty throws.
                 case AdministrationDuty.Unspecified:
                     return LanvoToAdministrationDuty.AccessControl;
+                case AdministrationDuty.Attestant:
+                    return LanvoToAdministrationDuty.Attest;
             }
 
             throw new ArgumentException(Localization.GetText(Texts.UnknownAdministrationDuty));
@@ -23,10 +25,11 @@ namespace LanvoTo.WebTime.Bocif
         {
             switch (duty)
             {
-                // The inverse of ToEntity: only AccessControl maps back, and any other value
-                // throws.
+                // The inverse of ToEntity; any other value throws.
                 case LanvoToAdministrationDuty.AccessControl:
                     return AdministrationDuty.Unspecified;
+                case LanvoToAdministrationDuty.Attest:
+                    return AdministrationDuty.Attestant;
             }
 
             throw new ArgumentException(Localization.GetText(Texts.UnknownAdministrationDuty));

@@ -58,7 +58,7 @@ namespace ClientAdvanced.Tests
         }
 
         // What OrganizationCorrectionViewModel.OnRefresh asks for of the employment (with project reporting licensed).
-        const string ViewQuery = "contract|employee/costcentreregistration;getpreviousinside=true|employee/personnelledgerregistration;getpreviousinside=true" +
+        internal const string ViewQuery = "contract|employee/costcentreregistration;getpreviousinside=true|employee/personnelledgerregistration;getpreviousinside=true" +
             "|plannedschedule/scheduleintervaltype+plannedscheduledetails|resourcemembership/organizationalunit/costcentre|resourcemembership/schedulesubstitution" +
             "|resourcemembership/plannedschedule/scheduleintervaltype+plannedscheduledetails|resourcemembership/workday/manualaccounttransaction/employee" +
             "|resourcemembership/workday/scheduleinterval+workdaynote|resourcemembership/workday/workdayinterval/registration+resultinginterval+workdayintervaladministration" +
