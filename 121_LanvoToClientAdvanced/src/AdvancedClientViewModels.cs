@@ -14,7 +14,7 @@ namespace LanvoTo.Client.Advanced
     /// One employee's alerts of one kind in the alert window; the reminder opens a mail to the
     /// employee's first e-mail address with the kind as subject.
     /// </summary>
-    public class AlertEmployeeViewModel : ViewModel
+    public class AlertEmployeeViewModel : ViewModel, IComparable<AlertEmployeeViewModel>
     {
         private readonly Employee employee;
         private readonly List<WorkdayIntervalViolationAlert> alerts;
@@ -71,6 +71,12 @@ namespace LanvoTo.Client.Advanced
 
         public ICommand SendReminderCommand { get; private set; }
 
+        // The highest violation level first, as the alert window reads the first employee for its type's level.
+        public int CompareTo(AlertEmployeeViewModel other)
+        {
+            return other.HighestViolationLevel.CompareTo(HighestViolationLevel);
+        }
+
         private void OnSendReminder()
         {
             Process.Start("mailto:" + Email + "?subject=" + Uri.EscapeDataString(description ?? string.Empty));
@@ -86,6 +92,12 @@ namespace LanvoTo.Client.Advanced
             : base(parent)
         {
         }
+
+        public bool ShowScheduleView
+        {
+            get { return OrganizationPreferences.Instance.ShowScheduleView; }
+            set { OrganizationPreferences.Instance.ShowScheduleView = value; }
+        }
     }
 
     /// <summary>
@@ -97,20 +109,6 @@ namespace LanvoTo.Client.Advanced
             : base(parent)
         {
         }
-    }
-
-    /// <summary>
-    /// The messages panel of the header.
-    /// </summary>
-    public class MessageControlViewModel : ViewModel
-    {
-        public MessageControlViewModel(ViewModel parent, bool isAdvanced)
-            : base(parent)
-        {
-            IsAdvanced = isAdvanced;
-        }
-
-        public bool IsAdvanced { get; private set; }
     }
 
     /// <summary>

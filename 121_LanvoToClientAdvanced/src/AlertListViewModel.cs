@@ -97,9 +97,13 @@ namespace LanvoTo.Client.Advanced
 
 		private void OnRefresh()
 		{
-			// Loads the summaries for the current period in the background, and the result goes to
+			// Loads the period's alerts (capped at 101) and summaries in the background, and the result goes to
 			// OnAlertsChanged.
-			DoAsyncWork<AlertSummary[]>( () => BocifModel.Current.AlertSummary.GetAll( period ), OnAlertsChanged );
+			DoAsyncWork<AlertSummary[]>( () =>
+			{
+				alerts = BocifModel.Current.Alerts.GetAll( period ).Select( a => (AlertViewModel) new WorkdayIntervalViolationAlertViewModel( this, a ) ).ToList();
+				return BocifModel.Current.AlertSummary.GetAll( period );
+			}, OnAlertsChanged );
 		}
 
 		public void GoToFirstAlert()

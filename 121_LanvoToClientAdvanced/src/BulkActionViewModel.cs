@@ -105,6 +105,11 @@ namespace LanvoTo.Client.Advanced
             return ouList;
         }
 
+        public string Name
+        {
+            get { return "Massändringar"; }
+        }
+
         public List<object> OrganizationalUnits
         {
             get { return _organizationalUnits; }

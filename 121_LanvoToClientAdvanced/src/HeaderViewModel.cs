@@ -39,7 +39,10 @@ namespace LanvoTo.Client.Advanced
             licenceViewModel = new LicenceWindowViewModel( this );
             // This is the only child built with an extra argument.
             messageControlViewModel = new MessageControlViewModel( this, true );
+            ShowEventLogCommand = new DelegateCommand( () => new EventLogWindow { Owner = System.Windows.Application.Current.MainWindow, DataContext = new EventLogWindowViewModel( this ) }.Show() );
         }
+
+        public System.Windows.Input.ICommand ShowEventLogCommand { get; private set; }
 
         /// <summary>
         /// Each setter raises the change with its own property name. That string must match the

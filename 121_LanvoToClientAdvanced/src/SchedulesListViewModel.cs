@@ -23,10 +23,13 @@ namespace LanvoTo.Client.Advanced
 
             // Subscribes to planned-schedule notifications before the ResourceChanged handler is
             // attached and the first load runs.
-            BocifModel.Current.Notifications.Subscribe(BocifModel.Current.PlannedSchedules);
+            if (BocifModel.Current.Notifications != null)
+            {
+                BocifModel.Current.Notifications.Subscribe(BocifModel.Current.PlannedSchedules);
 
-            // Any ResourceChanged event reloads the whole list, whatever resource it names.
-            BocifModel.Current.Notifications.ResourceChanged += Notifications_ResourceChanged;
+                // Any ResourceChanged event reloads the whole list, whatever resource it names.
+                BocifModel.Current.Notifications.ResourceChanged += Notifications_ResourceChanged;
+            }
 
             Refresh();
         }
@@ -88,6 +91,11 @@ namespace LanvoTo.Client.Advanced
                     RaisePropertyChangedEvent("Schedules");
                 }
                 );
+        }
+
+        public string Name
+        {
+            get { return "Säsongsscheman"; }
         }
 
         public Dictionary<int, string> Schedules { get; set; }

@@ -43,10 +43,13 @@ namespace LanvoTo.Client.Advanced
             if (hasPermission)
             {
                 this._models.Add(new SettingsViewModel(this));
+                this._models.Add(new SetupViewModel(this));
             }
 			
             this._models.Add( new ItemViewModel( this ) );
             this._models.Add( new FileExportListViewModel( this ) );
+            this._models.Add( new BulkActionViewModel( this ) );
+            this._models.Add( new SchedulesListViewModel( this ) );
 
 			// The organization view is kept separately so it can be made current below and exposed
 			// through GetOrganizationView.

@@ -37,6 +37,11 @@ namespace LanvoTo.Client.Advanced
         StringBuilder _statusInfo;
         string _selectedContractToImport;
 
+        public string Name
+        {
+            get { return "Uppsättning"; }
+        }
+
         public ICommand OpenFileCommand { get; set; }
 
         public ICommand ImportContractCommand { get; set; }
