@@ -27,7 +27,7 @@ namespace LanvoTo.WebTime.ViewModels
             });
             OpenInquiryMessagesCommand = new DelegateCommand(() =>
             {
-                InquiryMessages = new InquiryMessagesWindowViewModel(this, GlobalViewModel.Instance.LoggedInEmployee, this.allFunctions);
+                InquiryMessages = new InquiryMessagesWindowViewModel(this, GlobalViewModel.Instance.LoggedInEmployee, this.allFunctions) { CloseAction = () => { InquiryMessages = null; RaisePropertyChangedEvent("InquiryMessages"); } };
                 RaisePropertyChangedEvent("InquiryMessages");
             }, () => this.allFunctions);
             Refresh();
