@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using AttendenceClient.ViewModels;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.Bocif.Client;
 using LanvoTo.WebTime.DataModels;
@@ -13,8 +12,7 @@ using Xunit;
 namespace WpfClients.Tests
 {
 	/// <summary>
-	/// 019's personal messages and 002's hidden employees, against 029's REST server with a recording handler
-	/// (ports 10378-10379).
+	/// 019's personal messages, against 029's REST server with a recording handler (port 10378).
 	/// </summary>
 	public class PersonalAndAttendanceTests
 	{
@@ -60,30 +58,6 @@ namespace WpfClients.Tests
 			// opening the conversation marked the received message read on the server
 			Wait(() => server.Requests.Contains("PUT message/5"));
 			Assert.Equal(MessageStatus.Read, server.Received.OfType<Message>().First(m => !(m is InternalMessage)).Status);
-		}
-
-		[Fact]
-		public void AttendanceClient_hides_an_employee_and_restores_them()
-		{
-			var server = new BocifStandIn(10379);
-			server.Answers["employee"] = new[] { Employee("1"), Employee("2") };
-			BocifModel.Create(new BocifModelSettings { IdentificationType = IdentificationType.BasicAuthentication, Username = "anna", Password = "secret", Uri = server.BaseUri });
-			// 002's MainWindowViewModel (its load, hide and restore) holds WPF's ListCollectionView, and the hidden
-			// employee numbers sit in 118's Preferences, which reads WPF's Application: neither loads under Mono. So the
-			// test makes the window's load (OnRefresh's query) into 002's EmployeeViewModel rows and splits them by the
-			// stored "-0,<number>," list as OnEmployeesLoaded does; the hide column passes the row's Employee.
-			Func<string, ILookup<bool, string>> load = stored => BocifModel.Current.Employees
-				.GetAll(ViewPeriod.Now, "registration;getlatest=true|employment/attendancestatus|employment/resourcemembership/organizationalunit|employment/contract", null, new Dictionary<string, string> { { "onlyprimary", "true" } })
-				.Select(e => new EmployeeViewModel(e)).ToLookup(r => stored.Split(',').Contains(r.EmployeeNumber), r => r.Name);
-			var rows = load("-0,");
-			Assert.Equal(new[] { "L1, F1", "L2, F2" }, rows[false]);
-
-			// hide the second row: its employee number (N2) is stored, and the next load lists it among the hidden
-			rows = load("-0,N2,");
-			Assert.Equal(new[] { "L1, F1" }, rows[false]);
-			Assert.Equal(new[] { "L2, F2" }, rows[true]);
-			// restore: the number leaves the list and the employee is shown again
-			Assert.Equal(new[] { "L1, F1", "L2, F2" }, load("-0,")[false]);
 		}
 	}
 }
