@@ -466,6 +466,14 @@ namespace LanvoTo.Client.Advanced
 			}
 			ActivityProgress progress = this.GetProgress();			
 
+			// A new row is created on the primary membership, then the view saves and reloads.
+			var parent = (OrganizationProjectCorrectionViewModel)this.ParentModel;
+			if (progress.Id == null)
+			{
+				progress.ResourceMembership = new ResourceMembership { Id = parent._primaryResourceId.ToIdentifierArray() };
+				this.DoAsyncWork(() => BocifModel.Current.ActivityProgress.Create(progress), parent.Save);
+				return;
+			}
 			// The update runs in the background. OnEndSave then deselects the row, and the
 			// IsSelected setter refreshes the local end time from progress when UseLocal is set.
 			this.DoAsyncWork(() => BocifModel.Current.ActivityProgress.Update(progress, progress.Id.ToInternalIdentifier().ToString(), ViewPeriod.Always, new Dictionary<string, string> {{"simpleupdate", "true"}}), this.OnEndSave);

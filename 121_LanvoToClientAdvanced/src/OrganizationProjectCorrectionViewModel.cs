@@ -50,7 +50,7 @@ namespace LanvoTo.Client.Advanced
         private DateTime? _periodStart;
         private DateTime? _periodEnd;
         private int? _selectedResourceId;
-        private int? _primaryResourceId;
+        internal int? _primaryResourceId;
         private int? _employmentId;
         private int? _employeeId;
         private int? _currentOuId;

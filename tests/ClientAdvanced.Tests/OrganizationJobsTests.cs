@@ -134,7 +134,7 @@ namespace ClientAdvanced.Tests
 
         // Project correction (OrganizationProjectCorrectionViewModel holds WPF types): a manual transaction as a day's
         // transaction button makes it (at the day's start, IsManualTransaction), given an hour on the project's activity and
-        // saved with the membership's day as the correction save sends a day's parts, is read back by the correction view's
+        // created on the primary membership as the new row's save sends it, is read back by the correction view's
         // query as the day's manual transaction, which the project correction lists apart from its registrations.
         [Fact]
         public void ProjectCorrectionTransaction_IsCreatedOnTheDay()
@@ -142,9 +142,8 @@ namespace ClientAdvanced.Tests
             DateTime day = Day.AddDays(2);
             BocifModel.Current.Project.Create(new Project { Name = "Väg", TerminalCode = "81", OrganizationalUnit = new OrganizationalUnit { Id = new[] { new Identifier { Value = s_unit } } } });
             string project = BocifModel.Current.OrganizationalUnits.Get(s_unit, ViewPeriod.Now, "project").Projects.Single(p => p.Name == "Väg").Id.ToInternalInt().ToString();
-            var transaction = new ActivityProgress { StartOrTime = day, IsManualTransaction = true, IsManualTransactionSpecified = true, TimeAmount = "PT1H",
-                Item = new Activity { Id = BocifModel.Current.Project.Get(project, "activity/project").Activities.Single().Id } };
-            BocifModel.Current.ResourceMemberships.Update(new ResourceMembership { Id = new[] { new Identifier { Value = s_membership } }, Workdays = new[] { new Workday { ActivityProgress = new[] { transaction } } } }, s_membership, DayPeriod(day));
+            BocifModel.Current.ActivityProgress.Create(new ActivityProgress { StartOrTime = day, IsManualTransaction = true, IsManualTransactionSpecified = true, TimeAmount = "PT1H",
+                Item = new Activity { Id = BocifModel.Current.Project.Get(project, "activity/project").Activities.Single().Id }, ResourceMembership = new ResourceMembership { Id = new[] { new Identifier { Value = s_membership } } } });
 
             ActivityProgress stored = Assert.Single(BocifModel.Current.Employments.Get(s_employment, DayPeriod(day), TimeCorrectionTests.ViewQuery).ResourceMemberships
                 .SelectMany(r => r.Workdays).SelectMany(w => w.ActivityProgress ?? new ActivityProgress[0]));
