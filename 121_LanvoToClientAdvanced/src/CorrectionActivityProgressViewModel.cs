@@ -467,9 +467,9 @@ namespace LanvoTo.Client.Advanced
 			ActivityProgress progress = this.GetProgress();			
 
 			// A new row is created on the primary membership, then the view saves and reloads.
-			var parent = (OrganizationProjectCorrectionViewModel)this.ParentModel;
 			if (progress.Id == null)
 			{
+				var parent = (OrganizationProjectCorrectionViewModel)this.ParentModel;
 				progress.ResourceMembership = new ResourceMembership { Id = parent._primaryResourceId.ToIdentifierArray() };
 				this.DoAsyncWork(() => BocifModel.Current.ActivityProgress.Create(progress), parent.Save);
 				return;
