@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using LanvoTo.WebTime.Bocif;
@@ -14,7 +13,7 @@ namespace WpfClients.Tests
 	/// <summary>
 	/// 019's personal messages, against 029's REST server with a recording handler (port 10378).
 	/// </summary>
-	public class PersonalAndAttendanceTests
+	public class PersonalClientTests
 	{
 		static void Wait(Func<bool> done)
 		{
