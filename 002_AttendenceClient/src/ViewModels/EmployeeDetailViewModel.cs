@@ -315,7 +315,7 @@ namespace AttendenceClient.ViewModels
                                       {
                                           "Image", "HasImage", "AbsenceReson", "ExpectedChange", "AttendanceStatusBigGraphics",
                                           "LatestRegistration", "CostCentre", "Project", "NationalIdentityNumber", "Email", "MobilePhone",
-                                          "WorkPhone", "CurrentPlannedSchedule", "Name"
+                                          "WorkPhone", "CurrentPlannedSchedule", "Name", "MailtoLink"
                                       });
         }
     }
