@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using M3.Presentation.ViewModel;
 using System.Windows.Input;
 using LanvoTo.WebTime.Bocif;
@@ -21,6 +22,15 @@ namespace LanvoTo.Client.Advanced
             // The command can run only while no background work is running, so a new report
             // request is refused until the current load or report finishes.
             ShowPayrollTransactionReportCommand = new DelegateCommand<string>((p) => OnShowPayrollTransactionReportCommand(p), (p) => !IsBusy);
+        }
+
+        /// <summary>
+        /// The loaded transactions as the view shows them (the report's id, created, from and to): the generated
+        /// PayrollTransaction holds fields, which WPF does not bind.
+        /// </summary>
+        public IEnumerable<object> PayrollTransactions
+        {
+            get { return _transactions.Select(t => new { Id = t.Id.ToInternalIdentifier().Value, t.PayrollCreated, t.From, t.To }).ToList(); }
         }
 
         private void OnTransactionsLoaded(PayrollTransaction[] transactions)

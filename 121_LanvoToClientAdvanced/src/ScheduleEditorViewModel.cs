@@ -495,7 +495,7 @@ namespace LanvoTo.Client.Advanced
             set
             {
                 _selectedPeriodStart = value;
-                RaisePropertyChangedEvent("SelectedPeriodStart");
+                RaisePropertyChangedEvent("SelectedPeriodStart", "PeriodInfo");
 
                 // Each boundary change regenerates on its own, so setting both start and end runs
                 // two rebuilds.
@@ -509,7 +509,7 @@ namespace LanvoTo.Client.Advanced
             set
             {
                 _selectedPeriodEnd = value;
-                RaisePropertyChangedEvent("SelectedPeriodEnd");
+                RaisePropertyChangedEvent("SelectedPeriodEnd", "PeriodInfo");
                 GenerateSchedule(false);
             }
         }

@@ -15,6 +15,7 @@ namespace LanvoTo.Client.Advanced
     {
         private ScheduleSeason _scheduleSeason;
         private ObservableCollection<SeasonalScheduleIntervalViewModel> _intervals;
+        private string _name;
 
         public SeasonalScheduleSeasonViewModel(ViewModel parent)
             : base(parent)
@@ -54,7 +55,12 @@ namespace LanvoTo.Client.Advanced
             }
         }
 
-        public string Name { get; set; }
+        // Announced, so the season's button follows its edit.
+        public string Name
+        {
+            get { return _name; }
+            set { _name = value; RaisePropertyChangedEvent("Name"); }
+        }
 
         public PeriodSetViewModel PeriodSetViewModel { get; set; }
         

@@ -87,6 +87,12 @@ namespace LanvoTo.Client.Advanced
             return RegistrationType.Entry;
         }
 
-        public ComboBoxItem SelectedRegistrationType { get; set; }
+        // Announced, so the bulk actions' Kör is offered once it is chosen.
+        public ComboBoxItem SelectedRegistrationType
+        {
+            get { return _selectedRegistrationType; }
+            set { _selectedRegistrationType = value; RaisePropertyChangedEvent("SelectedRegistrationType"); }
+        }
+        private ComboBoxItem _selectedRegistrationType;
     }
 }

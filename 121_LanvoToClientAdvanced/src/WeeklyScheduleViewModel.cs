@@ -237,7 +237,7 @@ namespace LanvoTo.Client.Advanced
             set
             {
                 this.attendance = value;
-                this.RaisePropertyChangedEvent("Attendance");
+                this.RaisePropertyChangedEvent("Attendance", "Length");
             }
         }
 
@@ -250,7 +250,7 @@ namespace LanvoTo.Client.Advanced
             set
             {
                 this.amBreak = value;
-                this.RaisePropertyChangedEvent("AmBreak");
+                this.RaisePropertyChangedEvent("AmBreak", "Length");
             }
         }
 
@@ -263,7 +263,7 @@ namespace LanvoTo.Client.Advanced
             set
             {
                 this.lunch = value;
-                this.RaisePropertyChangedEvent("Lunch");
+                this.RaisePropertyChangedEvent("Lunch", "Length");
             }
         }
 
@@ -276,7 +276,7 @@ namespace LanvoTo.Client.Advanced
             set
             {
                 this.pmBreak = value;
-                this.RaisePropertyChangedEvent("PmBreak");
+                this.RaisePropertyChangedEvent("PmBreak", "Length");
             }
         }
 
