@@ -152,8 +152,14 @@ namespace LanvoTo.WebTime.ViewModels
                 _messageBox.ShowOk(this, Localization.GetString("Text-InquiryAbsenceTypeMissing"));
                 return;
             }
+            SendNewInquiry();
+        }
 
-
+        /// <summary>
+        /// Sends the checked inquiry (apart from the checks' message texts, which are WPF resources).
+        /// </summary>
+        private void SendNewInquiry()
+        {
             // The absence is registered as a schedule interval before the message goes out, so a
             // receiver never sees an inquiry whose interval failed to be created. Start and end
             // are each a date plus a time of day.

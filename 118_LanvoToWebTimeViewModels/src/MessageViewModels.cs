@@ -35,6 +35,7 @@ namespace LanvoTo.WebTime.ViewModels
     public class InternalMessageViewModel : ViewModel
     {
         private MessageStatus status;
+        private string content;
 
         /// <summary>
         /// A new message being written.
@@ -65,7 +66,7 @@ namespace LanvoTo.WebTime.ViewModels
         public MessageEmployeeViewModel From { get; set; }
         public MessageEmployeeViewModel To { get; set; }
         public string Subject { get; set; }
-        public string Content { get; set; }
+        public string Content { get { return content; } set { content = value; RaisePropertyChangedEvent("Content"); } }
         public MessageCategory Category { get; set; }
         public DateTime SentAt { get; private set; }
 
@@ -123,6 +124,14 @@ namespace LanvoTo.WebTime.ViewModels
         public bool HasUnReadMessages
         {
             get { return RecievedMessages.Any(m => m.IsUnRead); }
+        }
+
+        /// <summary>
+        /// Announces HasUnReadMessages once its received messages' status changed.
+        /// </summary>
+        public void RaiseHasUnReadMessagesChanged()
+        {
+            RaisePropertyChangedEvent("HasUnReadMessages");
         }
     }
 
@@ -204,8 +213,9 @@ namespace LanvoTo.WebTime.ViewModels
     }
 
     /// <summary>
-    /// Finds receivers by name: the employees are read from the server once, then each search
-    /// text filters them (case-insensitive, any part of the name).
+    /// Finds receivers by name: the employees are read from the server once (as a message query, so
+    /// all of them, not only those the user's rights reach), then each search text filters them
+    /// (case-insensitive, any part of the name).
     /// </summary>
     public class MessageSearchEmployeeViewModel : ViewModel
     {
@@ -237,7 +247,7 @@ namespace LanvoTo.WebTime.ViewModels
             if (string.IsNullOrEmpty(text))
                 return;
             if (employees == null)
-                DoAsyncWork(() => BocifModel.Current.Employees.GetAll(ViewPeriod.Now), e =>
+                DoAsyncWork(() => BocifModel.Current.Employees.GetAll(ViewPeriod.Now, null, new Dictionary<string, string> { { "isMessageQuery", "true" } }), e =>
                 {
                     employees = e ?? new Employee[0];
                     if (text == searchText)

@@ -313,7 +313,8 @@ namespace LanvoTo.WebTime.ViewModels
                 DoAsyncWork(() => BocifModel.Current.Message.Update(new Message() { MessageId = message.Id.ToIdentifierArray().ToInternalIdentifier(), Status = MessageStatus.Read }, message.Id.ToString()));
             }
 
-            RaisePropertyChangedEvent("SelectedConversationMessages", "SelectedConversationViewModel", "Conversations");
+            conversation.RaiseHasUnReadMessagesChanged();
+            RaisePropertyChangedEvent("SelectedConversationMessages", "SelectedConversationViewModel");
         }
 
         void OnSendNewMessageCommand()
