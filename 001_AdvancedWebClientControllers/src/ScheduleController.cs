@@ -199,7 +199,7 @@ namespace AdvancedWebClient.Controllers
                 }
                 else
                 {
-                    var form = days[0].Workday.Schedule.ToList();
+                    var form = days[0].Workday.Schedule == null ? new List<ScheduleInterval>() : days[0].Workday.Schedule.ToList();
                     form.AddRange(schedules);
                     days[0].Workday.Schedule = form.ToArray();
                 }
@@ -245,8 +245,8 @@ namespace AdvancedWebClient.Controllers
                     ServerCache.GetCache(Convert.ToInt32(Session["employeeId"])).CurrentResourceMembership.Id.ToInternalIdentifier().Value, vp,
                     "accountbalance/account");
 
-            // Non-time balances become null here. The checks below would then fail on o.Account.
-            var balances = resourceMembership.AccountBalance.Select(o => o as TimeAccountBalance).ToList();
+            // Only time balances are kept, so the checks below can read o.Account.
+            var balances = resourceMembership.AccountBalance.OfType<TimeAccountBalance>().ToList();
 
             string saldo = "n/a";
             string cabalance = "n/a";
@@ -343,17 +343,19 @@ namespace AdvancedWebClient.Controllers
             string absenceTypeId = split[2];
 
             // Intervals are matched by start and end only. Only the first match is removed, and
-            // the cached list is changed before the update is attempted.
+            // the cached list is changed only after the update succeeds.
+            object removed = null;
             if (ServerCache.GetCache(Convert.ToInt32(Session["employeeId"])).CurrentAbsenceIntervals.Any(
                 o =>
                 o.Start.Equals(start) && o.End.Equals(end)))
             {
-                ServerCache.GetCache(Convert.ToInt32(Session["employeeId"])).CurrentAbsenceIntervals.Remove(
-                ServerCache.GetCache(Convert.ToInt32(Session["employeeId"])).CurrentAbsenceIntervals.First(o => o.Start.Equals(start) && o.End.Equals(end)));   
+                removed =
+                ServerCache.GetCache(Convert.ToInt32(Session["employeeId"])).CurrentAbsenceIntervals.First(o => o.Start.Equals(start) && o.End.Equals(end));   
             }
             
             // The remaining cached intervals are sent as the complete absence list.
-            var list = ServerCache.GetCache(Convert.ToInt32(Session["employeeId"])).CurrentAbsenceIntervals.Select(
+            var list = ServerCache.GetCache(Convert.ToInt32(Session["employeeId"])).CurrentAbsenceIntervals.Where(
+                    o => !ReferenceEquals(o, removed)).Select(
                     o => new HourlyScheduleInterval(o.Start, o.End, o.Length, o.Type)).ToList();
 
             try
@@ -376,6 +378,12 @@ namespace AdvancedWebClient.Controllers
                                 }
                         }
                 }, null, ViewPeriod.Now);
+
+                if (removed != null)
+                {
+                    ServerCache.GetCache(Convert.ToInt32(Session["employeeId"])).CurrentAbsenceIntervals.Remove(
+                    ServerCache.GetCache(Convert.ToInt32(Session["employeeId"])).CurrentAbsenceIntervals.First(o => ReferenceEquals(o, removed)));
+                }
 
                 return new HttpStatusCodeResult(200);
             }
@@ -482,8 +490,8 @@ namespace AdvancedWebClient.Controllers
                 // The timeline is 32 px per hour plus a fixed offset of 57 px. Example: 08:30
                 // gives 8*32 + 2 + 30/2 + 55 = 328 px.
                 int left = (mhi.Interval.Start.Hour * 32) + 2 + (mhi.Interval.Start.Minute / 2) + 55;
-                // Example: a 1 h 30 min piece gives floor(1.5*32) + 30/2 = 48 + 15 = 63 px.
-                int width = (int)(Math.Floor(duration.TotalHours * 32) + (duration.Minutes / 2));
+                // Example: a 1 h 30 min piece gives floor(1.5)*32 + 30/2 = 32 + 15 = 47 px.
+                int width = (int)(Math.Floor(duration.TotalHours) * 32 + (duration.Minutes / 2));
                 string style = string.Format("left:{0}px; width:{1}px", left, width);
 
                 string html = "<div id='" + mhi.Id +
