@@ -153,20 +153,27 @@ namespace AttendenceClient.Framework
         }
 
         /// <summary>
-        /// Walks the columns and increases the target for every hidden column at or before it, so
+        /// Walks the columns in display order and increases the target for every hidden column at or before it, so
         /// visible positions map to real column indices.
         /// </summary>
         private int GetDataGridColumnIndex(int displayindex)
         {
-            for (int i = 0; i < _originalGridColumns.Count; i++)
+            for (int d = 0; d < _originalGridColumns.Count; d++)
             {
-                if (_originalGridColumns[i].DisplayIndex <= displayindex && _originalGridColumns[i].Visibility != System.Windows.Visibility.Visible)
+                for (int i = 0; i < _originalGridColumns.Count; i++)
                 {
-                    displayindex++;
-                }
-                else if (_originalGridColumns[i].DisplayIndex == displayindex)
-                {
-                    return i;
+                    if (_originalGridColumns[i].DisplayIndex != d)
+                    {
+                        continue;
+                    }
+                    if (d <= displayindex && _originalGridColumns[i].Visibility != System.Windows.Visibility.Visible)
+                    {
+                        displayindex++;
+                    }
+                    else if (d == displayindex)
+                    {
+                        return i;
+                    }
                 }
             }
             return 99;
