@@ -57,7 +57,7 @@ namespace AttendenceClient.ViewModels
                 if (_employee == null || _employee.ContactInformation == null || _employee.ContactInformation.Email == null)
                     return string.Empty;
                 else
-                    return _employee.ContactInformation.Email.First();
+                    return _employee.ContactInformation.Email.FirstOrDefault() ?? string.Empty;
             }
         }
 
@@ -177,12 +177,15 @@ namespace AttendenceClient.ViewModels
             get
             {
                 // The guard checks only that some resource membership exists; the lookup below
-                // needs a primary membership and a workday dated today, and First throws if either
-                // is missing.
+                // returns empty text when there is no primary membership or no workday dated today.
                 if (((_employee != null) && (Enumerable.FirstOrDefault<Employment>(_employee.Employments) != null)) && (Enumerable.FirstOrDefault<ResourceMembership>(Enumerable.FirstOrDefault<Employment>(_employee.Employments).ResourceMemberships) != null))
                 {
                     // Get Schedule for current workday
-                    var intervals = Enumerable.First<Workday>(Enumerable.First<ResourceMembership>(Enumerable.First<Employment>(_employee.Employments).ResourceMemberships, o => o.IsPrimary).Workdays, o => o.Date == DateTime.Today.Date).Schedule.ToList();
+                    var primary = Enumerable.FirstOrDefault<ResourceMembership>(Enumerable.First<Employment>(_employee.Employments).ResourceMemberships, o => o.IsPrimary);
+                    var workday = primary != null ? Enumerable.FirstOrDefault<Workday>(primary.Workdays, o => o.Date == DateTime.Today.Date) : null;
+                    if (workday == null)
+                        return string.Empty;
+                    var intervals = workday.Schedule.ToList();
                     StringBuilder retVal = new StringBuilder();
                     // The text is built as a presence heading followed by its intervals, then a
                     // break heading followed by its intervals, each list sorted by start time.
@@ -213,7 +216,7 @@ namespace AttendenceClient.ViewModels
         {
             get
             {
-                if (_employee == null) return false;
+                if (_employee == null || Enumerable.FirstOrDefault<Employment>(_employee.Employments) == null) return false;
                 // Contract names are compared in lower case, so "Auto" or "AUTO" anywhere in the
                 // name counts as automatic registration.
                 return Enumerable.First<Employment>(_employee.Employments).Contract.Name.ToLower().Contains("auto");
@@ -240,9 +243,9 @@ namespace AttendenceClient.ViewModels
             get
             {
                 string availibiltystring = "";
-                // This guard checks whether the employee is null but not whether there is a first
-                // employment, so a non-null employee with no employments fails here.
-                if (_employee == null || Enumerable.FirstOrDefault<Employment>(_employee.Employments).Attendance == null || Enumerable.FirstOrDefault<Employment>(_employee.Employments).Attendance.ExpectedChange == null)
+                // This guard returns empty text when there is no employee, no first employment,
+                // no attendance or no expected change.
+                if (_employee == null || Enumerable.FirstOrDefault<Employment>(_employee.Employments) == null || Enumerable.FirstOrDefault<Employment>(_employee.Employments).Attendance == null || Enumerable.FirstOrDefault<Employment>(_employee.Employments).Attendance.ExpectedChange == null)
                     return availibiltystring;
                 switch (Enumerable.FirstOrDefault<Employment>(_employee.Employments).Attendance.ExpectedChange.Availability)
                 {
@@ -275,7 +278,7 @@ namespace AttendenceClient.ViewModels
         {
             get
             {
-                if (_employee == null || Enumerable.FirstOrDefault<Employment>(_employee.Employments).Attendance == null || Enumerable.FirstOrDefault<Employment>(_employee.Employments).Attendance.IntervalType == null)
+                if (_employee == null || Enumerable.FirstOrDefault<Employment>(_employee.Employments) == null || Enumerable.FirstOrDefault<Employment>(_employee.Employments).Attendance == null || Enumerable.FirstOrDefault<Employment>(_employee.Employments).Attendance.IntervalType == null)
                     return "";
                 return Enumerable.FirstOrDefault<Employment>(_employee.Employments).Attendance.IntervalType.Name;
             }
@@ -315,7 +318,8 @@ namespace AttendenceClient.ViewModels
                                       {
                                           "Image", "HasImage", "AbsenceReson", "ExpectedChange", "AttendanceStatusBigGraphics",
                                           "LatestRegistration", "CostCentre", "Project", "NationalIdentityNumber", "Email", "MobilePhone",
-                                          "WorkPhone", "CurrentPlannedSchedule", "Name", "MailtoLink"
+                                          "WorkPhone", "CurrentPlannedSchedule", "Name",
+                                          "AttendanceStatus", "MailtoLink", "ShowBackground", "IsAttending"
                                       });
         }
     }
