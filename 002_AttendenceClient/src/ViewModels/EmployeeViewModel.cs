@@ -79,7 +79,7 @@ namespace AttendenceClient.ViewModels
         {
             // Only Available counts as attending; AvailableOut and the other values show as
             // outside.
-            get { return Enumerable.FirstOrDefault<Employment>(Employee.Employments) != null && Enumerable.FirstOrDefault<Employment>(Employee.Employments).Attendance.Availability == Availability.Available; }
+            get { return Enumerable.FirstOrDefault<Employment>(Employee.Employments) != null && Enumerable.FirstOrDefault<Employment>(Employee.Employments).Attendance != null && Enumerable.FirstOrDefault<Employment>(Employee.Employments).Attendance.Availability == Availability.Available; }
         }
 
         public bool UsesAutoRegistration
