@@ -650,8 +650,7 @@ namespace AttendenceClient.ViewModels
 
         /// <summary>
         /// An empty filter shows everyone. Otherwise a row matches on a case-insensitive substring
-        /// of the name, unit or employee number. A null in any of these fields that gets checked
-        /// throws.
+        /// of the name, unit or employee number. A null name or unit that gets checked throws.
         /// </summary>
         private bool FilterEmployees(object emp)
         {
@@ -672,7 +671,7 @@ namespace AttendenceClient.ViewModels
                 return true;
             }
 
-            if (employee.EmployeeNumber.ToLower().Contains(_filterText.ToLower()))
+            if (employee.EmployeeNumber != null && employee.EmployeeNumber.ToLower().Contains(_filterText.ToLower()))
             {
                 return true;
             }
@@ -1001,6 +1000,7 @@ namespace AttendenceClient.ViewModels
                 _isErrorBoxBusy = true;
                 ErrorMessage = Application.Current.Resources["Text-CantFindEmployeesCheckUserRights"].ToString();
                 ShowErrorBox = true;
+                RaisePropertyChangedEvent("ErrorMessage", "ShowErrorBox", "ShowContent");
                 return;
             }
 
