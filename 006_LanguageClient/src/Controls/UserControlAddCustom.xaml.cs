@@ -119,6 +119,8 @@ namespace LanguageClient.Controls
         private void btnResetCustom_Click(object sender, RoutedEventArgs e)
         {
             var textClone = dgTranslate.SelectedItem as TextClone;
+            if (textClone == null)
+                return;
             // Removing the custom row and copying the original value back makes
             // IsChangedFromOriginal false, so leaving the row afterwards saves nothing new.
             _db.Text.Delete(t => t.IsCustoom == "1" &
