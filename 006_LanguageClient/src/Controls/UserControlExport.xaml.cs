@@ -50,7 +50,7 @@ namespace LanguageClient.Controls
             string exportFile = String.Format("{0}\\webTime_{1}_{2}",
                                _saveFolder,
                                _db.SystemParameters.Load(o => o.Key == "WebTimeServer.Version.LastRun").First().Value.Replace(".", "_"),
-                                DateTime.Now.ToShortDateString());
+                                DateTime.Now.ToShortDateString().Replace('/', '-'));
             List<TextClone> resultList = new List<TextClone>();
 
             if (lbExportLanguages.SelectedItems.Count > 0)
