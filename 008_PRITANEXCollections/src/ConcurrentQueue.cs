@@ -54,8 +54,9 @@ namespace PRITANEX.Collections
             // Otherwise wait for item to be availibe.
             evt.WaitOne(readTimeout);
 
-            // Don't attempt to dequeue after the wait if the queue has been cancled.
-            if (isCancelled) return false;
+            // Don't attempt to dequeue after the wait if the queue has been cancled. The wake is
+            // passed on to the next reader unless Dispose has already closed the event.
+            if (isCancelled) { try { evt.Set(); } catch (ObjectDisposedException) { } return false; }
             
             return TryDequeueNoWait(out item);
         }
@@ -70,6 +71,7 @@ namespace PRITANEX.Collections
                 {
                     item = queue.Dequeue();
                     success = true;
+                    if (queue.Count == 0 && !isCancelled) evt.Reset();
                 }
             }
 
@@ -81,7 +83,7 @@ namespace PRITANEX.Collections
         public void Cancel()
         {
             isCancelled = true;
-            // Wakes one waiting reader so it sees the cancel flag and returns false.
+            // Wakes a waiting reader, which passes the wake on to the next, so each sees the cancel flag and returns false.
             if (evt != null) evt.Set();
         }
 
