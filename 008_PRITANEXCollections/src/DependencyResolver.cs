@@ -9,7 +9,15 @@ namespace PRITANEX.Collections
         public static IEnumerable<T> OrderByDependency<T>(this IEnumerable<T> items, IDependencyComparer<T> dependencyComparer)
         {
             // Lazy: ordering and circular checks run only as the result is enumerated.
-            return items == null ? null : new DependencyResolver<T>(items, dependencyComparer).ResolvedOrder;
+            return items == null ? null : ResolveEachTime(items, dependencyComparer);
+        }
+
+        private static IEnumerable<T> ResolveEachTime<T>(IEnumerable<T> items, IDependencyComparer<T> dependencyComparer)
+        {
+            foreach (var resolved in new DependencyResolver<T>(items, dependencyComparer).ResolvedOrder)
+            {
+                yield return resolved;
+            }
         }
 
         /// <summary>
@@ -50,6 +58,7 @@ namespace PRITANEX.Collections
         static void AddItemsFrom<T>(T item, ListDictionary<T, T> index, Dictionary<T, object> results)
         {
             // Marking before recursing keeps each item once in the result.
+            if (results.ContainsKey(item)) return;
             results[item] = null;
             List<T> children = null;
             
