@@ -73,10 +73,10 @@ public class DatabaseVersion
 	/// <returns>A hash code</returns>
 	public override int GetHashCode ()
 	{
-		// Throws NullReferenceException if either version is null, although Equals and ToString
+		// A null version contributes zero to the hash, as Equals and ToString
 		// accept nulls.
-		int progVer = this.ProgramVersion.GetHashCode ();
-		int metaVer = this.MetadataVersion.GetHashCode ();
+		int progVer = this.ProgramVersion == null ? 0 : this.ProgramVersion.GetHashCode ();
+		int metaVer = this.MetadataVersion == null ? 0 : this.MetadataVersion.GetHashCode ();
 		// Can overflow without a check only in a checked context; by default the sum wraps.
 		return progVer + metaVer;
 	}
