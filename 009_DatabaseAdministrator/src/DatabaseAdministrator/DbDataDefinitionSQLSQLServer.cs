@@ -346,8 +346,8 @@ namespace DatabaseAdministrator
         {
             string result;
             string constraintNameText = GetDelimitedSQLIdentifier(defaultConstraint.constraintName);
-            // Unlike the other names, column.columnName is appended without delimiting.
-            result = "CONSTRAINT " + constraintNameText + " DEFAULT " + defaultConstraint.defaultValue + " FOR " + column.columnName;
+            // Like the other names, column.columnName is appended delimited.
+            result = "CONSTRAINT " + constraintNameText + " DEFAULT " + defaultConstraint.defaultValue + " FOR " + GetDelimitedSQLIdentifier(column.columnName);
             return result;
         }
     }
