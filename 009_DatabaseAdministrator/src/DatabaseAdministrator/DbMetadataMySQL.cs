@@ -220,19 +220,22 @@ namespace DatabaseAdministrator
                 case "FLOAT":
                 case "DOUBLE":
                     failureReason = "Floating point numbers are not handled, use DECIMAL.";
-                    // No column object is created here, so result is still null when the problem
-                    // is attached below.
+                    // A numeric column is created here so the problem can be attached below.
+                    result = new MetadataColumnNumeric(columnName, metadata, DbType.Decimal, 0, 0);
                     is_notSupported = true;                    
                     break;
 
                 case "YEAR":
                     failureReason = "Not needed?.";
+                    result = new MetadataColumnNumeric(columnName, metadata, DbType.Int32);
                     is_notSupported = true;                    
                     break;
 
                 case "ENUM":
                 case "SET":
                     failureReason = "Use INT?";
+                    charMaxLength = Convert.ToUInt32(drColumn[IxrColCharMaxLength]);
+                    result = new MetadataColumnText(columnName, metadata, 0, charMaxLength);
                     is_notSupported = true;                    
                     break;
 
