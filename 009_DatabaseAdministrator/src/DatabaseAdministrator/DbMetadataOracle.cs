@@ -212,8 +212,8 @@ namespace DatabaseAdministrator
                 case "FLOAT":
                 case "DOUBLE":
                     failureReason = "Floating point numbers are not handled, use DECIMAL.";
-                    // result stays null for this and the next two cases, so attaching the problem
-                    // below throws.
+                    // result stays null for this and the next two cases until a placeholder
+                    // column is created below.
                     is_notSupported = true;                    
                     break;
 
@@ -240,6 +240,8 @@ namespace DatabaseAdministrator
             // Unsupported takes precedence over deprecated.
             if (is_notSupported)
             {
+                if (result == null)
+                    result = new MetadataColumnNumeric(columnName, metadata, DbType.Decimal, 0, 0);
                 (result as MetadataColumnData).problem = 
                     new MetadataNotSupported(metadata, 
                                             columnDataType, 
