@@ -160,9 +160,8 @@ namespace DatabaseAdministrator
                 cmd.CommandTimeout = m_provider.CommandTimeout;
 
                 // indid 0 is the heap row and indid 255 the text/image data row in sysindexes;
-                // neither is an index, so both are left out. OBJECT_NAME is matched with LIKE on
-                // the bare table name, so it ignores the owner and treats any '%' or '_' in the
-                // name as a wildcard.
+                // neither is an index, so both are left out. Rows are matched on the object id of
+                // the owner-qualified table specifier.
                 string command = "SELECT " +
                 "OBJECT_ID(@tableSpecifier) AS tableID, " +
                 "i.name AS indexName, " +
@@ -171,7 +170,7 @@ namespace DatabaseAdministrator
                 "FROM " +
                 "sysindexes i " +
                 "WHERE " +
-                "OBJECT_NAME(i.id) LIKE @tableName " +
+                "i.id = OBJECT_ID(@tableSpecifier) " +
                 "AND " +
                 "i.indid != 0 AND i.indid != 255 " +
                 "ORDER BY " +
@@ -369,7 +368,7 @@ namespace DatabaseAdministrator
             string qualifiedConstraintName = constraint.GetDelimitedSpecifier(Provider);
 
             // status & 63 keeps the low bits that hold the constraint type. AssertConstraintType
-            // compares them with 2, or with 32 plus 2.
+            // compares them with 2, or with 16 or 32 plus 2.
             string commandText =
                   "select OBJECT_NAME(k.constid) as CONSTRAINT_NAME, (k.status & 63) as STATUS, c.name as COLUMN_NAME, sik.keyno as KEY_SEQ" + Environment.NewLine +
                   "from sysconstraints as k " + Environment.NewLine +
@@ -560,9 +559,9 @@ namespace DatabaseAdministrator
             // The direct cast needs STATUS to come back as int. Any other type throws
             // InvalidCastException.
             int type = (int)rdr["STATUS"];
-            // Accepts the type with or without the 32 bit set. For example, with 2 expected, both
-            // 2 and 34 pass.
-            asserted = (type == expectedType || type == 32 + expectedType);
+            // Accepts the type with or without the 16 or 32 bit set. For example, with 2 expected,
+            // 2, 18 and 34 pass.
+            asserted = (type == expectedType || type == 16 + expectedType || type == 32 + expectedType);
             if (!asserted)
             {
                 Utilities.Assert(asserted, "Expected 'sysconstraints.status': "
