@@ -27,9 +27,8 @@ namespace DatabaseAdministrator
             string columnName,
             ref DbCommand cmd)
         {
-            // Matches the table by name only, not by schema, so tables with the same name in
-            // different schemas can return more than one row. schemaName is not used in this
-            // query.
+            // Matches the table by schema (when given) and name, so tables with the same name in
+            // other schemas are not returned.
             string commandText = @"select dc.name
                   from sys.all_columns as cols
                   inner join sys.tables as tbl
@@ -43,6 +42,16 @@ namespace DatabaseAdministrator
             parameter.ParameterName = "@table_name";
             parameter.Value = tableName;
             cmd.Parameters.Add(parameter);
+
+            if (schemaName != null)
+            {
+                commandText += " and tbl.schema_id = SCHEMA_ID(@schema_name)";
+
+                parameter = cmd.CreateParameter();
+                parameter.ParameterName = "@schema_name";
+                parameter.Value = schemaName;
+                cmd.Parameters.Add(parameter);
+            }
 
             parameter = cmd.CreateParameter();
             parameter.ParameterName = "@column_name";
