@@ -454,10 +454,12 @@ namespace DatabaseAdministrator
             StringBuilder sbTmp = this.CreateDatabaseObjects(metadata, previewOnly);
             sb.Append(sbTmp);
 
-            // The system table is written even when previewOnly is true, because no preview flag
-            // is passed on.
-            sbTmp = this.WriteSystemTable(metadata, dbvi, installationData);
-            sb.Append(sbTmp);
+            // The system table is written only when previewOnly is false.
+            if (!previewOnly)
+            {
+                sbTmp = this.WriteSystemTable(metadata, dbvi, installationData);
+                sb.Append(sbTmp);
+            }
 
             return sb;
         }
