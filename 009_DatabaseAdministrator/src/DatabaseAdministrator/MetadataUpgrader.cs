@@ -83,7 +83,7 @@ public class
 
             // Stops once the wanted target version is reached and reports the status stored on
             // that candidate.
-            if  (CompareMetadata(md, metadataAfter) == 0)
+            if  ((md.VersionInfo != null || metadataAfter.VersionInfo == null) && CompareMetadata(md, metadataAfter) == 0)
             {
                 statusAfter = md.UpgradeStatus;
                 break;
