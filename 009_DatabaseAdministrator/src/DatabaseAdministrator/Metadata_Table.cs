@@ -1172,6 +1172,13 @@ namespace DatabaseAdministrator
         {
         }
 
+        public override DataColumn GetSchema()
+        {
+            DataColumn column = base.GetSchema();
+            column.DataType = typeof(byte[]);
+            return column;
+        }
+
         #region Command-Line Reports
 
         public override string PropertiesSummary
