@@ -157,6 +157,15 @@ namespace DbUpgrader
 			dbvActual = GetDatabaseVersionActual();
 			bool b;
 
+			if (dbvActual == null)
+			{
+				// No version record: report the database as unversioned
+				dbvExpected = GetDatabaseVersionExpected();
+				msg = BuildMessage(dbvExpected, dbvActual, null);
+				metadataActual = GetMetadataActual();
+				return false;
+			}
+
 			// Do program versions match?  we haven't gotten anywhere until they do
 			Version version = dbvActual.ProgramVersion;
 			// The expected version is looked up at the database's own program version, not at the
@@ -409,7 +418,7 @@ namespace DbUpgrader
 				DatabaseVersion dbvExpectedFinal = GetDatabaseVersionExpected();
 
 				// If the database is migratable upgrade it
-				if (dbvExpectedFinal.Equals(dbvActual) && (this.WorkList.ToBeRun == true))
+				if (dbvExpectedFinal.Equals(dbvActual) && (this.WorkList != null) && (this.WorkList.ToBeRun == true))
 				{
 					UpgradeDatabaseStepOptTransaction(metadataActual, metadataExpected, null, null, ref sb);
 
