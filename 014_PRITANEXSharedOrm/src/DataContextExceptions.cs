@@ -56,9 +56,11 @@ namespace PRITANEX.Shared.Orm
 	#region Constructors
 
   	/// <summary>
-  	/// Only the serialization constructor is declared, so no message or inner exception can be
+  	/// Only the message and serialization constructors are declared, so no inner exception can be
   	/// passed in here.
   	/// </summary>
+  	public EntityDeletedException(String message)
+  	  : base(message) { }
   	public EntityDeletedException(SerializationInfo info, StreamingContext context)
 	    : base(info, context) { }
 	    
