@@ -11,8 +11,8 @@ namespace PRITANEX.Shared.Orm
 	class Shuffler<T> : IEnumerable<T>
 	{
 		/// <summary>
-		/// One generator per thread, because Random is not thread-safe. The constructor creates it
-		/// lazily on the thread that builds the shuffler.
+		/// One generator per thread, because Random is not thread-safe. It is created lazily on
+		/// the thread that builds or enumerates the shuffler.
 		/// </summary>
 		[ThreadStatic]
 		static Random random;
@@ -29,6 +29,7 @@ namespace PRITANEX.Shared.Orm
 		{
 			// Copying lets repeated enumerations give different orders and keeps the source
 			// unchanged. An empty or single-item source comes back as it is.
+			if (random == null) random = new Random();
 			var items = new List<T>(this.baseEnumerable);
 			for (int i = items.Count - 1; i > 0; i--)
 			{
