@@ -15,12 +15,13 @@ namespace PRITANEX.Shared.Orm {
 		/// <returns>Description for the type.</returns>
 		/// <exception cref="InvalidOperationException">The specified type does not have the correct attributes set.</exception>
 		public static TableDescription Get(Type type) {
-			// The cache is a plain Dictionary with no locking, so concurrent first calls for one
-			// type can race on Add.
+			// The cache is a plain Dictionary, so all access to it is done under a lock.
 			TableDescription desc = null;
-			if (!descriptions.TryGetValue(type, out desc)) { 
-				desc = CreateTableDescription(type);
-				descriptions.Add(type, desc);
+			lock (descriptions) {
+				if (!descriptions.TryGetValue(type, out desc)) { 
+					desc = CreateTableDescription(type);
+					descriptions.Add(type, desc);
+				}
 			}
 			return desc;
 		}
