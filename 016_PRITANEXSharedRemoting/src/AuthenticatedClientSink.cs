@@ -130,6 +130,29 @@ namespace PRITANEX.Shared.Remoting
 
     public void AsyncProcessRequest(IClientChannelSinkStack sinkStack, IMessage msg, ITransportHeaders headers, Stream stream)
     {
+      if (!isAnonymous)
+      {
+        if (identity == null && identityProvider != null)
+        {
+          identity = identityProvider.GetIdentity();
+        }
+
+        if (identity != null)
+        {
+          Authenticate(msg);
+        }
+        else
+        {
+          isAnonymous = true;
+        }
+      }
+
+      // Generate a signature packet if the client has an identity.
+      if (identity != null)
+      {
+        SignMessage(stream, ref headers);
+      }
+
       sinkStack.Push(this, null);
       nextSink.AsyncProcessRequest(sinkStack, msg, headers, stream);
     }
