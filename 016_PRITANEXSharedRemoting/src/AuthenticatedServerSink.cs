@@ -302,7 +302,7 @@ namespace PRITANEX.Shared.Remoting
             return GetUnauthenticatedMessage();
           }
         }
-        stream = new MemoryStream(newStream.GetBuffer());
+        stream = new MemoryStream(newStream.ToArray());
 
         return new AuthenticatedSinkMessage(AuthenticationMessageType.Authenticated,
           AuthenticationType.Authenticated, message.Identity);
