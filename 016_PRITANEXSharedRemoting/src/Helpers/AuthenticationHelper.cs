@@ -18,7 +18,7 @@ namespace PRITANEX.Shared.Remoting.Helpers {
 			var authProvider1 = new AuthenticatedServerSinkProvider(authProps, null);
 
 			var binProps = new Hashtable();
-			binProps["typeFilterLevel"] = "Full";
+			binProps["typeFilterLevel"] = "Low";
 			authProvider1.Next = new BinaryServerFormatterSinkProvider(binProps, null);
 
 			IServerChannelSinkProvider chain = authProvider1;
