@@ -24,7 +24,7 @@ namespace PRITANEX.Shared.Remoting.Helpers {
 			}
 		}
 
-		private static Logger instance = null;
+		private static Logger instance = new Logger();
 
 
 		public static System.IDisposable WriteTime(string format, params object[] args) {
