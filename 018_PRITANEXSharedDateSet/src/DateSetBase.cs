@@ -63,7 +63,7 @@ namespace PRITANEX.Shared.DateSet
         }
         public virtual TimeCollection LassoList(TimeCollection window, bool mergeResult)
         {
-            TimeCollection retVal = null;
+            TimeCollection retVal = Enumerate(window, false, true);
             if (mergeResult)
             {
                 retVal = retVal.Merge();
@@ -76,7 +76,7 @@ namespace PRITANEX.Shared.DateSet
         }
         public virtual TimeCollection ListIntersect(TimeCollection window, bool mergeResult)
         {
-            TimeCollection retVal = null;
+            TimeCollection retVal = Enumerate(window, false, false);
             if (mergeResult)
             {
                 retVal = retVal.Merge();
