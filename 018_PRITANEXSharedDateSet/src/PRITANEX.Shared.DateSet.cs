@@ -741,7 +741,10 @@ namespace PRITANEX.Shared.DateSet
 		/// </summary>
 		public bool Equals(IntervalEntry other)
 		{
-			if (n.Equals (other.n) && len == other.Len)
+			OrdinalUnit u = n as OrdinalUnit;
+			OrdinalUnit ou = other.n as OrdinalUnit;
+			bool sameOrdinal = (u != null && ou != null) ? u.Equals (ou) : n.Equals (other.n);
+			if (sameOrdinal && len == other.Len)
 				return true;
 			else
 				return false;
@@ -940,7 +943,7 @@ namespace PRITANEX.Shared.DateSet
 			WeekNr (dayInWeek, isoCalender, calenderWeekRule, firstDayOfWeek);
             DateTime d = dayInWeek.Date;
             startDay = d.AddDays(-DayDiff(firstDayOfWeek, DayOfWeek.Monday, d.DayOfWeek));
-            endDay = startDay.AddDays(7);
+            endDay = startDay.AddDays(6);
 		}
 
 
@@ -1087,17 +1090,17 @@ namespace PRITANEX.Shared.DateSet
 
         public static ISODateString DP_YWDTH(int year, int week, int dayOfWeek, int hour)
         {
-            return new ISODateString(string.Format("{0:D4}W{1:D2}T{2:D1}{3:D2}", year, week, dayOfWeek, hour));
+            return new ISODateString(string.Format("{0:D4}W{1:D2}{2:D1}T{3:D2}", year, week, dayOfWeek, hour));
         }
 
         public static ISODateString DP_YWDTHM(int year, int week, int dayOfWeek, int hour, int minute)
         {
-            return new ISODateString(string.Format("{0:D4}W{1:D2}T{2:D1}{3:D2}{4:D2}", year, week, dayOfWeek, hour, minute));
+            return new ISODateString(string.Format("{0:D4}W{1:D2}{2:D1}T{3:D2}{4:D2}", year, week, dayOfWeek, hour, minute));
         }
 
         public static ISODateString DP_YWDTHMS(int year, int week, int dayOfWeek, int hour, int minute, int second)
         {
-            return new ISODateString(string.Format("{0:D4}W{1:D2}T{2:D1}{3:D2}{4:D2}{5:D2}", year, week, dayOfWeek, hour, minute, second));
+            return new ISODateString(string.Format("{0:D4}W{1:D2}{2:D1}T{3:D2}{4:D2}{5:D2}", year, week, dayOfWeek, hour, minute, second));
         }
 
     }
@@ -1245,11 +1248,13 @@ namespace PRITANEX.Shared.DateSet
             // or has no id, the lookup throws and the collection is left unchanged.
             DateSet d = collection[oldName];
             int id = name2Id[oldName];
+            if (oldName != newName && (collection.ContainsKey(newName) || name2Id.ContainsKey(newName)))
+                throw new ArgumentException("A date set with this name already exists.", "newName");
             collection.Remove(oldName);
             name2Id.Remove(oldName);
             id2Name.Remove(id);
             // The set and its id are re-added under the new name. If newName is already in use,
-            // this throws after the old entries have been removed.
+            // the check above throws before the old entries are removed.
             SetNamedDateSet(newName, d);
             SetNamedDateSetId(newName, id);
         }
