@@ -204,7 +204,6 @@ namespace LanvoTo.WebTime.PersonalClient
                 case ScheduleStandardIntervalType.Absence:
                 case ScheduleStandardIntervalType.AbsenceWithPay:
                 case ScheduleStandardIntervalType.HolidayOrAbsence:
-                case ScheduleStandardIntervalType.NoAbsence:
                 case ScheduleStandardIntervalType.PlannedAbsence:
                 case ScheduleStandardIntervalType.PlannedAbsenceWithPay:
                 case ScheduleStandardIntervalType.PlannedAbsenceWithPayFirstDay:
