@@ -44,7 +44,7 @@ namespace LanvoTo.WebTime.PersonalClient
                 .Select(e => e.ResourceMemberships.EmptyIfNull()
                     .Select(r => r.Id.EmptyIfNull().FirstOrDefault(id => string.IsNullOrEmpty(id.Source)))
                     .FirstOrDefault())
-                .FirstOrDefault();
+                .FirstOrDefault(id => id != null);
 
             scheduleIntervalTypes = new ScheduleIntervalTypeSelectorModel(this);
             scheduleIntervalTypes.UseWorkerFrom(parent);
