@@ -42,12 +42,11 @@ namespace LanvoTo.WebTime.PersonalClient
 
             _employee = employee;
 
-            // Takes the first id with an empty Source from the first membership of each
-            // employment; if none matches, this stays null and Refresh will fail on ToString.
-            _resourceId = _employee.Employments.EmptyIfNull().Select(e => e.ResourceMemberships.EmptyIfNull()
-                .Select(r => r.Id.EmptyIfNull().FirstOrDefault(id => String.IsNullOrEmpty(id.Source)))
-                .FirstOrDefault())
-                .FirstOrDefault();
+            // Takes the first id with an empty Source across all memberships of all
+            // employments; if none matches, this stays null and Refresh will fail on ToString.
+            _resourceId = _employee.Employments.EmptyIfNull().SelectMany(e => e.ResourceMemberships.EmptyIfNull())
+                .SelectMany(r => r.Id.EmptyIfNull())
+                .FirstOrDefault(id => String.IsNullOrEmpty(id.Source));
 
             _plannedAbsence = new ObservableCollection<SimplePlannedAbsenceContainer>();
             
