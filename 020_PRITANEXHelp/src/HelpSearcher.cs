@@ -361,20 +361,28 @@ namespace PRITANEX.Help
         /// </summary>
         Query ParseFullTextQuery(string text)
         {
-            // Every broken word must match in at least one field. For example, "save file" becomes
+            // Each broken word is lowercased and stemmed as at indexing, and one of its stems must
+            // match in at least one field. For example, "save file" becomes
             // (title:save OR keyword:save OR content:save) AND (the same for file). Text with no
             // words gives an empty query.
             IEnumerable<BrokenWord> words = this.wordbreaker.BreakText(text);
 
             BooleanQuery allQuery = new BooleanQuery(); 
+            Stemmer stemmer = languageFactory.GetStemmer(new CultureInfo(this.locale));
 
             foreach (BrokenWord word in words)
             {
                 BooleanQuery anyQuery = new BooleanQuery();
+                bool hasStem = false;
 
-                for (int i = 0; i < fields.Length; ++i)
-                    anyQuery.Add(new TermQuery(new Term(fields[i], word.Text)), BooleanClause.Occur.SHOULD);
-                allQuery.Add(anyQuery, BooleanClause.Occur.MUST);
+                foreach (StemmedWord stem in stemmer.StemWord(word.Text.ToLower()))
+                {
+                    hasStem = true;
+                    for (int i = 0; i < fields.Length; ++i)
+                        anyQuery.Add(new TermQuery(new Term(fields[i], stem.Text)), BooleanClause.Occur.SHOULD);
+                }
+                if (hasStem)
+                    allQuery.Add(anyQuery, BooleanClause.Occur.MUST);
             }
 
             return allQuery;
@@ -412,6 +420,7 @@ namespace PRITANEX.Help
                     // location.
                     this.searcher.Close();
                     this.searcher = null;
+                    this.topDocs = null;
                 }
 
                 ThreadPool.QueueUserWorkItem((state) =>
