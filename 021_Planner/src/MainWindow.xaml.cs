@@ -153,6 +153,10 @@ namespace Planner
                 if (property != null)
                 {
                     ICommand command = property.GetValue(element.DataContext, null) as ICommand;
+                    if (command == null)
+                    {
+                        return new KeyBinding { Gesture = this.Gesture };
+                    }
                     return new KeyBinding(command, Gesture as KeyGesture);
                 }
             }
@@ -172,6 +176,10 @@ namespace Planner
                 if (property != null)
                 {
                     ICommand command = property.GetValue(element.DataContext, null) as ICommand;
+                    if (command == null)
+                    {
+                        return new MouseBinding { Gesture = this.Gesture };
+                    }
                     return new MouseBinding(command, Gesture as MouseGesture);
                 }
             }
