@@ -227,11 +227,12 @@ namespace Planner
             // deleted. The local list changes only after both steps succeed.
             if (_selectedTimePlan.IsUpdate)
             {
+                var plan = _selectedTimePlan;
                 DoAsyncWork(() =>
                 {
-                    ViewPeriod period = new ViewPeriod(_selectedTimePlan.Start, _selectedTimePlan.End);
+                    ViewPeriod period = new ViewPeriod(plan.Start, plan.End);
 
-                    foreach (var emt in _selectedTimePlan.Employments)
+                    foreach (var emt in plan.Employments)
                     {
                         var res = new ResourceMembership()
                         {
@@ -251,10 +252,10 @@ namespace Planner
                         BocifModel.Current.ResourceMemberships.Update(res, emt.ResourceMembershipId.ToString(), period);
                     }
 
-                    BocifModel.Current.TimePlan.Delete(_selectedTimePlan.Id.ToString());
+                    BocifModel.Current.TimePlan.Delete(plan.Id.ToString());
                 }, () =>
                 {
-                    TimePlans.Remove(_selectedTimePlan);
+                    TimePlans.Remove(plan);
                     Overview.Refresh();
                     ReLoadEmployeeStats();
                 }, OnBocifError);
@@ -327,11 +328,11 @@ namespace Planner
                 //är personen planerad redan under planerings intervallet??
                 if (emt.Statistics.MyTimePlans.Any(
                     o =>
-                    (o.Start >= _selectedTimePlan.Start && o.Start <= _selectedTimePlan.End)
+                    (o.Start >= _selectedTimePlan.Start && o.Start < _selectedTimePlan.End)
                     ||
                     (o.End > _selectedTimePlan.Start && o.End <= _selectedTimePlan.End)
                     ||
-                    (_selectedTimePlan.Start >= o.Start && _selectedTimePlan.Start <= o.End)
+                    (_selectedTimePlan.Start >= o.Start && _selectedTimePlan.Start < o.End)
                     ||
                     (_selectedTimePlan.End > o.Start && _selectedTimePlan.End <= o.End)
                     ))
@@ -454,14 +455,14 @@ namespace Planner
         private void OnNextMonthCommand()
         {
             _from = _from.AddMonths(1);
-            _to = _to.AddMonths(1);
+            _to = _from.AddMonths(1).Subtract(TimeSpan.FromDays(1));
             ReloadTimeLine();
         }
 
         private void OnPreviousMonthCommand()
         {
             _from = _from.AddMonths(-1);
-            _to = _to.AddMonths(-1);
+            _to = _from.AddMonths(1).Subtract(TimeSpan.FromDays(1));
             ReloadTimeLine();
         }
 
