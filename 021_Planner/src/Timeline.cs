@@ -22,20 +22,26 @@ namespace Planner
         public static readonly DependencyProperty BrushConverterProperty = DependencyProperty.Register("BrushConverter", typeof(IValueConverter), typeof(Timeline), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
         public static readonly DependencyProperty SectionOpacityProperty = DependencyProperty.Register("SectionOpacity", typeof(double), typeof(Timeline), new FrameworkPropertyMetadata(1d, FrameworkPropertyMetadataOptions.AffectsRender));
         private bool _isCollectionChangedEventSet = false;
+        private ObservableCollection<HourlyScheduleIntervalViewModel> _subscribedCollection;
 
         protected override void OnRender(DrawingContext drawingContext)
         {
             ObservableCollection<HourlyScheduleIntervalViewModel> items = ItemsSource;
+
+            // Subscribes to the current collection, and drops any earlier one, so the control redraws
+            // when items are added or removed.
+            if (!ReferenceEquals(_subscribedCollection, items))
+            {
+                if (_subscribedCollection != null)
+                    _subscribedCollection.CollectionChanged -= ItemsSource_CollectionChanged;
+                if (items != null)
+                    items.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(ItemsSource_CollectionChanged);
+                _subscribedCollection = items;
+                _isCollectionChangedEventSet = items != null;
+            }
+
             if (items == null)
                 return;
-
-            // Subscribes once to the first collection seen, so the control redraws when items are
-            // added or removed.
-            if (!_isCollectionChangedEventSet)
-            {
-                ItemsSource.CollectionChanged += new System.Collections.Specialized.NotifyCollectionChangedEventHandler(ItemsSource_CollectionChanged);
-                _isCollectionChangedEventSet = true;
-            }
 
             IValueConverter converter = BrushConverter;
             DateTime viewStart = ViewStart;
