@@ -50,14 +50,14 @@ namespace ProjectBatchMaker
                     {
                         _projects.Add(s[0].Trim());
                     }
-                    if (s[1] != null)
+                    if (s.Length > 1 && s[1] != null)
                     {
                         if (!_activities.Contains(s[1].Trim()))
                         {
                             _activities.Add(s[1].Trim());
                         }
                     }
-                    if (s[2] != null)
+                    if (s.Length > 2 && s[2] != null)
                     {
                         if (!_activities.Contains(s[2].Trim()))
                         {
