@@ -139,11 +139,11 @@ namespace ProjectBatchMaker
         {
             if (node == null) return null;
 
-            // Single needs exactly one item whose name equals the element name with underscores
-            // turned into spaces. No match, or more than one, throws.
+            // First takes the first item whose name equals the element name with underscores
+            // turned into spaces. No match throws.
             return new Activity
             {
-                ActivityItem = _activityItems.Single(o => o.Name == node.Name.ToString().Replace("_", " ")),
+                ActivityItem = _activityItems.First(o => o.Name == node.Name.ToString().Replace("_", " ")),
                 SubActivities = node.Elements().Select(CreateActivity).ToArray(),
             };
         }
