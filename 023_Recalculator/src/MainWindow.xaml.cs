@@ -48,9 +48,9 @@ namespace Recalculator
             // instead of a real unit Id.
             _units = new List<OuUnit>() { new OuUnit() { Name = "Alla", Id = "-1"} };
 
-            // A model that already exists is reused, so a second click neither signs in again nor
-            // reloads the units.
-            if (BocifModel.Current == null)
+            // Once the units have loaded, a second click neither signs in again nor reloads the
+            // units; after a failed load the model is created again with the current credentials.
+            if (BocifModel.Current == null || cbUnit.ItemsSource == null)
             {
                 try
                 {
