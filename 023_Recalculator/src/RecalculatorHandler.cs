@@ -137,6 +137,8 @@ namespace Recalculator
                             }
                             catch 
                             {
+                                try
+                                {
                                 BocifModel.Current.Employees.Update(new Employee
                                 {
                                     Id = empl.Id.ToIdentifierArray()
@@ -148,6 +150,10 @@ namespace Recalculator
                                     Employee = empl
                                 });
                                 Thread.Sleep(1000);
+                                }
+                                catch
+                                {
+                                }
                             }
                         }
                         
