@@ -310,6 +310,7 @@ namespace Regomatic
 
             // IsRunning is set before any thread starts. Each worker's loop tests isRunning first,
             // and a false value would make it exit at once.
+            generation++;
             IsRunning = true;
 
             for (int i = 0; i < threadCount; i++)
@@ -375,6 +376,7 @@ namespace Regomatic
         private volatile int employeeCounter;
         private volatile bool outFlipper;
         private volatile int dayCounter;
+        private volatile int generation;
 
         private object counterLock = new object();
         private Random random = new Random();
@@ -448,7 +450,8 @@ namespace Regomatic
         {
             // Each worker builds its own client, so no client instance is shared between threads.
             var client = new RegistrationClient(GetHttpClient());
-            while (isRunning)
+            var runGeneration = generation;
+            while (isRunning && runGeneration == generation)
             {
                 var sw = Stopwatch.StartNew();
                 try
