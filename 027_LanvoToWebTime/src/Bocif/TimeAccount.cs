@@ -45,6 +45,7 @@ namespace LanvoTo.WebTime.Bocif {
             b.Name = ta.Name;
             b.Resolution = ta.Resolution;
             b.ResolutionSpecified = ta.ResolutionSpecified;
+            b.Limits = ta.Limits;
             b.StandardType = ta.StandardType;
             b.StandardTypeSpecified = ta.StandardTypeSpecified;
             return b;
