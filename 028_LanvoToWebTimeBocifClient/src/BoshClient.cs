@@ -265,9 +265,9 @@ namespace LanvoTo.WebTime.Bocif.Client
 
         private void HandleBody(HttpBindBody body)
         {
-            // While not Connected, the session id is taken from this response and the state
+            // While Connecting, the session id is taken from this response and the state
             // becomes Connected.
-            if (!IsConnected)
+            if (state == State.Connecting)
             {
                 sessionId = body.SessionId;
                 state = State.Connected;
@@ -288,9 +288,9 @@ namespace LanvoTo.WebTime.Bocif.Client
 
         private void OnConnectionTerminated()
         {
-            // Read before the state is reset, so Disconnected is raised only when a Connected
-            // session ends. A failure while Connecting raises no event.
-            var wasConnected = IsConnected;
+            // Read before the state is reset, so Disconnected is raised only when a Connected or
+            // Disconnecting session ends. A failure while Connecting raises no event.
+            var wasConnected = IsConnected || state == State.Disconnecting;
             sessionId = null;
             // Request ids start again at 0 for the next session.
             requestId = 0;
