@@ -79,7 +79,7 @@ namespace LanvoTo.Bocif.Server
 			
 			listener.Prefixes.Add(prefix);
             listener.IgnoreWriteExceptions = true;
-            listener.UnsafeConnectionNtlmAuthentication = true;
+            listener.UnsafeConnectionNtlmAuthentication = false;
             listener.Realm = "webTime";
 		}
 		#endregion
