@@ -164,6 +164,10 @@ namespace LanvoTo.CalcEngine.Base
         public override void stop(bool forced)
         {
 
+            if (clientInterfaceConfiguration != null)
+            {
+                clientInterfaceConfiguration.stop(forced);
+            }
             clientInterface.stop(forced);
 
             if (engineEditorListOwner)
