@@ -18,6 +18,8 @@ namespace LanvoTo.ItemDescriptor
 
         protected ItemDescription descr;
 
+        private readonly object descrLock = new object();
+
         protected virtual void FillActionList(List<ActionDescription> actionList) { }
 
         protected virtual void FillInlineList(List<ReferenceValueDescription> list) { }
@@ -36,9 +38,13 @@ namespace LanvoTo.ItemDescriptor
         {
             // Build only once: a non-null descr means the description is complete, so later calls
             // return it unchanged and the hooks run a single time.
+            lock (this.descrLock)
+            {
             if (this.descr != null)
                 return;
 
+            try
+            {
             this.descr = new ItemDescription();
             // The name hook runs before m_name is copied into UriDescription, so whatever it sets
             // there is used.
@@ -58,6 +64,13 @@ namespace LanvoTo.ItemDescriptor
             FillInlineList(this.descr.InlineList);
             this.descr.InlineListDetailed = new List<ReferenceValueDescription>();
             FillInLineListDetailed(this.descr.InlineListDetailed);
+            }
+            catch
+            {
+                this.descr = null;
+                throw;
+            }
+            }
         }
 
         
