@@ -314,11 +314,11 @@ namespace LanvoTo.Component.CC3
                     dictionaryEmpId2ResourceMembershipId.Clear();
                 }
 
-                // One exception ends the loop for all remaining memberships. Entries already
-                // processed stay, and the id map is left partly rebuilt.
-                try
+                // An exception skips only the membership being processed, and the loop goes on
+                // with the remaining memberships.
+                foreach (ResourceMembership s in reseources)
                 {
-                    foreach (ResourceMembership s in reseources)
+                    try
                     {
                         Employee emp = null;
 
@@ -527,10 +527,10 @@ namespace LanvoTo.Component.CC3
                                 }
                             }
                     }
-                }
-                catch(System.Exception ex)
-                {
-                    Terminal.logger.Error("Exception: Error in EmployeeContainer.Update!! ", ex);
+                    catch(System.Exception ex)
+                    {
+                        Terminal.logger.Error("Exception: Error in EmployeeContainer.Update!! ", ex);
+                    }
                 }
 
                 // Logged after the rebuild, so the count shows how many employees were mapped in
@@ -781,14 +781,16 @@ namespace LanvoTo.Component.CC3
         }
 
         /// <summary>
-        /// Every membership must have an Employment with an Employee, since both are dereferenced
-        /// without a check. The order of the identifiers follows the input array.
+        /// Memberships without an Employment or an Employee are skipped. The order of the
+        /// identifiers follows the input array.
         /// </summary>
         public Identifier[] GetEmployeeIdentifiers(ResourceMembership[] resources)
         {
             List<Identifier> ids = new List<Identifier>();
             foreach (var item in resources)
             {
+                if (item.Employment == null || item.Employment.Employee == null)
+                    continue;
 
                 ids.Add(item.Employment.Employee.Id.ToInternalIdentifier());
 
