@@ -51,7 +51,7 @@ namespace LanvoTo.Component.CC3
 					FrameTypes.DownloadReady downloadReady = new FrameTypes.DownloadReady();
 					downloadReady.status = (byte)FTPStatus.FTP_STATUS_OK;
 					// Buffer.BlockCopy throws ArgumentException when the name is longer than
-					// fileName. The catch below logs this, and no DownloadReady is sent.
+					// fileName. The catch below logs this and sends a failed DownloadReady.
 					Buffer.BlockCopy( Converter.StringToBytes( remoteFilename ), 0, downloadReady.fileName, 0, remoteFilename.Length );
 						
 					System.Reflection.FieldInfo[] fieldInfos = FieldOrderReflection.GetFieldInfos( typeof( FrameTypes.DownloadReady ) );
@@ -61,8 +61,24 @@ namespace LanvoTo.Component.CC3
 				}
 				catch( Exception e )
 				{
-					// A failed upload is only logged; no status frame is sent back.
+					// A failed upload is logged and a failed status frame is sent back.
 					logger.Error( String.Format( "Exception: Couldn't upload {0} to terminal (IP={1})", remoteFilename, termIP ), e );
+					try
+					{
+						FrameTypes.DownloadReady failedReady = new FrameTypes.DownloadReady();
+						failedReady.status = (byte)FTPStatus.FTP_STATUS_FAILED;
+						byte[] nameBytes = Converter.StringToBytes( remoteFilename );
+						Buffer.BlockCopy( nameBytes, 0, failedReady.fileName, 0, Math.Min( nameBytes.Length, failedReady.fileName.Length ) );
+
+						System.Reflection.FieldInfo[] failedFieldInfos = FieldOrderReflection.GetFieldInfos( typeof( FrameTypes.DownloadReady ) );
+						byte[] failedBuf = Converter.ObjectToBytes( typeof( FrameTypes.DownloadReady ), failedReady, failedFieldInfos );
+
+						Converter.SendEvent( failedBuf, 0, 5, responseStream );
+					}
+					catch( Exception sendEx )
+					{
+						logger.Error( String.Format( "Exception: Couldn't send failed status for {0} to terminal (IP={1})", remoteFilename, termIP ), sendEx );
+					}
 				}
 			}
 			catch( ThreadAbortException tae )
