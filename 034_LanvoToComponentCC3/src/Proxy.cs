@@ -133,11 +133,15 @@ namespace LanvoTo.Component.CC3
                             // silently dropped.
                             terminal = new Terminal(msg, w, this);
                             // A serial that is already connected ends this connection (break). The
-                            // new Terminal is neither registered nor initialised, and Run will not
-                            // remove the existing one, because TryRemoveTerminal is what decides
-                            // ownership.
+                            // new Terminal is neither registered nor initialised; it is disposed and
+                            // cleared here so that Run does not remove the existing one by its
+                            // serial.
                             if (Listener.IsKnownTerminal(terminal.Serial))
+                            {
+                                terminal.Dispose();
+                                terminal = null;
                                 break;
+                            }
                             // Registered before Init and HandleConnectReq, so the serial is
                             // already claimed while the connect is being handled.
                             Listener.AddTerminal(terminal.Serial, terminal);
