@@ -80,10 +80,14 @@ namespace LanvoTo.Component.Import
                 lock (systems)
                 {
                     var s = (SchedulerState)state;
-                    s.System.ScheduledCallback(s.State);
-                    // The next time is computed from now, not from the previous due time, so
-                    // interval runs shift by however long the import took.
-                    s.NextCallback = GetNextCallback(DateTime.Now, s.Interval, s.Offset);
+                    // A capped delay can wake the timer before the entry is due; it is then only re-armed.
+                    if (s.NextCallback <= DateTime.Now)
+                    {
+                        s.System.ScheduledCallback(s.State);
+                        // The next time is computed from now, not from the previous due time, so
+                        // interval runs shift by however long the import took.
+                        s.NextCallback = GetNextCallback(DateTime.Now, s.Interval, s.Offset);
+                    }
                     EnsureTimer();
                 }
             }
@@ -139,6 +143,8 @@ namespace LanvoTo.Component.Import
                 var s = systems.OrderBy((a, b) => a.NextCallback.CompareTo(b.NextCallback)).FirstOrNull();
                 // An entry already overdue gets a zero delay instead of a negative one.
                 var t = new[] { s.NextCallback - DateTime.Now, TimeSpan.Zero }.Max();
+                // Delays beyond the timer's range are capped; the callback re-arms until the entry is due.
+                t = new[] { t, TimeSpan.FromMilliseconds(int.MaxValue) }.Min();
 
                 timer = new Timer(OnTimerCallback, s, t, TimeSpan.FromMilliseconds(-1));
             }
