@@ -53,9 +53,9 @@ namespace LanvoTo.WebTime.Bocif {
 				// only through the second totals query.
 				subTotalsExceptionPredicate = o => getResourceMembership(o).PartiallyValidDuring(QueryContext.ViewPeriod) & getResourceMembership(o).Oid_OUId == ResourceContext.OrganizationalUnitId.Value &
 					o.Account.DefaultAccountTypeId != timeBankId & o.Account.DefaultAccountTypeId != flexTimeId;
-				// Time-bank and flex-time accounts are taken without the unit and validity
-				// condition, so their totals are not narrowed to this unit's memberships.
-				subTotalsPredicate = o => o.Account.DefaultAccountTypeId == timeBankId | o.Account.DefaultAccountTypeId == flexTimeId;
+				// Time-bank and flex-time accounts are taken without the validity condition,
+				// so their totals are not narrowed to memberships valid in the view period.
+				subTotalsPredicate = o => getResourceMembership(o).Oid_OUId == ResourceContext.OrganizationalUnitId.Value & (o.Account.DefaultAccountTypeId == timeBankId | o.Account.DefaultAccountTypeId == flexTimeId);
 			} else if (ResourceContext.OrganizationalUnitId.HasValue && ResourceContext.IsFullOrganizationalUnitTreeQuery ) {
 				// Rights are loaded up front because every result row is checked against a
 				// membership right.
@@ -66,7 +66,7 @@ namespace LanvoTo.WebTime.Bocif {
 				accountFilter = o => getResourceMembership(o).PartiallyValidDuring(QueryContext.ViewPeriod) & getResourceMembership(o).Oid_OUId.In(QueryContext.ViewFilter.GetFilter<OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit).DescendantHint);
 				subTotalsExceptionPredicate = o => getResourceMembership(o).PartiallyValidDuring(QueryContext.ViewPeriod) & getResourceMembership(o).Oid_OUId.In(QueryContext.ViewFilter.GetFilter<OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit).DescendantHint) &
 					o.Account.DefaultAccountTypeId != timeBankId & o.Account.DefaultAccountTypeId != flexTimeId;
-				subTotalsPredicate = o => o.Account.DefaultAccountTypeId == timeBankId | o.Account.DefaultAccountTypeId == flexTimeId;
+				subTotalsPredicate = o => getResourceMembership(o).Oid_OUId.In(QueryContext.ViewFilter.GetFilter<OUOID, OrganizationalUnit, OrganizationalUnitResourceFilter>(Resource.OrganizationalUnit).DescendantHint) & (o.Account.DefaultAccountTypeId == timeBankId | o.Account.DefaultAccountTypeId == flexTimeId);
 			} else if (QueryContext.ViewFilter.GetFilter<EmployeeOID, Employee, EmployeeIdentifierResourceFilter>(Resource.Employee).HasValue) {
 				// At most one employment id is read for the filtered employee.
 				var employmentOId = QueryContext.Entities.EmployeeOID.LoadDirect(e => e.EmploymentOIDOrNullByEmpId.Id, 
