@@ -89,7 +89,7 @@ namespace LanvoTo.WebTime.Bocif
             // the time period
 
             LanvoTo.Entities.AccountPeriod.Operands before = new LanvoTo.Entities.AccountPeriod.Operands((PropertyOperand)null, ap, true).WithFilter(f => f.AccountId == ap.AccountId &
-                f.ResourceMembershipId == ap.ResourceMembershipId & ap.From < f.From);
+                f.ResourceMembershipId == ap.ResourceMembershipId & ap.From < f.From & (date == null ? (Operator)null : f.From <= date.Value));
 
             // The last ledger entry shall be within the transaction time of the view filter
 
@@ -97,7 +97,8 @@ namespace LanvoTo.WebTime.Bocif
 
             // A ledger entry later than the last one makes the row fail the ledgerAfter null test.
             // This keeps only the newest qualifying entry per period.
-            AccountLedger.Operands ledgerAfter = ap.AccountLedgerOrNullByAccountPeriod.WithFilter(f => last.TransactionTime < f.TransactionTime);
+            AccountLedger.Operands ledgerAfter = ap.AccountLedgerOrNullByAccountPeriod.WithFilter(f => last.TransactionTime < f.TransactionTime &
+                (date == null ? (Operator)null : f.TransactionTime <= date.Value));
 
             // Return
             return QueryContext.Entities.Load(ap.ResourceMembershipId | ap.AccountId | ap.BalanceIn | last.Sum | last.Amount,
