@@ -120,14 +120,14 @@ namespace LanvoTo.WebTime.Bocif
                         RightsAttribute.ReadOthersValidTransactionsLocal,
                         QueryContext.ViewPeriod);
 
-                // Rows whose account is absent from the account results are dropped. This also
-                // keeps the accounts[t.AccountId] lookups further down from missing.
+                // When account results exist, rows whose account is absent from them are dropped.
+                // This also keeps the accounts[t.AccountId] lookups further down from missing.
                 var filteredTransactions =
                         transactions
-                            .Where(t => accounts.ContainsKey(t.AccountId) &&
+                            .Where(t => (accounts == null || accounts.ContainsKey(t.AccountId)) &&
                             (getAllWorkpasses ||
                             (Authorization.TryAssertResourceMembershipRight(t.ResourceMembershipId, RightsAttribute.ReadUnapproved) &&
-                            (!accounts[t.AccountId].IsPrivileged || Authorization.TryAssertResourceMembershipRight(t.ResourceMembershipId, RightsAttribute.ReadPrivilegedUnapproved)))))
+                            ((accounts != null && !accounts[t.AccountId].IsPrivileged) || Authorization.TryAssertResourceMembershipRight(t.ResourceMembershipId, RightsAttribute.ReadPrivilegedUnapproved)))))
                             .OrderBy((a, b) => a.TransactionTime.CompareTo(b.TransactionTime));
                 // Running sums must be built in time order. The OrderBy above makes each row's Sum
                 // the total of the earlier rows in the period. FillAccountPeriod is an iterator,
@@ -138,8 +138,8 @@ namespace LanvoTo.WebTime.Bocif
                 {
                     var entity = t.LedgerEntry;
                     AccountTransaction obj;
-                    // Any account that is not a UnitAccount is built as a time account.
-                    if (!(accounts[t.AccountId] is UnitAccount))
+                    // Any account that is not a UnitAccount, or unknown without account results, is built as a time account.
+                    if (accounts == null || !(accounts[t.AccountId] is UnitAccount))
                     {
                         // We assume it's a time account.
                         obj = new TimeAccountTransaction
@@ -268,11 +268,10 @@ namespace LanvoTo.WebTime.Bocif
             }
             else if (ResourceContext.OrganizationalUnitId != null && !ResourceContext.IsFullOrganizationalUnitTreeQuery)
             {
-                // For a single organizational unit, the entry must fall in the view period and its
-                // membership must be partly valid then and belong to that unit.
+                // For a single organizational unit, the entry's membership must be partly valid
+                // in the view period and belong to that unit.
                 predicate =
                     o =>
-                        o.TransactionTime.InDateTimeRange(QueryContext.ViewPeriod) &
                         o.ResourceMembershipOrNull.ResourceMembershipOrNullByOid_ResourceMembershipId.PartiallyValidDuring(QueryContext.ViewPeriod) &
                         o.ResourceMembershipOrNull.ResourceMembershipOrNullByOid_ResourceMembershipId.Oid_OUId == ResourceContext.OrganizationalUnitId.Value;
                     // The membership id of the linked membership is added to the values so the
