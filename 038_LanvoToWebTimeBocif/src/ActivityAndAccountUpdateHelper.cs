@@ -486,11 +486,14 @@ namespace LanvoTo.WebTime.Bocif
                         // Renaming the shared account renames it for every activity that refers to
                         // it. Those not changed by the user are flagged dirty so they take on the
                         // new name when saved.
-                        rootActivityState.ReferedAccount.Account.Name = updatedRootActivity.Name;
-                        rootActivityState.ReferedAccount.IsNameChanged = true;
+                        if (rootActivityState.ReferedAccount != null)
+                        {
+                            rootActivityState.ReferedAccount.Account.Name = updatedRootActivity.Name;
+                            rootActivityState.ReferedAccount.IsNameChanged = true;
 
 
-                        rootActivityState.ReferedAccount.ReferedByActivities.Where(a => !a.IsUserUpdated).ToList().ForEach(a => { a.IsDirty = true; });
+                            rootActivityState.ReferedAccount.ReferedByActivities.Where(a => !a.IsUserUpdated).ToList().ForEach(a => { a.IsDirty = true; });
+                        }
                     }
 
                     if (isTerminalCodeChanged)
@@ -498,7 +501,10 @@ namespace LanvoTo.WebTime.Bocif
                         rootActivityState.IsUserUpdated = true;
 
 
-                        rootActivityState.ReferedAccount.ReferedByActivities.Where(a => !a.IsUserUpdated).ToList().ForEach(a => { a.IsDirty = true; });
+                        if (rootActivityState.ReferedAccount != null)
+                        {
+                            rootActivityState.ReferedAccount.ReferedByActivities.Where(a => !a.IsUserUpdated).ToList().ForEach(a => { a.IsDirty = true; });
+                        }
                     }
 
                 }
@@ -563,7 +569,7 @@ namespace LanvoTo.WebTime.Bocif
 
         private bool TerminalCodeUsedAtLevel(int currentLevel, ActivityState activityState, int conecptLevel, string terminalCode)
         {
-            Func<ActivityState, bool> terminalCodeMatchesF = a => a.Activity.TerminalCode.Equals(terminalCode);
+            Func<ActivityState, bool> terminalCodeMatchesF = a => a.Activity.TerminalCode != null && a.Activity.TerminalCode.Equals(terminalCode);
 
             return UsedAtLevel(currentLevel, activityState, terminalCodeMatchesF, conecptLevel);
         }
@@ -743,7 +749,7 @@ namespace LanvoTo.WebTime.Bocif
             // An account matches if any activity already referring to it has this terminal code.
             // Accounts with no referring activities never match.
             Func<AccountState, bool> predicate = accountState => 
-                accountState.ReferedByActivities.Where(activity=>activity.Activity.TerminalCode.Equals(activityTerminalCode)).FirstOrNull() != null;
+                accountState.ReferedByActivities.Where(activity=>activityTerminalCode.Equals(activity.Activity.TerminalCode)).FirstOrNull() != null;
 
             return domainState.Childs.Where(a => predicate(a)).FirstOrNull();
         }
