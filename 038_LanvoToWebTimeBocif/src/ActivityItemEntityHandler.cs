@@ -97,6 +97,11 @@ namespace LanvoTo.WebTime.Bocif
 
             bool isRenamed = false;
 
+            if (!updateAccount && (entity.Name != resource.Name) && QueryContext.Entities.ActivityItem.Load(o => o.Name == resource.Name).Any())
+            {
+                throw new InvalidValueException("Det finns redan en activitet med samma namn.");
+            }
+
             // The account is only renamed when the activity is in use and its name actually
             // changes; an unused activity just has its own name updated.
             if (updateAccount && (entity.Name != resource.Name))
