@@ -170,7 +170,7 @@ namespace LanvoTo.WebTime.Bocif
                 if(progress.Item is Activity && ((Activity)progress.Item).ActivityItem == null && !String.IsNullOrEmpty(((Activity)progress.Item).TerminalCode) && ((Activity)progress.Item).Project != null && !String.IsNullOrEmpty(((Activity)progress.Item).Project.TerminalCode))
                 {
                     PRITANEX.Shared.Orm.Predicate<Entities.Activity.Operands> predicate = null;
-                    if(String.IsNullOrEmpty(((Activity)progress.Item).ActivityItem.TerminalCode))
+                    if(((Activity)progress.Item).ActivityItem == null || String.IsNullOrEmpty(((Activity)progress.Item).ActivityItem.TerminalCode))
                     {
                         predicate = a => a.Project.TerminalCode == ((Activity)progress.Item).Project.TerminalCode;
                     }
@@ -269,6 +269,11 @@ namespace LanvoTo.WebTime.Bocif
                                             if (parent3Present != null)
                                             {
                                                 return parent3Present.Id.ToInternalId().Value;
+                                            }
+                                            else
+                                            {
+                                                parent4.ParentActivity = new Activity { Id = parent2Present.Id };
+                                                resId = Resource.Activity.CreateOrUpdate(parent4);
                                             }
                                         }
                                         else
@@ -712,6 +717,11 @@ namespace LanvoTo.WebTime.Bocif
                 throw ValueMissingException.ForResource<ActivityProgress>("ResourceId");
             }
 
+            // Resolving a path or an activity without an id may create projects, activities and
+            // items, so the Edit right is asserted before that happens.
+            if (resource.Item is TerminalCodePath || (resource.Item is Activity && ((Activity)resource.Item).Id == null))
+                Authorization.AssertResourceMembershipRight(entity.ResourceMembershipOId, RightsAttribute.Edit);
+
             var activityId = GetActivityId(resourceId, resource);
 
             if (!activityId.HasValue)
@@ -750,7 +760,7 @@ namespace LanvoTo.WebTime.Bocif
                 entity.SecondUnitAmount = resource.SecondUnitAmount;
             }
 
-            // The Edit right is required only when something actually changed.
+            // Otherwise the Edit right is required only when something actually changed.
             if (entity.IsDirty())
                 Authorization.AssertResourceMembershipRight(entity.ResourceMembershipOId, RightsAttribute.Edit);
 
@@ -846,7 +856,8 @@ namespace LanvoTo.WebTime.Bocif
 
                 if (getlatest)
                 {
-                    // With getlatest, rows are ordered by From and one row is kept per membership.
+                    // With getlatest, rows are ordered by From and one row is kept per membership:
+                    // Distinct keeps the last row of each key, so the latest registration stays.
                     query.Query = QueryContext.Entities.ProjectReporting
                         .Load(o => o.ResourceMembershipOId.In(rmIds))
                         .OrderBy((a, b) => a.From.CompareTo(b.From))
@@ -900,11 +911,11 @@ namespace LanvoTo.WebTime.Bocif
                             // the newest row that has an activity is used.
                             activityIds = QueryContext.Entities.ProjectReporting.Load<int>(v => v.ActivityId, o => predicate(o) & o.ActivityId != null, o => o.From.Descending(), 1, null, d => (int)d[0]).ToList();
                         }
-                        else if (getlatest && completeconstruct != false)
+                        else if (completeconstruct)
                         {
-                            // rmids with getlatest takes the activities of the rows already
-                            // chosen. ActivityId.Value throws for a row without an activity.
-                            activityIds = query.Query.Select(o => Convert.ToInt32(o.ActivityId.Value)).ToList();
+                            // rmids takes the activities of the rows already chosen. Rows
+                            // without an activity are skipped.
+                            activityIds = query.Query.Where(o => o.ActivityId.HasValue).Select(o => Convert.ToInt32(o.ActivityId.Value)).ToList();
                         }
                         else
                         {
