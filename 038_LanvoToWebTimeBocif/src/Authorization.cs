@@ -415,7 +415,7 @@ namespace LanvoTo.WebTime.Bocif
 				RightsAttribute.AccessEmployeeWorkTimeExcerpt));
 
 		readonly HashSet<int> _resourceMembershipIds;
-		readonly int _employmentId;
+		readonly HashSet<int> _employmentIds;
 		readonly int _employeeId;
 		public RestrictedAuthorization (RestrictedIdentity principal)
 		{
@@ -432,10 +432,9 @@ namespace LanvoTo.WebTime.Bocif
 				throw new ArgumentException ("principal");
 
 			_resourceMembershipIds = new HashSet<int> (tmp.Select (i => i.Rid));
-			// Only the employment of the first loaded row is kept. Employment checks pass for that
-			// single id, while membership checks accept every loaded membership, including ones
-			// under other employments.
-			_employmentId = tmp.First ().EmpmntId;
+			// Every loaded employment is kept, so employment checks pass for each employment under
+			// which a membership of this employee was loaded.
+			_employmentIds = new HashSet<int> (tmp.Select (i => i.EmpmntId));
 			_employeeId = tmp.First ().EmpId;
 		}
 
@@ -464,7 +463,7 @@ namespace LanvoTo.WebTime.Bocif
 
 		public EffectiveRights GetEffectiveEmploymentRights (int employmentId, ViewPeriod period)
 		{
-			if (_employmentId != employmentId)
+			if (!_employmentIds.Contains (employmentId))
 				return EffectiveRights.NoRights;
 			return _personalRights;
 		}
