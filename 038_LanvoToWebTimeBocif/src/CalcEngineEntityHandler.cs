@@ -189,7 +189,9 @@ namespace LanvoTo.WebTime.Bocif
             {
                 List<CalcEngineInstance> calcEngineInstances = Query.ToList();
                 ListDictionary<int, ScheduleIntervalTypeReference> indexedReferences =
-                    ScheduleIntervalReferenceQuery.GetResults().ToListDictionaryByKey(c=>c.CalcEngineId);
+                    (ScheduleIntervalReferenceQuery != null
+                        ? ScheduleIntervalReferenceQuery.GetResults()
+                        : Enumerable.Empty<KeyValuePair<CalcEngine2IntervalSubType, ScheduleIntervalTypeReference>>()).ToListDictionaryByKey(c=>c.CalcEngineId);
                 foreach (CalcEngineInstance calcEngineEntity in calcEngineInstances)
                 {
                     // An engine whose stored type is absent from the cache is returned with a null
