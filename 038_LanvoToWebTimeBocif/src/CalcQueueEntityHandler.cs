@@ -57,11 +57,11 @@ namespace LanvoTo.WebTime.Bocif
 				foreach (LanvoTo.Entities.CalcQueue entity in Query)
 				{
 					//if employment filter supented then old calcqueues should be marked for delete.
-					if (EmploymentId != null)
+					if (EmploymentId != null && entity.ExpireAt > DateTime.Now)
 					{
-						// Reading entries with an employment filter moves each expiry one hour
-						// earlier and saves it, so every such read shortens their lifetime again.
-						entity.ExpireAt = entity.ExpireAt.AddHours(-1);
+						// Reading entries with an employment filter marks each not yet expired
+						// entry as expired and saves it; already expired entries are left as they are.
+						entity.ExpireAt = DateTime.Now.AddHours(-1);
 						entity.Save();
 					}
 
