@@ -63,9 +63,9 @@ namespace LanvoTo.WebTime.Bocif
             // Session ids come from a cryptographic generator, so they cannot be guessed by other
             // clients.
             this.rng = RandomNumberGenerator.Create();
-            // The first tick fires after one second and then only once an hour, so waits and
+            // The first tick fires after one second and then every second, so waits and
             // timeouts are checked at that granularity.
-            this.monitorTimer = new Timer(this.OnMonitorTick, null, 1000, 3600000);
+            this.monitorTimer = new Timer(this.OnMonitorTick, null, 1000, 1000);
             this.connectionIndex = new Dictionary<ulong, Connection>();
             this.listLock = new Object();
         }
