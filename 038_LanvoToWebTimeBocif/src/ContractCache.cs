@@ -237,12 +237,20 @@ namespace LanvoTo.WebTime.Bocif
         /// End date is DateTime.MaxValue if the employment contract is still valid. </returns>
         private IEnumerable<ContractLifetime> GetEmploymentContractId(int employmentId, int contractId, ViewPeriod period)
         {
-            // Only rows for this one contract are loaded. After merging, every gap in the
-            // employment between them becomes one span.
-            return MergeLifetimes(QueryContext.Entities.Employment.Load(v => v.ContractId | v.From | v.To,
-                o => o.Oid_EmploymentId == employmentId & o.ContractId == contractId & o.PartiallyValidDuring(period),
+            // All rows of the employment are loaded and merged, and then only the spans of this
+            // contract are kept, so another contract in between keeps the spans separate.
+            return FilterByContract(MergeLifetimes(QueryContext.Entities.Employment.Load(v => v.ContractId | v.From | v.To,
+                o => o.Oid_EmploymentId == employmentId & o.PartiallyValidDuring(period),
                 s => s.From.Ascending(),
-                c => new ContractLifetime { ContractId = (int)c[0], From = (DateTime?)c[1] ?? DateTime.MinValue, To = (DateTime?)c[2] ?? DateTime.MaxValue }));
+                c => new ContractLifetime { ContractId = (int)c[0], From = (DateTime?)c[1] ?? DateTime.MinValue, To = (DateTime?)c[2] ?? DateTime.MaxValue })), contractId);
+        }
+        private static IEnumerable<ContractLifetime> FilterByContract(IEnumerable<ContractLifetime> lifetimes, int contractId)
+        {
+            foreach (var lifetime in lifetimes)
+            {
+                if (lifetime.ContractId == contractId)
+                    yield return lifetime;
+            }
         }
         private IEnumerable<ContractLifetime> GetEmploymentContractIds(int employmentId, ViewPeriod period)
         {
