@@ -101,7 +101,8 @@ namespace LanvoTo.WebTime.Bocif
             {
                 Query = QueryContext.Entities.Contract2ReasonGroup.Load(
                     null,
-                    o => o.ReasonGroup.RegistrationReasonByReasonGroup)
+                    o => o.ReasonGroup.RegistrationReasonByReasonGroup),
+                ReasonGroupQuery = QueryContext.ViewFilter.TryGetQuery<ReasonGroup, RegistrationReasonGroup, NameIdResourceFilter>(Resource.RegistrationReasonGroup)
             };
         }
 
