@@ -93,6 +93,8 @@ namespace LanvoTo.WebTime.Bocif
 
         protected override void UpdateEntity(ContractRule resource, RalnerelInstance entity)
         {
+            Authorization.AssertGlobalRight(RightsAttribute.EditContractRule);
+
             if (resource.Name != null && resource.Name != entity.Name)
             {
                 entity.Name = resource.Name;
@@ -134,7 +136,6 @@ namespace LanvoTo.WebTime.Bocif
 
             Resource.ContractRuleInterval.UpdateCollection(resource.RuleInterval);
 
-            Authorization.AssertGlobalRight(RightsAttribute.EditContractRule);
             QueryContext.ContractCache.InvalidateContract(entity.ContractId);
             Notify.SubResourceUpdated(Resource.Contract, entity.ContractId, this);
 
@@ -156,6 +157,7 @@ namespace LanvoTo.WebTime.Bocif
             entityToDelete.Delete();
 
             Notify.ResourceDeleted(this, Filter.Id.Value);
+            QueryContext.ContractCache.InvalidateContract(entityToDelete.ContractId);
             Notify.SubResourceUpdated(Resource.Contract, entityToDelete.ContractId, this);
         }
 
