@@ -52,7 +52,7 @@ namespace LanvoTo.WebTime.Bocif
 						// below fall back to matching the reason by code and text.
 						if (r.RegistrationReason != null && r.RegistrationReason.Id != null)
 						{
-							registrationId = r.RegistrationReason.Id.ToInternalId().Value;
+							registrationId = r.RegistrationReason.Id.ToInternalId();
 						}
 
 						if (r.ScheduleInterval.Id.ToInternalId().HasValue && registrationId.HasValue)
@@ -301,8 +301,7 @@ namespace LanvoTo.WebTime.Bocif
 		}
 
 		/// <summary>
-		/// Deleting notifies the contract but does not clear the contract cache, unlike create and
-		/// update.
+		/// Deleting clears the contract cache and notifies the contract, like create and update.
 		/// </summary>
 		protected override void DeleteEntity(ContractRuleInterval resourceToDelete, RalnerelIntervalRule entityToDelete)
 		{
@@ -312,6 +311,8 @@ namespace LanvoTo.WebTime.Bocif
 
 			if (ContractId != null)
 			{
+				QueryContext.ContractCache.InvalidateContract(ContractId.Value);
+
 				Notify.SubResourceUpdated<Entities.Contract, Contract, NameIdResourceFilter, RalnerelIntervalRule, ContractRuleInterval, ResourceFilter>(
 					Resource.Contract,
 					ContractId.Value,
