@@ -64,7 +64,7 @@ namespace LanvoTo.WebTime.Bocif
 			var intervals = new List<EffectiveScheduleInterval>();
 			var periods = Union(regularSchedules
 					.Select(r => new SchedulePeriod {
-							Period = new TimeEntry(from, DateTime.MaxValue),
+							Period = r.Period,
 							Schedule = r.Absence
 						}));
 			intervals.AddRange(periods.SelectMany(p => FindIntervalsForPeriod(p, null, false)));
@@ -90,7 +90,7 @@ namespace LanvoTo.WebTime.Bocif
 
 			var periods = Union(regularSchedules
 					.Select(r => new SchedulePeriod {
-								Period = new TimeEntry(DateTime.MinValue, DateTime.MaxValue),
+								Period = r.Period,
 								Schedule = r.Absence
 							}));
 			intervals.AddRange(periods.SelectMany(p => FindIntervalsForPeriod(p, null, false)));
@@ -438,13 +438,16 @@ namespace LanvoTo.WebTime.Bocif
 		/// </summary>
 		private static void RegisterNamedSetDependencies(int topScheduleId, IEnumerable<DateSetNamed> namedSets)
 		{
-			foreach (var namedSet in namedSets)
+			lock (cacheLock)
 			{
-				List<int> schedules;
-				if (!namedSetDependencies.TryGetValue(namedSet.Name, out schedules))
-					namedSetDependencies[namedSet.Name] = schedules = new List<int>();
-				if (!schedules.Contains(topScheduleId))
-					schedules.Add(topScheduleId);
+				foreach (var namedSet in namedSets)
+				{
+					List<int> schedules;
+					if (!namedSetDependencies.TryGetValue(namedSet.Name, out schedules))
+						namedSetDependencies[namedSet.Name] = schedules = new List<int>();
+					if (!schedules.Contains(topScheduleId))
+						schedules.Add(topScheduleId);
+				}
 			}
 		}
 
