@@ -220,6 +220,13 @@ namespace LanvoTo.WebTime.Bocif
 			this.resourceMembershipId = resourceMembershipId;
 			this.accountBalanceProvider = accountBalanceProvider;
 			this.dateSetProvider = dateSetProvider;
+
+			ScheduleStandardIntervalTypeEnumHandler intervalTypes = EnumCache.Get<ScheduleStandardIntervalTypeEnumHandler>(true);
+			attendanceIntervalIds = new List<int>(){
+				intervalTypes.GetId(ScheduleStandardIntervalType.PRESENCETIME),
+				intervalTypes.GetId(ScheduleStandardIntervalType.STAY),
+				intervalTypes.GetId(ScheduleStandardIntervalType.STANDARDPRESENCE)
+			};
 			}
 
 		public bool IsEmptyWorkday
