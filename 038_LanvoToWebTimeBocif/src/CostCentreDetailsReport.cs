@@ -181,8 +181,8 @@ namespace LanvoTo.WebTime.Bocif
       /// </summary>
       private static StandardAccountType[] standardTypes = new StandardAccountType[]
       {
-          StandardAccountType.OffSite,
-          StandardAccountType.ExtraWork,
+          StandardAccountType.Planned,
+          StandardAccountType.Attendance,
 
           StandardAccountType.FlexTime,
           StandardAccountType.OverTime,
@@ -190,8 +190,8 @@ namespace LanvoTo.WebTime.Bocif
           StandardAccountType.Supplement,
           StandardAccountType.NightAndHoliday,
 
-          StandardAccountType.Attendance,
-          StandardAccountType.Planned
+          StandardAccountType.OffSite,
+          StandardAccountType.ExtraWork
       };
   }
 }
