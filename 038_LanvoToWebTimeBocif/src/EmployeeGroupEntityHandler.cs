@@ -159,6 +159,8 @@ namespace LanvoTo.WebTime.Bocif
             if (!string.IsNullOrEmpty(resource.Name) && resource.Name != entity.Name)
                 entity.Name = resource.Name;
 
+            var previousUnitId = entity.Oid_OUId;
+
             if (resource.OrganizationalUnit != null)
             {
                 var id = resource.OrganizationalUnit.Id.ToInternalId().Value;
@@ -170,9 +172,12 @@ namespace LanvoTo.WebTime.Bocif
                 entity.Oid_OUId = ResourceContext.OrganizationalUnitId.Value;
 
             // Update rights are checked only when a field actually changed, and for a changed unit
-            // they are checked against the new unit.
+            // they are checked against both the previous and the new unit.
             if (entity.IsDirty())
                 Authorization.AssertOrganizationalUnitRight(entity.Oid_OUId, RightsAttribute.Update);
+
+            if (entity.Oid_OUId != previousUnitId)
+                Authorization.AssertOrganizationalUnitRight(previousUnitId, RightsAttribute.Update);
 
             entity.Save();
 
