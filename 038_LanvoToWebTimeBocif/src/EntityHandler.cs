@@ -72,6 +72,8 @@ namespace LanvoTo.WebTime.Bocif
                     // filter while the lazy query body runs under this one.
                     while (true)
                     {
+                        KeyValuePair<E, R> item;
+
                         try
                         {
                             if (filterNode != null)
@@ -82,7 +84,7 @@ namespace LanvoTo.WebTime.Bocif
                             if (!results.MoveNext())
                                 break;
 
-                            yield return results.Current;
+                            item = results.Current;
                         }
                         finally
                         {
@@ -91,6 +93,8 @@ namespace LanvoTo.WebTime.Bocif
                                 QueryContext.ViewFilter.Current = current;
                             }
                         }
+
+                        yield return item;
                     }
                 }
                 finally
