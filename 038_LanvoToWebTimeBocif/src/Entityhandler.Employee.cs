@@ -758,6 +758,7 @@ namespace LanvoTo.WebTime.Bocif
 				{
 					if (employee.Image.Image == null)
 					{
+						Authorization.AssertEmployeeRight(employeeEntity.Id.Value, RightsAttribute.UpdateDetails);
 						employeeEntity.ImageId = null;
 					}
 					else
