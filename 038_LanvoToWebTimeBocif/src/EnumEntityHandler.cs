@@ -71,37 +71,46 @@ namespace LanvoTo.WebTime.Bocif
         private void EnsureCache()
         {
             // The cache counts as loaded only when both dictionaries exist. The two are rebuilt
-            // together, so a failure part way through can leave them both set but incomplete.
+            // together, and a failure part way through clears them both so the next call rebuilds.
             if (this.valueToId == null || this.idToValue == null)
             {
                 this.parser = new EnumParser<T>(true);
                 this.valueToId = new Dictionary<T, int>();
                 this.idToValue = new Dictionary<int, T>();
 
-                T value;
-                // Stored names that the parser cannot map to a value are skipped and stay unknown
-                // to GetValue. If two rows parse to the same value, the later row's id wins in
-                // valueToId, while idToValue keeps both ids.
-                foreach (KeyValuePair<int, string> i in CurrentValues())
+                try
                 {
-                    if (this.parser.TryParse(i.Value, out value))
+                    T value;
+                    // Stored names that the parser cannot map to a value are skipped and stay unknown
+                    // to GetValue. If two rows parse to the same value, the later row's id wins in
+                    // valueToId, while idToValue keeps both ids.
+                    foreach (KeyValuePair<int, string> i in CurrentValues())
                     {
-                        AddValue(value, i.Key);
+                        if (this.parser.TryParse(i.Value, out value))
+                        {
+                            AddValue(value, i.Key);
+                        }
+                    }
+
+                    // This pass runs after the load so that only values with no stored row are
+                    // created. Running it first would create duplicate rows for values that already
+                    // exist.
+                    foreach (T value2 in parser.Values)
+                    {
+                        if (!this.valueToId.ContainsKey(value2))
+                        {
+                            // The stored name is value2.ToString(), so it must parse back to value2 on
+                            // the next load, or a new row would be created every time the cache is
+                            // built.
+                            AddValue(value2, CreateValue(value2.ToString()));
+                        }
                     }
                 }
-
-                // This pass runs after the load so that only values with no stored row are
-                // created. Running it first would create duplicate rows for values that already
-                // exist.
-                foreach (T value2 in parser.Values)
+                catch
                 {
-                    if (!this.valueToId.ContainsKey(value2))
-                    {
-                        // The stored name is value2.ToString(), so it must parse back to value2 on
-                        // the next load, or a new row would be created every time the cache is
-                        // built.
-                        AddValue(value2, CreateValue(value2.ToString()));
-                    }
+                    this.valueToId = null;
+                    this.idToValue = null;
+                    throw;
                 }
             }
         }
