@@ -258,7 +258,8 @@ namespace LanvoTo.WebTime.Bocif
                 return;
             }
 
-            QueryContext.Entities.EventLog.Delete(o => o.Id == resourceToDelete.Id);
+            var idToDelete = Convert.ToInt32(resourceToDelete.Id[0].Value);
+            QueryContext.Entities.EventLog.Delete(o => o.Id == idToDelete);
         }
 
         #region Converting
