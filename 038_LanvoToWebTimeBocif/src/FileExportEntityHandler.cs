@@ -42,7 +42,7 @@ namespace LanvoTo.WebTime.Bocif
         entity.Name = resource.Name;
       }
 
-      if (resource.Type != null)
+      if (resource.TypeSpecified)
       {
         entity.Type = this.GetEntityExportType(resource.Type);
       }
