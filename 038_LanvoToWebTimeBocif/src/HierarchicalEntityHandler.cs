@@ -104,6 +104,7 @@ namespace LanvoTo.WebTime.Bocif
                         hov.Add(item.Value);
                     }
 
+                    var outerPosition = CollectionPosition;
                     CollectionPosition = 0;
 
                     foreach (var resource in resources)
@@ -131,7 +132,7 @@ namespace LanvoTo.WebTime.Bocif
                     }
 
                     // Clean up
-                    CollectionPosition = null;
+                    CollectionPosition = outerPosition;
                     // Remove everything from the old list which is still marked to remove
                     foreach (var item in hov)
                     {
