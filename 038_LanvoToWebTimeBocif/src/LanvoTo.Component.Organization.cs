@@ -79,9 +79,9 @@ namespace LanvoTo.WebTime.Bocif
 				// time into the request's time zone when the two differ.
 				if(QueryContext.TimeZoneInfo != null && QueryContext.TimeZoneInfo.Id != TimeZoneInfo.Local.Id)
 				{
-					// Only base UTC offsets are compared, so daylight saving is ignored: a zone
-					// one hour ahead of server local time always shifts by exactly one hour.
-					TimeSpan offsetDifference = QueryContext.TimeZoneInfo.BaseUtcOffset - TimeZoneInfo.Local.BaseUtcOffset;
+					// The UTC offsets in effect at the current instant are compared, so daylight
+					// saving in either zone is taken into account.
+					TimeSpan offsetDifference = QueryContext.TimeZoneInfo.GetUtcOffset(time) - TimeZoneInfo.Local.GetUtcOffset(time);
 					time = time.Add(offsetDifference);
 				}
 				// Drops the seconds so a defaulted time falls on a whole minute, e.g. 14:37:52
