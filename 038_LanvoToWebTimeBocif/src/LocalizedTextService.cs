@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using PRITANEX.Collections;
 using PRITANEX.Localization;
@@ -99,8 +100,11 @@ namespace LanvoTo.WebTime.Bocif
             {
                 // The work runs on a pool thread while the caller blocks until it signals, so the
                 // call still returns only after all deletes and saves.
+                ExceptionDispatchInfo error = null;
                 ThreadPool.QueueUserWorkItem(new WaitCallback(s =>
                 {
+                    try
+                    {
                     // Diffs stored rows against the new dictionary; duplicates in the stored rows
                     // are replaced rather than rejected.
                     var diff = SetComparer.Create(
@@ -124,10 +128,22 @@ namespace LanvoTo.WebTime.Bocif
                         entity.TextValue = add.Value;
                         entity.Save();
                     }
-                    // Not reached if the work throws, which leaves the caller waiting on WaitOne.
-                    done.Set();
+                    }
+                    catch (Exception ex)
+                    {
+                        error = ExceptionDispatchInfo.Capture(ex);
+                    }
+                    finally
+                    {
+                        // Always signals, so the caller does not wait forever on WaitOne.
+                        done.Set();
+                    }
                 }));
                 done.WaitOne();
+                if (error != null)
+                {
+                    error.Throw();
+                }
             }
         }
 
