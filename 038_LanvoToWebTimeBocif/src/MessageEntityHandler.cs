@@ -153,6 +153,8 @@ namespace LanvoTo.WebTime.Bocif
             if (resource is EmailMessage)
             {
                 // Ej sparat för denna gång, men vi skickar mailet
+                if (!Authorization.TryAssertGlobalRight(RightsAttribute.SendPersonalMessage))
+                    Authorization.AssertEmployeeRight(Authorization.CurrentEmployeeId.Value, RightsAttribute.SendPersonalMessage);
                 SendEmail((EmailMessage)resource);
                 return null;
             }
@@ -184,6 +186,10 @@ namespace LanvoTo.WebTime.Bocif
 
                 if (!isSystemMessage)
                 {
+                    if (mdsr.From.Id.ToInternalId().Value != Authorization.CurrentEmployeeId.Value)
+                    {
+                        throw new UnauthorizedAccessException("Går ej att skicka meddelanden som någon annan.");
+                    }
                     entityMessage.FromEmployeeId = mdsr.From.Id.ToInternalId();
                 }
 
@@ -226,6 +232,11 @@ namespace LanvoTo.WebTime.Bocif
 
         protected override void UpdateEntity(Message resource, Entities.Message entity)
         {           
+            if (entity.OwnerEmployeeId != Authorization.CurrentEmployeeId.Value)
+            {
+                throw new UnauthorizedAccessException("Går ej att ändra någon annans meddelanden.");
+            }
+
             DateTime currentTime = DateTime.Now;
 
             entity.Status = resource.Status.ToEntity();
@@ -235,6 +246,7 @@ namespace LanvoTo.WebTime.Bocif
             if (entity.Category == LanvoTo.Entities.MessageCategory.InquiryMessage)
             {
                 Entities.Message myEntity = (Entities.Message)(QueryContext.Entities.Message.LoadForUpdate(o => 
+                    o.Id != entity.Id &&
                     o.ToEmployeeId == entity.ToEmployeeId &&
                     o.FromEmployeeId == entity.FromEmployeeId && 
                     o.Category == entity.Category &&
@@ -262,7 +274,7 @@ namespace LanvoTo.WebTime.Bocif
                 throw new UnauthorizedAccessException("Går ej att ta bort någon annans meddelanden.");
             }
 
-            int ownerEmployeeId = entityToDelete.Id.Value;
+            int ownerEmployeeId = entityToDelete.OwnerEmployeeId;
             
             entityToDelete.Delete();
 
