@@ -279,10 +279,17 @@ namespace LanvoTo.WebTime.Bocif
         private void StoreActivitySumsR(Activity activity, int level, string name, string subName)
         {
             // An activity with no own amount, no employees, or no employee with transactions
-            // contributes nothing to the dictionary, and its sub-activities are not visited
-            // either.
+            // contributes nothing to the dictionary itself, but its sub-activities are visited
+            // when ReportHelper finds transactions below it, as AddActivitySums does.
             if (string.IsNullOrEmpty(activity.Amount) || activity.Employees == null || !activity.Employees.Any() || !activity.Employees.Any(o => o.AccountTransactions != null && o.AccountTransactions.Any()))
             {
+                if (ReportHelper.ActivityContainsTransactions(activity))
+                {
+                    foreach (var subActivity in activity.SubActivities.OrderBy((a, b) => a.Name.CompareTo(b.Name)))
+                    {
+                        StoreActivitySumsR(subActivity, level + 1, name + ":" + subName, subActivity.Name);
+                    }
+                }
                 return;
             }
             else
