@@ -43,7 +43,7 @@ namespace LanvoTo.WebTime.Bocif
                     .LoadSingleOrNull(o => o.ExternalId == id && o.ExternalSystemId == system),
 
                 Delete = (entity, system) => QueryContext.Entities.NamedDateSetExternalId
-                    .Delete(o => o.ExternalId == entity.Id.Value && o.ExternalSystemId == system),
+                    .Delete(o => o.NamedDateSetId == entity.Id.Value && o.ExternalSystemId == system),
 
                 Create = (entity, id, system) =>
                            {
@@ -118,7 +118,7 @@ namespace LanvoTo.WebTime.Bocif
             {
                 foreach (var item in set.Periods.OfType<NamedPeriod>())
                 {
-                    if (item.PeriodSet != null && item.PeriodSet.Periods.OfType<NamedPeriod>().Any())
+                    if (item.PeriodSet != null && item.PeriodSet.Periods != null && item.PeriodSet.Periods.OfType<NamedPeriod>().Any())
                     {
                         foreach (var period in item.PeriodSet.Periods.OfType<NamedPeriod>())
                         {
@@ -135,7 +135,7 @@ namespace LanvoTo.WebTime.Bocif
             {
                 foreach (var item in set.MustInclude.OfType<NamedPeriod>())
                 {
-                    if (item.PeriodSet != null && item.PeriodSet.MustInclude.OfType<NamedPeriod>().Any())
+                    if (item.PeriodSet != null && item.PeriodSet.MustInclude != null && item.PeriodSet.MustInclude.OfType<NamedPeriod>().Any())
                     {
                         foreach (var mustInclude in item.PeriodSet.MustInclude.OfType<NamedPeriod>())
                         {
@@ -152,7 +152,7 @@ namespace LanvoTo.WebTime.Bocif
             {
                 foreach (var item in set.MustNotInclude.OfType<NamedPeriod>())
                 {
-                    if (item.PeriodSet != null && item.PeriodSet.MustNotInclude.OfType<NamedPeriod>().Any())
+                    if (item.PeriodSet != null && item.PeriodSet.MustNotInclude != null && item.PeriodSet.MustNotInclude.OfType<NamedPeriod>().Any())
                     {
                         foreach (var mustNotInclude in item.PeriodSet.MustNotInclude.OfType<NamedPeriod>())
                         {
@@ -274,7 +274,7 @@ namespace LanvoTo.WebTime.Bocif
             if (referenced.Count > 0)
             {
                 var namesToResolve = referenced.Where(n => !n.Id.HasValue && !string.IsNullOrEmpty(n.Name)).Select(n => n.Name).ToList();
-                var idsToResolve = referenced.Where(n => string.IsNullOrEmpty(n.Name) && n.Id.HasValue).Select(n => n.Id.Value).ToList();
+                var idsToResolve = referenced.Where(n => n.Id.HasValue).Select(n => n.Id.Value).ToList();
 
                 // The self-reference check by name ignores case, so "Jul" referring to "jul" is
                 // refused. On update the previous name is passed, which means a rename in the same
@@ -325,7 +325,10 @@ namespace LanvoTo.WebTime.Bocif
         /// </summary>
         private void AssertNoCircularReferencesAndInvalidateDependencies(NamedPeriod resource)
         {
-            var resources = GetQuery().GetResources().ToList();
+            var resources = new NamedPeriodQuery
+                {
+                    Query = QueryContext.Entities.NamedDateSet.Load(null, s => s.Name.Ascending(), include)
+                }.GetResources().ToList();
 
             try
             {
