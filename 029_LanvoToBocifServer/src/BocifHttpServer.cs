@@ -105,6 +105,13 @@ namespace LanvoTo.Bocif.Server
 			listener.BeginGetContext(OnEndGetContext, null);
 		}
 
+        public void Stop()
+        {
+            listener.Close();
+
+            log.Info("HTTP Server {0} stopped for prefix {1}", name, prefix);
+        }
+
 		#region Implementation
 		void OnEndGetContext(IAsyncResult result)
 		{
@@ -129,7 +136,8 @@ namespace LanvoTo.Bocif.Server
 			}
 			finally
 			{
-                listener.BeginGetContext(OnEndGetContext, null);
+                if (listener.IsListening)
+                    listener.BeginGetContext(OnEndGetContext, null);
 			}
 		}
 

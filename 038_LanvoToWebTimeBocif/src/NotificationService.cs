@@ -138,6 +138,12 @@ namespace LanvoTo.WebTime.Bocif
                 this.dispatchQueue.Cancel();
             }
 
+            // The server is null when startup skipped the HTTP server.
+            if (this.httpServer != null)
+            {
+                this.httpServer.Stop();
+            }
+
             base.stop(forced);
         }
 
