@@ -96,9 +96,9 @@ namespace LanvoTo.WebTime.Bocif
         List<ResourceMembership> MergeTransactions(IEnumerable<ResourceMembership> resources)
         {
             // When every membership is primary there is nothing to merge, and the input is
-            // returned as is, including memberships without an employment.
+            // returned without the memberships that have no employment.
             if (resources.Any(o => o.IsPrimary == false) == false)
-                return resources.ToList();
+                return resources.Where(o => o.Employment != null).ToList();
             var primaryResources = resources.Where(o => o.Employment != null && o.IsPrimary).ToList();
             var secundaryResources = resources.Where(o => o.Employment != null && o.IsPrimary == false).ToList();
             foreach (var primaryResource in primaryResources)
