@@ -108,13 +108,19 @@ namespace LanvoTo.WebTime.Bocif
 
                     foreach (var workday in secondaryWorkdays)
                     {
-                        // This expects the primary to have a workday on every date a secondary has
-                        // one. First() throws otherwise.
-                        var workdayIntervals = primaryResource.Workdays.Where(o => o.Date == workday.Date).First().WorkdayIntervals.ToList();
+                        // On a date where the primary has no workday, the secondary workday is
+                        // added to the primary as it is.
+                        var primaryWorkday = primaryResource.Workdays.FirstOrDefault(o => o.Date == workday.Date);
+                        if (primaryWorkday == null)
+                        {
+                            primaryResource.Workdays = primaryResource.Workdays.Concat(new[] { workday }).ToArray();
+                            continue;
+                        }
+                        var workdayIntervals = primaryWorkday.WorkdayIntervals.ToList();
                         workdayIntervals.AddRange(workday.WorkdayIntervals);
                         // WorkdayIntervals is an array, so the combined list is copied back into a
                         // new array instead of being added to in place.
-                        primaryResource.Workdays.Where(o => o.Date == workday.Date).First().WorkdayIntervals = workdayIntervals.ToArray();
+                        primaryWorkday.WorkdayIntervals = workdayIntervals.ToArray();
                     }
                 }
             }
