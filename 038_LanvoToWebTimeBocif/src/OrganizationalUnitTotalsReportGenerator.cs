@@ -113,14 +113,19 @@ namespace LanvoTo.WebTime.Bocif
                     var otherWorkdays = secondaryResources.Where(o => o.Workdays != null && o.Workdays.Any() && o.Employment.Id.ToInternalId().Value == primaryResource.Employment.Id.ToInternalId().Value).SelectMany(o => o.Workdays).ToList();
                     foreach (var workday in otherWorkdays)
                     {
-                        // Requires the primary to have a workday on every date that a matching
-                        // secondary has one. If it has none, First() throws
-                        // InvalidOperationException.
-                        List<WorkdayInterval> wis = primaryResource.Workdays.Where(o => o.Date == workday.Date).First().WorkdayIntervals.ToList();
+                        // A secondary workday on a date where the primary has no workday is
+                        // added to the primary as it is.
+                        var primaryWorkday = primaryResource.Workdays.Where(o => o.Date == workday.Date).FirstOrDefault();
+                        if (primaryWorkday == null)
+                        {
+                            primaryResource.Workdays = primaryResource.Workdays.Concat(new[] { workday }).ToArray();
+                            continue;
+                        }
+                        List<WorkdayInterval> wis = primaryWorkday.WorkdayIntervals.ToList();
                         wis.AddRange(workday.WorkdayIntervals);
                         // The merged intervals are assigned back as a new array. Adding to the wis
                         // copy alone would not change the workday.
-                        primaryResource.Workdays.Where(o => o.Date == workday.Date).First().WorkdayIntervals = wis.ToArray();
+                        primaryWorkday.WorkdayIntervals = wis.ToArray();
                     }
                 }
             }
