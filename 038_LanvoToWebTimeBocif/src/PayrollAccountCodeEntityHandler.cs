@@ -171,17 +171,17 @@ namespace LanvoTo.WebTime.Bocif
         }
 
         /// <summary>
-        /// Notification uses the filtered payroll system, so deleting requires that filter to be
-        /// set or Value throws.
+        /// Notification uses the payroll system of the deleted code, so no filter is needed.
         /// </summary>
         protected override void DeleteEntity(WebTime.Bocif.PayrollAccountCode resourceToDelete, LanvoTo.Entities.PayrollAccountCode entityToDelete)
         {
             Authorization.AssertGlobalRight(Rights.PayrollSystemConfigRight);
 
+            var payrollSystemId = entityToDelete.PayrollSystemId;
             entityToDelete.Delete();
 
             // Notify
-            Notify.SubResourceUpdated(Resource.PayrollSystem, PayrollSystemId.Value, this);
+            Notify.SubResourceUpdated(Resource.PayrollSystem, payrollSystemId, this);
         }
         
         #region Utilities
