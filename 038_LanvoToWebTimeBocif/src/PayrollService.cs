@@ -129,9 +129,9 @@ namespace LanvoTo.WebTime.Bocif
                     QueryContext.Commit();
                     QueryContext.Entities.Database.Commit();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    MessageBox.Show(ex.Message);
+                    throw;
                 }
             }
         }
@@ -157,9 +157,9 @@ namespace LanvoTo.WebTime.Bocif
                     QueryContext.Commit();
                     QueryContext.Entities.Database.Commit();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    MessageBox.Show(ex.Message);
+                    throw;
                 }
             }
         }
