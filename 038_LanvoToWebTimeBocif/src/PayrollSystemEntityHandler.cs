@@ -105,9 +105,13 @@ namespace LanvoTo.WebTime.Bocif
             if (payrollSystem.Type != null &&
                 payrollSystem.Type != QueryContext.PayrollCache.GetNameFromUri(entity.Uri))
             {
-                // This lookup is not checked, unlike on create, so an unknown type here is stored
-                // as whatever the cache returns.
-                entity.Uri = QueryContext.PayrollCache.GetUriFromName(payrollSystem.Type);
+                // As on create, an unknown type is rejected rather than stored.
+                var uri = QueryContext.PayrollCache.GetUriFromName(payrollSystem.Type);
+                if (string.IsNullOrEmpty(uri))
+                {
+                    throw new InvalidValueException(Localization.GetText(Texts.UnknownPayrollSystem));
+                }
+                entity.Uri = uri;
             }
             if (payrollSystem.IsActiveSpecified && payrollSystem.IsActive != entity.Active)
             {
