@@ -159,7 +159,7 @@ namespace LanvoTo.WebTime.Bocif
             pageHeader.AddHeader(new XmlReportHeader { Id = "Name", Value = GetReportTitle(data) });
             // The period end is shown one day earlier, so "To" is read as exclusive: a To of 1
             // February prints as the end of January.
-            pageHeader.AddHeader(new XmlReportHeader { Id = "Datum", Value = "Period " + data.From.ToShortDateString() + " till " + data.To.Subtract(new TimeSpan(1, 0, 0, 0)).ToShortDateString() });
+            pageHeader.AddHeader(new XmlReportHeader { Id = "Period", Value = "Period " + data.From.ToShortDateString() + " till " + data.To.Subtract(new TimeSpan(1, 0, 0, 0)).ToShortDateString() });
             report.AddPageHeader(pageHeader);
 
             GenerateReportData(report, data);
