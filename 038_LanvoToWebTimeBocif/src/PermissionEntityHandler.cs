@@ -68,10 +68,12 @@ namespace LanvoTo.WebTime.Bocif
                     if (ouid.HasValue)
                     {
                         Authorization.AssertOrganizationalUnitRight(ouid.Value, RightsAttribute.RightRoleOperation);
+                        Authorization.AssertOrganizationalUnitPermissionDelegation(ouid.Value, rightsid.Value);
                     }
                     else
                     {
                         Authorization.AssertGlobalRight(RightsAttribute.RightRoleOperation);
+                        Authorization.AssertGlobalPermissionDelegation(rightsid.Value);
                     }
 
                     role = QueryContext.Entities.EmpGroup2OURoleAssignment.New();
@@ -288,6 +290,10 @@ namespace LanvoTo.WebTime.Bocif
             }
             else if (employeeGroupFilter.HasValue)
             {
+                if (!Authorization.TryAssertGlobalRight(RightsAttribute.RightRoleRead))
+                {
+                    return EmptyQuery;
+                }
                 query.EmployeeGroupQuery = QueryContext.Entities.EmpGroup2OURoleAssignment.Load(
                     o => o.Oid_EmpGroupId == employeeGroupFilter.Id.Value, grpRoleInlcude);
             }
@@ -324,7 +330,7 @@ namespace LanvoTo.WebTime.Bocif
                         return EmptyQuery;
                     }
                 }
-                else if (Authorization.CurrentEmployeeId == 1 || Authorization.TryAssertEmployeeRight(Authorization.CurrentEmployeeId.Value, RightsAttribute.RightRoleRead))
+                else if (Authorization.TryAssertGlobalRight(RightsAttribute.RightRoleRead))
                 {
                     query.EmployeeQuery = QueryContext.Entities.Employee2OURoleAssignment.Load(null, empRoleInlcude);
                 }
@@ -343,11 +349,19 @@ namespace LanvoTo.WebTime.Bocif
             }
             else if (ResourceContext.EmployeeGroupId.HasValue)
             {
+                if (!Authorization.TryAssertGlobalRight(RightsAttribute.RightRoleRead))
+                {
+                    return EmptyQuery;
+                }
                 query.EmployeeGroupQuery = QueryContext.Entities.EmpGroup2OURoleAssignment.Load(
                     o => o.Oid_EmpGroupId == ResourceContext.EmployeeGroupId.Value, grpRoleInlcude);
             }
             else
             {
+                if (!Authorization.TryAssertGlobalRight(RightsAttribute.RightRoleRead))
+                {
+                    return EmptyQuery;
+                }
                 query.EmployeeQuery = QueryContext.Entities.Employee2OURoleAssignment.Load(null, empRoleInlcude);
                 query.EmployeeGroupQuery = QueryContext.Entities.EmpGroup2OURoleAssignment.Load(null, grpRoleInlcude);
             }
@@ -443,7 +457,7 @@ namespace LanvoTo.WebTime.Bocif
                     {
 
                         EmployeeGroup empDTO = employeeGroups == null ? new EmployeeGroup() { Id = empRole.Oid_EmpGroupId.ToIdentifierArray() } : employeeGroups[empRole.Oid_EmpGroupId];
-                        OrganizationalUnit ouDTO = ! empRole.Oid_OUId.HasValue || ous == null ? null : ous[empRole.Oid_OUId.Value];
+                        OrganizationalUnit ouDTO = ! empRole.Oid_OUId.HasValue || ous == null || !ous.ContainsKey(empRole.Oid_OUId.Value) ? null : ous[empRole.Oid_OUId.Value];
 
                         yield return new KeyValuePair<IOuRoleAssignment, Permission>(empRole, new Permission()
                         {
