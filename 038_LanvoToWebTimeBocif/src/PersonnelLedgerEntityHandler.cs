@@ -157,7 +157,7 @@ namespace LanvoTo.WebTime.Bocif
            if (Filter.Id.HasValue)
                 query.Query = QueryContext.Entities.PersonnelLedger.Load(o => o.Id == Filter.Id.Value && (o.StartTime.IsNull() || o.StartTime < periodEnd) && (o.EndTime.IsNull() || o.EndTime > periodStart));
            else
-               query.Query = QueryContext.Entities.PersonnelLedger.Load(o => (ResourceContext.PersonnelLedgerId != null ? o.Id == ResourceContext.PersonnelLedgerId.Value : null) && o.StartTime < periodEnd && (o.EndTime == null || o.EndTime > periodStart));
+               query.Query = QueryContext.Entities.PersonnelLedger.Load(o => (ResourceContext.PersonnelLedgerId != null ? o.Id == ResourceContext.PersonnelLedgerId.Value : null) && (o.StartTime.IsNull() || o.StartTime < periodEnd) && (o.EndTime == null || o.EndTime > periodStart));
 
             query.PersonnelLedgerRegistrationQuery = QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.PersonnelLedgerRegistration, LanvoTo.WebTime.Bocif.PersonnelLedgerRegistration, ResourceFilter>(Resource.PersonnelLedgerRegistration);
             return query;
