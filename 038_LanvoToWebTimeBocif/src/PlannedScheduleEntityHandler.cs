@@ -163,10 +163,14 @@ namespace LanvoTo.WebTime.Bocif
 				// Schema wasn't created.
 				// Check Filter paramters if we dont want to overwrite.
 
-				if (!this._isUpdate && Filter.HasParameters)
+				if (!this._isUpdate && Filter != null && Filter.HasParameters)
 					if (Filter.Parameters.ContainsKey("allowOverwrite"))
 						if (Filter.Parameters["allowOverwrite"] == "false")
 							throw new InvalidValueException("Det finns redan ett schema med namnet " + schedule.Name);
+
+				// Assert the update-right for global schedules before renaming or hiding.
+				if (entity.IsShared && schedule.Name != null && (entity.Name != schedule.Name || entity.IsHidden != schedule.IsHidden))
+					Authorization.AssertGlobalRight(Right.UpdateGlobalSchedule);
 
 				if (schedule.Name != null && entity.Name != schedule.Name)
 					entity.Name = schedule.Name;
@@ -413,6 +417,11 @@ namespace LanvoTo.WebTime.Bocif
 
 			bool getByName = (Filter.Parameters != null && Filter.Parameters.ContainsKey("getByName") && Filter.Parameters["getByName"] != null);
 			bool getById = (Filter.Parameters != null && Filter.Parameters.ContainsKey("getById") && Filter.Parameters["getById"] != null);
+
+			if ((getByName || getById) && !Authorization.TryAssertGlobalRight(Right.GetGlobalSchedules))
+			{
+				return EmptyQuery;
+			}
 
 			if (getByName)
 			{
