@@ -89,9 +89,9 @@ namespace LanvoTo.WebTime.Bocif
 
                     foreach (Identifier id in plannedScheduleIds)
                     {
-                        // Unlike the null case, this path adds no details step after the schedule
-                        // filter.
-                        QueryContext.ViewFilter.Root.AddNext(Resource.PlannedSchedule, f => f.Id == (object)id.ToInternalId());
+                        // As in the null case, the details step follows the schedule filter.
+                        QueryContext.ViewFilter.Root.AddNext(Resource.PlannedSchedule, f => f.Id == (object)id.ToInternalId())
+                            .AddNext(Resource.PlannedScheduleDetails);
 
                         foundSchedule.AddRange(QueryContext.ViewFilter.TryGetQuery<LanvoTo.Entities.Schedule, PlannedSchedule, PlannedScheduleResourceFilter>(Resource.PlannedSchedule).GetResources());
                     }
