@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using LanvoTo.Component.Reports;
 using PRITANEX.Collections;
 using System.Xml;
+using System.Runtime.Serialization;
 using LanvoTo.Entities;
 using LanvoTo.Transformations;
 using PRITANEX.License;
@@ -18,11 +19,12 @@ namespace LanvoTo.WebTime.Bocif
     public class ProjectEmployeeReport : HeaderedReportGenerator
     {
         /// <summary>
-        /// Maps a transaction's TransactionTime ticks to the deepest activity level at which
-        /// StoreActivitySumsR met it. Transactions with the same TransactionTime share one entry.
+        /// Maps a transaction, keyed by its object id from _transactionIds, to the deepest activity
+        /// level at which StoreActivitySumsR met it. Each transaction object has its own entry.
         /// The map is filled for every employee and project in the run and is never cleared.
         /// </summary>
         private Dictionary<string, AccountTransactionLevel> _empTransaction = new Dictionary<string,AccountTransactionLevel>();
+        private ObjectIDGenerator _transactionIds = new ObjectIDGenerator();
         /// <summary>
         /// Rows of the table being built for the current employee. It is replaced at the start of
         /// each employee.
@@ -282,14 +284,15 @@ namespace LanvoTo.WebTime.Bocif
        /// <summary>
        /// Walks the tree in name order and records, for each of the employee's transactions, the
        /// deepest level it was seen at. A level is entered when an activity has sub-activities.
-       /// Activities without an Amount or without any transactions stop the walk at that branch.
+       /// Leaf activities without an Amount or without any transactions are skipped.
        /// </summary>
        private void StoreActivitySumsR(Activity activity, Employee employee, int level, string name, string subName)
        {
-           if (string.IsNullOrEmpty(activity.Amount) ||
+           if ((activity.SubActivities == null || !activity.SubActivities.Any()) &&
+                   (string.IsNullOrEmpty(activity.Amount) ||
                    activity.Employees == null ||
                    !activity.Employees.Any() ||
-                   !activity.Employees.Any(o => o.AccountTransactions != null && o.AccountTransactions.Any()))
+                   !activity.Employees.Any(o => o.AccountTransactions != null && o.AccountTransactions.Any())))
                return;
            if (activity.SubActivities != null && activity.SubActivities.Any())
            {
@@ -314,13 +317,16 @@ namespace LanvoTo.WebTime.Bocif
 
        private void StoreActivitySums(Activity activity, Employee employee, int level, string name, string subName)
        {
+           if (activity.Employees == null)
+               return;
            foreach (var interestingAccount in activity.Employees.Where(o => 
                        o.Employee.Id.ToInternalId().Value == employee.Id.ToInternalId().Value &&
                        o.AccountTransactions != null && o.AccountTransactions.Any()))
            {
                foreach ( var transaction in interestingAccount.AccountTransactions.OrderBy((a, b) => a.TransactionTime.CompareTo(b.TransactionTime)))
                {
-                   string trKey = transaction.TransactionTime.Ticks.ToString();
+                   bool firstTime;
+                   string trKey = _transactionIds.GetId(transaction, out firstTime).ToString();
                    if (!_empTransaction.ContainsKey(trKey))
                    {
                        _empTransaction[trKey] = new AccountTransactionLevel { Level = level, Transaction = transaction };
@@ -342,7 +348,8 @@ namespace LanvoTo.WebTime.Bocif
            {
                foreach (var transaction in interestingAccount.AccountTransactions.OrderBy((a, b) => a.TransactionTime.CompareTo(b.TransactionTime)))
                {
-                   string trKey = transaction.TransactionTime.Ticks.ToString();
+                   bool firstTime;
+                   string trKey = _transactionIds.GetId(transaction, out firstTime).ToString();
                    if (_empTransaction.ContainsKey(trKey))
                    {
                        if (_empTransaction[trKey].Level == level)
@@ -417,7 +424,7 @@ namespace LanvoTo.WebTime.Bocif
            int unitSum = 0;
            int secondUnitSum = 0;
 
-           if (activity.Employees.Any(o => o.Employee.Id.ToInternalId().Value == employee.Id.ToInternalId().Value &&
+           if (activity.Employees != null && activity.Employees.Any(o => o.Employee.Id.ToInternalId().Value == employee.Id.ToInternalId().Value &&
                     o.AccountTransactions.Any(a => a is TimeAccountTransaction)))
            {
                foreach (var transaction in activity.Employees.Where(o => o.Employee.Id.ToInternalId().Value == employee.Id.ToInternalId().Value).SelectMany(o => o.AccountTransactions).Where(a => a is TimeAccountTransaction))
