@@ -74,7 +74,7 @@ namespace LanvoTo.WebTime.Bocif
     public override string GetReportTitle(object data)
     {
       ResourceMembership resourceMembership = data as ResourceMembership;
-      return Localization.GetText(Texts.Report_ProjectAccountDetailsReport) + " " + Localization.GetText(Texts.Report_For) + " " + resourceMembership.OrganizationalUnit.Name;
+      return Localization.GetText(Texts.Report_ProjectAccountDetailsReport) + " " + Localization.GetText(Texts.Report_For) + " " + (resourceMembership != null ? resourceMembership.OrganizationalUnit.Name : string.Empty);
     }
 
     public override XmlReportData GetReportData()
@@ -181,12 +181,14 @@ namespace LanvoTo.WebTime.Bocif
               Localization.GetText(Texts.Report_AttendedDays_Header), str2
           }
       };
-      IEnumerable<string[]> projectRows = ProjectTotals.Take<KeyValuePair<string, List<ProjectReportAccount>>>(ProjectTotals.Count + 1).Zip<KeyValuePair<string, List<ProjectReportAccount>>, KeyValuePair<string, List<ProjectReportAccount>>, string[]>(this.ProjectTotals.Skip<KeyValuePair<string, List<ProjectReportAccount>>>(this.ProjectTotals.Count + 1), (Func<KeyValuePair<string, List<ProjectReportAccount>>, KeyValuePair<string, List<ProjectReportAccount>>, string[]>)((a, b) =>
+      IEnumerable<string[]> projectRows = ProjectTotals.Take<KeyValuePair<string, List<ProjectReportAccount>>>((ProjectTotals.Count + 1) / 2).Zip<KeyValuePair<string, List<ProjectReportAccount>>, KeyValuePair<string, List<ProjectReportAccount>>, string[]>(this.ProjectTotals.Skip<KeyValuePair<string, List<ProjectReportAccount>>>((this.ProjectTotals.Count + 1) / 2).Append<KeyValuePair<string, List<ProjectReportAccount>>>(new KeyValuePair<string, List<ProjectReportAccount>>[] { new KeyValuePair<string, List<ProjectReportAccount>>(string.Empty, null) }), (Func<KeyValuePair<string, List<ProjectReportAccount>>, KeyValuePair<string, List<ProjectReportAccount>>, string[]>)((a, b) =>
                        {
-                           string[] projectRow = new string[2];
+                           string[] projectRow = new string[4];
                            projectRow[0] = a.Key;
                            string text1 = a.Value.Select<ProjectReportAccount, TimeSpan>((Func<ProjectReportAccount, TimeSpan>)(t => t.Amount)).Sum().FormatWithZero(Selection.DurationFormat);
                            projectRow[1] = text1 ;
+                           projectRow[2] = b.Key;
+                           projectRow[3] = b.Value == null ? string.Empty : b.Value.Select<ProjectReportAccount, TimeSpan>((Func<ProjectReportAccount, TimeSpan>)(t => t.Amount)).Sum().FormatWithZero(Selection.DurationFormat);
                            return projectRow;
                        }));
       // The attendance row always comes first, followed by any project rows.
