@@ -372,6 +372,11 @@ namespace LanvoTo.WebTime.Bocif
 
         if (resource.TerminalCode != null && entity.TerminalCode != resource.TerminalCode)
         {
+          if (!String.IsNullOrEmpty(resource.TerminalCode))
+          {
+            this.CheckTerminalCode(resource.TerminalCode);
+          }
+
           entity.TerminalCode = resource.TerminalCode;
         }
 
