@@ -174,12 +174,14 @@ namespace LanvoTo.WebTime.Bocif
 						{
 							log.Warn("Post action {0} failed.", action.Key ?? "<anonymous>", ex);
 							// The exception propagates and the remaining actions stay queued; the
-							// failed action's key stays in keys, so a later add with an equal key
-							// is merged into it or ignored.
+							// failed action's key is released, so a later add with an equal key
+							// is queued again.
+							if (action.Key != null)
+								keys.Remove(action.Key);
 							throw;
 						}
 
-						// The key is removed only after a successful run, which allows the same
+						// The key is removed after the run, which allows the same
 						// key to be queued again later.
 						if (action.Key != null)
 							keys.Remove(action.Key);
