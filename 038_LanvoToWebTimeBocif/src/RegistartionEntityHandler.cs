@@ -474,7 +474,7 @@ namespace LanvoTo.WebTime.Bocif
 			                    Code = r.Reason.Code,
 			                    Description = r.Reason.Description,
 			                    Text = r.Reason.Text,
-			                    Group = r.Reason.ReasonGroup.Name,
+			                    Group = r.Reason.ReasonGroup != null ? r.Reason.ReasonGroup.Name : null,
 			                    PositionSpecified = true,
 			                    Position = r.Reason.Position,
 			                }
