@@ -267,6 +267,8 @@ namespace LanvoTo.WebTime.Bocif
 
         protected override void DeleteEntity(Bocif.RegistrationReason resourceToDelete, LanvoTo.Entities.RegistrationReason entityToDelete)
         {
+            Authorization.AssertGlobalRight(RightsAttribute.ChangeRegistrationReasonSettings);
+
             // The id is read before Delete so that notifications can still use it.
             int id = entityToDelete.Id.Value;
 
