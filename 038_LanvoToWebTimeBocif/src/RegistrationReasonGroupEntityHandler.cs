@@ -105,6 +105,8 @@ namespace LanvoTo.WebTime.Bocif
 
 		protected override void DeleteEntity(RegistrationReasonGroup resourceToDelete, ReasonGroup entityToDelete)
 		{
+			Authorization.AssertGlobalRight(RightsAttribute.RegistrationReasonGroupEdit);
+
 			Filter.Id.Set(entityToDelete.Id.Value);
 			entityToDelete.Delete();
 
