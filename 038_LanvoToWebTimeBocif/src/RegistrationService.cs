@@ -59,7 +59,7 @@ namespace LanvoTo.WebTime.Bocif
                     {
                         ItemElementName = EmployeeIdentifierType.BCHR,
                         Item = new Identifier { 
-                                Value = employeeIds[0].ToString()
+                                Value = employeeIds[0].Value
                             }
                     };
 
@@ -75,7 +75,10 @@ namespace LanvoTo.WebTime.Bocif
                 }
                 // SortResult returns employees in the order of employeeIds and drops any employee
                 // whose id was not requested.
-                List<Employee> emps_RegistrationsByStamp = SortResult(employeeIds, new List<Employee>(QueryContext.ViewFilter.TryGetQuery(Resource.Employee).GetResourcesOrNull()));
+                var employeeResources = QueryContext.ViewFilter.TryGetQuery(Resource.Employee).GetResourcesOrNull();
+                List<Employee> emps_RegistrationsByStamp = employeeResources != null
+                    ? SortResult(employeeIds, new List<Employee>(employeeResources))
+                    : null;
                 if (emps_RegistrationsByStamp != null)
                 {
                     foreach (Employee secondaryEmployee in emps_RegistrationsByStamp)
