@@ -114,7 +114,15 @@ namespace LanvoTo.WebTime.Bocif
 			// rekurer aktivitetene i dette prosjektet og returner true hvis noen av deres subs har
 			// employee og de har transactions
 
-			return ActivityContainsTransactions( project.Activities.First() );
+			foreach ( Activity activity in project.Activities )
+			{
+				if ( ActivityContainsTransactions( activity ) )
+				{
+					return true;
+				}
+			}
+
+			return false;
 		}
 
 
@@ -240,12 +248,14 @@ namespace LanvoTo.WebTime.Bocif
             decimal iA;
             decimal iB;
 
-            if (!decimal.TryParse(a, out iA) || !decimal.TryParse(b, out iB))
+            bool parsedA = decimal.TryParse(a, out iA);
+            bool parsedB = decimal.TryParse(b, out iB);
+            if (!parsedA || !parsedB)
             {
-                // If either value does not parse, the result is 1 whatever the order of the
-                // arguments, so the comparison is not symmetric and sorts with such values have no
-                // fixed order.
-                return 1;
+                // If either value does not parse, numeric values sort before the others, and two
+                // values that do not parse are compared as text.
+                if (parsedA != parsedB) return parsedA ? -1 : 1;
+                return string.Compare(a, b, true);
             }
             return iA.CompareTo(iB);
         }
