@@ -260,8 +260,12 @@ namespace LanvoTo.WebTime.Bocif
                             .AddNext(Resource.OrganizationalUnit, new ResourceFilter<OrganizationalUnitResourceFilter>(f => f.InternalId == Id && f.IncludeDescendants == true));
                 var queryOrganizationfor = QueryContext.ViewFilter.TryGetQuery(Resource.OrganizationalUnit);
                 QueryContext.Commit();
-                // This assumes the unit exists. A null result throws at SubUnits below.
+                // A unit id that matches no existing unit gives no projects.
                 OrganizationalUnit organization = queryOrganizationfor.GetFirstResourceOrNull();
+                if (organization == null)
+                {
+                    return new Project[] { };
+                }
                 sortedIds.Add(Id.Value);
                 // The requested unit comes first, then its sub-units flattened; for unit 3 with
                 // sub-units 7 and 9 the list is "3,7,9".
