@@ -8,7 +8,7 @@ namespace LanvoTo.WebTime.Bocif {
         public static ResourceFilterExpression operator == (ResourceFilterOperand left, ResourceFilterOperand right) {
             return new ResourceFilterBinaryOperandExpression {
                 Left = left,
-                Right = right,
+                Right = right ?? new ResourceFilterObjectLiteralOperand { Value = null },
                 Operator = ResourceFilterBinaryComparisonOperator.Equals
             };
         }
@@ -16,7 +16,7 @@ namespace LanvoTo.WebTime.Bocif {
         public static ResourceFilterExpression operator != (ResourceFilterOperand left, ResourceFilterOperand right) {
             return new ResourceFilterBinaryOperandExpression {
                 Left = left,
-                Right = right,
+                Right = right ?? new ResourceFilterObjectLiteralOperand { Value = null },
                 Operator = ResourceFilterBinaryComparisonOperator.NotEquals
             };
         }
