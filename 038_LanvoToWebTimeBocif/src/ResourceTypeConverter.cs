@@ -38,14 +38,14 @@ namespace LanvoTo.WebTime.Bocif
 
         protected virtual void Convert(R resource, Stream output)
         {
-            // Any exception from building or writing the bytes is swallowed, so a failed report
-            // reaches the client as empty or truncated output.
+            // Any exception from building or writing the bytes propagates to the caller, so a
+            // failed report is not mistaken for a successful one.
             try
             {
                 byte[] buffer = Convert(resource);
                 output.Write(buffer, 0, buffer.Length);
             }
-            catch { }
+            catch { throw; }
             finally
             {
                 // The output stream is always disposed here, so callers must not use it after
