@@ -108,10 +108,10 @@ namespace LanvoTo.WebTime.Bocif
         }
         public Rights And(Rights rights)
         {
-            // When one side has a null mask the other side is returned unchanged, so And with
-            // Empty gives the other operand rather than an empty set.
-            if (this.mask == null) return rights;
-            if (rights.mask == null) return this;
+            // When one side has a null mask the intersection is empty, so And with
+            // Empty gives an empty set.
+            if (this.mask == null) return Empty;
+            if (rights.mask == null) return Empty;
             int[] mask = new int[attributeDwords];
             for (int i = 0; i < attributeDwords; i++)
                 mask[i] = this.mask[i] & rights.mask[i];
