@@ -58,7 +58,7 @@ namespace LanvoTo.WebTime.Bocif
 
         protected override void UpdateEntity(SalaryPeriod resource, SalaryPeriods entity)
         {
-            if (resource.Name != entity.Name)
+            if (!String.IsNullOrEmpty(resource.Name) && resource.Name != entity.Name)
             {
                 entity.Name = resource.Name;
             }
