@@ -14,19 +14,22 @@ namespace LanvoTo.WebTime.Bocif
 			// Reads the stored schedule XML directly and keeps the last Start and End elements
 			// found at any depth.
 			var reader = XmlReader.Create(new StringReader(entry.GetValue<string>(ScheduleEntry.Op.Schedule.PropertyIndex)));
-			while (reader.Read())
+			while (!reader.EOF)
 			{
 				if (reader.NodeType == XmlNodeType.Element)
 				{
 					if (reader.Name == "Start")
 					{
 						start = reader.ReadElementContentAsDateTime();
+						continue;
 					}
 					else if (reader.Name == "End")
 					{
 						end = reader.ReadElementContentAsDateTime();
+						continue;
 					}
 				}
+				reader.Read();
 			}
 
 			if (start.HasValue && end.HasValue)
