@@ -46,7 +46,7 @@ namespace LanvoTo.WebTime.Bocif
 
         protected override void UpdateEntity(Bocif.ScheduleInterval resource, Entities.PlannedIntervals entity)
         {
-            entity.DefaultIntervalSubTypeId = resource.Type.Id.ToInternalId().Value;
+            entity.IntervalSubTypeId = resource.Type.Id.ToInternalId().Value;
             entity.Save();
         }
 
