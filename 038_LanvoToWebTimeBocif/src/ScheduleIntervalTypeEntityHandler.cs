@@ -130,7 +130,7 @@ namespace LanvoTo.WebTime.Bocif {
         private void DeleteCategoryIfNotReferenced(IntervalSubType referencingEntity) {
             // Runs after the save or delete, so a match means another type still uses the
             // category.
-            IntervalSubType otherTypeReference = QueryContext.Entities.IntervalSubType.LoadSingleOrNull(o => o.IntervalTypeId == referencingEntity.IntervalTypeId);
+            IntervalSubType otherTypeReference = QueryContext.Entities.IntervalSubType.Load(o => o.IntervalTypeId == referencingEntity.IntervalTypeId, include).FirstOrNull();
             if(otherTypeReference == null) {
                 IDictionary<string, IntervalType> intervalCategoryCache = QueryContext.EntityCache.GetCache<IntervalType>(typeof(IntervalType));
                 // The cache entry is removed before the category itself is deleted, so a later
