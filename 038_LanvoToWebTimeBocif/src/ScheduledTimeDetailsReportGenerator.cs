@@ -159,9 +159,8 @@ namespace LanvoTo.WebTime.Bocif
 					var absenceStart = DateTime.MinValue;
 					var absenceEnd = DateTime.MinValue;
 					var absenceLength = 0.0;
-					// Throws if a workday has an empty Schedule, because First() needs at least
-					// one element.
-					var scheduleStart = workday.Schedule.First().Start;
+					// Stays at the default value if a workday has an empty Schedule.
+					var scheduleStart = workday.Schedule.Select(s => s.Start).FirstOrDefault();
 					var scheduleTypes = ScheduleStandardIntervalType.Attendence;
 
 					// Only Work intervals are collected, despite the absence names. The first sets
