@@ -81,11 +81,15 @@ namespace LanvoTo.WebTime.Bocif {
 
             XmlReportData reportData = new XmlReportData();
 
+            if (rms.Count == 0) {
+                return reportData;
+            }
+
             int pageHeaderIndex = 1;
             XmlPageHeader pageHeader = new XmlPageHeader("PageHeader_" + pageHeaderIndex);
             pageHeader.AddHeader(new XmlReportHeader { Id = "Company", Value = LicenseRuntimeCaller.LicensedCustomer.CustomerName });
-            // The title comes from the first membership, so an empty selection makes this call
-            // throw.
+            // The title comes from the first membership; an empty selection has already returned
+            // an empty report.
             pageHeader.AddHeader(new XmlReportHeader { Id = "Name", Value = GetReportTitle((rms as IEnumerable<ResourceMembership>).First()) });
             pageHeader.AddHeader(new XmlReportHeader { Id = "Period", Value = Localization.GetText(Texts.Report_PeriodPrefix) + " " + FormatPeriod(ReportPeriod) });
 
@@ -106,7 +110,7 @@ namespace LanvoTo.WebTime.Bocif {
             // Employees are visited in the selection's sort order, and each employee's first
             // membership stands for all of that employee's memberships.
             foreach (var e in employees.OrderBy((a, b) => Selection.SortComparison.Invoke((a.Value as IEnumerable<ResourceMembership>).First(), (b.Value as IEnumerable<ResourceMembership>).First()))) {
-                var resourceMemberships = from s in rms
+                var resourceMemberships = from s in rms.Where(r => r.Employment != null)
                                           select new {
                                               employmentId = s.Employment.Id.ToInternalId(),
                                               employeeNumber = s.Employment.Employee.EmployeeNumber,
@@ -124,7 +128,7 @@ namespace LanvoTo.WebTime.Bocif {
                                 }).ToList()
                                           };
 
-                var workdays = rms.Where(a => a.Employment.Id.ToInternalId() == e.Key)
+                var workdays = rms.Where(a => a.Employment != null && a.Employment.Id.ToInternalId() == e.Key)
                     .SelectMany(r => r.Workdays)
                     .SelectMany(r => r.Schedule).Where(r => ReportHelper.IsAbsenceType(r.StandardType))
                     .ToList();
@@ -154,7 +158,7 @@ namespace LanvoTo.WebTime.Bocif {
                             date = date.AddDays(1);
                         }
 
-                        if (interval.End.Date == date) {
+                        if (interval.End.Date == date && interval.End > date) {
                             absenceDays.Add(new ScheduleDay() {
                                 Start = date,
                                 End = interval.End,
