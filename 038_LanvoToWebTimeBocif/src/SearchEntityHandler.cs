@@ -216,9 +216,8 @@ namespace LanvoTo.WebTime.Bocif
             if (!Authorization.TryAssertGlobalRight(Rights.ViewResources))
             {
                 int? currentEmployeeId = Authorization.CurrentEmployeeId;
-                // The Value call assumes a current employee id exists whenever the global right is
-                // missing.
-                if (!Authorization.TryAssertEmployeeRight(currentEmployeeId.Value, Rights.ViewSelfEmployment))
+                // A missing current employee id gives an empty result as well.
+                if (!currentEmployeeId.HasValue || !Authorization.TryAssertEmployeeRight(currentEmployeeId.Value, Rights.ViewSelfEmployment))
                 {
                     return EmptyQuery;
                 }
