@@ -54,7 +54,8 @@ namespace LanvoTo.WebTime.Bocif
 
 			XmlPageHeader reportHeader = new XmlPageHeader("PageHeader");
 			// The registration number is added only when present, as "Name(number)" with no space.
-			reportHeader.AddHeader(new XmlReportHeader { Id = "Company", Value = personnelLedger.Company.Name + (personnelLedger.Company.OrgNo != null ? "(" + personnelLedger.Company.OrgNo + ")" : "") });
+			// A missing ledger leaves the company empty.
+			reportHeader.AddHeader(new XmlReportHeader { Id = "Company", Value = personnelLedger == null ? "" : personnelLedger.Company.Name + (personnelLedger.Company.OrgNo != null ? "(" + personnelLedger.Company.OrgNo + ")" : "") });
 			reportHeader.AddHeader(new XmlReportHeader { Id = "Name", Value = GetReportTitle(personnelLedger) });
 			reportHeader.AddHeader(new XmlReportHeader { Id = "Period", Value = Localization.GetText(Texts.Report_PeriodPrefix) + " " + FormatPeriod(this.ReportPeriod) });
 			reportData.AddPageHeader(reportHeader);
@@ -83,10 +84,12 @@ namespace LanvoTo.WebTime.Bocif
 
 			QueryContext.Commit();
 			PersonnelLedger personnelLedger = pq.GetFirstResourceOrNull();
-			// Assumes a ledger was found; a null result would fail here before GenerateReportData
-			// sees it. The description becomes for example "Site A(L1)" when a description exists,
-			// otherwise just the name.
-			this.Selection.SelectionDescription = personnelLedger.Description != null ? personnelLedger.Description + "(" + personnelLedger.Name + ")" : personnelLedger.Name;
+			// A null result is passed on so that GenerateReportData can handle it. The description
+			// becomes for example "Site A(L1)" when a description exists, otherwise just the name.
+			if (personnelLedger != null)
+			{
+				this.Selection.SelectionDescription = personnelLedger.Description != null ? personnelLedger.Description + "(" + personnelLedger.Name + ")" : personnelLedger.Name;
+			}
 			return personnelLedger;
 		}
 
@@ -112,11 +115,12 @@ namespace LanvoTo.WebTime.Bocif
 				return;
 			}
 
-			// Keeps one entry per employee id, so when the ledger holds several registration
-			// groups for the same employee, only one group's registrations reach the report. A
+			// Keeps one entry per employee id; when the ledger holds several registration
+			// groups for the same employee, their registrations are merged into that entry. A
 			// missing PersonalInformation gives an empty national ID rather than a failure.
 			var tablesourcedata = personnelLedger.PersonnelLedgerRegistrations
-				.Select(p => p).Distinct(p => p.Employee.Id)
+				.GroupBy(p => p.Employee.Id)
+				.Select(g => new { Employee = g.First().Employee, Registrations = g.Where(p => p.Registrations != null).SelectMany(p => p.Registrations).ToArray() })
 				.Select(d => new { Name = d.Employee.Name.Format(), EmployeeNumber = d.Employee.EmployeeNumber, Registrations = d.Registrations, PersonalInformation = new PersonalInformation() { NationalIdentityNumber = d.Employee.PersonalInformation != null ? d.Employee.PersonalInformation.NationalIdentityNumber : "" } });
 
 			report.AddTable(new XmlReportTable("Resources", new[] {Localization.GetText(Texts.Report_Employeeno_Short), Localization.GetText(Texts.Report_NationalIdentityNo), Localization.GetText(Texts.Report_Name), Localization.GetText(Texts.Report_Date), Localization.GetText(Texts.Report_Activity), Localization.GetText(Texts.Report_Time)})
