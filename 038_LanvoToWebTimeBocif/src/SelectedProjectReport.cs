@@ -114,13 +114,22 @@ namespace LanvoTo.WebTime.Bocif
 
         /// <summary>
         /// Walks down to leaf activities and stores per-employee sums for them. Activities with no
-        /// amount or no employee transactions are skipped, along with everything beneath them.
+        /// amount or no employee transactions store nothing themselves, but their children are
+        /// walked when ReportHelper reports transactions in their subtree.
         /// </summary>
         private void StoreActivitySumsR( Activity activity, int level, string name, string subName )
         {
             if( String.IsNullOrEmpty( activity.Amount ) || activity.Employees==null ||
                 !activity.Employees.Any() || !activity.Employees.Any( o => o.AccountTransactions != null && o.AccountTransactions.Any() ) )
+            {
+                if( ReportHelper.ActivityContainsTransactions( activity ) )
+                {
+                    level++;
+                    foreach (var sub in activity.SubActivities.OrderBy((a, b) => a.Name.CompareTo(b.Name)))
+                        StoreActivitySumsR( sub, level, name + ":" + subName, sub.Name );
+                }
                 return;
+            }
 
             if (activity.SubActivities != null && activity.SubActivities.Any())
             {
