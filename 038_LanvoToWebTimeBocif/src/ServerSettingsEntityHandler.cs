@@ -25,14 +25,14 @@ namespace LanvoTo.WebTime.Bocif
             ServerSettings savedSettings = null;
             try
             {
-                // An unreadable stored value is ignored here, and the result is replaced by the
-                // defaults on the next line in every case.
+                // An unreadable stored value is ignored here, and the defaults are used in its
+                // place below.
                 savedSettings = new ResourceSerializer().Deserialize<ServerSettings>(domainSettings.SettingsValue);
             }
             catch { }
 
             // overide domain settings with the ones provided
-            savedSettings = GetDefault();
+            savedSettings = savedSettings ?? GetDefault();
             
             // Any language other than the two supported ones, including null or empty, becomes
             // "sv-SE", so the empty check below never skips.
