@@ -288,6 +288,7 @@ namespace LanvoTo.WebTime.Bocif {
 
             // Memberships of one employment are combined. At most the first primary membership is
             // treated as primary; every other membership counts as secondary.
+            var employeeRights = new Dictionary<int, List<TemporalRightsSet>>();
             foreach (var employment in controlled) {
                 var primary = employment.Value.Where(r => r.IsPrimary).FirstOrNull();
                 var secondary = employment.Value.Where(r => !r.IsPrimary);
@@ -325,11 +326,29 @@ namespace LanvoTo.WebTime.Bocif {
                     cache[CacheKey.ForResourceMembership(resource.Resource.ResourceMembershipId)] = rightsSet;
                 }
 
-                // Employee and employment keys get the same set. When an employee has several
-                // employments, the employee entry holds the employment handled last.
-                cache[CacheKey.ForEmployee(employment.Value.First().Resource.EmployeeId)]
-                    = cache[CacheKey.ForEmployment(employment.Key)]
+                // The employee entry holds the union of all of the employee's employments in this load.
+                var empId = employment.Value.First().Resource.EmployeeId;
+                var employmentRights = cache[CacheKey.ForEmployment(employment.Key)]
                     = TemporalRightsSet.Union(todo, employment.Key, null);
+                List<TemporalRightsSet> sets;
+                if (!employeeRights.TryGetValue(empId, out sets))
+                    employeeRights[empId] = sets = new List<TemporalRightsSet>();
+                sets.Add(employmentRights);
+                if (sets.Count == 1) {
+                    cache[CacheKey.ForEmployee(empId)] = employmentRights;
+                    continue;
+                }
+                // Union refuses gaps, and employments may leave gaps between them, so each gap
+                // is filled with a period that holds no rights.
+                var filled = new List<TemporalRightsSet>(sets);
+                var periods = sets.SelectMany(s => s).OrderBy((a, b) => a.From.CompareTo(b.From));
+                for (int i = 1, reached = 0; i < periods.Count; i++) {
+                    if (periods[i].From > periods[reached].To)
+                        filled.Add(new TemporalRightsSet(new TemporalRights(periods[reached].To, periods[i].From, Rights.Empty, Rights.Empty)));
+                    if (periods[i].To > periods[reached].To)
+                        reached = i;
+                }
+                cache[CacheKey.ForEmployee(empId)] = TemporalRightsSet.Union(filled, employment.Key, null);
             }
         }
 
