@@ -36,9 +36,8 @@ namespace LanvoTo.WebTime.Bocif
                 QueryContext.Commit();
                 QueryContext.Entities.Database.Commit();
 
-                // Returns an empty object, not the created software, so callers get none of its
-                // stored values back.
-                return new TimeRSoftware();
+                // Returns the created software so callers get its stored values back.
+                return software;
             }
         }
 
