@@ -228,7 +228,7 @@ namespace LanvoTo.WebTime.Bocif
                     // null when the contract query was unavailable or does not contain that id.
                     yield return new KeyValuePair<object, TerminalContractGroup>(e.Contract, new TerminalContractGroup()
                     {
-                        IdCounter = groups.IndexOf(e.Ouid.Value),
+                        IdCounter = e.Ouid == null ? -1 : groups.IndexOf(e.Ouid.Value),
                         Resources = new[] { rmResult },
                         Contract = (Contract)(contractInfo.ContainsKey(e.Contract) ? contractInfo[e.Contract] : null),
                     });
