@@ -148,6 +148,15 @@ namespace LanvoTo.WebTime.Bocif
                 terminalEntity.TerminalNo = terminal.TerminalNumber;
             if (terminal.SerialNumberSpecified && terminal.SerialNumber != terminalEntity.SerialNo)
                 terminalEntity.SerialNo = terminal.SerialNumber;
+            // Types, software versions and time zones are shared records, so the update right is
+            // checked before any of them is created or changed.
+            if (terminal.TerminalType != null || terminal.PrimaryOperatingSystem != null || terminal.SecondaryOperatingSystem != null
+                || terminal.PrimaryApplication != null || terminal.SecondaryApplication != null || terminal.TimeZone != null)
+            {
+                Authorization.AssertOrganizationalUnitRight(originalOUId, RightsAttribute.UpdateExtraTerminal);
+                if (terminalEntity.Oid_OUId != originalOUId)
+                    Authorization.AssertOrganizationalUnitRight(terminalEntity.Oid_OUId, RightsAttribute.UpdateExtraTerminal);
+            }
             if (terminal.TerminalType != null )
                 terminalEntity.TerminalType = CreateTerminalType(terminal.TerminalType);
             // Each software slot mirrors the request. A supplied version is created or updated and
@@ -177,7 +186,8 @@ namespace LanvoTo.WebTime.Bocif
 
             if (terminalEntity.IsDirty())
             {
-                // Rights are checked only when something changed, so a no-op update needs no
+                // Unless a type, software version or time zone was supplied, rights are checked
+                // only when something changed, so a no-op update of other fields needs no
                 // right. The original unit is always checked, and the new unit too when the
                 // terminal moves. This way moving a terminal needs rights on both sides, and the
                 // check runs before Save.
