@@ -38,7 +38,7 @@ namespace LanvoTo.WebTime.Bocif {
 				query.ViewPeriod = ParseViewPeriod(System.Uri.UnescapeDataString(queryParams[TransferQuery.ViewPeriodPrefix]));
 			}
 			if (!string.IsNullOrEmpty(queryParams[TransferQuery.IncludePrefix])) {
-				query.Include = System.Uri.UnescapeDataString(queryParams[TransferQuery.IncludePrefix]);
+				query.Include = System.Uri.UnescapeDataString(queryParams[TransferQuery.IncludePrefix]).Replace(' ', '+');
 			}
 			if (!string.IsNullOrEmpty(queryParams[TransferQuery.TypePrefix])) {
 				query.Type = System.Uri.UnescapeDataString(queryParams[TransferQuery.TypePrefix]);
