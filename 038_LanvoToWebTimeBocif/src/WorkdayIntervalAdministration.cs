@@ -66,7 +66,10 @@ namespace LanvoTo.WebTime.Bocif
 
 			// Uses the deputy flag of the existing Attest entry for this unit, so removal needs
 			// the substitute right only when the attest was set as deputy.
-			var deputy = Attests.Where(a => a.Oid_OUId == unit.Oid_OUId && a.Type == AttestDuty.Attest).FirstOrNull().IsDeputy;
+			var attest = Attests.Where(a => a.Oid_OUId == unit.Oid_OUId && a.Type == AttestDuty.Attest).FirstOrNull();
+			if (attest == null)
+				return false;
+			var deputy = attest.IsDeputy;
 
 			if (unit.Oid_OUId == OrganizationalUnitId)
 			{
