@@ -370,8 +370,20 @@ namespace LanvoTo.WebTime.Bocif
 
                 // The removal right is asserted per workpass on its own account date before
                 // anything is deleted.
+                // An approval cannot be removed while any later stage is still recorded.
                 foreach (var wp in workpasses)
+                {
                     Authorization.AssertResourceMembershipRightAt(wp.ResourceMembershipId, RightsAttribute.RemoveApprovalFulfilled, wp.AccountDate);
+                    wp.Attests = QueryContext.Entities.AttestLedger.Load(o => o.WorkPassId == workpassId).ToList();
+                    if (wp.Attests.Any(a => a.Type == AttestDuty.Approval))
+                    {
+                        wp.AssertSelfAttestNotFulfilled();
+                        // No attest path is loaded here, so any unit attest counts.
+                        if (wp.Attests.Any(a => a.Type == AttestDuty.Attest))
+                            throw new ArgumentException(Localization.GetText(Texts.WorkdayIntervalAttestedBySuperiorUnit));
+                        wp.AssertPayrollNotFulfilled();
+                    }
+                }
 
                 QueryContext.Entities.AttestLedger.Delete(o => o.WorkPassId == WorkdayIntervalId.Value & o.Type == AttestDuty.Approval);
                 return;
