@@ -45,7 +45,8 @@ namespace LanvoTo.WebTime.Bocif
                 DateTime dt = DateTime.Now;
                 if (QueryContext.TimeZoneInfo != null && QueryContext.TimeZoneInfo.Id != TimeZoneInfo.Local.Id)
                 {
-                    TimeSpan t = (QueryContext.TimeZoneInfo.BaseUtcOffset - TimeZoneInfo.Local.BaseUtcOffset);
+                    DateTime utcNow = DateTime.UtcNow;
+                    TimeSpan t = (QueryContext.TimeZoneInfo.GetUtcOffset(utcNow) - TimeZoneInfo.Local.GetUtcOffset(utcNow));
                     dt = dt.Add(t);
                 }
                 n.DateTime = dt;
