@@ -127,7 +127,8 @@ namespace LanvoTo.WebTime.Bocif
 
     /// <summary>
     /// Finds the closest WorkTime or AdjustedWorkTime workpass around date: the latest RangeEnd at
-    /// or before it and the earliest AccountDate at or after it. Neither query filters by employee.
+    /// or before it and the earliest AccountDate at or after it. Both queries are limited to the
+    /// current resource membership.
     /// Returns date itself when both are missing.
     /// </summary>
     private DateTime GetNearestWorkpass(DateTime date, TimeSpan span, bool isForward)
@@ -135,7 +136,7 @@ namespace LanvoTo.WebTime.Bocif
       DateTime? start = null;
       QueryContext.Entities.Workpass.LoadDirect(v => v.RangeEnd,
                                                 p => (p.Type == WorkpassType.AdjustedWorkTime | p.Type == WorkpassType.WorkTime) & 
-                                                     p.RangeEnd.IsNotNull() & p.RangeEnd <= date,
+                                                     p.ResourceMembershipId == _resourceMembershipId & p.RangeEnd.IsNotNull() & p.RangeEnd <= date,
                                                 s => s.RangeEnd.Descending(),
                                                 1,
                                                 null,
@@ -144,7 +145,7 @@ namespace LanvoTo.WebTime.Bocif
       DateTime? end = null;
       QueryContext.Entities.Workpass.LoadDirect(v => v.AccountDate,
                                                 p => (p.Type == WorkpassType.AdjustedWorkTime | p.Type == WorkpassType.WorkTime) & 
-                                                     p.AccountDate >= date,
+                                                     p.ResourceMembershipId == _resourceMembershipId & p.AccountDate >= date,
                                                 s => s.AccountDate.Ascending(),
                                                 1,
                                                 null,
@@ -404,7 +405,7 @@ namespace LanvoTo.WebTime.Bocif
         // Search workpass with same day -- because workpass start moment is exculuding
         var npz = QueryContext.Entities.Workpass.Load(
           o => o.ResourceMembershipId == _resourceMembershipId &
-            o.Type == WorkpassType.WorkTime &
+            (o.Type == WorkpassType.WorkTime | o.Type == WorkpassType.AdjustedWorkTime) &
             (o.RangeEnd.IsNotNull()) &
             o.RangeEnd.IsNotNull() &
             (o.AccountDate < periodEnd.Date.AddDays(1)) &
