@@ -1246,9 +1246,9 @@ namespace LanvoTo.WebTime.Bocif
                 // The loop below runs from 0 to days.Days inclusive and indexes _attestedDays[day]
                 // directly, so every date from _period.Start.Date through _period.End.Date must
                 // have an entry; CreateAttestAndEmptyDays adds one per day over that same range.
-                // Example: Start 1 Mar 08:00 and End 3 Mar 00:00 give days.Days = 1, so the loop
-                // checks 1 and 2 Mar.
-                var days = endDay - startDay;
+                // Example: Start 1 Mar 08:00 and End 3 Mar 00:00 give days.Days = 2, so the loop
+                // checks 1, 2 and 3 Mar.
+                var days = endDay.Date - startDay.Date;
                 var day = startDay.Date;
                 _invalidDays = new List<DateTime>();
                 var currentWorkpassTransactions = providersToSave.Where(w => w != null && w.ResultingTransactions != null).Select(r => new KeyValuePair<DateTime, List<LanvoTo.Contracts.AccountTransaction>>(r.WorkpassTime.Date, r.ResultingTransactions.Where(t => t.ActivityId == null).ToList())).Index(k => k.Key, k => k.Value);
