@@ -55,9 +55,8 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                                                    RightsAttribute.ScheduleIntervalType_Create },
         GetIdentity = (i) =>
                 {
-                  // Groups are identified by Name, not by Id, so two groups with the same name
-                  // would share an identity in the editor.
-                  return i.ValueList["Name"];
+                  // Groups are identified by Id, the declared identity field.
+                  return i.ValueList["Id"];
                 },
 
         ServiceGets = new[]{new ServiceDescriptionGet
@@ -102,8 +101,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
           GetIdentity = (resource) =>
             {
               var scheduleIntervalCategory = resource as ScheduleIntervalCategory;
-              // The identity of a newly added item is the internal Id wrapped as a TSIdent, unlike
-              // the Name-based identity used for listing.
+              // The identity of a newly added item is the internal Id wrapped as a TSIdent.
               return new TSIdent(IdentifierTransformations.ToInternalId(scheduleIntervalCategory.Id));
             }
         },
@@ -284,7 +282,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 
         GetIdentity = (i) =>
                 {
-                  // Unlike the group editor, intervals are identified by Id.
+                  // Like the group editor, intervals are identified by Id.
                   return i.ValueList["Id"];
                 },
 
