@@ -257,7 +257,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 																Key = "Id",
 																KeyValueList = "Items",
 																One2Many = true,
-																Predicate = new PredicateCollection(new Relation("Id?", "fk_accountGroup"))
+																Predicate = new PredicateCollection(new Relation("Id", "fk_accountGroup"))
 															},
 														new ReferenceValueDescription 
 															{
