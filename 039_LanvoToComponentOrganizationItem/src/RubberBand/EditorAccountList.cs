@@ -127,6 +127,8 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 			// For each account domain, enumerate all accounts in all account groups in that domain
 			foreach (AccountDomain accountDomain in (AccountDomain[]) result)
 			{
+				if (!includeTimeAccounts && accountDomain.Name.Equals( AccountDomain.ReservedTimeAccountDomain ))
+					continue;
 				foreach (AccountGroup accountGroup in accountDomain.Groups)
 				{
 					foreach (Account account in EnumerateAccountsInAccountGroup(accountGroup))
