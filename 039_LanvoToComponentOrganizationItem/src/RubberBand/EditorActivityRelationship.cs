@@ -153,7 +153,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                         Group = ActionDescription.ActionGroup.Change,
                         ConstructionRelations = new List<ConstructionRelation>() {
                             new ConstructionRelation { 
-                                Uri = "LanvoTo.zalnebex.se/RubberBand/ActivityAccountAssignment",
+                                Uri = "LanvoTo.zalnebex.se/RubberBand/ActivityRelationship",
                                 ListRelations = new List<Relation>()
                                 {
                                 }
