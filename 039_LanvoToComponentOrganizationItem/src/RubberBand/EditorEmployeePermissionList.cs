@@ -65,7 +65,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                     EmployeePermisionInOu ou = (EmployeePermisionInOu)x;
                     return new PRITANEX.Shared.Items.TSString(ou.Employee + " " + ou.Role);
                 },
-                GetIdentity = item => item.ValueList["Name"]
+                GetIdentity = item => item.ValueList["ParentOuId"]
 
             };
 
