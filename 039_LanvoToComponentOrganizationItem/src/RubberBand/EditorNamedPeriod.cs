@@ -200,7 +200,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                 ,
                 DescriptionName = new StringValueDescription()
                 {
-                    Key = "NameX",
+                    Key = "Name",
                 },
                 ItemName =  itemNameOf
         ,
