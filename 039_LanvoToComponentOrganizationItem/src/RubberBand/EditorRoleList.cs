@@ -73,9 +73,9 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 			{
 				foreach ( var permission in col.Permissions )
 				{
-					// The row key is the role id plus the unit id, so role 3 in unit 10 gives 13;
-					// role 13 with no unit also gives 13, and the two rows then share a key.
-					long virtualId = ( long )IdentifierTransformations.ToInternalId( permission.Rights.Id ).Value;
+					// The row key holds the role id in the high 32 bits and the unit id plus one in
+					// the low bits, so role 3 in unit 10 and role 13 with no unit get different keys.
+					long virtualId = ( ( long )IdentifierTransformations.ToInternalId( permission.Rights.Id ).Value ) << 32;
 
 					if ( permission.OrganizationalUnit != null )
 					{
@@ -83,7 +83,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 						// A unit whose id does not map to an internal id adds nothing, so the row
 						// keys on the role id alone.
 						if ( ouId != null )
-							virtualId += ouId.Value;
+							virtualId += ( long )ouId.Value + 1;
 					}
 
 					var erp = new EmployeeGroupPermision ( )
