@@ -31,7 +31,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                      MenuTextId = "Text_Editor_Subsidiary_Menu",
                      CaptionTextId = "Text_Editor_Subsidiary_Caption",
                      ToolTipTextId = "Text_Editor_Subsidiary_Caption_ToolTip",
-                     DescriptionName = new StringValueDescription { Key = "NameX" },
+                     DescriptionName = new StringValueDescription { Key = "Name" },
                      ItemName = (r) => new TSString(((Subsidiary)r).Name),
                      RightsAttributes = new[]
                                         {
