@@ -174,7 +174,7 @@ namespace LanvoTo.Component.Workpass
                     nearestForwardIntervalDistance = interval.From - time;
                     nearestIntervalPeriod = interval;
                 }
-                else if (time - interval.To < nearestForwardIntervalDistance)
+                else if (time > interval.To && time - interval.To < nearestForwardIntervalDistance)
                 {
                     nearestForwardIntervalDistance = time - interval.To;
                     nearestIntervalPeriod = interval;
