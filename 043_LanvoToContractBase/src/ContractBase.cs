@@ -191,7 +191,7 @@ namespace LanvoTo.Contract.Base
 
         public virtual EffectiveScheduleInterval[] GetEffectiveSchedule(IContractScheduleProvider scheduleProvider, DateTime from, DateTime to)
         {
-            return GetEffectiveSchedule(scheduleProvider, from, to);
+            return new EffectiveScheduleInterval[0];
         }
         #endregion
 
@@ -624,8 +624,13 @@ namespace LanvoTo.Contract.Base
                             outRegistration = null;
                         }
 
+                        if (inRegistration != null)
+                            this.FindOrCreateWorkpassProviderForRegistration(providerCreator, intervals, contractWorkpassCollection, inRegistration);
+                        if (outRegistration != null)
+                            this.FindOrCreateWorkpassProviderForRegistration(providerCreator, intervals, contractWorkpassCollection, outRegistration);
+
                         // Clear the in registration in every case. If only one side of the pair
-                        // was placed, the other side is not carried over to the next registration.
+                        // was placed, the other side is placed on its own just above.
                         inRegistration = null;
                     }
                 }
