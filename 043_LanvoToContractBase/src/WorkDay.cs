@@ -200,7 +200,7 @@ namespace LanvoTo.Contract.Base
 		/// <summary>
 		/// Gaps are measured from the end of the previous pass. Example: with a maximum free period
 		/// of 1h, a pass ending 12:00 and the next starting 13:30 give a FreeTimeGap. The length
-		/// check that follows overwrites that state with OK or WorkingDayToLong. Calling this with
+		/// check that follows replaces that state only with WorkingDayToLong. Calling this with
 		/// no passes throws, because lastWp is null.
 		/// </summary>
 		public bool Verify(WorkDayOptions options)
@@ -211,6 +211,7 @@ namespace LanvoTo.Contract.Base
 			});
 			IWorkPass wp = null;
 			IWorkPass lastWp = null;
+			bool freeTimeGap = false;
 
 			foreach (IWorkPass interval in intervals)
 			{
@@ -224,6 +225,7 @@ namespace LanvoTo.Contract.Base
 					if (dt.Subtract(lastWp.End) > options.MaxFreePeriodDuringWorkDay)
 					{
 						WorkDayState = WorkDayState.FreeTimeGap;
+						freeTimeGap = true;
 					}
 					lastWp = interval;
 				}
@@ -234,7 +236,7 @@ namespace LanvoTo.Contract.Base
 			{
 				WorkDayState = WorkDayState.WorkingDayToLong;
 			}
-			else
+			else if (!freeTimeGap)
 			{
 				WorkDayState = WorkDayState.OK;
 			}
