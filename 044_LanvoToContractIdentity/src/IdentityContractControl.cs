@@ -81,13 +81,13 @@ namespace LanvoTo.Contract.Identity
                 yield return resource;
         }
         /// <summary>
-        /// Only the cost center list interface is started here. The project list interface is set
-        /// up but never started in this class.
+        /// Both list interfaces are started here, after the base component.
         /// </summary>
         public override void start()
         {
             base.start();
             accountListForDifferentCostCenterInterface.start();
+            accountListForProjectInterface.start();
         }
         public override void stop(bool forced)
         {
