@@ -55,7 +55,7 @@ namespace LanvoTo.Contract.Identity
             }
             else
             {
-                return _configuration.accountList.Select(p => p.accountId.Value).ToList().ToArray();
+                return _configuration.accountList.Where(p => p.accountId.HasValue).Select(p => p.accountId.Value).ToList().ToArray();
             }
         }
 
