@@ -2,8 +2,8 @@ using System;
 
 namespace LanvoTo.Contracts {
     /// <summary>
-    /// Equals compares only IntervalSubTypeId, but GetHashCode also mixes in
-    /// IntervalStandardTypeId, so two equal objects with different standard types can hash apart in
+    /// Equals and GetHashCode both use only IntervalSubTypeId, so two objects with different
+    /// standard types still compare and hash alike in
     /// a dictionary or set.
     /// </summary>
     [Serializable]
@@ -15,7 +15,7 @@ namespace LanvoTo.Contracts {
             return key != null && this.IntervalSubTypeId == key.IntervalSubTypeId;
         }
         public override int GetHashCode() {
-            return this.IntervalSubTypeId ^ this.IntervalStandardTypeId;
+            return this.IntervalSubTypeId.GetHashCode();
         }
     }
 
