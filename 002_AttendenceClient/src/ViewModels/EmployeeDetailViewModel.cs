@@ -169,7 +169,7 @@ namespace AttendenceClient.ViewModels
         {
             // Only Available counts as attending; AvailableOut and the other values show as
             // outside.
-            get { return _employee != null && Enumerable.FirstOrDefault<Employment>(_employee.Employments) != null && Enumerable.FirstOrDefault<Employment>(_employee.Employments).Attendance.Availability == Availability.Available; }
+            get { return _employee != null && Enumerable.FirstOrDefault<Employment>(_employee.Employments) != null && Enumerable.FirstOrDefault<Employment>(_employee.Employments).Attendance != null && Enumerable.FirstOrDefault<Employment>(_employee.Employments).Attendance.Availability == Availability.Available; }
         }
 
         public string CurrentPlannedSchedule
