@@ -26,13 +26,13 @@ namespace LanvoTo.WebTime.PersonalClient
             this.employee = employee;
 
             // Takes the first identifier with an empty Source from the first membership of the
-            // first employment; it is null when none exists.
+            // first employment that yields one; it is null when none exists.
             resourceId = employee.Employments.EmptyIfNull()
                 .Select(e => e.ResourceMemberships.EmptyIfNull()
                     .Select(r => r.Id.EmptyIfNull()
                         .FirstOrDefault(id => string.IsNullOrEmpty(id.Source)))
                     .FirstOrDefault())
-                .FirstOrDefault();
+                .FirstOrDefault(id => id != null);
 
             day = DateTime.Today;
 
