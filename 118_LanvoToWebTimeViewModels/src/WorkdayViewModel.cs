@@ -29,16 +29,13 @@ namespace LanvoTo.WebTime.ViewModels
         {
 			_day = DateTime.Today;
 			_employee = employee;
-			// Uses only the first employment and, within it, the first resource membership, taking
-			// its first id whose Source is null or empty. The result is null when none of these
-			// exist.
+			// Takes the first id whose Source is null or empty across all resource memberships of
+			// all employments. The result is null when none exists.
 			_resourceId = (from e in _employee.Employments.EmptyIfNull()
-						   let r = (from r in e.ResourceMemberships.EmptyIfNull()
-									let id = (from id in r.Id.EmptyIfNull() 
-											  where String.IsNullOrEmpty(id.Source) 
-											  select id).FirstOrDefault()
-									select id).FirstOrDefault()
-						   select r).FirstOrDefault();            
+						   from r in e.ResourceMemberships.EmptyIfNull()
+						   from id in r.Id.EmptyIfNull() 
+						   where String.IsNullOrEmpty(id.Source) 
+						   select id).FirstOrDefault();            
 			
             // Both commands go through the Day setter, so each step also notifies Day and reloads
             // the data.
