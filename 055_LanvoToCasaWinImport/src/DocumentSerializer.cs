@@ -78,10 +78,10 @@ namespace LanvoTo.CasaWin.Import
         {
             string ext = ".xml.gz";
             DateTime now = DateTime.Now;
-            // ToShortDateString follows the current culture, so the name can hold date separators
-            // such as '/' that are not valid in file names. For example, prefix "org" at 14:05:09
+            // ToShortDateString follows the current culture; a '/' date separator becomes '-' so it
+            // is not taken as a folder. For example, prefix "org" at 14:05:09
             // gives "org-<date>-140509.xml.gz".
-            string fileName = string.Format("{0}-{1}-{2:HHmmss}{3}", fileNamePrefix, now.ToShortDateString(), now, ext);
+            string fileName = string.Format("{0}-{1}-{2:HHmmss}{3}", fileNamePrefix, now.ToShortDateString().Replace('/', '-'), now, ext);
             return fileName;
         }
     }
