@@ -79,6 +79,40 @@ namespace Collections.Tests
         }
 
         [Fact]
+        public void ConcurrentQueue_ItemTakenAtOnceLeavesNoSignalForTheNextWait()
+        {
+            var queue = new ConcurrentQueue<int>(TimeSpan.FromSeconds(5));
+            queue.Enqueue(1);
+            int item;
+            Assert.True(queue.TryDequeue(out item));
+            var writer = new Thread(() => { Thread.Sleep(200); queue.Enqueue(2); });
+            writer.Start();
+            Assert.True(queue.TryDequeue(out item));
+            Assert.Equal(2, item);
+            writer.Join();
+        }
+
+        [Fact]
+        public void ConcurrentQueue_CancelReleasesEveryBlockedReader()
+        {
+            var queue = new ConcurrentQueue<int>();
+            var readers = Enumerable.Range(0, 3).Select(i => new Thread(() => { int item; queue.TryDequeue(out item); }) { IsBackground = true }).ToList();
+            readers.ForEach(r => r.Start());
+            Thread.Sleep(200);
+            queue.Cancel();
+            Assert.True(readers.All(r => r.Join(TimeSpan.FromSeconds(5))));
+        }
+
+        [Fact]
+        public void DependencyResolver_OrderedSequenceCanBeEnumeratedAgain()
+        {
+            var deps = new Deps(new Dictionary<char, string> { { 'a', "bc" }, { 'b', "c" } });
+            var ordered = "abc".ToCharArray().OrderByDependency(deps);
+            Assert.Equal("cba", new string(ordered.ToArray()));
+            Assert.Equal("cba", new string(ordered.ToArray()));
+        }
+
+        [Fact]
         public void Tree_BuiltFromParentKeysGivesPathsAndDescendants()
         {
             var rows = new[] { Tuple.Create(1, 0, "A"), Tuple.Create(2, 1, "B"), Tuple.Create(3, 2, "C"), Tuple.Create(4, 1, "D") };
