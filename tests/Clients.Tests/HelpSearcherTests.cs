@@ -50,6 +50,14 @@ namespace Clients.Tests
         }
 
         [Fact]
+        public void Search_CapitalisedWordFindsTheSamePagesAsLowerCase()
+        {
+            HelpSearcher searcher = Indexed();
+            searcher.SearchText = "Raster";
+            Assert.Equal(new[] { "Arbetstider" }, searcher.SearchResults.Select(h => h.Title));
+        }
+
+        [Fact]
         public void Search_EveryWordMustMatchAndKeywordQueriesTakeTheTermAsIs()
         {
             HelpSearcher searcher = Indexed();
