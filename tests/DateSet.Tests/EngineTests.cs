@@ -100,6 +100,15 @@ namespace DateSet.Tests
             Assert.Throws(error, () => new ParseIso8601(iso));
         }
 
+        [Fact]
+        public void Iso8601Week_BuiltFromADayEndsOnItsSunday()
+        {
+            ISO8601Week week = new ISO8601Week(D(2024, 5, 8));
+            Assert.Equal(D(2024, 5, 6), week.StartDay);
+            Assert.Equal(D(2024, 5, 12), week.EndDay);
+            Assert.Equal(new ISO8601Week(2024, 19).EndDay, week.EndDay);
+        }
+
         [Theory]
         [InlineData(1818, 3, 22)]
         [InlineData(1943, 4, 25)]
