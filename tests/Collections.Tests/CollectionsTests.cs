@@ -30,6 +30,19 @@ namespace Collections.Tests
         }
 
         [Fact]
+        public void Shuffle_MadeOnOneThreadEnumeratesOnAnother()
+        {
+            var shuffled = new[] { 1, 2, 3 }.Shuffle();
+            int[] items = null;
+            Exception error = null;
+            var thread = new Thread(() => { try { items = shuffled.ToArray(); } catch (Exception e) { error = e; } });
+            thread.Start();
+            thread.Join();
+            Assert.Null(error);
+            Assert.Equal(new[] { 1, 2, 3 }, items.OrderBy(i => i).ToArray());
+        }
+
+        [Fact]
         public void DependencyResolver_CircularDependencyThrowsWhenVerified()
         {
             var deps = new Deps(new Dictionary<char, string> { { 'a', "b" }, { 'b', "c" }, { 'c', "a" } });
