@@ -114,6 +114,12 @@ public class SchemaEngineTests
     }
 
     [Fact]
+    public void BinaryColumnSchemaHoldsByteArrays()
+    {
+        Assert.Equal(typeof(byte[]), new MetadataColumnBinary("c", null, 16).GetSchema().DataType);
+    }
+
+    [Fact]
     public void VersionInfoBringsSystemTableOnceAndItsDdl()
     {
         Metadata md = Load("1.0");
@@ -154,6 +160,43 @@ public class SchemaEngineTests
             AddRow(new DbVersionsGridRow(new Version(1, 1), null, null));
             AddRow(new DbVersionsGridRow(new Version(1, 2), Last));
         }
+    }
+
+    /// <summary>An upgrader whose database reports the given version and metadata.</summary>
+    class Upgrader : DbUpgrader.DbUpgrader
+    {
+        readonly DatabaseVersion version;
+        readonly Metadata metadata;
+        public Upgrader(DatabaseVersion version, Metadata metadata) : base(SqlServer(), new Grid()) { this.version = version; this.metadata = metadata; }
+        public override DatabaseVersion GetDatabaseVersionActual() { return version; }
+        protected override Metadata GetMetadataActual() { return metadata; }
+    }
+
+    [Fact]
+    public void UpgradeOfDatabaseWithoutVersionRecordReportsItUnversioned()
+    {
+        Grid.First = Load("1.0");
+        Grid.Last = Load("1.1");
+        DatabaseVersion expected, actual;
+        Metadata metadataExpected, metadataActual;
+        string msg;
+        Assert.False(new Upgrader(null, Load("1.0")).UpgradeDatabase(out expected, out actual, out metadataExpected, out metadataActual, out msg));
+        Assert.Null(actual);
+        Assert.Contains("Program version: expected 1.2, actual ---", msg);
+        Grid.First = Grid.Last = null;
+    }
+
+    [Fact]
+    public void UpgradeOfDatabaseAtFinalVersionWithoutVerifySucceeds()
+    {
+        Grid.First = Load("1.0");
+        Grid.Last = Load("1.1");
+        DatabaseVersion expected, actual;
+        Metadata metadataExpected, metadataActual;
+        string msg;
+        var upgrader = new Upgrader(new Grid().GetDatabaseVersionExpected(), Load("1.1"));
+        Assert.True(upgrader.UpgradeDatabase(out expected, out actual, out metadataExpected, out metadataActual, out msg));
+        Grid.First = Grid.Last = null;
     }
 
     [Fact]
