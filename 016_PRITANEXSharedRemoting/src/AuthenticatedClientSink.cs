@@ -213,7 +213,7 @@ namespace PRITANEX.Shared.Remoting
       signatureMsg.Write(ref headers);
       stream.Position = 0;
 
-      return copyStream.GetBuffer();
+      return copyStream.ToArray();
     }
 
     private AuthenticatedSinkMessage SendSinkMessage(IMessage msg, AuthenticatedSinkMessage message)
