@@ -84,6 +84,10 @@ namespace LanvoTo.WebTime.ViewModels.Project
                     ICommand boundCommand = property.GetValue(element.DataContext, null) as ICommand;
                     // The command is read once here, so replacing the property's value on the view
                     // model later is not seen by this binding.
+                    if (boundCommand == null)
+                    {
+                        return new KeyBinding { Gesture = this.Gesture };
+                    }
                     return new KeyBinding(boundCommand, Gesture as KeyGesture);
                 }
             }
@@ -107,6 +111,10 @@ namespace LanvoTo.WebTime.ViewModels.Project
                 if (property != null)
                 {
                     ICommand boundCommand = property.GetValue(element.DataContext, null) as ICommand;
+                    if (boundCommand == null)
+                    {
+                        return new MouseBinding { Gesture = this.Gesture };
+                    }
                     return new MouseBinding(boundCommand, Gesture as MouseGesture);
                 }
             }
