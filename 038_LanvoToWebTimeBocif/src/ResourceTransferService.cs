@@ -45,6 +45,14 @@ namespace LanvoTo.WebTime.Bocif {
 			}
         }
 
+        public override void stop(bool forced) {
+			// The server is null when no HTTP port is configured.
+			if (this.httpServer != null) {
+				this.httpServer.Stop();
+			}
+			base.stop(forced);
+        }
+
 
 
 
