@@ -69,6 +69,17 @@ namespace LanvoTo.Component.Organization.Items
             base.start();
         }
 
+        public override void stop(bool forced)
+        {
+            // The server is null when no HTTP prefix is configured.
+            if (this.httpServer != null)
+            {
+                this.httpServer.Stop();
+            }
+
+            base.stop(forced);
+        }
+
         private void StartServer()
         {
             // A failure to start is only logged; parser and httpServer may then stay unset while
