@@ -45,6 +45,22 @@ namespace WpfClients.Tests
 		}
 
 		[Fact]
+		public void Recalculator_goes_on_with_the_next_employee_when_one_fails_every_attempt()
+		{
+			var server = new BocifStandIn(10376);
+			server.Failures["/5?"] = 5;
+			BocifModel.Create(new BocifModelSettings { IdentificationType = IdentificationType.BasicAuthentication, Username = "anna", Password = "secret", Uri = server.BaseUri });
+			var employees = new List<RecalculatorEmployee> { new RecalculatorEmployee { Id = 5, Name = "A" }, new RecalculatorEmployee { Id = 6, Name = "B" } };
+			var calculated = new List<int>();
+			var handler = new RecalculatorHandler(employees, new ViewPeriod(new DateTime(2024, 3, 1), new DateTime(2024, 3, 31)));
+			handler.EmployeeCalculated += (s, e) => { lock (calculated) calculated.Add(e.Employee.Id); };
+			handler.Start();
+			Wait(() => { lock (calculated) return calculated.Count == 1; });
+
+			Assert.Equal(new[] { 6 }, calculated);
+		}
+
+		[Fact]
 		public void Regomatic_sweeps_registrations_in_then_out_and_counts_successes_and_failures()
 		{
 			var server = new BocifStandIn(10371);
