@@ -88,6 +88,19 @@ namespace ConsoleClients.Tests
             Assert.IsType<InvalidOperationException>(ex.InnerException);
         }
 
+        // A second run finds the items of the first as well as those it created: the tree still builds.
+        [Fact]
+        public void ZalnebexActivityWithItemNamedTwiceBuilds()
+        {
+            var import = new ProjectBatchMaker.ZalnebexImport();
+            var type = typeof(ProjectBatchMaker.ZalnebexImport);
+            Field<List<ActivityItem>>(import, type, "_activityItems").AddRange(
+                new[] { "Resa", "Resa" }.Select(n => new ActivityItem { Name = n }));
+
+            var activity = (Activity)Call(import, type, "CreateActivity", new XElement("Resa"));
+            Assert.Equal("Resa", activity.ActivityItem.Name);
+        }
+
         // 022 "Prinotia": each combination line "project,activity,subactivity" adds its project once and
         // its two activities (trimmed, upper-cased) to those of the activity file, each once.
         [Fact]
