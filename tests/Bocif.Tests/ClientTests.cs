@@ -88,6 +88,25 @@ namespace Bocif.Tests
         }
 
         [Fact]
+        public void NotificationsDisposedEndTheBoshSessionOnce()
+        {
+            var server = new TestServer(); // own server: the long-poll outlives the test
+            var notifications = new NotificationClient(new HttpClient(server.BaseUri, "anna", "secret"), action => action.DynamicInvoke());
+            int connected = 0, disconnected = 0;
+            notifications.BoshClient.Connected += (s, e) => Interlocked.Increment(ref connected);
+            notifications.BoshClient.Disconnected += (s, e) => Interlocked.Increment(ref disconnected);
+            notifications.Connect();
+            for (int i = 0; i < 100 && !notifications.IsConnected; i++) Thread.Sleep(100);
+
+            notifications.Dispose();
+            Thread.Sleep(6000); // the held long-poll (5 s) comes back after the terminate reply
+
+            Assert.True(notifications.BoshClient.IsDisconnected);
+            Assert.Equal(1, connected);
+            Assert.Equal(1, disconnected);
+        }
+
+        [Fact]
         public void NotificationsSubscribeOverBoshAndRaiseChangesAndProgress()
         {
             var server = new TestServer(); // own server: the long-poll outlives the test
