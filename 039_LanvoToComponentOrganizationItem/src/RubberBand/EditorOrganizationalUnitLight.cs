@@ -183,7 +183,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
 					ServiceDescriptionDelete = new ServiceDescriptionDelete()
 					{
 						Interface = typeof(IOrganizationalUnitService),
-						MethodName = "Delete $BUGBUG",
+						MethodName = "DeleteOrganizationalUnit",
 						Parameters = _parametersDelete
 					},
 
