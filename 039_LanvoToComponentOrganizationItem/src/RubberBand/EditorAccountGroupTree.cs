@@ -352,7 +352,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                         One2Many = true,
                         Predicate = new PredicateCollection
                         {
-                            new Relation("Id?", "fk_accountGroup"),
+                            new Relation("Id", "fk_accountGroup"),
                         },
                     },
                     new ReferenceValueDescription
