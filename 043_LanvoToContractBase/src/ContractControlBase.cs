@@ -116,11 +116,13 @@ namespace LanvoTo.Contract.Base
         }
 
         /// <summary>
-        /// The configuration interface is started in start but not stopped here.
+        /// The configuration interface, when there is one, is stopped with the others.
         /// </summary>
         public override void stop(bool forced)
         {
             this.clientInterfaceReasonGroup.stop(forced);
+            if (this.clientInterfaceConfiguration != null)
+                this.clientInterfaceConfiguration.stop(forced);
             this.clientInterface.stop(forced);
             base.stop(forced);
         }
