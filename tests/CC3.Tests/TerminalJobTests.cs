@@ -74,6 +74,20 @@ namespace CC3.Tests
 		}
 
 		[Fact]
+		public void A_second_connection_with_a_connected_serial_is_closed_and_the_first_stays_registered()
+		{
+			using (TerminalClient terminal = LoggedIn())
+			{
+				using (var second = new TerminalClient("localhost", TerminalServer.TerminalPort))
+					Assert.ThrowsAny<IOException>(() => second.Login(TerminalServer.Serial, 96000));
+				Thread.Sleep(1000);
+				var view = server.Get<PRITANEX.Shared.Items.IItem>("LanvoTo.zalnebex.se/RubberBand/TerminalStatus");
+				Assert.Single(view.GetItems());
+				Assert.True(terminal.HeartBeat().IsAck);
+			}
+		}
+
+		[Fact]
 		public void Heartbeat_is_answered_and_the_server_sends_its_time()
 		{
 			using (TerminalClient terminal = LoggedIn())
@@ -109,6 +123,17 @@ namespace CC3.Tests
 				Assert.Equal(TerminalServer.Card, Converter.BytesToString(entry.list[0].cardNo).TrimEnd('\0', ' '));
 				Assert.Equal(TerminalServer.EmployeeNumber, Converter.BytesToString(entry.list[0].empNo).TrimEnd('\0', ' '));
 			}
+		}
+
+		[Fact]
+		public void Memberships_without_an_employment_or_employee_give_no_employee_identifier()
+		{
+			var employee = new LanvoTo.WebTime.Bocif.Employee { Id = new[] { new LanvoTo.WebTime.Bocif.Identifier("", "7") } };
+			LanvoTo.WebTime.Bocif.Identifier[] ids = new EmployeeContainer().GetEmployeeIdentifiers(new[] {
+				new LanvoTo.WebTime.Bocif.ResourceMembership(),
+				new LanvoTo.WebTime.Bocif.ResourceMembership { Employment = new LanvoTo.WebTime.Bocif.Employment() },
+				new LanvoTo.WebTime.Bocif.ResourceMembership { Employment = new LanvoTo.WebTime.Bocif.Employment { Employee = employee } } });
+			Assert.Equal("7", ids.Single().Value);
 		}
 
 		[Fact]
@@ -245,6 +270,27 @@ namespace CC3.Tests
 					if (!ftp.HasExited) ftp.Kill();
 					Directory.Delete(ftpRoot, true);
 				}
+			}
+		}
+	
+		[Fact]
+		public void A_failed_upload_is_answered_with_the_failed_download_status()
+		{
+			string software = Path.Combine(TerminalServer.Dir, "TimeR");
+			Directory.CreateDirectory(software);
+			File.WriteAllText(Path.Combine(software, "tr96031.bin"), "TimeR application 1.0.0.4");
+			// No FTP server listens on the terminal's FTP port, so the upload fails.
+			using (TerminalClient terminal = LoggedIn())
+			{
+				var request = new DownloadReq();
+				byte[] name = Converter.StringToBytes("tr96031.bin");
+				Buffer.BlockCopy(name, 0, request.fileName, 0, name.Length);
+				terminal.Send(MsgPort_e.MSG_PORT_SYSTEM, (byte)MsgSystem_e.MSG_SYSTEM_DOWNLOAD, request);
+				Assert.True(terminal.ReceiveReply().IsAck);
+				Reply ready = terminal.Receive();
+				while (ready.MsgType != (byte)MsgSystem_e.MSG_SYSTEM_DOWNLOADREADY)
+					ready = terminal.Receive();
+				Assert.Equal(1, ready.Raw[0]);
 			}
 		}
 	
