@@ -77,6 +77,19 @@ namespace Import.Tests
 			Assert.Equal(TimeSpan.FromMinutes(-210), XmlConvert.ToTimeSpan(adjust.Amount));
 		}
 
+		// Polled every 60 days, the first run lies beyond the timer's range of about 49 days.
+		[Fact]
+		public void ImportPolledEverySixtyDaysIsScheduled()
+		{
+			var config = new TextFileImportConfiguration { FilePath = Path.Combine(dir, "in"), FileName = "import.txt", PollInterval = "P60D", PollStart = DateTime.Now, PollStartSpecified = true };
+			new TextFileImport(null, 1, "test", config, null, new NoServices()).StopSchedule();
+		}
+
+		class NoServices : IBocifServiceResolver
+		{
+			public IBocifService<T> GetService<T>() { return null; }
+		}
+
 		[Fact]
 		public void MalformedTransactionRowStopsTheWholeFile()
 		{
