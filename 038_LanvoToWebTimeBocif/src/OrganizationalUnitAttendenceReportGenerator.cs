@@ -110,15 +110,20 @@ namespace LanvoTo.WebTime.Bocif
                     var workdays = secundaryResources.Where(o => o.Workdays != null && o.Workdays.Any() && o.Employment.Id.ToInternalId().Value == primaryResource.Employment.Id.ToInternalId().Value).SelectMany(o => o.Workdays).ToList();
                     foreach (var workday in workdays)
                     {
-                        // First() requires the primary membership to have a workday on every date
-                        // a secondary one has; a secondary date with no primary workday throws
-                        // instead of being added.
-                        var intervals = primaryResource.Workdays.Where(o => o.Date == workday.Date).First().WorkdayIntervals.ToList();
+                        // A secondary date with no primary workday is added to the primary as it
+                        // is.
+                        var primaryWorkday = primaryResource.Workdays.Where(o => o.Date == workday.Date).FirstOrNull();
+                        if (primaryWorkday == null)
+                        {
+                            primaryResource.Workdays = primaryResource.Workdays.Append(workday).ToList().ToArray();
+                            continue;
+                        }
+                        var intervals = primaryWorkday.WorkdayIntervals.ToList();
                         intervals.AddRange(workday.WorkdayIntervals);
                         // WorkdayIntervals is rebuilt as a new array holding the primary intervals
                         // followed by the secondary ones, because the property is replaced, not
                         // appended to.
-                        primaryResource.Workdays.Where(o => o.Date == workday.Date).First().WorkdayIntervals = intervals.ToArray();
+                        primaryWorkday.WorkdayIntervals = intervals.ToArray();
                     }
                 }
             }               
