@@ -87,9 +87,9 @@ namespace LanvoTo.WebTime.Bocif
 
         private List<ResourceMembership> MergeTransactions(IEnumerable<ResourceMembership> resources)
         {
-            // With no secondary memberships the input is returned as it is, including any
-            // membership without an employment.
-            if(!resources.Any(o => !o.IsPrimary)) return resources.ToList();
+            // With no secondary memberships the input is returned without the memberships that
+            // have no employment.
+            if(!resources.Any(o => !o.IsPrimary)) return resources.Where(o => o.Employment != null).ToList();
 
             var primaries = resources.Where(o => o.Employment != null && o.IsPrimary).ToList();
             var secondaries = resources.Where(o => o.Employment != null && !o.IsPrimary).ToList();
