@@ -59,7 +59,7 @@ namespace LanvoTo.WebTime.Bocif
                 DateTime now = DateTime.Now;
                 if (QueryContext.TimeZoneInfo != null && QueryContext.TimeZoneInfo.Id != TimeZoneInfo.Local.Id)
                 {
-                    var diff = QueryContext.TimeZoneInfo.BaseUtcOffset - TimeZoneInfo.Local.BaseUtcOffset;
+                    var diff = QueryContext.TimeZoneInfo.GetUtcOffset(now) - TimeZoneInfo.Local.GetUtcOffset(now);
                     now = now.Add(diff);
                 }
 
