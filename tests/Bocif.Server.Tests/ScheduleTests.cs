@@ -33,6 +33,24 @@ namespace Bocif.Server.Tests
 			Assert.DoesNotContain("Schema kopian", server.Get("NamedPeriod"));
 		}
 
+		// Job 7: a named period that refers to one period by both its id and its name, and to another by its name, is stored with both references.
+		[Fact]
+		public void Named_period_referring_to_another_by_id_and_name_is_stored()
+		{
+			string body;
+			XElement[] periods = XDocument.Parse(server.Get("NamedPeriod")).Root.Elements(W + "NamedPeriod").ToArray();
+			XElement seeded = periods.First(p => p.Element(W + "PeriodSet") != null), other = periods.First(p => p != seeded);
+			XElement referring = new XElement(seeded);
+			referring.Elements(W + "Id").Remove();
+			referring.Element(W + "Name").Value = "Schema referens";
+			referring.Element(W + "PeriodSet").ReplaceWith(new XElement(W + "PeriodSet", new XElement(W + "Periods",
+				new XElement(W + "NamedPeriod", seeded.Element(W + "Id"), seeded.Element(W + "Name")), new XElement(W + "NamedPeriod", other.Element(W + "Name")))));
+			Assert.True(HttpStatusCode.Created == server.Send("POST", "NamedPeriod", referring.ToString(), out body), body);
+			string id = RestTests.IdOf(server.Get("NamedPeriod"), "NamedPeriod", "Schema referens");
+			XElement stored = XDocument.Parse(server.Get("NamedPeriod/" + id)).Root.Element(W + "PeriodSet").Element(W + "Periods");
+			Assert.Equal(new[] { seeded.Element(W + "Name").Value, other.Element(W + "Name").Value }, stored.Elements(W + "NamedPeriod").Select(p => p.Element(W + "Name").Value).ToArray());
+		}
+
 		// Job 7: a shared weekly schedule is created, read with its entries in a view period, changed and deleted.
 		[Fact]
 		public void Planned_schedule_is_created_changed_and_deleted()
