@@ -109,6 +109,25 @@ namespace Bocif.Resources.Tests
 		}
 
 		[Fact]
+		public void Cost_centre_registration_without_a_time_starts_at_the_current_time_of_a_request_zone_in_summer_time()
+		{
+			// A zone that keeps summer time today, while the server's zone (UTC here) has none.
+			TimeZoneInfo zone = new[] { "Europe/Stockholm", "Australia/Sydney" }.Select(TimeZoneInfo.FindSystemTimeZoneById).First(z => z.IsDaylightSavingTime(DateTime.UtcNow));
+			var request = (HttpWebRequest)WebRequest.Create(Server.Prefix + "costcentreregistration");
+			request.Method = "POST";
+			request.Headers["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(Server.User + ":" + Server.Password));
+			request.Headers["TimeZone-Id"] = zone.Id;
+			request.ContentType = "application/xml; charset=utf-8";
+			byte[] body = System.Text.Encoding.UTF8.GetBytes("<CostCentreRegistration xmlns=\"http://www.lanvoto.se/2008/webTime\"><Employee><Id>" + server.Bo[0].Value + "</Id></Employee></CostCentreRegistration>");
+			using (System.IO.Stream s = request.GetRequestStream()) s.Write(body, 0, body.Length);
+			using (request.GetResponse()) { }
+			DateTime expected = TimeZoneInfo.ConvertTime(DateTime.UtcNow, zone);
+			int bo = int.Parse(server.Bo[0].Value);
+			DateTime stored = server.Data().CostCentreRegistration.Load(c => c.EmpId == bo).Single().Time;
+			Assert.True(Math.Abs((stored - expected).TotalMinutes) < 2, stored + " is not the time in " + zone.Id + ", " + expected);
+		}
+
+		[Fact]
 		public void Role_assigned_on_a_unit_answers_the_permission_check_for_its_rights_only()
 		{
 			HttpClient http = server.Client();
