@@ -48,6 +48,30 @@ namespace Bocif.Resources.Tests
 			Assert.Equal(new[] { 3, 5 }, new[] { Convert.ToInt32(stored.Period.Start.Interval.Item), Convert.ToInt32(stored.Period.End.Interval.Item) });
 		}
 
+		// A change that carries only a new period keeps the stored name.
+		[Fact]
+		public void Salary_period_keeps_its_name_when_only_its_period_changes()
+		{
+			var periods = new Rest<SalaryPeriod>(server.Client(), "salaryperiod");
+			Func<CalendarEventIndexOrder, int, CalendarEvent> month = (order, number) => new CalendarEvent(1, order, new CalendarEventUnit(), new CalendarEventInterval(number, CalendarEventType.Month));
+			periods.Create(new SalaryPeriod { Name = "Höstperiod", Period = new CalendarPeriod { Start = month(CalendarEventIndexOrder.FromStart, 9), End = month(CalendarEventIndexOrder.FromEnd, 11) } });
+			Identifier[] ids = periods.GetAll().Single(p => p.Name == "Höstperiod").Id;
+			string id = ids[0].Value;
+			periods.Update(new SalaryPeriod { Id = ids, Period = new CalendarPeriod { Start = month(CalendarEventIndexOrder.FromStart, 8), End = month(CalendarEventIndexOrder.FromEnd, 11) } }, id);
+			SalaryPeriod stored = periods.GetAll().Single(p => p.Id[0].Value == id);
+			Assert.Equal("Höstperiod", stored.Name);
+			Assert.Equal(8, Convert.ToInt32(stored.Period.Start.Interval.Item));
+		}
+
+		// A personnel ledger created without a start date is listed like one with a start date.
+		[Fact]
+		public void Personnel_ledger_without_a_start_date_is_listed()
+		{
+			var ledgers = new Rest<PersonnelLedger>(server.Client(), "personnelledger");
+			ledgers.Create(new PersonnelLedger { Name = "PL-31", Description = "Kajen", Company = new Company { Id = server.Company } });
+			Assert.Contains(ledgers.GetAll(), l => l.Name == "PL-31");
+		}
+
 		[Fact]
 		public void Payroll_transaction_details_are_stored_and_read_back()
 		{
