@@ -52,6 +52,13 @@ namespace Bocif.Resources.Tests
 				Assert.Contains("Testkunden AB", Pdf("Report/" + key + ";ou=" + server.Lager[0].Value + "?t=20261201-20261208&f=pdf"));
 		}
 
+		// A project report for a unit with its sub-units that no unit matches renders with no projects.
+		[Fact]
+		public void Project_report_of_an_unknown_unit_with_sub_units_renders_empty()
+		{
+			Assert.Contains("Testkunden AB", Pdf("Report/projectemployeereport;ous=99999?t=20261201-20261208&f=pdf"));
+		}
+
 		[Fact]
 		public void Payroll_transaction_and_selected_project_reports_show_the_stored_records()
 		{
