@@ -132,6 +132,24 @@ namespace ClientAdvanced.Tests
             Assert.Equal(new[] { day.AddHours(13), day.AddHours(15) }, new[] { approved.Start, approved.End });
         }
 
+        // Planned intervals: an interval whose type is changed over the schedule interval resource is read back, from the
+        // day, with the new type.
+        [Fact]
+        public void ScheduleInterval_TypeChanged_IsReadBackWithTheNewType()
+        {
+            DateTime day = Day.AddDays(3);
+            ScheduleIntervalType vacation = Absence(day).IntervalTypes.Single(t => t.Name == "Semester");
+            ScheduleIntervalType other = BocifModel.Current.ScheduleIntervalType.GetAll().First(t => t.Id[0].Value != vacation.Id[0].Value);
+            BocifModel.Current.ScheduleInterval.Create(new ScheduleInterval { Start = day.AddHours(9), End = day.AddHours(11), StandardType = ScheduleStandardIntervalType.Absence, Type = new ScheduleIntervalType { Id = vacation.Id },
+                EmploymentId = new Identifier { Value = s_employment }, ResourceMembershipId = new Identifier { Value = s_membership } });
+            Func<ScheduleInterval> stored = () => BocifModel.Current.Employments.Get(s_employment, DayPeriod(day), "resourcemembership/workday/scheduleinterval")
+                .ResourceMemberships.SelectMany(r => r.Workdays).SelectMany(w => w.Schedule ?? new ScheduleInterval[0]).Single(i => i.Start == day.AddHours(9));
+            Identifier id = stored().Id;
+
+            BocifModel.Current.ScheduleInterval.Update(new ScheduleInterval { Id = id, Start = day.AddHours(9), End = day.AddHours(11), StandardType = ScheduleStandardIntervalType.Absence, Type = new ScheduleIntervalType { Id = other.Id } }, id.Value);
+            Assert.Equal(other.Id[0].Value, stored().Type.Id[0].Value);
+        }
+
         // Project correction (OrganizationProjectCorrectionViewModel holds WPF types): a manual transaction as a day's
         // transaction button makes it (at the day's start, IsManualTransaction), given an hour on the project's activity and
         // created on the primary membership as the new row's save sends it, is read back by the correction view's
