@@ -139,7 +139,7 @@ namespace LanvoTo.WebTime.Bocif
 							scheduleDays.Add(sd);
 							loopStart = loopStart.AddDays(1);
 						}
-						if (schtime.End.Date == loopStart)
+						if (schtime.End.Date == loopStart && schtime.End > loopStart)
 						{
 							ScheduleDay sd = new ScheduleDay();
 							sd.Start = loopStart;
