@@ -303,20 +303,20 @@ namespace LanvoTo.WebTime.Bocif
     public class TimeAccountSetComparer : IEqualityComparer<IEnumerable<int>>
     {
       /// <summary>
-      /// Two id lists count as equal when every id in x also occurs in y. Order and repeated ids
-      /// are ignored.
+      /// Two id lists count as equal when every id in x also occurs in y and every id in y also
+      /// occurs in x. Order and repeated ids are ignored.
       /// </summary>
       public bool Equals(IEnumerable<int> x, IEnumerable<int> y)
       {
-        return x.All(i => y.Any(j => i == j));
+        return x.All(i => y.Any(j => i == j)) && y.All(i => x.Any(j => i == j));
       }
 
       public int GetHashCode(IEnumerable<int> obj)
       {
-        // XOR of the ids, so the hash does not depend on order: {3, 5} and {5, 3} both give 6. An
-        // id that appears twice cancels itself out.
+        // XOR of the distinct ids, so the hash does not depend on order: {3, 5} and {5, 3} both
+        // give 6. An id that appears twice counts once.
         var hash = 0;
-        foreach (var item in obj)
+        foreach (var item in new HashSet<int>(obj))
         {
           hash ^= item;
         }
