@@ -37,6 +37,21 @@ namespace Bocif.Resources.Tests
 		}
 
 		[Fact]
+		public void Scheduled_time_overview_of_a_period_without_memberships_is_an_empty_report()
+		{
+			// The memberships start 2026-01-01, so the selection of December 2025 is empty.
+			Server.Reply reply = Server.Get("Report/scheduledtimeoverview;ou=" + server.Lager[0].Value + "?t=20251201-20251208&f=pdf");
+			Assert.True(reply.Status == HttpStatusCode.OK && reply.ContentType == "application/pdf", reply.Text);
+		}
+
+		[Fact]
+		public void Personnel_ledger_report_of_an_unknown_ledger_is_an_empty_report()
+		{
+			Server.Reply reply = Server.Get("Report/selectedpersonnelledgerreport;ledger=999999?t=20261201-20261208&f=pdf");
+			Assert.True(reply.Status == HttpStatusCode.OK && reply.ContentType == "application/pdf", reply.Text);
+		}
+
+		[Fact]
 		public void Report_families_render_for_a_unit_and_for_an_employee()
 		{
 			// The families over calculated workdays read the days the calculation stored for the employments' contract.
