@@ -83,6 +83,18 @@ namespace Bocif.Server.Tests
 			Assert.Equal("sv-SE", settings.Element(W + "DefaultLanguage").Value);
 		}
 
+		// Job 7: a save that names one setting keeps the others as they are stored.
+		[Fact]
+		public void Server_settings_left_out_of_a_save_keep_their_stored_values()
+		{
+			string body;
+			Assert.True(HttpStatusCode.Created == server.Send("POST", "Setting", "<Settings " + RestTests.Ns + "><ServerSettings><DefaultLanguage>sv-SE</DefaultLanguage><UseAutomaticProjectCreation>true</UseAutomaticProjectCreation><AutomaticProjectCreationDepth>3</AutomaticProjectCreationDepth></ServerSettings></Settings>", out body), body);
+			Assert.True(HttpStatusCode.Created == server.Send("POST", "Setting", "<Settings " + RestTests.Ns + "><ServerSettings><DefaultLanguage>sv-SE</DefaultLanguage><UseProjectUnitRegistration>false</UseProjectUnitRegistration></ServerSettings></Settings>", out body), body);
+			XElement settings = XDocument.Parse(server.Get("Setting?i=ServerSetting")).Root.Descendants(W + "ServerSettings").Single();
+			Assert.Equal("3", settings.Element(W + "AutomaticProjectCreationDepth").Value);
+			Assert.Equal("true", settings.Element(W + "UseAutomaticProjectCreation").Value);
+		}
+
 		// Job 7: a text stored in the database is served in its domain, in the server's language.
 		[Fact]
 		public void Database_texts_are_served_by_domain()
