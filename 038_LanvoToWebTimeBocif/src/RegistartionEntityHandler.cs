@@ -160,10 +160,9 @@ namespace LanvoTo.WebTime.Bocif
 				// that zone differs from the server's own.
 				if (QueryContext.TimeZoneInfo != null && QueryContext.TimeZoneInfo.Id != TimeZoneInfo.Local.Id)
 				{
-					// Only the base offsets are compared, so a daylight saving difference between
-					// the two zones is not applied. Example: local UTC+1 and context UTC+3 add two
-					// hours.
-					var offset = QueryContext.TimeZoneInfo.BaseUtcOffset - TimeZoneInfo.Local.BaseUtcOffset;
+					// The offsets at this time are compared, so daylight saving time in either zone is
+					// applied. Example: local UTC+1 and context UTC+3 add two hours.
+					var offset = QueryContext.TimeZoneInfo.GetUtcOffset(time) - TimeZoneInfo.Local.GetUtcOffset(time);
 					time = time.Add(offset);
 				}
 				// Drop the seconds so a generated time is on a whole minute, e.g. 08:14:37 becomes
