@@ -114,6 +114,24 @@ namespace Bocif.Resources.Tests
 		}
 
 		[Fact]
+		public void Activity_progress_naming_a_project_by_terminal_code_is_registered_on_its_root_activity()
+		{
+			HttpClient http = server.Client();
+			var items = new ActivityItemClient(http);
+			items.Create(new ActivityItem { Name = "Slipning", TerminalCode = "Re1", StartTime = new DateTime(2026, 1, 1), StartTimeSpecified = true, EndTime = new DateTime(2027, 12, 31), EndTimeSpecified = true });
+			var projects = new ProjectClient(http);
+			projects.Create(new Project { Name = "Renovering", TerminalCode = "Re", OrganizationalUnit = new OrganizationalUnit { Id = server.Lager }, RootActivity = new Activity { Project = new Project { Name = "Renovering" },
+				SubActivities = new[] { new Activity { ActivityItem = new ActivityItem { Id = items.GetAll().Single(i => i.Name == "Slipning").Id, Name = "Slipning" } } } } });
+			Activity root = projects.GetAll("activity").Single(p => p.Name == "Renovering").Activities.Single();
+			int bo = int.Parse(server.Bo[0].Value);
+			int resource = server.Data().ResourceMembershipOID.LoadSingleOrNull(o => o.Oid_EmploymentOrNull.EmpId == bo).Id.Value;
+			DateTime start = new DateTime(2026, 10, 5, 8, 0, 0);
+			// An activity without id or item stands for its project, here named by the project's terminal code only.
+			new ActivityProgressClient(http).Create(new ActivityProgress { Item = new Activity { Project = new Project { TerminalCode = "Re" } }, ResourceMembership = new ResourceMembership { Id = Server.Id(resource) }, StartOrTime = start });
+			Assert.Equal(int.Parse(root.Id[0].Value), server.Data().ProjectReporting.LoadSingleOrNull(o => o.ResourceMembershipOId == resource & o.From == start).ActivityId);
+		}
+
+		[Fact]
 		public void Terminal_is_stored_with_its_serial_number()
 		{
 			// Anna may register on the unit's terminals (with her card, seeded).
