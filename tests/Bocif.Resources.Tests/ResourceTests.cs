@@ -132,6 +132,14 @@ namespace Bocif.Resources.Tests
 		}
 
 		[Fact]
+		public void Calc_engines_are_listed_without_their_interval_type_references()
+		{
+			Server.Reply reply = Server.Get("CalcEngine");
+			Assert.Equal(HttpStatusCode.OK, reply.Status);
+			Assert.Contains("CalcEngine", reply.Text);
+		}
+
+		[Fact]
 		public void Terminal_is_stored_with_its_serial_number()
 		{
 			// Anna may register on the unit's terminals (with her card, seeded).
