@@ -71,7 +71,7 @@ namespace PRITANEX.Shared.Remoting
       return null;
     }
 
-    public void ProcessMessage(IMessage msg, ITransportHeaders requestHeaders, Stream requestStream, out ITransportHeaders responseHeaders, out Stream responseStream)
+    private void AuthenticateUnlessAnonymous(IMessage msg)
     {
       if (!isAnonymous)
       {
@@ -89,6 +89,11 @@ namespace PRITANEX.Shared.Remoting
           isAnonymous = true;
         }
       }
+    }
+
+    public void ProcessMessage(IMessage msg, ITransportHeaders requestHeaders, Stream requestStream, out ITransportHeaders responseHeaders, out Stream responseStream)
+    {
+      AuthenticateUnlessAnonymous(msg);
 
       // Generate a signature packet if the client has an identity.
       byte[] securedStream = null;
@@ -130,22 +135,7 @@ namespace PRITANEX.Shared.Remoting
 
     public void AsyncProcessRequest(IClientChannelSinkStack sinkStack, IMessage msg, ITransportHeaders headers, Stream stream)
     {
-      if (!isAnonymous)
-      {
-        if (identity == null && identityProvider != null)
-        {
-          identity = identityProvider.GetIdentity();
-        }
-
-        if (identity != null)
-        {
-          Authenticate(msg);
-        }
-        else
-        {
-          isAnonymous = true;
-        }
-      }
+      AuthenticateUnlessAnonymous(msg);
 
       // Generate a signature packet if the client has an identity.
       if (identity != null)
