@@ -2,6 +2,7 @@ namespace LanvoTo.Contracts {
     /// <summary>
     /// Key of an interval subtype and optional reason. A null reason matches only a null reason.
     /// </summary>
+    [System.Serializable]
     public class KeyIntervalReason {
         private int intervalSubTypeId;
         /// <summary>
