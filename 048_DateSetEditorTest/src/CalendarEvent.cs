@@ -16,8 +16,8 @@ namespace DateSetEditorTest
 
         /// <summary>
         /// Accepts a lone YDay or MDay, or a DateSetAnd of exactly two parts whose first is YDay or
-        /// MDay and whose second is YMonth or DateGreg; anything else returns false with a null
-        /// event.
+        /// MDay and whose second is YMonth or DateGreg (a DateGreg only after a YDay); anything
+        /// else returns false with a null event.
         /// </summary>
         public static bool TryParse(DateSet dateSet, out CalendarEvent calendarEvent)
         {
@@ -60,7 +60,7 @@ namespace DateSetEditorTest
                     CalendarUnit.Month,
                     ((YMonth)intervalPart).ArgumentIntervalList[0].Pos);
             }
-            else if (intervalPart is DateGreg)
+            else if (intervalPart is DateGreg && unitPart is YDay)
             {
                 interval = EventInYear.FindInterval(
                     CalendarUnit.Year,
