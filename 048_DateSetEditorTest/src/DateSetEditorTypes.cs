@@ -193,7 +193,7 @@ namespace DateSetEditorTest {
             TimeSpan t2 = TimeSpan.FromHours(h2) + TimeSpan.FromMinutes(m2);
 
             // if period wraps over midnight, add 24 hours
-            if (t2 < t1)
+            if (t2 <= t1)
                 t2 = t2.Add(TimeSpan.FromDays(1));
 
             // For example, 22:00 to 02:00 gives t2 of 26:00 after the wrap, so the duration is
