@@ -21,6 +21,7 @@ namespace DateSetEditorTest
             // selectorUpDown.Maximum. Setting an Index above the old maximum would throw
             // ArgumentOutOfRangeException.
             lengthUpDown.Value = item.Length;
+            selectorUpDown.Maximum = lengthUpDown.Value;
             selectorUpDown.Value = item.Index;
             startDateTimePicker.Value = item.Start;
         }
