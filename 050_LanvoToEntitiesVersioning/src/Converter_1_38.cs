@@ -149,6 +149,9 @@ namespace LanvoTo.Entities.Versioning
 			                    @ErMessage = ERROR_MESSAGE(),
 			                    @ErSeverity = ERROR_SEVERITY(),
 			                    @ErState = ERROR_STATE()
+
+			                IF @@TRANCOUNT > 0
+			                    ROLLBACK TRANSACTION
  
 			                RAISERROR (@ErMessage,
 						                @ErSeverity,
