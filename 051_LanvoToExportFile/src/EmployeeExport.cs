@@ -15,7 +15,7 @@ namespace LanvoTo.Export.File
     {
         public EmployeeExportDetails EmployeeExportDetails { get; set; }
 
-        public event Action<ExportStatusEventArgs> ExportStatus;
+        public event Action<ExportStatusEventArgs> ExportStatus = delegate { };
 
         public EmployeeExport(string name, DateTime start, DateTime end)
             : this(name, null, null, start, end)
@@ -28,15 +28,15 @@ namespace LanvoTo.Export.File
         }
 
         /// <summary>
-        /// As with the project export, supplied data means the settings are read from Details,
-        /// which must already be set.
+        /// As with the project export, supplied data means the settings are read from Details
+        /// when it is already set.
         /// </summary>
         public EmployeeExport(string name, string fileName, List<Employee> data, DateTime start, DateTime end)
         {
             Content = new StringBuilder();
             Name = name;
             Data = data;
-            if (Data != null)
+            if (Data != null && Details != null)
             {
                 DeserializeDetails();
             }
@@ -65,7 +65,7 @@ namespace LanvoTo.Export.File
             Content = new System.Text.StringBuilder();
             if (Data == null)
             {
-                // The event has no null check, so calling this without a subscriber throws.
+                // The event starts with an empty handler, so it can be raised without a subscriber.
                 ExportStatus(new ExportStatusEventArgs("Ingen data att exportera."));
                 return;
             }
