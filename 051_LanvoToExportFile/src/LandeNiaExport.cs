@@ -90,6 +90,8 @@ namespace LanvoTo.Export.File
 
         private void StoreActivitySums(Activity activity, int level, string name, string subName)
         {
+            if (activity.Employees == null)
+                return;
             var transactions = activity.Employees.Where(o => o.AccountTransactions != null && o.AccountTransactions.Any());
             foreach (var employee in transactions)
             {
@@ -155,7 +157,7 @@ namespace LanvoTo.Export.File
                 {
                     // Only the first activity of each project is used, and it must exist; a
                     // project with no activities throws here.
-                    if (project.Activities.First().SubActivities.Any())
+                    if (project.Activities.First().SubActivities != null && project.Activities.First().SubActivities.Any())
                     {
                         StoreActivitySumsR(project.Activities.First(), 0, project.Name, "");
                     }
