@@ -67,9 +67,9 @@ namespace LanvoTo.Export.File
             Name = name;
             Data = data;
 
-            // When data is passed, settings come from Details and the fileName, start and end
+            // When Details is set, settings come from Details and the fileName, start and end
             // arguments are ignored.
-            if (Data != null)
+            if (Details != null)
             {
                 DeserializeDetails();
                 return;
@@ -130,7 +130,7 @@ namespace LanvoTo.Export.File
         /// </summary>
         private void StoreActivitySumsR(Activity activity, int level, string name, string subName)
         {
-            if (activity.Employees == null || !activity.Employees.Any() || !activity.Employees.Any(o => o.AccountTransactions != null && o.AccountTransactions.Any()))
+            if (!ActivityContainsTransactions(activity))
                 return;
 
             if (activity.SubActivities != null && activity.SubActivities.Any())
@@ -156,6 +156,8 @@ namespace LanvoTo.Export.File
         }
         private void StoreActivitySums(Activity activity, int level, string name, string subName)
         {
+            if (activity.Employees == null)
+                return;
 
             foreach (var employee in activity.Employees.Where(o => o.AccountTransactions != null && o.AccountTransactions.Any()))
             {
@@ -237,7 +239,7 @@ namespace LanvoTo.Export.File
             {
                 // Assumes every project has at least one activity; only the first activity is
                 // exported.
-                if(project.Activities.First().SubActivities.Any())
+                if(project.Activities.First().SubActivities != null && project.Activities.First().SubActivities.Any())
                     StoreActivitySumsR(project.Activities.First(), 0, project.Name, "");
                 else
                 {
