@@ -49,9 +49,9 @@ namespace LanvoTo.Export.File
             Data = data;
          
 
-            // When data is passed, settings are read from Details and the file name and date
-            // arguments are unused.
-            if (Data != null){
+            // When data is passed and Details is set, settings are read from Details and the file
+            // name and date arguments are unused.
+            if (Data != null && Details != null){
                 DeserializeDetails();
                 return;
             }
@@ -206,6 +206,8 @@ namespace LanvoTo.Export.File
 
             foreach (var timePostsByEmployee in timePostsByEmployees)
             {
+                if (!timePostsByEmployee.Value.Any())
+                    continue;
                 // The first post supplies the employee details for the whole group; every list has
                 // at least one post only if that employee had transactions.
                 var employee = timePostsByEmployee.Value.First().Employee;
