@@ -259,7 +259,8 @@ namespace LanvoTo.FileExport.Formatting {
 	    string res = "";
 	    string fs = "{0}{1}{2:00}";
 	    // The sign is dropped by Duration(). 7 h 30 min gives "7" + Separator + "50".
-	    res = String.Format(fs,(int)ats.Duration().TotalHours,Separator,(ats.Duration().TotalHours - (int)ats.Duration().TotalHours)*100);
+	    double hours = Math.Round(ats.Duration().TotalHours,2,MidpointRounding.AwayFromZero);
+	    res = String.Format(fs,(int)hours,Separator,(hours - (int)hours)*100);
 	    if (res.Length>Length) {
 	      throw new Exception("Too short space for data in field: '"+Name+"'");
 	    }
@@ -354,6 +355,9 @@ namespace LanvoTo.FileExport.Formatting {
 
 	  public string FormAndApproximatePercent(PayrollAccountGroupingSums ag) {
 	    string res = string.Empty;
+	    if (ag.SchemaWorkTime.TotalMinutes == 0) {
+	      throw new Exception(string.Format("Procentuell frånvaro går inte att räkna fram. Schematid saknas för dagen."));
+	    }
 	    double procent = ag.AccountValue.TotalMinutes / ag.SchemaWorkTime.TotalMinutes;
 	    double epsilon = 0.005;
 	    // Ratios within 0.005 of a listed fraction are snapped to it. For example, 359 of 480
