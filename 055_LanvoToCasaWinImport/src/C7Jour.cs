@@ -147,12 +147,18 @@ namespace LanvoTo.CasaWin.Import
                     JourEntry other = this.list[jour.Key];
                     
                     // A kept deleted entry is replaced by the new row. If the kept entry is live,
-                    // the Add at the end throws on the duplicate key.
+                    // it is kept and the new row is skipped.
                     if (other.Row.IsDeleted == true)
                     {
                         this.list.Remove(jour.Key);
                         this.master.log(new LogObject(String.Format("{0} {1} {2} old entry removed from list.",
                                     jour.Key.Id, jour.Key.DateTime.ToShortDateString(), jour.Key.DateTime.ToShortTimeString())));
+                    }
+                    else
+                    {
+                        this.master.log(new LogObject(String.Format("{0} {1} {2} duplicate skipped.",
+                                    jour.Key.Id, jour.Key.DateTime.ToShortDateString(), jour.Key.DateTime.ToShortTimeString())));
+                        return;
                     }
                 }
             }
@@ -245,8 +251,7 @@ namespace LanvoTo.CasaWin.Import
             else
                 throw new Exception("Unknown registration type.");
 
-            // Throws ArgumentException if the key is still present, for example when a live entry
-            // was already kept for it.
+            // Throws ArgumentException if the key is still present.
             this.list.Add(jour.Key, new JourEntry(jour, rr));
         }
     
