@@ -421,11 +421,18 @@ namespace LanvoTo.CasaWin.Import
             }
 
             HistoricInterval interval = new HistoricInterval(ConvertCasaWinDate.CasaWinDate2DateTime(c7Pers.From), to);
+            // The list is keyed by From only, so a row with an already used start date is logged
+            // and skipped.
+            if (this.sortedList.ContainsKey(interval))
+            {
+                if (this.master != null)
+                    this.master.log(new LogObject(String.Format("Employment interval with same from ({0}) already exists. For employee {1}:{2}.",
+                                                         c7Pers.From, c7Pers.EmpId, c7Pers.Name)));
+                return;
+            }
             // The employment number is EmpNo plus the two-digit counter, e.g. "1234" with index 1
-            // gives "123401". The counter advances even if the Add below throws.
+            // gives "123401".
             Employee2Unit eu = new Employee2Unit(interval, new Unit(c7Pers.Company, c7Pers.Contract, c7Pers.AttestArea), c7Pers.EmpNo + this.employmentNumber.EmploymentIndex++.ToString("00"));
-            // The list is keyed by From only, so two rows with the same start date throw
-            // ArgumentException.
             this.sortedList.Add(interval, eu);
         }
 
@@ -485,14 +492,14 @@ namespace LanvoTo.CasaWin.Import
         }
 
         /// <summary>
-        /// Both bounds are strict, so a time exactly at an interval's start matches no interval.
+        /// From is inclusive and To is exclusive, so a time exactly at an interval's start matches it.
         /// Throws when no interval contains the time.
         /// </summary>
         public Unit GetUnit(DateTime time)
         {
             foreach (Employee2Unit iu in this.sortedList.Values)
             {
-                if (iu.Interval.From < time && time < iu.Interval.To)
+                if (iu.Interval.From <= time && time < iu.Interval.To)
                 {
                     return iu.Unit;
                 }
