@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Configuration;
 
 using LanvoTo.WebTime.Bocif;
 
@@ -236,7 +237,7 @@ namespace LanvoTo.CasaWin.Import
             LanvoTo.WebTime.Bocif.Employee emp = new LanvoTo.WebTime.Bocif.Employee();
             emp.Id = this.CreateExternalIdentifier(this.EmpId);
             emp.Name = new EmployeeName(FirstName, MiddleName, LastName);
-            emp.Login = new LanvoTo.WebTime.Bocif.EmployeeLogin(this.EmpNo, "1234");
+            emp.Login = new LanvoTo.WebTime.Bocif.EmployeeLogin(this.EmpNo, ConfigurationManager.AppSettings["CasaWinInitialPassword"] ?? "1234");
             emp.EmployeeNumber = this.EmpNo;
             emp.Identification = this.EmpIdentification;
             emp.PersonalInformation = new PersonalInformation();
