@@ -24,13 +24,14 @@ namespace LanvoTo.CasaWin.Import
         {
             get
             {
-                // Only the first read returns the employee given to the constructor. Every later
-                // read returns EmployeeIdentification, which nothing in this class ever sets.
+                // The first read stores the employee given to the constructor in EmployeeIdentification.
+                // Every later read returns EmployeeIdentification.
                 if (IsDefined)
                     return EmployeeIdentification;
                 else
                 {
                     IsDefined = true;
+                    EmployeeIdentification = empDefined;
                     return empDefined;
                 }
             }
