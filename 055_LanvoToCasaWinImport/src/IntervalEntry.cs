@@ -306,10 +306,10 @@ namespace LanvoTo.CasaWin.Import
 
                 foreach (IntervalEntry interval in intervals.Values) // sorterad...
                 {
-                    // Unlike CreateAbsenceSchedule, both lower bounds here are strict, so a
-                    // presence interval starting exactly at from or fromDate is left out.
-                    if (from < interval.StartTime && interval.StartTime < to &&
-                        (!fromDate.HasValue || fromDate.Value < interval.StartTime) && (!toDate.HasValue || interval.StartTime < toDate.Value) &&
+                    // As in CreateAbsenceSchedule, both lower bounds here are inclusive, so a
+                    // presence interval starting exactly at from or fromDate is kept.
+                    if (from <= interval.StartTime && interval.StartTime < to &&
+                        (!fromDate.HasValue || fromDate.Value <= interval.StartTime) && (!toDate.HasValue || interval.StartTime < toDate.Value) &&
                         interval.StartTime != interval.EndTime)
                     {
                         string absenceCode = interval.TextCode;
