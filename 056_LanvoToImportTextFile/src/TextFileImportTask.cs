@@ -501,7 +501,7 @@ namespace LanvoTo.Import.TextFile
                 {
                     adjustTime = currentValue.Negate() + transaction.Time;
                 }
-                else if (currentValue.TotalMinutes > 0)
+                else
                 {
                     adjustTime = currentValue.Negate() + transaction.Time;
                 }
@@ -912,9 +912,11 @@ namespace LanvoTo.Import.TextFile
 					length = new TimeSpan(int.Parse(strLength.Substring(0,2)), int.Parse(strLength.Substring(3,2)), 0);
 
 				var start = date + startTime;
-				// End is taken on the same date as the start, so a shift past midnight has its end
-				// before its start.
+				// End is taken on the same date as the start, or on the next date when the end
+				// time is earlier than the start time, as for a shift past midnight.
 				var end = date + endTime;
+				if (end < start)
+					end = end.AddDays(1);
 				switch(strType) {
 					case "1":
 						if(string.IsNullOrEmpty(scheduleIntervalAttendance)) {
