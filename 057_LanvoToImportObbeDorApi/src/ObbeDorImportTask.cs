@@ -162,6 +162,7 @@ namespace LanvoTo.Import.ObbeDorApi {
             log.Info("{0}: Querying for changes since {1:yyyyMMdd HH:mm:ss}", new object[] {name, lastSyncTime});
 
             List<ObbeDorChangedPerson> changes = null;
+            bool anyEmployeeFailed = false;
             try {
                 IEnumerable<WorkShift> modified = WorkShiftService.GetAllChangedWorkShifts(integrationId, lastSyncTime, false, false)
                     .EmptyIfNull();
@@ -213,12 +214,13 @@ namespace LanvoTo.Import.ObbeDorApi {
                     }
                     catch (Exception ex) {
                         log.Warn(string.Format("{0}: Error updating employee {1}.)", name, sync.EmpNo), new object[] {ex.ToString()});
+                        anyEmployeeFailed = true;
                     }
                 }
             }
 
             // Update the sync date accordingly
-            newSyncTime = changes.AnyAndNotNull() ? changes.Select(c => c.LastUpdate).Max() : lastSyncTime;
+            newSyncTime = changes.AnyAndNotNull() && !anyEmployeeFailed ? changes.Select(c => c.LastUpdate).Max() : lastSyncTime;
         }
 
         private void SynchronizeEmployeeForPeriod(string employmentNumber, ViewPeriod range) {
