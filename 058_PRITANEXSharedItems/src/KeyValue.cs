@@ -37,7 +37,7 @@ namespace PRITANEX.Shared.Items
 		public static bool operator ==(KeyValue l, KeyValue r)
 		{
 			if ((object)l == null || (object)r == null)
-				return false;
+				return (object)l == (object)r;
 
 			return Compare(l.k, r.k);
 		}
