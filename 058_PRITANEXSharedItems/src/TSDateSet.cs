@@ -49,10 +49,10 @@ namespace PRITANEX.Shared.Items
                 return thisVal.Equals(rVal);
             }
 
-            // Compares the original values through val directly, which in the shared state may not
-            // hold the original.
-            String thisValNoResolve = this.val.ToStringNoResolve();
-            String rValNoResolve = rTypeSafe.val.ToStringNoResolve();
+            // Compares the original values through Val0, which yields the original also in the
+            // shared state.
+            String thisValNoResolve = this.Val0.ToStringNoResolve();
+            String rValNoResolve = rTypeSafe.Val0.ToStringNoResolve();
 
             return thisValNoResolve.Equals(rValNoResolve);
         }
