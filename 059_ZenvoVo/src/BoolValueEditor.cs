@@ -51,9 +51,9 @@ namespace ZenvoVo
                 }
                 else
                 {
-                    // Setting Checked leaves Indeterminate and raises CheckStateChanged; the lock
+                    // Setting CheckState leaves Indeterminate and raises CheckStateChanged; the lock
                     // stops that from writing back into the value.
-                    checkBox.Checked = ((TSBool)value).CurrentVal;
+                    checkBox.CheckState = ((TSBool)value).CurrentVal ? CheckState.Checked : CheckState.Unchecked;
                 }
             });
         }
