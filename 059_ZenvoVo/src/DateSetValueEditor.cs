@@ -111,7 +111,9 @@ namespace ZenvoVo
                         if (description.Nullable)
                         {
                             lanvoToDateSet.IsNull = true;
+                            linkLabel.Text = LocalizedStrings.LabelNoDateSet;
                             ClearValueError();
+                            OnValueChanged();
                             
                         }
                         else
