@@ -69,7 +69,8 @@ namespace ZenvoVo
 			GetReferenceItemCountAsyncRequest r = request as GetReferenceItemCountAsyncRequest;
 			// Requests merge only within the same scope and with the same number of item sources.
 			// Otherwise counts[i] would point at the wrong source.
-			if (r != null && r.scope == scope && r.items.Count == items.Count)
+			if (r != null && r.scope == scope && r.items.Count == items.Count &&
+				predicateCount + r.predicateCount <= PredicateLimit)
 			{
 				for (int i = 0; i < r.items.Count; i++)
 				{
