@@ -30,10 +30,10 @@ namespace ZenvoVo
             if (index.ContainsKey(indexField)) return;
 
             
-            index.Add(indexField, new Dictionary<TSValue, Item>());
-            var map = index[indexField];
+            var map = new Dictionary<TSValue, Item>();
             foreach (Item item in this.ValueList.CurrentValueList)
                 map.Add(item.ValueList[indexField], item);
+            index.Add(indexField, map);
 
             
             
