@@ -517,10 +517,15 @@ namespace ZenvoVo
         }
 
         /// <summary>
-        /// Combines the description Uri with the identity value.
+        /// Combines the description Uri with the identity value, when the description defines one.
         /// </summary>
         public override int GetHashCode()
         {
+            if (!this.ExistIdentity)
+            {
+                return this.sourceCollection.Description.Uri.GetHashCode();
+            }
+
             return this.sourceCollection.Description.Uri.GetHashCode() ^ this.Identity.GetHashCode();
         }
 
