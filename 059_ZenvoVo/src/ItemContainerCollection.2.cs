@@ -205,6 +205,11 @@ namespace ZenvoVo
                 return false;
             }
 
+            if (object.ReferenceEquals(a.description, null) || object.ReferenceEquals(b.description, null))
+            {
+                return object.ReferenceEquals(a.description, b.description);
+            }
+
             return a.description.Uri == b.description.Uri;
         }
 
@@ -223,7 +228,7 @@ namespace ZenvoVo
         /// </summary>
         public override int GetHashCode()
         {
-            return this.description.Uri.GetHashCode() ^ this.GetType().GetHashCode();
+            return (object.ReferenceEquals(this.description, null) ? 0 : this.description.Uri.GetHashCode()) ^ this.GetType().GetHashCode();
         }
 
         #endregion
