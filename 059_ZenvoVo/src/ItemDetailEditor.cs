@@ -389,7 +389,8 @@ namespace ZenvoVo
 
 				if (!coll.IsMany)
 				{
-					ItemContainer detail = editors[coll].SingleOrNull;
+					ItemEditor editor;
+					ItemContainer detail = editors.TryGetValue(coll, out editor) ? editor.SingleOrNull : coll.SingleOrNull;
 					if (detail != null)
 					{
 						this.SetDetailItem(detail);
@@ -607,9 +608,9 @@ namespace ZenvoVo
 		{
 			ResetHeight();
 
-			foreach (Control control in this.Controls)
+			for (int i = this.Controls.Count - 1; i >= 0; i--)
 			{
-				control.Dispose();
+				this.Controls[i].Dispose();
 			}
 
 			this.Controls.Clear();
