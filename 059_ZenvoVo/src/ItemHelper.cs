@@ -434,8 +434,8 @@ namespace ZenvoVo
 			}
 			else
 			{
-				// Unlike GetItemName, this path does not guard against a missing name.
-				callback(state, 0, 1, item.Name.ToString());
+				// As in GetItemName, a missing name and a null name value render as an empty string.
+				callback(state, 0, 1, (ReferenceEquals(item.Name, null) == false && item.Name.IsNull == false) ? item.Name.ToString() : string.Empty);
 			}
 		}
 
@@ -709,9 +709,14 @@ namespace ZenvoVo
 			}
 			var stack = new Stack<IEnumerator<KeyValuePair<string, Item>>>();
 			TSIdent current = TSIdent.Null();
-			// Roots are the items whose There value equals TSIdent.Null(); the indexer throws
-			// KeyNotFoundException when no item has a null parent.
-			IEnumerator<KeyValuePair<string, Item>> enumerator = childToParent[current].GetEnumerator();
+			// Roots are the items whose There value equals TSIdent.Null(); the tree is empty
+			// when no item has a null parent.
+			List<KeyValuePair<string, Item>> roots;
+			if (childToParent.TryGetValue(current, out roots) == false)
+			{
+				yield break;
+			}
+			IEnumerator<KeyValuePair<string, Item>> enumerator = roots.GetEnumerator();
 			while (true)
 			{
 				if (enumerator.MoveNext() == true)
