@@ -388,9 +388,9 @@ namespace ZenvoVo
             var doc = new XmlDocument();
             doc.Load(reader);
             var ns = new XmlNamespaceManager(doc.NameTable);
-            // This namespace differs from the one Serialize writes, so "//g:node" finds nothing in
-            // output produced by Serialize.
-            ns.AddNamespace("g", "http://graphml.graphdrawing.org/xmlns/graphml");
+            // The document's own default namespace, so "//g:node" finds the nodes both of the
+            // shipped GraphML (".../xmlns/graphml") and of the output of Serialize (".../xmlns").
+            ns.AddNamespace("g", doc.DocumentElement.NamespaceURI);
             ns.AddNamespace("y", "http://www.yworks.com/xml/graphml");
             // load states
             foreach (XmlNode node in doc.SelectNodes("//g:node", ns)) {
