@@ -730,7 +730,14 @@ namespace ZenvoVo
 					}
 
 					if (request != null)
-						request.Execute();
+					{
+						try
+						{
+							request.Execute();
+						}
+						catch (Exception)
+						{ }
+					}
 					else
 						Thread.Sleep(10);
 				}
