@@ -77,8 +77,8 @@ namespace LanvoTo.Items.Rubberband
       {
          get
          {
-            // This indexer does not call Populate. Before any populating member has run, nameIndex
-            // is still null.
+            // Make sure the resources are populated
+            Populate();
             return this.nameIndex[key];
          }
       }
