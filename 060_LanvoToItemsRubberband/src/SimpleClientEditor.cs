@@ -94,9 +94,9 @@ namespace LanvoTo.Items.Rubberband
          get { return this.enumTextdomain; }
          set
          {
-            // The constructor already stores a non-empty domain, so any assignment to this
-            // property throws, including one made during XML deserialization.
-            if (!string.IsNullOrEmpty(this.enumTextdomain))
+            // The constructor already stores a non-empty domain, so assigning a different value
+            // throws. Assigning the same value, as XML deserialization does, is accepted.
+            if (!string.IsNullOrEmpty(this.enumTextdomain) && this.enumTextdomain != value)
             {
                throw new System.InvalidOperationException("EnumTextDomain not changeable.");
             }
