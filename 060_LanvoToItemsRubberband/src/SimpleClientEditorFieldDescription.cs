@@ -40,7 +40,7 @@ namespace LanvoTo.Items.Rubberband
 
         [System.Xml.Serialization.XmlIgnore]
         public ValueDescription ValueDescription
-        { get { valueDescription.Key = Key; return valueDescription; } set { valueDescription = value; } }
+        { get { if (valueDescription != null) valueDescription.Key = Key; return valueDescription; } set { valueDescription = value; } }
 
         public string KeyValueList { get; set; }
 
