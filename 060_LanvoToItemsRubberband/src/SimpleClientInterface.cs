@@ -206,7 +206,7 @@ namespace LanvoTo.Items.Rubberband
                         }
                         else
                         {
-                            fieldValue = new OrganizationalUnit { Id = new Identifier[] { new Identifier(null, tsIdent.CurrentVal.ToString()) } };
+                            fieldValue = new OrganizationalUnit { Id = new Identifier[] { new Identifier(null, tsIdent.CurrentVal[0].ToString()) } };
                         }
                         fieldInfo.SetValue(resource, fieldValue);
 
@@ -726,7 +726,8 @@ namespace LanvoTo.Items.Rubberband
             if (!ReferenceEquals(serviceDescriptionGet.ArgumentFieldDescriptions, null))
             {
                 object ho = Activator.CreateInstance(serviceDescriptionGet.FieldPath.ResourceType);
-                ItemToResource(client, serviceDescriptionGet.FieldPath.ResourceType, predicate, new List<SimpleClientEditorFieldDescription>(serviceDescriptionGet.ArgumentFieldDescriptions), ho);
+                if (!ReferenceEquals(predicate, null))
+                    ItemToResource(client, serviceDescriptionGet.FieldPath.ResourceType, predicate, new List<SimpleClientEditorFieldDescription>(serviceDescriptionGet.ArgumentFieldDescriptions), ho);
                 return ho;
             }
             else
@@ -1748,10 +1749,12 @@ namespace LanvoTo.Items.Rubberband
                     {
                         throw tie.InnerException;
                     }
+                    throw;
                 }
                 catch (System.Exception e)
                 {
                     log.Fatal("SimpleClientInterface.Update exception: {0}", e.Message);
+                    throw;
                 }
 
             }
