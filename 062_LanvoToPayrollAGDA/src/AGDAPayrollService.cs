@@ -82,10 +82,10 @@ namespace LanvoTo.Payroll.AGDA {
                             // unfilled.
                             if (prev.AccountStartDate.AddDays(1).Equals(pags.AccountStartDate)) {
                                 foreach (var pl in pagsseqlist) {
-                                    // Every gap day in the run takes the percentage of the last
-                                    // gap day in the run, not of the entry being visited.
-                                    pl.percent = prev.percent;
-                                    pl.percentValid = prev.percentValid;
+                                    // Every gap day in the run takes the percentage of the
+                                    // entry being visited.
+                                    pl.percent = pags.percent;
+                                    pl.percentValid = pags.percentValid;
                                     pl.AccountStartTime = TimeSpan.Zero;
                                     pl.AccountLastTime = TimeSpan.Zero;
                                 }
