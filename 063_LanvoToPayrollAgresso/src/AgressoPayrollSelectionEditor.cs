@@ -34,15 +34,15 @@ namespace LanvoTo.Payroll.Agresso
                     // selection are wrapped in the Agresso types, with the two extra string
                     // arguments set to empty because the old format carries no values for them.
                     var baseOptions = editor.DeSerialize<PayrollBaseOptions>(s);   
-                    // The upgrade returns a whole AgressoPayrollOptions object rather than a bare
-                    // selection, so callers receive the options wrapper for upgraded text.
+                    // The upgrade builds an AgressoPayrollOptions object and returns only its
+                    // selection, so callers receive a selection for upgraded text.
                     return new AgressoPayrollOptions
                         { 
                             Config = new AgressoPayrollConfig("", "", baseOptions.Config), 
                             InstanceName = baseOptions.InstanceName, 
                             UserSelection = new AgressoPayrollSelection
                                 ("", "", baseOptions.UserSelection) 
-                        };
+                        }.UserSelection;
                 }
                 catch(Exception)
                 {
