@@ -843,12 +843,12 @@ namespace LanvoTo.Payroll.Base
 					contractToKeyValues.Add(contract.Id.ToInternalId().Value, this.GetSubIntervalToAccountIds(contract));
 				}
 			}
-			// Declared outside the resource loop, so a resource whose contract is not in the map
-			// reuses the previous resource's table, or null for the first one.
+			// Reset for each resource, so a resource whose contract is not in the map gets null.
 			Dictionary<KeyIntervalReason, int> toInternal = null;
 
 			foreach (ResourceMembership rm in resourceMembership)
 			{
+				toInternal = null;
 				if (rm.Employment != null)
 				{
 					if (rm.Employment.Contract != null)
@@ -1439,10 +1439,10 @@ namespace LanvoTo.Payroll.Base
 						}
 						else
 						{
-							// When the else branch runs with no intervals, Min and Max on the
-							// empty sequence throw.
-							DateTime sindate    = intervals.Select(o => o.Start).Min();
-							DateTime seindate   = intervals.Select(o => o.End).Max();
+							// When the else branch runs with no intervals, the day's date is
+							// used for start and end.
+							DateTime sindate    = intervals.Any() ? intervals.Select(o => o.Start).Min() : wd.Date;
+							DateTime seindate   = intervals.Any() ? intervals.Select(o => o.End).Max() : wd.Date;
 							TimeSpan sinlenght = TimeSpan.Zero;
 							intervals.ForEach(o => sinlenght = sinlenght.Add(o.LengthTS ?? o.End - o.Start));
 							if (bperday == true)
