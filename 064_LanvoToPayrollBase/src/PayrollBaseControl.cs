@@ -212,8 +212,8 @@ namespace LanvoTo.Payroll.Base
         }
 
         /// <summary>
-        /// Every client interface is started without a null check, so this fails if an overridden
-        /// editor factory returned null during setup.
+        /// Client interfaces are started in setup order; those left out because an overridden
+        /// editor factory returned null during setup are skipped.
         /// </summary>
         public override void start()
         {
@@ -221,11 +221,11 @@ namespace LanvoTo.Payroll.Base
 
             this.clientInterfaceAccountCode.start();
 
-            this.clientInterfaceConfiguration.start();
+            if (this.clientInterfaceConfiguration != null) this.clientInterfaceConfiguration.start();
 
-            this.clientInterfaceUserSelectionOrganizationalUnitList.start();
+            if (this.clientInterfaceUserSelectionOrganizationalUnitList != null) this.clientInterfaceUserSelectionOrganizationalUnitList.start();
 
-            this.clientInterfaceUserSelection.start();
+            if (this.clientInterfaceUserSelection != null) this.clientInterfaceUserSelection.start();
 
             this.clientInterfaceBaseConfiguration.start();
 
@@ -239,11 +239,11 @@ namespace LanvoTo.Payroll.Base
         {
             this.clientInterfaceAccountCode.stop(forced);
 
-            this.clientInterfaceConfiguration.stop(forced);
+            if (this.clientInterfaceConfiguration != null) this.clientInterfaceConfiguration.stop(forced);
 
-            this.clientInterfaceUserSelection.stop(forced);
+            if (this.clientInterfaceUserSelection != null) this.clientInterfaceUserSelection.stop(forced);
 
-            this.clientInterfaceUserSelectionOrganizationalUnitList.stop(forced);
+            if (this.clientInterfaceUserSelectionOrganizationalUnitList != null) this.clientInterfaceUserSelectionOrganizationalUnitList.stop(forced);
 
             this.clientInterfaceBaseConfiguration.stop(forced);
 
