@@ -289,10 +289,10 @@ namespace LanvoTo.Payroll.Flex_v13
                                     ValueDescription = new DateValueDescription
                                     {
                                         ToolTip = "Anger lönens utbetalningsdatum",
-                                        ToolTipTextId = "Text_Editor_Selection_IntervalEnd_ToolTip",
+                                        ToolTipTextId = "Text_Editor_Selection_PayDay_ToolTip",
 
                                         Label = "Utbetalningsdatum",
-                                        LabelTextId = "Text_Editor_Selection_IntervalEnd",
+                                        LabelTextId = "Text_Editor_Selection_PayDay",
                                         
                                         Hidden = false,
                                         Nullable = false,
