@@ -151,10 +151,10 @@ namespace LanvoTo.Payroll.Flex_v13 {
 							case TimeRep.PayrollAccountCodeCostCentreCodeMode.UseOnlyOverriding:
 								lineRecord += fl.FormString("").Trim() + sep;
 								// In this branch the cost centre goes in the second column. The
-								// argument is passed to GetCostCentre, and its result is appended
+								// cost centre, or the placeholder when there is none, is appended
 								// as the column with its tab.
-								lineRecord += r.GetCostCentre("XXXXXXXXXX" + sep);
-								for (int i = 0; i < 9; i++)
+								lineRecord += r.GetCostCentre("XXXXXXXXXX") + sep;
+								for (int i = 0; i < 8; i++)
 									lineRecord += fl.FormString("").Trim() + sep;
 								break;
 							case TimeRep.PayrollAccountCodeCostCentreCodeMode.DontUseForOwn:
@@ -167,8 +167,8 @@ namespace LanvoTo.Payroll.Flex_v13 {
 									break;
 								}
 								lineRecord += fl.FormString("").Trim() + sep;
-								lineRecord += r.GetCostCentre("XXXXXXXXXX" + sep);
-								for (int i = 0; i < 9; i++)
+								lineRecord += r.GetCostCentre("XXXXXXXXXX") + sep;
+								for (int i = 0; i < 8; i++)
 									lineRecord += fl.FormString("").Trim() + sep;
 								break;
 							default:
