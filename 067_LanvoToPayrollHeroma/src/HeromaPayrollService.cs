@@ -124,6 +124,7 @@ namespace LanvoTo.Payroll.Heroma
 			// Set again on every run, so each run is stamped with its own start time and not the
 			// time the service was built.
 			runTime = DateTime.Now;
+			_count = 0;
 			string payrollFiles = "";
 
 			Information(string.Format("Startar lönekörning för {0}", configuration.Name));
@@ -154,7 +155,7 @@ namespace LanvoTo.Payroll.Heroma
 			{
 				// The absence file is always overwritten, never appended to. Since en is always
 				// null here, Encoding.Default is used. If opening fails, the user is told and
-				// _extraWriter stays as it was.
+				// the run is ended with the original error.
 				_extraWriter = new StreamWriter(Path.Combine(_heromaOptions.Config.PublishPathSchedule, _heromaOptions.Config.PublishFileNameSchedule), false, en == null ? System.Text.Encoding.Default : en);
 			}
 			catch (Exception e)
@@ -162,6 +163,7 @@ namespace LanvoTo.Payroll.Heroma
 				Error(e.Message);
 				Information(string.Format("Felaktig sökväg till frånvarofil. Error:{0}, Lönekörningen avslutas", e.Message));
 				MessageBox.Show(string.Format("Felaktig sökväg till frånvarofil. Error:{0}, Lönekörningen avslutas", e.Message));
+				throw;
 			}
 		}
 
