@@ -150,7 +150,7 @@ namespace LanvoTo.Payroll.NorskHogia
                                 TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                 ValueDescription = new StringValueDescription()
                                     {
-                                    IsIdentity = true,
+                                    IsIdentity = false,
                                     ToolTip = "Anger vilket filformat som skall genereras. Giltiga värden är: " + LanvoTo.Payroll.NorskHogia.NorskHogiaTransaction.ValidTypesString,
                                     ToolTipTextId = "Text_Editor_NorskHogia_TransactionType_ToolTip",
                                     Label = "Transaktionstyp/filformat",
