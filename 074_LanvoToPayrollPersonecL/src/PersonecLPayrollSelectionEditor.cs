@@ -16,7 +16,7 @@ namespace LanvoTo.Payroll.PersonecL
 	{
         /// <summary>
         /// Reads a saved selection string. It first tries the current format and, if that throws,
-        /// tries to read it as an older PayrollBaseOptions and wrap it in PersonecLPayrollOptions.
+        /// tries to read it as an older PayrollBaseOptions and returns the PersonecLPayrollSelection built from it.
         /// Returns null when neither format can be read, so callers must handle null as a setting
         /// that could not be upgraded.
         /// </summary>
@@ -42,14 +42,14 @@ namespace LanvoTo.Payroll.PersonecL
             try
             {
                 PayrollBaseOptions old = editor.DeSerialize<PayrollBaseOptions>(s);
-                return new PersonecLPayrollOptions()
+                return (new PersonecLPayrollOptions()
                 {
                     Config = old.Config
                     ,
                     InstanceName = old.InstanceName
                     ,
                     UserSelection = new PersonecLPayrollSelection("", "", old.UserSelection)
-                };
+                }).UserSelection;
             }
             catch
             {
