@@ -478,6 +478,7 @@ namespace LanvoTo.Payroll.PI_HR_PLUS
                                 lonearter.Add(ag.AccountCode.Code, dagtransar);
                             }
                         } while (tempTimme > 0);
+                        putAmount = new DataField("Time", 4, "R", '0').FormAccountTime(ag);
                         return new LanvoTo.WebTime.Bocif.PayrollTransactionDetails
                         {
                             AccountId = IdentifierTransformations.ToInternalIdentifier(ag.AccountCode.Account.Id),
