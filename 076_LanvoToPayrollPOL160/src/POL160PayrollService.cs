@@ -177,9 +177,9 @@ namespace LanvoTo.Payroll.POL160
                     case "Tjänsteställe": wr.Write(f.FormString("")); break;
                     case "Anställningsnummer": wr.Write(f.FormString(r
                         .Employment.Employee.EmployeeNumber.ToString())); break;
-                    // Period is written raw, without FormString, so its width depends entirely on
-                    // the configured text rather than the 4 characters in the layout.
-                    case "Period": wr.Write(Options.UserSelection.period); break;
+                    // Period is written through FormString, so it always takes the 4 characters
+                    // in the layout whatever the configured text is.
+                    case "Period": wr.Write(f.FormString(Options.UserSelection.period)); break;
                     case "Löneart": wr.Write(f.FormString(ag.AccountCode.Code)); break;
                     case "Tid":
                         // The formatted time is kept so that the transaction details carry exactly
