@@ -382,12 +382,11 @@ namespace LanvoTo.Payroll.POL_Logica
                     break;
 
                     case "Löneart":
-		                // Only "L" items carry the wage code. It is the three characters after the
-		                // letter, so the code must be exactly four characters here, or
-		                // Substring(1,3) throws.
+		                // Only "L" items carry the wage code. It is the characters after the
+		                // letter, at most three since codes are at most four characters long.
 		                if( ag.AccountCode.Code.Substring(0,1) == "L")
 		                {
-			                foo2 += fld.FormString(ag.AccountCode.Code.Substring(1,3));
+			                foo2 += fld.FormString(ag.AccountCode.Code.Substring(1));
 		                }
                     break;
                     
