@@ -337,11 +337,10 @@ namespace LanvoTo.Payroll.SoftOne
             List<SoftOneSchemaItem> itemList = new List<SoftOneSchemaItem>();
             if (schemas.TryGetValue(r, out itemList))
             {
-                // The fill only runs when there are fewer recorded days than whole days in the
+                // The fill only runs when the day after the last recorded one is still inside the
                 // interval. An employee with no recorded intervals is not in the dictionary and
                 // gets no lines.
-                int days = (Options.UserSelection.IntervalEnd - Options.UserSelection.IntervalStart).Days;
-                if (days > itemList.Count && itemList.Count > 0 && itemList[itemList.Count - 1].date.AddDays(1) < Options.UserSelection.IntervalEnd)
+                if (itemList.Count > 0 && itemList[itemList.Count - 1].date.AddDays(1) < Options.UserSelection.IntervalEnd)
                 {
                     dt = itemList[itemList.Count - 1].date.AddDays(1);
                     // IntervalEnd is exclusive: with the end at midnight on the 31st, the last
