@@ -265,6 +265,8 @@ namespace LanvoTo.Payroll.SvLon
                         str += dfs.FormString(ag.AccountCode.Code);
                         break;
                     case "Frånvarotid":
+                        // The formatted amount is kept as the transaction's Amount.
+                        accountTime = dfs.FormAccountTime(ag);
                         // A full-day absence, where the value equals the scheduled time, and
                         // percent-based absence both leave the time field blank.
                         if (ag.AccountValue == ag.SchemaWorkTime)
