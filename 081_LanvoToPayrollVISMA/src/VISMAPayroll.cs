@@ -183,7 +183,7 @@ namespace LanvoTo.Payroll.VISMA
             // The header's Created attribute uses the local clock at the moment of writing, not
             // the run timestamp passed to StoreParameters.
             wr.WriteLine("<SalaryData ProgramName='WebTime' Version='2.0  2005-07-06' ExportVersion='1.2' Created='{0:yyyy}-{0:MM}-{0:dd}' Type='SalaryData' Language='Swedish' CompanyName='{1}' OrgNo='{2}' Imported='0' >",
-                d, Options.UserSelection.foretag, Options.UserSelection.orgnr);
+                d, System.Security.SecurityElement.Escape(Options.UserSelection.foretag), Options.UserSelection.orgnr);
 
             wr.WriteLine("  <TimeCodes>");
             foreach (WebTime.Bocif.PayrollAccountCode ac in pc.AccountCodes)
@@ -195,7 +195,7 @@ namespace LanvoTo.Payroll.VISMA
                     //<TimeCode Code='380' TimeCodeName='Föräldraledighet' AbsenceType='0' ConversationFactorTime='' Active='1'/>
                     string transType = TransType(ac.Account.StandardType);
                     wr.WriteLine("    <TimeCode Code='{0}' TimeCodeName='{1}' AbsenceType='{2}' ConversationFactorTime='' Active='1'/>",
-                        ac.Code, ac.Description, transType);
+                        ac.Code, System.Security.SecurityElement.Escape(ac.Description), transType);
                 }
             }
             wr.WriteLine("  </TimeCodes>");
