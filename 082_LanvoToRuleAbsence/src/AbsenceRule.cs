@@ -303,7 +303,7 @@ namespace LanvoTo.Rule.Absence
                 },
                 delegate(RuleIntervalConfig cfg)
                 {
-                    return cfg.IntervalSubTypeId != Header.IntervalSubTypeIdImproperAbsence.Value;
+                    return cfg.IntervalSubTypeId != Header.IntervalSubTypeIdImproperAbsence;
                 }
             );
         }
