@@ -131,9 +131,9 @@ namespace LanvoTo.Rule.Absence.Sick
                 }
                 else if (SickPeriodEndsAtLastSickDay == false)
                 {
-                    // Measured from the new entry's end, not its start, and compared as a
+                    // Measured from the new entry's start and compared as a
                     // TimeSpan, so fractional days count here without rounding.
-                    if (period2.D1.Subtract(last.EndDay) < TimeSpan.FromDays(NewSicknessAfter))
+                    if (period2.D0.Subtract(last.EndDay) < TimeSpan.FromDays(NewSicknessAfter))
                     {
                         last.Reopen(period);
                         return;
