@@ -26,6 +26,10 @@ namespace LanvoTo.Rule.Automatic.Attest
 			base(IntervalGroup.IntervalType_Violation, config, textCache)
         {
             configuration = DeSerialize<RuleConfiguration>(this.config.Config);
+            if (configuration.IntervalRules == null)
+            {
+                configuration.IntervalRules = new IntervalRule[0];
+            }
             // The references have to be remapped before the dictionaries are filled, because those
             // keys are compared with the interval type ids of the resulting intervals.
             ReMapReferences();
