@@ -50,7 +50,7 @@ namespace LanvoTo.Rule.Base
         /// <summary>
         /// Huruvida editorn för regelns tillämpningsintervall har startats
         /// </summary>
-        bool ContractRuleIntervalStarted;
+        static bool ContractRuleIntervalStarted;
 
         /// <summary>
         /// Editorn för regelns tillämpningsintervall
@@ -193,8 +193,8 @@ namespace LanvoTo.Rule.Base
         public override void start()
         {
             base.start();
-            // The flag is per instance, but the interval interface is shared; every instance whose
-            // flag is still false calls start on that same static interface.
+            // The flag is static like the interval interface, so only the first instance to run
+            // start calls start on that shared interface.
             if (!ContractRuleIntervalStarted)
             {
                 ContractRuleIntervalStarted = true;
