@@ -80,17 +80,17 @@ namespace LanvoTo.Rule.Break
                 List<EffectiveScheduleInterval> attendance = new List<EffectiveScheduleInterval>();
                 foreach (EffectiveScheduleInterval sc in workDay.List<EffectiveScheduleInterval>())
                 {
-                    // These tests use .Value, so this method throws if any of these header
-                    // sub-types has no mapped value. The break and filler checks elsewhere are
+                    // The planned attendance test uses .Value, so this method throws if that header
+                    // sub-type has no mapped value. The break and filler checks elsewhere are
                     // only done in Evaluate.
                     if (sc.IntervalSubTypeId == configuration.Header.IntervalSubTypeIdPlannedAttendance.Value)
                     {
                         plannedAttendance.Add(sc);
                         continue;
                     }
-                    if (sc.IntervalSubTypeId == configuration.Header.IntervalSubTypeIdBreak.Value || 
-                        sc.IntervalSubTypeId == configuration.Header.IntervalSubTypeIdFirstPause.Value ||
-                        sc.IntervalSubTypeId == configuration.Header.IntervalSubTypeIdSecondPause.Value)
+                    if (sc.IntervalSubTypeId == configuration.Header.IntervalSubTypeIdBreak || 
+                        sc.IntervalSubTypeId == configuration.Header.IntervalSubTypeIdFirstPause ||
+                        sc.IntervalSubTypeId == configuration.Header.IntervalSubTypeIdSecondPause)
                     {
                         attendance.Add(sc);
                         continue;
@@ -598,9 +598,9 @@ namespace LanvoTo.Rule.Break
                             List<Registration> thisBreaksRegistrations = registrations.Where(r => r.Time == theBreak.D1 || r.Time == theBreak.D0).ToList();
                             thisBreaksRegistrations.Sort(new Comparison<Registration>((a, b) => { return a.Time.CompareTo(b.Time); }));
 
-                            // The padding must stay within the first merged window, not
-                            // necessarily the one containing this absence.
-                            TimeEntry someFlex = fi.List.FirstOrNull();
+                            // The padding must stay within the merged window containing this
+                            // absence.
+                            TimeEntry someFlex = fi.List.Where(f => f.IsIntersecting(theBreak)).FirstOrNull();
 
                             bool update = false;
 
