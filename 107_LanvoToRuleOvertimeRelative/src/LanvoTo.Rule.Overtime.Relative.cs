@@ -52,7 +52,7 @@ namespace LanvoTo.Rule.Overtime.Relative
 
         /// <summary>
         /// Emits, for each configured interval, the part of its condition's time within the period
-        /// that lies outside planned attendance.
+        /// that lies outside planned attendance and inside the range windows around it.
         /// </summary>
         public override List<EffectiveScheduleInterval> GetEffectiveSchedule(IEnumerable<EffectiveScheduleInterval> plannedSchedule, List<EffectiveScheduleInterval> effectiveSchedule, DateTime from, DateTime to){
             TimeCollection period = new TimeCollection(from, to);
@@ -67,17 +67,16 @@ namespace LanvoTo.Rule.Overtime.Relative
                 if((resourceMembershipId != es.ResourceMembershipId) && es.ResourceMembershipId.HasValue){
                     throw new NotImplementedException("One and only one Resourcemembership supported.");
                 }
-                // When no planned attendance sub type is configured, nothing counts as planned and
-                // every condition time is treated as outside the plan.
+                // When no planned attendance sub type is configured, nothing counts as planned, so
+                // there are no range windows and nothing is emitted.
                 if((es.IntervalSubTypeId == configuration.Header.IntervalSubTypeIdPlannedAttendance) && configuration.Header.IntervalSubTypeIdPlannedAttendance.HasValue){
                     peridoWithMargin.Add(new TimeEntry(es.Start, es.End));
                 }
             }
 
             foreach(OvertimeRelativeRuleInterval i in configuration.Intervals){   // Foreach row in the rule-definition
-                // The returned margin collection is discarded, so the range settings do not affect
-                // the emitted intervals.
-                CreateRelativeOvertimeIntervals(peridoWithMargin, i );
+                // The returned margin collection limits the emitted intervals to the range windows.
+                TimeCollection margin = CreateRelativeOvertimeIntervals(peridoWithMargin, i );
 
                 TimeCollection dateSetTime = i.condition.Enumerate(period);
 
@@ -86,7 +85,7 @@ namespace LanvoTo.Rule.Overtime.Relative
                 // condition keeps only condition time in those gaps.
                 TimeCollection outsidePlan = dateSetTime.Intersect(withinPlan.Inverse(period));
                 // Clips the result to the requested period before emitting.
-                TimeCollection realOutsideplanned = outsidePlan.Intersect(period);
+                TimeCollection realOutsideplanned = outsidePlan.Intersect(margin).Intersect(period);
 
                 foreach(TimeEntry te in realOutsideplanned.List){
                     // Value throws when an interval has no sub type configured.
