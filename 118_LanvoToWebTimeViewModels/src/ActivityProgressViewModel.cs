@@ -269,6 +269,7 @@ namespace LanvoTo.WebTime.ViewModels
                 {
                     // Fractions are dropped: 90.9 minutes store as 90 units.
                     progress.UnitAmount = (int)value.Value.TotalMinutes;
+                    progress.TimeAmount = null;
                 }
 
                 RaisePropertyChangedEvent("DurationTimeSpan", "DurationDateTime", "HasDuration", "HasUnits");
