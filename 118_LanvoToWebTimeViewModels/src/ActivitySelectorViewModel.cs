@@ -136,7 +136,7 @@ namespace LanvoTo.WebTime.ViewModels {
 
         _projectModels = projects.Where(p => !p.IsHiddenSpecified || !p.IsHidden)
                                  .Where(p => _showInactive || p.Status != ProjectStatus.Inactive)
-                                 .Where(p => p.Start <= Period.End && p.End >= Period.Start)
+                                 .Where(p => (!p.StartSpecified || p.Start <= Period.End) && (!p.EndSpecified || p.End >= Period.Start))
                                  .Select(p => new ProjectItemSelectorViewModel {
                                    Name = p.Name,
                                    Id = p.Id.ToInternalInt().Value,
