@@ -140,7 +140,7 @@ namespace LanvoTo.WebTime.ViewModels
             // Background priority defers the focus call until pending layout and Loaded work has
             // run.
             if (a.NewValue != null && a.NewValue is IInputElement)
-                Dispatcher.CurrentDispatcher.BeginInvoke((System.Action)(() => FocusManager.SetFocusedElement(d, (IInputElement)d)), DispatcherPriority.Background);
+                Dispatcher.CurrentDispatcher.BeginInvoke((System.Action)(() => FocusManager.SetFocusedElement(d, (IInputElement)a.NewValue)), DispatcherPriority.Background);
         }
 
         public static IInputElement GetFocusElement(DependencyObject obj)
@@ -481,12 +481,12 @@ namespace LanvoTo.WebTime.ViewModels
             if (!string.IsNullOrEmpty(shortcut))
             {
                 // Parse the gesture
-                var fragments = shortcut.Split(new[] { '+' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                var fragments = shortcut.Split(new[] { '+' }, StringSplitOptions.RemoveEmptyEntries);
                 // KeyGesture throws for keys it does not accept without modifiers, such as
                 // letters.
                 var gesture = fragments.Length == 1
                     ? new KeyGesture((Key)Enum.Parse(typeof(Key), fragments[0]))
-                    : new KeyGesture((Key)Enum.Parse(typeof(Key), fragments[1]), (ModifierKeys)Enum.Parse(typeof(ModifierKeys), fragments[0]));
+                    : new KeyGesture((Key)Enum.Parse(typeof(Key), fragments[fragments.Length - 1]), (ModifierKeys)Enum.Parse(typeof(ModifierKeys), string.Join(",", fragments, 0, fragments.Length - 1)));
 
                 // Create and register the input binding
                 var parent = Window.GetWindow(menuItem);
