@@ -51,7 +51,7 @@ namespace LanvoTo.WebTime.ViewModels
 
         public override int GetHashCode()
         {
-            return StringComparer.InvariantCultureIgnoreCase.GetHashCode(this.uri);
+            return this.uri == null ? 0 : StringComparer.InvariantCultureIgnoreCase.GetHashCode(this.uri);
         }
     }
 }
