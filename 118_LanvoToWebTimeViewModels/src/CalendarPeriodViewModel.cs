@@ -128,7 +128,8 @@ namespace LanvoTo.WebTime.ViewModels
                 case Bocif.CalendarEventType.NUMBERED:
                     // A numbered value not offered by the list is added so the stored period can
                     // still be shown and selected.
-                    if (CalendarPeriodMonthsAndYears.All(o => o.Index != (int) interval.Item))
+                    if (CalendarPeriodMonthsAndYears.All(
+                        o => o.EventType != Bocif.CalendarEventType.NUMBERED || o.Index != (int) interval.Item))
                     {
                         // Inserts at position 14, so the list must already hold at least 14
                         // entries or Insert throws.
@@ -150,7 +151,8 @@ namespace LanvoTo.WebTime.ViewModels
         /// </summary>
         private CalendarUnit ParseUnit(object unit)
         {
-            if (unit == null || (unit as Bocif.CalendarEventUnit).Item == null)
+            if (unit == null || (unit as Bocif.CalendarEventUnit).Item == null
+                || (unit as Bocif.CalendarEventUnit).Item.GetType() == typeof(object))
             {
                 return CalendarPeriodDays.First(o => (o.Index == 0));
             }
