@@ -100,7 +100,7 @@ namespace LanvoTo.WebTime.ViewModels
 		/// 7h30m, "-2.25h" gives -2h15m. The lookbehind requires a digit or colon before the
 		/// minutes.
 		/// </summary>
-		private static Regex regex = new Regex(@"^\s*(?<sign>[-|+])?(?<hr>\d{0,4})((:?(?<=[\d:])(?<min>\d{2}))|([\.,](?<dmin>\d{0,5})))?\s*[ht]?\s*$", RegexOptions.Compiled);
+		private static Regex regex = new Regex(@"^\s*(?<sign>[-|+])?(?<hr>\d{0,4}?)((:?(?<=[\d:])(?<min>\d{2}))|([\.,](?<dmin>\d{0,5})))?\s*[ht]?\s*$", RegexOptions.Compiled);
 
 		#region IValueConverter Members
 
