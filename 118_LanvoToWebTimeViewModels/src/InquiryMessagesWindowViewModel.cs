@@ -92,7 +92,7 @@ namespace LanvoTo.WebTime.ViewModels
         {
             // A null employee or no employments means the sender's data could not be reached. This
             // is shown as having no permission to approve.
-            if (emp == null || emp.Employments == null)
+            if (emp == null || emp.Employments == null || !emp.Employments.Any())
             {
                 _messageBox.ShowOk(null, Localization.GetString("Text-InquiryNopermissiontoApprove"));
             }
