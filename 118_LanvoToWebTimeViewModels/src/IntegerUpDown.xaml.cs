@@ -67,7 +67,7 @@ namespace LanvoTo.WebTime.ViewModels
 
         private void BtnIncrement_OnClick(object sender, RoutedEventArgs e)
         {
-            // Text that is not a number, or is out of range, counts as 1 before stepping.
+            // Text that is not a number, or is out of range, counts as MinValue before stepping.
             var current = ValidateValue(TbValue.Text);
 
             // Stepping past MaxValue wraps to MinValue. For example, with 1..31, 31 becomes 1.
@@ -119,7 +119,7 @@ namespace LanvoTo.WebTime.ViewModels
 
         /// <summary>
         /// Returns the parsed number when it is within MinValue..MaxValue. For text that is not a
-        /// number, too large for an int, or out of range, it returns 1 rather than MinValue.
+        /// number, too large for an int, or out of range, it returns MinValue.
         /// </summary>
         private int ValidateValue(string value)
         {
@@ -129,18 +129,18 @@ namespace LanvoTo.WebTime.ViewModels
 
                 if (s < MinValue || s > MaxValue)
                 {
-                    return 1;
+                    return MinValue;
                 }
                 
                 return s;
             }
             catch (FormatException)
             {
-                return 1;
+                return MinValue;
             }
             catch (OverflowException)
             {
-                return 1;
+                return MinValue;
             }
         }
     }
