@@ -214,10 +214,14 @@ namespace LanvoTo.WebTime.ViewModels
                 // are then marked as read.
                 if (SelectedConversationViewModel != null && Conversations.Any())
                 {
-                    // First throws when the open conversation's partner no longer appears in the
-                    // reloaded messages, for example after all its messages were deleted.
-                    var conversation = Conversations.First(o => o.OtherPart.Id == SelectedConversationViewModel.OtherPart.Id);
-                    MarkConversationAsRead(conversation);
+                    // No match is found when the open conversation's partner no longer appears in the
+                    // reloaded messages, for example after all its messages were deleted. The
+                    // conversation is then closed.
+                    var conversation = Conversations.FirstOrDefault(o => o.OtherPart.Id == SelectedConversationViewModel.OtherPart.Id);
+                    if (conversation != null)
+                    {
+                        MarkConversationAsRead(conversation);
+                    }
                     SelectedConversationViewModel = conversation;
                 }
             }
