@@ -22,15 +22,21 @@ namespace LanvoTo.WebTime.ViewModels
         {
             obj.SetValue(PasswordProperty, value);
         }
+        private static void OnPasswordBoxPasswordChanged(object sender, RoutedEventArgs e)
+        {
+            PasswordBox passwordBox = (PasswordBox)sender;
+            SetPassword(passwordBox, passwordBox.Password);
+        }
         private static void OnPasswordTextChanged(DependencyObject sender, DependencyPropertyChangedEventArgs args)
         {
             if (sender is PasswordBox)
             {
                 PasswordBox passwordBox = sender as PasswordBox;
                 // Register a handler for when the Text changes (so we can hook the Changed event).
-                if (args.NewValue == null)
+                if (passwordBox != null)
                 {
-                    passwordBox.PasswordChanged += delegate { SetPassword(passwordBox, passwordBox.Password); };
+                    passwordBox.PasswordChanged -= OnPasswordBoxPasswordChanged;
+                    passwordBox.PasswordChanged += OnPasswordBoxPasswordChanged;
                 }
                 // Skips rewriting an equal password, which would raise PasswordChanged again.
                 if ((string)args.NewValue != passwordBox.Password)
