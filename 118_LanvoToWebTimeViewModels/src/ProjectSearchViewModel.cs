@@ -240,7 +240,7 @@ namespace LanvoTo.WebTime.ViewModels
         {
             // An empty part ("a\\b") skips filtering at this level but still lets deeper parts
             // apply to the children.
-            if (filters[level].Length > 0)
+            if (filters[level].Length > 0 || filters.Count() > level + 1)
             {
                 activity.Activities =
                     (from o in activity.Activities
@@ -276,9 +276,9 @@ namespace LanvoTo.WebTime.ViewModels
 
                 foreach (ProjectItemSelectorViewModel project in resultSet)
                 {
-                    // Each project adds its first activity, so every project in the result must
-                    // have at least one activity.
-                    results.Add(project.Activities[0]);
+                    // Each project adds its first activity; projects without activities are skipped.
+                    if (project.Activities.Any())
+                        results.Add(project.Activities[0]);
                 }
             }
         }
