@@ -48,7 +48,10 @@ namespace LanvoTo.WebTime.ViewModels
                 settings = organization.Settings.ServerSettings;
                 terminalSettings = organization.Settings.TimeRTerminalSettings;
                 // notify
-                RaisePropertyChangedEvent("UseAutomaticProjectCreation", "AutomaticProjectCreationDepth");
+                RaisePropertyChangedEvent("UseAutomaticProjectCreation", "AutomaticProjectCreationDepth",
+                    "WorkSysLen1", "WorkSysLen2", "WorkSysLen3", "WorkSysLen4", "WorkSysLen5",
+                    "WorkSysName1", "WorkSysName2", "WorkSysName3", "WorkSysName4", "WorkSysName5",
+                    "TerminalSettings", "UseProjectUnitRegistration", "UseProjectSecondUnitRegistration");
             }
         }
 
