@@ -74,6 +74,8 @@ namespace LanvoTo.WebTime.ViewModels
 			{
 				// Before the first load has finished the list is null, so there is no view to read
 				// the current item from.
+				if (rightsGroups == null)
+					return null;
 				return (RightsGroupSelectorModelItem)CollectionViewSource.GetDefaultView(rightsGroups).CurrentItem;
 			}
 		}
@@ -95,6 +97,8 @@ namespace LanvoTo.WebTime.ViewModels
 
 		internal RightsGroup GetRightsGroup()
 		{
+			if (Current == null)
+				return null;
 			return new RightsGroup { Id = new [] { Current.Id } };
 		}
 	}
