@@ -46,8 +46,8 @@ namespace LanvoTo.WebTime.ViewModels
                employee.Employments.First().ResourceMemberships != null &&
                employee.Employments.First().ResourceMemberships.Any())
             {
-                var primaryResourceMemebership = employee.Employments.First().ResourceMemberships.Where(o => o.IsPrimarySpecified && o.IsPrimary).First();
-                if (primaryResourceMemebership.AccountBalance != null)
+                var primaryResourceMemebership = employee.Employments.First().ResourceMemberships.Where(o => o.IsPrimarySpecified && o.IsPrimary).FirstOrDefault();
+                if (primaryResourceMemebership != null && primaryResourceMemebership.AccountBalance != null)
                 {
                     // Only Flex and Compensation accounts are kept. Sorting by type and then name
                     // puts rows that share a name next to each other within a type.
