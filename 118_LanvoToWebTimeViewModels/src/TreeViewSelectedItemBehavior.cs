@@ -37,8 +37,10 @@ namespace LanvoTo.WebTime.ViewModels
             // Assumes the sender is this behavior and already attached; otherwise this
             // dereferences null.
             var tree = sel.AssociatedObject;
-            // Cast throws if the tree holds data items rather than TreeViewItem objects directly.
-            foreach (var item in tree.Items.Cast<TreeViewItem>())
+            // Maps each root item to its generated container, skipping any not yet realized.
+            foreach (var item in tree.Items.Cast<object>()
+                .Select(i => tree.ItemContainerGenerator.ContainerFromItem(i) as TreeViewItem ?? i as TreeViewItem)
+                .Where(i => i != null))
             {
                 var curContainer
                     = item.ItemContainerGenerator.ContainerFromItem(e.NewValue) as TreeViewItem;
