@@ -50,6 +50,11 @@ namespace LanvoTo.WebTime.ViewModels
 			// instead.
 			if (!DesignHelper.InDesignMode)
 			{
+				if (_resourceId == null)
+				{
+					OnResourceLoaded(null);
+					return;
+				}
 				// The period covers one day, from _day to the same time on the next day.
 				ViewPeriod viewPeriod = new ViewPeriod(_day, _day.AddDays(1));
 				// The expand path asks for registrations, interval administration and account
