@@ -33,16 +33,22 @@ namespace LanvoTo.WebTime.ViewModels.Project
 
         public event EventHandler CanExecuteChanged;
 
+        private void OnInnerCanExecuteChanged(object sender, EventArgs e)
+        {
+            EventHandler handler = CanExecuteChanged;
+            if (handler != null) handler(this, e);
+        }
+
         private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             CommandReference commandRef = d as CommandReference;
             ICommand oldCommand = e.OldValue as ICommand;
             ICommand newCommand = e.NewValue as ICommand;
 
-            // Hands the current CanExecuteChanged subscribers to the inner command; subscribers
-            // added after this call are not forwarded.
-            if (oldCommand != null) oldCommand.CanExecuteChanged -= commandRef.CanExecuteChanged;
-            if (newCommand != null) newCommand.CanExecuteChanged += commandRef.CanExecuteChanged;
+            // Forwards the inner command's CanExecuteChanged to this reference's subscribers,
+            // including those added after this call.
+            if (oldCommand != null) oldCommand.CanExecuteChanged -= commandRef.OnInnerCanExecuteChanged;
+            if (newCommand != null) newCommand.CanExecuteChanged += commandRef.OnInnerCanExecuteChanged;
         }
 
         /// <summary>
