@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Input;
 using M3.Presentation.ViewModel;
 using System.Reflection;
+using System.Collections.Generic;
 
 namespace LanvoTo.WebTime.ViewModels.Project
 {
@@ -19,6 +20,13 @@ namespace LanvoTo.WebTime.ViewModels.Project
             new UIPropertyMetadata(null, new PropertyChangedCallback(OnInputBindingsChange))
         );
 
+        private static readonly DependencyProperty GeneratedBindingsProperty =
+            DependencyProperty.RegisterAttached(
+            "GeneratedBindings",
+            typeof(List<InputBinding>),
+            typeof(InputBindingsSetter)
+        );
+
         private static void OnInputBindingsChange(DependencyObject d, DependencyPropertyChangedEventArgs a)
         {
             // Bindings from the previous collection are removed first, so replacing the collection
@@ -30,12 +38,20 @@ namespace LanvoTo.WebTime.ViewModels.Project
 
                 foreach (InputBinding inputBinding in oldInputBindings)
                     target.InputBindings.Remove(inputBinding);
+
+                List<InputBinding> generated = target.GetValue(GeneratedBindingsProperty) as List<InputBinding>;
+                if (generated != null)
+                    foreach (InputBinding inputBinding in generated)
+                        target.InputBindings.Remove(inputBinding);
+                target.ClearValue(GeneratedBindingsProperty);
             }
 
             if (d is FrameworkElement && a.NewValue is InputBindingCollection)
             {
                 FrameworkElement target = d as FrameworkElement;
                 InputBindingCollection newInputBindings = a.NewValue as InputBindingCollection;
+                List<InputBinding> generated = new List<InputBinding>();
+                target.SetValue(GeneratedBindingsProperty, generated);
 
                 // Each IBoundBinding is resolved once, at the moment the collection is set, so a
                 // later change of DataContext does not rebind it.
@@ -47,7 +63,10 @@ namespace LanvoTo.WebTime.ViewModels.Project
                         // A null result (no data context or no such property) means the binding is
                         // skipped, not added.
                         if (newBinding != null)
+                        {
                             target.InputBindings.Add(newBinding);
+                            generated.Add(newBinding);
+                        }
                     }
                     else
                         target.InputBindings.Add(inputBinding);
