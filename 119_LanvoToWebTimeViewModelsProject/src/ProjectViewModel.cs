@@ -662,6 +662,7 @@ namespace LanvoTo.WebTime.ViewModels.Project
                 })),
                 Activities = new ObservableCollection<ActivityViewModel>(p.Elements("Activity").Select(a => new ActivityViewModel
                 {
+                    ActivityItem = new LanvoTo.WebTime.Bocif.ActivityItem { Name = (string)a.Attribute("Name") },
                     Level = (int)a.Attribute("Level"),
                     ManualStart = (DateTime)a.Attribute("Start"),
                     ManualEnd = (DateTime)a.Attribute("End"),
