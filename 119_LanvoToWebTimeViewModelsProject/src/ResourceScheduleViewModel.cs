@@ -81,7 +81,7 @@ namespace LanvoTo.WebTime.ViewModels.Project
         {
             this.viewStart = start;
             this.viewEnd = end;
-            this.RaisePropertyChangedEvent("ViewStart", "ViewEnd");
+            this.RaisePropertyChangedEvent("ViewStart", "ViewEnd", "Intervals");
         }
 
         public IEnumerable<ResourceScheduleIntervalViewModel> Intervals
