@@ -47,6 +47,9 @@ namespace WebTimeTouch
 
         private void OnRegisterWorkPlaceCommand()
         {
+            if (this.SelectedWorkPlace == null)
+                return;
+
             var pers = new PersonnelLedgerRegistration()
             {
                 Employee = new Employee()
@@ -56,11 +59,13 @@ namespace WebTimeTouch
                 PersonnelLedgerId = new Identifier("", this.SelectedWorkPlace.Id)
             };
 
-            // Refresh runs after the server call finishes, while the lines that follow run at
-            // once, so the confirmation does not wait for the server.
-            DoAsyncWork(() => { BocifModel.Current.PersonnelLedgerRegistration.Create(pers); }, Refresh);
-            CancelCommand.Execute(null);
-            ((TouchViewModel)ParentModel).SetState(TouchViewState.SubmitRegistration, "Registrering utförd");
+            // Refresh and the confirmation run after the server call finishes.
+            DoAsyncWork(() => { BocifModel.Current.PersonnelLedgerRegistration.Create(pers); }, () =>
+            {
+                Refresh();
+                CancelCommand.Execute(null);
+                ((TouchViewModel)ParentModel).SetState(TouchViewState.SubmitRegistration, "Registrering utförd");
+            });
         }
 
         private void Refresh()
@@ -97,9 +102,9 @@ namespace WebTimeTouch
             else
             {
                 _latestRegistration = regs.First();
-                // Throws when the latest registration points at a workplace that the current list
-                // does not contain.
-                SelectedWorkPlace = this.WorkPlaces.First(o => o.Id == regs.First().PersonnelLedgerId.Value);
+                // Nothing is selected when the latest registration points at a workplace that the
+                // current list does not contain.
+                SelectedWorkPlace = this.WorkPlaces.FirstOrDefault(o => o.Id == regs.First().PersonnelLedgerId.Value);
             }
 
             RaisePropertyChangedEvent("SelectedWorkPlace", "LatestRegistration");
