@@ -85,10 +85,10 @@ namespace WebTimeTouch
             this.plannedAbsence.Clear();
             if(employment != null && employment.PlannedSchedule != null)
             {
-                // Assumes Absence and its Item are present and that Item is an HourlySchedule; any
-                // other item type leaves planned null and the next line throws.
-                var planned = employment.PlannedSchedule.Absence.Item as HourlySchedule;
-                if(planned.Intervals.Any())
+                // A missing Absence or an Item that is not an HourlySchedule leaves planned null and
+                // the list empty.
+                var planned = employment.PlannedSchedule.Absence != null ? employment.PlannedSchedule.Absence.Item as HourlySchedule : null;
+                if(planned != null && planned.Intervals.Any())
                 {
                     var intervals = planned.Intervals.Cast<HourlyScheduleInterval>().ToList();
                     // Only absences starting today or later are listed; past and
@@ -235,11 +235,9 @@ namespace WebTimeTouch
         {
             set
             {
-                // TimeSpan.Days truncates toward zero, so only a value more than one whole day
-                // earlier keeps the current hour and minute; a later date or a date one day
-                // earlier is taken as given, time of day included. Example: 10 March 14:30 set to
-                // 1 March 00:00 gives 1 March 14:30, but set to 9 March 00:00 gives 9 March 00:00.
-                if ((this.startTime - value).Days > 1)
+                // A change of calendar day keeps the chosen hour and minute and only swaps the
+                // date; a same-day value, as the step buttons produce, is taken whole.
+                if (this.startTime.Date != value.Date)
                 {
                     this.startTime = new DateTime(value.Year, value.Month, value.Day, this.startTime.Hour, this.startTime.Minute, 0);
                 }
