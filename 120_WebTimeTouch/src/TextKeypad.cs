@@ -148,7 +148,7 @@ namespace WebTimeTouch
                     break;
                 case Key.Back:
                     // With empty Text nothing changes.
-                    if (Text.Length >= 1)
+                    if (Text != null && Text.Length >= 1)
                     {
                         Text = Text.Substring(0, Text.Length - 1);
                     }
