@@ -42,6 +42,7 @@ namespace WebTimeTouch
 
         public void SetBackground(BackgroundType backgroundType)
         {
+            if (this.timer != null) this.timer.Stop();
             switch (backgroundType)
             {
                 case BackgroundType.Online:
@@ -77,6 +78,7 @@ namespace WebTimeTouch
             {
                 // The interval is in minutes, so 240 changes the image every 4 hours.
                 // ApplicationIdle priority keeps the swaps from competing with touch input.
+                if (this.timer != null) this.timer.Stop();
                 this.timer = new DispatcherTimer(TimeSpan.FromMinutes(interval), DispatcherPriority.ApplicationIdle, (s, e) => { NextImage(); }, Application.Current.Dispatcher);
                 timer.Start();
                 // Shows the first image at once instead of waiting a whole interval.
