@@ -149,16 +149,16 @@ namespace WebTimeTouch
         /// <summary>
         /// Handles a code read by a USB scanner. Codes are used only when they come from the
         /// configured reader. Any other reader's name is shown in NewDeviceName so it can be
-        /// configured.
+        /// configured, and the screen stays as it is.
         /// </summary>
         private void codeMonitor_FoundCode(object sender, FoundCodeEventArgs e)
         {
-            SetState(TouchViewState.Loading, "Vänta..", null);
             // The reader name is the second '#'-separated segment of the device path. '&' becomes
             // '-' so it can be compared with the name from the configuration file.
             var deviceName = e.Info.deviceName.Split('#')[1].Replace("&","-");
             if (deviceName == _deviceName)
             {
+                SetState(TouchViewState.Loading, "Vänta..", null);
                 try
                 {
                     //För scannad streckkod som login
@@ -678,12 +678,13 @@ namespace WebTimeTouch
         }
         
         /// <summary>
-        /// On success the absence panel is refreshed in place and stays open. State is not changed
-        /// here.
+        /// On success the absence panel is refreshed in place and stays open. State returns to the
+        /// registration screen.
         /// </summary>
         private void OnPlanAbsenceCompleted()
         {
             _employee.PlanAbsence.Refresh();
+            SetState(TouchViewState.SubmitRegistration, null, null);
         }
 
         /// <summary>
