@@ -34,6 +34,7 @@ namespace LanvoTo.Client.Advanced
         }
 
         private bool isRefreshing = false;
+        private bool refreshPending = false;
         
         /// <summary>
         /// The flag keeps overlapping loads from starting; it is cleared only in the completion
@@ -52,9 +53,21 @@ namespace LanvoTo.Client.Advanced
                     (WorkdayIntervalViolationAlert[] a) =>
                     {
                         isRefreshing = false;
-                        IndexByType(a);
+                        if( refreshPending )
+                        {
+                            refreshPending = false;
+                            OnRefresh();
+                        }
+                        else
+                        {
+                            IndexByType(a);
+                        }
                     }
                 );
+            }
+            else
+            {
+                refreshPending = true;
             }
         }
 
