@@ -50,7 +50,8 @@ namespace LanvoTo.Client.Advanced
         /// </summary>
         private void OnRunAction()
         {
-            ActionTypeViewModel.RunAction();
+            if (ActionTypeViewModel != null)
+                ActionTypeViewModel.RunAction();
         }
 
 
