@@ -57,6 +57,10 @@ namespace LanvoTo.Client.Advanced
 
 		private ProjectActivityViewModel _selectedActivityLocal;
 
+		private bool _storedLevelMissing;
+
+		private ActivityItemViewModel[] _loadedLevels;
+
 
 		public CorrectionActivityProgressViewModel (M3.Presentation.ViewModel.ViewModel parent, ProjectSettingsViewModel settings, ActivityProgress progress)
 			: base (parent, settings, progress, ((OrganizationProjectCorrectionViewModel)parent).ViewPeriodEnd)
@@ -172,6 +176,9 @@ namespace LanvoTo.Client.Advanced
 							var level = this.ActivityItemsLevel4;
 							this.SelectedActivityLevel4 = level.Where(o => o.Id.ToInternalInt().Value == activity.ActivityItem.Id.ToInternalInt().Value).FirstOrDefault();
 						}
+						ActivityItemViewModel[] picked = { this.SelectedActivityLevel1, this.SelectedActivityLevel2, this.SelectedActivityLevel3, this.SelectedActivityLevel4 };
+						if (actLevel >= 1 && actLevel <= 4 && picked[actLevel - 1] == null)
+							_storedLevelMissing = true;
 						activity =activity.ParentActivity;
 					}					
 				}
@@ -181,6 +188,7 @@ namespace LanvoTo.Client.Advanced
 					SelectedActivity = actView;
 					SetActivityTreeVisability(true);
 				}
+				_loadedLevels = new[] { this.SelectedActivityLevel1, this.SelectedActivityLevel2, this.SelectedActivityLevel3, this.SelectedActivityLevel4 };
 				RaisePropertyChangedEvent("SelectedActivity", "SelectedActivityLevel1", "SelectedActivityLevel2", "SelectedActivityLevel3", "SelectedActivityLevel4", "ShowActivityTree");
 			}
 			ProjectName = ((Activity)progress.Item).Project != null ? ((Activity)progress.Item).Project.Name : "n/a";
@@ -345,7 +353,7 @@ namespace LanvoTo.Client.Advanced
 			// saved as a code path instead of a picked activity, and the rest of this method is
 			// skipped. The null-depth check after the comparison adds nothing, since a lifted
 			// comparison with null is already false.
-			if (this.settings.AutomaticProjectCreationDepth > 1 && this.settings.AutomaticProjectCreationDepth.HasValue && !string.IsNullOrWhiteSpace(AutoProjectName))
+			if (this.settings.AutomaticProjectCreationDepth >= 1 && this.settings.AutomaticProjectCreationDepth.HasValue && !string.IsNullOrWhiteSpace(AutoProjectName))
 			{
 				List<string> fillValues = new List<string>();
 				fillValues.Add(AutoProjectName);
@@ -395,7 +403,8 @@ namespace LanvoTo.Client.Advanced
 				progress.Item = SelectedActivity.BocifActivity;
 			}
 
-			if (this.SelectedActivityLevel1 != null && this.SelectedProject.Count > 0)
+			if (this.SelectedActivityLevel1 != null && this.SelectedProject.Count > 0
+				&& !(_storedLevelMissing && _loadedLevels != null && _loadedLevels.SequenceEqual(new[] { this.SelectedActivityLevel1, this.SelectedActivityLevel2, this.SelectedActivityLevel3, this.SelectedActivityLevel4 })))
 			{					
 				Activity activity1 = new Activity()
 				{
