@@ -419,10 +419,15 @@ namespace LanvoTo.Client.Advanced
           }
       }
 
+      if (costCentre.ResourceMembership == null)
+      {
+        return;
+      }
+
       DoAsyncWork(delegate
       {
-        // Reads the membership id from the built registration; a placeholder row has no membership
-        // here, so this line relies on a real one being set.
+        // Reads the membership id from the built registration; a row without a membership is not
+        // sent.
         BocifModel.Current.CostCentreRegistration.Update(costCentre, costCentre.ResourceMembership.Id.ToInternalIdentifier().ToString(), ViewPeriod.Always, new Dictionary<string, string>() { { "simpleupdate",  "true" } });
       },
       OnEndSave);
