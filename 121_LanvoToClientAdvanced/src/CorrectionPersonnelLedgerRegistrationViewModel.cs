@@ -317,9 +317,12 @@ namespace LanvoTo.Client.Advanced
 
     private void OnSaveRegistration()
     {
-      // The local end must be written into the registration before GetRegistration copies it.
-      registration.EndTimeSpecified = localEndTimeSpecified;
-      registration.EndTime = localEndTime;
+      // With UseLocal set, the local end must be written into the registration before GetRegistration copies it.
+      if (UseLocal)
+      {
+        registration.EndTimeSpecified = localEndTimeSpecified;
+        registration.EndTime = localEndTime;
+      }
 
       var personnelLedger = GetRegistration();
       DoAsyncWork(delegate
