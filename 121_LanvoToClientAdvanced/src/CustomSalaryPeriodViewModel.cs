@@ -106,6 +106,10 @@ namespace LanvoTo.Client.Advanced
             {
                 // Moves the range by its own length. For example, Mar 1 to Mar 15 (exclusive)
                 // shifts to Mar 15 to Mar 29.
+                if (CurrentInterval == null)
+                {
+                    return;
+                }
                 _pendingInterval = new SalaryPeriodInterval { Start = CurrentInterval.Start + CurrentIntervalLength, End = CurrentInterval.End + CurrentIntervalLength };
                 if (!(ParentModel as OrganizationViewModel).ResolvePendingChanges(OnDoSelectPeriodInterval, null))
                 {
@@ -115,6 +119,10 @@ namespace LanvoTo.Client.Advanced
 
             SelectPreviousCustomIntervalCommand = new DelegateCommand(() =>
             {
+                if (CurrentInterval == null)
+                {
+                    return;
+                }
                 _pendingInterval = new SalaryPeriodInterval { Start = CurrentInterval.Start - CurrentIntervalLength, End = CurrentInterval.End - CurrentIntervalLength };
                 if (!(ParentModel as OrganizationViewModel).ResolvePendingChanges(OnDoSelectPeriodInterval, null))
                 {
@@ -198,7 +206,7 @@ namespace LanvoTo.Client.Advanced
             {
                 // This check depends on value equality in SalaryPeriodInterval.Equals, so a fresh
                 // instance with the same Start and End matches a loaded period.
-                if (_intervalsView.Contains(_pendingInterval) && this.CurrentSalaryPeriod != _pendingInterval)
+                if (_intervalsView.Contains(_pendingInterval) && !_pendingInterval.Equals(this.CurrentSalaryPeriod))
                 {
                     _intervalsView.MoveCurrentTo(_pendingInterval);
                 }
