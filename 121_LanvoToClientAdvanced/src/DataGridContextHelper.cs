@@ -15,6 +15,8 @@ namespace LanvoTo.Client.Advanced
 		public static readonly DependencyProperty DefaultSortDirectionProperty =
 		  DependencyProperty.RegisterAttached("DefaultSortDirection", typeof(ListSortDirection), typeof(DataGridContextHelper), new PropertyMetadata(ListSortDirection.Ascending));
 		private static DependencyPropertyDescriptor itemsSourcePropertyDescriptor;
+		private static readonly DependencyProperty UnhookCollectionProperty =
+		  DependencyProperty.RegisterAttached("UnhookCollection", typeof(Action), typeof(DataGridContextHelper), new PropertyMetadata(null));
 
 		/// <summary>
 		/// Columns are not in the visual tree, so DataContext is added to DataGridColumn and copied
@@ -39,8 +41,8 @@ namespace LanvoTo.Client.Advanced
 		}
 
 		/// <summary>
-		/// Every DataContext change adds another ItemsSource handler to the same grid, so later
-		/// ItemsSource changes run OnItemsSourceChanged once per earlier DataContext change.
+		/// Every DataContext change replaces the ItemsSource handler on the same grid, so later
+		/// ItemsSource changes run OnItemsSourceChanged once.
 		/// </summary>
 		public static void OnDataContextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
@@ -48,6 +50,7 @@ namespace LanvoTo.Client.Advanced
 				// We need to be notified when ItemSource changes, since
 				// this is our only hook for auto row sizing.
 
+				itemsSourcePropertyDescriptor.RemoveValueChanged(dataGrid, new EventHandler(OnItemsSourceChanged));
 				itemsSourcePropertyDescriptor.AddValueChanged(dataGrid, new EventHandler(OnItemsSourceChanged));
 
 				// Copy the datareference into the column definitions, so we're able
@@ -72,10 +75,15 @@ namespace LanvoTo.Client.Advanced
 			// needed.
 			//
 
+			if (grid != null) {
+				(grid.GetValue(UnhookCollectionProperty) as Action)?.Invoke();
+				grid.ClearValue(UnhookCollectionProperty);
+			}
+
 			if (grid != null && collection != null) {
-				// A collection change handler is added on each call and never removed; it keeps
-				// the grid reachable for as long as the collection lives.
-				collection.CollectionChanged += (object s, NotifyCollectionChangedEventArgs a) => {
+				// The collection change handler of an earlier call is removed before a new one is
+				// added; while hooked it keeps the grid reachable for as long as the collection lives.
+				NotifyCollectionChangedEventHandler handler = (object s, NotifyCollectionChangedEventArgs a) => {
 					if (a.Action == NotifyCollectionChangedAction.Reset) {
 						// Enforce a column "recalculation", this has to be done AFTER
 						// the values has been bound to UI, therefore we need to wait
@@ -99,6 +107,8 @@ namespace LanvoTo.Client.Advanced
 						}
 					}
 				};
+				collection.CollectionChanged += handler;
+				grid.SetValue(UnhookCollectionProperty, (Action)(() => collection.CollectionChanged -= handler));
 			}
 
 			//
