@@ -10,6 +10,7 @@ namespace LanvoTo.Client.Advanced {
         private bool isVisible;
 
         public DebugToolsViewModel(ViewModel parent) {
+            EnableIfDebug();
             // The second collect frees objects whose finalizers ran during the wait and were kept
             // alive until then.
             this.GarbageCollectCommand = new DelegateCommand(()=> { GC.Collect(); GC.WaitForPendingFinalizers(); GC.Collect(); });
