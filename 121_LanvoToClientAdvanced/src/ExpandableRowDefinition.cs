@@ -35,8 +35,7 @@ namespace LanvoTo.Client.Advanced
 
 			ExpandableRowDefinition ep = ((ExpandableRowDefinition)d);
 
-			// Assumes the row already belongs to a Grid; a height change on a detached row would
-			// fail here.
+			// The row may not belong to a Grid yet; a detached row has no parent to re-measure.
 			Grid parent = ((Grid)ep.Parent);
 
 			GridLength oldValue = (GridLength)a.OldValue;
@@ -47,7 +46,9 @@ namespace LanvoTo.Client.Advanced
 			}
 
 			// Re-measuring the parent lets animated height changes take effect in the layout.
-			parent.InvalidateMeasure();
+			if (parent != null) {
+				parent.InvalidateMeasure();
+			}
 		}
 
 		private static void OnIsExpandedChanged(DependencyObject d, DependencyPropertyChangedEventArgs a)
