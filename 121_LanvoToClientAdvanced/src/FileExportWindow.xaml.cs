@@ -133,6 +133,7 @@ namespace LanvoTo.Client.Advanced
 
         private void OnSaveError(System.Exception ex)
         {
+            this.MessageBox.ShowOk(this, ex.Message);
         }
     }
 }
