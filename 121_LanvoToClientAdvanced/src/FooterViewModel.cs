@@ -43,7 +43,7 @@ namespace LanvoTo.Client.Advanced
             organization = BocifModel.Current.Organizations.FirstOrDefault();
             GotoCurrentEmployeeCommand = new DelegateCommand(GotoCurrentEmployee);
 
-            // Loads the employee by logon name, including employment, resource membership and
+            // Loads the signed-in user's employee, including employment, resource membership and
             // unit, so the footer can link to the unit without further calls.
             DoAsyncWork(
                 delegate
@@ -54,7 +54,7 @@ namespace LanvoTo.Client.Advanced
                         {
                             new EmployeeIdentifier
                             {
-                                ItemElementName = LanvoTo.WebTime.Bocif.EmployeeIdentifierType.UserAlias,
+                                ItemElementName = LanvoTo.WebTime.Bocif.EmployeeIdentifierType.CurrentEmployee,
                                 Item = new Object()
                             }
                         },
