@@ -132,7 +132,7 @@ namespace LanvoTo.Client.Advanced
                     }
                     else
                     {
-                        value = result;
+                        value = -result;
                     }
 
                     // Convert.ToInt32 throws OverflowException when the difference does not fit in
