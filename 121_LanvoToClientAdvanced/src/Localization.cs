@@ -27,8 +27,13 @@ namespace LanvoTo.Client.Advanced {
       var dispatcher = Dispatcher.CurrentDispatcher;
       // The server call runs on a pool thread, and the result is marshalled back to the dispatcher
       // of the thread that called this method.
-      ThreadPool.QueueUserWorkItem(o => dispatcher.BeginInvoke(
-        (Action<LocalizedText>)OnServerTextLoaded, BocifModel.Current.LocalizedText.Get("AdvancedClient")), null);
+      ThreadPool.QueueUserWorkItem(o => {
+        try {
+          var text = BocifModel.Current.LocalizedText.Get("AdvancedClient");
+          dispatcher.BeginInvoke((Action<LocalizedText>)OnServerTextLoaded, text);
+        } catch (Exception) {
+        }
+      }, null);
     }
     static void OnServerTextLoaded(LocalizedText text) {
       WebTimeLoc.LoadServerResources(text);
