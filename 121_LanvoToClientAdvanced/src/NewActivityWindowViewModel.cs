@@ -35,8 +35,8 @@ namespace LanvoTo.Client.Advanced
         }
 
         /// <summary>
-        /// When editItem is null, no item is built and AccountType is left unset. The view model
-        /// still works in create mode, but without defaults.
+        /// When editItem is null, the view model works in create mode and gets the same defaults
+        /// as the create constructor.
         /// </summary>
         public NewActivityWindowViewModel(ProjectActivitiesViewModel parent, Window parentWindow, ActivityItemViewModel editItem)
             : base(parent)
@@ -65,6 +65,10 @@ namespace LanvoTo.Client.Advanced
                 // item here.
                 RaisePropertyChangedEvent("ActivityItemViewModel");
                 _isEdit = true;
+            }
+            else
+            {
+                SetDefaults();
             }
         }
 
