@@ -88,10 +88,10 @@ namespace LanvoTo.Client.Advanced
 				personnelLedger.Start		= _startDate;
 				personnelLedger.End			= _endDate;
 				// Dates equal to the MinValue or MaxValue date are flagged unspecified so the
-				// backend does not receive the sentinel. MaxValue has a zero time of day, so it
-				// matches its own Date.
+				// backend does not receive the sentinel. MaxValue has a nonzero time of day, so only
+				// the date part of the end is compared.
 				personnelLedger.StartSpecified = _startDate == DateTime.MinValue.Date ? false : true;
-				personnelLedger.EndSpecified = _endDate == DateTime.MaxValue.Date ? false : true;
+				personnelLedger.EndSpecified = _endDate.Date == DateTime.MaxValue.Date ? false : true;
 				// The company id is taken from the selected item's hash code, the same number Show
 				// uses to find the preselected subsidiary.
 				personnelLedger.Company		= new Company { Id = Subsidiary.GetHashCode().ToIdentifierArray() };
@@ -109,7 +109,7 @@ namespace LanvoTo.Client.Advanced
 				personnelLedger.Start		= _startDate;
 				personnelLedger.End			= _endDate;
 				personnelLedger.StartSpecified = _startDate == DateTime.MinValue.Date ? false : true;
-				personnelLedger.EndSpecified = _endDate == DateTime.MaxValue.Date ? false : true;
+				personnelLedger.EndSpecified = _endDate.Date == DateTime.MaxValue.Date ? false : true;
 				personnelLedger.Company		= new Company { Id = Subsidiary.GetHashCode().ToIdentifierArray() };
 
 				DoAsyncWork(() =>
