@@ -106,7 +106,7 @@ namespace LanvoTo.Client.Advanced
 				project.IsHiddenSpecified = true;
 				project.StartSpecified = _startDate == DateTime.MinValue.Date ? false : true;
 				// The MinValue and MaxValue dates act as "no limit" and are sent as unspecified.
-				project.EndSpecified = _endDate == DateTime.MaxValue.Date ? false : true;
+				project.EndSpecified = _endDate.Date == DateTime.MaxValue.Date ? false : true;
 				project.Status = _status.Id;
 				project.StatusSpecified = true;
 
@@ -125,7 +125,7 @@ namespace LanvoTo.Client.Advanced
 				project.IsHidden	= _isHidden;
 				project.IsHiddenSpecified = true;
 				project.StartSpecified = _startDate == DateTime.MinValue.Date ? false : true;
-				project.EndSpecified = _endDate == DateTime.MaxValue.Date ? false : true;
+				project.EndSpecified = _endDate.Date == DateTime.MaxValue.Date ? false : true;
 				project.OrganizationalUnit = GetOrganizationalUnit();
 				project.Status = _status.Id;
 				project.StatusSpecified = true;
