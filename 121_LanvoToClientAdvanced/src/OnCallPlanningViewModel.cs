@@ -97,7 +97,7 @@ namespace LanvoTo.Client.Advanced
 
         private void OnSelectedEmployeeChanged(object sender, ViewStateChangedEventArgs<SelectedEmployeeChangedMessage> e)
         {
-            ResourceMembershipId = e.NewValue.ResourceMembershipId;
+            ResourceMembershipId = e.NewValue != null ? e.NewValue.ResourceMembershipId : (int?)null;
             // The times are zeroed and then set again to a full day by SetIntervalsForSelectedDay,
             // so a new employee starts with 00:00 to 24:00.
             planFromTime = TimeSpan.Zero;
@@ -214,7 +214,7 @@ namespace LanvoTo.Client.Advanced
             // Picking a day resets the mode to adding a schedule and sets both dates to that day,
             // which gives a one-day span by default.
             ClearData();
-            selectedPlanScheduleMode = OnCallScheduleMode.ScheduleChange;
+            SelectedPlanScheduleMode = OnCallScheduleMode.ScheduleChange;
             if (selectedDay != date)
             {
                 selectedDay = date;
