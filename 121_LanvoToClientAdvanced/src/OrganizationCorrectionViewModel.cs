@@ -457,6 +457,10 @@ namespace LanvoTo.Client.Advanced
         /// </summary>
         private void DoDelayedResourceChanged(object sender, ElapsedEventArgs e)
         {
+            // The timer has AutoReset off, so it fires once per Start. Stop here just leaves it
+            // disabled for the next restart.
+            this.refreshTimer.Stop();
+
             if (this.delayedResourceChangedId != null)
             {
                 this.ModelDispatcher.Invoke(new Action(() =>
@@ -464,10 +468,6 @@ namespace LanvoTo.Client.Advanced
                     ViewState.RaiseOnChanged(null, new TimeCorrectionUpdate(this.delayedResourceChangedId.ToIdentifierArray()));
                 }), DispatcherPriority.Send);
             }
-
-            // The timer has AutoReset off, so it fires once per Start. Stop here just leaves it
-            // disabled for the next restart.
-            this.refreshTimer.Stop();
         }
 
         private void OnExternalRefreshCommand(object sender, ViewStateChangedEventArgs<RefreshOrganizationCorrectionViewMessage> e)
@@ -594,6 +594,7 @@ namespace LanvoTo.Client.Advanced
 
         private void ResourceChanged(object sender, LanvoTo.WebTime.Bocif.Client.ResourceChangedEventArgs e)
         {
+            if (!this._employmentId.HasValue) return;
             // A calculation error stops any pending delayed refresh, clears the busy state, shows
             // the message and then refreshes immediately.
             if (e.Identifier == this._employmentId.Value.ToString() && e.Resource == "CalcQueue" && e.Type == "Error")
@@ -2259,7 +2260,7 @@ namespace LanvoTo.Client.Advanced
         /// </summary>
         private void OnCreateWholeDayPlannedAbsence(DateTime dateTime)
         {
-            OnCreatePlannedScheduleInterval(dateTime.Date, dateTime.AddDays(1), this.AbsenceIntervalTypes, this.ClampToEmployment);
+            OnCreatePlannedScheduleInterval(dateTime.Date, dateTime.Date.AddDays(1), this.AbsenceIntervalTypes, this.ClampToEmployment);
         }
 
         private void OnCreatePlannedAbsenceUntilNotice(DateTime dateTime)
@@ -2517,12 +2518,12 @@ namespace LanvoTo.Client.Advanced
         }
 
         /// <summary>
-        /// Redraws every calendar day the absence touches, including the end date.
+        /// Redraws every shown calendar day the absence touches, including the end date.
         /// </summary>
         private void OnDeletePlannedAbsence(CorrectionPlannedHourlyScheduleIntervalModel interval)
         {
             PlannedSchedule.Remove(interval);
-            for (var d = interval.Start.Date; d <= interval.End.Date; d = d.AddDays(1))
+            for (var d = interval.Start.Date; d <= interval.End.Date && d < ViewPeriodEnd; d = d.AddDays(1))
             {
                 InvalidateEvents(d);
             }
