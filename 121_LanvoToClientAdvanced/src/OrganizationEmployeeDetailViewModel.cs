@@ -94,7 +94,7 @@ namespace LanvoTo.Client.Advanced
                                                                                           new[] { employeeIdentifier },
                                                                                           viewPeriod,
                                                                                           "employment/contract|employment/resourcemembership/organizationalunit|employment/resourcemembership/plannedschedule|employment/resourcemembership/rightsgroup|permission/organizationalunit|employeeimage", isEmployeeIdDirty && CurrentEmployee.Id != null && !((object)CurrentEmployee.Id).ToString().Equals(selectedEmployeeId.Value.ToString())),
-                    emps => OnEmployeeLoaded(emps.FirstOrDefault(), queriedId)
+                    emps => { var first = emps.FirstOrDefault(); if (first != null || onViewPeriodNow) OnEmployeeLoaded(first, queriedId); else if (selectedEmployeeId == queriedId) ClearModels(); }
                 );
             }
             else
@@ -127,7 +127,7 @@ namespace LanvoTo.Client.Advanced
             if (emp == null)
             {
                 // The retry passes false, which asks for the unrestricted period. If that also
-                // returns nothing, the method retries again with no limit.
+                // returns nothing, the models are cleared instead of retrying again.
                 OnRefresh(false);
                 return;
             }
@@ -189,10 +189,10 @@ namespace LanvoTo.Client.Advanced
             {
                 // The handler is added on every load and never removed from older models. After a
                 // save, the time correction view is told which primary membership changed and the
-                // details are reloaded. primaryResourceMembership must be non-null here, or
-                // reading its Id throws.
+                // details are reloaded. When there is no primary membership, no time correction
+                // update is sent.
                 if (editable != null)
-                    editable.EditingFinished += (s, a) => { ViewState.RaiseOnChanged(this, new TimeCorrectionUpdate(primaryResourceMembership.Id)); OnRefresh(true); };
+                    editable.EditingFinished += (s, a) => { if (primaryResourceMembership != null) ViewState.RaiseOnChanged(this, new TimeCorrectionUpdate(primaryResourceMembership.Id)); OnRefresh(true); };
             }
         }
 
