@@ -239,12 +239,13 @@ namespace LanvoTo.Client.Advanced
 			{
 				return;
 			}
-			if (SelectedId.HasValue)
+			Int32? selectedId = SelectedId;
+			if (selectedId.HasValue)
 			{
-				// The id is read again when the background work runs, not when the command is
-				// issued.
+				// The id is read once the delete is confirmed, not again when the background
+				// work runs.
 				DoAsyncWork(
-					() => BocifModel.Current.GetOrganizationalUnitService().DeleteOrganizationalUnit(OrganizationIdentifier.Default, SelectedId.ToIdentifier(), ViewPeriod.Always),
+					() => BocifModel.Current.GetOrganizationalUnitService().DeleteOrganizationalUnit(OrganizationIdentifier.Default, selectedId.ToIdentifier(), ViewPeriod.Always),
 					() => OnRefresh());
 			}
 		}
@@ -333,7 +334,7 @@ namespace LanvoTo.Client.Advanced
 
 		private void RaiseResetCollectionEvent()
 		{
-			if (!isRefreshing)
+			if (!isRefreshing && roots != null && CollectionView != null)
 			{
 				// Rewrites the saved expanded list from the current tree. For example, expanded
 				// ids 3 and 7 are stored as "3,7,", and the trailing comma is dropped by
