@@ -64,9 +64,13 @@ namespace LanvoTo.Client.Advanced
 
         private void OnEditPersonnelLedgerCommand()
         {
-            // First throws if the selected id is no longer in the list. This command has no
+            // Returns without editing if the selected id is no longer in the list. This command has no
             // can-execute guard.
-            PersonnelLedgerListViewModel selectedPersonnelLedger = _personnelLedgers.First(o => o.Id == _lastNotifiedPersonnelLedger.Id);
+            PersonnelLedgerListViewModel selectedPersonnelLedger = _personnelLedgers.FirstOrDefault(o => o.Id == _lastNotifiedPersonnelLedger.Id);
+            if (selectedPersonnelLedger == null)
+            {
+                return;
+            }
             NewPersonnelLedgerViewModel editPersonnelLedger = new NewPersonnelLedgerViewModel(this, true);
             editPersonnelLedger.Id = selectedPersonnelLedger.Id.Value;
             editPersonnelLedger.Name = selectedPersonnelLedger.Name;
@@ -186,6 +190,11 @@ namespace LanvoTo.Client.Advanced
 
         private void OnDeletePersonnelLedger()
         {
+            if (!_personnelLedgers.Any(p => p.Id == this.LastSelectedPersonnelLedger.Id))
+            {
+                return;
+            }
+
             if (ViewService
                 .GetService<IMessageBoxService>()
                 .ShowOkCancel(this, Localization.GetString("Text-Message-PersonnelLedgerWillBePermanentlyRemoved")) == MessageBoxResult.OK)
@@ -215,9 +224,13 @@ namespace LanvoTo.Client.Advanced
 
         private void OnAddEmployees()
         {
-            // Uses the notified selection rather than the view's current item. First throws if
+            // Uses the notified selection rather than the view's current item. Nothing is shown if
             // that ledger is absent.
-            PersonnelLedgerListViewModel selectedPersonnelLedger = _personnelLedgers.First(o => o.Id == _lastNotifiedPersonnelLedger.Id);
+            PersonnelLedgerListViewModel selectedPersonnelLedger = _personnelLedgers.FirstOrDefault(o => o.Id == _lastNotifiedPersonnelLedger.Id);
+            if (selectedPersonnelLedger == null)
+            {
+                return;
+            }
             AddEmployeesPersonnelLedgerViewModel addEmployees = new AddEmployeesPersonnelLedgerViewModel(this);
             addEmployees.Id = selectedPersonnelLedger.Id.Value;
             addEmployees.Name = selectedPersonnelLedger.Name;
@@ -237,10 +250,12 @@ namespace LanvoTo.Client.Advanced
                 // when the load finishes.
                 var queriedId = _currentOuId.Value;
 
+                var queriedStart = _periodStart;
+                var queriedEnd = _periodEnd;
                 ViewPeriod viewPeriod = new ViewPeriod(_periodStart, _periodEnd);
                 this.DoAsyncWork(
                     () => { return BocifModel.Current.PersonnelLedger.GetAll(viewPeriod, null); },
-                    (ou) => { OnPersonnelLedgersLoaded(ou, queriedId, viewPeriod); });
+                    (ou) => { if (queriedStart == _periodStart && queriedEnd == _periodEnd) { OnPersonnelLedgersLoaded(ou, queriedId, viewPeriod); } });
             }
         }
 
@@ -298,11 +313,13 @@ namespace LanvoTo.Client.Advanced
             {
                 var personnelLedgerId = this.LastSelectedPersonnelLedger.Id.ToString();
                 var queriedId = this.LastSelectedPersonnelLedger.Id.Value;
+                var queriedStart = _periodStart;
+                var queriedEnd = _periodEnd;
                 var viewPeriod = new ViewPeriod(_periodStart, _periodEnd);
                 var include = "personnelledgerregistration";
                 this.DoAsyncWork<PersonnelLedger>(
                     () => { return BocifModel.Current.PersonnelLedger.Get(personnelLedgerId, viewPeriod, include); },
-                    (pl) => { OnEmployeesLoaded(pl, queriedId, viewPeriod); });
+                    (pl) => { if (queriedStart == _periodStart && queriedEnd == _periodEnd) { OnEmployeesLoaded(pl, queriedId, viewPeriod); } });
             }
         }
 
