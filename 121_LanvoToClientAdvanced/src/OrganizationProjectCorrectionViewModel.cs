@@ -42,10 +42,12 @@ namespace LanvoTo.Client.Advanced
             public List<CorrectionAccountTransactionViewModel> ProjectTransactions { get; set; }
             public List<CorrectionAccountTransactionViewModel> TimeTransactions { get; set; }
             public List<CorrectionAccountTransactionViewModel> UnitTransactions { get; set; }
+            public List<FakeAccountSummary> FakeAccounts { get; set; }
+            public List<FakeUnitAccountSummary> FakeUnitAccounts { get; set; }
         }
 
-        private static List<FakeAccountSummary> _fakeAccounts = new List<FakeAccountSummary>();
-        private static List<FakeUnitAccountSummary> _fakeUnitAccounts = new List<FakeUnitAccountSummary>();
+        private List<FakeAccountSummary> _fakeAccounts = new List<FakeAccountSummary>();
+        private List<FakeUnitAccountSummary> _fakeUnitAccounts = new List<FakeUnitAccountSummary>();
 
         private DateTime? _periodStart;
         private DateTime? _periodEnd;
@@ -509,7 +511,10 @@ namespace LanvoTo.Client.Advanced
         {
             get
             {
-                var activityDate = ActivityProgress.Where(o => o.IsSelected).FirstOrDefault().Date;
+                var selectedActivity = ActivityProgress.Where(o => o.IsSelected).FirstOrDefault();
+                if (selectedActivity == null)
+                    return new List<ProjectListViewModel>();
+                var activityDate = selectedActivity.Date;
                 if (_projectsSearchString.Length > 0)
                     return _projects.Where(o => o.Name.ToLower().Contains(_projectsSearchString.ToLower())
                                                 && (!o.To.HasValue || o.To.Value >= activityDate)
@@ -770,7 +775,7 @@ namespace LanvoTo.Client.Advanced
         {
             var tp = this._highlightedTime != null ? this._highlightedTime.Time : DateTime.MinValue;
             _highlightedTime = args.NewValue;
-            if (!IsBusy)
+            if (!IsBusy && _days != null)
             {
                 for (int d = 0; d < _days.Count; d++)
                 {
@@ -882,7 +887,7 @@ namespace LanvoTo.Client.Advanced
 
         /// <summary>
         /// Builds every model the screen shows for one employment over the period. It runs inside
-        /// DoAsyncWork, so it only fills the returned map, apart from the two static summary lists.
+        /// DoAsyncWork, so it only fills the returned map.
         /// It returns null when there is no employment or it has no resource memberships, and
         /// OnResourceModelsChanged then leaves the current state as it is.
         /// </summary>
@@ -989,7 +994,7 @@ namespace LanvoTo.Client.Advanced
                         var start = overtimeIntervals.FirstOrDefault(b => b.Start < interval.Start && b.End > interval.Start && b.End < interval.End);
                         if (start != null)
                         {
-                            var length = interval.Start - start.End;
+                            var length = start.End - interval.Start;
                             interval.Start = start.End;
                             interval.End += length;
                         }
@@ -1017,10 +1022,9 @@ namespace LanvoTo.Client.Advanced
                         }
                     }
 
-                    // The list is static, so it is shared by every instance of this view model. It
-                    // is replaced on every model build, and GetAccountProjectTransactionsForDate
-                    // reads whatever the last build left.
-                    _fakeAccounts = new List<FakeAccountSummary>();
+                    // The list is built with the map and applied on the UI thread, and
+                    // GetAccountProjectTransactionsForDate reads whatever the last applied build left.
+                    map.FakeAccounts = new List<FakeAccountSummary>();
                     var groups = timeTransactions.Where(at => at.Activity != null).GroupBy(g => g.Activity.Project.Name).ToList();
                     if (groups.Any())
                     {
@@ -1061,7 +1065,7 @@ namespace LanvoTo.Client.Advanced
                             {
                                 var fakeAccount = new LanvoTo.WebTime.Bocif.TimeAccount { Name = treeGroup.First().Name, StandardType = StandardAccountType.Project };
 
-                                _fakeAccounts.Add(new FakeAccountSummary { FakeAccount = fakeAccount, Transactions = treeGroup.Select(t => t.Transaction).ToList().Cast<TimeAccountTransaction>().ToList() });
+                                map.FakeAccounts.Add(new FakeAccountSummary { FakeAccount = fakeAccount, Transactions = treeGroup.Select(t => t.Transaction).ToList().Cast<TimeAccountTransaction>().ToList() });
                                 projectAccounts.Add(new CorrectionAccountModel(parent, fakeAccount, false));
                             }
                         }
@@ -1092,16 +1096,16 @@ namespace LanvoTo.Client.Advanced
                         });
                     }
 
-                    // This list is static like _fakeAccounts and is rebuilt here. The unit group
+                    // This list is built with the map like the project summary list. The unit group
                     // is added only when at least one unit registration exists, otherwise
                     // ProjectUnitAccounts is empty, not null.
-                    _fakeUnitAccounts = new List<FakeUnitAccountSummary>();
+                    map.FakeUnitAccounts = new List<FakeUnitAccountSummary>();
                     var accounts = new List<CorrectionAccountModel>();
                     foreach (var acc in unitAccounts)
                     {
                         LanvoTo.WebTime.Bocif.UnitAccount uAcc = new LanvoTo.WebTime.Bocif.UnitAccount { Name = acc.Key, StandardType = StandardAccountType.UnitWorkedTime, };
                         
-                        _fakeUnitAccounts.Add(new FakeUnitAccountSummary { FakeAccount = uAcc, Transactions = acc.Value });
+                        map.FakeUnitAccounts.Add(new FakeUnitAccountSummary { FakeAccount = uAcc, Transactions = acc.Value });
                         accounts.Add(new CorrectionAccountModel(parent, uAcc, false));
                     }
 
@@ -1185,6 +1189,8 @@ namespace LanvoTo.Client.Advanced
                 _timeAccounts = models.TimeAccounts;
                 _standardTimeAccounts = models.StandardTimeAccounts;
                 _projectUnitAccounts = models.ProjectUnitAccounts;
+                _fakeAccounts = models.FakeAccounts;
+                _fakeUnitAccounts = models.FakeUnitAccounts;
                 _projectTransactions = models.ProjectTransactions;
                 _timeTransactions = models.TimeTransactions;
                 _unitTransactions = models.UnitTransactions;
