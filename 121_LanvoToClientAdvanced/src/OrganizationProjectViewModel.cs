@@ -77,9 +77,11 @@ namespace LanvoTo.Client.Advanced
 
         private void OnEditProjectCommand()
         {
-            // First throws if no loaded project has the last notified id, for example after it was
-            // filtered out by a refresh.
-            ProjectListViewModel projectViewModel = _projects.First(o => o.Id == _lastNotifiedProject.ProjectId);
+            // Nothing is edited if no loaded project has the last notified id, for example after it
+            // was filtered out by a refresh.
+            ProjectListViewModel projectViewModel = _projects.FirstOrDefault(o => o.Id == _lastNotifiedProject.ProjectId);
+            if (projectViewModel == null)
+                return;
             NewProjectViewModel cvm = new NewProjectViewModel(this, true, projectViewModel.ParentUnit);
             cvm.Id = projectViewModel.Id.Value;
             cvm.Name = projectViewModel.Name;
@@ -269,8 +271,9 @@ namespace LanvoTo.Client.Advanced
                                    .Where(o => o.Projects != null)
                                    .SelectMany(o => o.Projects.Select(p => new ProjectListViewModel(this, p, ou.Path))));
 
-                    // Runs inside the suspended block, so restoring the selection is not announced
-                    // either; the announcement comes from UpdateCurrentDescription and the list
+                    // Runs inside the suspended block, so restoring the stored selection is not
+                    // announced either; only a fall back to the first project is announced there.
+                    // Otherwise the announcement comes from UpdateCurrentDescription and the list
                     // message below.
                     SetSelectionToLastOrFirst();
                 }
@@ -304,6 +307,7 @@ namespace LanvoTo.Client.Advanced
                 else
                 {
                     _projectsView.MoveCurrentToFirst();
+                    RaiseCurrentProjectChangedEvent((ProjectListViewModel)_projectsView.CurrentItem);
                 }
             }
             else
