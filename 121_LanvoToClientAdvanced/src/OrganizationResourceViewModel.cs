@@ -293,9 +293,9 @@ namespace LanvoTo.Client.Advanced
             }
             else if (e.Resource.Equals("WorkdayIntervalAdministration"))
             {
-                // An administration change reloads only the last selected membership.
-                // ResourceMembershipId.Value throws if no membership has been stored.
-                this.OnRefreshResourceMembership(LastSelectedEmployee.ResourceMembershipId.Value);
+                // An administration change reloads the notified membership if a row shows it.
+                if (resources.Any(r => r.Resources.Any(m => m.Id.ToInternalInt().Value == emtId)))
+                    this.OnRefreshResourceMembership(emtId);
             }
 
         }
@@ -674,7 +674,7 @@ namespace LanvoTo.Client.Advanced
 
         /// <summary>
         /// Requires the stored employment to be in the list. If it is not, empr is null and
-        /// building the message throws.
+        /// nothing is deleted.
         /// </summary>
         private void OnDeleteEmployee()
         {
@@ -682,6 +682,7 @@ namespace LanvoTo.Client.Advanced
 
             int? employmentId = LastSelectedEmployee.EmploymentId;
             empr = resources.FirstOrDefault(r => r.EmploymentId == employmentId.Value);
+            if (empr == null) { return; }
 
             string message = empr.FullName + " " + empr.EmployeeNumber + "\n";
             message += Localization.GetString("Text-Message-EmployeeWillBePermanentlyRemoved");
@@ -736,12 +737,12 @@ namespace LanvoTo.Client.Advanced
 
                              List<ResourceMembership> orgResources = organizationalUnit.Resources.ToList();
 
-                             // Finds the employment of the reloaded membership, then drops every
-                             // cached membership of that employment before adding the new one. eid
+                             // Finds the employment of the reloaded membership, then drops only the
+                             // cached copy of that membership before adding the new one. eid
                              // is 0 when the id is not cached.
                              int eid = orgResources.Where(r => r.Id.ToInternalInt().Value == resourceMembershipId).Select(r => r.Employment.Id.ToInternalInt().Value).FirstOrDefault();
 
-                             orgResources.RemoveAll(o => o.Employment != null && o.Employment.Id.ToInternalInt().Value == eid);
+                             orgResources.RemoveAll(o => o.Id.ToInternalInt().Value == resourceMembershipId);
                              orgResources.Add(rm);
                              organizationalUnit.Resources = orgResources.ToArray();
                              OnResourceMembershipLoaded(organizationalUnit, resourceMembershipId, viewPeriod);
