@@ -90,6 +90,7 @@ namespace LanvoTo.Client.Advanced
 		public abstract OrganizationScheduleIntervalType Type { get; set; }
 
 		protected OrganizationPlannedScheduleInterval( ViewModel parent )
+			: base( parent )
 		{
 		}
 
