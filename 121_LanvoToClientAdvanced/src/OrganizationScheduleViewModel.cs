@@ -110,9 +110,9 @@ namespace LanvoTo.Client.Advanced
             this.SelectionFinishedCommand = new DelegateCommand(this.OnSelectionFinished);
             this.SelectionCanceledCommand = new DelegateCommand(this.OnSelectionCanceled);
             this.SelectAllDayComand = new DelegateCommand<DateTime>(this.OnSelectAllDay);
-            // Sets the backing field directly, bypassing the collection view that
+            // Moves the current item of the collection view that
             // CurrentIntervalType reads.
-            this.SetIntervalTypeCommand = new DelegateCommand<OrganizationScheduleIntervalType>(c => this.currentIntervalType = c);
+            this.SetIntervalTypeCommand = new DelegateCommand<OrganizationScheduleIntervalType>(c => this.CurrentIntervalType = c);
             this.SetResolutionCommand = new DelegateCommand<string>(this.OnSetResolution);
 
             this.DeleteIntervalCommand = new DelegateCommand(
@@ -483,11 +483,14 @@ namespace LanvoTo.Client.Advanced
             this.intervalTypesView.MoveCurrentToFirst();
             this.days.ForEach(d => d.InvalidateIntervals());
 
-            // IsReadOnly is not reset to true here when no types load. It stays false if it was
-            // false before.
+            // IsReadOnly is reset to true here when no types load.
             if (this.intervalTypes.Count > 0)
             {
                 this.IsReadOnly = false; // Enabled the Add, Remove and MultiSelect tools
+            }
+            else
+            {
+                this.IsReadOnly = true;
             }
         }
 
