@@ -13,6 +13,7 @@ namespace LanvoTo.Client.Advanced
     public class PayrollTransactionList : ViewModel
     {
         private List<PayrollTransaction> _transactions = new List<PayrollTransaction>();
+        private ViewPeriod _viewPeriod = ViewPeriod.Now;
         public ICommand ShowPayrollTransactionReportCommand { get; private set; }
 
 
@@ -45,14 +46,14 @@ namespace LanvoTo.Client.Advanced
 
         private void OnShowPayrollTransactionReportCommand(string id)
         {
-            // The report is always fetched for the current period, not the period the list was
-            // loaded for.
+            // The report is fetched for the period the list was loaded for.
             DoAsyncWork<Report>(() => BocifModel.Current.GetReportService().GetReport(OrganizationIdentifier.Default, "payrolltransaction",
-                id, ViewPeriod.Now), ReportHelper.ShowReport);
+                id, _viewPeriod), ReportHelper.ShowReport);
         }
 
         internal void Refresh(ViewPeriod viewPeriod)
         {
+            _viewPeriod = viewPeriod;
             // Transactions are requested without their details to keep the list load light.
             DoAsyncWork<PayrollTransaction[]>(() => BocifModel.Current.PayrollTransaction.GetAll(viewPeriod, (string)null,
                 new Dictionary<string, string> { { "details", "false" } }), OnTransactionsLoaded);
