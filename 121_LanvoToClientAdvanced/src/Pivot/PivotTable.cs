@@ -149,7 +149,7 @@ namespace LanvoTo.Client.Advanced.Pivot
         {
             Dimension d = new Dimension(this, name, id);
             // The color is chosen from the dimension's index at creation time.
-            d.AccentColor = DimensionColorHelper.GetColor(dimensions.Count);
+            d.AccentColor = DimensionColorHelper.GetColor(dimensions.Count % 24);
             dimensions.Add(d);
             return d;
         }
