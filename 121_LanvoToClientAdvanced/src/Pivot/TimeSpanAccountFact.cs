@@ -19,11 +19,11 @@ namespace LanvoTo.Client.Advanced.Pivot
 
         /// <summary>
         /// Hours are shown in total and not wrapped at 24, so 26 h 5 min prints "26:05". The sign
-        /// rides only on the hours, and minutes are shown unsigned.
+        /// is written once in front, and hours and minutes are shown unsigned.
         /// </summary>
         public override string ToString()
         {
-            return string.Format("{0:0}:{1:00}", (int)value.TotalHours, Math.Abs(value.Minutes));
+            return string.Format("{0}{1:0}:{2:00}", value < TimeSpan.Zero ? "-" : "", Math.Abs((int)value.TotalHours), Math.Abs(value.Minutes));
         }
 
         /// <summary>
