@@ -40,6 +40,7 @@ namespace LanvoTo.Client.Advanced {
           // Registration lets the XpsDocument resolve parts through packageUri; the same Uri is
           // reused on every call, so it is removed again before the package is disposed.
           PackageStore.AddPackage(packageUri, package);
+          try {
 
           // In-memory XPS file
           XpsDocument xpsDocument = new XpsDocument(package, CompressionOption.Maximum, packageUri.OriginalString);
@@ -67,8 +68,10 @@ namespace LanvoTo.Client.Advanced {
           }
 
 
+          } finally {
           // Remove package from temporary store
           PackageStore.RemovePackage(packageUri);
+          }
         }
       }
     }
