@@ -162,9 +162,9 @@ namespace LanvoTo.Client.Advanced
             pivot.Data.Accumulator = new TimeSpanAccountFactAccumulator();
             var dateConverter = new LongDateConverter();
             var timeDimension = pivot.CreateDimension(Localization.GetString("Text-Dimension-Time"), "date");
-            // One point per whole day from the start date. TotalDays is truncated, so a 14.5-day
-            // span gives 14 points, numbered 0 to 13.
-            timeDimension.AddPointList(Enumerable.Range(0, (int)(periodEnd - periodStart).TotalDays).Select(i => periodStart.Date.AddDays(i)), d => new DimensionPointInfo
+            // One point per day from the start date. The day count is rounded up, so a day the
+            // period only partly covers still gets a point.
+            timeDimension.AddPointList(Enumerable.Range(0, (int)Math.Ceiling((periodEnd - periodStart.Date).TotalDays)).Select(i => periodStart.Date.AddDays(i)), d => new DimensionPointInfo
             {
                 Name = (string)dateConverter.Convert(d, typeof(DateTime), null, Thread.CurrentThread.CurrentCulture),
                 Id = d.Ticks.ToString()
