@@ -174,6 +174,8 @@ namespace LanvoTo.Client.Advanced
             {
                 foreach (ProjectActivityViewModel subActivity in activity.SubActivities)
                 {
+                    if (subActivity.DeleteMe)
+                        continue;
                     newActivity.AddSubActivity(CopyActivityTree(subActivity));
                 }
             }
