@@ -90,7 +90,7 @@ namespace LanvoTo.Client.Advanced
       public void AddFirstLevelActivity(ProjectActivityViewModel projectActivityViewModel)
       {
           ProjectActivityViewModels.Add(projectActivityViewModel);
-          List<Activity> activities = RootActivity.SubActivities.ToList();
+          List<Activity> activities = (RootActivity.SubActivities ?? Enumerable.Empty<Activity>()).ToList();
           activities.Add(projectActivityViewModel.BocifActivity);
           RootActivity.SubActivities = activities.ToArray();
       }
