@@ -89,8 +89,13 @@ namespace LanvoTo.Client.Advanced
 
         private void OnProjectLoaded(LanvoTo.WebTime.Bocif.Project projectModel, string queriedId)
         {
-            // Unlike the detail view, the loaded project is not checked against the queried id and
-            // is assumed non-null; its id overwrites the selected one.
+            // A response for a project that is no longer selected is dropped; the loaded project
+            // is assumed non-null and its id overwrites the selected one.
+            if (queriedId != null && queriedId != _projectId.ToString())
+            {
+                return;
+            }
+
             ProjectActivityViewModels.Clear();
             _projectId = ModelExtensions.ToInternalInt(projectModel.Id);
             this.Name = projectModel.Name;
