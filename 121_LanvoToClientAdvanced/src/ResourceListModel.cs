@@ -90,9 +90,8 @@ namespace LanvoTo.Client.Advanced
             // and AccountTransactions returns null.
             if (resources.Any(r => r.AccountBalance != null) && standardAccounts != null)
             {
-                // Null AccountBalance values still reach SelectMany if any other membership has
-                // balances.
-                var balances = (from b in resources.SelectMany(r => r.AccountBalance)
+                // Memberships without balances are skipped before SelectMany.
+                var balances = (from b in resources.Where(r => r.AccountBalance != null).SelectMany(r => r.AccountBalance)
                                 select CorrectionAccountBalanceViewModel.Create(this, b)
                                 into vm
                                 where CorrectionStandardAccountGroupModel.ShowsTotalBalance(vm.Account.StandardType) || showZeroBalance || !vm.IsZero
@@ -131,9 +130,9 @@ namespace LanvoTo.Client.Advanced
 
         void OnTransactionsLoaded(Employment employment)
         {
-            // If the result is null or has no workdays, the queue is left untouched and
-            // transactions stays null, so later callers keep waiting on the same queue and no new
-            // load is started.
+            // If the result is null or has no workdays, transactions stays null, the waiting
+            // callbacks receive an empty list and the queue is dropped, so a later caller starts a
+            // new load.
             if (employment != null && employment.ResourceMemberships != null)
             {
                 if (employment.ResourceMemberships.Any(r => r.Workdays != null))
@@ -151,6 +150,14 @@ namespace LanvoTo.Client.Advanced
                         future(transactions);
                     transactionFutures.Clear();
                 }
+            }
+
+            if (transactions == null && transactionFutures != null)
+            {
+                var waiting = transactionFutures;
+                transactionFutures = null;
+                foreach (var future in waiting)
+                    future(Enumerable.Empty<CorrectionAccountTransactionViewModel>());
             }
         }
 
@@ -707,6 +714,8 @@ namespace LanvoTo.Client.Advanced
                     else
                         return m * CompareEmployeeName(this.Resource, that);
                 }
+                else if (this.Resource.IsGroup && that.IsGroup)
+                    return 0;
                 else if (this.Resource.IsGroup)
                     return -m;
                 else if (that.isGroup)
