@@ -404,11 +404,10 @@ namespace LanvoTo.Client.Advanced {
                 Schedule.GetReference() :
                 null;
 
-            // OrganizationalUnit is read without a null check, so a membership created without a
-            // unit fails here.
+            // A membership created without a unit sends no unit.
             return new ResourceMembership {
                 Id = resourceMembershipId,
-                OrganizationalUnit = OrganizationalUnit.GetOrganizationalUnitId(),
+                OrganizationalUnit = OrganizationalUnit != null ? OrganizationalUnit.GetOrganizationalUnitId() : null,
                 PlannedSchedule = plannedSchedule != null ?
                 new ResourcePlannedSchedule {
                     Attendance = new ScheduleCollection {
