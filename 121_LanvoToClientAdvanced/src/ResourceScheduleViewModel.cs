@@ -121,6 +121,14 @@ namespace LanvoTo.Client.Advanced
                         var plannedAttendaceEnd = dayIntervals.Where(o => o.IsAttendance)
                                                         .Max(o => o.End);
 
+                        if (foundfirstattendanceabserror == true && current.Value.Date > endabserror.Value.Date)
+                        {
+                            startabserror = null;
+                            startabserrorpaend = null;
+                            endabserror = null;
+                            foundfirstattendanceabserror = false;
+                        }
+
                         // The first attendance day where one absence spans all of that day's
                         // attendance starts tracking. It records that day, the absence start and
                         // the absence end.
