@@ -247,7 +247,7 @@ namespace LanvoTo.Client.Advanced
 
         private void OnNewIntervalCommand()
         {
-            if (SelectedSeason == null) {
+            if (SelectedSeason == null || _scheduleIntervalTypes == null) {
                 return;
             }
 
