@@ -23,6 +23,7 @@ namespace LanvoTo.Client.Advanced
 
 		List<UpdateResourceMembershipContainer> _faildUpdates;
 		List<int?> _recentUpdates;
+		bool _updatesRunning;
 
 		#endregion
 
@@ -254,7 +255,11 @@ namespace LanvoTo.Client.Advanced
 			}
 
 			// Only employments saved in this run are awaited by ResourceChanged.
-			_recentUpdates.Clear();
+			lock (_recentUpdates)
+			{
+				_recentUpdates.Clear();
+				_updatesRunning = true;
+			}
 
 			// Each employee is saved separately, so one failure does not stop the others. A
 			// failure is kept for the report in OnUpdatesComplete.
@@ -268,7 +273,10 @@ namespace LanvoTo.Client.Advanced
 								resourceData.ResourceToUpdate,
 								resourceData.ResourceToUpdate.Id.ToInternalInt().ToString(),
 								resourceData.PeriodToUpdate);
-							_recentUpdates.Add(resourceData.EmployeeId);
+							lock (_recentUpdates)
+							{
+								_recentUpdates.Add(resourceData.EmployeeId);
+							}
 						}
 						catch
 						{
@@ -297,11 +305,17 @@ namespace LanvoTo.Client.Advanced
 
 			// If any save succeeded, the reload waits for ResourceChanged to see the server finish
 			// recalculating. If nothing was saved, the view reloads at once.
-			if (this._recentUpdates.Any())
+			bool refresh;
+			lock (_recentUpdates)
 			{
-				_orgResource.SetIsBusy(true);
+				_updatesRunning = false;
+				refresh = !this._recentUpdates.Any();
+				if (!refresh)
+				{
+					_orgResource.SetIsBusy(true);
+				}
 			}
-			else
+			if (refresh)
 			{
 				OnRefreshCommand();
 			}
@@ -315,8 +329,11 @@ namespace LanvoTo.Client.Advanced
 		/// </summary>
 		private void ResourceChanged(object sender, ResourceChangedEventArgs e)
 		{
-			if(!_recentUpdates.Any())
-				return;
+			lock (_recentUpdates)
+			{
+				if(!_recentUpdates.Any())
+					return;
+			}
 
 			if (e.Resource == "CalcQueue")
 			{
@@ -331,11 +348,19 @@ namespace LanvoTo.Client.Advanced
 					{
 						// The identifier in the notification is compared with the employment id
 						// stored for each successful save.
-						_recentUpdates.RemoveAll(o => o.HasValue && o.Value.ToString() == e.Identifier);
-						if (_recentUpdates.Count == 0)
+						bool refresh = false;
+						lock (_recentUpdates)
+						{
+							int removed = _recentUpdates.RemoveAll(o => o.HasValue && o.Value.ToString() == e.Identifier);
+							if (removed > 0 && _recentUpdates.Count == 0 && !_updatesRunning)
+							{
+								refresh = true;
+								_orgResource.SetIsBusy(false);
+							}
+						}
+						if (refresh)
 						{
 							this.OnRefreshCommand();
-							_orgResource.SetIsBusy(false);
 						}
 					}
 				}
