@@ -23,8 +23,10 @@ namespace LanvoTo.Client.Advanced
 			this.employment = employment;
 
 			// Only the first membership flagged primary counts; null when none is flagged.
-			this.primaryResourceMembershipId = resourceMemberships.Where(r => (r.IsPrimarySpecified && r.IsPrimary)).Select(r => r.Id.ToInternalIdentifier()).FirstOrDefault();
+			var primaryResourceMembership = resourceMemberships.FirstOrDefault(r => (r.IsPrimarySpecified && r.IsPrimary));
+			this.primaryResourceMembershipId = primaryResourceMembership == null ? null : primaryResourceMembership.Id.ToInternalIdentifier();
 			this.oncallResourceMembershipId = resourceMemberships.Where(r => (r.IsOnCallEnabledSpecified && r.IsOnCallEnabled)).Select(r => r.Id.ToInternalIdentifier()).FirstOrDefault();
+			this.otherExcludedResourceMembershipIds = resourceMemberships.Where(r => r != primaryResourceMembership && (r.IsPrimary || r.IsOnCallEnabled)).Select(r => r.Id.ToInternalIdentifier()).ToList();
 
             // Memberships that are primary or on-call are left out of the editable list.
             AddRange(resourceMemberships.Where(r => (!r.IsPrimary && !r.IsOnCallEnabled)).Select(r => new SecondaryResourceMembershipViewModel(this, r, employment)));
@@ -55,7 +57,7 @@ namespace LanvoTo.Client.Advanced
 
 		/// <summary>
 		/// The update is sent as the full membership set: the primary id first, then every listed
-		/// row, then the on-call id if one was found.
+		/// row, then the ids of every other primary or on-call membership.
 		/// </summary>
 		protected override void OnBeginSave()
 		{
@@ -68,12 +70,11 @@ namespace LanvoTo.Client.Advanced
 				}.Concat(this.Select(r => r.GetResourceMembership())).ToArray()
 			};
 
-            // Without an on-call membership nothing is appended for it.
-            if (this.oncallResourceMembershipId != null)
-                updatedEmployement.ResourceMemberships = updatedEmployement.ResourceMemberships.Concat(new ResourceMembership[]
-				{
-					new ResourceMembership{Id = new Identifier[] {this.oncallResourceMembershipId}}
-				}).ToArray();
+            // Without other primary or on-call memberships nothing is appended for them.
+            if (this.otherExcludedResourceMembershipIds.Count > 0)
+                updatedEmployement.ResourceMemberships = updatedEmployement.ResourceMemberships.Concat(
+					this.otherExcludedResourceMembershipIds.Select(id => new ResourceMembership{Id = new Identifier[] {id}})
+				).ToArray();
 
 			// The backend call runs off the UI thread; OnEndSave runs when it finishes.
 			DoAsyncWork(() => BocifModel.Current.Employments.Update(updatedEmployement, employment.Id.ToInternalIdentifier().ToString(), ViewPeriod.Always), () => OnEndSave());
@@ -82,5 +83,6 @@ namespace LanvoTo.Client.Advanced
 		private Employment employment;
 		private Identifier primaryResourceMembershipId;
 		private Identifier oncallResourceMembershipId;
+		private List<Identifier> otherExcludedResourceMembershipIds;
 	}
 }
