@@ -114,7 +114,7 @@ namespace LanvoTo.Client.Advanced
             {
                 StatusInfo = "Reading content from " + ContractDownloadUri;
                 XDocument doc = XDocument.Load(ContractDownloadUri + "content.xml");
-                _availableContractsToDownload.AddRange(from o in doc.Element("contracts").Elements("contract") select o.Value.TrimEnd(".xml".ToCharArray()));
+                _availableContractsToDownload.AddRange(from o in doc.Element("contracts").Elements("contract") select (o.Value.EndsWith(".xml") ? o.Value.Substring(0, o.Value.Length - ".xml".Length) : o.Value));
             },
             () =>
             {
@@ -278,7 +278,7 @@ namespace LanvoTo.Client.Advanced
             List<PlannedSchedule> newPlanned = new List<PlannedSchedule>();
             if (organization.Schedules.Items != null && organization.Schedules.Items.Any())
             {
-                foreach (var item in _importedOrganization.Schedules.Items)
+                foreach (var item in _importedOrganization.Schedules.Items ?? Enumerable.Empty<PlannedSchedule>())
                 {
                     if (!organization.Schedules.Items.Contains(item, new PlannedScheduleComparer()))
                     {
@@ -289,7 +289,7 @@ namespace LanvoTo.Client.Advanced
             }
             else
             {
-                foreach (var item in _importedOrganization.Schedules.Items)
+                foreach (var item in _importedOrganization.Schedules.Items ?? Enumerable.Empty<PlannedSchedule>())
                 {
                     newPlanned.Add(item);
                     StatusInfo = "- Planned schedule " + item.Name + " added to temp org.";
