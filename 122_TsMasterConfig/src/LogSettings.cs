@@ -776,6 +776,12 @@ namespace TsMasterConfig
   {
     public const string LogType = "log4net.Filter.LevelRangeFilter";
 
+    public LevelRangeFilterConfig()
+    {
+      // log4net's default, so a filter read without acceptOnMatch is written back without it.
+      AcceptOnMatch = true;
+    }
+
     public string LevelMin
     {
       get;
@@ -808,6 +814,29 @@ namespace TsMasterConfig
       {
         AcceptOnMatch = XmlConvert.ToBoolean(value);
       }
+    }
+
+    /// <summary>
+    /// acceptOnMatch is only written when false, because log4net treats a missing value as true.
+    /// </summary>
+    protected override void OnWriteXml()
+    {
+      if (!String.IsNullOrEmpty(LevelMin))
+      {
+        base.AddParameter("levelMin", LevelMin);
+      }
+
+      if (!String.IsNullOrEmpty(LevelMax))
+      {
+        base.AddParameter("levelMax", LevelMax);
+      }
+
+      if (!AcceptOnMatch)
+      {
+        base.AddParameter("acceptOnMatch", XmlConvert.ToString(AcceptOnMatch));
+      }
+
+      base.OnWriteXml();
     }
   }
 
