@@ -83,7 +83,7 @@ namespace TsMasterConfig
             // The button stays disabled until RunWorkerCompleted, so only one test runs at a time.
             // That handler fires whether or not Send fails, because DoWork catches its exceptions.
             buttonTest.Enabled=false;
-            worker.RunWorkerAsync();
+            worker.RunWorkerAsync(new object[] { textBoxFrom.Text, textBoxSmtpServer.Text, checkBoxSsl.Checked, textBoxAccountLogin.Text, textBoxAccountPassword.Text, textBoxPort.Text });
         }
 
         void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -94,27 +94,28 @@ namespace TsMasterConfig
 
         void worker_DoWork(object sender, DoWorkEventArgs e)
         {
+            object[] args = (object[])e.Argument;
+            string from = (string)args[0];
             MailMessage msg = new MailMessage();
             msg.Subject = "This is a mail setup test from Webtime.";
-            msg.From = new MailAddress(textBoxFrom.Text);
+            msg.From = new MailAddress(from);
             // The test message goes back to the From address itself, so no separate recipient has
             // to be entered.
-            msg.To.Add(new MailAddress(textBoxFrom.Text));
+            msg.To.Add(new MailAddress(from));
             msg.Body = "This is a mail setup test from Webtime.";
-            SmtpClient client = new SmtpClient(textBoxSmtpServer.Text);
-            client.EnableSsl = checkBoxSsl.Checked;
+            SmtpClient client = new SmtpClient((string)args[1]);
+            client.EnableSsl = (bool)args[2];
             // This must come before Credentials is set. Setting UseDefaultCredentials replaces
             // Credentials, and false sets it to null, so the reverse order would drop the login.
             client.UseDefaultCredentials = false;
-            client.Credentials = new NetworkCredential(textBoxAccountLogin.Text, textBoxAccountPassword.Text) as ICredentialsByHost;
-            client.Port = Convert.ToInt32(textBoxPort.Text);
+            client.Credentials = new NetworkCredential((string)args[3], (string)args[4]) as ICredentialsByHost;
+            client.Port = Convert.ToInt32((string)args[5]);
             client.DeliveryMethod = SmtpDeliveryMethod.Network;
 
             try
             {
                 client.Send(msg);
-                MessageBox.Show("Mail send successfull to " + textBoxFrom.Text);
-                buttonTest.Enabled = true;
+                MessageBox.Show("Mail send successfull to " + from);
             }
             catch (Exception ex)
             {
