@@ -167,6 +167,10 @@ namespace ExcelClient
                 if (row.Item.Id == null || row.Item.Id.First().Value == null)
                 {
                   BocifModel.Current.Employees.Create(row.Item, ViewPeriod.NowUntilForever);
+                  var created = BocifModel.Current.Employees.Get("@" + row.Item.EmployeeNumber);
+                  row.Item.Id = created.Id;
+                  row.Row[0] = created.Id.FirstOrDefault(i => string.IsNullOrEmpty(i.Source)).Value;
+                  orgEmployees.Add(created);
                 }
                 else
                 {
