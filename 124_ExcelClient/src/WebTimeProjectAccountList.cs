@@ -58,13 +58,15 @@ namespace ExcelClient
                 Globals.ThisAddIn.Application.ScreenUpdating = false;
                 _table.WriteToSheet(ws, 1);
                 ws.SetValue(row: 0, column: 0, value: "Från:", format: "@");
-                // The casts throw when from or to is null, even though the period itself accepts
+                // A null from or to leaves its date cell empty, since the period itself accepts
                 // null bounds.
-                ws.SetValue(row: 1, column: 0, value: (DateTime)from, format: "yyyy-mm-dd");
+                if (from.HasValue)
+                    ws.SetValue(row: 1, column: 0, value: from.Value, format: "yyyy-mm-dd");
                 ws.SetValue(row: 2, column: 0, value: "Till:", format: "@");
                 // The period end is exclusive, so one day is taken off to show the last included
                 // date; for a "to" of 2024-02-01 the sheet shows 2024-01-31.
-                ws.SetValue(row: 3, column: 0, value: ((DateTime)to).AddDays(-1), format: "yyyy-mm-dd");
+                if (to.HasValue)
+                    ws.SetValue(row: 3, column: 0, value: to.Value.AddDays(-1), format: "yyyy-mm-dd");
                 ws.GetCell(0, 0).EntireColumn.AutoFit();
             }
             finally
@@ -310,7 +312,7 @@ namespace ExcelClient
             {
                 // The project is walked twice, store then print, because the print pass needs
                 // every sum from below before it can compute the residuals.
-                if (p.Activities.First().SubActivities.Any())
+                if (p.Activities.First().SubActivities != null && p.Activities.First().SubActivities.Any())
                 {
                     foreach (var a in p.Activities.First().SubActivities.Where(ActivityContainsTransactions))
                     {
@@ -318,7 +320,7 @@ namespace ExcelClient
                     }
                 }
 
-                if (p.Activities.First().SubActivities.Any())
+                if (p.Activities.First().SubActivities != null && p.Activities.First().SubActivities.Any())
                 {
                     foreach (var a in p.Activities.First().SubActivities.Where(ActivityContainsTransactions))
                     {
