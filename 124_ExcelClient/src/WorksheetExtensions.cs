@@ -50,9 +50,12 @@ namespace ExcelClient
         public static string ToStringOrNull(this object obj)
         {
             if (obj == null) return null;
-            // Truncates to an int, so 12.7 gives "12" and values outside the int range do not
-            // convert correctly.
-            if (obj is double) return ((int)(double)obj).ToString();
+            // Whole numbers are written without a decimal part; fractions are kept, so 12.7 gives "12.7".
+            if (obj is double)
+            {
+                var d = (double)obj;
+                return d % 1 == 0 ? d.ToString("F0") : d.ToString();
+            }
             return obj.ToString();
         }
 
