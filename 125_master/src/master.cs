@@ -528,7 +528,7 @@ namespace master
                                     // No. Start program on remote computer.
                                     if (activate(m_hosts.m_domainName, hostComponents.m_host.m_uri, hostComponents.m_host.m_user, hostComponents.m_host.m_password, m_hosts.m_fullProgramName) == false)
                                     {
-                                        return;
+                                        throw new InvalidOperationException(String.Format("Unable to start {0} on {1}.", m_hosts.m_fullProgramName, hostComponents.m_host.m_uri));
                                     }
                                 }
                                 cmRef = (IComponentManager)Activator.GetObject(typeof(IComponentManager), toUri(hostComponents.m_host.m_uri, m_tcpPort, "TsComponentManager"));
