@@ -403,10 +403,13 @@ namespace LanvoTo.Client.Advanced
 
     private void OnSaveRegistration()
     {
-      // The local end is copied into the registration first, so GetRegistration and the update
-      // both carry it.
-      registration.EndTimeSpecified = localEndTimeSpecified;
-      registration.EndTime = localEndTime;
+      // With UseLocal set, the local end is copied into the registration first, so GetRegistration
+      // and the update both carry it.
+      if (UseLocal)
+      {
+        registration.EndTimeSpecified = localEndTimeSpecified;
+        registration.EndTime = localEndTime;
+      }
 
       var costCentre = GetRegistration();
 
