@@ -90,6 +90,19 @@ namespace ClientAdvanced.Tests
             Assert.Equal(new[] { "Al", "Berg" }, model.AlertsByType.Single(t => t.Description == "Saknar attest").Employees.Select(e => e.Employee.Name.LastName).OrderBy(n => n));
         }
 
+        // The alert window told of another period while its first load still runs lists the alerts of the new period.
+        [Fact]
+        public void AlertWindow_PeriodChangedWhileLoading_ListsTheNewPeriodsAlerts()
+        {
+            DateTime day = Day.AddDays(4);
+            Calculated(s_staff[1], day);
+            var model = new AlertDialogViewModel(new ViewPeriod(new DateTime(2025, 6, 2), new DateTime(2025, 6, 3)));
+            Assert.Equal(0, model.TotalCount);
+            ViewState.RaiseOnChanged(this, new SalaryPeriodInterval { Start = day, End = day.AddDays(1) });
+            LicensedServerTests.Wait(model);
+            Assert.Contains("Berg", model.AlertsByType.Single(t => t.Description == "Saknar attest").Employees.Select(e => e.Employee.Name.LastName));
+        }
+
         // A bulk manual transaction: the action's accounts (its model), then the update its run sends for each selected employee
         // (BulkActionViewModel, the run's parent, holds a WPF type), books it on both employees' day.
         [Fact]
