@@ -193,5 +193,16 @@ namespace ClientAdvanced.Tests
             Assert.Equal(0, messages.UnreadMessages);
             Assert.True(messages.OpenInquiryMessagesCommand.CanExecute(null));
         }
+
+        // The window's footer names the signed-in user's employee.
+        [Fact]
+        public void Footer_NamesTheSignedInEmployee()
+        {
+            BocifModel.Create(new BocifModelSettings { Uri = new Uri(LicensedServer.Prefix), Username = "ada", Password = "Ada-3501" });
+            var footer = new FooterViewModel(null);
+            LicensedServerTests.Wait(footer);
+            CurrentEmployee.SetCurrentEmployee(null);
+            Assert.Equal("Al, Ada", footer.UserName);
+        }
     }
 }
