@@ -147,6 +147,8 @@ namespace LanvoTo.Client.Advanced
             {
                 foreach (var activityVm in _contextMenuActivity.SubActivities)
                 {
+                    if (activityVm.DeleteMe)
+                        continue;
                     activity.AddSubActivity(CopyActivityTree(activityVm));
                 }
             }
