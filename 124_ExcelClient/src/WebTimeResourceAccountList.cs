@@ -234,9 +234,10 @@ namespace ExcelClient
 				// Sub-memberships are matched to a primary one by the internal employment id.
 				if (subResources.Any(o => o.Employment.Id.ToInternalInt().Value == primaryResource.Employment.Id.ToInternalInt().Value))
 				{
-					var accountBalance = subResources.Where(o => o.Employment.Id.ToInternalInt().Value == primaryResource.Employment.Id.ToInternalInt().Value).SelectMany(o => o.AccountBalance).ToList();
+					var accountBalance = subResources.Where(o => o.Employment.Id.ToInternalInt().Value == primaryResource.Employment.Id.ToInternalInt().Value).Where(o => o.AccountBalance != null).SelectMany(o => o.AccountBalance).ToList();
 					// Sub-membership balances come first, followed by the primary's own.
-					accountBalance.AddRange(primaryResource.AccountBalance);
+					if (primaryResource.AccountBalance != null)
+						accountBalance.AddRange(primaryResource.AccountBalance);
 					primaryResource.AccountBalance = accountBalance.ToArray();
 
 					foreach (var workday in subResources.Where(o => o.Workdays != null && o.Workdays.Any() && o.Employment.Id.ToInternalInt().Value == primaryResource.Employment.Id.ToInternalInt().Value).SelectMany(o => o.Workdays).ToList())
