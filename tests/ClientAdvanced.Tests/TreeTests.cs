@@ -147,5 +147,19 @@ namespace ClientAdvanced.Tests
             Assert.Equal(new[] { "Balance 2", "Free 1.5", "Balance total 2" }, row.AccountTransactions.Select(a => a.Account.Type + (a.Account.ShowTotal ? " total " : " ") + a.AmountAsDouble.ToString(System.Globalization.CultureInfo.InvariantCulture)));
             Assert.Equal(new[] { "Flex", "Flex", "Komp" }, row.AccountTransactions.Where(a => a.Account.Type == StandardAccountType.Balance).SelectMany(a => a.Account.Accounts).Select(a => a.Name));
         }
+
+        // A row of two memberships of which only one carries balances shows that one's balances.
+        [Fact]
+        public void EmployeeList_ARowWithAMembershipWithoutBalances_ShowsTheOthersBalances()
+        {
+            var employment = new Employment { Id = 4.ToIdentifierArray(), Employee = new Employee { Name = new EmployeeName { FirstName = "A", LastName = "B" }, EmployeeNumber = "1" } };
+            var row = Row(new List<ResourceMembership>
+            {
+                new ResourceMembership { Id = 5.ToIdentifierArray(), IsPrimary = true, OrganizationalUnit = new OrganizationalUnit { Id = 1.ToIdentifierArray() }, Employment = employment,
+                    AccountBalance = new AccountBalance[] { Balance("Flex", StandardAccountType.Balance, "PT2H") } },
+                new ResourceMembership { Id = 6.ToIdentifierArray(), OrganizationalUnit = new OrganizationalUnit { Id = 2.ToIdentifierArray() }, Employment = employment }
+            });
+            Assert.Equal(new[] { "Balance 2", "Balance total 2" }, row.AccountTransactions.Select(a => a.Account.Type + (a.Account.ShowTotal ? " total " : " ") + a.AmountAsDouble.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+        }
     }
 }
