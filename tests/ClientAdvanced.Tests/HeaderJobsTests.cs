@@ -180,6 +180,28 @@ namespace ClientAdvanced.Tests
             File.Delete(file);
         }
 
+        // A contract file without planned schedules is imported with its chosen contract too.
+        [Fact]
+        public void Setup_ImportsAContractFileWithoutPlannedSchedules()
+        {
+            var imported = new Organization
+            {
+                Schedules = new OrganizationScheduleCollection { NamedPeriods = new NamedPeriod[0], Intervals = new ScheduleIntervalType[0] },
+                Accounts = new AccountGroup[0],
+                Contracts = new ContractCollection { SalaryPeriods = new SalaryPeriod[0], Contract = new[] { new Contract { Name = "Utan scheman", Type = "Basavtal", Rules = new ContractRule[0] } } }
+            };
+            var setup = new SetupViewModel(null);
+            while (setup.IsBusy)
+                Thread.Sleep(100);
+            setup.ClearExceptionCommand.Execute(null);
+            typeof(SetupViewModel).GetField("_importedOrganization", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(setup, imported);
+            typeof(SetupViewModel).GetMethod("SetupGUI", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(setup, new object[] { imported });
+            setup.Contracts.Single().IsSelected = true;
+            setup.ImportContractCommand.Execute(null);
+            LicensedServerTests.Wait(setup);
+            Assert.Contains(BocifModel.Current.Contracts.GetAll(), c => c.Name == "Utan scheman");
+        }
+
         // The header's message control is 118's (121 has none of its own), made as the header makes it: the signed-in user's unread
         // messages, and inquiries opened.
         [Fact]
