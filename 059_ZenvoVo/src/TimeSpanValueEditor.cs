@@ -140,7 +140,7 @@ namespace ZenvoVo
         bool TryParse(string text, out TimeSpan time)
         {
             //10:23, +10:34  - 234:34
-            Regex regex = new Regex(@"^\s*(?<sign>[-|+])?(?<hr>\d{0,4})((:?(?<=[\d:])(?<min>\d{2}))|([\.,](?<dmin>\d{0,5})))?\s*h?\s*$");
+            Regex regex = new Regex(@"^\s*(?<sign>[-|+])?(?<hr>\d{0,4}?)((:?(?<=[\d:])(?<min>\d{2}))|([\.,](?<dmin>\d{0,5})))?\s*h?\s*$");
             Match m = regex.Match(text);
             if ((m != null) && m.Success)
             {
