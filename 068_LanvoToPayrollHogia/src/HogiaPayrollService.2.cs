@@ -345,7 +345,7 @@ namespace LanvoTo.Payroll.Hogia
                                                        FieldName = "TransactionType.TransactionType",
                                                        TSValueTypeName = "PRITANEX.Shared.Items.TSString",
                                                         ValueDescription = new StringValueDescription {
-                                                                IsIdentity = true,
+                                                                IsIdentity = false,
                                                                 ToolTip = "Anger vilket filformat som skall genereras. Giltiga värden är: 214002, 214005 och 214006",
                                                                 ToolTipTextId = "Text_Editor_Hogia_TransactionType_ToolTip",
                                                                 Label = "Transaktionstyp/filformat",
