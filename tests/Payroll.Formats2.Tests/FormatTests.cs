@@ -114,8 +114,8 @@ namespace Payroll.Formats2.Tests
                 Assert.Contains("Lönekörningen har gått klart!", Export(typeof(LanvoTo.Payroll.POL160.POL160PayrollService), Opts(typeof(LanvoTo.Payroll.POL160.POL160PayrollOptions))));
                 string[] lines = run.Lines("_Lon.txt");
                 Assert.Equal(6, lines.Length);
-                Assert.Equal("16000000       0000001001        400000000000020000000             000000000", lines[3].TrimEnd());
-                Assert.Equal("16000000       0000001002        500000000000015000000             000000000", lines[5].TrimEnd());
+                Assert.Equal("16000000       00000010010000        400000000000020000000             000000000", lines[3].TrimEnd());
+                Assert.Equal("16000000       00000010020000        500000000000015000000             000000000", lines[5].TrimEnd());
             }
         }
 
