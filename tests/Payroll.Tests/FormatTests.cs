@@ -126,6 +126,24 @@ namespace Payroll.Tests
                 Assert.Contains("1001;8,00;20240109;08:00;20240109;16:00;00;", run.Lines("_Schema.txt"));
             }
         }
+
+        [Fact]
+        public void FlexWritesTenCostCentreColumnsWithOrWithoutACostCentre()
+        {
+            using (Run run = new Run())
+            {
+                ResourceMembership[] unit = Unit();
+                unit[0].OrganizationalUnit.CostCentre = null;
+                IPayrollSystem sys = new LanvoTo.Payroll.Flex_v13.Flex_v13PayrollService(Data.System("Lon", Options(Period.Start, Period.End),
+                    Code("110", Attendance, PayrollAccountCodeUnit.DecimalHour, cc: PayrollAccountCodeCostCentreCodeMode.UseOnlyOverriding)), new Memberships(unit), null);
+                Assert.Contains("Lönekörningen har gått klart!", sys.PayrollAction(Id(50), Period));
+                // the cost centre, or XXXXXXXXXX for a unit without one, in the second of the ten columns; the quantity follows them
+                string[] anna = run.Lines("_Lon.txt").First(l => l.StartsWith("1001\t")).Split('\t');
+                string[] bo = run.Lines("_Lon.txt").First(l => l.StartsWith("1002\t")).Split('\t');
+                Assert.Equal(new[] { "XXXXXXXXXX", "1" }, new[] { anna[3], anna[12] });
+                Assert.Equal(new[] { "K60", "1" }, new[] { bo[3], bo[12] });
+            }
+        }
         [Fact]
         public void HeromaWritesAttendanceWithClosingRecordAndAbsenceHeader()
         {
