@@ -136,6 +136,17 @@ namespace Payroll.Formats2.Tests
         }
 
         [Fact]
+        public void PolLogicaWritesAShortWageCodeRightAligned()
+        {
+            using (Payroll.Tests.Run run = new Payroll.Tests.Run())
+            {
+                Assert.Contains("Lönekörningen har gått klart!", Export(typeof(LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollService), Opts(typeof(LanvoTo.Payroll.POL_Logica.POL_LogicaPayrollOptions)),
+                    Code("L11", Attendance, PayrollAccountCodeUnit.DecimalHour)));
+                Assert.Contains("13100000       0000001001        800 11083+600 11093+", run.Lines("_Lon.txt").Select(l => l.TrimEnd()));
+            }
+        }
+
+        [Fact]
         public void SoftOneWritesDayTypesScheduleAndPay()
         {
             using (Payroll.Tests.Run run = new Payroll.Tests.Run())
