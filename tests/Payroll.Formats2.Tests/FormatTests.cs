@@ -206,5 +206,21 @@ namespace Payroll.Formats2.Tests
                 Assert.Contains("<Time DateOfReport='2024-01-08' TimeCode='500' SumOfHours='1.50'", x);
             }
         }
+
+        [Fact]
+        public void VismaWritesCompanyAndPayTypeNamesWithAnAmpersandAsWellFormedXml()
+        {
+            using (Payroll.Tests.Run run = new Payroll.Tests.Run())
+            {
+                var o = (LanvoTo.Payroll.VISMA.VISMAPayrollOptions)Opts(typeof(LanvoTo.Payroll.VISMA.VISMAPayrollOptions));
+                o.UserSelection.foretag = "Berg & Son";
+                PayrollAccountCode absence = Code("400", Absence, PayrollAccountCodeUnit.DecimalHour);
+                absence.Description = "Sjuk & VAB";
+                Assert.Contains("Lönekörningen har gått klart!", Export(typeof(LanvoTo.Payroll.VISMA.VISMAPayrollService), o, absence));
+                System.Xml.Linq.XDocument x = System.Xml.Linq.XDocument.Parse(run.File("_Lon.txt"));
+                Assert.Equal("Berg & Son", x.Root.Attribute("CompanyName").Value);
+                Assert.Equal("Sjuk & VAB", x.Descendants("TimeCode").Single().Attribute("TimeCodeName").Value);
+            }
+        }
     }
 }
