@@ -101,6 +101,22 @@ namespace Payroll.Tests
         }
 
         [Fact]
+        public void AgdaGivesUnscheduledDaysBeforeAnAbsenceItsPercentage()
+        {
+            PayrollAccountCode code = Code("400", Absence, PayrollAccountCodeUnit.Percent);
+            Func<int, double, LanvoTo.Payroll.Base.PayrollAccountGroupingSums> day = (d, hours) => new LanvoTo.Payroll.Base.PayrollAccountGroupingSums
+            {
+                AccountCode = code, AccountValue = new LanvoTo.Payroll.Base.PayrollAccountValue(TimeSpan.FromHours(hours), hours > 0 ? 1 : 0),
+                SchemaWorkTime = TimeSpan.FromHours(hours > 0 ? 8 : 0), AccountStartDate = Monday.AddDays(d), percent = hours > 0 ? hours / 8 : (double?)null, percentValid = hours > 0,
+            };
+            // Monday and Tuesday without schedule or time, then 2 of Wednesday's 8 hours
+            var days = new System.Collections.Generic.List<LanvoTo.Payroll.Base.PayrollAccountGroupingSums> { day(0, 0), day(1, 0), day(2, 2) };
+            new LanvoTo.Payroll.AGDA.AbsenceX(days);
+            Assert.Equal(new double?[] { 0.25, 0.25, 0.25 }, days.Select(d => d.percent));
+            Assert.All(days, d => Assert.True(d.percentValid));
+        }
+
+        [Fact]
         public void AgressoWritesTimeScheduleAndAbsenceFiles()
         {
             using (Run run = new Run())
