@@ -225,7 +225,7 @@ namespace Payroll.Server.Tests
             { "NorskHogia", "^214005{0} +110 +0*{1}0+403202404032024" },
             { "PAXML", "<tidtrans anstid='{0}'>\\s*<tidkod>110</tidkod>\\s*<datum>2024-03-04</datum>\\s*<timmar>{1}</timmar>" },
             { "PersonecL", "^LON02 +{0} +110 +2024-03-042024-03-040+{1}0{9} " }, { "PI_HR_PLUS", "^A0+{0} +110 +01240304010+{1}0" },
-            { "POL160", "^16000000 +0+{0} +1100+{1}0+ " }, { "POL_Logica", "^13100000 +0+{0} +{1}110043\\+" },
+            { "POL160", "^16000000 +0+{0}0000 +1100+{1}0+ " }, { "POL_Logica", "^13100000 +0+{0} +{1}110043\\+" },
             { "SoftOne", "Välj gruppering per dag för löneart: 110" }, { "SPCS", "#ANST {0}\\s*\\{\\s*#LART 110 {1} 0\\.00" },
             { "SvLon", "Invalid time transaction, not 45 or 52" }, { "VISMA", "EmploymentNo='{0}'[\\s\\S]*?TimeCode='110' SumOfHours='{1}'" },
         };
