@@ -168,7 +168,8 @@ namespace ZenvoVo
 			GetItemNameWithPredicateAsyncRequest r = request as GetItemNameWithPredicateAsyncRequest;
 			// Requests merge only for the same scope and the same IItem reference. results[i] then
 			// answers predicates[i], callbacks[i] and states[i].
-			if (r != null && r.scope == scope && r.itemSource == itemSource)
+			if (r != null && r.scope == scope && r.itemSource == itemSource &&
+				predicates.Count + r.predicates.Count <= PredicateLimit)
 			{
 				predicates.AddRange(r.predicates);
 				callbacks.AddRange(r.callbacks);
