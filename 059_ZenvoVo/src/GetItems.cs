@@ -194,11 +194,12 @@ namespace ZenvoVo
 						for (int i = 0; i < callbacks.Count; i++)
 						{
 							List<Item> list = results[i];
-							// Only the name of the first match is reported. An empty result gives
-							// an empty string, and each call reports index 0 of a count of 1.
+							// Only the name of the first match is reported. An empty result, a
+							// missing name and a null name value give an empty string, and each
+							// call reports index 0 of a count of 1.
 							if (list.Count > 0)
 							{
-								callbacks[i](states[i], 0, 1, ((object)list[0].Name).ToString());
+								callbacks[i](states[i], 0, 1, (ReferenceEquals(list[0].Name, null) == false && list[0].Name.IsNull == false) ? list[0].Name.ToString() : string.Empty);
 							}
 							else
 							{
