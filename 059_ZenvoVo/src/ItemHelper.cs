@@ -412,8 +412,8 @@ namespace ZenvoVo
 					if (items.Length > 0)
 					{
 						// A preloaded name list uses its first entry and ignores any others; an
-						// empty list reports an empty name.
-						callback(state, 0, 1, items[0].Name.ToString());
+						// empty list, a missing name and a null name value report an empty name.
+						callback(state, 0, 1, (ReferenceEquals(items[0].Name, null) == false && items[0].Name.IsNull == false) ? items[0].Name.ToString() : string.Empty);
 					}
 					else
 					{
