@@ -34,10 +34,10 @@ namespace WebTimeTouch
         {
             get
             {
-                // Throws if the registered ledger is absent from WorkPlaces, or if WorkPlaces is
-                // still unloaded.
+                // Names no workplace if the registered ledger is absent from WorkPlaces; throws if
+                // WorkPlaces is still unloaded.
                 return _latestRegistration != null ?
-                    "Du är registrerad på " + WorkPlaces.First(o => o.Id == _latestRegistration.PersonnelLedgerId.Value).Name :
+                    "Du är registrerad på " + WorkPlaces.Where(o => o.Id == _latestRegistration.PersonnelLedgerId.Value).Select(o => o.Name).FirstOrDefault() :
                     "Du är ej registrerad på någon arbetsplats";
             }
         }
