@@ -55,7 +55,7 @@ namespace PRITANEX.Shared.Items
             get
             {
                 CheckOriginalValue();
-                return (ByteArray)val;
+                return Val0;
             }
         }
 
