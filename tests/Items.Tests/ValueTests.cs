@@ -103,5 +103,13 @@ namespace Items.Tests
             b.ValueList["Id"] = new TSIdent(2);
             Assert.False(a.ShallowEquals(b));
         }
+
+        [Fact]
+        public void UnchangedDateSetsCompareByTheirOriginals()
+        {
+            TSDateSet a = new TSDateSet(new PRITANEX.Shared.DateSet.WDay("mo,tu"));
+            Assert.True(a.Equals(new TSDateSet(new PRITANEX.Shared.DateSet.WDay("mo,tu"))));
+            Assert.False(a.Compare(new TSDateSet(new PRITANEX.Shared.DateSet.WDay("we")), false));
+        }
     }
 }
