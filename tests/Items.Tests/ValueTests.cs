@@ -111,5 +111,13 @@ namespace Items.Tests
             Assert.True(a.Equals(new TSDateSet(new PRITANEX.Shared.DateSet.WDay("mo,tu"))));
             Assert.False(a.Compare(new TSDateSet(new PRITANEX.Shared.DateSet.WDay("we")), false));
         }
+
+        [Fact]
+        public void UnchangedFileDataComparesTheOriginalContent()
+        {
+            TSFileData a = new TSFileData("a.txt", new ByteArray(new byte[] { 1, 2 }));
+            Assert.Equal(new byte[] { 1, 2 }, a.ByteArrayVal.Array);
+            Assert.False(a.Compare(new TSFileData("a.txt", new ByteArray(new byte[] { 1, 3 })), false));
+        }
     }
 }
