@@ -193,5 +193,18 @@ namespace Clients.Tests
             Assert.True(menu.TryInitialize());
             Assert.Equal(2, menu.MenuItems.Count);
         }
+
+        [Fact]
+        public void Cache_IndexOverADuplicateValueIsNotKeptHalfBuilt()
+        {
+            Item anna = new Item(new TSString("Anna"));
+            anna.ValueList.Add("Team", new TSString("A"));
+            Item berit = new Item(new TSString("Berit"));
+            berit.ValueList.Add("Team", new TSString("A"));
+            ItemCache cache = new ItemCache { ValueList = new TSItemList(new[] { anna, berit }) };
+            Assert.Throws<ArgumentException>(() => cache.GetIndex("Team"));
+            // asked again, the index is not handed out with only the first record in it
+            Assert.Throws<ArgumentException>(() => cache.GetIndex("Team"));
+        }
     }
 }
