@@ -172,6 +172,21 @@ namespace Items.Rubberband.Tests
         }
 
         [Fact]
+        public void Update_ReportsAFailureBeforeTheServiceIsCalled()
+        {
+            Store.Periods.Clear();
+            InProcessMaster master = s_master.Value;
+            SimpleClientEditor editor = Editor("Test/NamedPeriod/Unsaved");
+            editor.ServiceDescriptionUpdate.MethodName = "SaveNamedPeriod";
+            var sci = new SimpleClientInterface(master, editor);
+            sci.setup(master, master.Cm, LogObject.Level.Info, 0);
+            sci.start();
+            Item item = sci.New();
+            item.ValueList["Id"] = new TSIdent(4);
+            Assert.Throws<NotImplementedException>(() => sci.Update(item));
+        }
+
+        [Fact]
         public void ReferenceMaps_TranslateBetweenExternalKeysAndIds()
         {
             var contract = new ContractReferenceCollection
