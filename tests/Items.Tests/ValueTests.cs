@@ -105,6 +105,15 @@ namespace Items.Tests
         }
 
         [Fact]
+        public void MissingKeysCompareEqualOnlyToMissingKeys()
+        {
+            KeyValue none = null;
+            Assert.True(none == null);
+            Assert.False(none != null);
+            Assert.False(new KeyValue(1) == none);
+        }
+
+        [Fact]
         public void UnchangedDateSetsCompareByTheirOriginals()
         {
             TSDateSet a = new TSDateSet(new PRITANEX.Shared.DateSet.WDay("mo,tu"));
