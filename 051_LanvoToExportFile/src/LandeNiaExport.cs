@@ -62,12 +62,12 @@ namespace LanvoTo.Export.File
 
         /// <summary>
         /// Walks down to the leaf activities, building the path as name:subName, and records sums
-        /// at every level it descends through. Activities where no employee has transactions are
-        /// skipped along with their whole subtree.
+        /// at every level it descends through. An activity is skipped only when neither it nor any
+        /// activity below it has employee transactions.
         /// </summary>
         private void StoreActivitySumsR(Activity activity, int level, string name, string subName)
         {
-            if (activity.Employees == null || !activity.Employees.Any() || !activity.Employees.Any(o => o.AccountTransactions != null && o.AccountTransactions.Any()))
+            if (!ActivityContainsTransactions(activity))
                 return;
 
             if (activity.SubActivities != null && activity.SubActivities.Any())
