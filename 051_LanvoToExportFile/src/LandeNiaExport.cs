@@ -14,7 +14,7 @@ namespace LanvoTo.Export.File
     {
         public LandeNiaExportDetails LandeNiaExportDetails { get; set; }
 
-        public event Action<ExportStatusEventArgs> ExportStatus;
+        public event Action<ExportStatusEventArgs> ExportStatus = delegate { };
         public int _maxLevels = 0;
         /// <summary>
         /// Keyed by employee number plus "+" plus transaction time, so a second transaction with
@@ -140,8 +140,7 @@ namespace LanvoTo.Export.File
             Content = new System.Text.StringBuilder();
             if (Data == null)
             {
-                // Handlers must be attached before calling this, because the event is raised
-                // without a null check.
+                // The event starts with an empty handler, so it can be raised without a subscriber.
                 ExportStatus(new ExportStatusEventArgs("Ingen data att exportera."));
                 return;
             }
