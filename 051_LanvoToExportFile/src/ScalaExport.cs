@@ -21,7 +21,7 @@ namespace LanvoTo.Export.File
     {
         public ScalaExportDetails ScalaExportDetails { get; set; }
 
-        private Action<ExportStatusEventArgs> _actionExportStatus;
+        private Action<ExportStatusEventArgs> _actionExportStatus = delegate { };
 
         public ScalaExport(
             string name,
@@ -214,8 +214,8 @@ namespace LanvoTo.Export.File
 
         /// <summary>
         /// Builds every line in memory before writing, then writes the whole file in one call.
-        /// Status messages are sent through the handler, so at least one subscriber must be
-        /// attached.
+        /// Status messages are sent through the handler, which starts empty, so no subscriber is
+        /// needed.
         /// </summary>
         public void RunExport()
         {
