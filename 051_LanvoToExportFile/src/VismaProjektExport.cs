@@ -21,7 +21,7 @@ namespace LanvoTo.Export.File
     {
         public VismaProjektExportDetails VismaProjektExportDetails { get; set; }
 
-        private Action<ExportStatusEventArgs> _actionExportStatus;
+        private Action<ExportStatusEventArgs> _actionExportStatus = delegate { };
 
         private const string Seperator = ",";
 
@@ -101,8 +101,7 @@ namespace LanvoTo.Export.File
         }
 
         /// <summary>
-        /// Status messages go through the handler, so at least one subscriber must be attached
-        /// before running.
+        /// Status messages go through the handler, which starts empty, so no subscriber is needed.
         /// </summary>
         public void RunExport()
         {
