@@ -247,7 +247,9 @@ namespace LanvoTo.Export.File
         public string FormatDecimalHours(double totalHours)
         {
             string time = "";
-            // {2:00} rounds, so a fraction of 0.999 becomes "100", as in "7,100".
+            // Rounding to hundredths first carries a fraction of 0.995 or more into the next hour,
+            // so 7.999 gives "8,00".
+            totalHours = Math.Round(totalHours, 2, MidpointRounding.AwayFromZero);
             time = string.Format("{0}{1}{2:00}", (int)totalHours, ',', (((totalHours - (int)totalHours)) * 100));
             time = time.PadLeft(5, '0');
             return time;
