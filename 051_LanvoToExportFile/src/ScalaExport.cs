@@ -333,6 +333,7 @@ namespace LanvoTo.Export.File
        {
            string retVal="";
 
+           totalHours = Math.Round(totalHours, 2, MidpointRounding.AwayFromZero);
            retVal=string.Format("{0}{1}{2:00}", (int)totalHours, '.', (totalHours-(int)totalHours)*100);
 
            retVal = retVal.PadLeft(5, '0');
