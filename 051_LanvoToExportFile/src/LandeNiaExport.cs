@@ -28,15 +28,15 @@ namespace LanvoTo.Export.File
         }
 
         /// <summary>
-        /// When data is supplied the details come from Details rather than from fileName, start and
-        /// end, so Details must already hold the serialized settings.
+        /// When data is supplied and Details is set, the details come from Details rather than from
+        /// fileName, start and end.
         /// </summary>
         public LandeNiaExport(string name, string fileName, List<Project> data, DateTime start, DateTime end)
         {
             Content = new System.Text.StringBuilder();
             Name = name;
             Data = data;
-            if (Data != null)
+            if (Data != null && Details != null)
             {
                 DeserializeDetails();
             }
