@@ -37,6 +37,12 @@ namespace Payroll.Tests
         }
 
         [Fact]
+        public void DecimalHoursCarryANearlyWholeHour()
+        {
+            Assert.Equal("008,00", F("Tim;6;R;0;,").FormDecimalHours(new TimeSpan(7, 59, 55)));
+        }
+
+        [Fact]
         public void StringAndDateFormsRefuseWhatDoesNotFit()
         {
             Assert.Throws<Exception>(() => F("Nr;3;R;0").FormString("1234"));
