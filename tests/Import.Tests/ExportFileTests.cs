@@ -90,5 +90,28 @@ namespace Import.Tests
 			Assert.Contains("107", Encoding.Unicode.GetString(landeBytes));
 			Assert.Equal(4, status.Count(s => s == "Export done."));
 		}
+
+		// Time booked on a sub-activity is exported though the top activity has none of its own.
+		[Fact]
+		public void SubActivityTimeIsExportedWithoutTimeOnTheTopActivity()
+		{
+			var from = new DateTime(2026, 3, 1); var to = new DateTime(2026, 3, 31);
+			var projects = ProjectTime();
+			projects[0].Activities[0].Employees = null;
+
+			var scalaFile = Path.Combine(dir, "scala.txt");
+			var scala = new ScalaExport(Stored("Scala", ExportType.Scala, new ScalaExportDetails { FileName = scalaFile, Start = from, End = to }));
+			scala.Data = projects;
+			scala.ExportStatus += e => status.Add(e.Message);
+			scala.RunExport();
+			Assert.StartsWith("P1          " + "B2    " + "      " + "107   " + "20260303 ", File.ReadAllLines(scalaFile, Encoding.UTF8).Single());
+
+			var landeFile = Path.Combine(dir, "landenia.txt");
+			var lande = new LandeNiaExport(Stored("LandeNia", ExportType.LandeNia, new LandeNiaExportDetails { FileName = landeFile, Start = from, End = to }));
+			lande.Data = projects;
+			lande.ExportStatus += e => status.Add(e.Message);
+			lande.RunExport();
+			Assert.Contains("107", File.ReadAllText(landeFile, Encoding.Unicode));
+		}
 	}
 }
