@@ -77,6 +77,16 @@ namespace Import.Tests
 			Assert.Equal(TimeSpan.FromMinutes(-210), XmlConvert.ToTimeSpan(adjust.Amount));
 		}
 
+		[Fact]
+		public void NightShiftEndsOnTheNextDay()
+		{
+			Run("0,webTime", "1,20260302,20260302", "2,20260302,100,2200,0600,08:00,1");
+			var attendance = (HourlySchedule)Assert.Single(employees.Updated).Employments[0].ResourceMemberships[0].PlannedSchedule.Attendance.Item;
+			var shift = Assert.Single(attendance.Intervals);
+			Assert.Equal(new DateTime(2026, 3, 2, 22, 0, 0), shift.Start);
+			Assert.Equal(new DateTime(2026, 3, 3, 6, 0, 0), shift.End);
+		}
+
 		// Polled every 60 days, the first run lies beyond the timer's range of about 49 days.
 		[Fact]
 		public void ImportPolledEverySixtyDaysIsScheduled()
