@@ -87,6 +87,15 @@ namespace Import.Tests
 			Assert.Equal(new DateTime(2026, 3, 3, 6, 0, 0), shift.End);
 		}
 
+		[Fact]
+		public void BalanceRowOnAZeroBalancePostsTheWholeTarget()
+		{
+			memberships.OnGet = id => new ResourceMembership { AccountBalance = new AccountBalance[] { new TimeAccountBalance { Account = flex, Balance = "PT0S" } } };
+			Run("0,webTime", "1,20260303,20260303", "5,20260303,100,Flex,02:00");
+			var adjust = (TimeAccountTransaction)Assert.Single(Assert.Single(memberships.Updated).Workdays[0].ManualTransactions);
+			Assert.Equal(TimeSpan.FromHours(2), XmlConvert.ToTimeSpan(adjust.Amount));
+		}
+
 		// Polled every 60 days, the first run lies beyond the timer's range of about 49 days.
 		[Fact]
 		public void ImportPolledEverySixtyDaysIsScheduled()
