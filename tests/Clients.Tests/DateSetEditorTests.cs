@@ -104,6 +104,14 @@ namespace Clients.Tests
         }
 
         [Fact]
+        public void WholeDay_KeepsItsTwentyFourHours()
+        {
+            DateSetItem item;
+            Assert.True(new TimeOfDayDateSetType().TryParse(TimeOfDay(0, 0, 0, 0), out item));
+            Assert.Equal(TimeSpan.FromHours(24), ((TimeOfDayDateSetType.TimeOfDayDateSetItem)item).Duration);
+        }
+
+        [Fact]
         public void Period_NeedsExactlyTwoOfFromEndAndLength()
         {
             PeriodDateSetType.PeriodDateSetItem period = new PeriodDateSetType.PeriodDateSetItem();
