@@ -41,6 +41,19 @@ namespace Contracts.Tests
             Assert.Equal(equal, map.ContainsKey(new ResultingInterval { IntervalSubTypeId = s2, ReasonId = r2 }.Key));
         }
 
+        // A rule interval config whose key has been read still serializes, as it does between server parts.
+        [Fact]
+        public void IntervalConfig_SerializesAfterItsKeyIsRead()
+        {
+            var config = new RuleIntervalConfig { IntervalSubTypeId = 5, ReasonId = 2, AccountId = 7 };
+            Assert.NotNull(config.Key);
+            var stream = new System.IO.MemoryStream();
+            new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, config);
+            stream.Position = 0;
+            var back = (RuleIntervalConfig)new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream);
+            Assert.Equal(config.Key, back.Key);
+        }
+
         [Fact]
         public void Registrations_SortByTimeWithReasonFirstAtEqualTime()
         {
