@@ -40,11 +40,11 @@ namespace Import.Server.Tests
 
             Thread.Sleep(1100); // the archive name carries the time to the second
             // The balance row posts the difference to the Flex balance 038 reports; the calculation that books balances
-            // is licence-guarded, so without a licence the balance stays 00:00 and (as the code does for a zero
-            // balance) a zero adjustment is posted.
+            // is licence-guarded, so without a licence the balance stays 00:00 and the whole 00:30 target is
+            // posted.
             m_fixture.Import("0,webTime", "1,20260303,20260303", "5,20260303,100,Flex,00:30");
             anna = employees.Get(Bocif.OrganizationIdentifier.Default, m_fixture.Anna.Id.ToString(), new Bocif.ViewPeriod(new DateTime(2026, 3, 2), new DateTime(2026, 3, 4)), "employment/resourcemembership/workday/manualaccounttransaction");
-            Assert.Equal(new[] { TimeSpan.Zero, TimeSpan.FromMinutes(90) },
+            Assert.Equal(new[] { TimeSpan.FromMinutes(30), TimeSpan.FromMinutes(90) },
                 anna.Employments[0].ResourceMemberships[0].Workdays.SelectMany(w => w.ManualTransactions).Select(t => XmlConvert.ToTimeSpan(((Bocif.TimeAccountTransaction)t).Amount)).OrderBy(t => t));
         }
     }
