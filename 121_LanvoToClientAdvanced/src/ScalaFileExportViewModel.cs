@@ -46,13 +46,9 @@ namespace LanvoTo.Client.Advanced
         private void OnGetProjectsComplete(Project[] projects)
         {
             
-            // Only projects whose first activity has at least one employee are exported. A project
-            // with activities whose first activity has no employees is dropped even if a later
-            // activity has some.
-            FileExport.Data = projects.Where(o => o.Activities!=null && 
-                o.Activities.Any() && 
-                o.Activities.First().Employees!=null && 
-                o.Activities.First().Employees.Any()).ToList();
+            // Only projects whose first activity, or an activity below it, has transactions are
+            // exported.
+            FileExport.Data = projects.Where(ScalaExport.ProjectContainsTransactions).ToList();
             ((ScalaExport) FileExport).RunExport();
             
 
