@@ -311,7 +311,8 @@ namespace LanvoTo.Payroll.Flex_v13 {
  			lsb.Append(r.Employment.Employee.EmployeeNumber.TrimStart(new char[]{'0'})).Append(sep);
 			// The duration is written with a comma and the fraction of an hour times 100, so 1 h
 			// 30 min prints "1,50".
-			lsb.Append(string.Format("{0}{1}{2:00}", (int)AmountTS.Duration().TotalHours, ',', (AmountTS.Duration().TotalHours-(int)AmountTS.Duration().TotalHours)*100)).Append(sep);
+			double hours = Math.Round(AmountTS.Duration().TotalHours, 2, MidpointRounding.AwayFromZero);
+			lsb.Append(string.Format("{0}{1}{2:00}", (int)hours, ',', (hours-(int)hours)*100)).Append(sep);
 			lsb.Append(string.Format("{0:yyyyMMdd}",Start)).Append(sep);
 			// Only a non-zero amount gets start and end times. A zero amount pads the line with
 			// empty columns so it keeps the same number of separators.
