@@ -111,11 +111,13 @@ namespace ExcelClient
 				table.WriteToSheet(sheet, 1);
 
 				sheet.SetValue(0, 0, "Från:", "@");
-				sheet.SetValue(1, 0, from.Value, "yyyy-mm-dd");
+				if (from.HasValue)
+					sheet.SetValue(1, 0, from.Value, "yyyy-mm-dd");
 				sheet.SetValue(2, 0, "Till:", "@");
 				// "to" is exclusive, so the last included day is shown, e.g. to = 2024-02-01
 				// displays as 2024-01-31.
-				sheet.SetValue(3, 0, to.Value.AddDays(-1), "yyyy-mm-dd");
+				if (to.HasValue)
+					sheet.SetValue(3, 0, to.Value.AddDays(-1), "yyyy-mm-dd");
 
 				sheet.GetCell(0, 0).EntireColumn.AutoFit();
 			}
