@@ -114,14 +114,15 @@ namespace ExcelClient
 				table.WriteToSheet(sheet, 1);
 
 				sheet.SetValue(0, 		0, "Från:", "@");
-				// from and to are read with .Value, so both must be set here even though the
-				// parameters are nullable.
-				sheet.SetValue(1, 		0, from.Value, "yyyy-mm-dd");
+				// A null from or to leaves its date cell empty, since the period accepts null bounds.
+				if (from.HasValue)
+					sheet.SetValue(1, 		0, from.Value, "yyyy-mm-dd");
 
 				sheet.SetValue(2, 		0, "Till:", "@");
 				// The period end is treated as exclusive, so the last shown day is one day before
 				// it, e.g. an end of 2024-02-01 displays 2024-01-31.
-				sheet.SetValue(3, 		0, to.Value.AddDays(-1), "yyyy-mm-dd");
+				if (to.HasValue)
+					sheet.SetValue(3, 		0, to.Value.AddDays(-1), "yyyy-mm-dd");
 
 				sheet.GetCell(0, 0).EntireColumn.AutoFit();
 			}
