@@ -58,6 +58,21 @@ namespace Rules.FlexOvertime.Tests
             Assert.Throws<NotImplementedException>(() => rule.GetEffectiveSchedule(plan, new List<EffectiveScheduleInterval>(), Monday, Monday.AddDays(1)));
         }
 
+        // 107: relative overtime is the condition's time outside the plan that lies in the range's windows before and after it.
+        [Fact]
+        public void RelativeOvertimeScheduleKeepsToTheRangeWindowsAroundThePlan()
+        {
+            IRule rule = Create(4, new LanvoTo.Rule.Overtime.Relative.OvertimeRelativeRuleConfiguration
+            {
+                Header = new OvertimeRuleConfigurationHeader { IntervalSubTypeIdPlannedAttendance = 2 },
+                Intervals = new[] { new LanvoTo.Rule.Overtime.Relative.OvertimeRelativeRuleInterval { condition = new WDay("mo,tu,we,th,fr"),
+                    range = new LanvoTo.Rule.Overtime.Relative.RangeXmlCoded { d0 = "PT0S", d1 = "PT2H" }, IntervalSubTypeIdPlannedAttendance = 3 } }
+            });
+            List<EffectiveScheduleInterval> effective = rule.GetEffectiveSchedule(new List<EffectiveScheduleInterval> { Planned(102, 8, 16, 1) }, new List<EffectiveScheduleInterval>(), Monday, Monday.AddDays(1));
+            Assert.Equal(new[] { "06-08 103 1", "16-18 103 1" },
+                effective.Select(e => string.Format("{0:HH}-{1:HH} {2} {3}", e.Start, e.End, e.IntervalSubTypeId, e.ResourceMembershipId)));
+        }
+
         // 108: extra attendance inside the part-time windows becomes part-time overtime, with the reason of the nearest
         // registration carrying one of the rule's reasons; that time leaves the extra attendance.
         [Fact]
