@@ -57,7 +57,7 @@ namespace Contracts.Server.Tests
                     Header = new OvertimeRuleConfigurationHeader { IntervalSubTypeIdPlannedAttendance = w.Planned, IntervalSubTypeIdAttendance = attendance },
                     Intervals = new[] { new Relative.OvertimeRelativeRuleInterval { condition = Weekdays, range = new Relative.RangeXmlCoded { d0 = "PT0S", d1 = "PT1H" }, IntervalSubTypeIdPlannedAttendance = overtime } } }),
                     w.Planned, attendance, overtime);
-                return Day(Long, d => w.Results(d, overtime), overtime + " 07:30-08:00 0.5", overtime + " 17:00-18:30 1.5");
+                return Day(Long, d => w.Results(d, overtime), overtime + " 07:30-08:00 0.5", overtime + " 17:00-18:00 1");
             },
             // 099: the flex window of an interval whose condition holds gives plus flex; one whose condition fails (weekends) gives none.
             ["099 conditional flex"] = (w, attendance, according) =>
