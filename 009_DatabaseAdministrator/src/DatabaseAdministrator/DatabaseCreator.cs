@@ -945,9 +945,8 @@ namespace DatabaseAdministrator
 		/// <param name="sql">SQL DDL statement</param>
 		public bool ExecuteDDLCommand(string sql) {
 			DbTransaction transaction = null;
-			DbConnection connection = m_connection;
 
-			return ExecuteDDLCommand(transaction, sql, connection);
+			return ExecuteDDLCommand(transaction, sql, m_connection);
 		}
 
 		/// <summary>
@@ -957,8 +956,7 @@ namespace DatabaseAdministrator
 		/// <param name="sql">SQL DDL statement</param>
 		public bool ExecuteDDLCommand(DbTransaction transaction, string sql) {
 
-			DbConnection connection = m_connection;
-			return ExecuteDDLCommand(transaction, sql, connection);
+			return ExecuteDDLCommand(transaction, sql, m_connection);
 		}
 
 		public bool ExecuteDDLCommand(string sql, DbConnection connection) {

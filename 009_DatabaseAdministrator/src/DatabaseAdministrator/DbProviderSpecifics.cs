@@ -929,8 +929,7 @@ namespace DatabaseAdministrator
         /// </returns>
         public bool OpenDatabaseConnectionNormal()
         {
-            DbConnection normalConnection = this.Connection;
-            return this.OpenDatabaseConnection(normalConnection);
+            return this.OpenDatabaseConnection(this.Connection);
         }
 
         /// <summary>
@@ -944,8 +943,7 @@ namespace DatabaseAdministrator
         /// </returns>
         public bool OpenDatabaseConnectionAdmin()
         {
-            DbConnection adminConnection = this.ConnectionAdmin;
-            return this.OpenDatabaseConnection(adminConnection);
+            return this.OpenDatabaseConnection(this.ConnectionAdmin);
         }
 
         /// <summary>
@@ -982,8 +980,7 @@ namespace DatabaseAdministrator
         /// <returns>true, if connection was opened by this method.</returns>
         public bool OpenDatabaseConnectionAndSetDatabaseNameAdmin()
         {
-            DbConnection admin = this.ConnectionAdmin;
-            return this.OpenDatabaseConnectionAndSetDatabaseName(admin);
+            return this.OpenDatabaseConnectionAndSetDatabaseName(this.ConnectionAdmin);
         }
 
         /// <summary>
@@ -1036,8 +1033,7 @@ namespace DatabaseAdministrator
         /// </param>
         public void CloseDatabaseConnectionAdmin(bool openedLocally)
         {
-            DbConnection admin = this.ConnectionAdmin;
-            this.CloseDatabaseConnection(admin, openedLocally);
+            this.CloseDatabaseConnection(this.ConnectionAdmin, openedLocally);
         }
 
         /// <summary>
@@ -1052,8 +1048,7 @@ namespace DatabaseAdministrator
         /// </param>
         public void CloseDatabaseConnectionNormal(bool openedLocally)
         {
-            DbConnection norm = this.Connection;
-            this.CloseDatabaseConnection(norm, openedLocally);
+            this.CloseDatabaseConnection(this.Connection, openedLocally);
         }
 
         /// <summary>

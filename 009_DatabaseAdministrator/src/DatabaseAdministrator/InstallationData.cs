@@ -138,9 +138,7 @@ namespace DatabaseAdministrator
 		public override string ToString()
 		{
 			// May be null when no GUID is set.
-			string str = this.InstallationGUID;
-
-			return str;
+			return this.InstallationGUID;
 		}
 	}
 }

@@ -429,9 +429,8 @@ namespace DatabaseAdministrator
         public void DoWorkPassItemInformation(WorkPass pass, WorkListItem wlItem, bool previewOnly, WorkListContext context, ref object result)
         {
             // add a description of the item as comment: info above processing
-            MetadataCommon metadataItem = this;
             StringBuilder item = null;
-            this.ShowMetadataInfo((MyWorkListContext)context, pass, metadataItem, ref item);
+            this.ShowMetadataInfo((MyWorkListContext)context, pass, this, ref item);
             // The builder stays null when GetMetadataInfo returns null, so no info comment is
             // added for such classes.
             if (item != null && item.ToString().Length > 0 )

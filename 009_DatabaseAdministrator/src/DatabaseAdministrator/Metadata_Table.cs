@@ -735,9 +735,7 @@ namespace DatabaseAdministrator
                 // Explanation from MS.
                 // DEFAULT definitions cannot be added to columns that have a timestamp data type,
                 // an IDENTITY property, a default definition or are bound to a default object.
-                MetadataColumn c = this;
-
-                explanation = string.Format("DEFAULT definitions cannot be added to columns that have a timestamp data type, an IDENTITY property ({0}.{1})", c.table.tableName, c.columnName);
+                explanation = string.Format("DEFAULT definitions cannot be added to columns that have a timestamp data type, an IDENTITY property ({0}.{1})", this.table.tableName, this.columnName);
                 // A default cannot be added to an auto-increment column. The result is false
                 // whenever autoIncrement is set.
                 permitted &= this.autoIncrement == null;

@@ -444,8 +444,7 @@ namespace WorkList
 
         internal bool CheckChangeParentType()
         {
-            WorkListItem parentWLItem = Parent;
-            return CheckChangeParentType(parentWLItem);
+            return CheckChangeParentType(Parent);
         }
         /// <summary>
         /// Throws for a child whose parent is null, as happens for children of the dummy root.
