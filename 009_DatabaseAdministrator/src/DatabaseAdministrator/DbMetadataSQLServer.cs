@@ -302,7 +302,7 @@ namespace DatabaseAdministrator
 
             // IsAutoIncrement must be present and non-null in the schema-table row, or the cast
             // throws.
-            bool X = (bool)drSchemaTableColumn["IsAutoIncrement"];
+            bool isAutoByName = (bool)drSchemaTableColumn["IsAutoIncrement"];
             DataColumn dC = drSchemaTableColumn.Table.Columns["IsAutoIncrement"];
             bool is_auto = (bool)drSchemaTableColumn[dC];  // alternatively
             if (is_auto)
