@@ -15,7 +15,7 @@ namespace LanvoTo.WebTime.Bocif.Client
         {
             // A parent with a non-empty Value is wrapped as a unit carrying that identifier;
             // otherwise a bare object is set, meaning the unit has no parent unit.
-            ou.ParentUnit = new OrganizationalUnitOrRoot() { Item = ((object)parent != null && !String.IsNullOrEmpty(parent.Value) ? new OrganizationalUnit() { Id = new Identifier[] { parent } } : (object)new object()) };
+            ou.ParentUnit = new OrganizationalUnitOrRoot() { Item = ((object)parent != null && !String.IsNullOrEmpty(parent.Value) ? new OrganizationalUnit() { Id = new Identifier[] { parent } } : new object()) };
             this.Post(oid, ou, period);
             // Returns the same instance with ParentUnit changed; no data from the server is read
             // back.
