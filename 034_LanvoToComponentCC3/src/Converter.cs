@@ -224,7 +224,7 @@ namespace LanvoTo.Component.CC3
 					else if (fieldInfo.FieldType == typeof(int))
 					{
 						int val = (int)fieldInfo.GetValue(o);
-						writer.Write((int)IPAddress.HostToNetworkOrder(val));
+						writer.Write(IPAddress.HostToNetworkOrder(val));
 					}
 					//byte[]
 					else if (fieldInfo.FieldType == typeof(byte[]))

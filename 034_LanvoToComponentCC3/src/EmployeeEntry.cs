@@ -61,7 +61,7 @@ namespace LanvoTo.Component.CC3
 
             // Taken before seqNo is set; the hash covers only name, card number, employee number
             // and signature.
-            this.HashCode = (Int32) empEntryAck.GetHashCode();
+            this.HashCode = empEntryAck.GetHashCode();
 
             // Seconds since 1970 in local time, so every rebuild of the entry gives the terminal a
             // newer sequence number.

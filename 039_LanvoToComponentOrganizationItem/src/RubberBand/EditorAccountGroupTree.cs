@@ -31,7 +31,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
         /// The group's Id is converted to the internal identifier form and passed as a string. A
         /// resource that is not an AccountGroup makes the cast throw.
         /// </summary>
-        private static ServiceParametersDelete deleteAccountGroupArgumentArray = (resource) => new object[] { OrganizationIdentifier.Default, ((object)IdentifierTransformations.ToInternalIdentifier(((AccountGroup)resource).Id)).ToString(), ViewPeriod.Always };
+        private static ServiceParametersDelete deleteAccountGroupArgumentArray = (resource) => new object[] { OrganizationIdentifier.Default, IdentifierTransformations.ToInternalIdentifier(((AccountGroup)resource).Id).ToString(), ViewPeriod.Always };
 
         /// <summary>
         /// The domain is overwritten on the caller's object before it is sent. This keeps new
