@@ -191,11 +191,10 @@ namespace LanvoTo.Contract.Base
             IEnumerable<EffectiveScheduleInterval> borderIntervals = firstContractWorkpassProvider.GetScheduleIntervals(
                 DateTime.MinValue, DateTime.MaxValue).Where(i =>
                 {
-                    int? a = i.IntervalStandardTypeId;
-                    int b = accountingBorderInterval;
+                    int? standardTypeId = i.IntervalStandardTypeId;
                     // Matches only intervals whose standard type is set and equals the accounting
                     // border id. A null type never matches, even if the id is 0.
-                    return a.GetValueOrDefault() == b && a.HasValue;
+                    return standardTypeId.GetValueOrDefault() == accountingBorderInterval && standardTypeId.HasValue;
                 });
 
             DateTime day = DateTime.MinValue;

@@ -29,8 +29,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
     {
         foreach (Object item in (object[])result)
         {
-            object it = item;
-            LanvoTo.WebTime.Bocif.OrganizationalUnit ou = ((LanvoTo.WebTime.Bocif.OrganizationalUnit)it);
+            LanvoTo.WebTime.Bocif.OrganizationalUnit ou = ((LanvoTo.WebTime.Bocif.OrganizationalUnit)item);
             // A unit with a null or empty Terminals array adds nothing, so a unit without
             // terminals yields no rows and does not stop the walk. The loop is lazy: it runs only
             // as the caller enumerates.
