@@ -73,7 +73,7 @@ namespace ZenvoVo
 				// action acting on preloaded items forces a refresh.
 				if (DialogResult.OK == EditItem((DetailItemContainer)args.Product).DialogResult)
 				{
-					//-- Bug#1135: Vogesetzte Aktivitäten werden nicht geupdated
+					//-- Vogesetzte Aktivitäten werden nicht geupdated
 					if ((args.Action.Group == ActionDescription.ActionGroup.New) 
 						|| (args.Action.Group == ActionDescription.ActionGroup.Move)
 						)
