@@ -148,11 +148,11 @@ namespace LanvoTo.CasaWin.Import
                 this.empListInUnit.Add(key, new SortedList<string, EmployeeWithUnitList>());
             }
 
-            SortedList<string, EmployeeWithUnitList> list1 = this.empListInUnit[key];
+            SortedList<string, EmployeeWithUnitList> unitMembers = this.empListInUnit[key];
             // Each unit and group lists an employee at most once, however many rows link them.
-            if (list1.ContainsKey(empWithUnitList.C7Pers.EmpId) == false)
+            if (unitMembers.ContainsKey(empWithUnitList.C7Pers.EmpId) == false)
             {
-                list1.Add(empWithUnitList.C7Pers.EmpId, empWithUnitList);
+                unitMembers.Add(empWithUnitList.C7Pers.EmpId, empWithUnitList);
             }
 
             // add person to list of members in group
@@ -161,10 +161,10 @@ namespace LanvoTo.CasaWin.Import
                 this.empListInGroup.Add(row.TermGrp, new SortedList<string, EmployeeWithUnitList>());
             }
 
-            SortedList<string, EmployeeWithUnitList> list2 = this.empListInGroup[row.TermGrp];
-            if (list2.ContainsKey(empWithUnitList.C7Pers.EmpId) == false)
+            SortedList<string, EmployeeWithUnitList> groupMembers = this.empListInGroup[row.TermGrp];
+            if (groupMembers.ContainsKey(empWithUnitList.C7Pers.EmpId) == false)
             {
-                list2.Add(empWithUnitList.C7Pers.EmpId, empWithUnitList);
+                groupMembers.Add(empWithUnitList.C7Pers.EmpId, empWithUnitList);
             }
 
 

@@ -85,7 +85,7 @@ namespace LanvoTo.CasaWin.Import
             // The agreement identifier is prefixed with the company so the same agreement under
             // two companies gets distinct ids, e.g. "01-Tjm".
             externalId = unit.Key.Ftg + "-" + unit.Key.Avtal;
-            WebTime.Bocif.OrganizationalUnit refOu1 = GetOu(externalSystem, externalId, persBehor, refSubsidiary, subList, unit, unit.Key.Avtal);
+            WebTime.Bocif.OrganizationalUnit agreementOu = GetOu(externalSystem, externalId, persBehor, refSubsidiary, subList, unit, unit.Key.Avtal);
             // Must be written back even when nothing was added, since GetOu may have appended the
             // new agreement to subList only.
             refOu.SubUnits = subList.ToArray();
@@ -93,23 +93,23 @@ namespace LanvoTo.CasaWin.Import
 
 
             subList = new List<WebTime.Bocif.OrganizationalUnit>();
-            if (refOu1.SubUnits != null)
+            if (agreementOu.SubUnits != null)
             {
-                subList.AddRange(refOu1.SubUnits);
+                subList.AddRange(agreementOu.SubUnits);
             }
 
             externalSystem = "CasaWinAttomr";
             // unit.Name is used for both identifier and name, so with the three-argument Unit
             // constructor it is "ftg-avtal-attomr".
             externalId = unit.Name;
-            WebTime.Bocif.OrganizationalUnit refOu2 = GetOu(externalSystem, externalId, persBehor, refSubsidiary, subList, unit, unit.Name);
-            refOu1.SubUnits = subList.ToArray();
+            WebTime.Bocif.OrganizationalUnit areaOu = GetOu(externalSystem, externalId, persBehor, refSubsidiary, subList, unit, unit.Name);
+            agreementOu.SubUnits = subList.ToArray();
 
             // These assignments overwrite, not append, so a second call for the same area drops
             // what an earlier call set.
-            refOu2.Resources = resources.ToArray();
-            refOu2.Administration = ouAdminCollection.ToArray();
-            refOu2.Permissions = permissions.ToArray();
+            areaOu.Resources = resources.ToArray();
+            areaOu.Administration = ouAdminCollection.ToArray();
+            areaOu.Permissions = permissions.ToArray();
         }
 
         /// <summary>
