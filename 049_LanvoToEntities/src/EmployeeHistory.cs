@@ -98,7 +98,7 @@ public EmployeeHistory() { }
         // Joins
 
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
-        public EmployeeOID Oid_Emp { get { return GetRelatedValue<EmployeeOID, EmployeeOID.Operands>((int)2); } set { SetRelatedValue<EmployeeOID>(2, value); } }
+        public EmployeeOID Oid_Emp { get { return GetRelatedValue<EmployeeOID, EmployeeOID.Operands>(2); } set { SetRelatedValue<EmployeeOID>(2, value); } }
 
         //---------------------------------------------------------------------
         // Operand class
@@ -117,17 +117,17 @@ public EmployeeHistory() { }
             /// Each operand index must equal the DataColumn index of the matching column above, or
             /// filters will target the wrong column.
             /// </summary>
-            public PropertyOperand Oid_EmpId { get { return GetProperty((int)2); } }
-            public PropertyOperand From { get { return GetProperty((int)3); } }
-            public PropertyOperand To { get { return GetProperty((int)4); } }
-            public PropertyOperand Identification { get { return GetProperty((int)5); } }
-            public PropertyOperand EmpNo { get { return GetProperty((int)6); } }
+            public PropertyOperand Oid_EmpId { get { return GetProperty(2); } }
+            public PropertyOperand From { get { return GetProperty(3); } }
+            public PropertyOperand To { get { return GetProperty(4); } }
+            public PropertyOperand Identification { get { return GetProperty(5); } }
+            public PropertyOperand EmpNo { get { return GetProperty(6); } }
             /// <summary>
             /// Follows the foreign key in slot 2 to EmployeeOID. The OrNull variant passes orNull =
             /// true, presumably to keep rows whose link is missing.
             /// </summary>
-            public EmployeeOID.Operands Oid_Emp { get { return new EmployeeOID.Operands(GetProperty((int)2), null, false); } }
-            public EmployeeOID.Operands Oid_EmpOrNull { get { return new EmployeeOID.Operands(GetProperty((int)2), null, true); } }
+            public EmployeeOID.Operands Oid_Emp { get { return new EmployeeOID.Operands(GetProperty(2), null, false); } }
+            public EmployeeOID.Operands Oid_EmpOrNull { get { return new EmployeeOID.Operands(GetProperty(2), null, true); } }
             
             /// <summary>
             /// Copies the relation, source and orNull context, so a clone used inside a join keeps

@@ -62,7 +62,7 @@ public EmployeeImage() { }
             public Operands(PropertyOperand relation, EntityOperands source, bool orNull) : base(typeof(EmployeeImage), relation, source, orNull) { }
             public override DataEntity CreateEntity() { return new EmployeeImage(); }
             public override IRelatedCollection CreateRelatedCollection() { return new RelatedCollection<EmployeeImage>(); }
-            public PropertyOperand Image { get { return GetProperty((int)2); } }
+            public PropertyOperand Image { get { return GetProperty(2); } }
             /// <summary>
             /// Passes this instance as the source so the join starts from the image side. The
             /// OrNull variant also keeps images with no employee.

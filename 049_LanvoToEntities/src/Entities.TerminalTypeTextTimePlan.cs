@@ -24,7 +24,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_pk_TerminalTypeId { get { return "pk_TerminalTypeId"; } }
 		/// <summary>Interface for property Id of entity TerminalType</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("pk_TerminalTypeId", (int)0, typeof(int?), IsIdentity = true)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("pk_TerminalTypeId", 0, typeof(int?), IsIdentity = true)]
 		public override int? Id { get { return base.GetValue<int?>(0); } }
 
 		/// <summary>
@@ -33,7 +33,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_rowVersion { get { return "rowVersion"; } }
 		/// <summary>Interface for property RowVersion of entity TerminalType</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("rowVersion", (int)1, typeof(int?), IsRowVersion = true)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("rowVersion", 1, typeof(int?), IsRowVersion = true)]
 		public override int? RowVersion { get { return base.GetValue<int?>(1); } }
 
 		/// <summary>
@@ -42,7 +42,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_terminalType { get { return "terminalType"; } }
 		/// <summary>Interface for property TerminalTypeValue of entity TerminalType</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("terminalType", (int)2, typeof(string), MaxLength = 50)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("terminalType", 2, typeof(string), MaxLength = 50)]
 		public System.String TerminalTypeValue { get { return base.GetValue<System.String>(2); } set { base.SetValue<System.String>(2, value); } }
 		#endregion
 		#region Related properties
@@ -113,7 +113,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_pkTextId { get { return "pkTextId"; } }
 		/// <summary>Interface for property Id of entity Text</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("pkTextId", (int)0, typeof(int?), IsIdentity = true)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("pkTextId", 0, typeof(int?), IsIdentity = true)]
 		public override int? Id { get { return base.GetValue<int?>(0); } }
 
 		/// <summary>
@@ -122,7 +122,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_rowVersion { get { return "rowVersion"; } }
 		/// <summary>Interface for property RowVersion of entity Text</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("rowVersion", (int)1, typeof(int?), IsRowVersion = true)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("rowVersion", 1, typeof(int?), IsRowVersion = true)]
 		public override int? RowVersion { get { return base.GetValue<int?>(1); } }
 
 		/// <summary>
@@ -130,7 +130,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_domainId { get { return "domainId"; } }
 		/// <summary>Interface for property DomainId of entity Text</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("domainId", (int)2, typeof(string), MaxLength = 1024)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("domainId", 2, typeof(string), MaxLength = 1024)]
 		public System.String DomainId { get { return base.GetValue<System.String>(2); } set { base.SetValue<System.String>(2, value); } }
 
 		/// <summary>
@@ -139,7 +139,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_textId { get { return "textId"; } }
 		/// <summary>Interface for property TextId of entity Text</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("textId", (int)3, typeof(string), MaxLength = 1024)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("textId", 3, typeof(string), MaxLength = 1024)]
 		public System.String TextId { get { return base.GetValue<System.String>(3); } set { base.SetValue<System.String>(3, value); } }
 
 		/// <summary>
@@ -148,7 +148,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_languageId { get { return "languageId"; } }
 		/// <summary>Interface for property LanguageId of entity Text</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("languageId", (int)4, typeof(string), MaxLength = 5)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("languageId", 4, typeof(string), MaxLength = 5)]
 		public System.String LanguageId { get { return base.GetValue<System.String>(4); } set { base.SetValue<System.String>(4, value); } }
 
 		/// <summary>
@@ -157,7 +157,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_isCustoom { get { return "isCustoom"; } }
 		/// <summary>Interface for property IsCustoom of entity Text</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("isCustoom", (int)5, typeof(bool))]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("isCustoom", 5, typeof(bool))]
 		public System.Boolean IsCustoom { get { return base.GetValue<System.Boolean>(5); } set { base.SetValue<System.Boolean>(5, value); } }
 
 		/// <summary>
@@ -166,7 +166,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_text { get { return "text"; } }
 		/// <summary>Interface for property TextValue of entity Text</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("text", (int)6, typeof(string), MaxLength = 1073741823)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("text", 6, typeof(string), MaxLength = 1073741823)]
 		public System.String TextValue { get { return base.GetValue<System.String>(6); } set { base.SetValue<System.String>(6, value); } }
 		#endregion
 		#region Related entities
@@ -240,7 +240,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_pk { get { return "pk"; } }
 		/// <summary>Interface for property Id of entity TimePlan</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("pk", (int)0, typeof(int?), IsIdentity = true)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("pk", 0, typeof(int?), IsIdentity = true)]
 		public override int? Id { get { return base.GetValue<int?>(0); } }
 
 		/// <summary>
@@ -249,7 +249,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_rowVersion { get { return "rowVersion"; } }
 		/// <summary>Interface for property RowVersion of entity TimePlan</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("rowVersion", (int)1, typeof(int?), IsRowVersion = true)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("rowVersion", 1, typeof(int?), IsRowVersion = true)]
 		public override int? RowVersion { get { return base.GetValue<int?>(1); } }
 
 		/// <summary>
@@ -258,7 +258,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_start { get { return "start"; } }
 		/// <summary>Interface for property Start of entity TimePlan</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("start", (int)2, typeof(int), ValueConverterType = typeof(PRITANEX.Shared.Converters.NullableDateTimeConverter))]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("start", 2, typeof(int), ValueConverterType = typeof(PRITANEX.Shared.Converters.NullableDateTimeConverter))]
 		public System.DateTime Start { get { return base.GetConvertedValue<System.DateTime>(2); } set { base.SetConvertedValue<System.DateTime>(2, value); } }
 
 		/// <summary>
@@ -267,7 +267,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_end { get { return "end"; } }
 		/// <summary>Interface for property End of entity TimePlan</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("end", (int)3, typeof(int), ValueConverterType = typeof(PRITANEX.Shared.Converters.NullableDateTimeConverter))]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("end", 3, typeof(int), ValueConverterType = typeof(PRITANEX.Shared.Converters.NullableDateTimeConverter))]
 		public System.DateTime End { get { return base.GetConvertedValue<System.DateTime>(3); } set { base.SetConvertedValue<System.DateTime>(3, value); } }
 
 		/// <summary>
@@ -276,7 +276,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_name { get { return "name"; } }
 		/// <summary>Interface for property Name of entity TimePlan</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("name", (int)4, typeof(string), IsNullable = true, MaxLength = 255)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("name", 4, typeof(string), IsNullable = true, MaxLength = 255)]
 		public System.String Name { get { return base.GetValue<System.String>(4); } set { base.SetValue<System.String>(4, value); } }
 
 		/// <summary>
@@ -286,7 +286,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_fk_employeeOID { get { return "fk_employeeOID"; } }
 		/// <summary>Interface for property EmployeeOId of entity TimePlan</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("fk_employeeOID", (int)5, typeof(int), IsForeign = true, ForeignType = typeof(LanvoTo.Entities.EmployeeOID))]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("fk_employeeOID", 5, typeof(int), IsForeign = true, ForeignType = typeof(LanvoTo.Entities.EmployeeOID))]
 		public System.Int32 EmployeeOId { get { return base.GetValue<System.Int32>(5); } set { base.SetValue<System.Int32>(5, value); } }
 		#endregion
 		#region Related entities
@@ -378,7 +378,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_pk { get { return "pk"; } }
 		/// <summary>Interface for property Id of entity TimePlanEmployee</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("pk", (int)0, typeof(int?), IsIdentity = true)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("pk", 0, typeof(int?), IsIdentity = true)]
 		public override int? Id { get { return base.GetValue<int?>(0); } }
 
 		/// <summary>
@@ -386,7 +386,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_rowVersion { get { return "rowVersion"; } }
 		/// <summary>Interface for property RowVersion of entity TimePlanEmployee</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("rowVersion", (int)1, typeof(int?), IsRowVersion = true)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("rowVersion", 1, typeof(int?), IsRowVersion = true)]
 		public override int? RowVersion { get { return base.GetValue<int?>(1); } }
 
 		/// <summary>
@@ -396,7 +396,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_fk_timePlan { get { return "fk_timePlan"; } }
 		/// <summary>Interface for property TimePlanId of entity TimePlanEmployee</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("fk_timePlan", (int)2, typeof(int), IsForeign = true, ForeignType = typeof(LanvoTo.Entities.TimePlan))]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("fk_timePlan", 2, typeof(int), IsForeign = true, ForeignType = typeof(LanvoTo.Entities.TimePlan))]
 		public System.Int32 TimePlanId { get { return base.GetValue<System.Int32>(2); } set { base.SetValue<System.Int32>(2, value); } }
 
 		/// <summary>
@@ -405,7 +405,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_fk_employeeOID { get { return "fk_employeeOID"; } }
 		/// <summary>Interface for property EmployeeOId of entity TimePlanEmployee</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("fk_employeeOID", (int)3, typeof(int), IsForeign = true, ForeignType = typeof(LanvoTo.Entities.EmployeeOID))]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("fk_employeeOID", 3, typeof(int), IsForeign = true, ForeignType = typeof(LanvoTo.Entities.EmployeeOID))]
 		public System.Int32 EmployeeOId { get { return base.GetValue<System.Int32>(3); } set { base.SetValue<System.Int32>(3, value); } }
 		#endregion
 		#region Related entities
@@ -487,7 +487,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_pk { get { return "pk"; } }
 		/// <summary>Interface for property Id of entity TimePlanFavorite</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("pk", (int)0, typeof(int?), IsIdentity = true)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("pk", 0, typeof(int?), IsIdentity = true)]
 		public override int? Id { get { return base.GetValue<int?>(0); } }
 
 		/// <summary>
@@ -495,7 +495,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_rowVersion { get { return "rowVersion"; } }
 		/// <summary>Interface for property RowVersion of entity TimePlanFavorite</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("rowVersion", (int)1, typeof(int?), IsRowVersion = true)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("rowVersion", 1, typeof(int?), IsRowVersion = true)]
 		public override int? RowVersion { get { return base.GetValue<int?>(1); } }
 
 		/// <summary>
@@ -504,7 +504,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_fk_employeeOID { get { return "fk_employeeOID"; } }
 		/// <summary>Interface for property EmployeeOId of entity TimePlanFavorite</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("fk_employeeOID", (int)2, typeof(int), IsForeign = true, ForeignType = typeof(LanvoTo.Entities.EmployeeOID))]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("fk_employeeOID", 2, typeof(int), IsForeign = true, ForeignType = typeof(LanvoTo.Entities.EmployeeOID))]
 		public System.Int32 EmployeeOId { get { return base.GetValue<System.Int32>(2); } set { base.SetValue<System.Int32>(2, value); } }
 
 		/// <summary>
@@ -513,7 +513,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_start { get { return "start"; } }
 		/// <summary>Interface for property Start of entity TimePlanFavorite</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("start", (int)3, typeof(int), ValueConverterType = typeof(PRITANEX.Shared.Converters.NullableDateTimeConverter))]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("start", 3, typeof(int), ValueConverterType = typeof(PRITANEX.Shared.Converters.NullableDateTimeConverter))]
 		public System.DateTime Start { get { return base.GetConvertedValue<System.DateTime>(3); } set { base.SetConvertedValue<System.DateTime>(3, value); } }
 
 		/// <summary>
@@ -521,7 +521,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_end { get { return "end"; } }
 		/// <summary>Interface for property End of entity TimePlanFavorite</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("end", (int)4, typeof(int), ValueConverterType = typeof(PRITANEX.Shared.Converters.NullableDateTimeConverter))]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("end", 4, typeof(int), ValueConverterType = typeof(PRITANEX.Shared.Converters.NullableDateTimeConverter))]
 		public System.DateTime End { get { return base.GetConvertedValue<System.DateTime>(4); } set { base.SetConvertedValue<System.DateTime>(4, value); } }
 
 		/// <summary>
@@ -529,7 +529,7 @@ namespace LanvoTo.Entities
 		/// </summary>
 		public static string CName_name { get { return "name"; } }
 		/// <summary>Interface for property Name of entity TimePlanFavorite</summary>
-		[PRITANEX.Shared.Orm.DataColumnAttribute("name", (int)5, typeof(string), IsNullable = true, MaxLength = 255)]
+		[PRITANEX.Shared.Orm.DataColumnAttribute("name", 5, typeof(string), IsNullable = true, MaxLength = 255)]
 		public System.String Name { get { return base.GetValue<System.String>(5); } set { base.SetValue<System.String>(5, value); } }
 		#endregion
 		#region Related entities

@@ -53,7 +53,7 @@ namespace LanvoTo.Entities
         [DataColumn("from", 2, typeof(int), ValueConverterType = typeof(NullableDateTimeConverter))]
         public DateTime From
         {
-            get { return (DateTime)GetConvertedValue<DateTime>(2); }
+            get { return GetConvertedValue<DateTime>(2); }
             set { SetConvertedValue<DateTime>(2, value); }
         }
         

@@ -55,7 +55,7 @@ namespace LanvoTo.Entities
         [DataColumn("time", 3, typeof(int), ValueConverterType = typeof(NullableDateTimeConverter))]
         public DateTime Time
         {
-            get { return (DateTime)GetConvertedValue<DateTime>(3); }
+            get { return GetConvertedValue<DateTime>(3); }
             set { SetConvertedValue<DateTime>(3, value); }
         }
         
