@@ -107,7 +107,7 @@ namespace ZenvoVo
 		{
 			get
 			{
-				return (int)UserSession.Current.Invoke<int, IItem>(LocalizedStrings.LabelLoading, this.description.Uri, null, (iitem => iitem.GetItemsCount()));
+				return UserSession.Current.Invoke<int, IItem>(LocalizedStrings.LabelLoading, this.description.Uri, null, (iitem => iitem.GetItemsCount()));
 			}
 		}
 	}
