@@ -418,7 +418,7 @@ namespace LanvoTo.Items.Rubberband
                             }
                             else if (dateValueDescription.DateType == DateType.IntervalEnd && dateValueDescription.InclusiveDate)
                             {
-                                fieldInfo.SetValue(resource, (object)dt);
+                                fieldInfo.SetValue(resource, dt);
                             }
                             else if (dateValueDescription.DateType == DateType.IntervalEnd && !dateValueDescription.InclusiveDate)
                             {
@@ -1588,7 +1588,7 @@ namespace LanvoTo.Items.Rubberband
             if (predicate.ValueList.Count == 0)  //Check for unset all
              return GetItemsCount();
 
-            return (int)GetItems(predicate).Count;
+            return GetItems(predicate).Count;
         }
 
 
