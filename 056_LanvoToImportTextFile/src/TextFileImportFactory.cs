@@ -54,11 +54,11 @@ namespace LanvoTo.Import.TextFile
                 {
                     Key = "resetlastsync",
                     Label = "Gör full synkronisering",
-                    OnExecute = is1 =>
+                    OnExecute = importSystem =>
                     {
                         // Writing DateTime.MinValue as the last sync time makes the next scheduled
                         // run treat all time as changed, so it updates everything.
-                        this.UpdateState(is1.Id.ToInternalId().Value, new TextFileImportState { LastSyncTime = DateTime.MinValue, LastSyncTimeSpecified = true });
+                        this.UpdateState(importSystem.Id.ToInternalId().Value, new TextFileImportState { LastSyncTime = DateTime.MinValue, LastSyncTimeSpecified = true });
                         return "Period återställd, nästa synkronisering kommer att uppdatera all tid.";
                     }
                 };
@@ -124,10 +124,10 @@ namespace LanvoTo.Import.TextFile
             try
             {
                 // The lookup key is the internal id as a decimal string.
-                ImportSystem is1 = GetService<ImportSystem>().Get(OrganizationIdentifier.Default, importSystemId.ToString(), ViewPeriod.Now, null);
+                ImportSystem importSystem = GetService<ImportSystem>().Get(OrganizationIdentifier.Default, importSystemId.ToString(), ViewPeriod.Now, null);
                 
                 TextFileImportState state;
-                if ((is1 != null) && TryDeserialize<TextFileImportState>(is1.State, out state))
+                if ((importSystem != null) && TryDeserialize<TextFileImportState>(importSystem.State, out state))
                 {
                     return state;
                 }
