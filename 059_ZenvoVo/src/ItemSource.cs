@@ -253,9 +253,9 @@ namespace ZenvoVo
 				// The callback applies to every HTTPS connection in the process. It accepts a
 				// certificate only when there are no policy errors.
 				ServicePointManager.ServerCertificateValidationCallback =
-					delegate(object param0, X509Certificate param1, X509Chain param2, SslPolicyErrors param3)
+					delegate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
 					{
-						return param3 == SslPolicyErrors.None;
+						return sslPolicyErrors == SslPolicyErrors.None;
 					};
 			}
 			catch

@@ -167,25 +167,25 @@ namespace ZenvoVo
 			{
 				r = this.stateMachine.HandleEvent(e);
 			}
-			catch (StateException ex1)
+			catch (StateException stateException)
 			{
-				Exception ex2 = ex1.InnerException;
+				Exception innerException = stateException.InnerException;
 
 				// A TransitionException means the machine had no valid transition for the event,
 				// and it is reported to the caller as an abort without a dialog.
-				if (ex2 is TransitionException)
+				if (innerException is TransitionException)
 				{
 					throw new OperationAbortedException();
 				}
-				else if (ex2 is OperationAbortedException)
+				else if (innerException is OperationAbortedException)
 				{
-					throw ex2;
+					throw innerException;
 				}
 				else
 				{
 					// Any other failure is shown to the user here, and the caller then sees only
 					// OperationAbortedException.
-					ErrorDialog d = new ErrorDialog(ex2);
+					ErrorDialog d = new ErrorDialog(innerException);
 					d.ShowDialog();
 					throw new OperationAbortedException();
 				}
