@@ -1230,10 +1230,10 @@ namespace LanvoTo.Items.Rubberband
                             // returned unchanged.
                             if (referenceMapCollection.ContainsValue(fieldDescription.FieldName_ReferenceMap, val))
                             {
-                                int? val2 = referenceMapCollection.GetMapFk(fieldDescription.FieldName_ReferenceMap, val);
-                                if (val2 != null)
+                                int? mappedId = referenceMapCollection.GetMapFk(fieldDescription.FieldName_ReferenceMap, val);
+                                if (mappedId != null)
                                 {
-                                    tsValue = new TSRef((int)val2);
+                                    tsValue = new TSRef((int)mappedId);
                                 }
                                 else
                                     tsValue = new TSRef();
@@ -1380,9 +1380,9 @@ namespace LanvoTo.Items.Rubberband
                         if (s.ArgumentFieldDescriptions != null)
                         {
                             bool valuesfound = true;
-                            foreach (var s2 in s.ArgumentFieldDescriptions)
+                            foreach (var argumentField in s.ArgumentFieldDescriptions)
                             {
-                                if (!predicate.ValueList.ContainsKey(s2.FieldName))
+                                if (!predicate.ValueList.ContainsKey(argumentField.FieldName))
                                 {
                                     valuesfound = false;
                                 }
