@@ -67,7 +67,7 @@ namespace LanvoTo.CasaWin.Import
                 yield return key;
         }
 
-        public IEnumerable<TerminalGroupKey> GetGroupKeys2()
+        public IEnumerable<TerminalGroupKey> EnumerateGroupKeys()
         {
             foreach ( TerminalGroupKey key in this.terminalGroupCollection.Keys() )
                 yield return key;

@@ -700,7 +700,7 @@ namespace LanvoTo.CasaWin.Import {
 
           // One terminal-group unit is built per group key. The terminals are the rows returned
           // for that key.
-          foreach (TerminalGroupKey key in termReg.GetGroupKeys2()) {
+          foreach (TerminalGroupKey key in termReg.EnumerateGroupKeys()) {
           List<C7TermRegRow> t = termReg.GetTerminalsByKey(key);
           List<TimeRTerminal> terminals = new List<TimeRTerminal>();
           foreach (C7TermRegRow row in t) {
