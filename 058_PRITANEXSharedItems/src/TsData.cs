@@ -44,9 +44,9 @@ namespace PRITANEX.Shared.Items
             get
             {
                 this.CheckNull();
-                // CheckNull runs first so the cast is never reached while the current value is
+                // CheckNull runs first so the value is never returned while the current value is
                 // marked null.
-                return (ByteArray)this.currentVal;
+                return this.currentVal;
             }
         }
 
