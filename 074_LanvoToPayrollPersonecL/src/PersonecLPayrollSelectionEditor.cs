@@ -76,21 +76,17 @@ namespace LanvoTo.Payroll.PersonecL
 
 			SimpleClientEditor simpleClientEditor = new SimpleClientEditor();
 			simpleClientEditor.ComponentUri = uri;
-			SimpleClientEditor captionEditor = simpleClientEditor;
-			captionEditor.Caption = "Löneöverföring Urval";
-			SimpleClientEditor toolTip = captionEditor;
-			toolTip.ToolTip = "ToolTip";
-			SimpleClientEditor simpleClientEditor1 = toolTip;
+			simpleClientEditor.Caption = "Löneöverföring Urval";
+			simpleClientEditor.ToolTip = "ToolTip";
 			StringValueDescription stringValueDescription = new StringValueDescription();
 			stringValueDescription.Key = "NameX";
-			simpleClientEditor1.DescriptionName = stringValueDescription;
-			SimpleClientEditor itemNameEditor = simpleClientEditor;
+			simpleClientEditor.DescriptionName = stringValueDescription;
 			// The item name is read by casting to PersonecLPayrollSelection, so every item this
 			// editor lists must be of that type or the cast throws.
 			ToItemName toItemName = (object X) => {
 				return new TSString(((PersonecLPayrollSelection)X).Name);
 			};
-			itemNameEditor.ItemName = toItemName;
+			simpleClientEditor.ItemName = toItemName;
 			ServiceDescriptionCustom simpleClientEditor2 = new ServiceDescriptionCustom();
 			simpleClientEditor2.CustomAction = customAction;
 			simpleClientEditor.ServiceDescriptionCustom = simpleClientEditor2;
@@ -135,38 +131,30 @@ namespace LanvoTo.Payroll.PersonecL
 				throw new ArgumentException();
 			};
 			simpleClientEditor.NewDefaultValues = newDefaultValue;
-			SimpleClientEditor cEditor1 = simpleClientEditor;
 			SimpleClientEditorFieldGroup[] simpleClientEditorFieldGroupArray = new SimpleClientEditorFieldGroup[1];
-			int num = 0;
 			SimpleClientEditorFieldGroup simpleClientEditorFieldGroup = new SimpleClientEditorFieldGroup();
 			simpleClientEditorFieldGroup.GroupName = "Urval";
 			simpleClientEditorFieldGroup.ToolTip = "toolTip";
 			simpleClientEditorFieldGroup.Collapsed = false;
-			SimpleClientEditorFieldGroup simpleClientEditorFieldGroup1 = simpleClientEditorFieldGroup;
 			// The size 11 must match the number of field descriptions filled in below, indexes 0
 			// to 10. If a field is added without growing the array, it throws; if the array grows
 			// without a new field, a null entry is left in FieldList.
 			SimpleClientEditorFieldDescription[] simpleClientEditorFieldDescriptionArray = new SimpleClientEditorFieldDescription[11];
-			int num1 = 0;
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription.FieldName = "dummyId";
 			simpleClientEditorFieldDescription.TSValueTypeName = "PRITANEX.Shared.Items.TSInt32";
-			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription1 = simpleClientEditorFieldDescription;
 			Int32ValueDescription int32ValueDescription = new Int32ValueDescription();
 			int32ValueDescription.Hidden = true;
 			// A hidden identity field of type TSInt32. The editor needs an identity column, even
 			// though the selection itself has no visible key.
 			int32ValueDescription.IsIdentity = true;
-			simpleClientEditorFieldDescription1.ValueDescription = int32ValueDescription;
-			simpleClientEditorFieldDescriptionArray[num1] = simpleClientEditorFieldDescription;
-			SimpleClientEditorFieldDescription[] simpleClientEditorFieldDescriptionArray1 = simpleClientEditorFieldDescriptionArray;
-			int num2 = 1;
+			simpleClientEditorFieldDescription.ValueDescription = int32ValueDescription;
+			simpleClientEditorFieldDescriptionArray[0] = simpleClientEditorFieldDescription;
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription2 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription2.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription2.FieldName = "Name";
 			simpleClientEditorFieldDescription2.TSValueTypeName = "PRITANEX.Shared.Items.TSString";
-			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription3 = simpleClientEditorFieldDescription2;
 			StringValueDescription stringValueDescription1 = new StringValueDescription();
 			stringValueDescription1.IsIdentity = false;
 			stringValueDescription1.ToolTip = "toolTip";
@@ -176,15 +164,12 @@ namespace LanvoTo.Payroll.PersonecL
 			stringValueDescription1.DefaultValue = new TSString("defaultValue");
 			stringValueDescription1.MinLen = 0;
 			stringValueDescription1.MaxLen = 4000;
-			simpleClientEditorFieldDescription3.ValueDescription = stringValueDescription1;
-			simpleClientEditorFieldDescriptionArray1[num2] = simpleClientEditorFieldDescription2;
-			SimpleClientEditorFieldDescription[] simpleClientEditorFieldDescriptionArray2 = simpleClientEditorFieldDescriptionArray1;
-			int num3 = 2;
+			simpleClientEditorFieldDescription2.ValueDescription = stringValueDescription1;
+			simpleClientEditorFieldDescriptionArray[1] = simpleClientEditorFieldDescription2;
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription4 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription4.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription4.FieldName = "Description";
 			simpleClientEditorFieldDescription4.TSValueTypeName = "PRITANEX.Shared.Items.TSString";
-			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription5 = simpleClientEditorFieldDescription4;
 			StringValueDescription stringValueDescription2 = new StringValueDescription();
 			stringValueDescription2.Label = "Valfri beskrivande text.";
 			stringValueDescription2.ToolTip = "Kan användas för att ange när den här parameteruppsättningen skall användas.";
@@ -193,15 +178,12 @@ namespace LanvoTo.Payroll.PersonecL
 			stringValueDescription2.DefaultValue = new TSString("defaultValue");
 			stringValueDescription2.MinLen = 0;
 			stringValueDescription2.MaxLen = 4000;
-			simpleClientEditorFieldDescription5.ValueDescription = stringValueDescription2;
-			simpleClientEditorFieldDescriptionArray2[num3] = simpleClientEditorFieldDescription4;
-			SimpleClientEditorFieldDescription[] simpleClientEditorFieldDescriptionArray3 = simpleClientEditorFieldDescriptionArray2;
-			int num4 = 3;
+			simpleClientEditorFieldDescription4.ValueDescription = stringValueDescription2;
+			simpleClientEditorFieldDescriptionArray[2] = simpleClientEditorFieldDescription4;
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription6 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription6.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription6.FieldName = "IntervalStart";
 			simpleClientEditorFieldDescription6.TSValueTypeName = "PRITANEX.Shared.Items.TSDate";
-			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription7 = simpleClientEditorFieldDescription6;
 			DateValueDescription dateValueDescription = new DateValueDescription();
 			dateValueDescription.ToolTip = "Parameter IntervallStart anger periodens startdatum.";
 			dateValueDescription.Label = "Intervallstart";
@@ -211,15 +193,12 @@ namespace LanvoTo.Payroll.PersonecL
 			// is not limited.
 			dateValueDescription.MinValue = new TSDate(new DateTime(1, 1, 1, 0, 0, 0));
 			dateValueDescription.MaxValue = new TSDate(DateTime.MaxValue);
-			simpleClientEditorFieldDescription7.ValueDescription = dateValueDescription;
-			simpleClientEditorFieldDescriptionArray3[num4] = simpleClientEditorFieldDescription6;
-			SimpleClientEditorFieldDescription[] simpleClientEditorFieldDescriptionArray4 = simpleClientEditorFieldDescriptionArray3;
-			int num5 = 4;
+			simpleClientEditorFieldDescription6.ValueDescription = dateValueDescription;
+			simpleClientEditorFieldDescriptionArray[3] = simpleClientEditorFieldDescription6;
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription8 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription8.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription8.FieldName = "IntervalEnd";
 			simpleClientEditorFieldDescription8.TSValueTypeName = "PRITANEX.Shared.Items.TSDate";
-			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription9 = simpleClientEditorFieldDescription8;
 			DateValueDescription dateValueDescription1 = new DateValueDescription();
 			dateValueDescription1.ToolTip = "Parameter Intervallslut anger periodens slutdatum.";
 			dateValueDescription1.Label = "Intervallslut";
@@ -229,15 +208,12 @@ namespace LanvoTo.Payroll.PersonecL
 			dateValueDescription1.InclusiveDate = true;
 			dateValueDescription1.MinValue = new TSDate(new DateTime(1, 1, 1, 0, 0, 0));
 			dateValueDescription1.MaxValue = new TSDate(DateTime.MaxValue);
-			simpleClientEditorFieldDescription9.ValueDescription = dateValueDescription1;
-			simpleClientEditorFieldDescriptionArray4[num5] = simpleClientEditorFieldDescription8;
-			SimpleClientEditorFieldDescription[] simpleClientEditorFieldDescriptionArray5 = simpleClientEditorFieldDescriptionArray4;
-			int num6 = 5;
+			simpleClientEditorFieldDescription8.ValueDescription = dateValueDescription1;
+			simpleClientEditorFieldDescriptionArray[4] = simpleClientEditorFieldDescription8;
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription10 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription10.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription10.FieldName = "company";
 			simpleClientEditorFieldDescription10.TSValueTypeName = "PRITANEX.Shared.Items.TSString";
-			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription11 = simpleClientEditorFieldDescription10;
 			StringValueDescription stringValueDescription3 = new StringValueDescription();
 			stringValueDescription3.Label = "Löneföretag";
 			stringValueDescription3.ToolTip = "Ange PersonecL företag.";
@@ -247,15 +223,12 @@ namespace LanvoTo.Payroll.PersonecL
 			stringValueDescription3.MinLen = 0;
 			// The company code may be at most 5 characters, and its default is empty.
 			stringValueDescription3.MaxLen = 5;
-			simpleClientEditorFieldDescription11.ValueDescription = stringValueDescription3;
-			simpleClientEditorFieldDescriptionArray5[num6] = simpleClientEditorFieldDescription10;
-			SimpleClientEditorFieldDescription[] simpleClientEditorFieldDescriptionArray6 = simpleClientEditorFieldDescriptionArray5;
-			int num7 = 6;
+			simpleClientEditorFieldDescription10.ValueDescription = stringValueDescription3;
+			simpleClientEditorFieldDescriptionArray[5] = simpleClientEditorFieldDescription10;
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription12 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription12.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription12.FieldName = "OrganizationalUnit.Id";
 			simpleClientEditorFieldDescription12.TSValueTypeName = "PRITANEX.Shared.Items.TSRef";
-			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription13 = simpleClientEditorFieldDescription12;
 			ReferenceValueDescription referenceValueDescription = new ReferenceValueDescription();
 			referenceValueDescription.Hidden = true;
 			referenceValueDescription.Label = "Enhet";
@@ -263,49 +236,38 @@ namespace LanvoTo.Payroll.PersonecL
 			referenceValueDescription.Predicate = new PredicateCollection(new Relation[] { new Relation("OrganizationalUnit.Id", "Id") });
 			referenceValueDescription.ToolTip = "Välj vilken enhet som lön skall köras för.";
 			referenceValueDescription.Uri = "LanvoTo.zalnebex.se/RubberBand/OrganisationalUnitList";
-			simpleClientEditorFieldDescription13.ValueDescription = referenceValueDescription;
-			simpleClientEditorFieldDescriptionArray6[num7] = simpleClientEditorFieldDescription12;
-			SimpleClientEditorFieldDescription[] simpleClientEditorFieldDescriptionArray7 = simpleClientEditorFieldDescriptionArray6;
-			int num8 = 7;
+			simpleClientEditorFieldDescription12.ValueDescription = referenceValueDescription;
+			simpleClientEditorFieldDescriptionArray[6] = simpleClientEditorFieldDescription12;
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription14 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription14.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription14.FieldName = "OnlyAttestedData";
 			simpleClientEditorFieldDescription14.TSValueTypeName = "PRITANEX.Shared.Items.TSBool";
-			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription15 = simpleClientEditorFieldDescription14;
 			BoolValueDescription boolValueDescription = new BoolValueDescription();
 			boolValueDescription.Label = "Endast attesterat data";
 			boolValueDescription.ToolTip = "Inkludera endast de personer som har all data attesterad.";
 			boolValueDescription.Default = new TSBool(false);
-			simpleClientEditorFieldDescription15.ValueDescription = boolValueDescription;
-			simpleClientEditorFieldDescriptionArray7[num8] = simpleClientEditorFieldDescription14;
-			SimpleClientEditorFieldDescription[] simpleClientEditorFieldDescriptionArray8 = simpleClientEditorFieldDescriptionArray7;
-			int num9 = 8;
+			simpleClientEditorFieldDescription14.ValueDescription = boolValueDescription;
+			simpleClientEditorFieldDescriptionArray[7] = simpleClientEditorFieldDescription14;
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription16 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription16.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription16.FieldName = "IfPayrollFlagSet";
 			simpleClientEditorFieldDescription16.TSValueTypeName = "PRITANEX.Shared.Items.TSBool";
-			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription17 = simpleClientEditorFieldDescription16;
 			BoolValueDescription boolValueDescription1 = new BoolValueDescription();
 			boolValueDescription1.Label = "Inkludera redan körda poster.";
 			boolValueDescription1.ToolTip = "Inkludera även redan rapporterade gubbar.";
 			boolValueDescription1.Default = new TSBool(false);
-			simpleClientEditorFieldDescription17.ValueDescription = boolValueDescription1;
-			simpleClientEditorFieldDescriptionArray8[num9] = simpleClientEditorFieldDescription16;
-			SimpleClientEditorFieldDescription[] simpleClientEditorFieldDescriptionArray9 = simpleClientEditorFieldDescriptionArray8;
-			int num10 = 9;
+			simpleClientEditorFieldDescription16.ValueDescription = boolValueDescription1;
+			simpleClientEditorFieldDescriptionArray[8] = simpleClientEditorFieldDescription16;
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription18 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription18.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription18.FieldName = "SetPayrollFlag";
 			simpleClientEditorFieldDescription18.TSValueTypeName = "PRITANEX.Shared.Items.TSBool";
-			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription19 = simpleClientEditorFieldDescription18;
 			BoolValueDescription boolValueDescription2 = new BoolValueDescription();
 			boolValueDescription2.Label = "Sätt flaggan som anger att lön är körd.";
 			boolValueDescription2.ToolTip = "Inkludera även redan rapporterade gubbar.";
 			boolValueDescription2.Default = new TSBool(false);
-			simpleClientEditorFieldDescription19.ValueDescription = boolValueDescription2;
-			simpleClientEditorFieldDescriptionArray9[num10] = simpleClientEditorFieldDescription18;
-			SimpleClientEditorFieldDescription[] simpleClientEditorFieldDescriptionArray10 = simpleClientEditorFieldDescriptionArray9;
-			int num11 = 10;
+			simpleClientEditorFieldDescription18.ValueDescription = boolValueDescription2;
+			simpleClientEditorFieldDescriptionArray[9] = simpleClientEditorFieldDescription18;
 			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription20 = new SimpleClientEditorFieldDescription();
 			simpleClientEditorFieldDescription20.ResourceTypeName = "LanvoTo.Payroll.PersonecL.PersonecLPayrollSelection";
 			simpleClientEditorFieldDescription20.FieldName = "OrganizationalUnits";
@@ -326,17 +288,15 @@ namespace LanvoTo.Payroll.PersonecL
 			};
 			simpleClientEditorFieldDescription20.GetChildValues = getChildValues;
 			simpleClientEditorFieldDescription20.ChildEditor = organizationalUnitListEditor;
-			SimpleClientEditorFieldDescription simpleClientEditorFieldDescription21 = simpleClientEditorFieldDescription20;
 			ReferenceValueDescription referenceValueDescription1 = new ReferenceValueDescription();
 			referenceValueDescription1.Hidden = true;
 			referenceValueDescription1.Predicate = new PredicateCollection(new Relation[0]);
-			simpleClientEditorFieldDescription21.ValueDescription = referenceValueDescription1;
-			simpleClientEditorFieldDescriptionArray10[num11] = simpleClientEditorFieldDescription20;
-			SimpleClientEditorFieldDescription[] simpleClientEditorFieldDescriptionArray11 = simpleClientEditorFieldDescriptionArray10;
+			simpleClientEditorFieldDescription20.ValueDescription = referenceValueDescription1;
+			simpleClientEditorFieldDescriptionArray[10] = simpleClientEditorFieldDescription20;
 			// The field order shown in the group follows the array indexes above.
-			simpleClientEditorFieldGroup1.FieldList = new List<SimpleClientEditorFieldDescription>(simpleClientEditorFieldDescriptionArray11);
-			simpleClientEditorFieldGroupArray[num] = simpleClientEditorFieldGroup;
-			cEditor1.FieldGroupList = new List<SimpleClientEditorFieldGroup>(simpleClientEditorFieldGroupArray);
+			simpleClientEditorFieldGroup.FieldList = new List<SimpleClientEditorFieldDescription>(simpleClientEditorFieldDescriptionArray);
+			simpleClientEditorFieldGroupArray[0] = simpleClientEditorFieldGroup;
+			simpleClientEditor.FieldGroupList = new List<SimpleClientEditorFieldGroup>(simpleClientEditorFieldGroupArray);
 			simpleClientEditor.ChildEditors = new List<ReferenceValueDescription>(new ReferenceValueDescription[0]);
 			// The detailed child editor is linked to the list editor through its ComponentUri and
 			// the shared KeyValueList name "OrganizationalUnits". That name must match the
