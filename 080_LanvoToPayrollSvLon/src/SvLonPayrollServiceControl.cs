@@ -118,8 +118,8 @@ namespace LanvoTo.Payroll.SvLon
         /// <param name="organizationalUnitListEditor">The editor that contains the OrganizationalUnit.</param>
         protected override SimpleClientEditor GetConfigurationEditor(string uri, CustomAction customAction, SimpleClientEditor organizationalUnitListEditor)
         {
-            SvLonPayrollSelectionEditor svLonPayrollEditor10 = new SvLonPayrollSelectionEditor();
-            return svLonPayrollEditor10.Create( uri, customAction, organizationalUnitListEditor);
+            SvLonPayrollSelectionEditor svLonPayrollSelectionEditor = new SvLonPayrollSelectionEditor();
+            return svLonPayrollSelectionEditor.Create( uri, customAction, organizationalUnitListEditor);
         }
 
     }
