@@ -220,7 +220,7 @@ namespace LanvoTo.Rule.Base
                                     var str = string.Empty;
                                     if (rule != null)
                                     {
-                                        Object obj = (Object)ruleConfigEditor.Serialize(rule);
+                                        Object obj = ruleConfigEditor.Serialize(rule);
                                         str = (string)obj;
 
                                     }
