@@ -338,9 +338,9 @@ namespace master
         // Load authentication providers
         public virtual void componentLoadComplete()
         {
-            foreach (IAuthenticationProvider two in m_cm.getComponents<IAuthenticationProvider>())
+            foreach (IAuthenticationProvider provider in m_cm.getComponents<IAuthenticationProvider>())
             {
-                m_authProviders.Add(two);
+                m_authProviders.Add(provider);
             }
         }
 
@@ -352,9 +352,9 @@ namespace master
                 return new AuthenticationIdentity(m_authName, m_authKey, 0);
             }
 
-            foreach (IAuthenticationProvider one in m_authProviders)
+            foreach (IAuthenticationProvider provider in m_authProviders)
             {
-                AuthenticationIdentity id = one.GetIdentity(name);
+                AuthenticationIdentity id = provider.GetIdentity(name);
                 if (id != null)
                     return id;
             }
@@ -378,9 +378,9 @@ namespace master
                 return GetType().Name;
             }
 
-            foreach (IAuthenticationProvider one in m_authProviders)
+            foreach (IAuthenticationProvider provider in m_authProviders)
             {
-                String authenticationType = one.GetAuthenticationType(name);
+                String authenticationType = provider.GetAuthenticationType(name);
                 if (authenticationType != null)
                     return authenticationType;
             }
@@ -605,18 +605,18 @@ namespace master
                 ManagementScope scope = new ManagementScope(@"\\" + computerName + @"\root\cimv2", connectionOption);
                 scope.Connect();
 
-                ManagementClass class1 = new ManagementClass("Win32_Process");
-                class1.Scope = scope;
+                ManagementClass processClass = new ManagementClass("Win32_Process");
+                processClass.Scope = scope;
 
-                ManagementBaseObject paramsX = class1.GetMethodParameters("Create");
-                paramsX["CommandLine"] = programName + 
+                ManagementBaseObject inParams = processClass.GetMethodParameters("Create");
+                inParams["CommandLine"] = programName + 
                                          (" -p") + m_tcpPort.ToString() + 
                                          (" -i") + computerName +
                                          " " + toUri(System.Environment.MachineName, m_tcpPort, "TsMaster") +
                                          " -k" + Convert.ToBase64String(m_authKey) +
                                          (m_domainAuth ? " -a" : String.Empty);
 
-                ManagementBaseObject outParams = class1.InvokeMethod("Create", paramsX, null);
+                ManagementBaseObject outParams = processClass.InvokeMethod("Create", inParams, null);
                 logger.Info("Creation of process returned: {0}, PID: {1}", outParams["returnValue"], outParams["processId"]);
 
                 Thread.Sleep(1000);
