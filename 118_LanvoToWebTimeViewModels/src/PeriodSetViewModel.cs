@@ -324,8 +324,8 @@ namespace LanvoTo.WebTime.ViewModels
 
 			if(periodSet.CustomExpression != null)
 			{
-				var testvar = PeriodToDateSetConverter.Convert(periodSet);
-				var testvar2 = DateSetToPeriodConverter.Convert(testvar);
+				var dateSet = PeriodToDateSetConverter.Convert(periodSet);
+				var roundTripPeriodSet = DateSetToPeriodConverter.Convert(dateSet);
 			}
 		}
 

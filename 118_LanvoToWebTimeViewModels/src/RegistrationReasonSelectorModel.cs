@@ -228,28 +228,28 @@ namespace LanvoTo.WebTime.ViewModels
         {
             add
             {
-                EventHandler eh;
-                EventHandler eh2;
+                EventHandler current;
+                EventHandler expected;
 
-                eh = reasonsLoaded;
+                current = reasonsLoaded;
                 do
                 {
-                    eh2 = eh;
-                    eh = Interlocked.CompareExchange<EventHandler>(ref reasonsLoaded, (EventHandler)Delegate.Combine(eh2, value), eh2);
-                } while (eh != eh2);
+                    expected = current;
+                    current = Interlocked.CompareExchange<EventHandler>(ref reasonsLoaded, (EventHandler)Delegate.Combine(expected, value), expected);
+                } while (current != expected);
             }
 
             remove
             {
-                EventHandler eh;
-                EventHandler eh2;
+                EventHandler current;
+                EventHandler expected;
 
-                eh = reasonsLoaded;
+                current = reasonsLoaded;
                 do
                 {
-                    eh2 = eh;
-                    eh = Interlocked.CompareExchange<EventHandler>(ref reasonsLoaded, (EventHandler)Delegate.Remove(eh2, value), eh2);
-                } while (eh != eh2);
+                    expected = current;
+                    current = Interlocked.CompareExchange<EventHandler>(ref reasonsLoaded, (EventHandler)Delegate.Remove(expected, value), expected);
+                } while (current != expected);
             }
         }
 
