@@ -76,19 +76,19 @@ namespace ExcelClient
 
     private static OrganizationalUnit GetOuFromPath(string pathString)
     {
-      var path0 = pathString.Split(new [] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
+      var pathParts = pathString.Split(new [] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
       var ancestors = new List<string>();
       var unit = new OrganizationalUnit() {};
-      for (int i = 0; i < path0.Length; i++)
+      for (int i = 0; i < pathParts.Length; i++)
       {
-        if (i == path0.Length-1)
+        if (i == pathParts.Length-1)
         {
-          unit.Name = path0[i];
+          unit.Name = pathParts[i];
         }
         else
         {
-          if (! ancestors.Contains(path0[i]))
-            ancestors.Add(path0[i]);
+          if (! ancestors.Contains(pathParts[i]))
+            ancestors.Add(pathParts[i]);
         }
       }
       unit.Path = ancestors.ToArray();
