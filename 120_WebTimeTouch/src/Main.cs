@@ -26,9 +26,8 @@ namespace WebTimeTouch
         {
             // Both the UI culture and the formatting culture get the same value, so translated
             // texts and date and number formats always follow one language.
-            var c = culture;
-            Localization.UiCultureSetting = c;
-            Localization.CultureSetting = c;
+            Localization.UiCultureSetting = culture;
+            Localization.CultureSetting = culture;
         }
     }
 	
