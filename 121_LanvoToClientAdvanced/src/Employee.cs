@@ -100,7 +100,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmployeeViewModel.FirstNameProperty, ( object )value );
+        this.SetPropertyValue( EmployeeViewModel.FirstNameProperty, value );
       }
     }
 
@@ -112,7 +112,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmployeeViewModel.LastNameProperty, ( object )value );
+        this.SetPropertyValue( EmployeeViewModel.LastNameProperty, value );
       }
     }
 
@@ -124,7 +124,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmployeeViewModel.MiddleNameProperty, ( object )value );
+        this.SetPropertyValue( EmployeeViewModel.MiddleNameProperty, value );
       }
     }
 
@@ -136,7 +136,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmployeeViewModel.EmployeeNumberProperty, ( object )value );
+        this.SetPropertyValue( EmployeeViewModel.EmployeeNumberProperty, value );
       }
     }
 
@@ -148,7 +148,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmployeeViewModel.IdentificationProperty, ( object )value );
+        this.SetPropertyValue( EmployeeViewModel.IdentificationProperty, value );
       }
     }
 
@@ -160,7 +160,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmployeeViewModel.SignatureProperty, ( object )value );
+        this.SetPropertyValue( EmployeeViewModel.SignatureProperty, value );
       }
     }
 
@@ -185,7 +185,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmployeeViewModel.FromDateProperty, ( object )value );
+        this.SetPropertyValue( EmployeeViewModel.FromDateProperty, value );
       }
     }
 
@@ -197,7 +197,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmployeeViewModel.ToDateProperty, ( object )value );
+        this.SetPropertyValue( EmployeeViewModel.ToDateProperty, value );
       }
     }
 
@@ -312,15 +312,15 @@ namespace LanvoTo.Client.Advanced
       this.dateTime = change.Time;
       // Any type other than the two handled here leaves description null.
       if ( type == EmployeeHistoryType.EmployeeNumberChange )
-        this.description = string.Format( Localization.GetString( "Text-EmployeeNumberChangedFromTo" ), (object)change.OldValue, (object)change.NewValue );
+        this.description = string.Format( Localization.GetString( "Text-EmployeeNumberChangedFromTo" ), change.OldValue, change.NewValue );
       else if ( type == EmployeeHistoryType.IdentificationChange )
       {
         // An identification set for the first time has no old value, so a "changed to" text is
         // used instead of "changed from ... to".
         if ( !string.IsNullOrEmpty( change.OldValue ) )
-          this.description = string.Format( Localization.GetString( "Text-IdentificationChangedFromTo" ), (object)change.OldValue, (object)change.NewValue );
+          this.description = string.Format( Localization.GetString( "Text-IdentificationChangedFromTo" ), change.OldValue, change.NewValue );
         else
-          this.description = string.Format( Localization.GetString( "Text-IdentificationChangedTo" ), (object)change.NewValue );
+          this.description = string.Format( Localization.GetString( "Text-IdentificationChangedTo" ), change.NewValue );
       }
     }
 
@@ -363,8 +363,8 @@ namespace LanvoTo.Client.Advanced
       this.employee = employee;
       // Reads only the first employment; Employments must hold at least one entry, or First throws
       // InvalidOperationException.
-      this.FromDate = ( ( IEnumerable<Employment> )employee.Employments ).First<Employment>().Created;
-      this.ToDate = ( ( IEnumerable<Employment> ) employee.Employments).First<Employment>().Deleted;
+      this.FromDate = employee.Employments.First<Employment>().Created;
+      this.ToDate = employee.Employments.First<Employment>().Deleted;
     }
 
     public DateTime FromDate
@@ -375,7 +375,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmployeePeriodViewModel.FromDateProperty, ( object )value );
+        this.SetPropertyValue( EmployeePeriodViewModel.FromDateProperty, value );
       }
     }
 
@@ -387,7 +387,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmployeePeriodViewModel.ToDateProperty, ( object )value );
+        this.SetPropertyValue( EmployeePeriodViewModel.ToDateProperty, value );
       }
     }
 
@@ -413,7 +413,7 @@ namespace LanvoTo.Client.Advanced
         Created = this.FromDate,
         DeletedSpecified = true,
         Deleted = this.ToDate,
-        ResourceMemberships = Enumerable.Select<ResourceMembership, ResourceMembership>( ( IEnumerable<ResourceMembership> )e.ResourceMemberships, ( r => new ResourceMembership()
+        ResourceMemberships = Enumerable.Select<ResourceMembership, ResourceMembership>( e.ResourceMemberships, ( r => new ResourceMembership()
         {
           Id = new Identifier[1] { r.Id.ToInternalIdentifier() },
           CreatedSpecified = true,
@@ -450,7 +450,7 @@ namespace LanvoTo.Client.Advanced
     private static string VerifyAsciiAndLength( string text, int maxLength )
     {
       if ( text == null )
-        return ( string ) null;
+        return null;
       if ( maxLength != -1 && text.Length > maxLength )
         return Localization.GetString( "Text-ErrorValueTooLong" );
       for ( int index = 0; index < text.Length; ++index )
@@ -458,7 +458,7 @@ namespace LanvoTo.Client.Advanced
         if ( text[index] > (char) byte.MaxValue )
           return Localization.GetString( "Text-ErrorInvalidCharacter" );
       }
-      return ( string ) null;
+      return null;
     }
 
     public EmployeeLoginViewModel( ViewModel parent, Identifier id, EmployeeLogin login )
@@ -473,7 +473,7 @@ namespace LanvoTo.Client.Advanced
         if ( str == null )
         {
           if ( string.Compare( p, this.PasswordConfirmation ) == 0 )
-            return ( string ) null;
+            return null;
           // This text is not localized, unlike the other validation messages.
           str = "No match";
         }
@@ -485,7 +485,7 @@ namespace LanvoTo.Client.Advanced
         if ( str == null )
         {
           if ( string.Compare( p, this.Password ) == 0 )
-            return ( string ) null;
+            return null;
           str = "No match";
         }
         return str;
@@ -515,7 +515,7 @@ namespace LanvoTo.Client.Advanced
         BocifModel.Current.UpdateCredentials( this.LoginName, this.Password );
       // Both password fields are cleared after saving so that the plain text does not remain in
       // the view model; this has to happen after UpdateCredentials has read it.
-      this.Password = this.PasswordConfirmation = ( string ) null;
+      this.Password = this.PasswordConfirmation = null;
       base.OnEndSave();
     }
 
@@ -527,7 +527,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmployeeLoginViewModel.LoginNameProperty, ( object )value );
+        this.SetPropertyValue( EmployeeLoginViewModel.LoginNameProperty, value );
       }
     }
 
@@ -539,7 +539,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmployeeLoginViewModel.PasswordProperty, ( object )value );
+        this.SetPropertyValue( EmployeeLoginViewModel.PasswordProperty, value );
       }
     }
 
@@ -551,7 +551,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmployeeLoginViewModel.PasswordConfirmationProperty, ( object )value );
+        this.SetPropertyValue( EmployeeLoginViewModel.PasswordConfirmationProperty, value );
       }
     }
   }

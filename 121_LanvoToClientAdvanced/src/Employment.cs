@@ -62,13 +62,12 @@ namespace LanvoTo.Client.Advanced
       // is 40 hours.
       this.WeeklyWorkingHours = TimeAmountConverter.Format( TimeSpan.FromSeconds( employment.WeeklyWorkingHours ) );
       if ( employment.Contract != null )
-        this.Contract = new ContractSelectorModelItem( ( ViewModel )this, employment.Contract );
+        this.Contract = new ContractSelectorModelItem( this, employment.Contract );
 
       // Seeds the selector with the current contract, or with nothing when the employment has no
       // contract.
-      this.contracts = new ContractSelectorModel((ViewModel)this, 
-        (IEnumerable<ContractSelectorModelItem>)
-        (ContractSelectorModelItem[]) (this.Contract != null ? new ContractSelectorModelItem [] {this.Contract} : (ContractSelectorModelItem [] )null));
+      this.contracts = new ContractSelectorModel(this, 
+        (this.Contract != null ? new ContractSelectorModelItem [] {this.Contract} : null));
 
       // The history is built only once the contracts have loaded, because events need the contract
       // list to describe contract changes. Until then, History is null.
@@ -115,7 +114,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmploymentViewModel.EmploymentNumberProperty, ( object )value );
+        this.SetPropertyValue( EmploymentViewModel.EmploymentNumberProperty, value );
       }
     }
 
@@ -127,7 +126,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmploymentViewModel.ContractProperty, ( object )value );
+        this.SetPropertyValue( EmploymentViewModel.ContractProperty, value );
       }
     }
 
@@ -160,7 +159,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmploymentViewModel.FromDateProperty, ( object )value );
+        this.SetPropertyValue( EmploymentViewModel.FromDateProperty, value );
       }
     }
 
@@ -172,7 +171,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmploymentViewModel.ToDateProperty, ( object )value );
+        this.SetPropertyValue( EmploymentViewModel.ToDateProperty, value );
       }
     }
 
@@ -226,7 +225,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmploymentViewModel.IsCostCentreEnabledProperty, ( object )value );
+        this.SetPropertyValue( EmploymentViewModel.IsCostCentreEnabledProperty, value );
       }
     }
 
@@ -238,7 +237,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmploymentViewModel.AutoReturnToCostCentreHomeProperty, ( object )value );
+        this.SetPropertyValue( EmploymentViewModel.AutoReturnToCostCentreHomeProperty, value );
       }
     }
 
@@ -262,7 +261,7 @@ namespace LanvoTo.Client.Advanced
       }
       set
       {
-        this.SetPropertyValue( EmploymentViewModel.WeeklyWorkingHoursProperty, ( object )value );
+        this.SetPropertyValue( EmploymentViewModel.WeeklyWorkingHoursProperty, value );
       }
     }
   }
@@ -280,7 +279,7 @@ namespace LanvoTo.Client.Advanced
         return
           Enumerable.Any<EmploymentHistoryType>(
             Enumerable.Where<EmploymentHistoryType>(
-              ( IEnumerable<EmploymentHistoryType> )history.ItemsElementName, 
+              history.ItemsElementName, 
               ( Func<EmploymentHistoryType, bool> ) ( ( i => i == EmploymentHistoryType.WeeklyWorkingHours || i == default( EmploymentHistoryType ) || i == EmploymentHistoryType.EmploymentNumber || i == EmploymentHistoryType.Contract ) )
             )
           );
