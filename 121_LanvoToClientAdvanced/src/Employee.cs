@@ -280,9 +280,9 @@ namespace LanvoTo.Client.Advanced
         // Items and ItemsElementName are parallel arrays, where the name at index i tags the item
         // at index i. Only the common length is walked, so a surplus entry on either side is
         // ignored. For example, 5 items and 4 names give indices 0 to 3.
-        var enumerable = Enumerable.Range( 0, Math.Min( history.Items.Length, history.ItemsElementName.Length ) );
+        var indexes = Enumerable.Range( 0, Math.Min( history.Items.Length, history.ItemsElementName.Length ) );
 
-        this.history = enumerable
+        this.history = indexes
           .Where( i => history.ItemsElementName[i] == EmployeeHistoryType.EmployeeNumberChange
             || history.ItemsElementName[i] == EmployeeHistoryType.IdentificationChange )
           .Select( i => new EmployeeHistoricEventViewModel( ( HistoricValueChangeEvent )history.Items[i], history.ItemsElementName[i] ) )
@@ -469,26 +469,26 @@ namespace LanvoTo.Client.Advanced
       {
         // Passwords have no length limit; only the character range and agreement with the
         // confirmation are checked.
-        string str = EmployeeLoginViewModel.VerifyAsciiAndLength( p, -1 );
-        if ( str == null )
+        string error = EmployeeLoginViewModel.VerifyAsciiAndLength( p, -1 );
+        if ( error == null )
         {
           if ( string.Compare( p, this.PasswordConfirmation ) == 0 )
             return null;
           // This text is not localized, unlike the other validation messages.
-          str = "No match";
+          error = "No match";
         }
-        return str;
+        return error;
       }) );
       this.RegisterValidator<string>( EmployeeLoginViewModel.PasswordConfirmationProperty, ( p => 
       {
-        string str = EmployeeLoginViewModel.VerifyAsciiAndLength( p, -1 );
-        if ( str == null )
+        string error = EmployeeLoginViewModel.VerifyAsciiAndLength( p, -1 );
+        if ( error == null )
         {
           if ( string.Compare( p, this.Password ) == 0 )
             return null;
-          str = "No match";
+          error = "No match";
         }
-        return str;
+        return error;
       }) );
       // Login names are limited to 50 characters.
       this.RegisterValidator<string>( EmployeeLoginViewModel.LoginNameProperty, ( l => EmployeeLoginViewModel.VerifyAsciiAndLength( l, 50 ) ) );

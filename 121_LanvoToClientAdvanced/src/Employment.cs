@@ -292,16 +292,16 @@ namespace LanvoTo.Client.Advanced
       if ( history != null && history.Items != null && history.ItemsElementName != null )
       {
         // Walks only the common length of the parallel arrays, as in the employee history.
-        IEnumerable<int> source1 = Enumerable.Range( 0, Math.Min( history.Items.Length, history.ItemsElementName.Length ) );
+        IEnumerable<int> indexes = Enumerable.Range( 0, Math.Min( history.Items.Length, history.ItemsElementName.Length ) );
         
         Func<int, bool> predicate = i => history.ItemsElementName[i] == default( EmploymentHistoryType )
             || history.ItemsElementName[i] == EmploymentHistoryType.EmploymentNumber
             || history.ItemsElementName[i] == EmploymentHistoryType.Contract 
             || history.ItemsElementName[i] == EmploymentHistoryType.WeeklyWorkingHours;
-        IEnumerable<int> source2 = Enumerable.Where<int>( source1, predicate );
+        IEnumerable<int> eventIndexes = Enumerable.Where<int>( indexes, predicate );
 
         Func<int, EmploymentHistoricEventViewModel> selector = i => new EmploymentHistoricEventViewModel( history.Items[i], history.ItemsElementName[i], contracts );
-        this.Events = Enumerable.ToList<EmploymentHistoricEventViewModel>( Enumerable.OrderByDescending<EmploymentHistoricEventViewModel, DateTime>( Enumerable.Select<int, EmploymentHistoricEventViewModel>( source2, selector ), ( Func<EmploymentHistoricEventViewModel, DateTime> ) ( o => o.DateTime ) ) );
+        this.Events = Enumerable.ToList<EmploymentHistoricEventViewModel>( Enumerable.OrderByDescending<EmploymentHistoricEventViewModel, DateTime>( Enumerable.Select<int, EmploymentHistoricEventViewModel>( eventIndexes, selector ), ( Func<EmploymentHistoricEventViewModel, DateTime> ) ( o => o.DateTime ) ) );
       }
     }
 

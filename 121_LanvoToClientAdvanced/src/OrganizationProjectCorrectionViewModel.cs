@@ -724,12 +724,12 @@ namespace LanvoTo.Client.Advanced
                     if (transactionsForDate.Any())
                     {
                         var unitSum = transactionsForDate.Sum(t => t.Amount);
-                        var unitSum2 = transactionsForDate.Sum(t => t.SecondAmount);
+                        var secondUnitSum = transactionsForDate.Sum(t => t.SecondAmount);
                         correctionAccounts.Add(new CorrectionUnitAccountTransactionViewModel(this, null, new UnitAccountTransaction()
                         {
                             Account = s.FakeAccount,
                             Amount = unitSum,
-                            SecondAmount = unitSum2,
+                            SecondAmount = secondUnitSum,
                             TransactionTime = transactionsForDate.First().TransactionTime,
                             Period = transactionsForDate.First().Period,
                             BalanceForward = transactionsForDate.Last().BalanceForward
@@ -833,12 +833,12 @@ namespace LanvoTo.Client.Advanced
             DateTime tp = this.ViewPeriodStart;
             do
             {
-                bool flag = this._highlightedTime != null && this._highlightedTime.Time.Date == tp;
-                if (flag)
+                bool isHighlighted = this._highlightedTime != null && this._highlightedTime.Time.Date == tp;
+                if (isHighlighted)
                 {
                     this._highlightedDay = Days.Count;
                 }
-                Days.Add(new ProjectWorkDayModel(this, tp, flag));
+                Days.Add(new ProjectWorkDayModel(this, tp, isHighlighted));
                 tp = tp.AddDays(1.0);
             }
             while (tp < this.ViewPeriodEnd);
@@ -895,8 +895,8 @@ namespace LanvoTo.Client.Advanced
         {
             if (employment != null && employment.ResourceMemberships != null)
             {
-                int value = employment.Id.ToInternalInt().Value;
-                int value2 = employment.Employee.Id.ToInternalInt().Value;
+                int employmentId = employment.Id.ToInternalInt().Value;
+                int employeeId = employment.Employee.Id.ToInternalInt().Value;
                 ResourceMembership resourceMembership = employment.ResourceMemberships.FirstOrDefault(r => r.IsPrimary);
                 ProjectCorrectionModels map = new ProjectCorrectionModels();
                 using (Logger.WriteTime("Create TimeCorrection Models", new object[0]))
@@ -1087,8 +1087,8 @@ namespace LanvoTo.Client.Advanced
                         if (!unitAccounts.ContainsKey(key))
                             unitAccounts.Add(key, new List<UnitAccountTransaction>());
 
-                        var transactions2 = unitAccounts[key];
-                        transactions2.Add(new UnitAccountTransaction
+                        var unitTransactions = unitAccounts[key];
+                        unitTransactions.Add(new UnitAccountTransaction
                         {
                             Amount = registration.UnitAmount,
                             SecondAmount = registration.SecondUnitAmount,
@@ -1160,15 +1160,15 @@ namespace LanvoTo.Client.Advanced
                 dict.Add(i, parent.Name);
                 current = parent;
             }
-            var activities2 = new Dictionary<int, string>();
+            var activitiesByLevel = new Dictionary<int, string>();
             i = 0;
             foreach (var item in dict.OrderByDescending(o => o.Key))
             {
-                activities2.Add(i, item.Value);
+                activitiesByLevel.Add(i, item.Value);
                 i++;
             }
 
-            return activities2;
+            return activitiesByLevel;
         }
 
         /// <summary>
