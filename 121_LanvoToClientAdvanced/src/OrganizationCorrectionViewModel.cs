@@ -482,10 +482,9 @@ namespace LanvoTo.Client.Advanced
         {
             this.DoAsyncWork(() =>
             {
-                var now = dateTime;
                 // A single-day recalculation passes the same value as start and end, without
                 // truncating it to the date.
-                var period = new ViewPeriod(now, now);
+                var period = new ViewPeriod(dateTime, dateTime);
 
                 BocifModel.Current.Employees.Update(new Employee { Id = _employeeId.ToIdentifierArray() }, _employeeId.ToString(), period, new Dictionary<string, string> { { "recalculate", "true" } });
             });
@@ -499,8 +498,7 @@ namespace LanvoTo.Client.Advanced
             if (offsetDaysToWeekStart < 0)
                 offsetDaysToWeekStart += 7;
 
-            var now = dateTime;
-            var startOfWeek = now.AddDays(-1 * offsetDaysToWeekStart).Date;
+            var startOfWeek = dateTime.AddDays(-1 * offsetDaysToWeekStart).Date;
             // The week end is exclusive: Monday 00:00 plus 7 days.
             var endOfWeek = startOfWeek.AddDays(7);
 
