@@ -80,12 +80,12 @@ namespace LanvoTo.Client.Advanced
                 // used.
                 var tis = (from o in accountBalances
                            where o is TimeAccountBalance
-                                 && ((Account) ((TimeAccountBalance) o).Account).Id.ToInternalInt().Value == Account.Id
+                                 && ((TimeAccountBalance) o).Account.Id.ToInternalInt().Value == Account.Id
                            select (TimeAccountBalance) o).FirstOrDefault();
 
                 var uas = (from o in accountBalances
                            where o is UnitAccountBalance
-                                 && ((Account) ((UnitAccountBalance) o).Account).Id.ToInternalInt().Value == Account.Id
+                                 && ((UnitAccountBalance) o).Account.Id.ToInternalInt().Value == Account.Id
                            select (UnitAccountBalance) o).FirstOrDefault();
 
                 AccountTransaction transaction=null;

@@ -231,7 +231,7 @@ namespace LanvoTo.Client.Advanced
 							}
 						};
                         ViewPeriod periodToUpdate = new ViewPeriod(absencePeriodToUpdate.Intervals.Min(o => o.Start), absencePeriodToUpdate.Intervals.Max(o => o.End));
-						resourcesToUpdate.Add(new UpdateResourceMembershipContainer(membershipToUpdate, periodToUpdate, resourceListModel.FormattedName, (int)resourceListModel.EmploymentId));
+						resourcesToUpdate.Add(new UpdateResourceMembershipContainer(membershipToUpdate, periodToUpdate, resourceListModel.FormattedName, resourceListModel.EmploymentId));
 					}
 				}
 				else
@@ -250,7 +250,7 @@ namespace LanvoTo.Client.Advanced
 						}
 					};
 					ViewPeriod periodToUpdate = new ViewPeriod(periodsToUpdate.Min(o => o.Start), periodsToUpdate.Max(o => o.End));
-					resourcesToUpdate.Add(new UpdateResourceMembershipContainer(membershipToUpdate, periodToUpdate, resourceListModel.FormattedName, (int)resourceListModel.EmploymentId));
+					resourcesToUpdate.Add(new UpdateResourceMembershipContainer(membershipToUpdate, periodToUpdate, resourceListModel.FormattedName, resourceListModel.EmploymentId));
 				}
 			}
 
