@@ -78,12 +78,12 @@ namespace LanvoTo.Client.Advanced
 
                 // Matches on the internal account id; only the first matching time balance is
                 // used.
-                var tis = (from o in accountBalances
+                var timeAccountBalance = (from o in accountBalances
                            where o is TimeAccountBalance
                                  && ((TimeAccountBalance) o).Account.Id.ToInternalInt().Value == Account.Id
                            select (TimeAccountBalance) o).FirstOrDefault();
 
-                var uas = (from o in accountBalances
+                var unitAccountBalance = (from o in accountBalances
                            where o is UnitAccountBalance
                                  && ((UnitAccountBalance) o).Account.Id.ToInternalInt().Value == Account.Id
                            select (UnitAccountBalance) o).FirstOrDefault();
@@ -92,10 +92,10 @@ namespace LanvoTo.Client.Advanced
 
             // A time balance takes precedence; the unit branch is only reached when no time
             // balance matches.
-            if (tis != null)
+            if (timeAccountBalance != null)
                 {
                     // BalanceForward is an XML duration string, for example "PT2H" for two hours.
-                    var balance = XmlConvert.ToTimeSpan(tis.BalanceForward);
+                    var balance = XmlConvert.ToTimeSpan(timeAccountBalance.BalanceForward);
                     TimeSpan t;
                     var value = TimeSpanFromString(InitialValue);
                     // The transaction is the difference needed to reach the target. Balance 02:00
@@ -117,9 +117,9 @@ namespace LanvoTo.Client.Advanced
                     // span, so "01:00" posts at 01:00 on that day.
                     transaction =  new TimeAccountTransaction {Amount = XmlConvert.ToString(t), TransactionTime = ActionDate.Add(TimeSpan.Parse(ActionTime)), Account= new TimeAccount() { Id = Account.Id.ToIdentifierArray()}, IsManual = true, IsManualSpecified = true};
                 }
-                else if (uas != null)
+                else if (unitAccountBalance != null)
                 {
-                    var balanceForward = uas.BalanceForward;
+                    var balanceForward = unitAccountBalance.BalanceForward;
                     var value = 0L;
 
                     // Both branches give InitialUnitValue minus balance. Balance 10 and target 4
