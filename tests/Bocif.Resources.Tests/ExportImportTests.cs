@@ -13,7 +13,7 @@ using Xunit;
 namespace Bocif.Resources.Tests
 {
 	/// <summary>
-	/// Job 8: 122's export and import panels' work through 122's Bocif REST client: the licensed server's settings, schedules,
+	/// 122's export and import panels' work through 122's Bocif REST client: the licensed server's settings, schedules,
 	/// accounts, contracts, rights groups and payroll systems to a webTime_Export_*.xml.gz, imported into the other server's
 	/// empty database and read back.
 	/// </summary>

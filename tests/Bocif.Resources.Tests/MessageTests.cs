@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Bocif.Resources.Tests
 {
-	/// <summary>Job 2: internal messages between employees (content stored encrypted, read status per recipient).</summary>
+	/// <summary>Internal messages between employees (content stored encrypted, read status per recipient).</summary>
 	[Collection("server")]
 	public class MessageTests
 	{

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Bocif.Resources.Tests
 {
-	/// <summary>Job 1: reports over REST (GET /Report/&lt;key&gt;;&lt;selection&gt;?t=&lt;period&gt;&amp;f=pdf).</summary>
+	/// <summary>Reports over REST (GET /Report/&lt;key&gt;;&lt;selection&gt;?t=&lt;period&gt;&amp;f=pdf).</summary>
 	[Collection("server")]
 	public class ReportTests
 	{

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Bocif.Resources.Tests
 {
-	/// <summary>Jobs 3-7: payroll and import configuration, projects, terminals, rights, search/log/time.</summary>
+	/// <summary>Payroll and import configuration, projects, terminals, rights, search/log/time.</summary>
 	[Collection("server")]
 	public class ResourceTests
 	{

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Bocif.Resources.Tests
 {
-	/// <summary>Jobs 1, 2 and 7 on the server started as the README says (no licence): logo, e-mail, reports refused.</summary>
+	/// <summary>The server started as the README says (no licence): logo, e-mail, reports refused.</summary>
 	[Collection("shipped")]
 	public class ShippedServerTests
 	{

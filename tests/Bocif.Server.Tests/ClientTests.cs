@@ -14,7 +14,7 @@ namespace Bocif.Server.Tests
 
 		public ClientTests(BocifServer server) { }
 
-		// Job 3: the resource clients read and write what REST serves.
+		// The resource clients read and write what REST serves.
 		[Fact]
 		public void Resource_clients_read_and_write_through_the_server()
 		{

@@ -30,7 +30,7 @@ namespace Bocif.Server.Tests
 			return Data().EmploymentOID.LoadSingleOrNull(e => e.EmploymentNo == number).Id.Value;
 		}
 
-		// Job 7: an employment placed in a unit is read with its view period, changed and deleted.
+		// An employment placed in a unit is read with its view period, changed and deleted.
 		[Fact]
 		public void Employment_is_read_changed_and_deleted()
 		{
@@ -62,7 +62,7 @@ namespace Bocif.Server.Tests
 			Assert.Contains("Läkarbesök", reasons);
 		}
 
-		// Job 7: a registration is stored for the employee and its day is queued for calculation.
+		// A registration is stored for the employee and its day is queued for calculation.
 		[Fact]
 		public void Registration_queues_its_day_for_calculation()
 		{

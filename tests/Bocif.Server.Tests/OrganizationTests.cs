@@ -16,7 +16,7 @@ namespace Bocif.Server.Tests
 		readonly BocifServer server;
 		public OrganizationTests(BocifServer server) { this.server = server; }
 
-		// Job 7: reason codes are created in their group, changed and read back; an employment is stored for an employee.
+		// Reason codes are created in their group, changed and read back; an employment is stored for an employee.
 		[Fact]
 		public void Reason_codes_and_employments_are_stored()
 		{

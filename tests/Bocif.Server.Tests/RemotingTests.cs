@@ -89,7 +89,7 @@ namespace Bocif.Server.Tests
 		readonly BocifServer server;
 		public RemotingTests(BocifServer server) { this.server = server; }
 
-		// Job 4: with credentials the generic service found through the resolver reads and creates.
+		// With credentials the generic service found through the resolver reads and creates.
 		[Fact]
 		public void Client_with_credentials_creates_and_reads_through_the_generic_service()
 		{
@@ -109,14 +109,14 @@ namespace Bocif.Server.Tests
 			Assert.StartsWith("InvalidCredentialException", wrong);
 		}
 
-		// #31 job 4: a unit created over remoting is stored (the service commits it, as the update does).
+		// A unit created over remoting is stored (the service commits it, as the update does).
 		[Fact]
 		public void Client_creates_a_unit_that_is_read_back()
 		{
 			Assert.Equal("Fjärrenhet", RemoteClient.InDomain("unit", c => c.CreateUnit(BocifServer.User, BocifServer.Password, "Fjärrenhet")));
 		}
 
-		// Job 7: a remote client reads a domain's texts from LocalizedTextService: the DefaultTexts the server stored at its
+		// A remote client reads a domain's texts from LocalizedTextService: the DefaultTexts the server stored at its
 		// first message and a text of the database.
 		[Fact]
 		public void Client_reads_database_and_default_texts()

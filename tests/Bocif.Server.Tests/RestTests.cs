@@ -19,7 +19,7 @@ namespace Bocif.Server.Tests
 			return XDocument.Parse(list).Root.Elements(W + element).Single(e => (string)e.Element(W + "Name") == name).Element(W + "Id").Value;
 		}
 
-		// Job 2: a list and one unit with an include path and a view period, a change, a new resource and its deletion, XML in and out.
+		// A list and one unit with an include path and a view period, a change, a new resource and its deletion, XML in and out.
 		[Fact]
 		public void Service_user_reads_changes_creates_and_deletes_resources()
 		{

@@ -15,7 +15,7 @@ namespace Bocif.Server.Tests
 		readonly BocifServer server;
 		public ScheduleTests(BocifServer server) { this.server = server; }
 
-		// Job 7: a named period made from a seeded one is read by its id, renamed and deleted.
+		// A named period made from a seeded one is read by its id, renamed and deleted.
 		[Fact]
 		public void Named_period_is_created_renamed_and_deleted()
 		{
@@ -33,7 +33,7 @@ namespace Bocif.Server.Tests
 			Assert.DoesNotContain("Schema kopian", server.Get("NamedPeriod"));
 		}
 
-		// Job 7: a named period that refers to one period by both its id and its name, and to another by its name, is stored with both references.
+		// A named period that refers to one period by both its id and its name, and to another by its name, is stored with both references.
 		[Fact]
 		public void Named_period_referring_to_another_by_id_and_name_is_stored()
 		{
@@ -51,7 +51,7 @@ namespace Bocif.Server.Tests
 			Assert.Equal(new[] { seeded.Element(W + "Name").Value, other.Element(W + "Name").Value }, stored.Elements(W + "NamedPeriod").Select(p => p.Element(W + "Name").Value).ToArray());
 		}
 
-		// Job 7: a shared weekly schedule is created, read with its entries in a view period, changed and deleted.
+		// A shared weekly schedule is created, read with its entries in a view period, changed and deleted.
 		[Fact]
 		public void Planned_schedule_is_created_changed_and_deleted()
 		{
@@ -71,7 +71,7 @@ namespace Bocif.Server.Tests
 			Assert.DoesNotContain("Dagtid", server.Get("PlannedSchedule"));
 		}
 
-		// Job 7: the server settings are stored and read back through the Settings resource.
+		// The server settings are stored and read back through the Settings resource.
 		[Fact]
 		public void Server_settings_are_stored()
 		{
@@ -83,7 +83,7 @@ namespace Bocif.Server.Tests
 			Assert.Equal("sv-SE", settings.Element(W + "DefaultLanguage").Value);
 		}
 
-		// Job 7: a save that names one setting keeps the others as they are stored.
+		// A save that names one setting keeps the others as they are stored.
 		[Fact]
 		public void Server_settings_left_out_of_a_save_keep_their_stored_values()
 		{
@@ -95,7 +95,7 @@ namespace Bocif.Server.Tests
 			Assert.Equal("true", settings.Element(W + "UseAutomaticProjectCreation").Value);
 		}
 
-		// Job 7: a text stored in the database is served in its domain, in the server's language.
+		// A text stored in the database is served in its domain, in the server's language.
 		[Fact]
 		public void Database_texts_are_served_by_domain()
 		{

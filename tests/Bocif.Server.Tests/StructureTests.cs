@@ -16,7 +16,7 @@ namespace Bocif.Server.Tests
 
 		static string Name(string unit) { return XDocument.Parse(unit).Root.Element(W + "Name").Value; }
 
-		// Job 7: a unit renamed from 2027 keeps its old name before then, shows both in its history, and is deleted with its history.
+		// A unit renamed from 2027 keeps its old name before then, shows both in its history, and is deleted with its history.
 		[Fact]
 		public void Unit_is_renamed_from_a_date_and_deleted()
 		{
