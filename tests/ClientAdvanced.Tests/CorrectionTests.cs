@@ -8,7 +8,7 @@ using Xunit;
 namespace ClientAdvanced.Tests
 {
     /// <summary>
-    /// Job 4: the attendance schedule periods the correction view paints and saves through.
+    /// The attendance schedule periods the correction view paints and saves through.
     /// </summary>
     public class CorrectionTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 namespace ClientAdvanced.Tests
 {
     /// <summary>
-    /// Job 1 (unit basics) and job 3 (master data): the edit life cycle of 121's editable models.
+    /// Unit basics and master data: the edit life cycle of 121's editable models.
     /// </summary>
     public class EditTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 namespace ClientAdvanced.Tests
 {
     /// <summary>
-    /// Job 3 (#19): an employee hired and deleted, its master data, employment period and on-call period saved by 121's employee detail
+    /// An employee hired and deleted, its master data, employment period and on-call period saved by 121's employee detail
     /// models against the server with a licence. The models are built from the detail's query as its load builds
     /// them: the load itself stops under Mono at the employments, whose model formats the weekly hours with 118's WPF
     /// converter (the membership model's schedule selector holds a WPF view too).
@@ -54,7 +54,7 @@ namespace ClientAdvanced.Tests
             Assert.False(model.IsEditing);
         }
 
-        // Job 6: the employee hired is listed, and the call the delete command makes removes it.
+        // The employee hired is listed, and the call the delete command makes removes it.
         [Fact]
         public void HiredEmployee_IsListed_AndDeletedWithTheDeleteCommandsCall()
         {
@@ -64,7 +64,7 @@ namespace ClientAdvanced.Tests
             Assert.DoesNotContain(BocifModel.Current.Employees.GetAll(ViewPeriod.Always), e => e.EmployeeNumber == "2001");
         }
 
-        // Job 7: names, signature, contact details and login saved by the detail's models are the employee's on the server.
+        // Names, signature, contact details and login saved by the detail's models are the employee's on the server.
         [Fact]
         public void MasterData_EditedAndSaved_AreTheEmployeesOnTheServer()
         {
@@ -85,7 +85,7 @@ namespace ClientAdvanced.Tests
             Assert.Null(login.Password);
         }
 
-        // Job 8: the employment's end saved by the period model ends the primary membership too; the on-call period
+        // The employment's end saved by the period model ends the primary membership too; the on-call period
         // saved with the employment is a membership on call in the primary unit.
         [Fact]
         public void EmploymentPeriodAndOnCall_Saved_AreTheEmploymentsMemberships()

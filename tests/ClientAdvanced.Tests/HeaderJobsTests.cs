@@ -15,7 +15,7 @@ using Xunit;
 namespace ClientAdvanced.Tests
 {
     /// <summary>
-    /// #35: the jobs reached from the window's header and the selector's workspaces (alerts, bulk actions, event log,
+    /// The jobs reached from the window's header and the selector's workspaces (alerts, bulk actions, event log,
     /// seasonal schedules, setup, messages), against the licensed server; two employees hired once in an attest unit.
     /// </summary>
     [Collection("Signed in")]

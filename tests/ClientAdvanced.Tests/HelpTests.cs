@@ -9,7 +9,7 @@ using Xunit;
 namespace ClientAdvanced.Tests
 {
     /// <summary>
-    /// Job 6: help search through 020 over the Help folder beside the program.
+    /// Help search through 020 over the Help folder beside the program.
     /// </summary>
     public class HelpTests
     {

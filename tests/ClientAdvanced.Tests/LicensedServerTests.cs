@@ -97,7 +97,7 @@ namespace ClientAdvanced.Tests
             Assert.Null(model.Exception);
         }
 
-        // Job 1 (sign in) and job 5: signed in, the organization carries the licence, which shows the licensed views.
+        // Signed in, the organization carries the licence, which shows the licensed views.
         [Fact]
         public void SignIn_WithALicence_ReadsTheOrganizationAndShowsTheLicensedViews()
         {
@@ -107,7 +107,7 @@ namespace ClientAdvanced.Tests
             Assert.True(LicenseViewModel.Current.HasPersonnelLedger);
         }
 
-        // Job 1 (edit a unit's basics): the edit saved by 121's model is the unit's name on the server from today.
+        // A unit's basics: the edit saved by 121's model is the unit's name on the server from today.
         [Fact]
         public void UnitBasics_EditedAndSaved_AreTheUnitsOnTheServer()
         {
@@ -126,7 +126,7 @@ namespace ClientAdvanced.Tests
             Assert.Equal("Lager", BocifModel.Current.OrganizationalUnits.Get(unit.Id.ToInternalIdentifier().Value, new ViewPeriod(new DateTime(2026, 2, 1), new DateTime(2026, 2, 2))).Name);
         }
 
-        // #28 job 4: the project detail's save (ProjectDetailViewModel holds 119's ProjectViewModel, a WPF type, and does not
+        // The project detail's save (ProjectDetailViewModel holds 119's ProjectViewModel, a WPF type, and does not
         // load under Mono): the project read as its refresh reads it, sent back renamed with its activity tree as the save sends it.
         [Fact]
         public void ProjectDetail_EditedAndSaved_IsTheProjectOnTheServer()
@@ -149,7 +149,7 @@ namespace ClientAdvanced.Tests
             Assert.Equal("Husbygge", saved.Activities.Single().Name);
         }
 
-        // #28 job 1 (exports): an employee export saved as FileExportWindowViewModel's save sends it is listed and opens again
+        // Exports: an employee export saved as FileExportWindowViewModel's save sends it is listed and opens again
         // in its editor with its file (the server stored only the types 121 does not edit).
         [Fact]
         public void FileExport_SavedAndListed_OpensInItsEditor()
@@ -165,7 +165,7 @@ namespace ClientAdvanced.Tests
             Assert.Equal("personal.xml", Assert.IsType<EmployeeFileExportViewModel>(opened).FileName);
         }
 
-        // Job 6 (reports): the rights-group report as the reports view asks for it, saved as the PDF the viewer is started on.
+        // Reports: the rights-group report as the reports view asks for it, saved as the PDF the viewer is started on.
         [Fact]
         public void RightsGroupReport_IsSavedAsAPdf()
         {
@@ -173,7 +173,7 @@ namespace ClientAdvanced.Tests
             Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(File.ReadAllBytes(LanvoTo.Client.Advanced.ReportHelper.SaveReport(report)), 0, 4));
         }
 
-        // Job 6: the settings workspace lists the server's menu (039), reached through ItemServices' resolver over REST.
+        // The settings workspace lists the server's menu (039), reached through ItemServices' resolver over REST.
         [Fact]
         public void Settings_ListTheServersMenu()
         {

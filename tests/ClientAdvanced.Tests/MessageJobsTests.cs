@@ -9,7 +9,7 @@ using Xunit;
 namespace ClientAdvanced.Tests
 {
     /// <summary>
-    /// #40: the message control's inquiry window (118's models, as the header's control opens it), against the licensed server:
+    /// The message control's inquiry window (118's models, as the header's control opens it), against the licensed server:
     /// two employees with logins of one unit, whose contract's absence rule offers vacation; the sender's global right lists the
     /// interval types (the server gives her planned schedule's absence types only then).
     /// </summary>

@@ -15,7 +15,7 @@ using ReportHelper = LanvoTo.Client.Advanced.ReportHelper;
 namespace ClientAdvanced.Tests
 {
     /// <summary>
-    /// #36: the organization views' attestants, correction painting and inquiries, project correction, shared schedules and
+    /// The organization views' attestants, correction painting and inquiries, project correction, shared schedules and
     /// the employee list's reports, against the licensed server: one employee (with a login) of an attest unit, hired once,
     /// whose contract's absence rule offers vacation.
     /// </summary>

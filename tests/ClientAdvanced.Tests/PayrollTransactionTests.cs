@@ -11,7 +11,7 @@ using ReportHelper = LanvoTo.Client.Advanced.ReportHelper;
 namespace ClientAdvanced.Tests
 {
     /// <summary>
-    /// #41: the employee view's payroll transactions and their report, against the licensed server.
+    /// The employee view's payroll transactions and their report, against the licensed server.
     /// </summary>
     [Collection("Signed in")]
     public class PayrollTransactionTests : IClassFixture<LicensedServer>

@@ -11,7 +11,7 @@ using Xunit;
 namespace ClientAdvanced.Tests
 {
     /// <summary>
-    /// Job 2: the viewing period broadcast to the views; job 6: file exports through 051.
+    /// The viewing period broadcast to the views; file exports through 051.
     /// </summary>
     public class PeriodAndExportTests
     {

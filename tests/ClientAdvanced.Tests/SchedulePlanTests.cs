@@ -9,7 +9,7 @@ using Xunit;
 namespace ClientAdvanced.Tests
 {
     /// <summary>
-    /// Job 5: the schedule plan's staffing diagram, fed by the employee list's broadcast of the
+    /// The schedule plan's staffing diagram, fed by the employee list's broadcast of the
     /// unit's memberships.
     /// </summary>
     public class SchedulePlanTests

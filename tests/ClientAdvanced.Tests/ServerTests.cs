@@ -10,7 +10,7 @@ using Xunit;
 namespace ClientAdvanced.Tests
 {
     /// <summary>
-    /// Job 1 (sign in) against the running server: the server host from the shipped configuration (licence entry left out)
+    /// Sign in against the running server: the server host from the shipped configuration (licence entry left out)
     /// with the Bocif server (038) on the SQL Server stand-in, and the service user 122 creates.
     /// </summary>
     [Collection("Signed in")]

@@ -12,7 +12,7 @@ using Xunit;
 namespace ClientAdvanced.Tests
 {
     /// <summary>
-    /// Job 4 (time correction) against the licensed server: one employee with a login and a membership, hired once.
+    /// Time correction against the licensed server: one employee with a login and a membership, hired once.
     /// </summary>
     [Collection("Signed in")]
     public class TimeCorrectionTests : IClassFixture<LicensedServer>
@@ -66,7 +66,7 @@ namespace ClientAdvanced.Tests
             "|resourcemembership/workday/workdayinterval/accounttransaction/activity/activityItem|resourcemembership/workday/activityprogress;getpreviousinside=true/activity/activityItem" +
             "|resourcemembership/workday/activityprogress;getpreviousinside=true/activity/project";
 
-        // Job 29: the employee signed in clocks in through the plain in/out entry; the registration is hers on the server.
+        // The employee signed in clocks in through the plain in/out entry; the registration is hers on the server.
         [Fact]
         public void ClockIn_ForOneself_IsTheEmployeesRegistration()
         {
@@ -81,7 +81,7 @@ namespace ClientAdvanced.Tests
             Assert.Equal(RegistrationSourceType.Application, registration.Source.Type);
         }
 
-        // Job 10: a registration, a note and a manual transaction made as the correction view makes them (118's models) and
+        // A registration, a note and a manual transaction made as the correction view makes them (118's models) and
         // saved as it saves them (the employee's registrations, the primary membership's day) are read back by its query, with
         // the account balance, once the day is calculated.
         [Fact]
@@ -107,7 +107,7 @@ namespace ClientAdvanced.Tests
             Assert.Equal(TimeSpan.FromHours(1), CorrectionAccountTransactionViewModel.FromEmployment(employment, parent, false).OfType<CorrectionTimeAccountTransactionViewModel>().Single(t => t.Account.Name == "Flex").Total);
         }
 
-        // Job 12: the calculated day approved, then attested by its unit, through the fulfilments 118's administration models
+        // The calculated day approved, then attested by its unit, through the fulfilments 118's administration models
         // give for it; the attested day is locked: a registration the correction view saves on it is refused.
         [Fact]
         public void ApprovedAndAttestedDay_IsLockedForCorrection()
@@ -124,7 +124,7 @@ namespace ClientAdvanced.Tests
             Assert.StartsWith("Resource membership has attested workpass", e.Message);
         }
 
-        // Job 27: the calculated day of the attest unit, not yet attested, is listed by the alert dialog as missing attest for her.
+        // The calculated day of the attest unit, not yet attested, is listed by the alert dialog as missing attest for her.
         [Fact]
         public void CalculatedDay_IsListedAsMissingAttest()
         {

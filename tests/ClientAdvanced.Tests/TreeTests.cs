@@ -12,7 +12,7 @@ using Xunit;
 namespace ClientAdvanced.Tests
 {
     /// <summary>
-    /// Job 1 (the unit tree) and job 3 (a unit's employee list) against the licensed server. OrganizationHierarchyModel's
+    /// The unit tree and a unit's employee list against the licensed server. OrganizationHierarchyModel's
     /// refresh makes a NewOrganizationalUnitModel (a WPF window field) and OrganizationResourceViewModel holds a
     /// ListCollectionView, so neither runs under Mono: their server calls are made as they make them and the answers fed
     /// to the models they build (OrganizationalUnitModel, ResourceListModel).

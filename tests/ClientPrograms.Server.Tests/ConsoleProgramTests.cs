@@ -40,7 +40,7 @@ namespace ClientPrograms.Server.Tests
 
         Project[] Projects() { return new ProjectClient(server.Client).GetAll(new ViewPeriod(DateTime.Today, null), "organizationalunit|activity/activityitem|activity/activity/activityitem"); }
 
-        // Job 1: 022's two imports create their projects with activity trees (the first as the root) under the named unit.
+        // 022's two imports create their projects with activity trees (the first as the root) under the named unit.
         [Fact]
         public void Batch_maker_creates_projects_from_both_input_formats()
         {

@@ -14,7 +14,7 @@ namespace ClientPrograms.Server.Tests
         readonly Server server;
         public ExcelAddInTests(Server server) { this.server = server; }
 
-        // Job 2: signed in, the unit's employees fill the sheet and a change is saved back; the
+        // Signed in, the unit's employees fill the sheet and a change is saved back; the
         // account, cost-centre and project lists write their period over their sheets.
         [Fact]
         public void Employee_list_is_filled_and_saved_back_and_balance_lists_fill_their_sheets()

@@ -33,7 +33,7 @@ namespace ClientPrograms.Server.Tests
             Application.DoEvents();
         }
 
-        // #27 job 1: a changed subsidiary saved with "Spara" is stored; "Ny" then "Spara" adds one.
+        // A changed subsidiary saved with "Spara" is stored; "Ny" then "Spara" adds one.
         [Fact]
         public void Register_record_is_saved_and_a_new_one_added_over_remoting()
         {
@@ -59,7 +59,7 @@ namespace ClientPrograms.Server.Tests
             {
                 form.Show();
                 Application.DoEvents();
-                // every entry of the server's menu has its name (#27 job 2)
+                // every entry of the server's menu has its name
                 Assert.DoesNotContain(form.Menu.MenuItems.Cast<MenuItem>(), m => m.Text.Contains("@@UNKNOWN@@"));
                 form.Menu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Organisation").MenuItems.Cast<MenuItem>().Single(m => m.Text == "Företag").PerformClick();
                 Application.DoEvents();

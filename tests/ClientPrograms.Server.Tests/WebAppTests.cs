@@ -42,7 +42,7 @@ namespace ClientPrograms.Server.Tests
             }
         }
 
-        // Job 3: without a session (or with a wrong password) the schedule is refused; signed in as the employee, the
+        // Without a session (or with a wrong password) the schedule is refused; signed in as the employee, the
         // schedule of a week, a day's summary, attest and remove attest of a calculated day, a planned absence, delete an interval.
         [Fact]
         public void Signed_in_employee_works_with_the_schedule_and_is_refused_without_a_session()
