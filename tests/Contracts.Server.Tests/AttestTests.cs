@@ -22,7 +22,7 @@ namespace Contracts.Server.Tests
 
         static Identifier[] Id(int id) { return new[] { new Identifier { Value = id.ToString() } }; }
 
-        // Job 4: a day stamped in only breaks the Identity contract (a stamp missing); the alerts list it as a violation and as
+        // A day stamped in only breaks the Identity contract (a stamp missing); the alerts list it as a violation and as
         // missing attest; over 038's administration service it is approved and attested by its unit; a stamp stored on it then
         // is refused as locked, and the attested day is no longer listed as missing attest.
         [Fact]

@@ -25,7 +25,7 @@ namespace Contracts.Server.Tests
         readonly ShippedServer m_server;
         public ContractServerTests(ContractServer fixture) { m_server = fixture.Server; }
 
-        // Job 1: the contract manager lists the contract types the controls supply, each with the rules offered for it.
+        // The contract manager lists the contract types the controls supply, each with the rules offered for it.
         [Fact]
         public void ContractManagerListsTheContractTypesWithTheirRules()
         {
@@ -40,7 +40,7 @@ namespace Contracts.Server.Tests
             Assert.DoesNotContain("LanvoTo.zalnebex.se/Rules/Overtime/Component", offered("WorkTimeReduction"));
         }
 
-        // #10 job 1: the calc-engine manager (033) lists the Basic calc engine (031).
+        // The calc-engine manager (033) lists the Basic calc engine (031).
         [Fact]
         public void CalcEngineManagerListsTheBasicCalcEngine()
         {
@@ -49,7 +49,7 @@ namespace Contracts.Server.Tests
             Assert.Equal("Grundläggande projektberäkningsmodell", engines.GetCalcEngineTypes().Single().Name);
         }
 
-        // #13 job 3, 101 (here, as its rejection fails the calculation, which the other classes' days must not see): a stamp
+        // 101 (here, as its rejection fails the calculation, which the other classes' days must not see): a stamp
         // made now without a reason code, in fixed time or extra time alike, rejects the day's calculation.
         [Fact]
         public void StampWithoutReasonCodeIsRejected()
@@ -63,7 +63,7 @@ namespace Contracts.Server.Tests
             Assert.True(m_server.WaitFor("Registration rejected."), m_server.Output);
         }
 
-        // #13 job 3, 088: an employee stamped in now under the attendance status rule is reported available in the
+        // 088: an employee stamped in now under the attendance status rule is reported available in the
         // AttendanceStatus resource (the attendance board's employment/attendancestatus) from the server's calculation.
         [Fact]
         public void StampedInEmployeeIsReportedAvailable()

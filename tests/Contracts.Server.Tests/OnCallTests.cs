@@ -21,7 +21,7 @@ namespace Contracts.Server.Tests
         public void Dispose() { Server.Dispose(); }
     }
 
-    // #13 job 3, 104: the on-call entries of a day's schedule take 038's on-call calculation, and the on-call rule turns them into
+    // 104: the on-call entries of a day's schedule take 038's on-call calculation, and the on-call rule turns them into
     // the day's on-call intervals, booked on the account of their subtype.
     public class OnCallTests : IClassFixture<OnCallServer>
     {

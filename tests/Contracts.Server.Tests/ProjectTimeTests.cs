@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Contracts.Server.Tests
 {
-    // Job 6: after the contract's phases the server's calculation (038 WorkpassPeriodCalculator) books reported activity time
+    // After the contract's phases the server's calculation (038 WorkpassPeriodCalculator) books reported activity time
     // on the project accounts and moves the time of the accounts 044 books on deviating cost centres to the stamped one.
     public class ProjectTimeTests : IClassFixture<ContractServer>
     {
@@ -94,7 +94,7 @@ namespace Contracts.Server.Tests
             Assert.Equal(3, Booked(day, montage, o => o.ActivityId == activity));
             Assert.Equal(3, Booked(day, takbyte, o => o.ActivityId == root));
             Assert.Equal(9, Booked(day, attendance, o => o.ActivityId.IsNull()));
-            // Issue 14 job 1: the selected project report (GET /Report over REST, as tssystem with the administrators' rights group, 122) prints them.
+            // The selected project report (GET /Report over REST, as tssystem with the administrators' rights group, 122) prints them.
             TsMasterConfig.ServiceUser.Create(new LanvoToDataContext(new MsSqlDatabase(), m_server.Database.ConnectionString()), "System", "tssystem", "tssystem");
             var web = new System.Net.WebClient();
             web.Headers["Authorization"] = "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("tssystem:tssystem"));

@@ -16,7 +16,7 @@ namespace Contracts.Server.Tests
         readonly ShippedServer m_server;
         public RecalculationTests(ContractServer fixture) { m_server = fixture.Server; c = new LanvoToDataContext(new MsSqlDatabase(), m_server.Database.ConnectionString()); }
 
-        // Job 5: at its first start the eager calculation service (038) seeds the standard named periods; the ones named
+        // At its first start the eager calculation service (038) seeds the standard named periods; the ones named
         // for a year are stored deleted.
         [Fact]
         public void FirstStartSeedsTheStandardNamedPeriods()
@@ -28,7 +28,7 @@ namespace Contracts.Server.Tests
             Assert.All(sets.Where(s => s.Name.EndsWith("2049")), s => Assert.True(s.IsDeleted));
         }
 
-        // Job 5: the employee's weekly schedule changed over 038's planned schedule service (to 08:00-16:00) puts the days of the
+        // The employee's weekly schedule changed over 038's planned schedule service (to 08:00-16:00) puts the days of the
         // employment under it on the calc queue, and the day is calculated again on the new plan.
         [Fact]
         public void ChangedScheduleRecalculatesItsDays()
@@ -59,7 +59,7 @@ namespace Contracts.Server.Tests
             Assert.Equal(new[] { according + " 08:00-16:00 8" }, w.Results(day, according));
         }
 
-        // Job 7: a contract stored again over 038's contract service under another name is invalidated, and the days of its
+        // A contract stored again over 038's contract service under another name is invalidated, and the days of its
         // employment are queued and calculated again.
         [Fact]
         public void ChangedContractRecalculatesItsEmployments()

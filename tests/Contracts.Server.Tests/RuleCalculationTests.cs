@@ -17,7 +17,7 @@ namespace Contracts.Server.Tests
 
         static readonly DateSet Weekdays = new WDay("mo,tu,we,th,fr");
 
-        // Job 2: a day stamped 07:30-18:30 against the plan 08:00-17:00 gives attendance (103), a lunch break planned after
+        // A day stamped 07:30-18:30 against the plan 08:00-17:00 gives attendance (103), a lunch break planned after
         // four hours (093) and overtime in the overtime window beyond the schedule (105).
         [Fact]
         public void StampedDayGivesAttendanceBreakAndOvertime()
@@ -43,7 +43,7 @@ namespace Contracts.Server.Tests
                 w.Results(day));
         }
 
-        // Job 2: under a flex rule (097) with a flex window of an hour either side of the planned start, a day stamped
+        // Under a flex rule (097) with a flex window of an hour either side of the planned start, a day stamped
         // 07:30-17:00 gives plus flex 07:30-08:00.
         [Fact]
         public void EarlyStartInTheFlexWindowGivesPlusFlex()
@@ -55,7 +55,7 @@ namespace Contracts.Server.Tests
             Assert.Equal(new[] { plus + " 07:30-08:00 0.5" }, w.Results(day, plus, minus));
         }
 
-        // Job 2: under the same flex rule a day stamped 09:00-17:00 gives minus flex 08:00-09:00, stored as a negative length
+        // Under the same flex rule a day stamped 09:00-17:00 gives minus flex 08:00-09:00, stored as a negative length
         // and booked as -1 hour on the flex account.
         [Fact]
         public void LateStartInTheFlexWindowGivesMinusFlex()
@@ -68,7 +68,7 @@ namespace Contracts.Server.Tests
             Assert.Equal(-1, w.Booked(day, w.BookedOn[minus]));
         }
 
-        // Job 2: under the absence rule (082) a day without stamps planned as vacation gives vacation over the plan; under the
+        // Under the absence rule (082) a day without stamps planned as vacation gives vacation over the plan; under the
         // sick rule (083) the first planned sick day is the waiting day (the employment's weekly hours / 5, 8 hours, the
         // rest of the day sick pay) and the next day, the sickness carried over, is sick pay.
         [Fact]
@@ -96,7 +96,7 @@ namespace Contracts.Server.Tests
             Assert.Equal(new[] { sickPay + " 08:00-17:00 9" }, w.Results(wednesday, absence));
         }
 
-        // Job 2: the time bank rule (112) turns the day's attendance, at a factor of a half, into time-bank intervals booked on
+        // The time bank rule (112) turns the day's attendance, at a factor of a half, into time-bank intervals booked on
         // the time-bank account; the account limit rule (084) holds that account at 4 hours and moves the rest to another; the
         // balances come out in the employee's AccountBalance resource.
         [Fact]

@@ -20,7 +20,7 @@ using Relative = LanvoTo.Rule.Overtime.Relative;
 
 namespace Contracts.Server.Tests
 {
-    // #13 job 3: each remaining rule, configured on an Identity contract (044) beside the identity rule (103), changes the
+    // Each remaining rule, configured on an Identity contract (044) beside the identity rule (103), changes the
     // day the shipped server's calc queue calculates from the stamps; one family per rule, its edge cases in the same day.
     public class RuleEffectTests : IClassFixture<ContractServer>
     {

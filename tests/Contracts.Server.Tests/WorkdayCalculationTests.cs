@@ -76,7 +76,7 @@ namespace Contracts.Server.Tests
             return rule.Id.Value;
         }
 
-        // Job 2: a day stamped 07:30-18:30 against a plan of 08:00-17:00 gives attendance (103) over the stamped time.
+        // A day stamped 07:30-18:30 against a plan of 08:00-17:00 gives attendance (103) over the stamped time.
         [Fact]
         public void StampedDayIsCalculatedThroughTheCalcQueue()
         {
