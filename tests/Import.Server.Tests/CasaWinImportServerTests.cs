@@ -96,7 +96,7 @@ namespace Import.Server.Tests
 				typeof(ImportConfigurationPanel).GetMethod(worker, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { null, null });
 		}
 
-		// #15 job 7: employee 101 with two stamps today in CasaWin is exported and imported into webTime.
+		// Employee 101 with two stamps today in CasaWin is exported and imported into webTime.
 		[Fact]
 		public void ExportedOrganizationAndRegistrationsAreImportedIntoWebTime()
 		{

@@ -107,7 +107,7 @@ namespace Import.Server.Tests
                 .Concat((membership.OnCalls ?? new Bocif.OnCall[0]).Select(o => o.From.ToString("HH:mm") + "-" + o.To.ToString("HH:mm") + " on call")).ToArray();
         }
 
-        // #15 job 6: the stored ObbeDor import starts with the server, its first (full) run writes employee 100's
+        // The stored ObbeDor import starts with the server, its first (full) run writes employee 100's
         // shift into the planned schedule and the on-call evening through 038, and a later (delta) run takes both moved.
         [Fact]
         public void FullThenDeltaSynchronisationChangeThePlannedScheduleAndOnCall()
@@ -121,7 +121,7 @@ namespace Import.Server.Tests
             Assert.Equal(new[] { "09:00-17:00 Normal", "19:00-23:00 on call" }, Attendance());
             Assert.DoesNotContain("ObbeDor: Error updating employee", m_server.Output);
 
-            // #31 job 3: the on-call written again reads back over REST, in the employee's include and by its id.
+            // The on-call written again reads back over REST, in the employee's include and by its id.
             var rest = new WebClient { Encoding = Encoding.UTF8 };
             rest.Headers["Authorization"] = "Basic " + Convert.ToBase64String(Encoding.ASCII.GetBytes("service:secret"));
             string employee = rest.DownloadString(m_server.Prefix + "Employee/" + m_fixture.Anna.Id + "?t=20260302-20260303&i=Employment/ResourceMembership/OnCall");

@@ -123,7 +123,7 @@ namespace Import.Server.Tests
 
         static string Text(Item item, string key) { return ((TSValueData<string>)item.ValueList[key]).CurrentVal; }
 
-        // #15 job 1: the menu over remoting and over HTTP, with the entry the text-file import (056) added.
+        // The menu over remoting and over HTTP, with the entry the text-file import (056) added.
         [Fact]
         public void MenuOverRemotingAndHttp()
         {
@@ -134,7 +134,7 @@ namespace Import.Server.Tests
             Assert.NotEmpty(Get<List<MenuEntry>>(Menu + "?i=imenu&m=getmenu", "en-GB").Single(e => e.Uri == Subsidiary).Name);
         }
 
-        // #15 job 2: a register read and changed over HTTP through 038's services; a refused call is a TSException.
+        // A register read and changed over HTTP through 038's services; a refused call is a TSException.
         [Fact]
         public void RegisterItemsOverHttpThroughTheBocifServices()
         {
@@ -161,7 +161,7 @@ namespace Import.Server.Tests
             Assert.NotEmpty(Read<TSException>(refused).Text);
         }
 
-        // #15 job 3: every register entry of the menu opens a published editor; without a licence the project and
+        // Every register entry of the menu opens a published editor; without a licence the project and
         // cost-centre settings are hidden.
         [Fact]
         public void RegistersReachableAndUnlicensedSettingsHidden()
@@ -178,8 +178,8 @@ namespace Import.Server.Tests
             Assert.DoesNotContain(" failed to ", m_server.Output);
         }
 
-        // #15 job 4: the stored import system starts with the server and a change stored through 038 restarts it (its
-        // scheduled run takes the dropped file in job 5's test).
+        // The stored import system starts with the server and a change stored through 038 restarts it (its
+        // scheduled run takes the dropped file in TextFileImportServerTests).
         [Fact]
         public void StoredImportSystemStartsAndRestartsOnChange()
         {

@@ -16,7 +16,7 @@ namespace Import.Server.Tests
         readonly JobServer m_server;
         public TextFileImportServerTests(ImportJobServer fixture) { m_fixture = fixture; m_server = fixture.Server; }
 
-        // #15 job 5: a dropped file imports employee 100's schedule and a manual transaction through 038, is archived, and
+        // A dropped file imports employee 100's schedule and a manual transaction through 038, is archived, and
         // the line of an unknown employee is reported and skipped; a balance row then sets Flex to the value given.
         [Fact]
         public void DroppedFileImportsScheduleTransactionAndBalanceForNamedEmployees()

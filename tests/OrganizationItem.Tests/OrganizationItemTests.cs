@@ -61,7 +61,7 @@ namespace OrganizationItem.Tests
 
         static string Text(Item item, string key) { return ((TSValueData<string>)item.ValueList[key]).CurrentVal; }
 
-        // Job 1: the menu over remoting holds the registers' entries and the one another component added.
+        // The menu over remoting holds the registers' entries and the one another component added.
         [Fact]
         public void ClientGetsTheMenuOverRemoting()
         {
@@ -70,7 +70,7 @@ namespace OrganizationItem.Tests
             Assert.Contains(menu, e => e.Uri == "test/MenuUser" && e.Name == "Test/Egen post");
         }
 
-        // Job 1: the same menu over HTTP, in the caller's language.
+        // The same menu over HTTP, in the caller's language.
         [Fact]
         public void MenuOverHttpInSwedishAndEnglish()
         {
@@ -78,7 +78,7 @@ namespace OrganizationItem.Tests
             Assert.Equal("Organisation/Companies", Get<List<MenuEntry>>(Menu + "?i=imenu&m=getmenu", "en-GB").Single(e => e.Uri == Subsidiary).Name);
         }
 
-        // Job 2: a register's description and its records through the Bocif service, read and changed.
+        // A register's description and its records through the Bocif service, read and changed.
         [Fact]
         public void RegisterItemsOverHttp()
         {
@@ -99,7 +99,7 @@ namespace OrganizationItem.Tests
             Assert.Equal(count - 1, Get<int>(Subsidiary + "?i=iitem&m=getitemscount"));
         }
 
-        // Job 2: a refused call comes back as a TSException; gzip when the client accepts it.
+        // A refused call comes back as a TSException; gzip when the client accepts it.
         [Fact]
         public void FailingCallGivesTSExceptionAndRepliesAreGzipped()
         {
@@ -115,7 +115,7 @@ namespace OrganizationItem.Tests
             Assert.NotEmpty(Read<List<MenuEntry>>(zipped));
         }
 
-        // Job 3: every menu entry of 039's registers opens a published editor.
+        // Every menu entry of 039's registers opens a published editor.
         [Fact]
         public void RegistersArePublishedAndReachableByTheirMenuEntries()
         {
@@ -127,7 +127,7 @@ namespace OrganizationItem.Tests
             Assert.DoesNotContain("SimpleClientComponent failed to start", m_server.Output);
         }
 
-        // Job 3: without the project and cost-centre licences their settings are hidden, with a language or without one.
+        // Without the project and cost-centre licences their settings are hidden, with a language or without one.
         [Theory, InlineData("sv-SE"), InlineData(null)]
         public void UnlicensedSettingsAreHidden(string language)
         {
