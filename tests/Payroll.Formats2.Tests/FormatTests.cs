@@ -9,7 +9,7 @@ using static Payroll.Tests.Data;
 
 namespace Payroll.Formats2.Tests
 {
-    // Job 2 for 072-081: the run action of each payroll system, for January 2024 and the unit of Data.Unit()
+    // For 072-081: the run action of each payroll system, for January 2024 and the unit of Data.Unit()
     // (Anna: 8 h Monday, 6 h + 2 h absence + 1 h overtime Tuesday; Bo: 8 h + 1.5 h flex Monday), writes the
     // payroll file in the system's layout with the data stored.
     public class FormatTests

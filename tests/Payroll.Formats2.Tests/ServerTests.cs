@@ -26,7 +26,6 @@ namespace Payroll.Formats2.Tests
         readonly Server m_server;
         public ServerTests(PayrollServer2 fixture) { m_server = fixture.Server; }
 
-        // Job 1
         [Fact]
         public void PayrollManagerListsEveryType()
         {
@@ -37,7 +36,6 @@ namespace Payroll.Formats2.Tests
                 manager.GetTypes().Select(t => t.Uri.Substring("LanvoTo.zalnebex.se/Payroll/".Length)).OrderBy(u => u, StringComparer.OrdinalIgnoreCase));
         }
 
-        // Job 4
         [Theory]
         [InlineData("NorskHogia"), InlineData("PAXML"), InlineData("PersonecL"), InlineData("PI_HR_PLUS"), InlineData("POL160"), InlineData("POL_Logica"),
          InlineData("SoftOne"), InlineData("SPCS"), InlineData("SvLon"), InlineData("VISMA")]

@@ -156,7 +156,7 @@ namespace Payroll.Server.Tests
             return File.ReadAllText(written);
         }
 
-        // #17 job 2, absence and flex: Anna's plus flex (stamped in at 07:30 against the plan's 08:00) on Monday and Bo's planned vacation
+        // Absence and flex: Anna's plus flex (stamped in at 07:30 against the plan's 08:00) on Monday and Bo's planned vacation
         // on Tuesday, as the calculation booked them on the flex (code 120) and absence (130) accounts, reach the LandeNia file in minutes.
         [Fact]
         public void AbsenceAndFlexDaysReachThePayrollFile()
@@ -168,7 +168,7 @@ namespace Payroll.Server.Tests
             Assert.Contains("1002,,130," + (vacation / 60).ToString("000000000") + ",20240305,20240305,", text);
         }
 
-        // #17 job 2: an account code stored as the account code editor stores it (038's IPayrollService.UpdatePayrollSystem), with the
+        // An account code stored as the account code editor stores it (038's IPayrollService.UpdatePayrollSystem), with the
         // unit, grouping, round-off and period names the editor offers (Minutes is 038's Minute; EachTransaction the editor's default
         // grouping, while 052 formats no value with its default round-off NearestQuarter), reads back with them and writes the
         // day's attendance in minutes.
@@ -191,7 +191,7 @@ namespace Payroll.Server.Tests
             Assert.Contains("1001,,110," + (Booked(m_fixture.Anna, m_fixture.Present, PayrollRunServer.Day) / 60).ToString("000000000") + ",20240304,20240304,", Written(m_fixture.Edited, "Redigerad"));
         }
 
-        // #17 job 2, #26 job 1: the days the server calculated go through 038 into the LandeNia file of the run action; with the
+        // The days the server calculated go through 038 into the LandeNia file of the run action; with the
         // code editor's default grouping (EachTransaction) every transaction on the attendance account (code 110, in minutes)
         // is a record of its own, Anna's Tuesday after her Monday as well.
         [Fact]
@@ -205,7 +205,7 @@ namespace Payroll.Server.Tests
                 Assert.Contains((t.ResourceMembershipId == m_fixture.Anna.Membership ? "1001" : "1002") + ",,110," + (t.Amount / 60).ToString("000000000") + "," + t.TransactionTime.ToString("yyyyMMdd") + "," + t.TransactionTime.ToString("yyyyMMdd") + ",", text);
         }
 
-        // #26 job 2: Anna's planned 08:00-17:00 on Monday, as 038 hands the day's schedule over, is the nine hours of the PAXML
+        // Anna's planned 08:00-17:00 on Monday, as 038 hands the day's schedule over, is the nine hours of the PAXML
         // file's schedule part.
         [Fact]
         public void ScheduleGivesThePlannedHours()
@@ -213,7 +213,7 @@ namespace Payroll.Server.Tests
             Assert.Matches("<schema anstid='1001'>\\s*<dag datum='2024-03-04' timmar='9'/>", Written(m_fixture.Systems["PAXML"], "PAXML", "PAXML"));
         }
 
-        // #17 job 2, each format: the run action of every other payroll part writes the same calculated days (code 110 in
+        // Each format: the run action of every other payroll part writes the same calculated days (code 110 in
         // minutes, {1}; Hogia and POL Logica as L110) of each employee ({0}) in its layout, or refuses as its rules say:
         // Heroma and SvLön take no plain attendance, SoftOne only codes grouped per day.
         static readonly Dictionary<string, string> Layouts = new Dictionary<string, string>

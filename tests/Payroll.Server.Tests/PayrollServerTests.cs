@@ -59,7 +59,7 @@ namespace Payroll.Server.Tests
         readonly JobServer m_server;
         public PayrollServerTests(PayrollJobServer fixture) { m_fixture = fixture; m_server = fixture.Server; }
 
-        // Job 1: every shipped payroll part is a type of the manager; the stored system of an installed type is created.
+        // Every shipped payroll part is a type of the manager; the stored system of an installed type is created.
         [Fact]
         public void PayrollManagerListsEveryTypeAndCreatesTheStoredSystem()
         {
@@ -70,7 +70,7 @@ namespace Payroll.Server.Tests
             Assert.DoesNotContain(" failed to ", m_server.Output);
         }
 
-        // Job 1: the stored system's type comes from 038's payroll-type cache; one no part serves is left out.
+        // The stored system's type comes from 038's payroll-type cache; one no part serves is left out.
         [Fact]
         public void StoredSystemOfAnUninstalledTypeIsNotCreated()
         {
@@ -78,7 +78,7 @@ namespace Payroll.Server.Tests
             Assert.DoesNotContain("Payroll instance Gammal", m_server.Output);
         }
 
-        // Job 4: each payroll part's editor is served under its URI with its menu entry.
+        // Each payroll part's editor is served under its URI with its menu entry.
         [Fact]
         public void EachPayrollPartServesItsEditorWithItsMenuEntry()
         {
@@ -91,7 +91,7 @@ namespace Payroll.Server.Tests
             });
         }
 
-        // Job 2's error path through 038: the run action on the stored system, which has no account codes, is
+        // The error path through 038: the run action on the stored system, which has no account codes, is
         // refused as the code reports it.
         [Fact]
         public void RunActionOnASystemWithoutAccountCodesIsRefused()

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Payroll.Tests
 {
-    // Job 3: 052's DataField forms pad, cut and round each field as its layout, unit and round-off rule say.
+    // 052's DataField forms pad, cut and round each field as its layout, unit and round-off rule say.
     public class FieldTests
     {
         static DataField F(string layout)

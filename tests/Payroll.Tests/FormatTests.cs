@@ -8,7 +8,7 @@ using static Payroll.Tests.Data;
 
 namespace Payroll.Tests
 {
-    // Job 2: the run action of each payroll system, for January 2024 and the unit of Data.Unit(), writes
+    // The run action of each payroll system, for January 2024 and the unit of Data.Unit(), writes
     // the payroll file in the system's layout with the data stored.
     public class FormatTests
     {

@@ -10,7 +10,7 @@ using static Payroll.Tests.Data;
 
 namespace Payroll.Tests
 {
-    // Job 5: 126's window (under an Xvfb started here when there is no DISPLAY) publishes the payroll
+    // 126's window (under an Xvfb started here when there is no DISPLAY) publishes the payroll
     // file a run wrote and its browser shows it.
     public class ProgramTests
     {

@@ -27,7 +27,7 @@ namespace Payroll.Tests
             }
         }
 
-        // #26: a grouping the run has no case of its own for (WageType) writes each day, as Date does; Tuesday is not dropped.
+        // A grouping the run has no case of its own for (WageType) writes each day, as Date does; Tuesday is not dropped.
         [Fact]
         public void GroupingWithoutACaseOfItsOwnWritesEveryDay()
         {

@@ -90,7 +90,6 @@ namespace Payroll.Tests
         readonly Server m_server;
         public ServerTests(PayrollServer fixture) { m_server = fixture.Server; }
 
-        // Job 1
         [Fact]
         public void PayrollManagerListsEveryTypeAndCreatesTheStoredSystem()
         {
@@ -102,7 +101,6 @@ namespace Payroll.Tests
             Assert.Contains("Payroll instance Monthly of type LandeNia Lön started.", m_server.Output);
         }
 
-        // Job 4
         [Theory]
         [InlineData("AGDA"), InlineData("Agresso"), InlineData("LandeNia"), InlineData("Flex_v13"), InlineData("Heroma"), InlineData("Hogia"), InlineData("HuldtLillevik"), InlineData("iScala"), InlineData("Kontek")]
         public void EachPayrollPartServesItsEditorUnderItsUriWithItsMenuEntry(string part)
