@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Rules.AccountsAttendance.Tests
 {
-    // Job 4 for 084 (account limit) and 085 (account rounding): the postings VerifyAccountLimitAndTransfer returns.
+    // 084 (account limit) and 085 (account rounding): the postings VerifyAccountLimitAndTransfer returns.
     // Exported account ids 1, 2, 3 are the local accounts 101, 102, 103; subtype 2 is 102.
     public class AccountRuleTests
     {

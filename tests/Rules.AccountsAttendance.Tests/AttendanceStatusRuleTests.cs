@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Rules.AccountsAttendance.Tests
 {
-    // Job 4 for 088: current availability and next expected change from the planned intervals (local subtype 102),
+    // 088: current availability and next expected change from the planned intervals (local subtype 102),
     // a bounded absence (103, unavailable; reason 7 is its absence reason) and the day's registrations.
     public class AttendanceStatusRuleTests
     {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Rules.AccountsAttendance.Tests
 {
-    // Job 4 for 089: a day without forbidden interval types, holding every required one, needs no attest.
+    // 089: a day without forbidden interval types, holding every required one, needs no attest.
     public class AutomaticAttestRuleTests
     {
         [Fact]

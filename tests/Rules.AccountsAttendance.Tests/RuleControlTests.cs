@@ -79,7 +79,7 @@ namespace Rules.AccountsAttendance.Tests
 
     public class RuleControlTests
     {
-        // Jobs 2 and 3: each control creates its rule from a configuration XML (an empty one is refused by the
+        // Each control creates its rule from a configuration XML (an empty one is refused by the
         // serializer, which every rule here reads first) and serves its configuration editor under its URI.
         [Fact]
         public void EachControlCreatesItsRuleAndServesItsConfigurationEditor()

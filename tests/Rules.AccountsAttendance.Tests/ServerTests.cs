@@ -14,7 +14,7 @@ namespace Rules.AccountsAttendance.Tests
         static readonly string[] Rules = { "LanvoTo.Rule.Account.Limit.dll", "LanvoTo.Rule.Account.Rounding.dll", "LanvoTo.Rule.AccountCoding.dll",
             "LanvoTo.Rule.AccountToResultingInterval.dll", "LanvoTo.Rule.Attendance.Status.dll", "LanvoTo.Rule.Automatic.Attest.dll", "LanvoTo.Rule.Automatic.Registration.dll" };
 
-        // Job 1: the server loads the rule components the shipped configuration lists (after the stand-ins for what
+        // The server loads the rule components the shipped configuration lists (after the stand-ins for what
         // they need beside them) and the contract manager lists them, per contract type only those offered for it.
         [Fact]
         public void ContractManagerListsTheRulesPerContractType()

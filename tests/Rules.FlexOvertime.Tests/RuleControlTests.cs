@@ -77,7 +77,7 @@ namespace Rules.FlexOvertime.Tests
 
     public class RuleControlTests
     {
-        // Job 2: each control creates its rule from the configuration XML its editor gives a new rule (the scheduled flex
+        // Each control creates its rule from the configuration XML its editor gives a new rule (the scheduled flex
         // rule refuses it: its three flex interval types start unset) and refuses an empty one (the serializer reads
         // nothing); it serves its configuration editor under its URI, fields naming its configuration class, with the
         // texts of its resources.

@@ -13,7 +13,7 @@ namespace Rules.FlexOvertime.Tests
         static readonly string[] Rules = { "LanvoTo.Rule.Flex.dll", "LanvoTo.Rule.Flex.Conditional.dll", "LanvoTo.Rule.Flex.Scheduled.dll",
             "LanvoTo.Rule.Overtime.dll", "LanvoTo.Rule.Overtime.Relative.dll", "LanvoTo.Rule.PartTimeOvertime.dll", "LanvoTo.Rule.PartTimeOvertime.Relative.dll" };
 
-        // Job 1: the server loads the contract manager, this assembly's stand-ins and the seven rule components the
+        // The server loads the contract manager, this assembly's stand-ins and the seven rule components the
         // shipped configuration lists; the contract manager lists each rule for the contract types it names.
         [Fact]
         public void ContractManagerListsTheRulesForTheirContractTypes()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Rules.Tests
 {
-    // Job 3 (082): the absence rule lists the contract's absence intervals for its group.
+    // 082: the absence rule lists the contract's absence intervals for its group.
     public class AbsenceRuleTests
     {
         [Fact]

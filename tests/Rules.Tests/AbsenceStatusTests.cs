@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Rules.Tests
 {
-    // Job 4 (102): the AbsenceStatus that 083 creates carries the counted sick days from one workday to the next.
+    // 102: the AbsenceStatus that 083 creates carries the counted sick days from one workday to the next.
     public class AbsenceStatusTests
     {
         static void Day(AbsenceSickRule rule, AbsenceStatus status, DateTime day)

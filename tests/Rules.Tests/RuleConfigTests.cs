@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Rules.Tests
 {
-    // Job 2: a rule control creates its rule from the configuration XML stored on the contract rule.
+    // A rule control creates its rule from the configuration XML stored on the contract rule.
     public class RuleConfigTests
     {
         const string Sick = "<AbsenceSickRuleConfiguration><Header><IntervalSubTypeIdAbsenceSick>7</IntervalSubTypeIdAbsenceSick><unitAccountDaysUntilMedicalCertificate>30</unitAccountDaysUntilMedicalCertificate>" +

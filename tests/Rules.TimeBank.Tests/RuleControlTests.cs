@@ -88,7 +88,7 @@ namespace Rules.TimeBank.Tests
 
     public class RuleControlTests
     {
-        // Job 2: each control creates its rule from the configuration XML its editor gives a new rule (114 refuses it: its
+        // Each control creates its rule from the configuration XML its editor gives a new rule (114 refuses it: its
         // date set starts unset) and refuses an empty one (the serializer reads nothing; the thin 110/111 read no configuration); it serves its configuration
         // editor under its URI, fields naming its configuration class, with the texts of its resources.
         [Fact]

@@ -11,7 +11,7 @@ using BankAccount = LanvoTo.Rule.TimeBank.Account;
 
 namespace Rules.TimeBank.Tests
 {
-    // Job 4, the rule phases that need no workday: exported ids n stand for local ids n + 100 (Controls.Config).
+    // The rule phases that need no workday: exported ids n stand for local ids n + 100 (Controls.Config).
     public class TimeBankAccountRuleTests
     {
         static readonly DateTime Day = new DateTime(2026, 3, 2);

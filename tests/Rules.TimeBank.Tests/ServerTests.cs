@@ -15,7 +15,7 @@ namespace Rules.TimeBank.Tests
             "LanvoTo.Rule.Identity.dll", "LanvoTo.Rule.Regular.dll", "LanvoTo.Rule.Supplemental.dll", "LanvoTo.Rule.TimeBank.dll",
             "LanvoTo.Rule.TimeBank.Account.dll", "LanvoTo.Rule.TimeGenerating.dll", "LanvoTo.Rule.UnsocialWorkingHours.dll" };
 
-        // Job 1: the server loads the contract manager, this assembly's stand-ins and the ten rule components the shipped
+        // The server loads the contract manager, this assembly's stand-ins and the ten rule components the shipped
         // configuration lists; the contract manager lists each rule for the contract types it names.
         [Fact]
         public void ContractManagerListsTheRulesForTheirContractTypes()
