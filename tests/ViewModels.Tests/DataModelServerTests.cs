@@ -98,7 +98,7 @@ namespace ViewModels.Tests
 			Assert.Equal("Registration", change.SubResource);
 		}
 
-		// Job 1: a registration stored through the model is read in its workday (WorkdayViewModel's include) once the calc
+		// A registration stored through the model is read in its workday (WorkdayViewModel's include) once the calc
 		// worker has calculated the day; the calculation needs the employment's contract and the membership's schedules.
 		[Fact]
 		public void StoredRegistrationIsReadInItsWorkday()
