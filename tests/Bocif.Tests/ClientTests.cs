@@ -20,7 +20,7 @@ namespace Bocif.Tests
         }
 
         [Fact]
-        public void Job8_ClientBuildsResourceUrlsAndRoundTripsResourcesWithTheServer()
+        public void ClientBuildsResourceUrlsAndRoundTripsResourcesWithTheServer()
         {
             var http = new HttpClient(server.BaseUri, "anna", "secret") { Language = new CultureInfo("sv-SE") };
             var employees = new EmployeeClient(http);

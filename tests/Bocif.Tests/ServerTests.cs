@@ -9,7 +9,7 @@ namespace Bocif.Tests
         static readonly TestServer server = new TestServer();
 
         [Fact]
-        public void Job7_ServesAuthenticatedRequestToHandlerAndRefusesWrongPassword()
+        public void ServesAuthenticatedRequestToHandlerAndRefusesWrongPassword()
         {
             using (var ok = server.Send("employee/5", "anna:secret", null))
                 Assert.Equal(HttpStatusCode.OK, ok.StatusCode);
