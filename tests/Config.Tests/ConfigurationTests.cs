@@ -25,7 +25,7 @@ namespace Config.Tests
         [Fact]
         public void EditedConfigurationStartsTheServer()
         {
-            string file = Ui.ShippedCopy("job2.xml");
+            string file = Ui.ShippedCopy("edited.xml");
             using (StandIn database = new StandIn())
             {
                 MainForm form = Ui.Open(file);
@@ -40,7 +40,7 @@ namespace Config.Tests
                 Hosts saved = Read(file);
                 Assert.Equal("http://localhost:10132/webtime/rest/", saved.m_httpPort);
                 Assert.Equal(LogObject.Level.Warning, saved.m_hostComponents[0].m_component.Single(c => c.m_fileName == "LanvoTo.Component.Contracts.dll").m_logLevel);
-                using (Process server = Process.Start(new ProcessStartInfo("mono", "WebTimeServer.exe -d -k" + Convert.ToBase64String(new byte[32]) + " job2.xml")
+                using (Process server = Process.Start(new ProcessStartInfo("mono", "WebTimeServer.exe -d -k" + Convert.ToBase64String(new byte[32]) + " edited.xml")
                     { WorkingDirectory = Ui.Dir, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true }))
                 {
                     StringBuilder output = new StringBuilder();
@@ -67,7 +67,7 @@ namespace Config.Tests
         [Fact]
         public void ComponentFoundInTheServerFolderIsEnabledWithItsParameters()
         {
-            string file = Ui.ShippedCopy("job3.xml");
+            string file = Ui.ShippedCopy("components.xml");
             MainForm form = Ui.Open(file);
             ListBox components = form.Page<ListBox>("localhost", "componentsListBox");
             // The server folder holds the shipped components (one entry for each component class: 039 has three).

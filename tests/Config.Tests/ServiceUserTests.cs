@@ -30,7 +30,7 @@ namespace Config.Tests
         [Fact]
         public void ServiceUserAndAdministratorsGroupAreCreatedOnce()
         {
-            string file = Ui.ShippedCopy("job4.xml");
+            string file = Ui.ShippedCopy("serviceuser.xml");
             using (StandIn database = new StandIn())
             {
                 MainForm form = Ui.Open(file);
@@ -59,7 +59,7 @@ namespace Config.Tests
         [Fact]
         public void UnreachableDatabaseIsReportedOnThePage()
         {
-            string file = Ui.ShippedCopy("job4-error.xml");
+            string file = Ui.ShippedCopy("serviceuser-error.xml");
             MainForm form = Ui.Open(file);
             form.Page<TextBox>("Database", "connectionStringTextBox").Text = "Data Source=localhost,1;Initial Catalog=WebTime;User ID=webtime;Password=webtime;Connect Timeout=2";
             Assert.True(form.Save(file), form.Status());
