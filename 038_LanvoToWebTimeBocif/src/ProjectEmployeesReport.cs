@@ -154,15 +154,15 @@ namespace LanvoTo.WebTime.Bocif
     }
     private IEnumerable<string[]> GetTotals(Workday[] workdays)
     {
-      List<TimeAccountTransaction> list1 = ((IEnumerable)workdays.SelectMany(wd => wd.WorkdayIntervals).
+      List<TimeAccountTransaction> timeTransactions = ((IEnumerable)workdays.SelectMany(wd => wd.WorkdayIntervals).
         SelectMany(wi => wi.AccountTransactions)).OfType<TimeAccountTransaction>().ToList();
       // Attendance is the sum of time on accounts of the standard Workday type over all listed
       // workdays. Only TimeAccountTransaction entries count.
-      string str1 = list1.Where(t => t.Account.StandardType == StandardAccountType.Workday)
+      string attendedTime = timeTransactions.Where(t => t.Account.StandardType == StandardAccountType.Workday)
         .Select(t => t.AmountTS).Sum().FormatWithZero(Selection.DurationFormat);
       // This counts workdays that have any Workday-type time transaction, not distinct dates. Two
       // employees on the same date count as two days.
-      string str2 = workdays.Where(wd => wd.WorkdayIntervals.SelectMany(wi => wi.AccountTransactions.OfType<TimeAccountTransaction>()).Any(t => t.Account.StandardType == StandardAccountType.Workday)).Count().ToString();
+      string attendedDays = workdays.Where(wd => wd.WorkdayIntervals.SelectMany(wi => wi.AccountTransactions.OfType<TimeAccountTransaction>()).Any(t => t.Account.StandardType == StandardAccountType.Workday)).Count().ToString();
       List<ProjectReportAccount> lst = null ;
       foreach (ProjectReportAccount ProAcc in projectReportAccounts)
       {
@@ -177,8 +177,8 @@ namespace LanvoTo.WebTime.Bocif
       {
           new string[]
           {
-              Localization.GetText(Texts.Report_Attendence_Header), str1,
-              Localization.GetText(Texts.Report_AttendedDays_Header), str2
+              Localization.GetText(Texts.Report_Attendence_Header), attendedTime,
+              Localization.GetText(Texts.Report_AttendedDays_Header), attendedDays
           }
       };
       IEnumerable<string[]> projectRows = ProjectTotals.Take<KeyValuePair<string, List<ProjectReportAccount>>>((ProjectTotals.Count + 1) / 2).Zip<KeyValuePair<string, List<ProjectReportAccount>>, KeyValuePair<string, List<ProjectReportAccount>>, string[]>(this.ProjectTotals.Skip<KeyValuePair<string, List<ProjectReportAccount>>>((this.ProjectTotals.Count + 1) / 2).Append<KeyValuePair<string, List<ProjectReportAccount>>>(new KeyValuePair<string, List<ProjectReportAccount>>[] { new KeyValuePair<string, List<ProjectReportAccount>>(string.Empty, null) }), (Func<KeyValuePair<string, List<ProjectReportAccount>>, KeyValuePair<string, List<ProjectReportAccount>>, string[]>)((a, b) =>
@@ -203,10 +203,10 @@ namespace LanvoTo.WebTime.Bocif
       // stacked in the same cell.
       foreach (WorkdayReportItem workday in workdays.Distinct<WorkdayReportItem, DateTime>((Func<WorkdayReportItem, DateTime>) (o => o.Workday.Date)))
       {
-        StringBuilder stringBuilder1 = new StringBuilder();
-        StringBuilder stringBuilder2 = new StringBuilder();
-        StringBuilder stringBuilder3 = new StringBuilder();
-        StringBuilder stringBuilder4 = new StringBuilder();
+        StringBuilder employeeNames = new StringBuilder();
+        StringBuilder activityNames = new StringBuilder();
+        StringBuilder projectNames = new StringBuilder();
+        StringBuilder amounts = new StringBuilder();
         XmlReportTableRow xmlReportTableRow = new XmlReportTableRow();
         // The date cell also shows the abbreviated weekday name, for example "2020-03-02 Mon". The
         // name follows the current culture.
@@ -239,17 +239,17 @@ namespace LanvoTo.WebTime.Bocif
             });
             // The four builders grow in step, one line per booking. This keeps line N of each
             // column on the same booking.
-            stringBuilder1.AppendLine(ReportExtensions.Format(o.Employee.Name));
-            stringBuilder3.AppendLine(FormatName(o.AccountTransaction.Activity.Project));
-            stringBuilder2.AppendLine(FormatName(o.AccountTransaction.Activity));
-            stringBuilder4.AppendLine(o.AccountTransaction.AmountTS().FormatWithZero(Selection.DurationFormat));
+            employeeNames.AppendLine(ReportExtensions.Format(o.Employee.Name));
+            projectNames.AppendLine(FormatName(o.AccountTransaction.Activity.Project));
+            activityNames.AppendLine(FormatName(o.AccountTransaction.Activity));
+            amounts.AppendLine(o.AccountTransaction.AmountTS().FormatWithZero(Selection.DurationFormat));
           }
           // TrimNewLine drops the line break after the last entry, so the cell does not end in an
           // empty line.
-          xmlReportTableRow.AddColumn(stringBuilder1.TrimNewLine().ToString());
-          xmlReportTableRow.AddColumn(stringBuilder3.TrimNewLine().ToString());
-          xmlReportTableRow.AddColumn(stringBuilder2.TrimNewLine().ToString());
-          xmlReportTableRow.AddColumn(stringBuilder4.TrimNewLine().ToString());
+          xmlReportTableRow.AddColumn(employeeNames.TrimNewLine().ToString());
+          xmlReportTableRow.AddColumn(projectNames.TrimNewLine().ToString());
+          xmlReportTableRow.AddColumn(activityNames.TrimNewLine().ToString());
+          xmlReportTableRow.AddColumn(amounts.TrimNewLine().ToString());
           xmlReportTableRowList.Add(xmlReportTableRow);
         }
       }
@@ -272,13 +272,13 @@ namespace LanvoTo.WebTime.Bocif
 
             if (!string.IsNullOrEmpty(activity.TerminalCode))
             {
-                string _belrotoProjectTree = GetProjectTreeStartingAtLastLevel(activity).TrimStart(new char[] { '-' });
+                string projectTree = GetProjectTreeStartingAtLastLevel(activity).TrimStart(new char[] { '-' });
                 // When the activity is itself a project, the tree is empty, so its own name is
                 // used instead.
-                if (_belrotoProjectTree == string.Empty && activity != null)
-                    _belrotoProjectTree = activity.Name;
+                if (projectTree == string.Empty && activity != null)
+                    projectTree = activity.Name;
 
-                return "(" + activity.TerminalCode + ") " +  _belrotoProjectTree; 
+                return "(" + activity.TerminalCode + ") " +  projectTree; 
             }
             else
             {
