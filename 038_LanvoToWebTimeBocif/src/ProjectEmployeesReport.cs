@@ -105,14 +105,11 @@ namespace LanvoTo.WebTime.Bocif
         Id = "Name",
         Value = this.GetReportTitle(data.FirstOrNull<ResourceMembership>())
       });
-      XmlPageHeader periodPageHeader = xmlPageHeader;
       XmlReportHeader xmlReportHeader = new XmlReportHeader();
       xmlReportHeader.Id = "Period";
-      string text = Localization.GetText(Texts.Report_PeriodPrefix) + " " + HeaderedReportGenerator.FormatPeriod(this.ReportPeriod);
-      xmlReportHeader.Value = text;
-      periodPageHeader.AddHeader(xmlReportHeader);
+      xmlReportHeader.Value = Localization.GetText(Texts.Report_PeriodPrefix) + " " + HeaderedReportGenerator.FormatPeriod(this.ReportPeriod);
+      xmlPageHeader.AddHeader(xmlReportHeader);
       xmlReportData.AddPageHeader(xmlPageHeader);
-      XmlReportData resourcesReportData = xmlReportData;
       XmlReportTable resourcesTable = new XmlReportTable("Resources_1", (IEnumerable<string>)new string[5]
       {
         Localization.GetText(Texts.Report_Date),
@@ -122,8 +119,7 @@ namespace LanvoTo.WebTime.Bocif
         Localization.GetText(Texts.Report_Hours)
       });
       resourcesTable.Row = this.BuildContent(lst);
-      resourcesReportData.AddTable(resourcesTable);
-      XmlReportData totalsReportData = xmlReportData;
+      xmlReportData.AddTable(resourcesTable);
       XmlReportTable totalsTable = new XmlReportTable("Totals_1", (IEnumerable<string>)new string[4]
       {
         Localization.GetText(Texts.Report_Account),
@@ -137,7 +133,7 @@ namespace LanvoTo.WebTime.Bocif
             .GetTotals(lst.Select(o => o.Workday).ToList<Workday>().ToArray())
             .Select<string[], XmlReportTableRow>((Func<string[], XmlReportTableRow>) 
             (c => new XmlReportTableRow() { column = c })).ToList<XmlReportTableRow>().ToArray();
-      totalsReportData.AddTable(totalsTable);
+      xmlReportData.AddTable(totalsTable);
       return xmlReportData;
     }
 
@@ -185,8 +181,7 @@ namespace LanvoTo.WebTime.Bocif
                        {
                            string[] projectRow = new string[4];
                            projectRow[0] = a.Key;
-                           string text1 = a.Value.Select<ProjectReportAccount, TimeSpan>((Func<ProjectReportAccount, TimeSpan>)(t => t.Amount)).Sum().FormatWithZero(Selection.DurationFormat);
-                           projectRow[1] = text1 ;
+                           projectRow[1] = a.Value.Select<ProjectReportAccount, TimeSpan>((Func<ProjectReportAccount, TimeSpan>)(t => t.Amount)).Sum().FormatWithZero(Selection.DurationFormat);
                            projectRow[2] = b.Key;
                            projectRow[3] = b.Value == null ? string.Empty : b.Value.Select<ProjectReportAccount, TimeSpan>((Func<ProjectReportAccount, TimeSpan>)(t => t.Amount)).Sum().FormatWithZero(Selection.DurationFormat);
                            return projectRow;
