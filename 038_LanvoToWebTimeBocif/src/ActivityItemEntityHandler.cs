@@ -33,7 +33,7 @@ namespace LanvoTo.WebTime.Bocif
         {
             // Any existing activity with the same name rejects the create, before the name itself
             // is checked for null or empty.
-            if (QueryContext.Entities.ActivityItem.Load(o => o.Name == (string)resource.Name).Any())
+            if (QueryContext.Entities.ActivityItem.Load(o => o.Name == resource.Name).Any())
             {
                 throw new InvalidValueException("Det finns redan en aktivitet med samma namn.");
             }
@@ -115,7 +115,7 @@ namespace LanvoTo.WebTime.Bocif
 
                 // An account already holding the new name would clash with the rename, so the
                 // update stops before anything is changed.
-                LanvoTo.Entities.Account result = QueryContext.Entities.Account.Load(o => o.Name == (string)resource.Name).FirstOrNull();
+                LanvoTo.Entities.Account result = QueryContext.Entities.Account.Load(o => o.Name == resource.Name).FirstOrNull();
                 if (result != null)
                 {
                     throw new InvalidValueException("Det finns redan ett tidkonto med samma namn.");
@@ -127,7 +127,7 @@ namespace LanvoTo.WebTime.Bocif
                 // step.
                 try
                 {
-                    LanvoTo.Entities.Account aa = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == (string)entity.Name);
+                    LanvoTo.Entities.Account aa = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == entity.Name);
                     aa.Name = resource.Name;
                     isRenamed = aa.Save();
                     if (!isRenamed)
@@ -170,7 +170,7 @@ namespace LanvoTo.WebTime.Bocif
                    if (isRenamed)
                    {
                        //Rename current account back to original workAccount name.
-                       LanvoTo.Entities.Account ao = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == (string)resource.Name);
+                       LanvoTo.Entities.Account ao = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == resource.Name);
                        ao.Name = originalName;
                        var bSaved2 = ao.Save();
                        if (!bSaved2)
@@ -186,7 +186,7 @@ namespace LanvoTo.WebTime.Bocif
                if (isRenamed)
                {
                     //Rename current account back to original workAccount name.
-                    LanvoTo.Entities.Account ao = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == (string)resource.Name);
+                    LanvoTo.Entities.Account ao = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == resource.Name);
                     ao.Name = originalName;
                     var bSaved1 = ao.Save();
                     if (!bSaved1)
