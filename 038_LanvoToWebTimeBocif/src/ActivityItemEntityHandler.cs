@@ -127,15 +127,15 @@ namespace LanvoTo.WebTime.Bocif
                 // step.
                 try
                 {
-                    LanvoTo.Entities.Account aa = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == entity.Name);
-                    aa.Name = resource.Name;
-                    isRenamed = aa.Save();
+                    LanvoTo.Entities.Account account = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == entity.Name);
+                    account.Name = resource.Name;
+                    isRenamed = account.Save();
                     if (!isRenamed)
                         throw new System.Exception("Det gick inte att spara aktivitetens tid konto.");
                 }
-                catch (System.Exception ex1)
+                catch (System.Exception ex)
                 {
-                    throw new System.Exception("Det gick inte att spara aktivitetens tid konto.",ex1);
+                    throw new System.Exception("Det gick inte att spara aktivitetens tid konto.",ex);
                 }
             }
 
@@ -170,12 +170,12 @@ namespace LanvoTo.WebTime.Bocif
                    if (isRenamed)
                    {
                        //Rename current account back to original workAccount name.
-                       LanvoTo.Entities.Account ao = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == resource.Name);
-                       ao.Name = originalName;
-                       var bSaved2 = ao.Save();
+                       LanvoTo.Entities.Account account = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == resource.Name);
+                       account.Name = originalName;
+                       var bSaved2 = account.Save();
                        if (!bSaved2)
                        {
-                           throw new System.Exception("Fel vid återställning av konto, byt konto namn på " + ao.Name + " till " + originalName + " manuellt.");
+                           throw new System.Exception("Fel vid återställning av konto, byt konto namn på " + account.Name + " till " + originalName + " manuellt.");
 
                        }
 
@@ -186,12 +186,12 @@ namespace LanvoTo.WebTime.Bocif
                if (isRenamed)
                {
                     //Rename current account back to original workAccount name.
-                    LanvoTo.Entities.Account ao = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == resource.Name);
-                    ao.Name = originalName;
-                    var bSaved1 = ao.Save();
+                    LanvoTo.Entities.Account account = QueryContext.Entities.Account.LoadSingleOrNullForUpdate(o => o.Name == resource.Name);
+                    account.Name = originalName;
+                    var bSaved1 = account.Save();
                     if (!bSaved1)
                     {
-                        throw new System.Exception("Fel vid återställning av konto, byt konto namn på " + ao.Name + " till " + originalName + " manuellt.");
+                        throw new System.Exception("Fel vid återställning av konto, byt konto namn på " + account.Name + " till " + originalName + " manuellt.");
 
                     }
 
