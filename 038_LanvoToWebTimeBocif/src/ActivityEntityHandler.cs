@@ -157,11 +157,11 @@ namespace LanvoTo.WebTime.Bocif
                 }
             }
 
-            Loggable ll = Loggable.ForCurrentResource(this);
-            if ((object)ll != null)
+            Loggable timingLog = Loggable.ForCurrentResource(this);
+            if ((object)timingLog != null)
             {
-                ll.AddTimerData(timerData);
-                ll.Log();
+                timingLog.AddTimerData(timerData);
+                timingLog.Log();
             }
 
             return entity;
