@@ -158,7 +158,7 @@ namespace LanvoTo.WebTime.Bocif
             }
 
             Loggable timingLog = Loggable.ForCurrentResource(this);
-            if ((object)timingLog != null)
+            if (timingLog != null)
             {
                 timingLog.AddTimerData(timerData);
                 timingLog.Log();
