@@ -196,7 +196,7 @@ namespace LanvoTo.WebTime.Bocif
 		}
 		public override XmlReportData GetReportData()
 		{
-			var obj = GetData();
+			var data = GetData();
 			var xrd = new XmlReportData();
 
 			var comparison = this.Selection.SortComparison;
@@ -204,7 +204,7 @@ namespace LanvoTo.WebTime.Bocif
 			foreach (var header in new[]
 			{					
 				new XmlReportHeader { Id = "Company", Value = LicenseRuntimeCaller.LicensedCustomer.CustomerName },
-				new XmlReportHeader { Id = "Name", Value = GetReportTitle(obj)},
+				new XmlReportHeader { Id = "Name", Value = GetReportTitle(data)},
 				new XmlReportHeader { Id = "Period", Value = Localization.GetText(Texts.Report_PeriodPrefix) + " " + FormatPeriod(this.ReportPeriod)},
 			})
 				pageHeader.AddHeader(header);

@@ -170,8 +170,8 @@ namespace LanvoTo.WebTime.Bocif {
 
                 List<ScheduleDay> tmpList = new List<ScheduleDay>();
 
-                var tmpemp = e.Value.First();
-                var e1 = tmpemp as ResourceMembership;
+                var firstMembership = e.Value.First();
+                var membership = firstMembership as ResourceMembership;
 
                 // One entry is added per report day, so an employee's list has exactly as many
                 // entries as the report has days, and GetPlannedTime indexes it by day position.
@@ -216,9 +216,9 @@ namespace LanvoTo.WebTime.Bocif {
                         });
                     } else {
                         tmpList.Add(new ScheduleDay() {
-                            EmployeeNumber = e1.Employment.Employee.EmployeeNumber.ToString(),
+                            EmployeeNumber = membership.Employment.Employee.EmployeeNumber.ToString(),
                             EmploymentId = e.Key,
-                            Name = e1.Employment.Employee.Name.Format().ToString(),
+                            Name = membership.Employment.Employee.Name.Format().ToString(),
                             Start = min,
                             End = max,
                             IsAbsence = false
@@ -229,7 +229,7 @@ namespace LanvoTo.WebTime.Bocif {
                 // Keyed by the first membership so that GetPlannedTime, which looks up the same
                 // first membership, finds the list; a second run of this method on the same
                 // instance would add duplicate keys and throw.
-                empScheduleDays.Add(e1, tmpList);
+                empScheduleDays.Add(membership, tmpList);
             }
 			// Spread over several pages
 
@@ -246,8 +246,8 @@ namespace LanvoTo.WebTime.Bocif {
 
 					XmlReportTableRow reportTableRow = new XmlReportTableRow();
 
-					var obj = employee.Value.First();
-					var emp = obj as ResourceMembership;
+					var firstMembership = employee.Value.First();
+					var emp = firstMembership as ResourceMembership;
 
 					reportTableRow.column = GetPlannedTime(emp, start);
 					table.AddRow(reportTableRow);

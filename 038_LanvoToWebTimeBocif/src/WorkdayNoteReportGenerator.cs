@@ -56,10 +56,10 @@ namespace LanvoTo.WebTime.Bocif
 
 		public override XmlReportData GetReportData()
 		{
-			var obj = GetData();
+			var data = GetData();
 			// Only memberships with at least one workday holding a non-empty note are kept, so an
 			// employee with no notes gets no table at all.
-			var hasNotes = ((IEnumerable<ResourceMembership>)obj).Where(o => o.Workdays.Any(wd => wd.Notes != null && wd.Notes.Any())).ToList();
+			var hasNotes = ((IEnumerable<ResourceMembership>)data).Where(o => o.Workdays.Any(wd => wd.Notes != null && wd.Notes.Any())).ToList();
 
 			var xrd = new XmlReportData();
 			// Numbering starts at one and advances once per kept employee, giving table ids
@@ -77,14 +77,14 @@ namespace LanvoTo.WebTime.Bocif
 				pageHeader.AddHeader(header);
 			xrd.AddPageHeader(pageHeader);
 
-			foreach (var res1 in hasNotes.OrderBy(comparison))
+			foreach (var membership in hasNotes.OrderBy(comparison))
 			{
 				var table = new XmlReportTable(string.Concat("Notes_", count), 
-					new[] { res1.Employment.Employee.Name.Format(), "Datum"});
+					new[] { membership.Employment.Employee.Name.Format(), "Datum"});
 
 				// Workdays whose Notes is null count as empty, so every note of every kept workday
 				// becomes one row of text and short date.
-				table.Row = res1.Workdays.SelectMany(o => o.Notes ?? Enumerable.Empty<WorkdayNote>()).Select(sd => new XmlReportTableRow
+				table.Row = membership.Workdays.SelectMany(o => o.Notes ?? Enumerable.Empty<WorkdayNote>()).Select(sd => new XmlReportTableRow
 				{
 					column = new[] { sd.Text, sd.Time.ToShortDateString() }
 				}).ToList().ToArray();
