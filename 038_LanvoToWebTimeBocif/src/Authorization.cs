@@ -425,17 +425,17 @@ namespace LanvoTo.WebTime.Bocif
 			var tmp =
 				QueryContext.Entities.ResourceMembershipOID.Load (OID => OID.Id | OID.Oid_EmploymentOrNull.Id,
 															  Operand<ResourceMembershipOID.Operands>.Predicate (o => o.Oid_EmploymentOrNull.EmpId == principal.EmployeeId),
-															  null, null, null, values => new tm<int, int, int> ((int)values[0], (int)values[1], principal.EmployeeId)).ToList ();
+															  null, null, null, values => new RestrictedMembershipRow<int, int, int> ((int)values[0], (int)values[1], principal.EmployeeId)).ToList ();
 			// An employee with no membership cannot be given restricted rights at all, so
 			// construction fails rather than producing a provider that denies everything.
 			if (tmp == null || !tmp.Any ())
 				throw new ArgumentException ("principal");
 
-			_resourceMembershipIds = new HashSet<int> (tmp.Select (i => i.Rid));
+			_resourceMembershipIds = new HashSet<int> (tmp.Select (i => i.ResourceMembershipId));
 			// Every loaded employment is kept, so employment checks pass for each employment under
 			// which a membership of this employee was loaded.
-			_employmentIds = new HashSet<int> (tmp.Select (i => i.EmpmntId));
-			_employeeId = tmp.First ().EmpId;
+			_employmentIds = new HashSet<int> (tmp.Select (i => i.EmploymentId));
+			_employeeId = tmp.First ().EmployeeId;
 		}
 
 		public EffectiveRights GetEffectiveGlobalRights (ViewPeriod period)

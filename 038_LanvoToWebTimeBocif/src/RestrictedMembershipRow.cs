@@ -3,17 +3,17 @@ namespace LanvoTo.WebTime.Bocif
 	/// <summary>
 	/// One row of the restricted authorization's membership load: membership, employment and employee id.
 	/// </summary>
-	internal class tm<R, E, P>
+	internal class RestrictedMembershipRow<R, E, P>
 	{
-		public tm(R rid, E empmntId, P empId)
+		public RestrictedMembershipRow(R resourceMembershipId, E employmentId, P employeeId)
 		{
-			Rid = rid;
-			EmpmntId = empmntId;
-			EmpId = empId;
+			ResourceMembershipId = resourceMembershipId;
+			EmploymentId = employmentId;
+			EmployeeId = employeeId;
 		}
 
-		public R Rid { get; private set; }
-		public E EmpmntId { get; private set; }
-		public P EmpId { get; private set; }
+		public R ResourceMembershipId { get; private set; }
+		public E EmploymentId { get; private set; }
+		public P EmployeeId { get; private set; }
 	}
 }
