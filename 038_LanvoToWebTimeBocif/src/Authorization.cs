@@ -422,20 +422,20 @@ namespace LanvoTo.WebTime.Bocif
 			// Loads one row per resource membership tied to an employment of this employee, as
 			// (membership id, employment id, employee id). The employee id is copied from the
 			// principal, not read from the row.
-			var tmp =
+			var membershipRows =
 				QueryContext.Entities.ResourceMembershipOID.Load (OID => OID.Id | OID.Oid_EmploymentOrNull.Id,
 															  Operand<ResourceMembershipOID.Operands>.Predicate (o => o.Oid_EmploymentOrNull.EmpId == principal.EmployeeId),
 															  null, null, null, values => new RestrictedMembershipRow<int, int, int> ((int)values[0], (int)values[1], principal.EmployeeId)).ToList ();
 			// An employee with no membership cannot be given restricted rights at all, so
 			// construction fails rather than producing a provider that denies everything.
-			if (tmp == null || !tmp.Any ())
+			if (membershipRows == null || !membershipRows.Any ())
 				throw new ArgumentException ("principal");
 
-			_resourceMembershipIds = new HashSet<int> (tmp.Select (i => i.ResourceMembershipId));
+			_resourceMembershipIds = new HashSet<int> (membershipRows.Select (i => i.ResourceMembershipId));
 			// Every loaded employment is kept, so employment checks pass for each employment under
 			// which a membership of this employee was loaded.
-			_employmentIds = new HashSet<int> (tmp.Select (i => i.EmploymentId));
-			_employeeId = tmp.First ().EmployeeId;
+			_employmentIds = new HashSet<int> (membershipRows.Select (i => i.EmploymentId));
+			_employeeId = membershipRows.First ().EmployeeId;
 		}
 
 		public EffectiveRights GetEffectiveGlobalRights (ViewPeriod period)
