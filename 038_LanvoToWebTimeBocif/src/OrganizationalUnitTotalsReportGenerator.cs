@@ -140,8 +140,6 @@ namespace LanvoTo.WebTime.Bocif
             var transactions = MergeTransactions((IEnumerable<ResourceMembership>)data).SelectMany(rm => rm.Workdays.SelectMany(wd => wd.WorkdayIntervals.SelectMany(wi => wi.AccountTransactions))).OfType<TimeAccountTransaction>().Where(t => standardTypes.Any(st => t.Account.StandardType == st));
             var accounts = transactions.Index(t => t.Account, ReportHelper.TimeAccountEqualityComparer);
 
-            XmlReportData r = report;
-
             var table = new XmlReportTable("Resources", new List<string> { 
                 Localization.GetText(Texts.Report_Account), 
                 Localization.GetText(Texts.Report_Planned), 
@@ -183,7 +181,7 @@ namespace LanvoTo.WebTime.Bocif
                 }
             }).ToArray();
 
-            r.AddTable(table);
+            report.AddTable(table);
 
         }
 
