@@ -146,7 +146,7 @@ namespace LanvoTo.WebTime.Bocif
                                             Transactions = r.Workdays.SelectMany(wd => wd.WorkdayIntervals.SelectMany(wi => wi.AccountTransactions.OfType<TimeAccountTransaction>())).ToList()
                                         });
 
-            XmlReportTable table1 = new XmlReportTable("Resources", new[] { Localization.GetText(Texts.Report_Employeeno_Short), Localization.GetText(Texts.Report_Name),
+            XmlReportTable resourcesTable = new XmlReportTable("Resources", new[] { Localization.GetText(Texts.Report_Employeeno_Short), Localization.GetText(Texts.Report_Name),
                                 Localization.GetText(Texts.Report_PlannedAttendence), Localization.GetText(Texts.Report_TimeAttending), Localization.GetText(Texts.Report_DaysAttended) })
             {
                 Row = (from e in table
@@ -170,7 +170,7 @@ namespace LanvoTo.WebTime.Bocif
                        }).ToList().ToArray()
             };
 
-            report.AddTable(table1);
+            report.AddTable(resourcesTable);
         }
 
         private static bool IsPlannedTime(TimeAccountTransaction t) { return t.Account.StandardType == StandardAccountType.Attendance; }
