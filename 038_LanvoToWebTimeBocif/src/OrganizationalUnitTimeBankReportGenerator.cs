@@ -112,19 +112,19 @@ namespace LanvoTo.WebTime.Bocif
             StringBuilder total = new StringBuilder();
 
             TimeSpan balance = TimeSpan.Zero;
-            TimeAccount account0 = null;
+            TimeAccount previousAccount = null;
 
             // Sorting puts balances of the same account next to each other, which the grouping
             // below relies on; it compares accounts, not by Id.
             foreach (TimeAccountBalance b in balances.OfType<TimeAccountBalance>().Where(b => b.Account.StandardType == StandardAccountType.TimeBankTimeAccount).OrderBy((a, b) => a.Account.CompareTimeAccount(b.Account)))
             {
-                if (account0 != null)
+                if (previousAccount != null)
                 {
                     // Accounts are told apart by internal Id, so two balance entries for the same
                     // account are summed into one line.
-                    if (account0.Id.ToInternalId().Value != b.Account.Id.ToInternalId().Value)
+                    if (previousAccount.Id.ToInternalId().Value != b.Account.Id.ToInternalId().Value)
                     {
-                        account.AppendLine(account0.FormatShortName());
+                        account.AppendLine(previousAccount.FormatShortName());
                         total.AppendLine(balance.FormatWithZero(Selection.DurationFormat));
                         balance = TimeSpan.Zero;
                     }
@@ -133,14 +133,14 @@ namespace LanvoTo.WebTime.Bocif
                 // Each entry adds both its balance and its forward balance, both parsed as XML
                 // durations such as "PT1H30M"; e.g. PT2H plus PT30M gives 2:30.
                 balance += XmlConvert.ToTimeSpan(b.Balance) + XmlConvert.ToTimeSpan(b.BalanceForward);
-                account0 = b.Account;
+                previousAccount = b.Account;
             }
 
             // The last account is written after the loop; with no matching balances nothing is
             // appended and both strings are empty.
-            if (account0 != null)
+            if (previousAccount != null)
             {
-                account.AppendLine(account0.FormatShortName());
+                account.AppendLine(previousAccount.FormatShortName());
                 total.AppendLine(balance.FormatWithZero(Selection.DurationFormat));
             }
 
@@ -236,17 +236,17 @@ namespace LanvoTo.WebTime.Bocif
             StringBuilder total = new StringBuilder();
 
             TimeSpan balance = TimeSpan.Zero;
-            TimeAccount account0 = null;
+            TimeAccount previousAccount = null;
 
             // Same grouping as the time-bank report, but only flexitime accounts; sorting keeps
             // entries of one account together.
             foreach (TimeAccountBalance b in balances.OfType<TimeAccountBalance>().Where(b => b.Account.StandardType == StandardAccountType.FlexitimeAccount).OrderBy((a, b) => a.Account.CompareTimeAccount(b.Account)))
             {
-                if (account0 != null)
+                if (previousAccount != null)
                 {
-                    if (account0.Id.ToInternalId().Value != b.Account.Id.ToInternalId().Value)
+                    if (previousAccount.Id.ToInternalId().Value != b.Account.Id.ToInternalId().Value)
                     {
-                        account.AppendLine(account0.FormatShortName());
+                        account.AppendLine(previousAccount.FormatShortName());
                         total.AppendLine(balance.FormatWithZero(Selection.DurationFormat));
                         balance = TimeSpan.Zero;
                     }
@@ -255,12 +255,12 @@ namespace LanvoTo.WebTime.Bocif
                 // BalanceForward and Balance are summed per entry; their order does not change the
                 // total.
                 balance += XmlConvert.ToTimeSpan(b.BalanceForward) + XmlConvert.ToTimeSpan(b.Balance);
-                account0 = b.Account;
+                previousAccount = b.Account;
             }
 
-            if (account0 != null)
+            if (previousAccount != null)
             {
-                account.AppendLine(account0.FormatShortName());
+                account.AppendLine(previousAccount.FormatShortName());
                 total.AppendLine(balance.FormatWithZero(Selection.DurationFormat));
             }
 
