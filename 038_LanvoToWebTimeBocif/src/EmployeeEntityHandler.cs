@@ -456,16 +456,16 @@ namespace LanvoTo.WebTime.Bocif
 
 		private string MakeIdentificationIntervalErrorText(LanvoTo.Entities.EmployeeHistory employeeHistory)
 		{
-			string sttr, sptr;
+			string fromText, toText;
 
-			sttr = employeeHistory.From.ToString().Length > 0 ? employeeHistory.From.ToString().Substring(0, 10) : "Permanent";
-			sptr = employeeHistory.To.ToString().Length > 0 ? employeeHistory.To.ToString().Substring(0, 10) : "Alltid";
+			fromText = employeeHistory.From.ToString().Length > 0 ? employeeHistory.From.ToString().Substring(0, 10) : "Permanent";
+			toText = employeeHistory.To.ToString().Length > 0 ? employeeHistory.To.ToString().Substring(0, 10) : "Alltid";
 
 			var id = QueryContext.Entities.EmployeeOID.Load(o => o.Id != null).Where(o => o.Id == employeeHistory.Oid_EmpId);
 
 			var identificationIntervalErrorString =
 					"Anställd:\n " + employeeHistory.EmpNo + ", " + id.First().LastName + ", " + id.First().FirstName +
-					"\nPeriod:\n" + sttr + " Till"  + " " + sptr;
+					"\nPeriod:\n" + fromText + " Till"  + " " + toText;
 			return identificationIntervalErrorString;
 		}
 
