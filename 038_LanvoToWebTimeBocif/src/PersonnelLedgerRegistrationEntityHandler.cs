@@ -194,10 +194,10 @@ namespace LanvoTo.WebTime.Bocif
 
                 foreach (KeyValuePair<int, List<Entities.PersonnelLedgerRegistration>> kv in ld)
                 {
-                    List<Entities.PersonnelLedgerRegistration> resities;
-                    if (ld.TryGetValue(kv.Key, out resities) || LastPersonnelLedgerRegistration != null)
+                    List<Entities.PersonnelLedgerRegistration> registrations;
+                    if (ld.TryGetValue(kv.Key, out registrations) || LastPersonnelLedgerRegistration != null)
                     {
-                        List<Entities.PersonnelLedgerRegistration> regsEnd = resities.Where(p => p.Time >= QueryContext.ViewPeriod.Start).ToList();
+                        List<Entities.PersonnelLedgerRegistration> regsEnd = registrations.Where(p => p.Time >= QueryContext.ViewPeriod.Start).ToList();
                         int i = 0;
 
                         if (LastPersonnelLedgerRegistration != null)
