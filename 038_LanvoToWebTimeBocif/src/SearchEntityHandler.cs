@@ -60,10 +60,10 @@ namespace LanvoTo.WebTime.Bocif
                 // A null query means the category is not searched, either for lack of a global
                 // right or an empty search text; it stays null in the result set so it differs
                 // from a search with no hits.
-                List<EmployeeOID> empqr = EmployeeQuery.ToListOrNull();
-                List<OUHistory> ouqr = OuQuery.ToListOrNull();
-                List<LanvoTo.Entities.Contract> condqr = ContractQuery.ToListOrNull();
-                List<LanvoTo.Entities.Schedule> scqr = ScheduleQuery.ToListOrNull();
+                List<EmployeeOID> employees = EmployeeQuery.ToListOrNull();
+                List<OUHistory> units = OuQuery.ToListOrNull();
+                List<LanvoTo.Entities.Contract> contracts = ContractQuery.ToListOrNull();
+                List<LanvoTo.Entities.Schedule> schedules = ScheduleQuery.ToListOrNull();
 
                 // The whole search returns one result under a null key, holding every category.
                 return new[]
@@ -72,20 +72,20 @@ namespace LanvoTo.WebTime.Bocif
                     null,
                     new SearchResultSet
                         {
-                            Employee = empqr == null
+                            Employee = employees == null
                                          ? null
-                                         : empqr.Where(e => Authorization.TryAssertEmployeeRight(e.Id.Value, Rights.UseMyResourceApplications)).Take(SearchEntityHandler.ResultCount).Select(e => SearchEntityHandler.SearchEntityQuery.GetEmployee(e)).ToList().ToArray(),
-                            OrganizationalUnit = ouqr == null
+                                         : employees.Where(e => Authorization.TryAssertEmployeeRight(e.Id.Value, Rights.UseMyResourceApplications)).Take(SearchEntityHandler.ResultCount).Select(e => SearchEntityHandler.SearchEntityQuery.GetEmployee(e)).ToList().ToArray(),
+                            OrganizationalUnit = units == null
                                                    ? null
-                                                   : ouqr.Take(SearchEntityHandler.ResultCount).Select(
+                                                   : units.Take(SearchEntityHandler.ResultCount).Select(
                                                        u => SearchEntityHandler.SearchEntityQuery.GetOrganizationalUnit(u)).ToList().ToArray(),
-                            Contract = condqr == null
+                            Contract = contracts == null
                                          ? null
-                                         : condqr.Take(SearchEntityHandler.ResultCount).Select(
+                                         : contracts.Take(SearchEntityHandler.ResultCount).Select(
                                              c => SearchEntityHandler.SearchEntityQuery.GetContract(c)).ToList().ToArray(),
-                            Schedule = scqr == null
+                            Schedule = schedules == null
                                          ? null
-                                         : scqr.Take(SearchEntityHandler.ResultCount).Select(
+                                         : schedules.Take(SearchEntityHandler.ResultCount).Select(
                                              s => SearchEntityHandler.SearchEntityQuery.GetSchedule(s)).ToList().ToArray()
                         })
                 };
