@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using LanvoTo.Client.Advanced;
 using LanvoTo.WebTime.Bocif;
+using LanvoTo.WebTime.Bocif.Client;
 using LanvoTo.WebTime.DataModels;
 using LanvoTo.WebTime.ViewModels;
 using M3.Presentation.ViewModel;
@@ -133,21 +134,34 @@ namespace ClientAdvanced.Tests
         }
 
         // Planned intervals: an interval whose type is changed over the schedule interval resource is read back, from the
-        // day, with the new type.
+        // day, with the new type. A calculation of the employment that another test queued, running meanwhile, ends by storing
+        // the intervals it read at its start, so that the interval or its change may be gone: it is then made again on the
+        // reloaded day, as the server's conflict message asks.
         [Fact]
         public void ScheduleInterval_TypeChanged_IsReadBackWithTheNewType()
         {
             DateTime day = Day.AddDays(3);
             ScheduleIntervalType vacation = Absence(day).IntervalTypes.Single(t => t.Name == "Semester");
             ScheduleIntervalType other = BocifModel.Current.ScheduleIntervalType.GetAll().First(t => t.Id[0].Value != vacation.Id[0].Value);
-            BocifModel.Current.ScheduleInterval.Create(new ScheduleInterval { Start = day.AddHours(9), End = day.AddHours(11), StandardType = ScheduleStandardIntervalType.Absence, Type = new ScheduleIntervalType { Id = vacation.Id },
-                EmploymentId = new Identifier { Value = s_employment }, ResourceMembershipId = new Identifier { Value = s_membership } });
             Func<ScheduleInterval> stored = () => BocifModel.Current.Employments.Get(s_employment, DayPeriod(day), "resourcemembership/workday/scheduleinterval")
-                .ResourceMemberships.SelectMany(r => r.Workdays).SelectMany(w => w.Schedule ?? new ScheduleInterval[0]).Single(i => i.Start == day.AddHours(9));
-            Identifier id = stored().Id;
+                .ResourceMemberships.SelectMany(r => r.Workdays).SelectMany(w => w.Schedule ?? new ScheduleInterval[0]).SingleOrDefault(i => i.Start == day.AddHours(9));
 
-            BocifModel.Current.ScheduleInterval.Update(new ScheduleInterval { Id = id, Start = day.AddHours(9), End = day.AddHours(11), StandardType = ScheduleStandardIntervalType.Absence, Type = new ScheduleIntervalType { Id = other.Id } }, id.Value);
-            Assert.Equal(other.Id[0].Value, stored().Type.Id[0].Value);
+            ScheduleInterval interval = null;
+            for (int attempt = 0; attempt < 6 && (interval == null || interval.Type.Id[0].Value != other.Id[0].Value); attempt++, interval = stored())
+            {
+                if (interval == null)
+                    BocifModel.Current.ScheduleInterval.Create(new ScheduleInterval { Start = day.AddHours(9), End = day.AddHours(11), StandardType = ScheduleStandardIntervalType.Absence, Type = new ScheduleIntervalType { Id = vacation.Id },
+                        EmploymentId = new Identifier { Value = s_employment }, ResourceMembershipId = new Identifier { Value = s_membership } });
+                else
+                    try
+                    {
+                        BocifModel.Current.ScheduleInterval.Update(new ScheduleInterval { Id = interval.Id, Start = day.AddHours(9), End = day.AddHours(11), StandardType = ScheduleStandardIntervalType.Absence, Type = new ScheduleIntervalType { Id = other.Id } }, interval.Id.Value);
+                    }
+                    catch (BocifRequestException)
+                    {
+                    }
+            }
+            Assert.Equal(other.Id[0].Value, interval.Type.Id[0].Value);
         }
 
         // Project correction (OrganizationProjectCorrectionViewModel holds WPF types): a manual transaction as a day's
