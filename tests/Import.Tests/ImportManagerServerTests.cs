@@ -42,7 +42,8 @@ namespace Import.Tests
 				// Deactivated: stopped and not started again.
 				changed.IsActive = false;
 				manager.ConfigurationUpdated(changed, ImportSystemUpdateType.Update);
-				Assert.True(server.WaitFor("stopped"), server.Output);
+				for (int i = 0; i < 300 && System.Text.RegularExpressions.Regex.Matches(server.Output, "Import system Textfil stopped").Count < 2; i++)
+					System.Threading.Thread.Sleep(100);
 				System.Threading.Thread.Sleep(500);
 				Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(server.Output, "Import system Textfil stopped").Count);
 				Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(server.Output, "Import system instance Textfil of type TextFile Import started").Count);
