@@ -56,8 +56,10 @@ namespace WpfClients.Tests
 					string output = "";
 					server.OutputDataReceived += (s, e) => output += e.Data + "\n";
 					server.BeginOutputReadLine();
-					Wait(() => output.Contains("HTTP Server REST started") || server.HasExited);
-					Assert.Contains("HTTP Server REST started", output);
+					// As long as the other server tests give the start under load, and with what the server printed when it fails.
+					for (int i = 0; i < 900 && !(output.Contains("HTTP Server REST started") || server.HasExited); i++)
+						Thread.Sleep(100);
+					Assert.True(output.Contains("HTTP Server REST started"), output);
 
 					// A unit, a flex interval type, an employee of the unit, and a plan of this month for her.
 					var model = BocifModel.Create(new BocifModelSettings { Uri = new Uri(prefix), Username = "service", Password = password });
