@@ -127,6 +127,15 @@ namespace OrganizationItem.Tests
             Assert.DoesNotContain("SimpleClientComponent failed to start", m_server.Output);
         }
 
+        // The registration reason group register's get by Id (as a contract's reason group reference loads it) gives that group.
+        [Fact]
+        public void RegistrationReasonGroupGetByIdGivesThatGroup()
+        {
+            var groups = new[] { "1", "2", "3" }.Select(id => new LanvoTo.WebTime.Bocif.RegistrationReasonGroup { Id = new[] { new LanvoTo.WebTime.Bocif.Identifier(null, id) } }).ToArray();
+            var selected = new LanvoTo.WebTime.Bocif.RegistrationReasonGroup { Id = new[] { new LanvoTo.WebTime.Bocif.Identifier(null, "2") } };
+            Assert.Same(groups[1], LanvoTo.Component.Organization.Items.RubberBand.EditorRegistrationReasonGroupList.IteratorPredicate(selected, groups).Single());
+        }
+
         // Without the project and cost-centre licences their settings are hidden, with a language or without one.
         [Theory, InlineData("sv-SE"), InlineData(null)]
         public void UnlicensedSettingsAreHidden(string language)

@@ -11,9 +11,8 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
     public class EditorRegistrationReasonGroupList
     {
         /// <summary>
-        /// Returns every group in result except the one whose internal id equals that of
-        /// resourcePredicate, so the list offered for a selected group leaves that group out. Order
-        /// follows the array.
+        /// Returns the groups in result whose internal id equals that of resourcePredicate, so a
+        /// selected group is loaded by its id. Order follows the array.
         /// </summary>
         public static IEnumerable<object> IteratorPredicate(object resourcePredicate, object result)
         {
@@ -27,12 +26,12 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
             {
                 // Groups are compared by internal id rather than by the Identifier objects
                 // themselves. Two nulls compare equal under int? equality, so when neither id
-                // converts, the group is also skipped.
+                // converts, the group is also returned.
                 int? a = IdentifierTransformations.ToInternalId(p.Id);
                 int? b = IdentifierTransformations.ToInternalId(o.Id);
-                // Every group whose id differs is yielded, including ones that occur several
-                // times; only matches with the predicate's id are dropped.
-                if (a != b)
+                // Every group whose id matches is yielded, including ones that occur several
+                // times; groups with another id are dropped.
+                if (a == b)
                     yield return p;
             }
 
@@ -87,7 +86,7 @@ namespace LanvoTo.Component.Organization.Items.RubberBand
                             {
                                 // The second get calls the same method with the same arguments,
                                 // but carries an Id argument field and IteratorPredicate, so its
-                                // result is narrowed to the groups other than the selected one.
+                                // result is narrowed to the selected group.
                                 return  new object[]
                                     {
                                         OrganizationIdentifier.Default,
