@@ -173,7 +173,7 @@ namespace LanvoTo.Component.CC3 {
 			String applDir = Environment.CurrentDirectory + "\\" + CC3Service.SubDir_Software + "\\";
 			String fullName = applDir + fileName;
 			
-			if (File.Exists(fullName)) {
+			if (File.Exists(fullName) && Path.GetFullPath(fullName).StartsWith(Path.GetFullPath(applDir), StringComparison.Ordinal)) {
 				Converter.SendEmptyAck(mess.Header, responseStream);
 				FTPUpload upload = new FTPUpload(terminalIP, Serial.ToString(), fullName, fileName, responseStream);
 				upload.Start();
