@@ -45,27 +45,31 @@ namespace LanvoTo.Component.CC3
 
         public ActivityProgress AdjustToCache(int empId, ActivityProgress progress)
         {
-            if (_values.ContainsKey(empId))
+            // Each terminal connection calls this on its own thread; the purge takes the same lock.
+            lock (_values)
             {
-                var old = _values[empId];
-
-                // Compared at minute precision: 10:05:40 after 10:05:10 counts as the same minute,
-                // so the new start becomes 10:06:10, one minute past the cached start.
-                if (TruncateToMinute(old.StartOrTime) >= TruncateToMinute(progress.StartOrTime))
+                if (_values.ContainsKey(empId))
                 {
-                    progress.StartOrTime = old.StartOrTime.AddMinutes(1);
+                    var old = _values[empId];
+
+                    // Compared at minute precision: 10:05:40 after 10:05:10 counts as the same minute,
+                    // so the new start becomes 10:06:10, one minute past the cached start.
+                    if (TruncateToMinute(old.StartOrTime) >= TruncateToMinute(progress.StartOrTime))
+                    {
+                        progress.StartOrTime = old.StartOrTime.AddMinutes(1);
+                    }
+
+                    // The adjusted entry replaces the old one, so a third call in that minute is
+                    // pushed one minute further.
+                    _values[empId] = progress;
+                }
+                else
+                {
+                    _values.Add(empId, progress);
                 }
 
-                // The adjusted entry replaces the old one, so a third call in that minute is
-                // pushed one minute further.
-                _values[empId] = progress;
+                return progress;
             }
-            else
-            {
-                _values.Add(empId, progress);
-            }
-
-            return progress;
         }
 
         private static DateTime TruncateToMinute(DateTime value)

@@ -204,6 +204,21 @@ namespace CC3.Tests
 		}
 
 		[Fact]
+		public void Unit_stamps_of_many_employees_from_several_terminals_at_once_are_each_cached()
+		{
+			var cache = new ActivityProgressCache();
+			DateTime start = DateTime.Now.Date.AddHours(DateTime.Now.Hour);
+			var terminals = Enumerable.Range(0, 8).Select(t => System.Threading.Tasks.Task.Run(() => {
+				for (int empId = t; empId < 20000; empId += 8)
+					cache.AdjustToCache(empId, new LanvoTo.WebTime.Bocif.ActivityProgress { StartOrTime = start });
+			})).ToArray();
+			Assert.True(System.Threading.Tasks.Task.WaitAll(terminals, 60000));
+			// Each employee's stamp was kept, so a second one in the same minute starts a minute later.
+			for (int empId = 0; empId < 20000; empId++)
+				Assert.Equal(start.AddMinutes(1), cache.AdjustToCache(empId, new LanvoTo.WebTime.Bocif.ActivityProgress { StartOrTime = start }).StartOrTime);
+		}
+
+		[Fact]
 		public void Time_bank_and_account_balances_are_sent()
 		{
 			using (TerminalClient terminal = LoggedIn())
