@@ -432,12 +432,12 @@ namespace LanvoTo.WebTime.Bocif
                                 employment.Created.ToString("yyyy-MM-dd")),
                             EventType.Updated, employmentOid.EmpId.ToString(), employmentOid.Id.ToString());
 
-                        he.CreateTime = employment.Created;
-
                         WorkpassCalculator.InvalidatePeriodForEmployment(employmentOid.Id.Value,
                             new ViewPeriod(
                                 employment.Created.Date > he.CreateTime.Date ? he.CreateTime.Date : employment.Created.Date,
                                 employment.Created.Date < he.CreateTime.Date ? he.CreateTime.Date : employment.Created.Date));
+
+                        he.CreateTime = employment.Created;
 
                         invalidated = true;
                     }

@@ -47,6 +47,22 @@ namespace Bocif.Server.Tests
 			Assert.Null(Data().EmploymentOID.LoadSingleOrNull(e => e.Id == id));
 		}
 
+		// Moving the employment's start earlier queues the days from the new start to the old one.
+		[Fact]
+		public void Moved_start_queues_the_days_between_the_old_and_the_new_start()
+		{
+			string body;
+			int id = Employ("Start enhet", "7301");
+			Assert.True(HttpStatusCode.OK == server.Send("PUT", "Employment/" + id + "?t=20261101-", "<Employment " + Ns + "><Id>" + id + "</Id><Created>2026-10-20T00:00:00</Created></Employment>", out body), body);
+			DateTime from = new DateTime(2026, 10, 20), to = new DateTime(2026, 11, 1);
+			// Still in the queue, or the calc worker has already taken it (this employment has no contract to calculate on).
+			string taken = "employment " + id + " for period " + from + "-" + to + ".";
+			bool queued = false;
+			for (int i = 0; i < 600 && !(queued = Data().CalcQueue.Load(q => q.Oid_EmploymentId == id).Any(q => q.From <= from && q.To >= to)) && !server.Log.Contains(taken); i++)
+				System.Threading.Thread.Sleep(100);
+			Assert.True(queued || server.Log.Contains(taken), server.Log);
+		}
+
 		// A reason code is read and deleted by its id; the other codes stay.
 		[Fact]
 		public void Reason_code_is_read_and_deleted_by_id()
