@@ -86,6 +86,10 @@ namespace LanvoTo.WebTime.Bocif
 				throw ValueMissingException.ForResource<AccountGroup>("Name");
     		}
 
+            // The leaf check runs before anything is written, so a group holding both accounts
+            // and subgroups is refused without its domain, the group or either collection.
+            AssertLeafNodeForAccountAssignment(resource);
+
             if (ResourceContext.AccountDomainId != null)
             {
                 entity.AccountDomainId = ResourceContext.AccountDomainId.Value;
@@ -145,9 +149,6 @@ namespace LanvoTo.WebTime.Bocif
 
             Filter.Id.Set(entity.Id);
             Notify.ResourceCreated<LanvoTo.Entities.AccountGroup, AccountGroup, IdentifierResourceFilter>(this, entity.Id.Value);
-            // The leaf check runs after the group is saved and announced, but before any accounts
-            // or subgroups are created. Neither collection is written when both are non-empty.
-            AssertLeafNodeForAccountAssignment(resource);
 
             // Child accounts and subgroups are created only after the group has an id, which they
             // can be placed under.
@@ -163,6 +164,8 @@ namespace LanvoTo.WebTime.Bocif
 
         protected override void UpdateEntity(AccountGroup resource, Entities.AccountGroup entity)
         {
+            AssertLeafNodeForAccountAssignment(resource);
+
             // The rename is logged before the name is assigned, so the old name is still available
             // for the message.
             if (!string.IsNullOrEmpty(resource.Name) && resource.Name != entity.Name)
@@ -190,7 +193,6 @@ namespace LanvoTo.WebTime.Bocif
             StoreInCache(resource, entity);
 
             Filter.Id.Set(entity.Id);
-            AssertLeafNodeForAccountAssignment(resource);
 
             Resource.Account.UpdateCollection(resource.Items);
             Resource.AccountGroup.UpdateCollection(resource.SubGroups);
