@@ -317,8 +317,9 @@ namespace LanvoTo.WebTime.Bocif
             protected override IEnumerable<KeyValuePair<LanvoTo.Entities.AccountGroup, AccountGroup>> GetResultsInternal()
             {
                 // Accounts are fetched once and grouped by AccountGroupId, so each group gets its
-                // items without a query per group. A group with no accounts gets an empty array.
-                IListDictionary<int, Account> accounts = AccountQuery.GetResults().ToListDictionary (
+                // items without a query per group. A group with no accounts gets an empty array;
+                // without the account include there is no account query and the items are left out.
+                IListDictionary<int, Account> accounts = AccountQuery?.GetResults().ToListDictionary (
                     k => k.AccountGroupId);
 
                 foreach (LanvoTo.Entities.AccountGroup e in Query)

@@ -45,6 +45,16 @@ namespace Bocif.Server.Tests
 			Assert.Contains("Systemadministratör", server.Get("RightsGroup"));
 		}
 
+		// Account groups are listed with their accounts only when these are included.
+		[Fact]
+		public void Account_groups_are_listed_with_and_without_their_accounts()
+		{
+			string body;
+			Assert.Equal(HttpStatusCode.Created, server.Send("POST", "AccountGroup", "<AccountGroup " + Ns + "><Name>Rest kontogrupp</Name><Domain>Rest domän</Domain></AccountGroup>", out body));
+			Assert.Contains("<Name>Rest kontogrupp</Name>", server.Get("AccountGroup?i=Account"));
+			Assert.Contains("<Name>Rest kontogrupp</Name>", server.Get("AccountGroup"));
+		}
+
 		[Fact]
 		public void Answer_is_gzipped_when_the_request_accepts_it()
 		{
