@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using DatabaseAdministrator;
 using DbUpgrader;
 using LanvoTo.Entities.Versioning;
@@ -42,6 +43,18 @@ public class SchemaEngineTests
         Assert.Contains("ALTER TABLE [dbo].[TSPerson]" + Environment.NewLine + "  ADD [email] nvarchar(100)", ddl);
         Assert.Contains("CREATE TABLE [dbo].[TSOrder]", ddl);
         Assert.Contains("[pk] int IDENTITY  NOT NULL", ddl);
+    }
+
+    [Fact]
+    public void RunUsingPreviewWithoutStoredPreviewDoesTheWork()
+    {
+        Metadata before = Load("1.0"), after = Load("1.0");
+        after.VersionInfo.version = "1.1";
+        Assert.Equal(MetadataUpgrader.Status.Equal, MetadataUpgrader.GetUpgradeStatus(SqlServer(), before, after));
+        // Internal to the work list; no preview was stored, so it runs as PerformWorkActually does.
+        object result = typeof(WorkList.WorkList).GetMethod("PerformWorkActuallyUsingPreview", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(after.MyWorkList, null);
+        Assert.Contains("WORK PASS First", Convert.ToString(result));
+        Assert.Equal(after.MyWorkList.PerformWorkActually().ToString(), Convert.ToString(result));
     }
 
     [Fact]

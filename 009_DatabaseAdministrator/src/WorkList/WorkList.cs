@@ -490,7 +490,7 @@ namespace WorkList
         }
         internal Object PerformWorkActuallyUsingPreview()
         {   // Perform work using preview if set but use PerformWork if not set
-            return PerformWork(false, true);
+            return PerformWork(false, false);
         }
         object PerformWork(bool previewOnly)
         {
