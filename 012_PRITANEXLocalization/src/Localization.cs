@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Resources;
+using System.Threading;
 
 namespace PRITANEX.Localization
 {
@@ -60,14 +61,25 @@ namespace PRITANEX.Localization
             IDictionary<string, string> cache;
             if (!text.TryGetValue(language, out cache) && provider != null)
             {
-                // A null result is stored too, so the provider is not asked again for this
-                // language.
-                text[language] = cache = provider.GetText(domain);
+                // The provider answers in the caller's UI language, so it is asked under the
+                // requested one. A null result is stored too, so the provider is not asked again
+                // for this language.
+                CultureInfo uiCulture = Thread.CurrentThread.CurrentUICulture;
+                Thread.CurrentThread.CurrentUICulture = CultureInfo.GetCultureInfo(language);
+                try
+                {
+                    text[language] = cache = provider.GetText(domain);
+                }
+                finally
+                {
+                    Thread.CurrentThread.CurrentUICulture = uiCulture;
+                }
             }
-            if (cache == null && FallbackLanguage != null)
+            if (cache == null && FallbackLanguage != null && FallbackLanguage != language)
             {
-                // The fallback is read only from the local dictionary and never from the provider.
-                text.TryGetValue(FallbackLanguage, out cache);
+                // The fallback is looked up as any other language, from the provider when there
+                // is one.
+                cache = GetLanguage(FallbackLanguage);
             }
             return cache;
         }

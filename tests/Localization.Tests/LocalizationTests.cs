@@ -73,6 +73,43 @@ namespace Localization.Tests
             Assert.Equal(1, provider.Reads);
         }
 
+        // Keeps the default texts per domain and language and answers in the caller's UI language,
+        // as 038's LocalizedTextService does.
+        class UiLanguageProvider : ILocalizedTextProvider
+        {
+            public Dictionary<string, IDictionary<string, string>> Texts = new Dictionary<string, IDictionary<string, string>>();
+            public void AddDefaultText(string domain, string language, IDictionary<string, string> text) { Texts[domain + "/" + language] = text; }
+            public IDictionary<string, string> GetText(string domain)
+            {
+                IDictionary<string, string> text;
+                Texts.TryGetValue(domain + "/" + CultureInfo.CurrentUICulture.Name, out text);
+                return text;
+            }
+        }
+
+        [Fact]
+        public void Provider_ServesTheRequestedLanguageAndTheFallback()
+        {
+            var cache = new LocalizedTextCache("Domain", new UiLanguageProvider());
+            var rm = Resources();
+            cache.AddLanguageResources("sv-SE", rm);
+            cache.AddLanguageResources("en-US", rm);
+            cache.FallbackLanguage = "sv-SE";
+            var saved = Thread.CurrentThread.CurrentUICulture;
+            try
+            {
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo("en-US");
+                Assert.Equal("Hej Bo", cache.GetText("sv-SE", "Hello", "Bo"));
+                Assert.Equal("Hello Bo", cache.GetText("en-US", "Hello", "Bo"));
+                Assert.Equal("Hej Bo", cache.GetText("fi-FI", "Hello", "Bo"));
+                Assert.Equal("en-US", Thread.CurrentThread.CurrentUICulture.Name);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = saved;
+            }
+        }
+
         [Fact]
         public void ExpandTerm_UsesTermTextOfTheCurrentUiLanguage()
         {
