@@ -13,8 +13,8 @@ namespace Planner
         TimeSpan _endTime;
 
         /// <summary>
-        /// Intervals built here expect a TimePlanViewModel parent, since every setter casts
-        /// ParentModel to it.
+        /// The setters reload the timeline of a TimePlanViewModel parent; under any other parent
+        /// (an hourly schedule) they only store the value.
         /// </summary>
         public HourlyScheduleIntervalViewModel(ViewModel parent)
             : base(parent)
@@ -90,7 +90,7 @@ namespace Planner
             {
                 _type = value;
                 this.RaisePropertyChangedEvent(new[] { "Type" });
-                ((TimePlanViewModel)ParentModel).TriggerTimelineReLoad();
+                (ParentModel as TimePlanViewModel)?.TriggerTimelineReLoad();
             }
         }
 
@@ -100,7 +100,7 @@ namespace Planner
             set
             {
                 _startDate = value;
-                ((TimePlanViewModel)ParentModel).TriggerTimelineReLoad();
+                (ParentModel as TimePlanViewModel)?.TriggerTimelineReLoad();
             }
         }
 
@@ -115,7 +115,7 @@ namespace Planner
                 else
                     _startTime = value;
 
-                ((TimePlanViewModel)ParentModel).TriggerTimelineReLoad();
+                (ParentModel as TimePlanViewModel)?.TriggerTimelineReLoad();
             }
         }
 
@@ -131,7 +131,7 @@ namespace Planner
                 else
                     _endTime = value;
 
-                ((TimePlanViewModel)ParentModel).TriggerTimelineReLoad();
+                (ParentModel as TimePlanViewModel)?.TriggerTimelineReLoad();
             }
         }
 

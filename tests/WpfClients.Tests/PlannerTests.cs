@@ -29,6 +29,15 @@ namespace WpfClients.Tests
 		}
 
 		[Fact]
+		public void Hourly_schedule_wraps_its_intervals()
+		{
+			var day = new DateTime(2024, 3, 10, 8, 0, 0);
+			var schedule = new HourlySchedule(null, new[] { new HourlyScheduleInterval(day, day.AddHours(8), null, new ScheduleIntervalType { Id = 5.ToIdentifierArray(), Name = "Flex", Category = "Flex" }) });
+			var interval = new HourlyScheduleViewModel(null, schedule).Intervals.Single();
+			Assert.Equal(new object[] { day, day.AddHours(8), "Flex" }, new object[] { interval.Start, interval.End, interval.Type.Name });
+		}
+
+		[Fact]
 		public void Planner_signs_in_and_lists_a_units_time_plans()
 		{
 			// The stand-in and the server run from this assembly's folder, which LanguageClientTests makes the domain's base.
