@@ -63,11 +63,14 @@ namespace LanvoTo.WebTime.Bocif
 					RegistrationQuery.GetIndexedResultsOrNull(r => r.EmpId) : null;
 				var isReportAllQuery = QueryContext.IsFullReportQuery &&
 					Authorization.TryAssertGlobalRightDuring(RightsAttribute.GetReportAll, QueryContext.ViewPeriod);
+				var isAllowedMessageQuery = IsMessageQuery && Authorization.CurrentEmployeeId != null &&
+					(Authorization.TryAssertEmployeeRight(Authorization.CurrentEmployeeId.Value, RightsAttribute.SendPersonalMessage) ||
+					Authorization.TryAssertEmployeeRight(Authorization.CurrentEmployeeId.Value, RightsAttribute.ReadPersonalMessage));
 				foreach (var employee in queryResult)
 				{
 					// Check rights
 					if (!Authorization.TryAssertEmployeeRight(employee.Id.Value,
-						RightsAttribute.Get) && !isReportAllQuery && !IsMessageQuery)
+						RightsAttribute.Get) && !isReportAllQuery && !isAllowedMessageQuery)
 					{
 						continue;
 					}

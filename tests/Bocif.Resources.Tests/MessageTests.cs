@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using LanvoTo.WebTime.Bocif;
 using LanvoTo.WebTime.Bocif.Client;
@@ -29,6 +30,19 @@ namespace Bocif.Resources.Tests
 			Assert.Equal(MessageStatus.UnRead, received.Status);
 			Assert.Contains("<NumberOfUnReadPersonalMessages>1</NumberOfUnReadPersonalMessages>", Server.Send("GET", "MyMessagesStatus", null, "bo", "bo-pw").Text);
 			Assert.DoesNotContain(server.Data().Message.Load(), m => m.Content.Contains("fredag"));
+		}
+
+		[Fact]
+		public void Message_query_lists_every_employee_only_to_a_user_with_message_rights()
+		{
+			new EmployeeClient(server.Client()).Create(new Employee { Name = new EmployeeName { FirstName = "Cilla", LastName = "Ås" }, EmployeeNumber = "1003", Login = new EmployeeLogin { LoginName = "cilla", LoginPassword = "cilla-pw" } }, Server.From2026);
+			new Rest<Permission>(server.Client(), "permission").Create(new Permission { Item = new Employee { Id = server.Anna }, OrganizationalUnit = new OrganizationalUnit { Id = server.Lager },
+				Rights = new RightsGroup { Name = "Meddelandesändare", Granted = new[] { RightsAttribute.SendPersonalMessage } } });
+			var messageQuery = new Dictionary<string, string> { { "isMessageQuery", "true" } };
+			Employee[] forAnna = new EmployeeClient(new HttpClient(new Uri(Server.Prefix), "anna", "anna-pw")).GetAll(Server.From2026, null, messageQuery);
+			Assert.Contains(forAnna, e => e.Name.LastName == "Ek");
+			Employee[] forCilla = new EmployeeClient(new HttpClient(new Uri(Server.Prefix), "cilla", "cilla-pw")).GetAll(Server.From2026, null, messageQuery) ?? new Employee[0];
+			Assert.DoesNotContain(forCilla, e => e.Name.LastName == "Ek");
 		}
 	}
 }
