@@ -139,7 +139,8 @@ namespace LanvoTo.WebTime.Bocif
             else
             {
 
-                query.Query = QueryContext.Entities.Note.Load(o => o.DateTime.InDateTimeRange(QueryContext.ViewPeriod), s => s.DateTime.Ascending());
+                query.Query = QueryContext.Entities.Note.Load(o => o.DateTime.InDateTimeRange(QueryContext.ViewPeriod), s => s.DateTime.Ascending())
+                    .Where(n => Authorization.TryAssertResourceMembershipRight(n.Oid_ResourceMembershipId, RightsAttribute.ReadWorkByResourceMembership));
             }
 
             return query;

@@ -50,5 +50,21 @@ namespace Bocif.Resources.Tests
 		{
 			Assert.Equal(HttpStatusCode.NotFound, Server.Get("Report/ScheduledTimeOverview;ou=" + server.Lager[0].Value + "?t=20261201-20261208&f=pdf").Status);
 		}
+
+		[Fact]
+		public void Notes_listed_without_a_membership_are_only_those_the_user_may_read()
+		{
+			var note = server.Data().Note.New();
+			note.Oid_ResourceMembershipId = server.AnnaResource;
+			note.DateTime = new DateTime(2026, 11, 10, 10, 0, 0);
+			note.NoteValue = "Tandläkare";
+			note.Save();
+			new Rest<Permission>(server.Client(), "permission").Create(new Permission { Item = new Employee { Id = server.Anna }, OrganizationalUnit = new OrganizationalUnit { Id = server.Lager },
+				Rights = new RightsGroup { Name = "Arbetsläsare", Granted = new[] { RightsAttribute.ReadWorkByResourceMembership } } });
+			Func<string, WorkdayNote[]> notes = login => new Rest<WorkdayNote>(new HttpClient(new Uri(Server.Prefix), login, login + "-pw"), "workdaynote")
+				.GetAll(new ViewPeriod(new DateTime(2026, 11, 1), new DateTime(2026, 12, 1))) ?? new WorkdayNote[0];
+			Assert.Contains(notes("anna"), n => n.Text == "Tandläkare");
+			Assert.DoesNotContain(notes("bo"), n => n.Text == "Tandläkare");
+		}
 	}
 }
