@@ -153,7 +153,7 @@ namespace LanvoTo.WebTime.Bocif
             var entity = new AccountBalanceEntity {ResourceMembershipId = a.ResourceMembershipId};
             
             AccountBalance accountBalance;
-            // Hours accounts get Day resolution and every other non-Unit account gets Hour
+            // Day accounts get Day resolution and every other non-Unit account gets Hour
             // resolution; both are stored in seconds and rendered as xs:duration strings.
             if (a.AccountUnit != AccountUnit.Unit)
               accountBalance = new TimeAccountBalance
@@ -163,7 +163,7 @@ namespace LanvoTo.WebTime.Bocif
                   Id = a.AccountId.ToIdentifierArray(),
                   Name = a.AccountName,
                   Group = a.AccountGroupName,
-                  Resolution =  a.AccountUnit == AccountUnit.Hours ? TimeAccountResolution.Day : TimeAccountResolution.Hour,
+                  Resolution =  a.AccountUnit == AccountUnit.Day ? TimeAccountResolution.Day : TimeAccountResolution.Hour,
                   ResolutionSpecified = true,
                   StandardType = a.AccountStandardType.HasValue ? standardTypes.GetValue(a.AccountStandardType.Value) : StandardAccountType.None,
                   StandardTypeSpecified = true,
