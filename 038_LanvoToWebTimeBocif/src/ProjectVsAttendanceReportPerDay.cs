@@ -153,9 +153,9 @@ namespace LanvoTo.WebTime.Bocif
 
         private TimeSpan GetAttendance(Workday workday)
         {
-            // Attendance is the sum of transactions on accounts of the employment time standard
-            // type.
-            var attendance = workday.WorkdayIntervals.SelectMany(o => o.AccountTransactions.Where(t => t.GetAccount().StandardType == StandardAccountType.EmploymentTimeType));
+            // Attendance is the sum of transactions on the work account of standard type
+            // WorkAccount599, as in the period report.
+            var attendance = workday.WorkdayIntervals.SelectMany(o => o.AccountTransactions.Where(t => t.GetAccount().StandardType == StandardAccountType.WorkAccount599));
             return attendance.Select(o => o.AmountTS()).Sum();
         }
     }

@@ -105,6 +105,41 @@ namespace Bocif.Resources.Tests
 			Assert.Contains("PL-17", xml.Text);
 		}
 
+		// Books the amount on a new time account of the standard type, on Anna's workday as the calculation stores it.
+		void Book(string account, StandardAccountType type, DateTime day, TimeSpan amount)
+		{
+			Server.Get("ResourceMembership/" + server.AnnaResource + "?t=" + day.ToString("yyyyMMdd") + "-" + day.AddDays(1).ToString("yyyyMMdd") + "&i=workday/workdayinterval");
+			new AccountClient(server.Client()).Create(new TimeAccount { Name = account, Group = "Lön", Domain = AccountDomain.ReservedTimeAccountDomain, Resolution = TimeAccountResolution.Hour, ResolutionSpecified = true, StandardType = type, StandardTypeSpecified = true });
+			var c = server.Data();
+			var period = c.AccountPeriod.New();
+			period.ResourceMembershipId = server.AnnaResource;
+			period.AccountId = c.Account.Load(a => a.Name == account).Single().Id.Value;
+			period.BalanceIn = 0;
+			period.From = LanvoTo.Entities.TsDateTime.MinValue;
+			period.To = LanvoTo.Entities.TsDateTime.MaxValue;
+			period.Save();
+			var entry = c.AccountLedger.New();
+			entry.AccountPeriodId = period.Id.Value;
+			entry.AccountId = period.AccountId;
+			entry.WorkPassId = c.Workpass.Load(w => w.ResourceMembershipId == server.AnnaResource).Single(w => w.AccountDate == day).Id.Value;
+			entry.ResourceMembershipId = server.AnnaResource;
+			entry.IsManual = false;
+			entry.TransactionTime = day.AddHours(8);
+			entry.Amount = (int)amount.TotalSeconds;
+			entry.Sum = 0;
+			entry.Dirty = false;
+			entry.Save();
+		}
+
+		[Fact]
+		public void Project_vs_attendance_per_day_takes_attendance_from_the_work_account()
+		{
+			Book("Arbetstid 599", StandardAccountType.WorkAccount599, new DateTime(2026, 9, 8), TimeSpan.FromHours(8));
+			string text = Pdf("Report/projectvsattendancereportperday;r=" + server.AnnaResource + "?t=20260907-20260914&f=pdf");
+			Assert.Contains("2026-09-08", text);
+			Assert.Contains("Närvaro 8:00", text);
+		}
+
 		[Fact]
 		public void Unknown_report_key_and_a_report_without_a_format_are_refused()
 		{
