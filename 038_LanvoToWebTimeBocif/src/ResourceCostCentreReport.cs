@@ -13,19 +13,19 @@ namespace LanvoTo.WebTime.Bocif
   {
     /// <summary>
     /// The i-th entry fills the i-th value column after Date and Cost centre, so this array's
-    /// length must stay equal to the eight right-aligned value columns in the layout and the header
-    /// list.
+    /// length and order must stay equal to the eight right-aligned value columns in the layout and
+    /// the header list.
     /// </summary>
     static StandardAccountType[] standardTypes =
     {
+      StandardAccountType.Planned,
       StandardAccountType.Attendance,
       StandardAccountType.FlexTime,
+      StandardAccountType.OverTime,
+      StandardAccountType.Supplement,
+      StandardAccountType.NightAndHoliday,
       StandardAccountType.Offsite,
       StandardAccountType.Absence,
-      StandardAccountType.Supplement,
-      StandardAccountType.OverTime,
-      StandardAccountType.Plus,
-      StandardAccountType.Minus,
     };
 
     public ResourceCostCentreReport(string parameter) : base(parameter)

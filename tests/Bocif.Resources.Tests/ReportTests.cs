@@ -141,6 +141,17 @@ namespace Bocif.Resources.Tests
 		}
 
 		[Fact]
+		public void Resource_cost_centre_report_shows_each_sum_under_its_heading()
+		{
+			Book("Flexsaldo", StandardAccountType.FlexTime, new DateTime(2026, 9, 15), TimeSpan.FromHours(2));
+			var cells = PdfText.Pages(Server.Get("Report/resourcecostcentre;ou=" + server.Lager[0].Value + "?t=20260914-20260921&f=pdf").Body).SelectMany(p => p).ToList();
+			// Anna's page comes first. Its sum row ("Total:") holds one value under each heading after Date and Cost
+			// centre: Planned, Attendence, Flexitime, Overtime, Supplement, Night and holiday, Offsite, Absence.
+			string[] sums = cells.Skip(cells.IndexOf("Total:") + 1).Take(8).ToArray();
+			Assert.True(sums[2] == "2:00", string.Join(" | ", cells));
+		}
+
+		[Fact]
 		public void Unknown_report_key_and_a_report_without_a_format_are_refused()
 		{
 			Assert.Equal(HttpStatusCode.NotFound, Server.Get("Report/nosuchreport;ou=1?f=pdf").Status);
