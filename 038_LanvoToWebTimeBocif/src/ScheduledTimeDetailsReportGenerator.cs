@@ -163,13 +163,14 @@ namespace LanvoTo.WebTime.Bocif
 					var scheduleStart = workday.Schedule.Select(s => s.Start).FirstOrDefault();
 					var scheduleTypes = ScheduleStandardIntervalType.Attendence;
 
-					// Only Work intervals are collected, despite the absence names. The first sets
-					// the start and the type, each later one moves the end, and every one adds its
-					// hours to the length. Gaps between them are not counted, so 08-12 and 13-17
-					// give the span 08:00-17:00 with a length of 8.
+					// Work intervals are collected, or the absence intervals of a day planned as
+					// absence only. The first sets the start and the type, each later one moves the
+					// end, and every one adds its hours to the length. Gaps between them are not
+					// counted, so 08-12 and 13-17 give the span 08:00-17:00 with a length of 8.
+					var absenceOnly = !workday.Schedule.Any(s => s.StandardType == ScheduleStandardIntervalType.Attendence);
 					foreach (var interval in workday.Schedule)
 					{
-						if (interval.StandardType == ScheduleStandardIntervalType.Attendence)
+						if (interval.StandardType == ScheduleStandardIntervalType.Attendence || (absenceOnly && ReportHelper.IsAbsenceType(interval.StandardType)))
 						{
 							if (innerAbsenceIntervalDetected == true)
 							{
@@ -187,8 +188,8 @@ namespace LanvoTo.WebTime.Bocif
 							}
 						}
 					}
-					// A workday with no Work interval leaves both values at MinValue and adds no
-					// row.
+					// A workday with no Work or absence interval leaves both values at MinValue
+					// and adds no row.
 					if (absenceStart != DateTime.MinValue || absenceEnd != DateTime.MinValue)
 					{
 						// If an absence day falls on this workday's date, the row is marked as

@@ -131,6 +131,29 @@ namespace Bocif.Resources.Tests
 			entry.Save();
 		}
 
+		// Plans an interval of the standard type from 8 to 17 on the day for the membership, as the calculation stores it.
+		void Plan(int membership, string standardType, DateTime day)
+		{
+			var c = server.Data();
+			var type = c.IntervalType.New();
+			type.Name = "Ledighet";
+			type.Save();
+			var sub = c.IntervalSubType.New();
+			sub.IntervalTypeId = type.Id.Value;
+			sub.Name = "Semester";
+			sub.Save();
+			var interval = c.PlannedIntervals.New();
+			interval.From = day.AddHours(8);
+			interval.To = day.AddHours(17);
+			interval.IntervalSubTypeId = sub.Id.Value;
+			interval.DefaultIntervalSubTypeId = c.DefaultIntervalSubType.Load(d => d.Name == standardType).Single().Id.Value;
+			interval.ResourceMembershipId = membership;
+			interval.Oid_EmploymentId = c.ResourceMembershipOID.Load(r => r.Id == membership).Single().Oid_EmploymentId;
+			interval.IsSwap = false;
+			interval.IsInvoluntary = false;
+			interval.Save();
+		}
+
 		[Fact]
 		public void Project_vs_attendance_per_day_takes_attendance_from_the_work_account()
 		{
@@ -149,6 +172,16 @@ namespace Bocif.Resources.Tests
 			// centre: Planned, Attendence, Flexitime, Overtime, Supplement, Night and holiday, Offsite, Absence.
 			string[] sums = cells.Skip(cells.IndexOf("Total:") + 1).Take(8).ToArray();
 			Assert.True(sums[2] == "2:00", string.Join(" | ", cells));
+		}
+
+		[Fact]
+		public void Scheduled_time_details_list_a_day_planned_as_absence_only()
+		{
+			Plan(server.AnnaResource, "Vacation", new DateTime(2026, 8, 4));
+			string text = Pdf("Report/scheduledtimedetails;r=" + server.AnnaResource + "?t=20260803-20260810&f=pdf");
+			Assert.Contains("Tuesday", text);
+			Assert.Contains("Vacation", text);
+			Assert.Contains("9:00", text);
 		}
 
 		[Fact]
