@@ -161,6 +161,9 @@ namespace LanvoTo.WebTime.Bocif
       // Loads employment, unit with cost centre, and workday intervals with their account
       // transactions and accounts in one query, which the hour sums read later.
       var r = "employment|organizationalunit/costcentre|workday/workdayinterval/accounttransaction/account";
+      // The selection's query has already run. Clearing the filter keeps TryGetQuery below from finding
+      // the selection's own membership node (a selected employee, the full organization) instead.
+      QueryContext.ViewFilter.Clear();
       QueryContext.ViewFilter.Current.AddNext<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>(Resource.ResourceMembership).AddFromString(r);
       var query = QueryContext.ViewFilter.TryGetQuery<ResourceMembershipOID, ResourceMembership, IdentifierResourceFilter>(Resource.ResourceMembership);
       // Commits the query context before its results are read.

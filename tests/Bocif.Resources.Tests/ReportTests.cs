@@ -175,6 +175,13 @@ namespace Bocif.Resources.Tests
 		}
 
 		[Fact]
+		public void Resource_cost_centre_report_of_one_employee_shows_the_booked_time()
+		{
+			Book("Övertidssaldo", StandardAccountType.OverTime, new DateTime(2026, 9, 22), TimeSpan.FromHours(3));
+			Assert.Contains("3:00", Pdf("Report/resourcecostcentre;r=" + server.AnnaResource + "?t=20260921-20260928&f=pdf"));
+		}
+
+		[Fact]
 		public void Scheduled_time_details_list_a_day_planned_as_absence_only()
 		{
 			Plan(server.AnnaResource, "Vacation", new DateTime(2026, 8, 4));
