@@ -109,7 +109,7 @@ namespace LanvoTo.WebTime.Bocif
 				// employee. These are then split into one ScheduleDay per calendar date so a
 				// workday can be matched to an absence by date alone.
 				var listOfScheduleTime = resources.Where(a => a.Employment != null && a.Employment.Id.ToInternalId() == group.Key).SelectMany(r => r.Workdays)
-					.SelectMany(r => r.Schedule).Where(r => ReportHelper.IsAbsenceType(r.StandardType)).ToList();
+					.SelectMany(r => r.Schedule.EmptyIfNull()).Where(r => ReportHelper.IsAbsenceType(r.StandardType)).ToList();
 
 				foreach (var schtime in listOfScheduleTime)
 				{
@@ -153,7 +153,8 @@ namespace LanvoTo.WebTime.Bocif
 
 				#endregion  day shifting
 
-				foreach (var workday in resources.Where(a => a.Employment != null && a.Employment.Id.ToInternalId() == group.Key).SelectMany(r => r.Workdays).ToList())
+				// A workday of a date planned only for other employees has no Schedule and adds no row.
+				foreach (var workday in resources.Where(a => a.Employment != null && a.Employment.Id.ToInternalId() == group.Key).SelectMany(r => r.Workdays).Where(w => w.Schedule != null).ToList())
 				{
 					var innerAbsenceIntervalDetected = false;
 					var absenceStart = DateTime.MinValue;

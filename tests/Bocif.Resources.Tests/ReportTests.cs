@@ -192,6 +192,18 @@ namespace Bocif.Resources.Tests
 		}
 
 		[Fact]
+		public void Scheduled_time_details_of_a_unit_whose_employees_work_on_different_days()
+		{
+			var c = server.Data();
+			int bo = c.EmploymentOID.Load(e => e.EmpId == int.Parse(server.Bo[0].Value)).Single().Id.Value;
+			Plan(server.AnnaResource, "Attendence", new DateTime(2026, 7, 6));
+			Plan(c.ResourceMembershipOID.Load(r => r.Oid_EmploymentId == bo).Single().Id.Value, "Attendence", new DateTime(2026, 7, 7));
+			string text = Pdf("Report/scheduledtimedetails;ou=" + server.Lager[0].Value + "?t=20260706-20260713&f=pdf");
+			Assert.Contains("07/06/2026", text);
+			Assert.Contains("07/07/2026", text);
+		}
+
+		[Fact]
 		public void Unknown_report_key_and_a_report_without_a_format_are_refused()
 		{
 			Assert.Equal(HttpStatusCode.NotFound, Server.Get("Report/nosuchreport;ou=1?f=pdf").Status);
