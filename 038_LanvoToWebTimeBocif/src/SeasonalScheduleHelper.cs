@@ -176,6 +176,7 @@ namespace LanvoTo.WebTime.Bocif
             // needs no query per season.
             var seasons = QueryContext.Entities.Schedule.Load(o => o.ParentId == schedule.Id,
                 i => i.ScheduleEntryOrNullByParentSchedule);
+            var standardTypes = EnumCache.Get<ScheduleStandardIntervalTypeEnumHandler>(false);
 
             return new SeasonalSchedule()
             {
@@ -186,7 +187,8 @@ namespace LanvoTo.WebTime.Bocif
                     Intervals = s.ScheduleEntryByParentSchedule.Select(se => new SeasonalScheduleInterval()
                     {
                         PeriodSet = DateSetToPeriodConverter.Convert(se.Schedule),
-                        Item = types.GetValueOrNull(se.IntervalSubTypeId)
+                        // An entry of a standard interval type holds only DefaultIntervalSubTypeId.
+                        Item = se.DefaultIntervalSubTypeId.HasValue ? standardTypes.GetValue(se.DefaultIntervalSubTypeId.Value) : (object)types.GetValueOrNull(se.IntervalSubTypeId)
                     }).ToList().ToArray()
                 }).ToList().ToArray()
             };

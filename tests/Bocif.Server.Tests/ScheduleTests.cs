@@ -2,6 +2,8 @@ using System.Linq;
 using System.Net;
 using System.Xml.Linq;
 using LanvoTo.Entities;
+using LanvoTo.WebTime.Bocif.Client;
+using WebTime = LanvoTo.WebTime.Bocif;
 using PRITANEX.Shared.Orm;
 using Xunit;
 
@@ -69,6 +71,20 @@ namespace Bocif.Server.Tests
 			Assert.Equal("16:00:00", read.Element(W + "Entries").Element(W + "Attendance").Element(W + "End").Value.Substring(0, 8));
 			Assert.True(HttpStatusCode.OK == server.Send("DELETE", "PlannedSchedule/" + id, null, out body), body);
 			Assert.DoesNotContain("Dagtid", server.Get("PlannedSchedule"));
+		}
+
+		// A seasonal schedule whose interval has a standard interval type reads back with that type.
+		[Fact]
+		public void Seasonal_schedule_interval_of_a_standard_type_reads_back_its_type()
+		{
+			var summer = new WebTime.CalendarPeriod { Start = new WebTime.CalendarEvent(1, WebTime.CalendarEventIndexOrder.FromStart, new WebTime.CalendarEventUnit(), new WebTime.CalendarEventInterval(6, WebTime.CalendarEventType.Month)),
+				End = new WebTime.CalendarEvent(1, WebTime.CalendarEventIndexOrder.FromEnd, new WebTime.CalendarEventUnit(), new WebTime.CalendarEventInterval(8, WebTime.CalendarEventType.Month)) };
+			var schedules = new PlannedScheduleClient(new HttpClient(new System.Uri(BocifServer.Prefix), BocifServer.User, BocifServer.Password));
+			schedules.Create(new WebTime.SeasonalSchedule { Name = "Sommarschema", IsShared = true, IsSharedSpecified = true, Season = new[] { new WebTime.ScheduleSeason { Name = "Sommar", Item = summer,
+				Intervals = new[] { new WebTime.SeasonalScheduleInterval(WebTime.ScheduleStandardIntervalType.Vacation, new WebTime.PeriodSet { Periods = new object[] { summer } }) } } } });
+			string id = RestTests.IdOf(server.Get("PlannedSchedule"), "PlannedSchedule", "Sommarschema");
+			XElement interval = XDocument.Parse(server.Get("PlannedSchedule/" + id + "?i=PlannedScheduleDetails")).Root.Element(W + "Season").Element(W + "Intervals").Element(W + "Interval");
+			Assert.Equal("Vacation", (string)interval.Element(W + "StandardType"));
 		}
 
 		// The server settings are stored and read back through the Settings resource.
