@@ -138,7 +138,7 @@ namespace LanvoTo.CasaWin.Import
 
             if ( this.EditEmployee )
             {
-                rightsGroup.AddGranted(RightsAttribute.Employee_UpdateName);
+                rightsGroup.AddGranted(RightsAttribute.Employee_UpdateDetails);
             }
 
             if ( this.CreateEmployee )

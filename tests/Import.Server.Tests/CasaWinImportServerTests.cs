@@ -96,6 +96,21 @@ namespace Import.Server.Tests
 				typeof(ImportConfigurationPanel).GetMethod(worker, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, new object[] { null, null });
 		}
 
+		// Rights code 2 at position 18 lets the group edit employees; changing names needs the flag at position 22.
+		[Fact]
+		public void EmployeeEditCodeGrantsEditRightButNotNameChange()
+		{
+			var table = new System.Data.DataTable();
+			table.Columns.Add("c7id");
+			table.Columns.Add("c7behorig");
+			var code = new string('0', 126).ToCharArray();
+			code[18] = '2';
+			new C7BehorRow(table.Rows.Add("EDIT", new string(code)));
+			var granted = RightsGroupCollection.GetCollection()["EDIT"].Granted;
+			Assert.Contains(LanvoTo.WebTime.Bocif.RightsAttribute.Employee_UpdateDetails, granted);
+			Assert.DoesNotContain(LanvoTo.WebTime.Bocif.RightsAttribute.Employee_UpdateName, granted);
+		}
+
 		// Employee 101 with two stamps today in CasaWin is exported and imported into webTime.
 		[Fact]
 		public void ExportedOrganizationAndRegistrationsAreImportedIntoWebTime()
