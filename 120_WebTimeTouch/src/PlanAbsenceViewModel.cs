@@ -153,7 +153,7 @@ namespace WebTimeTouch
             {
                 // Takes the first reason group whose function is Absence; other Absence groups are
                 // ignored.
-                var group = this.employment.Contract.RegistrationReasons.Where(o => o.ReasonGroup.FunctionSpecified == true && o.ReasonGroup.Function == RegistrationReasonGroupFunction.SchedulePlanning).FirstOrDefault();
+                var group = this.employment.Contract.RegistrationReasons.Where(o => o.ReasonGroup != null && o.ReasonGroup.FunctionSpecified == true && o.ReasonGroup.Function == RegistrationReasonGroupFunction.SchedulePlanning).FirstOrDefault();
                 if (group != null && group.ReasonGroup != null && group.ReasonGroup.Reason != null)
                 {
                     // Only reasons with a planning schedule and usage All or TeamPlanning are

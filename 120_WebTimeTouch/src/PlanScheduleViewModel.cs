@@ -99,7 +99,7 @@ namespace WebTimeTouch
             {
                 // Same selection as the absence screen but for Assignment groups, and a reason's
                 // date prompt is used when specified, otherwise None.
-                var group = this.employment.Contract.RegistrationReasons.Where(o => o.ReasonGroup.FunctionSpecified == true && o.ReasonGroup.Function == RegistrationReasonGroupFunction.ScheduleSubstitution).FirstOrDefault();
+                var group = this.employment.Contract.RegistrationReasons.Where(o => o.ReasonGroup != null && o.ReasonGroup.FunctionSpecified == true && o.ReasonGroup.Function == RegistrationReasonGroupFunction.ScheduleSubstitution).FirstOrDefault();
                 if (group != null && group.ReasonGroup != null && group.ReasonGroup.Reason != null)
                 {
                     this.intervalTypes = group.ReasonGroup.Reason.Where(o => o.SubstitutionSchedule != null && o.UsageSpecified == true && (o.Usage == RegistrationUsage.TerminalAndManual || o.Usage == RegistrationUsage.TeamPlanning)).Select(

@@ -270,9 +270,10 @@ namespace WebTimeTouch
 
         // Only the first reason whose group is flagged PlanSchedule is inspected; other reasons in
         // the same contract with that group function are ignored. A reason with a null ReasonGroup
-        // throws here rather than being skipped.
+        // is skipped.
         var planScheduleReasonGroup =
           employment.Contract.RegistrationReasons.Where(o =>
+            (o.ReasonGroup != null) &&
             (o.ReasonGroup.FunctionSpecified) &&
             (o.ReasonGroup.Function == RegistrationReasonGroupFunction.ScheduleSubstitution)).FirstOrDefault();
 

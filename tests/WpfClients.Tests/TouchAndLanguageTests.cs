@@ -1,11 +1,15 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
 using System.Threading;
 using System.Xml;
 using Database.Tests;
 using LanguageClient.Classes;
+using LanvoTo.WebTime.Bocif;
 using TsMasterConfig;
+using WebTimeTouch;
 using Xunit;
 
 namespace WpfClients.Tests
@@ -13,6 +17,7 @@ namespace WpfClients.Tests
 	/// <summary>
 	/// 006's /auto start, as far as its code loads without WPF (App and SyncResultWindow are WPF classes). 120's
 	/// settings (TouchSettingsViewModel) do not load under Mono: ReadSettings uses ClickOnce's ApplicationDeployment.
+	/// Its planning screens are built from an employment alone.
 	/// </summary>
 	public class TouchAndLanguageTests
 	{
@@ -42,6 +47,24 @@ namespace WpfClients.Tests
 				Assert.True(done.WaitOne(TimeSpan.FromSeconds(120)));
 				Assert.Null(sync.LatestResult.Error);
 			}
+		}
+
+		// 120's planning screens list their reasons from a contract that also holds a reason without a group
+		// (TouchViewModel's constructor reads the settings, so the screens get an unconstructed one).
+		[Fact]
+		public void Planning_screens_list_their_reasons_beside_a_reason_without_group()
+		{
+			var substitution = new RegistrationReasonGroup { Function = RegistrationReasonGroupFunction.ScheduleSubstitution, FunctionSpecified = true, Reason = new[] {
+				new RegistrationReason { Text = "Byte", Usage = RegistrationUsage.TerminalAndManual, UsageSpecified = true,
+					SubstitutionSchedule = new ScheduleCollection(new SeasonalSchedule { Id = new[] { new Identifier { Value = "7" } } }) } } };
+			var planning = new RegistrationReasonGroup { Function = RegistrationReasonGroupFunction.SchedulePlanning, FunctionSpecified = true, Reason = new[] {
+				new RegistrationReason { Usage = RegistrationUsage.TerminalAndManual, UsageSpecified = true, PlanningSchedule = new ScheduleIntervalType { Name = "Ledig" } } } };
+			var employment = new Employment { Contract = new Contract { RegistrationReasons = new[] {
+				new ContractReasonGroup(), new ContractReasonGroup { ReasonGroup = substitution }, new ContractReasonGroup { ReasonGroup = planning } } } };
+			var touch = (TouchViewModel)FormatterServices.GetUninitializedObject(typeof(TouchViewModel));
+
+			Assert.Equal("Byte", new PlanScheduleViewModel(employment, touch).IntervalTypes.Single().Name);
+			Assert.Equal("Ledig", new PlanAbsenceViewModel(employment, touch).IntervalTypes.Single().Name);
 		}
 	}
 }
