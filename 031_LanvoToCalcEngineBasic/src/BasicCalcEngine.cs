@@ -87,6 +87,7 @@ namespace LanvoTo.CalcEngine.Basic
       foreach (var referenceFactor in configuration.timeAmountReferences)
       {
         var accountRef = referenceFactor.reference;
+        factor = referenceFactor.factor;
 
         // References with no accounts in the dictionary are skipped silently.
         if (accountReferenceDictionary.ContainsKey(accountRef))

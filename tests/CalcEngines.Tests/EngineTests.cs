@@ -76,6 +76,16 @@ namespace CalcEngines.Tests
             Assert.Equal(new[] { "100 08:00-12:00 240" }, Calculate(xml, Activity(8, 12), Interval(10, 7, 13)));
         }
 
+        [Fact]
+        public void TimeAmountIsBookedTimesTheReferenceFactor()
+        {
+            StringWriter w = new StringWriter();
+            new XmlSerializer(typeof(BasicCalcEngineConfiguration)).Serialize(w, new BasicCalcEngineConfiguration { timeAmountReferences = new[] { new BasicCalcEngineTimeAmountReference { reference = "P", factor = 1.5m } } });
+            Provider provider = new Provider();
+            new BasicCalcEngine(Config(w.ToString()), null).CalculateTimeAmount(provider.Workpass, new ActivityProgressTimeAmount { ActivityId = 7, From = Day.AddHours(8), TimeAmount = TimeSpan.FromHours(2) }, Accounts);
+            Assert.Equal(new[] { "100 08:00-08:00 180" }, Booked(provider.Transactions));
+        }
+
         [Theory]
         [InlineData(null)]
         [InlineData("<BasicCalcEngineConfiguration><factor>")]
