@@ -214,14 +214,14 @@ namespace LanvoTo.Client.Advanced
                     return;
                 }
 
-                // The period string from the notification is split by the length of periodStart
-                // formatted in the current culture, so both dates in e.Period must use that same
-                // format and be joined by exactly one separator character. A date whose formatted
-                // length differs from periodStart's would be cut in the wrong place.
-                int countRes = periodStart.ToString().Count();
+                // The period string from the notification is "start:end", both dates in one format,
+                // so each holds the same number of colons and the middle colon joins them, whatever
+                // length each date formats to.
+                string[] periodParts = e.Period.Split(':');
+                int countRes = periodParts.Length / 2;
 
-                DateTime newFirst = DateTime.Parse(e.Period.Substring(0, countRes));
-                DateTime newLast = DateTime.Parse(e.Period.Substring(countRes + 1, countRes));
+                DateTime newFirst = DateTime.Parse(String.Join(":", periodParts, 0, countRes));
+                DateTime newLast = DateTime.Parse(String.Join(":", periodParts, countRes, countRes));
 
                 // The notified interval overlaps the selected period unless it ends before the
                 // start or begins after the end; only overlapping calculations affect the shown
