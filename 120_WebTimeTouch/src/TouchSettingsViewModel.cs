@@ -38,7 +38,7 @@ namespace WebTimeTouch
         private bool _useOnlineBackground;
         private bool _useCustomTerminalName;
         private bool _activateUsbReader;
-        private double _backgroundInterval;
+        private double _backgroundInterval = 4 * 60;
         private string _appStartupPath;
 
         private static readonly string _configurationFilename = "webtimetouch.xml";
