@@ -35,16 +35,19 @@ namespace LanvoTo.WebTime.Bocif.Client
         // GET /Application232/organization/1/employee?i=group
         Employee[] IEmployeeService.GetEmployeesWithInclude(OrganizationIdentifier oid, EmployeeIdentifier[] employeeIds, ViewPeriod period, string include)
         {
-            // Returns a one-item array; with no identifiers GetIdentifier gives null, and the
-            // whole employee collection is then read as a single Employee.
-            return new Employee[] { this.Get(oid, period, include, this.GetIdentifier(employeeIds)) };
+            // Returns a one-item array for one identifier; with no identifiers GetIdentifier gives
+            // null, and the whole employee collection is then read.
+            string identifier = this.GetIdentifier(employeeIds);
+            return identifier == null ? this.Get(oid, period, include) : new Employee[] { this.Get(oid, period, include, identifier) };
         }
 
         // GET /Application232/organization/1/employee?i=group
         Employee[] IEmployeeService.GetEmployeesWithInclude(OrganizationIdentifier oid, EmployeeIdentifier[] employeeIds, ViewPeriod period, string include, bool writeToEventLog)
         {
             // The flag is sent as the matrix parameter ";writeToEventLog=true" only when set.
-            return new Employee[] { this.Get(oid, period, include, this.GetIdentifier(employeeIds), (writeToEventLog ? new Dictionary<string, string> { { "writeToEventLog", "true" } } : null)) };
+            string identifier = this.GetIdentifier(employeeIds);
+            Dictionary<string, string> parameters = (writeToEventLog ? new Dictionary<string, string> { { "writeToEventLog", "true" } } : null);
+            return identifier == null ? this.GetAll(period, include, parameters) : new Employee[] { this.Get(oid, period, include, identifier, parameters) };
         }
 
 

@@ -53,6 +53,14 @@ namespace Bocif.Tests
         }
 
         [Fact]
+        public void EmployeesWithoutIdentifiersAreReadAsTheWholeCollection()
+        {
+            IEmployeeService employees = new EmployeeClient(new HttpClient(server.BaseUri, "anna", "secret"));
+            Assert.Equal(new[] { "E1", "E2" }, employees.GetEmployeesWithInclude(null, null, ViewPeriod.Now, "group").Select(e => e.EmployeeNumber));
+            Assert.Equal("GET employee?t=now&i=group", LastRequest());
+        }
+
+        [Fact]
         public void EmploymentPayrollRequestGoesAsQueryContextParameter()
         {
             IEmploymentService employments = new EmploymentClient(new HttpClient(server.BaseUri, "anna", "secret"));
