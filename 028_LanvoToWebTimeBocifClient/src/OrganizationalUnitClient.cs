@@ -35,9 +35,9 @@ namespace LanvoTo.WebTime.Bocif.Client
         // GET /Application232/organization/1/organizationalunit/1
         OrganizationalUnit[] IOrganizationalUnitService.GetOrganizationalUnitsWithInclude(OrganizationIdentifier oid, Identifier[] ouids, ViewPeriod period, string include)
         {
-            // Only zero or one identifier is accepted; zero reads the whole collection as one
-            // unit.
-            return new OrganizationalUnit[] { this.Get(oid, period, include, this.GetIdentifierString(ouids)) };
+            // Only zero or one identifier is accepted; zero reads the whole collection.
+            string identifier = this.GetIdentifierString(ouids);
+            return identifier == null ? this.Get(oid, period, include) : new OrganizationalUnit[] { this.Get(oid, period, include, identifier) };
         }
 
         OrganizationalUnit[] IOrganizationalUnitService.GetOrganizationalUnitDescendants(OrganizationIdentifier oid, Identifier parent, ViewPeriod period)

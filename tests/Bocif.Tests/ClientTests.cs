@@ -53,11 +53,14 @@ namespace Bocif.Tests
         }
 
         [Fact]
-        public void EmployeesWithoutIdentifiersAreReadAsTheWholeCollection()
+        public void EmployeesAndUnitsWithoutIdentifiersAreReadAsTheWholeCollection()
         {
             IEmployeeService employees = new EmployeeClient(new HttpClient(server.BaseUri, "anna", "secret"));
             Assert.Equal(new[] { "E1", "E2" }, employees.GetEmployeesWithInclude(null, null, ViewPeriod.Now, "group").Select(e => e.EmployeeNumber));
             Assert.Equal("GET employee?t=now&i=group", LastRequest());
+
+            IOrganizationalUnitService units = new OrganizationalUnitClient(new HttpClient(server.BaseUri, "anna", "secret"));
+            Assert.Equal(new[] { "U1" }, units.GetOrganizationalUnitsWithInclude(null, null, ViewPeriod.Now, "").Select(u => u.Name));
         }
 
         [Fact]

@@ -72,6 +72,7 @@ namespace Bocif.Tests
                 response.StatusCode = 409;
                 result = new Error { Message = "Exists", Description = "Employee 409 exists." };
             }
+            else if (resource == "organizationalunit") result = new[] { new OrganizationalUnit { Name = "U1" } };
             else if (resource.Contains("/")) result = new Employee { EmployeeNumber = "E5" };
             else result = new[] { new Employee { EmployeeNumber = "E1" }, new Employee { EmployeeNumber = "E2" } };
             string encoding;
