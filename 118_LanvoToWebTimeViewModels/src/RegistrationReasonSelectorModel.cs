@@ -136,9 +136,7 @@ namespace LanvoTo.WebTime.ViewModels
                 // the localized text and compare equal to any other empty item.
                 items.Add(new RegistrationReasonSelectorModelItem(this, null, null));
 
-                // Used only as a gate, but the loops below read the unfiltered list, so a contract
-                // reason with a null group throws in SelectMany whenever another reason has a
-                // group.
+                // Contract reasons without a group are left out; the loops below read this list.
                 List<ContractReasonGroup> contractReasonGroups =
                     employee.Employments.FirstOrDefault().Contract.RegistrationReasons
                     .Where(t => t.ReasonGroup != null)
@@ -157,8 +155,8 @@ namespace LanvoTo.WebTime.ViewModels
                             // Order is by the contract reason's position, then by the reason's
                             // position inside its group, and only groups with the Normal function
                             // are kept.
-                            foreach (RegistrationReasonSelectorModelItem rrsmItem in employee.Employments.FirstOrDefault()
-                                .Contract.RegistrationReasons.OrderBy(r => r.Position)
+                            foreach (RegistrationReasonSelectorModelItem rrsmItem in contractReasonGroups
+                                .OrderBy(r => r.Position)
                                 .SelectMany(g => g.ReasonGroup.Reason.EmptyIfNull().OrderBy(r => r.Position).Select(r => new
                                     {
                                         Group = g.ReasonGroup,
@@ -181,8 +179,8 @@ namespace LanvoTo.WebTime.ViewModels
 
                         if (contractReasonGroups.Count > 0)
                         {
-                            foreach (RegistrationReasonSelectorModelItem rrsmItem in employee.Employments.FirstOrDefault()
-                                .Contract.RegistrationReasons.OrderBy(r => r.Position)
+                            foreach (RegistrationReasonSelectorModelItem rrsmItem in contractReasonGroups
+                                .OrderBy(r => r.Position)
                                 .SelectMany(g => g.ReasonGroup.Reason.EmptyIfNull().OrderBy(r => r.Position).Select(r => new
                                     {
                                         Group = g.ReasonGroup,
