@@ -48,7 +48,7 @@ namespace LanvoTo.WebTime.ViewModels
 
         /// <summary>
         /// With no address set, a built-in default feed is used. An address that cannot be made
-        /// into a URI after encoding is ignored, and the previous source stays in place.
+        /// into a URI is ignored, and the previous source stays in place.
         /// </summary>
         private void SetRssSource()
         {
@@ -63,9 +63,7 @@ namespace LanvoTo.WebTime.ViewModels
                 {
                     try
                     {
-                        // HtmlEncode turns characters such as & into entities before the URI is
-                        // built, so a query string with several parameters comes through changed.
-                        data.Source = new Uri(WebUtility.HtmlEncode(RssAddress.ToString()));
+                        data.Source = new Uri(RssAddress.ToString());
                     }
                     catch
                     {
