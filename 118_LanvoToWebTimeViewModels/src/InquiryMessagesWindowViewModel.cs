@@ -107,7 +107,11 @@ namespace LanvoTo.WebTime.ViewModels
                                                    EmployeeId = emp.Id.ToInternalInt().Value,
                                                    Time = ExtractStartDate(SelectedInquiry.Content)
                                                });
-                // The window closes only after the correction view has been asked to open.
+                // The window closes only after the correction view has been asked to open, and
+                // stops reloading on notifications then. The "message" subscription stays, as the
+                // personal messages window subscribes the same one.
+                if (BocifModel.Current.Notifications != null)
+                    BocifModel.Current.Notifications.ResourceChanged -= Notifications_ResourceChanged;
                 CloseAction.Invoke();
             }
         }
