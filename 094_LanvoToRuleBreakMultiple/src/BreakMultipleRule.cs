@@ -161,10 +161,6 @@ namespace LanvoTo.Rule.Break.Multiple {
                             continue;
                         }
                         
-                        // Once any break is planned, the last attendance piece has no fixed Length
-                        // of its own, because the original length no longer matches what is left.
-                        originalLength = null;
-
                         var after = XmlConvert.ToTimeSpan(b.breakAfter);
                         var length = XmlConvert.ToTimeSpan(b.breakLength);
                         var minimumPlannedTimeAfterBreak =
@@ -181,6 +177,10 @@ namespace LanvoTo.Rule.Break.Multiple {
 
                             break;
                         }
+
+                        // Once any break is planned, the last attendance piece has no fixed Length
+                        // of its own, because the original length no longer matches what is left.
+                        originalLength = null;
 
                         // The attendance piece before the break runs from the current start for
                         // breakAfter. Each later break is measured from the end of the break

@@ -154,6 +154,20 @@ namespace Rules.BreakOnCall.Tests
             Assert.Empty(fields.Where(f => !string.IsNullOrEmpty(f.LabelTextId) && string.IsNullOrEmpty(texts.GetString(f.LabelTextId))).Select(f => f.LabelTextId));
         }
 
+        // A break setting that leaves too little of the day after it plans nothing; the day keeps its attendance as planned.
+        [Fact]
+        public void BreakThatDoesNotFitLeavesTheAttendanceWithItsLength()
+        {
+            IRule rule = Create(new BreakMultipleRuleControl(), new BreakMultipleRuleConfiguration {
+                Header = new BreakMultipleRuleConfigurationHeader { IntervalSubTypeIdPlannedAttendance = 3 },
+                Intervals = new BreakMultipleRuleInterval[0],
+                BreakSettings = new[] { new BreakMultipleSetting { IntervalSubTypeIdBreak = 2, planBreakIfNotPlanned = true, breakAfter = "PT4H", breakLength = "PT30M", minimumPlannedTimeAfterBreak = "PT1H" } } });
+            EffectiveScheduleInterval attendance = Interval(103, Day.AddHours(8), Day.AddHours(13));
+            attendance.Length = TimeSpan.FromHours(4);
+            List<EffectiveScheduleInterval> effective = rule.GetEffectiveSchedule(new PlannedDay(attendance), new List<EffectiveScheduleInterval>(), Day, Day.AddDays(1));
+            Assert.Equal(new[] { "8-13 103 04:00:00" }, effective.Select(e => string.Format("{0}-{1} {2} {3}", e.Start.Hour, e.End.Hour, e.IntervalSubTypeId, e.Length)));
+        }
+
         internal static IRule Create(IRuleControl control, object configuration)
         {
             StringWriter xml = new StringWriter();
@@ -179,5 +193,34 @@ namespace Rules.BreakOnCall.Tests
             string txt = configType.FullName.Replace("Configuration", "Txt");
             return new ResourceManager(txt, configType.Assembly);
         }
+    }
+
+    // One day of planned intervals, as a contract hands its work days to a rule.
+    class PlannedDay : IWorkDayCollection, IWorkDay
+    {
+        readonly List<IWorkPass> m_passes;
+        public PlannedDay(params IWorkPass[] passes) { m_passes = passes.ToList(); }
+        public IEnumerable<IWorkDay> WorkDayList(List<int> subTypeIdList) { return WorkDayList(); }
+        public IEnumerable<IWorkDay> WorkDayList() { return new[] { this }; }
+        public IEnumerable<T> WorkPassList<T>() where T : IWorkPass { return List<T>(); }
+        public bool IsEmpty { get; set; }
+        public bool IsComplete { get { return false; } }
+        public bool IsViolated { get { return false; } }
+        public bool IsPartMissing { get { return false; } }
+        public bool HasBorderIntervalWorkPass { get { return false; } }
+        public bool HasOnlyBorderIntervalWorkPass { get { return false; } }
+        public bool HasForcedCalculation { get; set; }
+        public bool HasOnlyManualTransactions { get { return false; } }
+        public IEnumerable<T> List<T>() where T : IWorkPass { return m_passes.OfType<T>().ToList(); }
+        public void ToAdd(IWorkPass interval) { m_passes.Add(interval); }
+        public void ToRemove(IWorkPass interval) { m_passes.Remove(interval); }
+        public void AfterEnumeration() { }
+        public T GetFirstOrNull<T>() where T : IWorkPass { return List<T>().FirstOrDefault(); }
+        public T GetLastOrNull<T>() where T : IWorkPass { return List<T>().LastOrDefault(); }
+        public int Count { get { return m_passes.Count; } }
+        public DateTime AccountDate { get { return m_passes[0].Start.Date; } }
+        public void SetStatus(WorkpassStatus status, ViolationLevel violationLevel, string violationDescription) { throw new NotSupportedException(); }
+        public void SetViolationStatus(ViolationType violationType, ViolationLevel violationLevel, string violationDescription) { throw new NotSupportedException(); }
+        public void SetRegistrationDirection(DateTime registrationTime, RegistrationDirection direction) { throw new NotSupportedException(); }
     }
 }
