@@ -73,6 +73,7 @@ namespace LanvoTo.Component.Reports
 
         System.Collections.Hashtable PageHeaders = new System.Collections.Hashtable();
         System.Xml.XmlNode cur_Header;
+        System.Xml.XmlNode cur_HeaderLayout;
         System.Xml.XmlDocument docLayout;
         System.Xml.XmlDocument docData;
 
@@ -505,6 +506,7 @@ namespace LanvoTo.Component.Reports
             if (PageHeaders.ContainsKey(page))
             {
                 cur_Header = PageHeaders[page] as System.Xml.XmlNode;
+                cur_HeaderLayout = PageHeaders[page.iPageNo+"layout"] as System.Xml.XmlNode;
             }
             
             if (cur_Header == null)
@@ -515,7 +517,7 @@ namespace LanvoTo.Component.Reports
             {
                 switch (headerItem.Name)
                 {
-                    case "Table": rY = DrawTableHeader(rY, headerItem, PageHeaders[page.iPageNo+"layout"] as System.Xml.XmlNode, page); break;
+                    case "Table": rY = DrawTableHeader(rY, headerItem, cur_HeaderLayout, page); break;
                     case "Header": fp = new Root.Reports.FontPropMM(fd, 3);
                                    fp.bBold = true;
                                    rY = DrawString(headerItem.InnerText, page, rPosLeft+1, rY);

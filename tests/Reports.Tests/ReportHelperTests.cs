@@ -63,6 +63,32 @@ namespace Reports.Tests
         }
 
         [Fact]
+        public void HeaderTableKeepsItsColumnsOnAPageThatReusesTheHeader()
+        {
+            XmlReportData data = new XmlReportData();
+            XmlPageHeader pageHeader = new XmlPageHeader("PageHeader");
+            XmlReportTable period = new XmlReportTable("Period", "Från", "Till");
+            XmlReportTableRow row = new XmlReportTableRow();
+            row.AddColumn("2026-01-01");
+            row.AddColumn("2026-01-31");
+            period.AddRow(row);
+            pageHeader.AddTable(period);
+            data.AddPageHeader(pageHeader);
+            data.AddText("First", "Första sidan");
+            data.AddText("Second", "Andra sidan");
+
+            byte[] pdf = ReportHelper.GenerateReport(data, Layout(@"<ReportLayout>
+                  <Item id='PageHeader'><Column Width='40' /><Column Width='40' /></Item>
+                  <Item id='First' type='Text' /><Item id='PageBreak' /><Item id='Second' type='Text' />
+                </ReportLayout>"));
+
+            var pages = PdfText.Pages(pdf);
+            Assert.Equal(2, pages.Count);
+            Assert.Contains("Andra sidan", pages[1]);
+            Assert.All(pages, p => Assert.Contains("2026-01-31", p));
+        }
+
+        [Fact]
         public void TextReportWithPageBreaks()
         {
             byte[] pdf = ReportHelper.GenerateTextReportWithPageBreak(new List<Section>
