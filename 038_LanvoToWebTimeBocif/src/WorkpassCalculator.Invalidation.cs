@@ -270,14 +270,14 @@ namespace LanvoTo.WebTime.Bocif
 					// and skipped.
 					if (from3 != null && to3 != null && from3 < to3)
 					{
+						ViewPeriod employmentPeriod = viewPeriod;
 						if (!isHourly)
 						{
-							// This replaces the shared viewPeriod, so later rows and the schedule
-							// swap step below see the last employment's range rather than the
-							// original period.
-							viewPeriod = new ViewPeriod(new DateTime?(from3.Value), new DateTime?(to3.Value));
+							// The employment is queued for its own range; viewPeriod stays the
+							// requested period for the schedule swap step below.
+							employmentPeriod = new ViewPeriod(new DateTime?(from3.Value), new DateTime?(to3.Value));
 						}
-						WorkpassCalculator.EnqueueEmploymentRecalculation(employee.Id, viewPeriod, false, false);
+						WorkpassCalculator.EnqueueEmploymentRecalculation(employee.Id, employmentPeriod, false, false);
 					}
 					else
 					{

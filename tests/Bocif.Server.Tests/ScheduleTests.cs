@@ -73,6 +73,84 @@ namespace Bocif.Server.Tests
 			Assert.DoesNotContain("Dagtid", server.Get("PlannedSchedule"));
 		}
 
+		// Saving a shared schedule queues the days of a swap to it, though the other employment on the schedule ended before the swap.
+		[Fact]
+		public void Saved_schedule_queues_the_swap_to_it_outside_the_range_of_its_other_employment()
+		{
+			string body;
+			string schedule = "<PlannedSchedule xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xsi:type=\"WeeklySchedule\" " + RestTests.Ns + "><Name>Bytesschema</Name><IsShared>true</IsShared>"
+				+ "<Entries><DayOfWeek>1</DayOfWeek><Attendance><Start>07:00:00</Start><End>16:00:00</End></Attendance></Entries></PlannedSchedule>";
+			Assert.True(HttpStatusCode.Created == server.Send("POST", "PlannedSchedule", schedule, out body), body);
+			string id = RestTests.IdOf(server.Get("PlannedSchedule"), "PlannedSchedule", "Bytesschema");
+			var data = new LanvoToDataContext(new MsSqlDatabase(), server.Database.ConnectionString());
+			var company = data.Company.New();
+			company.Name = "Byte AB";
+			company.Save();
+			var unit = data.OUOID.New();
+			unit.Save();
+			var history = data.OUHistory.New();
+			history.Oid_OUId = unit.Id.Value;
+			history.Name = "Byte enhet";
+			history.CompanyId = company.Id.Value;
+			history.IsAttest = true;
+			history.IsSelfAttest = false;
+			history.IsPayroll = false;
+			history.DisplayType = 0;
+			history.Save();
+			System.Func<string, int?, System.DateTime?, System.DateTime?, ResourceMembershipOID> member = (number, regular, from, to) =>
+			{
+				var absence = data.Schedule.New();
+				absence.Name = "Frånvaro " + number;
+				absence.Valid = new PRITANEX.Shared.DateSet.DateSetStarting();
+				absence.IsShared = false;
+				absence.IsHidden = false;
+				absence.ScheduleModel = ScheduleModel.IntervalsFlat;
+				absence.Save();
+				var employee = data.EmployeeOID.New();
+				employee.FirstName = "Byte";
+				employee.LastName = number;
+				employee.Save();
+				var employment = data.EmploymentOID.New();
+				employment.EmpId = employee.Id.Value;
+				employment.CompanyId = company.Id.Value;
+				employment.ScheduleAbsenceId = absence.Id.Value;
+				employment.EmploymentNo = number;
+				employment.Save();
+				var oid = data.ResourceMembershipOID.New();
+				oid.Oid_EmploymentId = employment.Id.Value;
+				oid.Save();
+				var membership = data.ResourceMembership.New();
+				membership.Oid_ResourceMembershipId = oid.Id.Value;
+				membership.Oid_OUId = unit.Id.Value;
+				membership.ScheduleIdRegularId = regular;
+				membership.From = from;
+				membership.To = to;
+				membership.IsPrimary = true;
+				membership.IsAttestDelegated = false;
+				membership.IsPayrollDelegated = false;
+				membership.IsOnCallEnabled = false;
+				membership.Save();
+				return oid;
+			};
+			member("7401", int.Parse(id), new System.DateTime(2024, 1, 1), new System.DateTime(2024, 3, 1));
+			ResourceMembershipOID swapped = member("7402", null, new System.DateTime(2024, 1, 1), null);
+			var swap = data.ScheduleSwap.New();
+			swap.Oid_ResourceMembershipId = swapped.Id.Value;
+			swap.ScheduleIdRegularId = int.Parse(id);
+			swap.From = new System.DateTime(2024, 4, 1);
+			swap.To = new System.DateTime(2024, 4, 8);
+			swap.Reason = default(SwapReason);
+			swap.Save();
+
+			Assert.True(HttpStatusCode.OK == server.Send("PUT", "PlannedSchedule/" + id, schedule.Replace("<Name>Bytesschema</Name>", "<Id>" + id + "</Id><Name>Bytesschema</Name>").Replace("16:00:00", "15:00:00"), out body), body);
+			int swappedEmployment = swapped.Oid_EmploymentId;
+			// Still in the queue, or the calc worker has already taken it.
+			bool queued = false;
+			for (int i = 0; i < 600 && !(queued = data.CalcQueue.Load(q => q.Oid_EmploymentId == swappedEmployment).Any(q => q.From <= swap.From && q.To >= swap.To)) && !server.Log.Contains("employment " + swappedEmployment + " for period") && !server.Log.Contains("Done for employment " + swappedEmployment + " period"); i++)
+				System.Threading.Thread.Sleep(100);
+			Assert.True(queued || server.Log.Contains("employment " + swappedEmployment + " for period") || server.Log.Contains("Done for employment " + swappedEmployment + " period"), server.Log);
+		}
+
 		// A seasonal schedule whose interval has a standard interval type reads back with that type.
 		[Fact]
 		public void Seasonal_schedule_interval_of_a_standard_type_reads_back_its_type()
