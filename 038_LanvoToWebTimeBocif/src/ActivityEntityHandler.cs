@@ -494,7 +494,7 @@ namespace LanvoTo.WebTime.Bocif
                 {
                     if (ouIds.Any())
                     {
-                        if (!ouIds.Contains(reg.ResourceMembership.Id.ToInternalId().Value))
+                        if (!ouIds.Contains(reg.ResourceMembership.OrganizationalUnit.Id.ToInternalId().Value))
                         {
                             continue;
                         }

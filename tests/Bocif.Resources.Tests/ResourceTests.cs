@@ -131,6 +131,27 @@ namespace Bocif.Resources.Tests
 			Assert.Equal(int.Parse(root.Id[0].Value), server.Data().ProjectReporting.LoadSingleOrNull(o => o.ResourceMembershipOId == resource & o.From == start).ActivityId);
 		}
 
+		// The project statistics of a unit list the employee of the unit who reported progress on an activity.
+		[Fact]
+		public void Project_statistics_of_a_unit_list_its_employee_reporting_progress()
+		{
+			HttpClient http = server.Client();
+			var items = new ActivityItemClient(http);
+			items.Create(new ActivityItem { Name = "Lastning", StartTime = new DateTime(2026, 1, 1), StartTimeSpecified = true, EndTime = new DateTime(2027, 12, 31), EndTimeSpecified = true });
+			var projects = new ProjectClient(http);
+			projects.Create(new Project { Name = "Flytt", OrganizationalUnit = new OrganizationalUnit { Id = server.Lager }, RootActivity = new Activity { Project = new Project { Name = "Flytt" },
+				SubActivities = new[] { new Activity { ActivityItem = new ActivityItem { Id = items.GetAll().Single(i => i.Name == "Lastning").Id, Name = "Lastning" } } } } });
+			string loading = projects.GetAll("activity").Single(p => p.Name == "Flytt").Activities.Single().SubActivities.Single().Id[0].Value;
+			int bo = int.Parse(server.Bo[0].Value);
+			int resource = server.Data().ResourceMembershipOID.LoadSingleOrNull(o => o.Oid_EmploymentOrNull.EmpId == bo).Id.Value;
+			new ActivityProgressClient(http).Create(new ActivityProgress { Item = new Activity { Id = Server.Id(int.Parse(loading)) }, ResourceMembership = new ResourceMembership { Id = Server.Id(resource) },
+				StartOrTime = new DateTime(2026, 11, 3, 8, 0, 0), End = new DateTime(2026, 11, 3, 10, 0, 0), EndSpecified = true, IsManualTransaction = true, IsManualTransactionSpecified = true, TimeAmount = "PT2H" });
+			Project statistics = projects.GetAll(new ViewPeriod(new DateTime(2026, 11, 1), new DateTime(2026, 12, 1)), "activity/activityprogress/resourcemembership/employment/employee", null,
+				new Dictionary<string, string> { { "isStatisticsQuery", "true" }, { "sortOnOuIds", server.Lager[0].Value } }).Single(p => p.Name == "Flytt");
+			Activity reported = statistics.Activities.Single().SubActivities.Single(a => a.Id[0].Value == loading);
+			Assert.Equal(server.Bo[0].Value, reported.Employees.Single().Employee.Id[0].Value);
+		}
+
 		[Fact]
 		public void Calc_engines_are_listed_without_their_interval_type_references()
 		{
