@@ -511,7 +511,9 @@ namespace LanvoTo.WebTime.Bocif
 
 		void IContractWorkpassProvider.RemoveAccountTransaction(LanvoTo.Contracts.AccountTransaction transaction)
 			{
-			resultingTransactions.Remove(transaction);
+			// The balance provider is given the amount negated, so it no longer counts the transaction.
+			if (resultingTransactions != null && resultingTransactions.Remove(transaction) && !object.ReferenceEquals(accountBalanceProvider, null))
+				accountBalanceProvider.AddTransaction(new LanvoTo.Contracts.AccountTransactionWithOptIntervals(transaction).Multiply(-1));
 			}
 
 		/// <summary>
