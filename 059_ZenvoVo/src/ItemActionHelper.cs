@@ -200,11 +200,11 @@ namespace ZenvoVo
                  
                     break;
                 case ActionDescription.ActionGroup.Preview:
-                    this.Print(item.ActionPrint(action.Action.CustomPredicates), false);
+                    this.Print(item.ActionPrint(action.Action.CustomPredicates), true);
                     shouldRefresh = false;
                     break;
                 case ActionDescription.ActionGroup.Print:
-                    this.Print(item.ActionPrint(action.Action.CustomPredicates), true);
+                    this.Print(item.ActionPrint(action.Action.CustomPredicates), false);
                     shouldRefresh = false;
                     break;
                 case ActionDescription.ActionGroup.Show:

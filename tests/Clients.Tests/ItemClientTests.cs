@@ -84,7 +84,7 @@ namespace Clients.Tests
         public TSIdent Add(Item item) { throw new NotSupportedException(); }
         public Item New() { throw new NotSupportedException(); }
         public Item NewCopy(PredicateItem predicateItem) { throw new NotSupportedException(); }
-        public byte[] Print(PredicateItem predicateItem) { throw new NotSupportedException(); }
+        public byte[] Print(PredicateItem predicateItem) { return System.Text.Encoding.ASCII.GetBytes("%PDF-1.4"); }
         public void Update(Item item) { Updated.Add(item); }
         public void Delete(Item item) { throw new NotSupportedException(); }
         public override object InitializeLifetimeService() { return null; }
@@ -179,6 +179,53 @@ namespace Clients.Tests
             }
         }
     
+        [Fact]
+        public void PrintAction_SendsTheRecordToThePrinter()
+        {
+            // a stand-in for the print spooler, first on the PATH, notes the file it was given
+            string bin = Path.Combine(Path.GetTempPath(), "printer-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(bin);
+            File.WriteAllText(Path.Combine(bin, "print"), "#!/bin/sh\necho \"$@\" > " + Path.Combine(bin, "print.txt") + "\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, "print")).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+            LoggedOff();
+            try
+            {
+                using (Form form = new Form())
+                {
+                    ItemMainMenu menu = new ItemMainMenu();
+                    ItemTreeEditor tree = new ItemTreeEditor { Dock = DockStyle.Fill };
+                    form.Controls.Add(tree);
+                    form.Show();
+                    DateSetEditorTests.OnNextDialog(dialog => LogOn(dialog, "hemligt"));
+                    Assert.True(menu.TryInitialize());
+                    ItemDescription description = ItemDescriptionHelper.GetItemDescription("test/Persons");
+                    tree.SetItemSource(description);
+                    Application.DoEvents();
+                    ActionHelper helper = new ActionHelper(tree);
+
+                    // a message box saying the printout failed is closed, so the action returns
+                    using (Timer closer = new Timer { Interval = 50 })
+                    {
+                        closer.Tick += (s, e) => { foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList()) box.Close(); };
+                        closer.Start();
+                        helper.PerformAction(new ActionContainer(null, description, null, new ActionDescription("Skriv ut", ActionDescription.ActionGroup.Print)));
+                    }
+                    string printed = Path.Combine(bin, "print.txt");
+                    for (int i = 0; i < 100 && (!File.Exists(printed) || new FileInfo(printed).Length == 0); i++)
+                        System.Threading.Thread.Sleep(100);
+                    Assert.True(File.Exists(printed));
+                    File.Delete(File.ReadAllText(printed).Trim());
+                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Directory.Delete(bin, true);
+            }
+        }
+
         [Fact]
         public void Logon_CancelledAbortsAndTheNextCallAsksAgain()
         {
