@@ -95,7 +95,9 @@ namespace DateSetEditorTest {
 
         private void StartChanged(object sender, EventArgs args) {
             eventLock.Take(delegate {
-                if (TryParse(startTextBox.Text, out start)) {
+                TimeSpan typed;
+                if (TryParse(startTextBox.Text, out typed)) {
+                    start = typed;
                     // A start of 24:00 or more wraps into the day: 25:30 becomes 01:30.
                     if (start.TotalDays >= 1) {
                         start = TimeSpan.FromMinutes((int)start.TotalMinutes % 1440);
@@ -130,10 +132,12 @@ namespace DateSetEditorTest {
 
         private void DurationChanged(object sender, EventArgs args) {
             eventLock.Take(delegate {
-                // A failed parse leaves duration as zero, since the out parameter is assigned even
-                // on failure.
-                if (TryParse(durationTextBox.Text, out duration))
+                // A failed parse keeps the last duration.
+                TimeSpan typed;
+                if (TryParse(durationTextBox.Text, out typed)) {
+                    duration = typed;
                     UpdateEnd();
+                }
             });
         }
 

@@ -104,6 +104,22 @@ namespace Clients.Tests
         }
 
         [Fact]
+        public void TimeOfDay_TextThatDoesNotParseKeepsTheStartAndTotal()
+        {
+            DateSetItem item;
+            Assert.True(new TimeOfDayDateSetType().TryParse(TimeOfDay(8, 0, 17, 0), out item));
+            OnNextDialog(dialog =>
+            {
+                Find<TextBox>(dialog, "startTextBox").Text = "08:00x";
+                Find<TextBox>(dialog, "durationTextBox").Text = "9x";
+            });
+            Assert.True(item.Edit());
+            TimeOfDayDateSetType.TimeOfDayDateSetItem edited = (TimeOfDayDateSetType.TimeOfDayDateSetItem)item;
+            Assert.Equal(TimeSpan.FromHours(8), edited.Start);
+            Assert.Equal(TimeSpan.FromHours(9), edited.Duration);
+        }
+
+        [Fact]
         public void WholeDay_KeepsItsTwentyFourHours()
         {
             DateSetItem item;
