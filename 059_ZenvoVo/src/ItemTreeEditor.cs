@@ -86,7 +86,7 @@ namespace ZenvoVo
 			if (sourceItem.IsNew && sourceItem.Item.ValueList.ContainsKey("Name"))
 			{
 				bool foundMatch = false;
-				while (path.Count > 0)
+				while (item != null)
 				{
 					foreach (ItemTreeView.ItemTreeNode nTreeNode in nodes)
 					{
@@ -109,8 +109,9 @@ namespace ZenvoVo
 						}
 					}
 					// The pop happens after the level is scanned, so the first pass compares
-					// against sourceItem itself rather than the top of the path.
-					item = path.Pop();
+					// against sourceItem itself rather than the top of the path, and a last pass,
+					// after the path is used up, looks for it below its parent.
+					item = path.Count > 0 ? path.Pop() : null;
 					if (foundMatch)
 					{
 						break;

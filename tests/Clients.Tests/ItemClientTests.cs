@@ -28,6 +28,8 @@ namespace Clients.Tests
             RemotingServices.Marshal(new Resolver(), "LanvoTo.zalnebex.se/ComponentUriResolver");
             RemotingServices.Marshal(new Menu(), "LanvoTo.zalnebex.se/Menu");
             RemotingServices.Marshal(Persons, "test/Persons");
+            RemotingServices.Marshal(new Teams(), "test/Teams");
+            RemotingServices.Marshal(new Members(), "test/Members");
         }
 
         public AuthenticationIdentity GetIdentity(string name) { return name == "anna" ? new AuthenticationIdentity("anna", "hemligt") : null; }
@@ -86,6 +88,101 @@ namespace Clients.Tests
         public Item NewCopy(PredicateItem predicateItem) { throw new NotSupportedException(); }
         public byte[] Print(PredicateItem predicateItem) { return System.Text.Encoding.ASCII.GetBytes("%PDF-1.4"); }
         public void Update(Item item) { Updated.Add(item); }
+        public void Delete(Item item) { throw new NotSupportedException(); }
+        public override object InitializeLifetimeService() { return null; }
+    }
+
+    // A register of teams, each listing its members below it.
+    public class Teams : MarshalByRefObject, IItem, IItemDescription
+    {
+        readonly List<Item> items = new List<Item> { Team(1, "Lag A"), Team(2, "Lag B") };
+
+        static Item Team(int id, string name)
+        {
+            Item item = new Item(new TSString(name));
+            item.ValueList["TeamId"] = new TSIdent(id);
+            item.ValueList["Name"] = new TSString(name);
+            return item;
+        }
+
+        public ItemDescription GetItemDescription()
+        {
+            ValueGroupDescription group = new ValueGroupDescription();
+            group.DescrList.Add(new IdentValueDescription("TeamId", "", "Id", false, true));
+            group.DescrList.Add(new StringValueDescription("Name", "", "Namn", false, false, "", 40, 1));
+            ItemDescription description = new ItemDescription { Uri = "test/Teams", Caption = "Lag", ActionList = new List<ActionDescription>(), InlineListDetailed = new List<ReferenceValueDescription>() };
+            description.InlineList = new List<ReferenceValueDescription> { new ReferenceValueDescription("Members", "", "Medlemmar", false, false, "test/Members", new PredicateCollection(new Relation("TeamId", "TeamId"))) };
+            description.DescriptionName = group.DescrList[1];
+            description.GroupList.Add(group);
+            return description;
+        }
+
+        public List<Item> GetItems() { return items; }
+        public int GetItemsCount() { return items.Count; }
+        public List<Item> GetItems(PredicateItem predicate) { return items; }
+        public List<List<Item>> GetItems(List<PredicateItem> predicateList) { return predicateList.ConvertAll(p => items); }
+        public int GetItemsCount(PredicateItem predicate) { return items.Count; }
+        public List<int> GetItemsCount(List<PredicateItem> predicateList) { return predicateList.ConvertAll(p => items.Count); }
+        public string DoStuff(string actionCmdKey, PredicateItem predicateItem) { throw new NotSupportedException(); }
+        public TSIdent Add(Item item) { throw new NotSupportedException(); }
+        public Item New() { throw new NotSupportedException(); }
+        public Item NewCopy(PredicateItem predicateItem) { throw new NotSupportedException(); }
+        public byte[] Print(PredicateItem predicateItem) { throw new NotSupportedException(); }
+        public void Update(Item item) { throw new NotSupportedException(); }
+        public void Delete(Item item) { throw new NotSupportedException(); }
+        public override object InitializeLifetimeService() { return null; }
+    }
+
+    public class Members : MarshalByRefObject, IItem, IItemDescription
+    {
+        readonly List<Item> items = new List<Item> { Member(1, "Anna", 1) };
+
+        static Item Member(int id, string name, int team)
+        {
+            Item item = new Item(new TSString(name));
+            item.ValueList["MemberId"] = new TSIdent(id);
+            item.ValueList["Name"] = new TSString(name);
+            item.ValueList["TeamId"] = new TSIdent(team);
+            return item;
+        }
+
+        public ItemDescription GetItemDescription()
+        {
+            ValueGroupDescription group = new ValueGroupDescription();
+            group.DescrList.Add(new IdentValueDescription("MemberId", "", "Id", false, true));
+            group.DescrList.Add(new StringValueDescription("Name", "", "Namn", false, false, "", 40, 1));
+            group.DescrList.Add(new IdentValueDescription("TeamId", "", "Lag", false, true));
+            ItemDescription description = new ItemDescription { Uri = "test/Members", Caption = "Medlemmar", ActionList = new List<ActionDescription>(), InlineList = new List<ReferenceValueDescription>(), InlineListDetailed = new List<ReferenceValueDescription>() };
+            description.DescriptionName = group.DescrList[1];
+            description.GroupList.Add(group);
+            return description;
+        }
+
+        List<Item> Of(PredicateItem predicate)
+        {
+            lock (items)
+                return items.FindAll(i => i.ValueList["TeamId"].ToString() == predicate.ValueList["TeamId"].ToString());
+        }
+
+        public List<Item> GetItems() { lock (items) return new List<Item>(items); }
+        public int GetItemsCount() { lock (items) return items.Count; }
+        public List<Item> GetItems(PredicateItem predicate) { return Of(predicate); }
+        public List<List<Item>> GetItems(List<PredicateItem> predicateList) { return predicateList.ConvertAll(Of); }
+        public int GetItemsCount(PredicateItem predicate) { return Of(predicate).Count; }
+        public List<int> GetItemsCount(List<PredicateItem> predicateList) { return predicateList.ConvertAll(p => Of(p).Count); }
+        public string DoStuff(string actionCmdKey, PredicateItem predicateItem) { throw new NotSupportedException(); }
+        public Item New() { return Member(0, "", 0); }
+        public TSIdent Add(Item item)
+        {
+            lock (items)
+            {
+                items.Add(Member(items.Count + 1, item.ValueList["Name"].ToString(), int.Parse(item.ValueList["TeamId"].ToString())));
+                return new TSIdent(items.Count);
+            }
+        }
+        public Item NewCopy(PredicateItem predicateItem) { throw new NotSupportedException(); }
+        public byte[] Print(PredicateItem predicateItem) { throw new NotSupportedException(); }
+        public void Update(Item item) { throw new NotSupportedException(); }
         public void Delete(Item item) { throw new NotSupportedException(); }
         public override object InitializeLifetimeService() { return null; }
     }
@@ -223,6 +320,35 @@ namespace Clients.Tests
             {
                 Environment.SetEnvironmentVariable("PATH", path);
                 Directory.Delete(bin, true);
+            }
+        }
+
+        [Fact]
+        public void Tree_SelectsANewRecordSavedBelowTheSelectedOne()
+        {
+            LoggedOff();
+            using (Form form = new Form())
+            {
+                ItemMainMenu menu = new ItemMainMenu();
+                ItemTreeEditor tree = new ItemTreeEditor { Dock = DockStyle.Fill };
+                form.Controls.Add(tree);
+                form.Show();
+                DateSetEditorTests.OnNextDialog(dialog => LogOn(dialog, "hemligt"));
+                Assert.True(menu.TryInitialize());
+                ItemDescription teams = ItemDescriptionHelper.GetItemDescription("test/Teams");
+                tree.SetItemSource(teams);
+                Application.DoEvents();
+                ItemContainer team = tree.SelectedOrNull;
+                Assert.Equal("Lag A", team.Name);
+
+                // a new member of the selected team, saved and then shown in the reloaded tree
+                List<ConstructionRelation> member = new List<ConstructionRelation> { new ConstructionRelation("test/Members", new PredicateCollection(new Relation("TeamId", "TeamId"))) };
+                ItemContainer product = team.ActionNew(new ActionContainer(team, teams, null, new ActionDescription("Ny medlem", ActionDescription.ActionGroup.New, member)));
+                product.GetValue("Name").SetCurrentValue("Cecilia");
+                product.ActionSave();
+                tree.RefreshView(product);
+                Application.DoEvents();
+                Assert.Equal("Cecilia", tree.SelectedOrNull.Name);
             }
         }
 
