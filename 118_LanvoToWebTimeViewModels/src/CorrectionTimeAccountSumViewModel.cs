@@ -179,14 +179,14 @@ namespace LanvoTo.WebTime.ViewModels
 
         public override DateTime PeriodStart
         {
-            // Reads the first transaction with no empty check, so calling this on an empty sum
-            // throws.
-            get { return timeTransactions.First().PeriodStart; }
+            // An empty sum, such as a sub-account without transactions, shows today, as the
+            // balance sums do.
+            get { return IsEmpty ? DateTime.Today : timeTransactions.First().PeriodStart; }
         }
 
         public override DateTime? PeriodEnd
         {
-            get { return timeTransactions.First().PeriodEnd; }
+            get { return IsEmpty ? DateTime.Today : timeTransactions.First().PeriodEnd; }
         }
 
         public override System.Collections.IEnumerable Transactions

@@ -128,13 +128,14 @@ namespace LanvoTo.WebTime.ViewModels
 
         public override DateTime PeriodStart
         {
-            // No empty check here; an empty list throws.
-            get { return unitTransactions.First().PeriodStart; }
+            // An empty sum, such as a sub-account without transactions, shows today, as the
+            // balance sums do.
+            get { return IsEmpty ? DateTime.Today : unitTransactions.First().PeriodStart; }
         }
 
         public override DateTime? PeriodEnd
         {
-            get { return unitTransactions.First().PeriodEnd; }
+            get { return IsEmpty ? DateTime.Today : unitTransactions.First().PeriodEnd; }
         }
 
         public override IEnumerable Transactions

@@ -61,5 +61,23 @@ namespace ViewModels.Tests
             Assert.Equal(13.25 + 2, balance.TotalBalanceAsDouble, 6);
             Assert.Equal(new[] { 1.25, 1.0 }, balance.SubAccounts.Select(s => s.AmountAsDouble).ToArray());
         }
+
+        [Fact]
+        public void SubAccountWithoutTransactionsOnTheDayShowsTodayAsItsPeriod()
+        {
+            var flexA = Account("Flex A", StandardAccountType.Balance);
+            var flexB = Account("Flex B", StandardAccountType.Balance);
+            var parent = new ViewModel();
+            var transactions = CorrectionAccountTransactionViewModel.FromResource(Resource(
+                Transaction(flexA, 8, TimeSpan.FromMinutes(30), TimeSpan.Zero, TimeSpan.Zero),
+                Transaction(flexB, 12, TimeSpan.FromHours(1), TimeSpan.Zero, TimeSpan.Zero)), parent).ToList();
+            var groups = CorrectionStandardAccountGroupModel.Group(parent, CorrectionAccountModel.FromTransactions(transactions, parent), false).ToList();
+
+            // as a day's sum in time correction: Flex B has no transaction that day
+            var day = CorrectionAccountSumViewModel.Create(parent, groups[0], transactions.Where(t => t.Account.Name == "Flex A"));
+            var empty = day.SubAccounts.Single(s => s.IsEmpty);
+            Assert.Equal(DateTime.Today, empty.PeriodStart);
+            Assert.Equal(DateTime.Today, empty.PeriodEnd);
+        }
     }
 }
