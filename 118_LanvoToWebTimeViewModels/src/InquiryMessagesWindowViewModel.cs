@@ -206,7 +206,7 @@ namespace LanvoTo.WebTime.ViewModels
             DoAsyncWork(() => BocifModel.Current.Message.Create(message));
         }
 
-        private void Notifications_ResourceChanged(object sender, ResourceChangedEventArgs e)
+        internal void Notifications_ResourceChanged(object sender, ResourceChangedEventArgs e)
         {
             Refresh();
         }

@@ -22,11 +22,17 @@ namespace LanvoTo.WebTime.ViewModels
             RefreshCommand = new DelegateCommand(Refresh);
             OpenPersonalMessagesCommand = new DelegateCommand(() =>
             {
+                // The window opened before is replaced and stops reloading on notifications; the
+                // "message" subscription stays, as the new one subscribes the same.
+                if (PersonalMessages != null && BocifModel.Current.Notifications != null)
+                    BocifModel.Current.Notifications.ResourceChanged -= PersonalMessages.Notifications_ResourceChanged;
                 PersonalMessages = new PersonalMessagesWindowViewModel(this, GlobalViewModel.Instance.LoggedInEmployee);
                 RaisePropertyChangedEvent("PersonalMessages");
             });
             OpenInquiryMessagesCommand = new DelegateCommand(() =>
             {
+                if (InquiryMessages != null && BocifModel.Current.Notifications != null)
+                    BocifModel.Current.Notifications.ResourceChanged -= InquiryMessages.Notifications_ResourceChanged;
                 InquiryMessages = new InquiryMessagesWindowViewModel(this, GlobalViewModel.Instance.LoggedInEmployee, this.allFunctions) { CloseAction = () => { InquiryMessages = null; RaisePropertyChangedEvent("InquiryMessages"); } };
                 RaisePropertyChangedEvent("InquiryMessages");
             }, () => this.allFunctions);

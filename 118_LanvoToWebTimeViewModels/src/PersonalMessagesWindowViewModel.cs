@@ -163,7 +163,7 @@ namespace LanvoTo.WebTime.ViewModels
         /// Delete notifications only prune the open conversation in place, without a reload. Any
         /// other notification type reloads every message from the server.
         /// </summary>
-        void Notifications_ResourceChanged(object sender, WebTime.Bocif.Client.ResourceChangedEventArgs e)
+        internal void Notifications_ResourceChanged(object sender, WebTime.Bocif.Client.ResourceChangedEventArgs e)
         {
             if (e.Type == "Delete")
             {
