@@ -47,8 +47,11 @@ namespace LanvoTo.WebTime.Bocif.Client
 
         OrganizationalUnit[] IOrganizationalUnitService.GetOrganizationalUnitDescendantsWithInclude(OrganizationIdentifier oid, Identifier parent, ViewPeriod period, string include)
         {
-            // The parent argument is not used, so all units in the view period are returned.
-            return this.Get(oid, period, include);
+            // Without a parent all units in the view period are returned; with one, the parent is
+            // read with its SubUnit tree and its sub-units are returned.
+            if ((object)parent == null)
+                return this.Get(oid, period, include);
+            return this.Get(oid, period, String.IsNullOrEmpty(include) ? "SubUnit" : include + "|SubUnit", GetIdentifierString(parent)).SubUnits;
         }
 
         // PUT /Application232/organization/1/organizationalunit/1

@@ -40,6 +40,17 @@ namespace Bocif.Server.Tests
 		}
 
 		[Fact]
+		public void Descendants_of_a_parent_unit_are_its_sub_units_only()
+		{
+			var units = new OrganizationalUnitClient(client);
+			units.Create(new OrganizationalUnit { Name = "Gren", Subsidiary = new Subsidiary { Name = "Gren AB" } });
+			Identifier top = units.GetAll().Single(u => u.Name == "Gren").Id[0];
+			((IOrganizationalUnitService)units).CreateOrganizationalUnit(null, top, new OrganizationalUnit { Name = "Gren kvist", Subsidiary = new Subsidiary { Name = "Gren AB" } }, null);
+			OrganizationalUnit[] descendants = ((IOrganizationalUnitService)units).GetOrganizationalUnitDescendantsWithInclude(null, top, new ViewPeriod(new DateTime(2000, 1, 1), null), null);
+			Assert.Equal("Gren kvist", descendants.Single().Name);
+		}
+
+		[Fact]
 		public void Server_errors_reach_the_client_with_the_error_body()
 		{
 			var e = Assert.Throws<BocifRequestException>(() => new OrganizationalUnitClient(client).Get("1", null, "NoSuchResource"));
