@@ -217,9 +217,9 @@ namespace WebTimeTouch
         {
             set
             {
-                // See the absence screen: truncated Days means only a jump back of more than a day
-                // keeps the old time of day.
-                if ((this.startTime - value).Days > 1)
+                // As on the absence screen, a change of calendar day keeps the chosen hour and
+                // minute and only swaps the date; a same-day value is taken whole.
+                if (this.startTime.Date != value.Date)
                 {
                     this.startTime = new DateTime(value.Year, value.Month, value.Day, this.startTime.Hour, this.startTime.Minute, 0);
                 }

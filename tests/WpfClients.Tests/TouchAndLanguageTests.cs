@@ -66,5 +66,15 @@ namespace WpfClients.Tests
 			Assert.Equal("Byte", new PlanScheduleViewModel(employment, touch).IntervalTypes.Single().Name);
 			Assert.Equal("Ledig", new PlanAbsenceViewModel(employment, touch).IntervalTypes.Single().Name);
 		}
+
+		// A later day picked for the schedule change's start keeps the hour and minute already set, as its end does.
+		[Fact]
+		public void Schedule_start_keeps_its_time_of_day_on_a_later_day()
+		{
+			var touch = (TouchViewModel)FormatterServices.GetUninitializedObject(typeof(TouchViewModel));
+			var model = new PlanScheduleViewModel(new Employment(), touch) { StartTime = DateTime.Today.AddHours(14.5) };
+			model.StartTime = DateTime.Today.AddDays(3);
+			Assert.Equal(DateTime.Today.AddDays(3).AddHours(14.5), model.StartTime);
+		}
 	}
 }
