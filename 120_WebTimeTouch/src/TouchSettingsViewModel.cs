@@ -415,6 +415,9 @@ namespace WebTimeTouch
 
         private bool TryReadActivationArguments()
         {
+            // The file's settings are loaded first, so an install task below saves them with the
+            // address and name given here instead of overwriting them with defaults.
+            TryReadConfigurationFile();
             // Activation data is expected to hold a URL as its first entry, and its query string
             // supplies the parameters.
             var uri = new Uri(AppDomain.CurrentDomain.SetupInformation.ActivationArguments.ActivationData[0]);
