@@ -552,18 +552,19 @@ namespace LanvoTo.Component.CC3
             }
 
             Employee emp = null;
-            // The entry is removed before validation, so an employee that fails any check below
-            // ends up with no entry at all.
-            this.collection.Remove((uint)empId);
+            // With an employee id the entry is removed before validation, so an employee that fails
+            // any check below ends up with no entry at all.
+            if (empId != null)
+                this.collection.Remove((uint)empId);
             
             if (resourceMembership.Employment != null)
                 if (resourceMembership.Employment.Employee != null)
                 {
                     emp = resourceMembership.Employment.Employee;
 
-                    // Registrations are stored under the employee id passed in, which is the key
-                    // later looked up as entry.EmpId.
-                    AddRegistrations(LanvoTo.Transformations.IdentifierTransformations.ToIdentifier(empId), emp.Registrations);
+                    // Registrations are stored under the employee id passed in, or else the
+                    // employee's own, which is the key later looked up as entry.EmpId.
+                    AddRegistrations(empId != null ? LanvoTo.Transformations.IdentifierTransformations.ToIdentifier(empId) : emp.Id.ToInternalIdentifier(), emp.Registrations);
                 }
 
             // Activity progress is stored under the resource membership id, matching the lookup by

@@ -137,6 +137,22 @@ namespace CC3.Tests
 		}
 
 		[Fact]
+		public void A_membership_updated_without_an_employee_id_is_kept_under_its_employee()
+		{
+			var container = new EmployeeContainer();
+			container.Update(new LanvoTo.WebTime.Bocif.ResourceMembership
+			{
+				Id = new[] { new LanvoTo.WebTime.Bocif.Identifier("", "3") },
+				Employment = new LanvoTo.WebTime.Bocif.Employment { Employee = new LanvoTo.WebTime.Bocif.Employee
+				{
+					Id = new[] { new LanvoTo.WebTime.Bocif.Identifier("", "7") }, Identification = "1234", EmployeeNumber = "E7",
+					Name = new LanvoTo.WebTime.Bocif.EmployeeName { FirstName = "Anna", LastName = "Ek" }, Registrations = new LanvoTo.WebTime.Bocif.Registration[0]
+				} }
+			}, null);
+			Assert.Equal(3u, container.GetEmp(7).RmId);
+		}
+
+		[Fact]
 		public void In_and_out_stamps_are_stored_and_a_stamp_without_a_schedule_is_not_allowed()
 		{
 			using (TerminalClient terminal = LoggedIn())
