@@ -325,9 +325,16 @@ namespace LanvoTo.Client.Advanced
       }
 
       var personnelLedger = GetRegistration();
+
+      // A row without a chosen ledger is not sent.
+      if (personnelLedger.PersonnelLedgerId == null)
+      {
+        return;
+      }
+
       DoAsyncWork(delegate
       {
-        // Needs a selected ledger; PersonnelLedgerId.Value fails when none is chosen.
+        // Sent under the chosen ledger's id.
         BocifModel.Current.PersonnelLedgerRegistration.Update(personnelLedger, personnelLedger.PersonnelLedgerId.Value.ToString(), ViewPeriod.Always, new Dictionary<string, string>() { { "simpleupdate", "true" } });
       },
       OnEndSave);
