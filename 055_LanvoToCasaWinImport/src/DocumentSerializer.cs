@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using LanvoTo.WebTime.Bocif;
 using System.IO;
 using System.Xml.Serialization;
@@ -13,6 +14,10 @@ namespace LanvoTo.CasaWin.Import
     /// </summary>
     public class DocumentSerializer
     {
+        // A serializer built with overrides is a new generated assembly each time, so one is kept
+        // per array type and root name.
+        private static readonly Dictionary<Tuple<Type, string>, XmlSerializer> arraySerializers = new Dictionary<Tuple<Type, string>, XmlSerializer>();
+
         public static void Serialize<T>(T entry, Stream outputStream)
         {
             XmlSerializer ser =
@@ -26,9 +31,17 @@ namespace LanvoTo.CasaWin.Import
         /// </summary>
         public static void Serialize<T>(string rootName, T[] entries, Stream outputStream)
         {
-            XmlAttributeOverrides xmlOverrides = new XmlAttributeOverrides();
-            xmlOverrides.Add(typeof(T[]), new XmlAttributes { XmlRoot = new XmlRootAttribute { ElementName = rootName, Namespace = "http://www.lanvoto.se/2008/webTime" } });
-            XmlSerializer ser = new XmlSerializer(typeof(T[]), xmlOverrides);
+            XmlSerializer ser;
+            lock (arraySerializers)
+            {
+                if (!arraySerializers.TryGetValue(Tuple.Create(typeof(T[]), rootName), out ser))
+                {
+                    XmlAttributeOverrides xmlOverrides = new XmlAttributeOverrides();
+                    xmlOverrides.Add(typeof(T[]), new XmlAttributes { XmlRoot = new XmlRootAttribute { ElementName = rootName, Namespace = "http://www.lanvoto.se/2008/webTime" } });
+                    ser = new XmlSerializer(typeof(T[]), xmlOverrides);
+                    arraySerializers.Add(Tuple.Create(typeof(T[]), rootName), ser);
+                }
+            }
             ser.Serialize(outputStream, entries);
         }
 
