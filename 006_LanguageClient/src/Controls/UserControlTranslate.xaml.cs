@@ -144,6 +144,15 @@ namespace LanguageClient.Controls
         {
             var worker = new BackgroundWorker();
             worker.DoWork += worker_DoWork;
+            // A failed fetch or save is shown and the button is given back.
+            worker.RunWorkerCompleted += (s, args) =>
+                                         {
+                                             if (args.Error == null)
+                                                 return;
+                                             ((Button) sender).Content = "Hämta översättning";
+                                             ((Button) sender).IsEnabled = true;
+                                             MessageBox.Show(args.Error.Message);
+                                         };
             // The clicked button is passed along so the worker can relabel and disable it.
             worker.RunWorkerAsync(sender);
         }
