@@ -1,12 +1,20 @@
 namespace LanvoTo.WebTime.Bocif
 {
   using System.Collections.Generic;
+  using System.Linq;
   using PRITANEX.Shared.Orm;
   using LanvoTo.Entities;
   using LanvoTo.WebTime.Bocif;
 
   public class FileExportEntityHandler : ManagedEntityHandler<LanvoTo.Entities.FileExport, WebTime.Bocif.FileExport, IdentifierResourceFilter>
   {
+    public FileExportEntityHandler()
+    {
+      // An export sent with its id is found by it, so it is updated or deleted rather than created again.
+      Loader = new EntityLoader { LoadById = id => QueryContext.Entities.FileExport.Load(o => o.Id == id).FirstOrDefault() };
+      GetIdentifiers = fileExport => fileExport.Id;
+    }
+
     public override EntityHandler<LanvoTo.Entities.FileExport, WebTime.Bocif.FileExport, IdentifierResourceFilter>.EntityQuery GetQuery()
     {
       var q = new FileExportEntityQuery();

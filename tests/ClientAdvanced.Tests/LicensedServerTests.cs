@@ -165,6 +165,18 @@ namespace ClientAdvanced.Tests
             Assert.Equal("personal.xml", Assert.IsType<EmployeeFileExportViewModel>(opened).FileName);
         }
 
+        // An export sent again with its id, as its window's second save sends it, is updated and not stored twice.
+        [Fact]
+        public void FileExport_SentAgainWithItsId_IsUpdated()
+        {
+            var export = new LanvoTo.WebTime.Bocif.FileExport { Name = "Lönefil", Type = LanvoTo.WebTime.Bocif.ExportType.Employee, TypeSpecified = true, Details = "" };
+            BocifModel.Current.FileExport.Create(export);
+            export.Id = BocifModel.Current.FileExport.GetAll().Single(e => e.Name == "Lönefil").Id;
+            export.Name = "Lönefil 2";
+            BocifModel.Current.FileExport.Update(export, export.Id.ToInternalIdentifier().ToString());
+            Assert.Equal(new[] { "Lönefil 2" }, BocifModel.Current.FileExport.GetAll().Where(e => e.Name.StartsWith("Lönefil")).Select(e => e.Name));
+        }
+
         // Reports: the rights-group report as the reports view asks for it, saved as the PDF the viewer is started on.
         [Fact]
         public void RightsGroupReport_IsSavedAsAPdf()
