@@ -2,6 +2,7 @@ namespace LanvoTo.Client.Advanced
 {
     using M3.Presentation.Chrome;
     using M3.Presentation.ViewModel;
+    using System.Linq;
     using System.Windows;
     using System.Windows.Input;
     using LanvoTo.Export.File;
@@ -106,12 +107,13 @@ namespace LanvoTo.Client.Advanced
 
 
             // A missing Id marks a definition not yet stored, so it is created; otherwise the
-            // existing one is updated by id.
+            // existing one is updated by id. The create answers with no id, so the newest export of
+            // the name is read back and its id kept, and saving again updates it.
             if (fileExport.Id == null)
             {
                 DoAsyncWork(
-                    () => BocifModel.Current.FileExport.Create(fileExport),
-                    OnSaveComplete, OnSaveError
+                    () => { BocifModel.Current.FileExport.Create(fileExport); return BocifModel.Current.FileExport.GetAll().Where(o => o.Name == fileExport.Name).Max(o => o.Id.ToInternalInt()).ToIdentifierArray(); },
+                    id => { CurrentViewModel.FileExport.Id = id; OnSaveComplete(); }, null, OnSaveError
                     );
             }
             else
