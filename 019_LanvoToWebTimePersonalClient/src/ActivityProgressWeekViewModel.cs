@@ -26,7 +26,7 @@ namespace LanvoTo.WebTime.PersonalClient
             this.employee = employee;
 
             // Takes the first identifier with an empty Source from the first membership of the
-            // first employment that yields one; it is null when none exists.
+            // first employment that yields one; it is null when none exists, and no week is loaded.
             resourceId = employee.Employments.EmptyIfNull()
                 .Select(e => e.ResourceMemberships.EmptyIfNull()
                     .Select(r => r.Id.EmptyIfNull()
@@ -74,7 +74,7 @@ namespace LanvoTo.WebTime.PersonalClient
             // Covers seven days from the Monday in day.
             var period = new ViewPeriod(day, day.AddDays(7));
             DoAsyncWork<ResourceMembership>(
-                () => BocifModel.Current.ResourceMemberships.Get(resourceId.ToString(), period, "workday/activityprogress"), 
+                () => resourceId == null ? null : BocifModel.Current.ResourceMemberships.Get(resourceId.ToString(), period, "workday/activityprogress"), 
                 r => OnResourceLoaded(r, period.Start));
         }
 
@@ -95,6 +95,10 @@ namespace LanvoTo.WebTime.PersonalClient
 
         void OnSave()
         {
+            // Nothing to save before a week has loaded.
+            if (Days == null)
+                return;
+
             var resource = new ResourceMembership
             {
                 Id = new[] { resourceId },

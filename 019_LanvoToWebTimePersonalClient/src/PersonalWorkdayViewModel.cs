@@ -43,7 +43,7 @@ namespace LanvoTo.WebTime.PersonalClient
             _employee = employee;
 
             // Takes the first id with an empty Source across all memberships of all
-            // employments; if none matches, this stays null and Refresh will fail on ToString.
+            // employments; if none matches, this stays null and Refresh shows no data.
             _resourceId = _employee.Employments.EmptyIfNull().SelectMany(e => e.ResourceMemberships.EmptyIfNull())
                 .SelectMany(r => r.Id.EmptyIfNull())
                 .FirstOrDefault(id => String.IsNullOrEmpty(id.Source));
@@ -91,7 +91,7 @@ namespace LanvoTo.WebTime.PersonalClient
             // midnight.
             ViewPeriod viewPeriod = new ViewPeriod(_day, _day.AddDays(1));
             this.DoAsyncWork(
-                () => BocifModel.Current.ResourceMemberships.Get(_resourceId.ToString(), viewPeriod,
+                () => _resourceId == null ? null : BocifModel.Current.ResourceMemberships.Get(_resourceId.ToString(), viewPeriod,
                 "employment/plannedschedule/plannedscheduledetails|workday/workdayinterval/registration|workday/workdayinterval/workdayintervaladministration|workday/workdayinterval/accounttransaction/account"),
                 OnResourceLoaded);
         }

@@ -11,7 +11,7 @@ using Xunit;
 namespace WpfClients.Tests
 {
 	/// <summary>
-	/// 019's personal messages, against 029's REST server with a recording handler (port 10378).
+	/// 019's personal messages and day view, against 029's REST server with a recording handler (ports 10378, 10379).
 	/// </summary>
 	public class PersonalClientTests
 	{
@@ -57,6 +57,19 @@ namespace WpfClients.Tests
 			// opening the conversation marked the received message read on the server
 			Wait(() => server.Requests.Contains("PUT message/5"));
 			Assert.Equal(MessageStatus.Read, server.Received.OfType<Message>().First(m => !(m is InternalMessage)).Status);
+		}
+
+		[Fact]
+		public void PersonalWorkday_of_an_employee_without_membership_shows_no_data_without_error()
+		{
+			var server = new BocifStandIn(10379);
+			BocifModel.Create(new BocifModelSettings { IdentificationType = IdentificationType.BasicAuthentication, Username = "anna", Password = "secret", Uri = server.BaseUri }).EnableNotifications();
+			var employee = Employee("1");
+			employee.Employments[0].Id = new[] { new Identifier { Value = "3" } };
+			var day = new LanvoTo.WebTime.PersonalClient.PersonalWorkdayViewModel(new ViewModel(), false, employee);
+			Wait(() => !day.IsBusy);
+			Assert.Null(day.Exception);
+			Assert.False(day.HasAny);
 		}
 	}
 }
