@@ -230,13 +230,14 @@ namespace LanvoTo.Component.Reports
                     if (PageHeaders.ContainsKey(page_Cur))
                     {
                         PageHeaders.Remove(page_Cur);
+                        PageHeaders.Remove(page_Cur.iPageNo+"layout");
                     }
                     PageHeaders.Add(page_Cur, showdata);
                     if (!item.InnerXml.Equals(""))
                     {
                         // The layout node is stored under the key "<pageNo>layout" so that
-                        // DrawPageHeader can find column settings for a header table. Adding the
-                        // same key twice throws.
+                        // DrawPageHeader can find column settings for a header table. The earlier
+                        // header's layout was removed with it above.
                         PageHeaders.Add(page_Cur.iPageNo+"layout", item);
                     }
                 }

@@ -89,6 +89,34 @@ namespace Reports.Tests
         }
 
         [Fact]
+        public void ALaterPageHeaderWithColumnsReplacesTheFirstOnItsPage()
+        {
+            XmlReportData data = new XmlReportData();
+            foreach (string id in new[] { "PageHeader", "PageHeader2" })
+            {
+                XmlPageHeader pageHeader = new XmlPageHeader(id);
+                XmlReportTable period = new XmlReportTable(id + "Period", "Från", "Till");
+                XmlReportTableRow row = new XmlReportTableRow();
+                row.AddColumn(id + "-start");
+                row.AddColumn(id + "-end");
+                period.AddRow(row);
+                pageHeader.AddTable(period);
+                data.AddPageHeader(pageHeader);
+            }
+            data.AddText("First", "Första sidan");
+
+            byte[] pdf = ReportHelper.GenerateReport(data, Layout(@"<ReportLayout>
+                  <Item id='PageHeader'><Column Width='40' /><Column Width='40' /></Item>
+                  <Item id='PageHeader2'><Column Width='40' /><Column Width='40' /></Item>
+                  <Item id='First' type='Text' />
+                </ReportLayout>"));
+
+            var page = Assert.Single(PdfText.Pages(pdf));
+            Assert.Contains("PageHeader2-end", page);
+            Assert.DoesNotContain("PageHeader-end", page);
+        }
+
+        [Fact]
         public void TextReportWithPageBreaks()
         {
             byte[] pdf = ReportHelper.GenerateTextReportWithPageBreak(new List<Section>
