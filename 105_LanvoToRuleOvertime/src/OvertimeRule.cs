@@ -513,10 +513,10 @@ namespace LanvoTo.Rule.Overtime
         public override List<ResultingInterval> EvaluateExtraAttendance(ref TimeCollection extraAttendance, List<ResultingInterval> absenceAndAttendanceIntervals, List<Registration> registrations, List<EffectiveScheduleInterval> effectiveScheduleIntervals, TimeCollection period)
         {
             Dictionary<int, OvertimeRuleInterval> isolatedConfgiuration = new Dictionary<int, OvertimeRuleInterval>();
-            foreach (var item in configuration.Intervals)
+            foreach (var item in configuration.Intervals ?? new OvertimeRuleInterval[0])
             {
                 // The first config wins for each planned-attendance subtype. That subtype must be
-                // set, or .Value throws. Configuration.Intervals must not be null here.
+                // set, or .Value throws. A rule without plain intervals has none.
                 if (!isolatedConfgiuration.ContainsKey(item.IntervalSubTypeIdPlannedAttendance.Value))
                 {
                     isolatedConfgiuration.Add(item.IntervalSubTypeIdPlannedAttendance.Value, item);

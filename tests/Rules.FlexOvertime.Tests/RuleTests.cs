@@ -58,6 +58,22 @@ namespace Rules.FlexOvertime.Tests
             Assert.Throws<NotImplementedException>(() => rule.GetEffectiveSchedule(plan, new List<EffectiveScheduleInterval>(), Monday, Monday.AddDays(1)));
         }
 
+        // 105: a rule with relative intervals only (no plain ones) evaluates a day without booking any overtime.
+        [Fact]
+        public void OvertimeRuleWithOnlyRelativeIntervalsEvaluatesTheDay()
+        {
+            IRule rule = Create(3, new OvertimeRuleConfiguration
+            {
+                Header = new OvertimeRuleConfigurationHeader { IntervalSubTypeIdAttendance = 1, IntervalSubTypeIdPlannedAttendance = 2 },
+                IntervalsRelative = new[] { new OvertimeRelativeRuleInterval { condition = new WDay("mo,tu,we,th,fr"),
+                    range = new RangeXmlCoded { d0 = "PT0S", d1 = "PT2H" }, IntervalSubTypeIdOvertime = 3 } }
+            });
+            var resulting = new List<ResultingInterval> { new ResultingInterval { IntervalSubTypeId = 101, Start = T(8), End = T(18) },
+                new ResultingInterval { IntervalSubTypeId = 102, Start = T(8), End = T(16) } };
+            List<ResultingInterval> result = rule.Evaluate(resulting, new List<Registration>(), new List<EffectiveScheduleInterval> { Planned(103, 16, 18) }, Day);
+            Assert.Equal(new[] { "08:00-18:00 101 ", "08:00-16:00 102 " }, S(result));
+        }
+
         // 107: relative overtime is the condition's time outside the plan that lies in the range's windows before and after it.
         [Fact]
         public void RelativeOvertimeScheduleKeepsToTheRangeWindowsAroundThePlan()
