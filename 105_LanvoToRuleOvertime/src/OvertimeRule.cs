@@ -194,11 +194,10 @@ namespace LanvoTo.Rule.Overtime
                         var inter = CreateRelativeOvertimeIntervals(lp, item);
                         inter.Sort();
                         var firstEntry = inter.List.FirstOrNull();
-                        // The condition is enumerated from the first window start across the sum
-                        // of window durations, not up to the last window end. With a gap between
-                        // windows, the later window can fall outside that span.
-                        var conditionPeriod = new TimeCollection(firstEntry.D0, firstEntry.D0.Add(inter.Duration));
-                        inter.Intersect(item.condition.Enumerate(conditionPeriod));
+                        // The condition is enumerated from the first window start to the last
+                        // window end, so the window after the plan is kept to it as well.
+                        var conditionPeriod = new TimeCollection(firstEntry.D0, inter.List.FindLast(p => true).D1);
+                        inter = inter.Intersect(item.condition.Enumerate(conditionPeriod));
                         foreach (var overtimeInterval in inter.List)
                         {
 

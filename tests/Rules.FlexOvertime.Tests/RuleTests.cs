@@ -58,6 +58,22 @@ namespace Rules.FlexOvertime.Tests
             Assert.Throws<NotImplementedException>(() => rule.GetEffectiveSchedule(plan, new List<EffectiveScheduleInterval>(), Monday, Monday.AddDays(1)));
         }
 
+        // 105: on a contract's work days, each day's relative windows before and after its plan keep to the condition.
+        [Fact]
+        public void OvertimeScheduleOfWorkDaysKeepsBothRelativeWindowsToTheCondition()
+        {
+            IRule rule = Create(3, new OvertimeRuleConfiguration
+            {
+                Header = new OvertimeRuleConfigurationHeader { IntervalSubTypeIdPlannedAttendance = 2 },
+                IntervalsRelative = new[] { new OvertimeRelativeRuleInterval { condition = new WDay("mo"),
+                    range = new RangeXmlCoded { d0 = "PT0S", d1 = "PT2H" }, IntervalSubTypeIdOvertime = 3 } }
+            });
+            var days = new LanvoTo.Contract.Base.CreateWorkDayCollection(new WorkDayOptions { MaxFreePeriodDuringWorkDay = TimeSpan.FromHours(8),
+                MaxWorkDayLength = TimeSpan.FromHours(16) }, new List<IWorkPass> { Planned(102, 8, 16), Planned(102, 32, 40) }, Monday, Monday.AddDays(2));
+            List<EffectiveScheduleInterval> effective = rule.GetEffectiveSchedule(days, new List<EffectiveScheduleInterval>(), Monday, Monday.AddDays(2));
+            Assert.Equal(new[] { "05 06-08 103", "05 16-18 103" }, effective.Select(e => string.Format("{0:dd HH}-{1:HH} {2}", e.Start, e.End, e.IntervalSubTypeId)));
+        }
+
         // 105: a rule with relative intervals only (no plain ones) evaluates a day without booking any overtime.
         [Fact]
         public void OvertimeRuleWithOnlyRelativeIntervalsEvaluatesTheDay()
