@@ -117,11 +117,11 @@ namespace LanvoTo.WebTime.Bocif
 					// On import, new reason codes continue after the highest all-digit code among
 					// existing reasons; non-numeric codes are ignored. Example: existing codes
 					// "7", "12" and "A3" give a max of 12, so three incoming reasons become "13",
-					// "14", "15".
-					var maxCode = Convert.ToInt32(oldReasonGroups.SelectMany(o => o.ReasonGroup.Reason).Where(o => nrDigits.IsMatch(o.Code)).HavingMaxOrDefault((a, b) => Convert.ToInt32(a.Code).CompareTo(Convert.ToInt32(b.Code))).Code);
+					// "14", "15"; with no all-digit code they start at "1".
+					var maxCode = Convert.ToInt32(oldReasonGroups.SelectMany(o => o.ReasonGroup.Reason).Where(o => nrDigits.IsMatch(o.Code)).HavingMaxOrDefault((a, b) => Convert.ToInt32(a.Code).CompareTo(Convert.ToInt32(b.Code)))?.Code);
 					// Positions continue after the highest existing position in the same way, so
 					// imported reasons sort after all existing ones.
-					var maxPos = Convert.ToInt32(oldReasonGroups.SelectMany(o => o.ReasonGroup.Reason).HavingMaxOrDefault((a, b) => a.Position.CompareTo(b.Position)).Position);
+					var maxPos = Convert.ToInt32(oldReasonGroups.SelectMany(o => o.ReasonGroup.Reason).HavingMaxOrDefault((a, b) => a.Position.CompareTo(b.Position))?.Position);
 					// Every incoming reason is renumbered here, including those that later turn
 					// out to duplicate an existing reason by text and are not added.
 					foreach (var reason in contract.RegistrationReasons.SelectMany(o => o.ReasonGroup.Reason))

@@ -38,6 +38,20 @@ namespace Bocif.Server.Tests
 			Assert.Equal(employee, data.EmploymentOID.LoadSingleOrNull(e => e.EmploymentNo == "6101").EmpId);
 		}
 
+		// A contract imported (as 121's setup sends it) beside a contract whose reason codes are not numbers is created with
+		// its reason.
+		[Fact]
+		public void Imported_contract_beside_reasons_without_numeric_codes_is_created()
+		{
+			string body;
+			Assert.Equal(HttpStatusCode.Created, server.Send("POST", "Contract", "<Contract " + Ns + "><Name>Sjukavtal</Name><Type>Basavtal</Type><RegistrationReasons><ContractReasonGroup><ReasonGroup>" +
+				"<Name>Sjukdom</Name><Reason><Code>S</Code><Text>Sjuk</Text></Reason></ReasonGroup></ContractReasonGroup></RegistrationReasons></Contract>", out body));
+			Assert.True(HttpStatusCode.Created == server.Send("POST", "Contract;import=true", "<Contract " + Ns + "><Name>Importavtal</Name><Type>Basavtal</Type><RegistrationReasons><ContractReasonGroup>" +
+				"<ReasonGroup><Name>Ledighet</Name><Reason><Code>L</Code><Text>Semester</Text></Reason></ReasonGroup></ContractReasonGroup></RegistrationReasons></Contract>", out body), body);
+			string id = RestTests.IdOf(server.Get("Contract"), "Contract", "Importavtal");
+			Assert.Contains("<Text>Semester</Text>", server.Get("Contract/" + id + "?i=ContractReason/RegistrationReasonGroup/RegistrationReason"));
+		}
+
 		// Creating an employee asks the licence runtime first; without one the request fails and nothing is stored.
 		[Fact]
 		public void Employee_creation_is_refused_without_a_licence()
