@@ -152,7 +152,7 @@ namespace LanvoTo.WebTime.Bocif
 								// with the same text but different code or position is dropped.
 								if (!existing.ReasonGroup.Reason.Any(o => o.Text == reason.Text))
 								{
-									existing.ReasonGroup.Reason.Add(reason);
+									existing.ReasonGroup.Reason = existing.ReasonGroup.Reason.Add(reason);
 								}
 							}
 						}

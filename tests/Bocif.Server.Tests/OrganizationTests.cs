@@ -52,6 +52,20 @@ namespace Bocif.Server.Tests
 			Assert.Contains("<Text>Semester</Text>", server.Get("Contract/" + id + "?i=ContractReason/RegistrationReasonGroup/RegistrationReason"));
 		}
 
+		// A contract imported with a reason group named as a stored contract's group adds its new reason to that group.
+		[Fact]
+		public void Imported_contract_adds_its_reason_to_the_stored_group_of_the_same_name()
+		{
+			string body;
+			Assert.Equal(HttpStatusCode.Created, server.Send("POST", "Contract", "<Contract " + Ns + "><Name>Resavtal</Name><Type>Basavtal</Type><RegistrationReasons><ContractReasonGroup><ReasonGroup>" +
+				"<Name>Resor</Name><Reason><Code>R</Code><Text>Tjänsteresa</Text></Reason></ReasonGroup></ContractReasonGroup></RegistrationReasons></Contract>", out body));
+			Assert.True(HttpStatusCode.Created == server.Send("POST", "Contract;import=true", "<Contract " + Ns + "><Name>Resimport</Name><Type>Basavtal</Type><RegistrationReasons><ContractReasonGroup>" +
+				"<ReasonGroup><Name>Resor</Name><Reason><Code>K</Code><Text>Kundbesök</Text></Reason></ReasonGroup></ContractReasonGroup></RegistrationReasons></Contract>", out body), body);
+			string reasons = server.Get("Contract/" + RestTests.IdOf(server.Get("Contract"), "Contract", "Resimport") + "?i=ContractReason/RegistrationReasonGroup/RegistrationReason");
+			Assert.Contains("<Text>Tjänsteresa</Text>", reasons);
+			Assert.Contains("<Text>Kundbesök</Text>", reasons);
+		}
+
 		// Creating an employee asks the licence runtime first; without one the request fails and nothing is stored.
 		[Fact]
 		public void Employee_creation_is_refused_without_a_licence()
