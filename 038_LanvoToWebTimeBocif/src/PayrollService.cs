@@ -93,8 +93,9 @@ namespace LanvoTo.WebTime.Bocif
                     foreach (Identifier id in payrollSystemIds)
                     {
 
-                        // Each id adds another filter step to the same root of the context's view
-                        // filter before querying.
+                        // Each id gets a fresh filter so conditions are not chained across
+                        // ids.
+                        QueryContext.ViewFilter.Clear();
                         QueryContext.ViewFilter.Root
                             .AddNext(Resource.PayrollSystem, f => f.Id == (object)id.ToInternalId())
                             .AddNext(Resource.PayrollAccountCode)

@@ -78,6 +78,17 @@ namespace Payroll.Server.Tests
             Assert.DoesNotContain("Payroll instance Gammal", m_server.Output);
         }
 
+        // Both stored systems asked for by their ids from 038's payroll service (as the payroll editor asks for one) come
+        // back, each once.
+        [Fact]
+        public void PayrollSystemsAskedForByTheirIdsAreEachGiven()
+        {
+            m_server.SignIn("service", "secret");
+            var ids = m_server.Entities.PayrollSystem.Load().Select(p => new LanvoTo.WebTime.Bocif.Identifier { Value = p.Id.Value.ToString() }).ToArray();
+            var systems = m_server.Get<LanvoTo.WebTime.Bocif.IPayrollService>("LanvoTo.zalnebex.se/Bocif/IPayrollService").GetPayrollSystems(LanvoTo.WebTime.Bocif.OrganizationIdentifier.Default, ids, LanvoTo.WebTime.Bocif.ViewPeriod.Now);
+            Assert.Equal(new[] { "Gammal", "Månadslön" }, systems.Select(p => p.Name).OrderBy(n => n));
+        }
+
         // Each payroll part's editor is served under its URI with its menu entry.
         [Fact]
         public void EachPayrollPartServesItsEditorWithItsMenuEntry()
