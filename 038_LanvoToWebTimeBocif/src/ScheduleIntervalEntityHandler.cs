@@ -167,8 +167,9 @@ namespace LanvoTo.WebTime.Bocif
                 return
                     Query.Where(
                         i =>
-                        (i.ResourceMembershipId != null &&
-                         Authorization.TryAssertResourceMembershipRight(i.ResourceMembershipId.Value, Rights.Read)))
+                        (i.ResourceMembershipId != null ?
+                         Authorization.TryAssertResourceMembershipRight(i.ResourceMembershipId.Value, Rights.Read) :
+                         Authorization.TryAssertEmploymentRight(i.Oid_EmploymentId, Rights.Read)))
                         .Select(
                             interval =>
                             QueryResult(interval, new Bocif.ScheduleInterval

@@ -203,6 +203,18 @@ namespace Bocif.Resources.Tests
 			Assert.Contains("07/07/2026", text);
 		}
 
+		// An interval planned on Anna's employment without a membership, as the calculation may store it, is one of the
+		// period's schedule intervals.
+		[Fact]
+		public void Schedule_intervals_include_those_of_an_employment_without_a_membership()
+		{
+			Plan(server.AnnaResource, "Attendence", new DateTime(2027, 6, 2));
+			var interval = server.Data().PlannedIntervals.LoadSingleOrNullForUpdate(i => i.ResourceMembershipId == server.AnnaResource & i.From == new DateTime(2027, 6, 2, 8, 0, 0));
+			interval.ResourceMembershipId = null;
+			interval.Save();
+			Assert.Contains("<Start>2027-06-02T08:00:00", Server.Get("ScheduleInterval?t=20270602-20270603").Text);
+		}
+
 		[Fact]
 		public void Unknown_report_key_and_a_report_without_a_format_are_refused()
 		{
