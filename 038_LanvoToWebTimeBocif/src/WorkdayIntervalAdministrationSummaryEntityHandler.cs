@@ -174,11 +174,11 @@ namespace LanvoTo.WebTime.Bocif
 
 			private WorkdayIntervalApprovalSummary GetApprovalSummary(IEnumerable<WorkpassInfo> workpasses)
 			{
-				// Only passes in approved status whose membership holds the approval right on the
-				// account date are counted.
+				// Only passes in approved status, or with violations (which await their approval),
+				// whose membership holds the approval right on the account date are counted.
 				var approval =
 					(from w in workpasses
-					 where w.Status == WorkpassStatus.Approved &&
+					 where (w.Status == WorkpassStatus.Approved || w.Status == WorkpassStatus.Violations) &&
 						Authorization.TryAssertResourceMembershipRightAt(w.ResourceMembershipId, RightsAttribute.Attest_ReadApproval, w.AccountDate)
 					 select w).
 					ToList();

@@ -57,5 +57,23 @@ namespace Contracts.Server.Tests
             Assert.Throws<ResourceLockedException>(() => registrations.CreateRegistration(OrganizationIdentifier.Default, null,
                 new Registration { Time = day.AddHours(17), TimeSpecified = true, Employee = new Employee { Id = Id(w.Employee) } }, period));
         }
+
+        // A day stamped in only awaits its approval: the administration summary of its membership (121's employee list and
+        // unit tree) counts it as unapproved and approvable. (Employed in April only, away from the day above.)
+        [Fact]
+        public void ViolatingDayIsCountedUnapprovedInTheSummary()
+        {
+            var w = new Workday(m_server) { From = new DateTime(2024, 4, 1), To = new DateTime(2024, 4, 30) };
+            int attendance, according;
+            w.Identity(out attendance, out according);
+            var day = new DateTime(2024, 4, 10);
+            w.Hire(day.AddHours(8)).Calculate(day);
+            TsMasterConfig.ServiceUser.Create(c, "System", "tssystem", "tssystem");
+            Workpass pass = c.Workpass.Load(o => o.ResourceMembershipId == w.MembershipOid & o.AccountDate >= day & o.AccountDate < day.AddDays(1)).Single();
+            Assert.Equal(WorkpassStatus.Violations, pass.Status);
+            var summary = new HttpClient(new Uri(m_server.Rest), "tssystem", "tssystem").Get<ResourceMembership>(new Uri("ResourceMembership/" + pass.ResourceMembershipId
+                + "?t=20240410-20240411&i=WorkdayIntervalAdministrationSummary", UriKind.Relative)).WorkdayAdministrationSummary.Approval;
+            Assert.Equal(new[] { 0, 1, 1 }, new[] { summary.Approved, summary.Unapproved, summary.Approvable });
+        }
     }
 }
