@@ -363,7 +363,7 @@ namespace LanvoTo.WebTime.Bocif
                 {
                     // om det finns en eller flera referensen till kontot från en aktivitet och alla dessa aktiviteter 
                     // är borttagen så skall kontot också tas bort
-                    if (accountState.ReferedByActivities.All(activity=>activity.IsRemoved))
+                    if (accountState.ReferedByActivities.Any() && accountState.ReferedByActivities.All(activity=>activity.IsRemoved))
                     {
                         isDirty = true;
                         accountState.ToBeRemoved = true;
