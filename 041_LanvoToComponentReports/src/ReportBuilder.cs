@@ -759,7 +759,7 @@ namespace LanvoTo.Component.Reports
                             // cell. The prefix up to ']' is removed from the printed text. Size is
                             // parsed as an integer, so "2.5" throws a FormatException that is not
                             // caught here.
-                            if (data.InnerText.StartsWith("["))
+                            if (data.InnerText.StartsWith("[") && data.InnerText.Contains("]"))
                             {
                                 /// Handle styles 
                                 string styles = data.InnerText.Substring(1, data.InnerText.IndexOf("]")-1);

@@ -102,6 +102,18 @@ namespace Reports.Tests
         }
 
         [Fact]
+        public void CellStartingWithABracketButNoStylePrefixIsPrintedAsItIs()
+        {
+            XmlReportData data = new XmlReportData();
+            data.AddTable(Table("T", 2, new[] { "[utan slut", "12" }));
+
+            var runs = PdfText.Runs(Render(data,
+                "<ReportLayout><Item id='T' type='Table'><Column Width='50' /><Column Width='50' /></Item></ReportLayout>"))[0];
+
+            Assert.Contains(runs, r => r.Text == "[utan slut");
+        }
+
+        [Fact]
         public void FontAttributesChooseTheFamilyAndAnUnknownFamilyFallsBack()
         {
             XmlReportData data = new XmlReportData();
