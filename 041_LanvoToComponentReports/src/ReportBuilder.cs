@@ -757,8 +757,7 @@ namespace LanvoTo.Component.Reports
                             XmlNode data = columnElements[i];
                             // A cell of the form "[bold,size=3,color=Red]text" styles just that
                             // cell. The prefix up to ']' is removed from the printed text. Size is
-                            // parsed as an integer, so "2.5" throws a FormatException that is not
-                            // caught here.
+                            // in millimetres and may be fractional, e.g. "size=2.5".
                             if (data.InnerText.StartsWith("[") && data.InnerText.Contains("]"))
                             {
                                 /// Handle styles 
@@ -798,7 +797,7 @@ namespace LanvoTo.Component.Reports
                                         case "size":
                                             if (string.IsNullOrEmpty(value))
                                                 continue;
-                                            prop.rSizeMM = System.Convert.ToInt32(value);
+                                            prop.rSizeMM = System.Xml.XmlConvert.ToDouble(value);
                                             break;
                                         case "color":
                                             if (!string.IsNullOrEmpty(value))

@@ -102,6 +102,18 @@ namespace Reports.Tests
         }
 
         [Fact]
+        public void CellStylePrefixTakesAFractionalSize()
+        {
+            XmlReportData data = new XmlReportData();
+            data.AddTable(Table("T", 2, new[] { "[size=2.5]Summa", "12" }));
+
+            var runs = PdfText.Runs(Render(data,
+                "<ReportLayout><Item id='T' type='Table'><Column Width='50' /><Column Width='50' /></Item></ReportLayout>"))[0];
+
+            Assert.Contains(runs, r => r.Text == "Summa");
+        }
+
+        [Fact]
         public void CellStartingWithABracketButNoStylePrefixIsPrintedAsItIs()
         {
             XmlReportData data = new XmlReportData();
