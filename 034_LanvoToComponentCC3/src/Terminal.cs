@@ -287,7 +287,7 @@ namespace LanvoTo.Component.CC3 {
 			lastAck.list.AddRange(contractContainer.TermFuncList.list.GetRange(funcIndex, sendEntries));
 			lastAck.nrOfEntries = (ushort)sendEntries;
 			Converter.SendAck(lastAck.Buffer(), mess.Header, responseStream);
-			funcIndex += entriesIn;
+			funcIndex += sendEntries;
 		}
 
 		public void HandleEmpListBeginNext(Message mess) {

@@ -196,6 +196,25 @@ namespace CC3.Tests
 		}
 
 		[Fact]
+		public void Function_list_paged_past_its_last_partial_page_gives_an_empty_page()
+		{
+			using (TerminalClient terminal = LoggedIn())
+			{
+				var all = (TermFuncListAck)terminal.Request(msgApplication_e.MSG_TERMINAL_TERMFUNCBEGIN, new TermFuncListReq { nrOfEntries = 100 }).Payload;
+				int count = all.nrOfEntries;
+				Assert.True(count >= 3, "functions: " + count);
+
+				var first = (TermFuncListAck)terminal.Request(msgApplication_e.MSG_TERMINAL_TERMFUNCBEGIN, new TermFuncListReq { nrOfEntries = (ushort)(count - 1) }).Payload;
+				Assert.Equal(count - 1, first.nrOfEntries);
+				var last = (TermFuncListAck)terminal.Request(msgApplication_e.MSG_TERMINAL_TERMFUNCNEXT, null).Payload;
+				Assert.Equal(1, last.nrOfEntries);
+				Reply past = terminal.Request(msgApplication_e.MSG_TERMINAL_TERMFUNCNEXT, null);
+				Assert.True(past.IsAck, past + server.Output);
+				Assert.Equal(0, ((TermFuncListAck)past.Payload).nrOfEntries);
+			}
+		}
+
+		[Fact]
 		public void Activity_stamp_is_stored_once_and_a_cost_centre_stamp_creates_its_registration()
 		{
 			using (TerminalClient terminal = LoggedIn())
