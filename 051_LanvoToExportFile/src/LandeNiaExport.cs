@@ -17,8 +17,9 @@ namespace LanvoTo.Export.File
         public event Action<ExportStatusEventArgs> ExportStatus = delegate { };
         public int _maxLevels = 0;
         /// <summary>
-        /// Keyed by employee number plus "+" plus transaction time, so a second transaction with
-        /// the same employee and time is not added again; only its activity path may be replaced.
+        /// Keyed by employee number, transaction time and project, joined by "+", so a second
+        /// transaction with the same employee, time and project is not added again; only its
+        /// activity path may be replaced.
         /// </summary>
         private Dictionary<string, LandeNiaSortContainer> _scalaContainer = new Dictionary<string, LandeNiaSortContainer>();
 
@@ -100,9 +101,9 @@ namespace LanvoTo.Export.File
 
                 foreach (var transaction in timeTransactions)
                 {
-                    // Hours are not added up: the first transaction for this employee and time
-                    // sets the amount, and later ones are ignored.
-                    var scalaKey = employee.Employee.EmployeeNumber + "+" + transaction.TransactionTime;
+                    // Hours are not added up: the first transaction for this employee, time and
+                    // project sets the amount, and later ones are ignored.
+                    var scalaKey = employee.Employee.EmployeeNumber + "+" + transaction.TransactionTime + "+" + key.Substring(0, key.IndexOf(":"));
                     // The text before the first ':' is the project name; the rest becomes the
                     // activity levels.
                     var separatorAt = key.IndexOf(":");

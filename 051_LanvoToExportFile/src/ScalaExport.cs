@@ -50,8 +50,8 @@ namespace LanvoTo.Export.File
         {
         }
         /// <summary>
-        /// Keyed by employee number plus transaction time, so a second transaction with the same
-        /// key keeps the first amount and only widens the activity levels.
+        /// Keyed by employee number, transaction time and project, so a second transaction with the
+        /// same key keeps the first amount and only widens the activity levels.
         /// </summary>
         private Dictionary<string, ScalaSortContainer> _scalaContainer = new Dictionary<string, ScalaSortContainer>();
 
@@ -173,7 +173,7 @@ namespace LanvoTo.Export.File
                 foreach (var transaction in codeTransactions)
                 {
 
-                    var key = employee.Employee.EmployeeNumber + "+" + transaction.TransactionTime;
+                    var key = employee.Employee.EmployeeNumber + "+" + transaction.TransactionTime + "+" + proj.Substring(0, proj.IndexOf(":"));
 
                     var indexOf = proj.IndexOf(":");
                     

@@ -113,5 +113,37 @@ namespace Import.Tests
 			lande.RunExport();
 			Assert.Contains("107", File.ReadAllText(landeFile, Encoding.Unicode));
 		}
+
+		// Time one employee booked at the same time on two projects gives a line for each project.
+		[Fact]
+		public void TimeAtTheSameTimeOnTwoProjectsIsExportedForEach()
+		{
+			var from = new DateTime(2026, 3, 1); var to = new DateTime(2026, 3, 31);
+			var projects = ProjectTime();
+			var other = ProjectTime()[0];
+			other.Name = "P2";
+			((TimeAccountTransaction)other.Activities[0].SubActivities[0].Employees[0].AccountTransactions[0]).Amount = "PT2H";
+			projects.Add(other);
+
+			var scalaFile = Path.Combine(dir, "scala.txt");
+			var scala = new ScalaExport(Stored("Scala", ExportType.Scala, new ScalaExportDetails { FileName = scalaFile, Start = from, End = to }));
+			scala.Data = projects;
+			scala.RunExport();
+			var scalaLines = File.ReadAllLines(scalaFile, Encoding.UTF8);
+			Assert.Equal(2, scalaLines.Length);
+			Assert.StartsWith("P1          ", scalaLines[0]);
+			Assert.EndsWith("01.50", scalaLines[0]);
+			Assert.StartsWith("P2          ", scalaLines[1]);
+			Assert.EndsWith("02.00", scalaLines[1]);
+
+			var landeFile = Path.Combine(dir, "landenia.txt");
+			var lande = new LandeNiaExport(Stored("LandeNia", ExportType.LandeNia, new LandeNiaExportDetails { FileName = landeFile, Start = from, End = to }));
+			lande.Data = projects;
+			lande.RunExport();
+			var landeLines = File.ReadAllLines(landeFile, Encoding.Unicode);
+			Assert.Equal(2, landeLines.Length);
+			Assert.StartsWith("P1,", landeLines[0]);
+			Assert.StartsWith("P2,", landeLines[1]);
+		}
 	}
 }
