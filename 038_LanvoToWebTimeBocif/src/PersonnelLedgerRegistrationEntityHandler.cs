@@ -156,7 +156,7 @@ namespace LanvoTo.WebTime.Bocif
             {
                 query.Query = QueryContext.Entities.PersonnelLedgerRegistration
                     .Load(o => o.EmpId == Convert.ToInt32(Filter.Parameters["empId"]))
-                    .OrderBy((a, b) => a.Time.CompareTo(b.Time))
+                    .OrderBy((a, b) => b.Time.CompareTo(a.Time))
                     .Take(1);
             }
             else if (parameterList)

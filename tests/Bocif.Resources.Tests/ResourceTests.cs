@@ -72,6 +72,19 @@ namespace Bocif.Resources.Tests
 			Assert.Contains(ledgers.GetAll(), l => l.Name == "PL-31");
 		}
 
+		// Asked for the latest registration of an employee (as the touch client asks), the ledger gives the latest one.
+		[Fact]
+		public void Latest_personnel_ledger_registration_of_an_employee_is_the_latest()
+		{
+			new Rest<PersonnelLedger>(server.Client(), "personnelledger").Create(new PersonnelLedger { Name = "PL-32", Description = "Verkstaden", Company = new Company { Id = server.Company } });
+			var ledger = new Identifier { Value = server.Data().PersonnelLedger.Load(l => l.Name == "PL-32").Single().Id.Value.ToString() };
+			var registrations = new PersonnelLedgerRegistrationClient(server.Client());
+			foreach (DateTime time in new[] { new DateTime(2026, 3, 2, 7, 0, 0), new DateTime(2026, 3, 5, 7, 0, 0) })
+				registrations.Create(new PersonnelLedgerRegistration { Employee = new Employee { Id = server.Anna }, PersonnelLedgerId = ledger, Time = time, TimeSpecified = true });
+			PersonnelLedgerRegistration latest = registrations.GetAll(Server.From2026, null, new Dictionary<string, string> { { "getlatest", "true" }, { "empId", server.Anna[0].Value } }).Single();
+			Assert.Equal(new DateTime(2026, 3, 5, 7, 0, 0), latest.Time);
+		}
+
 		[Fact]
 		public void Payroll_transaction_details_are_stored_and_read_back()
 		{
