@@ -7,14 +7,16 @@ namespace LanvoTo.WebTime.Bocif
 	public static class MessegeEnumExtensionMethods
 	{
 		/// <summary>
-		/// Maps one for one by name; any value not listed throws, so new members must be added to
-		/// both switches.
+		/// Maps one for one by name (SystemMessage is the entity's System, so it reads back as
+		/// System); any value not listed throws, so new members must be added to both switches.
 		/// </summary>
 		public static LanvoTo.Entities.MessageCategory ToEntity(this LanvoTo.WebTime.Bocif.MessageCategory value)
 		{
 			switch (value) {
 				case Bocif.MessageCategory.System:
 					return LanvoTo.Entities.MessageCategory.System;
+				case Bocif.MessageCategory.SystemMessage:
+					return LanvoTo.Entities.MessageCategory.SystemMessage;
 				case Bocif.MessageCategory.Personal:
 					return LanvoTo.Entities.MessageCategory.Personal;
 				case Bocif.MessageCategory.Inquiry:
