@@ -193,7 +193,8 @@ namespace LanvoTo.WebTime.Bocif
                     entityMessage.FromEmployeeId = mdsr.From.Id.ToInternalId();
                 }
 
-                entityMessage.OwnerEmployeeId = mdsr.From.Id.ToInternalId().Value;
+                // Ett systemmeddelande utan avsändare sparas hos den som skickar det.
+                entityMessage.OwnerEmployeeId = mdsr.From != null && mdsr.From.Id != null ? mdsr.From.Id.ToInternalId().Value : Authorization.CurrentEmployeeId.Value;
                 entityMessage.ToEmployeeId = mdsr.To.Id.ToInternalId().Value;
                 entityMessage.Subject = _cryptoService.EncryptToString(mdsr.Subject);
                 entityMessage.Content = _cryptoService.EncryptToString(mdsr.Content);
@@ -344,7 +345,7 @@ namespace LanvoTo.WebTime.Bocif
                 throw ValueMissingException.ForResource<Message>("To");
             }
 
-            if (message.To.Id.ToInternalId().Value == message.From.Id.ToInternalId().Value)
+            if (message.From != null && message.From.Id != null && message.To.Id.ToInternalId().Value == message.From.Id.ToInternalId().Value)
             {
                 throw new InvalidValueException("Avsändare och mottagare är samma.");
             }

@@ -32,6 +32,20 @@ namespace Bocif.Resources.Tests
 			Assert.DoesNotContain(server.Data().Message.Load(), m => m.Content.Contains("fredag"));
 		}
 
+		// A system message needs no sender: it is stored for the recipient and kept, from "System", by the one who posts it.
+		[Fact]
+		public void System_message_without_a_sender_is_stored()
+		{
+			new Rest<Permission>(server.Client(), "permission").Create(new Permission { Item = new Employee { Id = server.Anna }, OrganizationalUnit = new OrganizationalUnit { Id = server.Lager },
+				Rights = new RightsGroup { Name = "Systemmeddelanden", Granted = new[] { RightsAttribute.SendPersonalMessage, RightsAttribute.ReadPersonalMessage } } });
+			int service = server.Data().EmployeeOID.LoadSingleOrNull(e => e.LoginName == Server.User).Id.Value;
+			var anna = new MessageClient(new HttpClient(new Uri(Server.Prefix), "anna", "anna-pw"));
+			anna.Create(new InternalMessage { To = new Employee { Id = Server.Id(service) }, Subject = "Driftstopp", Content = "Servern startas om i kväll.", Category = MessageCategory.SystemMessage });
+
+			Assert.Equal("System", ((InternalMessage)anna.GetAll().Single(m => m.Subject == "Driftstopp")).From.Name.FirstName);
+			Assert.Single(server.Data().Message.Load(m => m.OwnerEmployeeId == service));
+		}
+
 		[Fact]
 		public void Message_query_lists_every_employee_only_to_a_user_with_message_rights()
 		{
