@@ -77,9 +77,11 @@ namespace LanvoTo.WebTime.Bocif {
 
 					accountFilter = o => o.ResourceMembershipOrNull.Oid_EmploymentId == employmentOId.Value;
 				} else {
-					// When no employment is found, accountFilter keeps its default and adds no
-					// account condition of its own.
+					// When no employment is found, the employee has no balances: accountFilter
+					// takes a condition that no entry meets.
 					WorkpassCalculator.EnsurePeriod(QueryContext.ViewPeriod);
+
+					accountFilter = o => o.ResourceMembershipId.IsNull() & o.ResourceMembershipId.IsNotNull();
 				}
 			} else {
 				QueryContext.Authorization.PreloadAllRights();
