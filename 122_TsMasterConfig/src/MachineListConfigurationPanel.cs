@@ -149,13 +149,13 @@ namespace TsMasterConfig
 		private void registerUrlPrefixButton_Click(object sender, EventArgs e)
 		{
 			string url = httpPrefixTextBox.Text;
+			if (!url.EndsWith("/"))
+				url += "/";
 			if (!Regex.IsMatch(url, @":\d+/"))
 			{
 				MessageBox.Show(@"Port must be specified in HTTP Prefix (e.g. 80 for HTTP, 443 for HTTPS)");
 				return;
 			}
-			if (!url.EndsWith("/"))
-				url += "/";
 
 			// Uses the user name of the first host
 			List<Host> hosts = new List<Host>(this.ConfigurationState.Hosts);

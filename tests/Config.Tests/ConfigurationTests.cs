@@ -86,6 +86,30 @@ namespace Config.Tests
             Assert.Equal(LogObject.LOG_ALL, licensing.m_logMask);
         }
 
+        // Register on a prefix typed with its port but without the trailing slash goes past the port check, on to
+        // http.sys with the host's user (which is Windows-only: here the registration reports its error).
+        [Fact]
+        public void PrefixWithPortButNoSlashIsRegistered()
+        {
+            MainForm form = Ui.Open(Ui.ShippedCopy("register.xml"));
+            form.Page<TextBox>("Hosts", "httpPrefixTextBox").Text = "http://localhost:10132";
+            string shown = null;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += delegate
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm");
+                if (box == null)
+                    return;
+                timer.Stop();
+                shown = (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(box);
+                box.Close();
+            };
+            timer.Start();
+            form.Page<Button>("Hosts", "registerUrlPrefixButton").PerformClick();
+            timer.Dispose();
+            Assert.StartsWith("Error registering URI prefix.", shown);
+        }
+
         // A field the page cannot read stops the save; the file stays as it was.
         [Theory]
         [InlineData("Mail", "textBoxPort", "25a")]
