@@ -84,7 +84,7 @@ namespace LanvoTo.Client.Advanced
 		#region Methods
 
 		/// <summary>
-		/// IsValid checks only the name, so a status must already be chosen before saving.
+		/// IsValid checks only the name; a project created without a chosen status is created active.
 		/// </summary>
 		void OnSave()
 		{
@@ -127,7 +127,7 @@ namespace LanvoTo.Client.Advanced
 				project.StartSpecified = _startDate == DateTime.MinValue.Date ? false : true;
 				project.EndSpecified = _endDate.Date == DateTime.MaxValue.Date ? false : true;
 				project.OrganizationalUnit = GetOrganizationalUnit();
-				project.Status = _status.Id;
+				project.Status = _status != null ? _status.Id : ProjectStatus.Active;
 				project.StatusSpecified = true;
 
 				DoAsyncWork(() =>
