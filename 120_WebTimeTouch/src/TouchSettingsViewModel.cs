@@ -419,8 +419,11 @@ namespace WebTimeTouch
             // address and name given here instead of overwriting them with defaults.
             TryReadConfigurationFile();
             // Activation data is expected to hold a URL as its first entry, and its query string
-            // supplies the parameters.
-            var uri = new Uri(AppDomain.CurrentDomain.SetupInformation.ActivationArguments.ActivationData[0]);
+            // supplies the parameters. A start from a shortcut or the start menu has none.
+            var activationData = AppDomain.CurrentDomain.SetupInformation.ActivationArguments.ActivationData;
+            if (activationData == null)
+                return false;
+            var uri = new Uri(activationData[0]);
             var parameters = QueryStringUtility.Parse(uri.Query);
             this._uri = ClickOnceHelper.GetBocifUriFromApplicationDeployment();
             this._terminalName = parameters["name"];
