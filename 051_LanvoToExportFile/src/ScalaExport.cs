@@ -180,8 +180,7 @@ namespace LanvoTo.Export.File
                     if (!_scalaContainer.ContainsKey(key))
                     {
 
-                        // Duration() makes the hours positive, so totalHours is never negative and
-                        // Neg is "-" only when the amount is zero.
+                        // Duration() makes the hours positive; Neg is "-" unless the amount is positive.
                         var totalHours = transaction.AmountTS.Duration().TotalHours;
 
                         var containerlevel = new ScalaSortContainer
@@ -190,7 +189,7 @@ namespace LanvoTo.Export.File
                             Activities = GetActivitiesByLevelsStartingAtLastLevel(proj.Substring(indexOf + 1)),
                             EmployeeNumber = employee.Employee.EmployeeNumber,
                             Date = transaction.TransactionTime.ToString("yyyyMMdd"),
-                            Neg = (totalHours > 0 ? "" : "-").PadRight(1),
+                            Neg = (transaction.AmountTS.TotalHours > 0 ? "" : "-").PadRight(1),
                             Amount = FormatDecimalHours(totalHours)
 
                         };

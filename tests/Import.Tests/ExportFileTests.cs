@@ -114,6 +114,19 @@ namespace Import.Tests
 			Assert.Contains("107", File.ReadAllText(landeFile, Encoding.Unicode));
 		}
 
+		// A negative correction is written with its hours positive and a "-" in the sign column.
+		[Fact]
+		public void NegativeTimeIsExportedToScalaWithItsSign()
+		{
+			var projects = ProjectTime();
+			((TimeAccountTransaction)projects[0].Activities[0].SubActivities[0].Employees[0].AccountTransactions[0]).Amount = "-PT1H30M";
+			var scalaFile = Path.Combine(dir, "scala.txt");
+			var scala = new ScalaExport(Stored("Scala", ExportType.Scala, new ScalaExportDetails { FileName = scalaFile, Start = new DateTime(2026, 3, 1), End = new DateTime(2026, 3, 31) }));
+			scala.Data = projects;
+			scala.RunExport();
+			Assert.EndsWith("20260303-01.50", File.ReadAllLines(scalaFile, Encoding.UTF8).Single());
+		}
+
 		// Time one employee booked at the same time on two projects gives a line for each project.
 		[Fact]
 		public void TimeAtTheSameTimeOnTwoProjectsIsExportedForEach()
